@@ -1,0 +1,8 @@
+using System;
+
+namespace BradeLia.Fab.Authentication
+{
+    public class BradeLiaAuthArgs : EventArgs
+    {
+    }
+}

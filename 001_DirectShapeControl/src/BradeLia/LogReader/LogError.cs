@@ -1,0 +1,54 @@
+using System.Text.RegularExpressions;
+
+namespace BradeLia.LogReader
+{
+    /// <summary>
+    /// A log entry whose type field is ERROR.
+    /// </summary>
+    public class LogError : LogLine
+    {
+        #region Properties
+
+        public override string DateTime { get; set; }
+
+        public override int LineNo { get; set; }
+
+        public override string Namespace { get; set; }
+
+        public override string CommandName { get; set; }
+
+        public override string Description { get; set; }
+
+        #endregion
+
+        #region Constructor
+
+        private LogError() { }
+
+        #endregion
+
+        #region Functions
+
+        /// <summary>
+        /// Returns null when the line lacks the four pipe-separated fields, which makes the reader
+        /// skip that line.
+        /// </summary>
+        public static LogError Create(int lineNo, string line)
+        {
+            var match = _logLineRegex.Match(line);
+
+            if (!match.Success) { return null; }
+
+            return new LogError()
+            {
+                LineNo = lineNo,
+                DateTime = match.Groups["dateTime"].Value,
+                Description = match.Groups["description"].Value,
+                Namespace = match.Groups["namespace"].Value
+            };
+        }
+
+        #endregion
+
+    }
+}

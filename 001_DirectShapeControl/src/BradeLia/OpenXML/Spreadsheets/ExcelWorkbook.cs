@@ -1,0 +1,54 @@
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace BradeLia.OpenXML.Spreadsheets
+{
+    /// <summary>
+    /// Loads every worksheet part in the order the package lists them.
+    /// </summary>
+    internal class ExcelWorkbook
+    {
+        private WorkbookPart _workbookPart;
+        internal Workbook _workbook => _workbookPart?.Workbook;
+
+        public List<ExcelWorksheet> Worksheets { get; set; } = new List<ExcelWorksheet>();
+        public ExcelWorksheet this[string sheetName] => this.Worksheets.FirstOrDefault(p => p.Name == sheetName);
+
+        public ExcelWorkbook(WorkbookPart workbookPart) : this()
+        {
+            _workbookPart = workbookPart;
+
+            // Marks the file so formulas are fully recalculated when it is next opened. Formula
+            // results read here are not refreshed by this.
+            if (_workbook?.CalculationProperties is not null)
+            {
+                this._workbook.CalculationProperties.ForceFullCalculation = true;
+                this._workbook.CalculationProperties.FullCalculationOnLoad = true;
+            }
+
+            var sheetIndex = 0;
+
+            // sheetIndex pairs each worksheet part with the Sheet entry at the same position,
+            // which is where ExcelWorksheet gets its name.
+            foreach (WorksheetPart worksheetPart in _workbookPart.WorksheetParts)
+            {
+                var excelWorksheet = new ExcelWorksheet(_workbookPart, worksheetPart, sheetIndex);
+
+                var name = excelWorksheet.Name;
+
+                if (excelWorksheet is not null)
+                {
+                    this.Worksheets.Add(excelWorksheet);
+                }
+
+                sheetIndex++;
+            }
+        }
+
+        public ExcelWorkbook()
+        {
+        }
+    }
+}

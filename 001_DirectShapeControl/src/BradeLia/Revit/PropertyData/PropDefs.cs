@@ -1,0 +1,30 @@
+namespace BradeLia.Revit.PropertyData
+{
+    using CommonVariables;
+    using Enums;
+    using ID_Properties;
+    using PropertyDefinitions;
+    using PropertyDefinitions.Parameters;
+    using PropertyDefinitions.PropertySets;
+    using System;
+
+    [Serializable]
+    public static partial class PropDefs
+    {
+        internal static partial class BIMPro
+        {
+            /// <summary>
+            /// Each alias reads the target on every access, so old and new names always resolve to
+            /// the same definition object.
+            /// </summary>
+            public static SharedParameterDefinition m_job_name_family => BIMPro.m_job_id;
+
+            /// <summary>
+            /// This alias points at m_job_name, not m_job_id.
+            /// </summary>
+            public static SharedParameterDefinition m_job_number_family => BIMPro.m_job_name;
+
+            public static SharedParameterDefinition m_spool_weight => BIMPro.m_weight;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace BradeLia.UI.Controls
+{
+    /// <summary>
+    /// Adds no members, so it behaves exactly like MeasurementTextBox.
+    /// </summary>
+    [Obsolete("Use MeasurementTextBox")]
+    public class LengthTextBox : MeasurementTextBox
+    {
+        public LengthTextBox()
+        {
+        }
+    }
+}

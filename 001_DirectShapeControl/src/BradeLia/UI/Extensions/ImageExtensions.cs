@@ -1,0 +1,93 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using BradeLia.Logging;
+
+namespace BradeLia.UI.Extensions
+{
+    internal static class ImageExtensions
+    {
+        public static BitmapImage AsBitmapImage(this byte[] bytes)
+        {
+            var img = bytes.AsBitmap();
+            using var stream = new MemoryStream();
+            // PNG is used as the intermediate format so that transparency survives the round trip.
+            img.Save(stream, ImageFormat.Png); // some images lose transparency when the format is Jpeg
+            stream.Position = 0;
+            var bmpImg = new BitmapImage();
+            bmpImg.BeginInit();
+            bmpImg.StreamSource = stream;
+            // OnLoad reads the whole stream during EndInit, so the image stays usable after the
+            // using block disposes the stream.
+            bmpImg.CacheOption = BitmapCacheOption.OnLoad;
+            bmpImg.EndInit();
+
+            // Freezing makes the image usable from threads other than the one that created it.
+            bmpImg.Freeze();
+            return bmpImg;
+        }
+
+        /// <summary>
+        /// The stream is disposed as soon as the Bitmap is built, yet GDI+ may read from its source
+        /// stream later, so callers should copy the result before relying on it.
+        /// </summary>
+        public static Bitmap AsBitmap(this byte[] bytes)
+        {
+            Bitmap bmp = null;
+            using (var stream = new MemoryStream(bytes))
+            {
+                bmp = new Bitmap(stream);
+            }
+
+            return bmp;
+        }
+
+        public static Bitmap AsBitmap(this System.Windows.Media.Imaging.BitmapSource bitmapSource)
+        {
+            int width = bitmapSource.PixelWidth;
+            int height = bitmapSource.PixelHeight;
+            // Bytes per pixel rounds up, so for 32 bpp and width 100 the stride is 100 * 4 = 400.
+            int stride = width * ((bitmapSource.Format.BitsPerPixel + 7) / 8);
+            IntPtr ptr = Marshal.AllocHGlobal(height * stride);
+            bitmapSource.CopyPixels(new Int32Rect(0, 0, width, height), ptr, height * stride, stride);
+            // The pixel format is fixed to 32bpp premultiplied ARGB whatever the source format is.
+            // The unmanaged buffer stays with the Bitmap and is not freed here.
+            var bitmap = new Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, ptr);
+            return bitmap;
+        }
+        public static byte[] AsBytes(this Bitmap bitmap)
+        {
+            var converter = new ImageConverter();
+            return (byte[])(converter.ConvertTo(bitmap, typeof(byte[])));
+        }
+
+        public static string AsBase64(this byte[] bytes) => Convert.ToBase64String(bytes);
+        
+        /// <summary>
+        /// Returns an empty array instead of throwing when the text is not valid Base64 or is null;
+        /// the error is logged.
+        /// </summary>
+        public static byte[] AsBytes(this string base64String)
+        {
+            var nullBytes = new byte[0];
+            try
+            {
+                return Convert.FromBase64String(base64String);
+            }
+            catch (FormatException e)
+            {
+                Log.Instance.Error(e);
+            }
+            catch (Exception e)
+            {
+                Log.Instance.Error(e);
+            }
+
+            return nullBytes;
+        }
+    }
+}

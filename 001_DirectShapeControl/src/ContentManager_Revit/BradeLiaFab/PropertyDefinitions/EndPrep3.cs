@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using BradeLia.Common.Enumerations;
+using BradeLia.Net.Extensions.Primitives;
+using BradeLia.PropertyData.PropertyDefinitions;
+using BradeLia.Revit.ElementDistillation;
+using BradeLia.Revit.PropertyData;
+using BradeLia.Revit.PropertyData.PropDefs;
+
+namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
+{
+	public class EndPrep3 : BradeLiaFab_PropertyDefinition<string>
+	{
+		public EndPrep3( ) : base ( new PropertyKey ( EndPrep3.Type , "EndPrep3" , new List<string>() )) { }
+		public const string Type = "BradeLiaFabProperty_EndPrep3";
+		
+        /// <summary>
+        /// Ducts only: name of the third non-curve connector in id order, or empty when there are
+        /// two or fewer.
+        /// </summary>
+        public override string ReadPropertyValue( Element source , Element prop = null )
+		{
+			string returnValue = string.Empty;
+			var connectors = Connectors.GetConnectorsSortedById(source).Where(conn => conn.ConnectorType != ConnectorType.Curve);
+			if (connectors == null)
+			{
+				return returnValue;
+			}
+			var mepType = BradeLia.Revit.PropertyData.PropDefs.BradeLiaFabDefaults.MEPType.GetProperty(source)?.Value.ToString().GetEnum<MepType>();
+			if( mepType == MepType.Duct )
+			{
+				var ducts = connectors.ToArray();
+				if(ducts.Length > 2)
+				{
+					var connector = ducts[2];
+					// Fabrication parts use the configuration's connector name for the body
+					// connector; other elements use the connector description.
+					if( source is FabricationPart part )
+					{
+                               var fabricConfig = FabricationConfiguration.GetFabricationConfiguration(source.Document);
+                               FabricationConnectorInfo conInfo = connector.GetFabricationConnectorInfo();
+                               returnValue = fabricConfig.GetFabricationConnectorName(conInfo.BodyConnectorId);
+                    }
+					else
+					{
+						returnValue = connector.Description;
+					}
+				}
+				
+			}
+
+			return returnValue;
+		}
+	}
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Dimensions;
+using Dimensions.UI.DataModels;
+using ObroLix.HELPERS.SettingsAndConfiguration;
+using BIMPro.UI.Functions.Dimensions;
+using Dimensions_Revit.UI;
+using Dimensions.Common.Enumerations;
+using Dimensions.Common.Interfaces;
+
+namespace Dimensions_Revit
+{
+    // DataModel is basically a static instance of all the stuff to key Dimension creation
+    internal class DimensionDataModel_Revit : IDimensionDataModel
+    {
+        private List<DimensionType> _dimensionTypes;
+
+        private protected override System.Lazy<List<ModelDimensionType>> _modelDimensionTypes { get; set; }
+
+        public bool PointToPointDimensions { get; set; }
+
+        System.Lazy<IMSUITE_DimensionType> _angularDimensionType;
+        internal override IMSUITE_DimensionType AngularDimensionType => _angularDimensionType.Value;
+
+        System.Lazy<IMSUITE_DimensionType> _linearDimensionType;
+
+        internal override IMSUITE_DimensionType LinearDimensionType => _linearDimensionType.Value;
+
+        internal DimensionDataModel_Revit(Document doc, IDimesnionSettings settings)
+            : base(settings)
+        {
+            // Read once here; the lazy values below build on this list.
+            _dimensionTypes = doc.GetFilteredDimensionTypes();
+            _modelDimensionTypes = new System.Lazy<List<ModelDimensionType>>(GetModelDimensionTypes);
+
+            // Built on first use; FirstOrDefault gives null when the document has no angular type,
+            // and reading Name from it then fails.
+            _angularDimensionType = new System.Lazy<IMSUITE_DimensionType>(() =>
+                new BIMPro_DimensionType(ModelDimensionTypes.FirstOrDefault(x => x.DimensionStyleType == BradeliaDimensionStyleType.Angular).Name, doc));
+
+            _linearDimensionType = new System.Lazy<IMSUITE_DimensionType>(() =>
+                new BIMPro_DimensionType(ModelDimensionTypes.FirstOrDefault(x => x.DimensionStyleType == BradeliaDimensionStyleType.Linear).Name, doc));
+
+            // Set Default Revit DimensionStyles IF matching selected name isn't found on Document
+            foreach (var dr in settings.DimensionRules)
+            {
+                var revitDimType = _dimensionTypes.GetDimensionType(dr.DimensionType);
+                if (dr.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Angular)
+                {
+                    if (revitDimType.StyleType != DimensionStyleType.Angular)
+                    {
+                        dr.DimensionType = AngularDimensionType.TypeName;
+                    }
+                }
+                else if (dr.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Linear)
+                {
+                    if (revitDimType.StyleType != DimensionStyleType.Linear)
+                    {
+                        dr.DimensionType = LinearDimensionType.TypeName;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// As Lazy it is only executed on calling Value
+        /// </summary>
+        private List<ModelDimensionType> GetModelDimensionTypes() =>
+                _dimensionTypes.Select(x => x.AsBradeliaDimensionType())
+                    .Distinct()
+                    .OrderBy(x => x.Name)
+                    .ToList();
+    }
+}

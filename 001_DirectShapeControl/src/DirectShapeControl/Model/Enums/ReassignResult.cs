@@ -1,0 +1,9 @@
+namespace DirectShapeControl.Model.Enums
+{
+    enum ReassignResult
+    {
+        Success,
+        Error,
+        Cancel
+    }
+}

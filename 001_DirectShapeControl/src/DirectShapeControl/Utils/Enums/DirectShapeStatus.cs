@@ -1,0 +1,9 @@
+namespace DirectShapeControl.Utils.Enums
+{
+    enum DirectShapeStatus
+    {
+        Success,
+        Warning,
+        Error
+    }
+}

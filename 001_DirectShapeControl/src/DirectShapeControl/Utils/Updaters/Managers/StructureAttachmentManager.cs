@@ -1,0 +1,24 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using DirectShapeControl.Extensions;
+using DirectShapeControl.Static.Constants.Geometry;
+using DirectShapeControl.Utils.Updaters.Info;
+using DirectShapeControl.Utils.Utilities;
+using BradeLia.Revit.Utilities;
+using BradeLia.Versioning;
+using v2026.Compatibilty.Attributes;
+
+namespace DirectShapeControl.Utils.Updaters.Managers
+{
+    /// <summary>
+    /// Base for managers that deal with hangers attached to structure. It runs first, with order 0.
+    /// </summary>
+    internal abstract class StructureAttachmentManager : HangerManager
+    {
+        public override int Order { get { return 0; } }
+
+        protected StructureAttachmentManager() : base()
+        {
+        }
+    }
+}

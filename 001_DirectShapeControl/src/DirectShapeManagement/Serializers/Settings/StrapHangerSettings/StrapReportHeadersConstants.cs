@@ -1,0 +1,36 @@
+namespace DirectShapeManagement.Serializers.Settings.StrapHangerSettings
+{
+	/// <summary>
+	/// Header names per strap section; their order must match the values written by the strap
+	/// report view model.
+	/// </summary>
+	internal class StrapReportHeadersConstants
+	{
+		internal static readonly string[] BaseHeaders = {
+			"Name", "Quantity", "Type", "Support Span", "Description", "Area"
+		};
+
+		internal static readonly string[] StrapsHeaders =
+		{
+			"Strap Type", "Description", "Hanger Size", "Associated Elements"
+		};
+
+		internal static readonly string[] BillOfMaterialStrapHeaders =
+		{
+			"Quantity", "Strap Gauge", "Strap Length"
+		};
+
+		internal static readonly string[] BillOfMaterialUpperAttachmentHeaders =
+		{
+			"Quantity", "Upper Attachment"
+		};
+
+		/// <summary>
+		/// Two names here, but the beam clamp values write three fields per item.
+		/// </summary>
+		internal static readonly string[] BillOfMatrialBeamClampHeaders =
+		{
+			"Quantity", "Clamp Name"
+		};
+	}
+}

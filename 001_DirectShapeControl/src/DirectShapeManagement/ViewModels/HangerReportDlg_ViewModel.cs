@@ -1,0 +1,38 @@
+using BradeLia.ViewModels;
+using DirectShapeManagement.Serializers.Settings;
+
+namespace DirectShapeManagement.ViewModels
+{
+    /// <summary>
+    /// Base for the hanger report dialog, which holds a header, a body and a frame view model; each
+    /// subclass chooses how the whole report becomes text.
+    /// </summary>
+    public abstract class HangerReportDlg_ViewModel: IViewModel, IHangerReportDlg_ViewModel
+    {
+
+        public HangerReportHeader_ViewModel HeaderViewModel
+        {
+            get => Get<HangerReportHeader_ViewModel>(nameof(HeaderViewModel));
+            set => SetNotify(value, nameof(HeaderViewModel));
+        }
+
+        public HangerReportBody_ViewModel BodyViewModel
+        {
+            get => Get<HangerReportBody_ViewModel>(nameof(BodyViewModel));
+            set => SetNotify(value, nameof(BodyViewModel));
+        }
+
+        public HangerReportFrame_ViewModel FrameViewModel
+        {
+            get => Get<HangerReportFrame_ViewModel>(nameof(FrameViewModel));
+            set => SetNotify(value, nameof(FrameViewModel));
+        }
+
+        /// <summary>
+        /// To file.
+        /// </summary>
+        /// <param name="settings">Settings</param>
+        /// <returns></returns>
+        public abstract string ToCSV(IHangerReportSerializingSettings settings);
+    }
+}

@@ -1,0 +1,10 @@
+namespace DirectShapeModel.Hangers.Settings.Base
+{
+	public interface IStrapHanger
+	{
+		/// <summary>
+		/// Full strap length as a plain double, with no unit type.
+		/// </summary>
+		double TotalStrapLength { get; }
+	}
+}

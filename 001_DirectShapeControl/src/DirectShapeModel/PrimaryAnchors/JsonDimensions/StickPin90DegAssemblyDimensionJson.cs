@@ -1,0 +1,21 @@
+using Newtonsoft.Json;
+
+namespace DirectShapeModel.PrimaryAnchors.JsonDimensions
+{
+    internal class StickPin90DegAssemblyDimensionJson : PrimaryAnchorDimensionsBaseJson
+    {
+        /// <summary>
+        /// JSON property names must match the data file keys exactly.
+        /// </summary>
+        [JsonProperty("CatalogNumber")]
+        public string CatalogNumber { get; set; }
+        [JsonProperty("Description")]
+        public string Description { get; set; }
+        [JsonProperty("PinLength")]
+        public string PinLength { get; set; }
+        [JsonProperty("SupportedWireSizeRange")]
+        public string[] SupportedWireSizeRange { get; set; }
+        [JsonProperty("DropLength")]
+        public string DropLength { get; set; }
+    }
+}

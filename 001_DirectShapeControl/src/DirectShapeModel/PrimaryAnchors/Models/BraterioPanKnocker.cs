@@ -1,0 +1,21 @@
+using DirectShapeModel.Enums;
+using DirectShapeModel.PrimaryAnchors.Dimensions;
+using System.ComponentModel.Composition;
+
+namespace DirectShapeModel.PrimaryAnchors.Models
+{
+    [Export(typeof(PrimaryAnchor))]
+    class BraterioPanKnocker : PrimaryAnchor<BraterioPanKnockerDimensions>
+    {
+        /// <summary>
+        /// This value is the dictionary key in PrimaryAnchorManager, so no other export may return
+        /// it.
+        /// </summary>
+        public override RodTopHardware RodTopHardware => RodTopHardware.PanKnocker;
+
+        public override string GetFullName()
+        {
+            return "Pan Knocker";
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using Autodesk.Revit.DB;
+using DirectShapeControl.Model.Hangers;
+using DirectShapeManagement.Models.SettingsConfiguration;
+using DirectShapeManagement.Settings.CustomDraggableRevitSettings;
+using DirectShapeRevitManagement.Models.NamingConfigurations;
+using BradeLia.Revit.ElementDistillation;
+using BradeLia.Revit.PropertyData;
+using BradeLia.Revit.PropertyData.PropDefs.BIMPro;
+
+namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
+{ 
+    /// <summary>
+    /// Name piece holding the tier 1 length, read as text from the shape's parameter, in whatever
+    /// form the parameter shows it.
+    /// </summary>
+    internal class SupportLengthRevitSetting : DraggableRevitSetting
+    {
+        public SupportLengthRevitSetting() :
+            base(DraggableSettings.SupportLength)
+        {
+        }
+
+        public SupportLengthRevitSetting(SupportLengthRevitSetting example) :
+            base(example)
+        {
+        }
+
+        public override string GetValue(DirectShape shape, HangerSettings settings, HangerNamingRevitConfiguration namingSettings)
+        {
+            return shape.get_Parameter(m_hanger_tier_1_length.Guid).AsStringSafe();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace MelleVik.MepSystems
+{
+   /// <summary>
+   /// Alphabetical apart from Unknown, so members are not grouped by kind.
+   /// </summary>
+   public enum FittingType
+   {
+      Bend,
+      Cap,
+      Cross,
+      Elbow,
+      Flange,
+      HorizontalBend,
+      Junction,
+      Straight,
+      Tap,
+      Tee,
+      Transition,
+      Union,
+      Unknown,
+      VerticalInsideBend,
+      VerticalOutsideBend
+   }
+}

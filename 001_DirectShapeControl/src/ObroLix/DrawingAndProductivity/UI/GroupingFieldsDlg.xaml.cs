@@ -1,0 +1,44 @@
+using ObroLix.DrawingAndProductivity.DataModel;
+using ObroLix.BRADELIA.WPF.Controls;
+using BradeLia.UI.Extensions;
+using System.Windows;
+
+namespace ObroLix.DrawingAndProductivity.UI
+{
+    /// <summary>
+    /// Interaction logic for GroupingFieldsDlg.xaml
+    /// </summary>
+    public partial class GroupingFieldsDlg : BIMProWindow
+    {
+        public GroupingFieldsDataModel GroupingFieldsDataModel;
+
+        /// <summary>
+        /// DataContext is set and resources merged before InitializeComponent so bindings and
+        /// styles resolve on load.
+        /// </summary>
+        internal GroupingFieldsDlg(GroupingFieldsDataModel groupingFieldsDataModel):base()
+        {
+            GroupingFieldsDataModel = groupingFieldsDataModel;
+            this.DataContext = GroupingFieldsDataModel;
+            this.MergeBradeLiaResourceDictionary();
+
+            InitializeComponent();
+        }
+
+        private void btn_DeselectAll_Click(object sender, RoutedEventArgs e)
+        {
+            GroupingFieldsDataModel.DeselectAll();
+        }
+
+        /// <summary>
+        /// Fields are saved before DialogResult is set, so callers that check the result find them
+        /// stored.
+        /// </summary>
+        private void btn_OK_Click(object sender, RoutedEventArgs e)
+        {
+            GroupingFieldsDataModel.SaveFields();
+            DialogResult = true;
+            Close();
+        }
+    }
+}

@@ -1,0 +1,958 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.DB.Fabrication;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.Exceptions;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Dimensions_Revit;
+using ObroLix.DrawingAndProductivity.DataModel;
+using ObroLix.DrawingAndProductivity.UI;
+using ObroLix.HELPERS;
+using ObroLix.HELPERS.Annotations;
+using ObroLix.HELPERS.Creation;
+using ObroLix.HELPERS.Families;
+using ObroLix.HELPERS.Selections;
+using ObroLix.BRADELIA.WPF;
+using BradeLia.Common.Enumerations;
+using BradeLia.Data.KeyDefs.BIMPro;
+using BradeLia.Geometry;
+using BradeLia.Logging;
+using BradeLia.Revit.Application;
+using BradeLia.Revit.Controllers;
+using BradeLia.Revit.Extensions;
+using BradeLia.Revit.Utilities;
+using Revit_Core.Commands;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Tags.Model;
+using ViewFrames_Revit.Views;
+
+namespace Revit_Core.Data
+{
+    internal partial class NumberItems : IGetsRevitResult
+    {
+        public Result GetResult()
+        {
+            return runItemNumber();
+        }
+
+        public NumberItems(UIApplication uiApp, UIDocument uiDoc)
+        {
+            UIApp = uiApp;
+            UIDoc = uiDoc;
+            Doc = UIDoc.Document;
+        }
+
+        private UIApplication UIApp { get; }
+
+        private UIDocument UIDoc { get; }
+
+        private Document Doc { get; }
+
+        internal static string FabricationDimensions => "(All Fabrication Part Dimensions)";
+
+        internal static string DynamicHoles => "Dynamic Holes";
+
+        internal BIMProElementPool ElementPool
+        {
+            get
+            {
+                if (_elementPool == null && Doc != null)
+                {
+                    _elementPool = new BIMProElementPool(Doc, null);
+                }
+                return _elementPool;
+            }
+        }
+
+        private Result runItemNumber()
+        {
+            // Items grouped as similar are given the same number on purpose, so Revit's
+            // duplicate-value warning is suppressed for the whole numbering run, including the
+            // tagging transactions.
+            using (WarningSuppressions.SuppressDuplicateValueWarning(UIApp))
+            {
+                numberItems(UIDoc);
+            }
+            return Result.Succeeded;
+        }
+
+        internal static GeometryElement ExtractGeometry(Element element)
+        {
+            return element.get_Geometry(new Options
+            {
+                IncludeNonVisibleObjects = true,
+                DetailLevel = ViewDetailLevel.Fine
+            });
+        }
+
+        internal static GeometryInstance ExtractGeometryInstance(GeometryElement geometryElement)
+        {
+            return extractFirst<GeometryInstance>(geometryElement);
+        }
+
+        /// <summary>
+        /// Builds a position-independent signature of an item's curve-type connectors so that two
+        /// items with the same holes in the same places compare equal. Each connector adds four
+        /// strings: local X, Y, Z, then area. Hangers and items without a geometry instance give an
+        /// empty list, so that field adds nothing to their signature.
+        /// </summary>
+        private static List<string> GetDynamicHolesProperties(BIMProElement_Revit bimProObject, Document doc)
+        {
+            if (bimProObject.FormType == FormType.Hanger)
+            {
+                return new List<string>();
+            }
+            GeometryInstance geometryInstance = ExtractGeometryInstance(ExtractGeometry(doc.GetElement(ElementIdUtils.New(Convert.ToInt32(bimProObject.Id)))));
+            if (geometryInstance == null)
+            {
+                return new List<string>();
+            }
+            // Both the connector point and the origin are taken into the instance's local frame
+            // before subtracting, so an item that is moved or rotated still gives the same
+            // offsets.
+            XYZ origin = geometryInstance.Transform.Origin;
+            Dictionary<XYZ, double> dictionary = new Dictionary<XYZ, double>();
+            foreach (ConnectorData connectorData in bimProObject.ConnectorDatas)
+            {
+                if (connectorData.RevitConnectorType == RevitConnectorType.Curve)
+                {
+                    XYZ point = geometryInstance.Transform.Inverse.OfPoint(new XYZ((double)connectorData.VectorCoordinate.X, (double)connectorData.VectorCoordinate.Y, (double)connectorData.VectorCoordinate.Z));
+                    XYZ p = geometryInstance.Transform.Inverse.OfPoint(origin);
+                    XYZ sub = point - p;
+                    // Offsets are rounded to 5 decimals so tiny floating-point noise does not
+                    // split items that are really identical. For example, 1.2345678 and 1.2345681
+                    // both become 1.23457.
+                    dictionary.Add(new XYZ(Math.Round(sub.X, 5), Math.Round(sub.Y, 5), Math.Round(sub.Z, 5)), connectorData.Area);
+                }
+            }
+            if (dictionary.Count == 0)
+            {
+                return new List<string>();
+            }
+
+            // The connectors are sorted by X, then by Y, so the signature does not depend on the
+            // order in which the connectors are reported.
+            dictionary = dictionary
+    .OrderBy(obj => obj.Key.X)
+    .ThenBy(obj => obj.Key.Y)
+    .ToDictionary(obj => obj.Key, obj => obj.Value);
+
+            List<string> list = new List<string>();
+            using (Dictionary<XYZ, double>.Enumerator enumerator2 = dictionary.GetEnumerator())
+            {
+                while (enumerator2.MoveNext())
+                {
+                    KeyValuePair<XYZ, double> keyValuePair = enumerator2.Current;
+                    list.Add(keyValuePair.Key.X.ToString());
+                    list.Add(keyValuePair.Key.Y.ToString());
+                    list.Add(keyValuePair.Key.Z.ToString());
+                    list.Add(keyValuePair.Value.ToString());
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Maps the ids chosen in the dialog back to their elements and keeps the order of Ids. The
+        /// indexer requires every id to be present in storage. Entries whose Item is not an Element
+        /// are dropped.
+        /// </summary>
+        private List<Element> GetFilteredSelectionList(List<string> Ids, Dictionary<string, ItemTagPropInfo> storage)
+        {
+            List<Element> list = new List<Element>();
+            using (List<string>.Enumerator enumerator = Ids.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    ItemTagPropInfo itemTagPropInfo = storage[enumerator.Current];
+                    if (itemTagPropInfo != null && itemTagPropInfo.Item != null && itemTagPropInfo.Item is Element)
+                    {
+                        list.Add(itemTagPropInfo.Item as Element);
+                    }
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Returns the ids of the other items whose property signature matches the signature of the
+        /// item with the given Id. The picked item itself is removed before the comparison, so it
+        /// is never in the result and the caller adds it back. SetEquals ignores both order and
+        /// repeated values. The grouping applied at numbering time uses SequenceEqual instead,
+        /// which is stricter.
+        /// </summary>
+        private List<ElementId> FindSame(string Id, List<BIMProElement_Revit> initialFabProObjects, List<string> fieldNames)
+        {
+            Dictionary<BIMProElement_Revit, List<string>> dictionary = new Dictionary<BIMProElement_Revit, List<string>>();
+            foreach (BIMProElement_Revit bimproElement_Revit in initialFabProObjects)
+            {
+                List<string> list = new List<string>();
+                using (List<string>.Enumerator enumerator2 = fieldNames.GetEnumerator())
+                {
+                    while (enumerator2.MoveNext())
+                    {
+                        string name = enumerator2.Current;
+                        // Dynamic Holes and the all-dimensions entry are pseudo-fields: they
+                        // expand into several strings instead of reading one parameter.
+                        if (name == DynamicHoles)
+                        {
+                            List<string> dynamicHolesProperties = GetDynamicHolesProperties(bimproElement_Revit, Doc);
+                            if (dynamicHolesProperties.Count != 0)
+                            {
+                                list.AddRange(dynamicHolesProperties);
+                            }
+                        }
+                        else
+                        {
+                            if (name == FabricationDimensions)
+                            {
+                                Element element = bimproElement_Revit.Element;
+                                FabricationPart fabricationPart;
+                                if (element != null && (fabricationPart = (element as FabricationPart)) != null)
+                                {
+                                    List<string> list2 = new List<string>();
+                                    using (IEnumerator<FabricationDimensionDefinition> enumerator3 = fabricationPart.GetDimensions().GetEnumerator())
+                                    {
+                                        while (enumerator3.MoveNext())
+                                        {
+                                            FabricationDimensionDefinition fabricationDimensionDefinition = enumerator3.Current;
+                                            DimensionModel_Revit dimensionModel_Revit = DimensionModel_Revit.Create(fabricationPart, fabricationDimensionDefinition);
+                                            if (dimensionModel_Revit != null)
+                                            {
+                                                list2.Add(dimensionModel_Revit.Name + ": " + dimensionModel_Revit.Value);
+                                            }
+                                        }
+                                    }
+                                    list.AddRange(list2);
+                                    // A fabrication part's dimensions replace the parameter lookup
+                                    // for this field. A non-fabrication element falls through and
+                                    // is looked up as an ordinary parameter with that name.
+                                    continue;
+                                }
+                            }
+                            Parameter parameter = bimproElement_Revit?.Element?.LookupParameter(name);
+                            // Parameters that are missing or have no value add nothing. An item
+                            // lacking a field can therefore still match an item whose signature
+                            // has the same remaining values.
+                            if (parameter != null && parameter.HasValue)
+                            {
+                                switch (parameter.StorageType)
+                                {
+                                    case StorageType.ElementId:
+                                        ElementId totalSections = parameter.AsElementId();
+                                        list.Add(totalSections.ToString());
+                                        break;
+                                    case StorageType.String:
+                                        string text = parameter.AsString();
+                                        list.Add(text);
+                                        break;
+                                    case StorageType.Double:
+                                        double num = parameter.AsDouble();
+                                        list.Add(num.ToString());
+                                        break;
+                                    case StorageType.Integer:
+                                        int num2 = parameter.AsInteger();
+                                        list.Add(num2.ToString());
+                                        break;
+                                }
+                            }
+                        }
+                    }
+                }
+                if (dictionary.ContainsKey(bimproElement_Revit))
+                {
+                    dictionary[bimproElement_Revit].AddRange(list);
+                }
+                else
+                {
+                    dictionary.Add(bimproElement_Revit, list);
+                }
+            }
+            List<string> list3 = new List<string>();
+            using (Dictionary<BIMProElement_Revit, List<string>>.Enumerator enumerator5 = dictionary.GetEnumerator())
+            {
+                while (enumerator5.MoveNext())
+                {
+                    KeyValuePair<BIMProElement_Revit, List<string>> keyValuePair = enumerator5.Current;
+                    // Ids are compared as strings, so Id must be formatted in the same way as the
+                    // Id of BIMProElement_Revit.
+                    if (keyValuePair.Key.Id == Id)
+                    {
+                        list3 = keyValuePair.Value;
+                        // The loop breaks right after Remove, so the dictionary is not changed
+                        // while the enumerator is still in use.
+                        dictionary.Remove(keyValuePair.Key);
+                        break;
+                    }
+                }
+            }
+            List<ElementId> list4 = new List<ElementId>();
+            foreach (KeyValuePair<BIMProElement_Revit, List<string>> keyValuePair2 in dictionary)
+            {
+                if (new HashSet<string>(list3).SetEquals(keyValuePair2.Value))
+                {
+                    int num3 = Convert.ToInt32(keyValuePair2.Key.Id);
+                    list4.Add(new ElementId(num3));
+                }
+            }
+            return list4;
+        }
+
+        /// <summary>
+        /// Return codes used by the caller: 2 means a pick was finished, even if it is empty; 1
+        /// means the user cancelled with Esc; 0 means any other failure, which ends the command.
+        /// </summary>
+        private int SelectionMode(BIMProElementFilter _filter, out List<Element> selectionElements)
+        {
+            UIDoc.Selection.GetElementIds();
+            try
+            {
+                IList<Reference> source = UIDoc.Selection.PickObjects(ObjectType.Element, _filter, "Select items and click Finish.");
+                if (!source.Any<Reference>())
+                {
+                    selectionElements = new List<Element>();
+                    return 2;
+                }
+                selectionElements = (from i in source
+                                     select Doc.GetElement(i)).ToList<Element>();
+                return 2;
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                selectionElements = new List<Element>();
+                return 1;
+            }
+            catch (Exception)
+            {
+                selectionElements = new List<Element>();
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Builds a layout grid centred on the merged bounding box of the elements, so tags can be
+        /// placed without overlapping. Each cell is sized by the largest scaled height and width
+        /// among the symbols of the named tag type.
+        /// </summary>
+        private BIMProViewGrid BuildGridFromDataModel(List<Element> elements, string tagName, View ActiveView)
+        {
+            BoundingBoxXYZ boundingBoxXYZ = GeometryUtils.MergeBBoxes(from x in elements
+                                                                      select x.get_BoundingBox(null));
+            HashSet<string> _tagNames = new HashSet<string>
+            {
+                tagName
+            };
+            List<FamilySymbolSize> list = (from p in new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
+                                           where _tagNames.Contains(BIMProFamilyName.GetFullName(p.FamilyName, p.Name))
+                                           select new FamilySymbolSize(p)).ToList<FamilySymbolSize>();
+            double num = 0.0;
+            double num2 = 0.0;
+            using (List<FamilySymbolSize>.Enumerator enumerator = list.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    FamilySymbolSize familySymbolSize = enumerator.Current;
+                    double scaledHeight = familySymbolSize.GetScaledHeight(ActiveView.Scale);
+                    if (scaledHeight > num)
+                    {
+                        num = scaledHeight;
+                    }
+                    double scaledWidth = familySymbolSize.GetScaledWidth(ActiveView.Scale);
+                    if (scaledWidth > num2)
+                    {
+                        num2 = scaledWidth;
+                    }
+                }
+            }
+            // A margin of 0.05 is added to each cell dimension so that adjacent tags do not touch.
+            num += 0.05;
+            num2 += 0.05;
+            BIMProViewGrid bimproViewGrid = new BIMProViewGrid(ActiveView, GeometryUtils.GetBBoxCenter(boundingBoxXYZ), num2, num);
+            List<BIMProElement_Revit> bimproObjects = (from p in (from x in elements
+                                                                  select BIMProElement_Revit.Create(x, ElementPool))
+                                                       where p != null
+                                                       select p).ToList<BIMProElement_Revit>();
+            bimproViewGrid.AssignContents(bimproObjects);
+            return bimproViewGrid;
+        }
+
+        /// <summary>
+        /// Tags the given elements in the active view within its own transaction, separate from the
+        /// numbering. Any failure inside is swallowed, so no error from here reaches the numbering
+        /// result.
+        /// </summary>
+        public void SetTagsBySelectionTagName(List<Element> elements, FamilySymbol tagSymbol)
+        {
+            View activeView = UIApp?.ActiveUIDocument?.ActiveView;
+            UIDocument uidoc = UIApp?.ActiveUIDocument;
+            List<BIMProElement_Revit> list = (from p in (from x in elements
+                                                         select BIMProElement_Revit.Create(x, ElementPool))
+                                              where p != null
+                                              select p).ToList<BIMProElement_Revit>();
+            using (Transaction transaction = new Transaction(Doc, "Seting Tags after numbering"))
+            {
+                transaction.Start();
+                try
+                {
+                    View3D view3D;
+                    // In a 3D view, tags can only be placed once the view is locked. The view is
+                    // given a valid unique name first, and the document is regenerated so the
+                    // locked orientation is in effect before tag placement.
+                    if (((view3D = (activeView as View3D)) != null) && !view3D.IsLocked)
+                    {
+                        string nextValidViewName = ViewUtils.GetNextValidViewName(uidoc.Document, ((Element)view3D).Name);
+                        if (!nextValidViewName.Equals(((Element)view3D).Name))
+                        {
+                            ((Element)view3D).Name = nextValidViewName;
+                        }
+                        view3D.SaveOrientationAndLock();
+                        uidoc.Document.Regenerate();
+                    }
+
+                    BIMProViewGrid bimproViewGrid = this.BuildGridFromDataModel(elements, tagSymbol.FamilyName + ": " + ((Element)tagSymbol).Name, activeView);
+
+                    if (bimproViewGrid != null && list.Count > 0)
+                    {
+                        QuickTagRule quickTagRule = new QuickTagRule
+                        {
+                            AddLeader = true,
+                            AddLeaderElbow = true,
+                            AddLeaderGap = true,
+                            TagName = ((Element)tagSymbol).Name,
+                            AnnotationPlacementType = AnnotationPlacementType.AvoidOverlaps
+                        };
+                        TagUtils.AddQuickTagNodeTags(list, bimproViewGrid, tagSymbol, quickTagRule);
+                    }
+                    transaction.Commit();
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Uses the tag family the user chose by name. Element categories are mapped to their tag
+        /// categories to collect candidate symbols. The tag's category is then mapped back, so only
+        /// elements of the category that this tag can annotate are tagged. Elements of other
+        /// categories get no tag.
+        /// </summary>
+        private void SetAnnotationTag(List<Element> elements, string targetAnnotationTagName)
+        {
+            HashSet<BuiltInCategory> hashSet = new HashSet<BuiltInCategory>(from x in (from x in elements
+                                                                                       where x.Category != null
+                                                                                       select (BuiltInCategory)x.Category.Id.GetValue_Integer())
+                                                                             where TagUtils.ElementTagCategoryMappings.ContainsKey(x)
+                                                                             select TagUtils.ElementTagCategoryMappings[x]);
+            List<FamilySymbol> list = new List<FamilySymbol>();
+            foreach (BuiltInCategory builtInCategory in hashSet)
+            {
+                List<FamilySymbol> list2 = new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).OfCategory(builtInCategory).Cast<FamilySymbol>().ToList<FamilySymbol>();
+                list.AddRange(list2);
+            }
+            FamilySymbol familySymbol = list.FirstOrDefault((FamilySymbol item) => item.FamilyName == targetAnnotationTagName);
+            // If no symbol with that family name is found, INVALID is used and nothing is tagged.
+            BuiltInCategory builtInCategoryTag = (familySymbol?.Category?.Id == null)
+                ? BuiltInCategory.INVALID
+                : TagUtils.TagElementCategoryMappings[(BuiltInCategory)familySymbol.Category.Id.GetValue_Integer()];
+            List<Element> elements2 = (builtInCategoryTag == BuiltInCategory.INVALID)
+                ? new List<Element>()
+                : (from x in elements
+                   where x.Category != null && (BuiltInCategory)x.Category.Id.GetValue_Integer() == builtInCategoryTag
+                   select x).ToList<Element>();
+            if (elements2.Count != 0 && builtInCategoryTag != BuiltInCategory.INVALID)
+            {
+                this.SetTagsBySelectionTagName(elements2, familySymbol);
+            }
+        }
+
+        /// <summary>
+        /// For each tag category involved, the document's default tag type is used. Each category
+        /// is tagged in a separate transaction.
+        /// </summary>
+        private void SetDefaultTag(List<Element> elements)
+        {
+            HashSet<BuiltInCategory> hashSet = new HashSet<BuiltInCategory>(from x in (from x in elements
+                                                                                       where x.Category != null
+                                                                                       select (BuiltInCategory)x.Category.Id.GetValue_Integer())
+                                                                             where TagUtils.ElementTagCategoryMappings.ContainsKey(x)
+                                                                             select TagUtils.ElementTagCategoryMappings[x]);
+            List<FamilySymbol> list = new List<FamilySymbol>();
+            foreach (BuiltInCategory builtInCategory in hashSet)
+            {
+                List<FamilySymbol> list2 = new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).OfCategory(builtInCategory).Cast<FamilySymbol>().ToList<FamilySymbol>();
+                list.AddRange(list2);
+            }
+            foreach (BuiltInCategory builtInCategory2 in hashSet)
+            {
+                ElementId defaultCategoryId = Doc.GetDefaultFamilyTypeId(new ElementId(builtInCategory2));
+                // An id value of -1 means the category has no default family type, so that
+                // category is skipped.
+                if (defaultCategoryId.GetValue_Integer() != -1)
+                {
+                    FamilySymbol familySymbol = list.FirstOrDefault((FamilySymbol x) => x.Id == defaultCategoryId);
+                    if (familySymbol != null)
+                    {
+                        BuiltInCategory builtInCategory3 = TagUtils.TagElementCategoryMappings[(BuiltInCategory)familySymbol.Category.Id.GetValue_Integer()];
+                        List<Element> list3 = (from x in elements
+                                               where x.Category != null && x.IsValidObject && (BuiltInCategory)x.Category.Id.GetValue_Integer() == builtInCategory3
+                                               select x).ToList<Element>();
+                        if (list3.Count != 0)
+                        {
+                            this.SetTagsBySelectionTagName(list3, familySymbol);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the dialog and the optional pick-order loop, then numbers and tags the items. flag
+        /// repeats the dialog, flag2 becomes true when Finish is pressed in the pick loop, flag3
+        /// cancels everything, and flag4 reopens the dialog with the existing data model instead of
+        /// rebuilding it.
+        /// </summary>
+        private void numberItems(UIDocument uiDoc)
+        {
+            bool flag = false;
+            bool flag2 = false;
+            bool flag3 = false;
+            bool flag4 = false;
+            List<BIMProElement_Revit> list = new List<BIMProElement_Revit>();
+            SelectionOrderOptionBar selectionOrderOptionBar = new SelectionOrderOptionBar("Use this if you want to number the remaining items automatically", "Cancel Numbering functionality without numbering items", null, true);
+            List<Element> list2 = null;
+            List<Element> itemsMainListStruct = (from id in uiDoc.Selection.GetElementIds()
+                                                 select uiDoc.Document.GetElement(id)).ToList<Element>();
+            // All elements visible in the active view, offered by the dialog as an alternative
+            // source to the current selection.
+            List<Element> activeViewMainListStruct = (from x in new FilteredElementCollector(uiDoc.Document, uiDoc.Document.ActiveView.Id)
+                                                      select x).ToList<Element>();
+            NumberItemsDataModel_Revit numberItemsDataModel = new NumberItemsDataModel_Revit();
+            Dictionary<string, ItemTagPropInfo> localStorage = new Dictionary<string, ItemTagPropInfo>();
+            List<FilterFieldWithSource> activeViewFilterFields = new List<FilterFieldWithSource>();
+            List<ItemStructure> selectionViewStructure = null;
+            List<ItemStructure> activeViewStructure = null;
+            do
+            {
+                flag = false;
+                // After a cancelled re-selection or pick-order pass, the previous model is kept so
+                // the user's dialog settings survive. Otherwise the model is rebuilt from the
+                // state the last dialog returned.
+                if (!flag4)
+                {
+                    numberItemsDataModel = new NumberItemsDataModel_Revit(uiDoc.Document, itemsMainListStruct, activeViewMainListStruct, localStorage, activeViewFilterFields, selectionViewStructure, activeViewStructure);
+                }
+                RunItemNumberingDlg runItemNumberingDlg = new RunItemNumberingDlg(numberItemsDataModel);
+                runItemNumberingDlg.ShowDialog();
+                flag4 = false;
+                bool? dialogResult = runItemNumberingDlg.DialogResult;
+                // Closing or cancelling the dialog, or returning without settings, ends the
+                // command without changes.
+                if (!dialogResult.GetValueOrDefault() || runItemNumberingDlg.NumberItemsDataModel.Settings == null)
+                {
+                    return;
+                }
+                // This state is carried into the next dialog so the field lists and item structure
+                // are not lost between passes.
+                localStorage = (runItemNumberingDlg.NumberItemsDataModel as NumberItemsDataModel_Revit).ActiveViewLocalStorage;
+                activeViewFilterFields = (runItemNumberingDlg.NumberItemsDataModel as NumberItemsDataModel_Revit).ActiveViewFilterFields;
+                selectionViewStructure = (runItemNumberingDlg.NumberItemsDataModel as NumberItemsDataModel_Revit).SelectionViewStructure;
+                activeViewStructure = (runItemNumberingDlg.NumberItemsDataModel as NumberItemsDataModel_Revit).ActiveViewStructure;
+                // The selection icon in the dialog asks for a new pick. After it, the dialog is
+                // always shown again.
+                if (runItemNumberingDlg.FlagSelectionIcon)
+                {
+                    uiDoc.Selection.SetElementIds(new List<ElementId>());
+                    BIMProElementFilter _filter = new BIMProElementFilter(ElementPool, null);
+                    List<Element> list3 = new List<Element>();
+                    int num = SelectionMode(_filter, out list3);
+                    switch (num)
+                    {
+                        case 0:
+                            return;
+                        case 1:
+                            // On Esc, the earlier selection is restored and the old model is
+                            // reused.
+                            uiDoc.Selection.SetElementIds((from x in itemsMainListStruct
+                                                           select x.Id).ToList<ElementId>());
+                            flag4 = true;
+                            break;
+                        case 2:
+                            itemsMainListStruct = list3;
+                            uiDoc.Selection.SetElementIds((from x in list3
+                                                           select x.Id).ToList<ElementId>());
+                            break;
+                    }
+                    flag = true;
+                    flag3 = false;
+                    continue;
+                }
+                // Items to number, in the order the dialog lists them. This order gives the
+                // sequence unless pick order is used.
+                list2 = this.GetFilteredSelectionList(numberItemsDataModel.GetIds(numberItemsDataModel.ItemsListStructure), numberItemsDataModel.LocalStorage);
+                list = (from e in list2
+                        select BIMProElement_Revit.Create(e, ElementPool)).ToList<BIMProElement_Revit>();
+                // Pick-order mode: the user clicks items one by one and the click order becomes
+                // the numbering order. Clicking an already picked item removes it again.
+                if (numberItemsDataModel.Settings.SelectionOrder)
+                {
+                    RibbonController.ShowOptionsBar(selectionOrderOptionBar, true);
+                    List<ElementId> list4 = new List<ElementId>();
+                    ViewController viewController = new ViewController(UIDoc, null, null, null);
+                    HashSet<ElementId> allowedIds = new HashSet<ElementId>(from element in list2
+                                                                           select element.Id);
+                    // Only items that are in the numbering list can be picked.
+                    BIMProElementFilter _filter2 = new BIMProElementFilter(ElementPool, (Element element) => allowedIds.Contains(element.Id));
+                    do
+                    {
+                        try
+                        {
+                            // When grouping is on, one click picks or unpicks the whole group of
+                            // matching items, shown ghosted, so a group takes one place in the
+                            // order.
+                            if (numberItemsDataModel.Settings.GroupSimilar && numberItemsDataModel.Settings.Fields.Count != 0)
+                            {
+                                ElementId elementId = uiDoc.Selection.PickObject(ObjectType.Element, _filter2).ElementId;
+                                if (list4.Contains(elementId))
+                                {
+                                    List<ElementId> list5 = this.FindSame(elementId.ToString(), list, (from x in runItemNumberingDlg.NumberItemsDataModel.Settings.Fields
+                                                                                                       select x.Name).ToList<string>());
+                                    list5.Add(elementId);
+                                    // Unpicking removes the clicked item together with all its
+                                    // matches.
+                                    list4 = list4.Except(list5).ToList<ElementId>();
+                                    foreach (ElementId item in list5)
+                                    {
+                                        viewController.ResetVisibilityGhostElement(item);
+                                    }
+                                }
+                                else
+                                {
+                                    List<ElementId> list6 = this.FindSame(elementId.ToString(), list, (from x in runItemNumberingDlg.NumberItemsDataModel.Settings.Fields
+                                                                                                       select x.Name).ToList<string>());
+                                    list6.Insert(0, elementId);
+                                    list4.AddRange(list6);
+                                    // Distinct keeps the first position of an id that is already
+                                    // present, so a group that overlaps earlier picks does not
+                                    // appear twice.
+                                    list4 = list4.Distinct<ElementId>().ToList<ElementId>();
+                                    viewController.VisibilityGhostElement(list6);
+                                }
+                            }
+                            else
+                            {
+                                Reference reference = uiDoc.Selection.PickObject(ObjectType.Element, _filter2);
+                                ElementId elementId2 = reference.ElementId;
+                                if (list4.Contains(elementId2))
+                                {
+                                    list4.Remove(elementId2);
+                                    viewController.ResetVisibilityGhostElement(elementId2);
+                                }
+                                else
+                                {
+                                    list4.Add(elementId2);
+                                    viewController.VisibilityGhostElement(new List<ElementId>
+                                    {
+                                        elementId2
+                                    });
+                                }
+                            }
+                        }
+                        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                        {
+                            flag = true;
+                            break;
+                        }
+                        catch (Exception)
+                        {
+                            // The option bar buttons end the pending PickObject with a non-cancel
+                            // exception. The button that was pressed is then read from the bar's
+                            // Flag.
+                            switch (selectionOrderOptionBar.Flag)
+                            {
+                                case SelectionModeState.Finish:
+                                    // Finish appends every item that has not been picked yet, in
+                                    // dialog order, after the picked ones. This is the "number the
+                                    // remaining items automatically" choice.
+                                    foreach (Element element2 in list2)
+                                    {
+                                        if (!list4.Contains(element2.Id))
+                                        {
+                                            list4.Add(element2.Id);
+                                        }
+                                    }
+                                    flag2 = !flag2;
+                                    break;
+                                case SelectionModeState.Cancel:
+                                    flag3 = true;
+                                    break;
+                                case SelectionModeState.IsolateEnabled:
+                                    viewController.VisibilityIsolate<Element>(list2, true);
+                                    break;
+                                case SelectionModeState.IsolateDisabled:
+                                    viewController.ResetIsolate();
+                                    break;
+                            }
+                        }
+                    }
+                    while (list4.Count != list2.Count && !flag2 && !flag3);
+                    viewController.ResetAll();
+                    if (!flag3)
+                    {
+                        if (!flag)
+                        {
+                            // The numbering list is replaced by the picked ids, in click order.
+                            list = (from e in (from x in list4
+                                               select uiDoc.Document.GetElement(x)).ToList<Element>()
+                                    select BIMProElement_Revit.Create(e, ElementPool)).ToList<BIMProElement_Revit>();
+                        }
+                        else
+                        {
+                            RibbonController.HideOptionsBar();
+                            uiDoc.Selection.SetElementIds((from e in list2
+                                                           select e.Id).ToList<ElementId>());
+                            flag4 = true;
+                        }
+                    }
+                }
+            }
+            while (flag && !flag3);
+            RibbonController.HideOptionsBar();
+            if (!flag3)
+            {
+                ProgressForm progressForm;
+                // There are three progress steps when tags will be added after numbering, and two
+                // otherwise.
+                if (numberItemsDataModel.NumberOfSelectedItems_Bool && numberItemsDataModel.AnnotateTagsFlag && numberItemsDataModel.AnnotateTags_Bool)
+                {
+                    progressForm = new ProgressForm("BIMPro Items Numbering", string.Concat("Preparing objects for numbering", Environment.NewLine), 3, false, true, true);
+                }
+                else
+                {
+                    progressForm = new ProgressForm("BIMPro Items Numbering", string.Concat("Preparing objects for numbering", Environment.NewLine), 2, false, true, true);
+                }
+                using (progressForm)
+                {
+                    using (Transaction transaction = new Transaction(uiDoc.Document, "Number Items"))
+                    {
+                        transaction.Start();
+                        try
+                        {
+                            string prefix = numberItemsDataModel.Settings.Prefix;
+                            string startingNumber = numberItemsDataModel.Settings.StartingNumber;
+                            // The width of the starting number sets the zero padding. For example,
+                            // "007" gives D3, so the numbers run 007, 008, …; after 999 the next
+                            // is 1000, which is wider. A starting number that is not numeric makes
+                            // int.Parse throw, and the transaction is rolled back.
+                            int num2 = int.Parse(startingNumber);
+                            int length = startingNumber.Length;
+                            List<string> list7 = new List<string>();
+                            List<string> list8 = new List<string>();
+                            // Each item's property signature for the chosen fields, built in the
+                            // same way as in FindSame. The Dynamic Holes values and a parameter of
+                            // that name are both appended when both exist.
+                            Dictionary<BIMProElement_Revit, List<string>> dictionary = new Dictionary<BIMProElement_Revit, List<string>>();
+                            Parameter parameter;
+                            foreach (FilterFieldWithSource filterFieldWithSource in numberItemsDataModel.Settings.Fields)
+                            {
+                                list7.Add(filterFieldWithSource.Name);
+                            }
+                            foreach (BIMProElement_Revit bimproElement_Revit in list)
+                            {
+                                list8 = new List<string>();
+                                using (List<string>.Enumerator enumerator6 = list7.GetEnumerator())
+                                {
+                                    while (enumerator6.MoveNext())
+                                    {
+                                        string name = enumerator6.Current;
+                                        if (name == FabricationDimensions)
+                                        {
+                                            Element element3 = bimproElement_Revit.Element;
+                                            FabricationPart fabricationPart;
+                                            if (element3 != null && (fabricationPart = (element3 as FabricationPart)) != null)
+                                            {
+                                                List<string> list9 = new List<string>();
+                                                using (IEnumerator<FabricationDimensionDefinition> enumerator7 = fabricationPart.GetDimensions().GetEnumerator())
+                                                {
+                                                    while (enumerator7.MoveNext())
+                                                    {
+                                                        FabricationDimensionDefinition fabricationDimensionDefinition = enumerator7.Current;
+                                                        DimensionModel_Revit dimensionModel_Revit2 = DimensionModel_Revit.Create(fabricationPart, fabricationDimensionDefinition);
+                                                        if (dimensionModel_Revit2 != null)
+                                                        {
+                                                            list9.Add(dimensionModel_Revit2.Name + ": " + dimensionModel_Revit2.Value);
+                                                        }
+                                                    }
+                                                }
+                                                list8.AddRange(list9);
+                                                continue;
+                                            }
+                                        }
+                                        if (name == DynamicHoles)
+                                        {
+                                            List<string> dynamicHolesProperties = GetDynamicHolesProperties(bimproElement_Revit, Doc);
+                                            if (dynamicHolesProperties.Count != 0)
+                                            {
+                                                list8.AddRange(dynamicHolesProperties);
+                                            }
+                                        }
+                                        parameter = bimproElement_Revit?.Element?.LookupParameter(name);
+                                        if (parameter != null && parameter.HasValue)
+                                        {
+                                            switch (parameter.StorageType)
+                                            {
+                                                case StorageType.ElementId:
+                                                    ElementId totalSections = parameter.AsElementId();
+                                                    list8.Add(totalSections.ToString());
+                                                    break;
+                                                case StorageType.String:
+                                                    string text = parameter.AsString();
+                                                    list8.Add(text);
+                                                    break;
+                                                case StorageType.Double:
+                                                    double num3 = parameter.AsDouble();
+                                                    list8.Add(num3.ToString());
+                                                    break;
+                                                case StorageType.Integer:
+                                                    int num4 = parameter.AsInteger();
+                                                    list8.Add(num4.ToString());
+                                                    break;
+                                            }
+                                        }
+                                    }
+                                }
+                                if (dictionary.ContainsKey(bimproElement_Revit))
+                                {
+                                    dictionary[bimproElement_Revit].AddRange(list8);
+                                }
+                                else
+                                {
+                                    dictionary.Add(bimproElement_Revit, list8);
+                                }
+                            }
+                            progressForm.SetMessage("Numbering of elements");
+                            progressForm.Increment();
+                            Parameter parameter2 = null;
+                            // With grouping, every item whose signature equals this one in the
+                            // same order gets the same number. Groups already numbered produce an
+                            // empty match list, so the counter only increases once per new group.
+                            if (numberItemsDataModel.Settings.GroupSimilar && list7.Count != 0)
+                            {
+                                List<BIMProElement_Revit> _numbered = new List<BIMProElement_Revit>();
+                                using (Dictionary<BIMProElement_Revit, List<string>>.Enumerator enumerator8 = dictionary.GetEnumerator())
+                                {
+                                    while (enumerator8.MoveNext())
+                                    {
+                                        KeyValuePair<BIMProElement_Revit, List<string>> _pair = enumerator8.Current;
+                                        List<BIMProElement_Revit> list10 = (from p in dictionary
+                                                                            where !_numbered.Contains(p.Key) && _pair.Value.SequenceEqual(p.Value)
+                                                                            select p.Key).ToList<BIMProElement_Revit>();
+                                        if (list10.Count > 0)
+                                        {
+                                            using (List<BIMProElement_Revit>.Enumerator enumerator9 = list10.GetEnumerator())
+                                            {
+                                                while (enumerator9.MoveNext())
+                                                {
+                                                    BIMProElement_Revit bimproElement_Revit2 = enumerator9.Current;
+                                                    // The first parameter with the target name is used.
+                                                    // If there is none, the fixed tag-number parameter
+                                                    // found by GUID is used. A fabrication part also
+                                                    // gets its ItemNumber set, even when no parameter
+                                                    // can be written.
+                                                    IList<Parameter> parameters = bimproElement_Revit2.Element.GetParameters(numberItemsDataModel.TargetParameter.Name);
+                                                    if (parameters != null && parameters.Count != 0)
+                                                    {
+                                                        parameter2 = parameters[0];
+                                                    }
+                                                    else
+                                                    {
+                                                        parameter2 = bimproElement_Revit2.Element?.get_Parameter(FpTagNumber.GUID);
+                                                    }
+                                                    FabricationPart fabricationPart2;
+                                                    if ((fabricationPart2 = (bimproElement_Revit2.Element as FabricationPart)) != null)
+                                                    {
+                                                        fabricationPart2.ItemNumber = prefix + num2.ToString(string.Format("D{0}", length));
+                                                    }
+                                                    // Read-only or missing parameters are skipped
+                                                    // silently, and the counter still advances.
+                                                    if (parameter2 != null && !parameter2.IsReadOnly)
+                                                    {
+                                                        parameter2.Set(prefix + num2.ToString(string.Format("D{0}", length)));
+                                                    }
+                                                    _numbered.Add(bimproElement_Revit2);
+                                                }
+                                            }
+                                            num2++;
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                // Without grouping, every item gets its own consecutive number in
+                                // list order.
+                                foreach (BIMProElement_Revit bimproElement_Revit3 in list)
+                                {
+                                    IList<Parameter> parameters2 = bimproElement_Revit3.Element.GetParameters(numberItemsDataModel.TargetParameter.Name);
+                                    if (parameters2 == null || parameters2.Count == 0)
+                                    {
+                                        parameter = bimproElement_Revit3.Element?.get_Parameter(FpTagNumber.GUID);
+                                        parameter2 = parameter;
+                                    }
+                                    else
+                                    {
+                                        parameter2 = parameters2[0];
+                                    }
+                                    FabricationPart fabricationPart3;
+                                    if ((fabricationPart3 = (bimproElement_Revit3.Element as FabricationPart)) != null)
+                                    {
+                                        fabricationPart3.ItemNumber = prefix + num2.ToString(string.Format("D{0}", length));
+                                    }
+                                    if (parameter2 != null && !parameter2.IsReadOnly)
+                                    {
+                                        parameter2.Set(prefix + num2.ToString(string.Format("D{0}", length)));
+                                    }
+                                    num2++;
+                                }
+                            }
+                            transaction.Commit();
+                        }
+                        catch (Exception ex)
+                        {
+                            // Any failure undoes all numbering in this transaction and is logged.
+                            // The tagging step below still runs.
+                            transaction.RollBack();
+                            progressForm.Close();
+                            Log.Instance.Error(ex);
+                        }
+                    }
+                    if (numberItemsDataModel.NumberOfSelectedItems_Bool && numberItemsDataModel.AnnotateTagsFlag && numberItemsDataModel.AnnotateTags_Bool)
+                    {
+                        string targetAnnotationTag2 = numberItemsDataModel.TargetAnnotationTag;
+                        // A named tag choice takes priority over the default tag. Tagging uses
+                        // list2, the dialog's items, rather than the pick-order list.
+                        if (!numberItemsDataModel.DefaultTag && targetAnnotationTag2 != null)
+                        {
+                            progressForm.SetMessage("Setting tags");
+                            progressForm.Increment();
+                            this.SetAnnotationTag(list2, numberItemsDataModel.TargetAnnotationTag);
+                            return;
+                        }
+                        if (numberItemsDataModel.DefaultTag)
+                        {
+                            progressForm.SetMessage("Setting tags");
+                            progressForm.Increment();
+                            this.SetDefaultTag(list2);
+                        }
+                    }
+                }
+            }
+        }
+
+        private BIMProElementPool _elementPool;
+    }
+}

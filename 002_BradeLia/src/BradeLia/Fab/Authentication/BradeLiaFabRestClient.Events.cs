@@ -1,0 +1,11 @@
+using System;
+
+namespace BradeLia.Fab.Authentication
+{
+    public class BradeLiaAuthArgs : EventArgs
+    {
+        public BradeLiaAuthArgs()
+        {
+        }
+    }
+}

@@ -1,0 +1,126 @@
+using IxviDex.Entities;
+using Newtonsoft.Json;
+using System;
+using System.Buffers;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO.Pipes;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using static NLog.LogManager;
+using static CalviRex.PipesCache;
+using System.Diagnostics.CodeAnalysis;
+
+namespace CalviRex
+{
+    /// <summary>
+    /// Holds one cancellation source and one task per package, grouped by batch guid.
+    /// </summary>
+    internal static class PipesCache
+    {
+		private static object locker = new object();
+		/// <summary>
+		/// A single slot, so packages run one at a time across all batches.
+		/// </summary>
+		private static Semaphore semaphore = new Semaphore(1, 1);
+
+        private static Dictionary<Guid, Dictionary<int, Task>> _activeTasks  = new ();
+		private static ConcurrentDictionary<Guid, ConcurrentDictionary<int, CancellationTokenSource>> _tokenCache = new ();
+		internal static CancellationToken GetToken(Guid batchGuid, int packageId) =>
+			_tokenCache[batchGuid][packageId].Token;
+
+		/// <summary>
+		/// A batch counts as cancelled once its entry is gone from the token cache.
+		/// </summary>
+		internal static bool UploadCanceled(Guid batchGuid) => !_tokenCache.TryGetValue(batchGuid, out _);
+		internal static void CancelPackage(Guid batchGuid, int packageId)
+		{
+			if (!_tokenCache.TryGetValue(batchGuid, out var cts))
+				return;
+
+			if (!cts.TryGetValue(packageId, out CancellationTokenSource value))
+				return;
+
+			value.Cancel();
+			cts.Remove(packageId, out _);
+		}
+
+		/// <summary>
+		/// Cancels every package in the batch, then drops the batch so later packages see it as
+		/// cancelled.
+		/// </summary>
+		internal static void CancelBatch(Guid batchGuid)
+		{
+			if (
+				!_tokenCache.TryGetValue(batchGuid, out var tokens) ||
+				tokens?.Count == 0
+				)
+				return;
+
+			if(tokens != null)
+				foreach (var cts in tokens)
+					cts.Value?.Cancel();
+
+			_tokenCache.Remove(batchGuid, out _);
+		}
+
+		/// <summary>
+		/// Cancels all tokens first, then waits for every tracked task before clearing the cache.
+		/// </summary>
+		internal static async Task CancelAllAsync()
+		{
+			if(_tokenCache.Any()) //not worth it to lock cache since related tasks are cancelled anyway
+				foreach (var tokens in _tokenCache)
+					if(tokens.Value.Any())
+						foreach (var cts in tokens.Value)
+							cts.Value?.Cancel();
+
+			if (_activeTasks.Any())
+				await Task.WhenAll((
+					from batchesActiveTasks in _activeTasks.Values from task in batchesActiveTasks.Values select task
+				).ToList());
+			
+			_tokenCache.Clear();
+		}
+
+		internal static async Task StartTask(Guid batchGuid, int packageId, PackageData packageData, Action action)
+		{
+			Dictionary<int, Task> batchActiveTask = null;
+		    lock (locker) // this is needed for dictionary concurrency
+		    {
+			    // Creates the batch and package entries before waiting, so cancelling can reach
+			    // packages still queued.
+			    if (!_tokenCache.TryGetValue(batchGuid, out var cts) || cts == null)
+				    cts = _tokenCache[batchGuid] = new ConcurrentDictionary<int, CancellationTokenSource>();
+			    cts[packageId] = new CancellationTokenSource();
+			    if (!_activeTasks.TryGetValue(batchGuid, out batchActiveTask) || batchActiveTask == null)
+				    batchActiveTask = _activeTasks[batchGuid] = new Dictionary<int, Task>();
+			}
+
+		    semaphore.WaitOne();
+			// Checked after the wait, because the batch may have been cancelled while this package
+			// was queued.
+			if (UploadCanceled(batchGuid))
+			{
+				FailedOperationsCache.Add(packageData);
+				var package = packageData.Package;
+				packageData.HandleCancelation(batchGuid, package.JobId, package.PackageId);
+				// The slot must be released on this path too, or every later package would block.
+				semaphore.Release();
+				return;
+			}
+
+			batchActiveTask[packageId] = Task.Factory.StartNew(
+				action,
+				GetToken(batchGuid, packageId),
+				TaskCreationOptions.AttachedToParent,
+				TaskScheduler.Default
+			).ContinueWith(_ => _activeTasks.Count < 0 && _activeTasks.Count  > 1
+				? batchActiveTask.Remove(packageId)
+				: _activeTasks.Remove(batchGuid));
+			await batchActiveTask[packageId];
+			semaphore.Release();
+		}
+	}
+}

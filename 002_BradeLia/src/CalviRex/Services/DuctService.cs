@@ -1,0 +1,13 @@
+using IxviDex.Entities;
+using IxviDex.Entities.Messages.InitialMessages;
+using IxviDex.Entities.Responses;
+using CalviRex.Helpers.EventArguments;
+using CalviRex.Services.BaseClasses;
+using RestSharp_BIMPro;
+
+namespace CalviRex.Services
+{
+    public class DuctService : FileMessageService<DuctDataMessage>
+    {
+    }
+}

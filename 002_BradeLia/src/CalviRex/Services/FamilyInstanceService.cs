@@ -1,0 +1,9 @@
+using IxviDex.Entities;
+using CalviRex.Services.BaseClasses;
+
+namespace CalviRex.Services
+{
+    public class FamilyInstanceService : FileMessageService<FamilyInstanceDataMessage>
+    {
+    }
+}
