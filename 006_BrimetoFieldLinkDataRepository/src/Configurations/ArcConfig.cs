@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Brimeto.FieldLink.Data;
 using Brimeto.Library.DataService;
@@ -15,13 +16,13 @@ namespace Brimeto.FieldLink.DataRepository.Configurations
 
             // Deleting the start point or the arc point deletes the arc.
             builder.HasOne(x => x.StartPoint)
-                .WithMany(null)
+                .WithMany()
                 .IsRequired(true)
                 .HasForeignKey(a => a.StartPointId)
                 .OnDelete(Microsoft.EntityFrameworkCore.DeleteBehavior.Cascade);
 
             builder.HasOne(x => x.ArcPoint)
-                .WithMany(null)
+                .WithMany()
                 .IsRequired(true)
                 .HasForeignKey(a => a.ArcPointId)
                 .OnDelete(Microsoft.EntityFrameworkCore.DeleteBehavior.Cascade);
@@ -29,7 +30,7 @@ namespace Brimeto.FieldLink.DataRepository.Configurations
             // No delete behaviour is set here, so the provider's default for a required
             // relationship applies to the end point.
             builder.HasOne(x => x.EndPoint)
-                .WithMany(null)
+                .WithMany()
                 .IsRequired(true)
                 .HasForeignKey(a => a.EndPointId);
         }

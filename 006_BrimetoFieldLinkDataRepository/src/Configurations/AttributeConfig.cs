@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Brimeto.FieldLink.Data;
 using Brimeto.Library.DataService;
@@ -14,7 +15,7 @@ namespace Brimeto.FieldLink.DataRepository.Configurations
             // Each attribute must belong to a design point and is deleted with it;
             // DesignPointConfig declares the same relationship from the other side.
             builder.HasOne<DesignPoint>()
-                .WithMany(null)
+                .WithMany()
                 .HasForeignKey(a => a.DesignPointId)
                 .IsRequired(true)
                 .OnDelete(Microsoft.EntityFrameworkCore.DeleteBehavior.Cascade);

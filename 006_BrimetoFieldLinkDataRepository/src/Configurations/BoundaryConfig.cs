@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Brimeto.FieldLink.Data;
 using Brimeto.Library.DataService;
@@ -16,13 +17,13 @@ namespace Brimeto.FieldLink.DataRepository.Configurations
             // A boundary needs a layer; no delete behaviour is set, so the default for a required
             // relationship applies.
             builder.HasOne(x => x.Layer)
-                .WithMany(null)
+                .WithMany()
                 .HasForeignKey(b => b.LayerId)
                 .IsRequired(true);
 
             // Boundary points are deleted together with their boundary.
             builder.HasMany(x => x.BoundaryPoints)
-                .WithOne(null)
+                .WithOne()
                 .HasForeignKey(b => b.BoundaryId)
                 .IsRequired(true)
                 .OnDelete(Microsoft.EntityFrameworkCore.DeleteBehavior.Cascade);
@@ -30,7 +31,7 @@ namespace Brimeto.FieldLink.DataRepository.Configurations
             // The surface holds the foreign key, so each surface belongs to exactly one boundary
             // and is deleted with it.
             builder.HasOne(x => x.Surface)
-                .WithOne(null)
+                .WithOne()
                 .HasForeignKey<Surface>(x => x.BoundaryId)
                 .IsRequired(true)
                 .OnDelete(Microsoft.EntityFrameworkCore.DeleteBehavior.Cascade);

@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Brimeto.FieldLink.Data;
 using Brimeto.Library.DataService;

@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Brimeto.FieldLink.Data;
 using Brimeto.Library.DataService;
@@ -16,13 +17,13 @@ namespace Brimeto.FieldLink.DataRepository.Configurations
             // Restrict blocks deleting a layer that still has design points; they must be removed
             // or moved first.
             builder.HasOne(x => x.Layer)
-                .WithMany(null)
+                .WithMany()
                 .HasForeignKey(d => d.LayerId)
                 .IsRequired(true)
                 .OnDelete(Microsoft.EntityFrameworkCore.DeleteBehavior.Restrict);
 
             builder.HasMany(x => x.Attributes)
-                .WithOne(null)
+                .WithOne()
                 .HasForeignKey(a => a.DesignPointId)
                 .IsRequired(true)
                 .OnDelete(Microsoft.EntityFrameworkCore.DeleteBehavior.Cascade);

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils;
 using BradeLia.Maths;
 using System;

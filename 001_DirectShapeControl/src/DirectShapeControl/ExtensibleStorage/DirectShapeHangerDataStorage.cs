@@ -4,7 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using DirectShapeControl.ExtensibleStorage.Cache;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using BradeLia.Revit.Utilities;
 
 namespace DirectShapeControl.ExtensibleStorage

@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 
 namespace DirectShapeControl.ExtensibleStorage
 {

@@ -7,7 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Galrinix.Revit.Filters;
 using BradeLia.Revit.Utilities;
-using BradeLia.Revit.PropertyData.PropDefs.BIMPro;
+using static BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 using DirectShapeControl.Init.FailureDefinitions;
 using DirectShapeControl.Utils;
 using DirectShapeControl.Utils.Updaters;

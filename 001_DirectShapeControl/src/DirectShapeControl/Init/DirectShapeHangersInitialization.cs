@@ -17,7 +17,7 @@ using DirectShapeControl.Utils.Updaters;
 using DirectShapeParameters;
 using ObroLix.HELPERS.Updaters;
 using BradeLia.Revit.Application;
-using BradeLia.Revit.PropertyData.PropDefs.BIMPro;
+using static BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 using BradeLia.Revit.Utilities;
 using Galrinix.Revit.Filters;
 using System;

@@ -69,16 +69,16 @@ namespace DirectShapeControl.Model
             // decimal feet too.
             double minDiameter = Size[LengthUnits.DecimalFeet];
 
-            // A rule with no operator and no upper size has no range to test, so it never matches.
-            if (Condition == null || (Condition.Operator == RelativeOperator.NO_CONDITION && Condition.Size == null))
+            // A TO rule with no upper size has no range to test, so it never matches.
+            if (Condition == null || (Condition.Operator == global::Rules.ConditionOperators.TO && Condition.Size == null))
             {
                 return false;
             }
 
-            // With NO_CONDITION the condition size is the upper bound; with any other operator the
+            // With TO the condition size is the upper bound; with any other operator the
             // range collapses to the single size. For example, Size 3/8" and operator other than
-            // NO_CONDITION matches only 3/8" within the tolerance.
-            var maxDiameter = Condition.Operator == RelativeOperator.NO_CONDITION
+            // TO (that is, ONLY) matches only 3/8" within the tolerance.
+            var maxDiameter = Condition.Operator == global::Rules.ConditionOperators.TO
                                   ? Condition.Size[LengthUnits.DecimalFeet]
                                   : minDiameter;
 

@@ -2,7 +2,6 @@ using BradeLia.Maths;
 using BradeLia.Maths.Units;
 using System.Collections.Generic;
 using System.Linq;
-using static DirectShapeControl.Access.DataAccessService;
 using static DirectShapeControl.Static.Constants;
 
 namespace DirectShapeControl.Model

@@ -1,5 +1,4 @@
 using DirectShapeControl.Model.Anchors.Management;
-using DirectShapeControl.Model.Couplers.Logic;
 using DirectShapeControl.Model.Couplers.Management;
 using DirectShapeControl.Model.Hardware.StrutNuts.Management;
 using DirectShapeControl.Model.Utils;

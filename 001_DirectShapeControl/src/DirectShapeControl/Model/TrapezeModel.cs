@@ -1,10 +1,8 @@
 using Autodesk.Revit.DB;
-using DirectShapeControl.Model.DirectShape;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Static;
 using DirectShapeControl.UI;
 using DirectShapeModel;
-using Geo.Belvemex.TrelliCore.Model;
 using BradeLia.Net.Parameters;
 using Newtonsoft.Json;
 using System;
@@ -13,7 +11,6 @@ using System.ComponentModel;
 using System.Reflection;
 using static DirectShapeControl.Static.Constants.Geometry;
 using static DirectShapeControl.Static.Constants.Geometry.Trapeze;
-using TrapezeConstants = DirectShapeControl.Static.Constants.Trapeze;
 
 namespace DirectShapeControl.Model
 {

@@ -2,8 +2,6 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Rules;
-using DirectShapeControl.Model.UniqueId;
-using DirectShapeControl.UI.ViewModel.Toolset;
 using DirectShapeControl.Utils;
 using HangerWorksPro.RunSplitting;
 using Galrinix;

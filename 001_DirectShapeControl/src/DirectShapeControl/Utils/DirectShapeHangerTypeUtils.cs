@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.DirectShapeHangerTypes;
 using DirectShapeControl.Model.Hangers;
-using DirectShapeControl.Static.Extensions;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.Extensions;
@@ -12,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using DirectShapeControl.Static.Maps;
 using DirectShapeControl.Model.Enums;
 using static DirectShapeControl.Static.Constants;
 
@@ -99,7 +97,7 @@ namespace DirectShapeControl.Utils
 
             if (currentType.Id.GetValue_Integer() != correctType.Id.GetValue_Integer())
             {
-                BradeLiaMessageDlg.Show(UI.SBD_POPUP_TITLE, UI.TYPE_CAN_NOT_BE_CHANGED_HERE_PRIMARY_MESSAGE, UI.WARNING_TITLE, UI.TYPE_CAN_NOT_BE_CHANGED_HERE_SECONDARY_MESSAGE, null, UI.OK_TEXT, TextAlignment.Center, null, null);
+                BradeLiaMessageDlg.Show(Static.Constants.UI.SBD_POPUP_TITLE, Static.Constants.UI.TYPE_CAN_NOT_BE_CHANGED_HERE_PRIMARY_MESSAGE, Static.Constants.UI.WARNING_TITLE, Static.Constants.UI.TYPE_CAN_NOT_BE_CHANGED_HERE_SECONDARY_MESSAGE, null, Static.Constants.UI.OK_TEXT, TextAlignment.Center, null, null);
             }
         }
 

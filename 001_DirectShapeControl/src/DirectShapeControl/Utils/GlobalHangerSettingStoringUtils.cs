@@ -1,4 +1,3 @@
-using DirectShapeControl.Logging;
 using DirectShapeControl.Model;
 using DirectShapeControl.Static;
 using Newtonsoft.Json;

@@ -9,6 +9,7 @@ using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils;
 using DirectShapeControl.Utils.Cache;
 using DirectShapeControl.Utils.Controllers;
@@ -465,7 +466,7 @@ namespace DirectShapeControl.Utils
                     {
                         newSettings.SpacingAndOffsets.DirectionData.Remove(mepId);
                         if (!newSettings.SpacingAndOffsets.DirectionData.ContainsKey(pipe.UniqueId))
-                            newSettings.SpacingAndOffsets.DirectionData.Add(pipe.UniqueId, dir.IsAlmostEqualTo_Direction(pipeDir, Galrinix.Constants.Geometry.ANGULAR_E));
+                            newSettings.SpacingAndOffsets.DirectionData.Add(pipe.UniqueId, dir.IsAlmostEqualTo_Direction(pipeDir, Constants.Geometry.DEFAULT_ANGLE_TOLERANCE));
                     }
                 }
 
@@ -873,7 +874,7 @@ namespace DirectShapeControl.Utils
                         // A service without a location curve, such as a fitting, is given the run
                         // direction, so its flag is true.
                         var mepCurvDir = (document.GetElement(mepId).GetLocationCurveLine()?.Direction ?? runDirection.AsXYZ()).AsVector3();
-                        settings.SpacingAndOffsets.DirectionData.Add(mepId, runDirection.IsAlmostEqualTo_Direction(mepCurvDir, Constants.Geometry.ANGULAR_E));
+                        settings.SpacingAndOffsets.DirectionData.Add(mepId, runDirection.IsAlmostEqualTo_Direction(mepCurvDir, Constants.Geometry.DEFAULT_ANGLE_TOLERANCE));
                     }
                 }
             }

@@ -8,7 +8,7 @@ using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils.Cache;
 using DirectShapeControl.Utils.Controllers;
 using DirectShapeModel.Enums;
@@ -155,14 +155,14 @@ namespace DirectShapeControl.Utils
 
                     try
                     {
-                        if (singleSelectionViewController.SelectHanger(UI.OptionBarMsg.SelectFirstHangerAttachHangerToHanger) is Result.Cancelled)
+                        if (singleSelectionViewController.SelectHanger(Static.Constants.UI.OptionBarMsg.SelectFirstHangerAttachHangerToHanger) is Result.Cancelled)
                             return RollBackTransactionGroup(trg);
 
                         var firstHanger = singleSelectionViewController.SelectedElement as DirectShape;
 
                         // The second pick also records the clicked point. That point decides which
                         // trapeze rod, or which side of the channel, is the target.
-                        if (singleSelectionViewController.SelectHanger(UI.OptionBarMsg.SelectSecondHangerAttachHangerToHanger, true) is Result.Cancelled)
+                        if (singleSelectionViewController.SelectHanger(Static.Constants.UI.OptionBarMsg.SelectSecondHangerAttachHangerToHanger, true) is Result.Cancelled)
                             return RollBackTransactionGroup(trg);
 
                         var secondHanger = singleSelectionViewController.SelectedElement as DirectShape;
@@ -205,12 +205,12 @@ namespace DirectShapeControl.Utils
 
                     try
                     {
-                        if (singleSelectionViewController.SelectHanger(UI.OptionBarMsg.SelectFirstHangerAttachRodsToRods) is Result.Cancelled)
+                        if (singleSelectionViewController.SelectHanger(Static.Constants.UI.OptionBarMsg.SelectFirstHangerAttachRodsToRods) is Result.Cancelled)
                             return RollBackTransactionGroup(trg);
 
                         var firstHanger = singleSelectionViewController.SelectedElement as DirectShape;
 
-                        if (singleSelectionViewController.SelectHanger(UI.OptionBarMsg.SelectSecondHangerAttachRodsToRods, true) is Result.Cancelled)
+                        if (singleSelectionViewController.SelectHanger(Static.Constants.UI.OptionBarMsg.SelectSecondHangerAttachRodsToRods, true) is Result.Cancelled)
                             return RollBackTransactionGroup(trg);
 
                         var secondHanger = singleSelectionViewController.SelectedElement as DirectShape;
@@ -796,7 +796,7 @@ namespace DirectShapeControl.Utils
             var minTolerance = attachmentBuilder?.GetMinTolerance(hangerRod.Diameter) ?? 0;
             var areDirectionsAligned = AreDirectionsAligned(hanger, floorOrRoofIndex, result.ClampAttachmentPoint, hanger.ExtractHangerTransform().IsInSouthEastDirection());
 
-            if (result.BeamType is BeamType.IShape)
+            if (result.BeamType is BeamTypes.IType)
                 return;
 
             result.AdditionalStrut = BeamsLogicManager.GetInstance().GetAdditionalStrut(result, minTolerance, areDirectionsAligned);

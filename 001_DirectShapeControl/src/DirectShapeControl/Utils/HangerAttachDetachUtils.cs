@@ -8,7 +8,7 @@ using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeControl.Model.Support;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils.Cache;
 using DirectShapeControl.Utils.Controllers;
 using DirectShapeModel;

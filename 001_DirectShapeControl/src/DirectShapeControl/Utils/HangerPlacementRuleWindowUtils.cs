@@ -10,7 +10,7 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Rules;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.UI.ViewModel.Rules;
 using DirectShapeControl.UI.Views.Rules;
 using DirectShapeControl.Utils.Model;

@@ -143,7 +143,7 @@ namespace DirectShapeControl.Utils
 
                 foreach (var hanger in _hangers)
                 {
-                    Model.Hangers.HangerSettings hangerProperties = HangerParametersUtils.GetHangerProperties(hanger);
+                    DirectShapeControl.Model.Hangers.HangerSettings hangerProperties = HangerParametersUtils.GetHangerProperties(hanger);
 
                     // Document info is taken from the first hanger only, so all selected hangers
                     // are assumed to share the same hanger and MEP documents.

@@ -17,6 +17,7 @@ using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Model.Utils;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils.Enums;
 using DirectShapeControl.Utils.Filters;
 using DirectShapeControl.Utils.Model;
@@ -29,7 +30,7 @@ using BradeLia.Logging;
 using BradeLia.Common.Interfaces;
 using BradeLia.Revit.Common.Model.Interface;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.PropertyData.PropDefs.BIMPro;
+using static BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 using BradeLia.Revit.Utilities;
 using BradeLia.Net.Extensions.System_Classes;
 using Newtonsoft.Json;
@@ -681,7 +682,7 @@ namespace DirectShapeControl.Utils
         return false;
       }
 
-      if (condition.ConditionType is ConditionType.FABRICATION)
+      if (condition.ConditionType is DirectShapeModel.Enums.SettingsConditionType.Fabrication)
       {
         var fabPart = element as FabricationPart;
         if (fabPart is null)

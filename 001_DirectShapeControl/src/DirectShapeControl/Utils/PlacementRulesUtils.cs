@@ -3,9 +3,9 @@ using Autodesk.Revit.UI;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using Galrinix;
 using Galrinix.Revit;
-using Galrinix.Revit.Extensions;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 using Rules;
@@ -662,10 +662,10 @@ namespace DirectShapeControl.Utils
             // For PERIMETER this is width plus height, so a 2 ft by 1 ft duct gives 3 ft; any
             // other size type uses width alone.
             double mepDosizeLimit = GetSizeBySizeType(mepSize, sizeType);
-            // ABOVE conditions act as a range: the condition Size is the lower bound and
+            // TO conditions act as a range: the condition Size is the lower bound and
             // Condition.Size the upper bound, both inclusive in decimal feet with a 1e-06
             // tolerance. Every other operator needs an almost exact size match.
-            return condition.Condition.Operator == ConditionOperators.ABOVE
+            return condition.Condition.Operator == ConditionOperators.TO
                    ? condition.Size != null && condition.Size[LengthUnits.DecimalFeet].IsLessThanEqualTo(mepDosizeLimit, 1e-06)
                    && condition.Condition.Size != null && condition.Condition.Size[LengthUnits.DecimalFeet].IsGreaterThanEqualTo(mepDosizeLimit, 1e-06)
                    : condition.Size != null && condition.Size[LengthUnits.DecimalFeet].IsAlmostEqualTo(mepDosizeLimit, 1e-06);

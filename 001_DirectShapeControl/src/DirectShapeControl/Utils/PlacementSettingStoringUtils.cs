@@ -1,4 +1,3 @@
-using DirectShapeControl.Logging;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Static;
 using Newtonsoft.Json;

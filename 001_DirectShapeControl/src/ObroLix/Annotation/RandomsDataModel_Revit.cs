@@ -10,7 +10,7 @@ using BradeLia.Common.Converters;
 using BradeLia.Geometry;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.Geometry;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.VectorMath;
 using BradeLia.XMLSettings;
 

@@ -14,7 +14,7 @@ using BradeLia.Extensions.Primitives;
 using BradeLia.Logging.Analytics;
 using BradeLia.Net.Extensions.Collections;
 using BradeLia.Net.Extensions.Primitives;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using BradeLia.UtilityClasses;
 using BradeLia.ViewModels;
 using BradeLia.XMLSettings;

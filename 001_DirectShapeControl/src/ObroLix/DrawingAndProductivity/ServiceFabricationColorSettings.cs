@@ -6,12 +6,10 @@ using System.Xml.Serialization;
 using WinForms2 = System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BradeLia.Common.Graphue;
 using BradeLia.XMLSettings;
 using ObroLix.HELPERS;
 using BradeLia.Common.Interfaces;
 using BradeLia.Logging;
-using BradeLia.Common.Helpers;
 
 namespace ObroLix.DrawingAndProductivity
 {

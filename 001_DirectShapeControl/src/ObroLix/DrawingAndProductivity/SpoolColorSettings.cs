@@ -5,12 +5,10 @@ using System.Linq;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BradeLia.Common.Graphue;
 using BradeLia.XMLSettings;
 using ObroLix.HELPERS;
 using BradeLia.Common.Interfaces;
 using BradeLia.Logging;
-using BradeLia.Common.Helpers;
 
 namespace ObroLix.DrawingAndProductivity
 {

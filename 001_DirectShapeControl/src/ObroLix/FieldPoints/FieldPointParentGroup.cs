@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
-using BradeLia.Revit.DB.Filtering;
 using BradeLia.Revit.Extensions;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -34,7 +34,7 @@ using BradeLia.Revit.Extensions;
 using BradeLia.Revit.PropertyExportation;
 using BradeLia.Revit.ReferenceObjects;
 using BradeLia.Revit.Traversal;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.Utilities.BoundingBoxes;
 using BradeLia.Revit.VectorMath;

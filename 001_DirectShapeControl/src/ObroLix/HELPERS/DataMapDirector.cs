@@ -8,6 +8,7 @@ using BradeLia.Extensions;
 using BradeLia.Logging;
 using BradeLia.Logging.Analytics;
 using BradeLia.Net.Extensions.System_Classes;
+using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.Extensions;
 using BradeLia.XMLSettings;
 using SelectAllLike.Model;

@@ -18,11 +18,11 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Point = ObroLix.HELPERS.GeometryUtils_4_4_2_2.Point;
 
-using Elements = BradeLia.Common.Elements;
 using static BradeLia.Common.Constants.Revit;
 
 namespace ObroLix.HELPERS
 {
+    using Elements = BradeLia.Common.Elements;
     internal static class GeometryUtils_4_4_2_2
     {
         #region Declarations

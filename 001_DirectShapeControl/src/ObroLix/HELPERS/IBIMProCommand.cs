@@ -85,10 +85,10 @@ namespace ObroLix.HELPERS
             if ((new List<(bool Require, Func<bool> IsValidationFailed)>
             {
                 (RequireLogin, () => CommandHelpers.ValidateAuthentication(Doc, true, false)),
-                (RequireProductAccess, () => CommandHelpers.ValidateProductAccess(this, logError: false)),
-                (RequireNetwork, () => CommandHelpers.ValidateNetworkAvailable(raiseError: false)),
-                (RequireJob, () => CommandHelpers.ValidateJob(ActiveUIDoc, raiseError: false)),
-                (RequirePackage, () => CommandHelpers.ValidatePackage(ActiveUIDoc, raiseError: false))
+                (RequireProductAccess, () => CommandHelpers.ValidateProductAccess(this, silentFailValidation: false)),
+                (RequireNetwork, () => CommandHelpers.ValidateNetworkAvailable(silentFailValidation: false)),
+                (RequireJob, () => CommandHelpers.ValidateJob(ActiveUIDoc, silentFailValidation: false)),
+                (RequirePackage, () => CommandHelpers.ValidatePackage(ActiveUIDoc, silentFailValidation: false))
             }).Any(x => x.Require && !x.IsValidationFailed()))
             {
                 return false;

@@ -119,7 +119,7 @@ namespace ObroLix.HELPERS
 
             // ResultTracker is created only when an update runs. The status is set to Succeeded
             // only if performUpdate returns without throwing.
-            using (ResultTracker tracker = new ResultTracker(this, null, enableChangeListener: true))
+            using (ResultTracker tracker = new ResultTracker(this, null))
             {
                 performUpdate(Doc);
                 tracker.Results.ResultStatus = Results.Status.Succeeded;

@@ -9,7 +9,7 @@ using BradeLia.Geometry;
 using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Traversal;
 using System;

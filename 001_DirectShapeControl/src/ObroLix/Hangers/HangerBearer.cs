@@ -1,4 +1,3 @@
-using ObroLix.Parts;
 using BradeLia.Data;
 
 namespace ObroLix.Hangers

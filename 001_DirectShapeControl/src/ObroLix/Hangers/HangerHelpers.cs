@@ -15,7 +15,7 @@ using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.VectorMath;
 using BradeLia.Revit.Utilities;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;

@@ -1,5 +1,4 @@
 using System;
-using ObroLix.Common;
 using BradeLia.UI.Extensions;
 using System.Linq;
 using BradeLia.Logging;

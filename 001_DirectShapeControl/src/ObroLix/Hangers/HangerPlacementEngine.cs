@@ -10,7 +10,7 @@ using ObroLix.BRADELIA.WPF;
 using BradeLia.Convert;
 using BradeLia.Data;
 using BradeLia.Logging;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.XMLSettings;
 using System;

@@ -1,10 +1,8 @@
 using ObroLix.Hangers.Views;
 using ObroLix.HELPERS;
-using ObroLix.Protobuff.Serializers;
 using FieldPoints;
 using BradeLia.UI.Extensions;
 using BradeLia.Maths.Units;
-using BradeLia.Info.Contracts.Metrics;
 using BradeLia.Maths;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,7 @@ using MEPKit;
 using BradeLia.Data;
 using EvteRex.ApplicationState;
 using EvteRex.Data;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using Path = System.IO.Path;
 
 namespace ObroLix.Hangers {

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using BradeLia.Maths.Geometry;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
 using System;

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using ObroLix.Libraries.Extensions;
 using BradeLia.Revit.Extensions;
 using Newtonsoft.Json;
 using System.Collections.Generic;

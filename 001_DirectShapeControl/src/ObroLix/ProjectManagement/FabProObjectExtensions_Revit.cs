@@ -16,7 +16,7 @@ using BradeLia.Controllers;
 using BradeLia.Geometry;
 using BradeLia.Traversal;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.Data;
@@ -26,7 +26,6 @@ using BradeLia.Maths.Units;
 
 using BradeLia.Common.Enumerations;
 
-using BIMPro = BradeLia.Data.KeyDefs.BIMPro;
 
 using BIMProElement = Elements.BIMProElement;
 
@@ -41,6 +40,7 @@ using PriraFen.Data;
 
 namespace ObroLix.ProjectManagement
 {
+    using BIMPro = BradeLia.Data.KeyDefs.BIMPro;
     public static class FabProObjectExtensions_Revit
     {
 	    internal static string DelimiterDash = "-";

@@ -16,7 +16,7 @@ namespace ObroLix.ProjectManagement
     using System.Linq;
     using Revit_Core.Controllers;
     
-    using Creation = ElementCreation;
+    using Creation = global::Creation;
 
     class FabProObjectFactory : Creation.IFabProObjectFactory
     {

@@ -1,5 +1,4 @@
 using BradeLia.ViewModels;
-using BradeLia.ViewModels.Common;
 
 namespace ObroLix.Spools
 {

@@ -17,7 +17,7 @@ using BradeLia.Data;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Traversal;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
 

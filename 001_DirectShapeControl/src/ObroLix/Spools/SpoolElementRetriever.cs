@@ -8,7 +8,7 @@ using ObroLix.HELPERS.Creation;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Families.Creation;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Updates;
 using BradeLia.Data;
 

@@ -8,7 +8,7 @@ using ObroLix.Spools.Forms;
 using BradeLia;
 using BradeLia.Common.CustomExtensionMethods;
 using BradeLia.Common.Extensions.Assembly;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit;

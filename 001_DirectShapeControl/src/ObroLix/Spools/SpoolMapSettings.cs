@@ -3,7 +3,7 @@ using Autodesk.Revit.UI;
 using ObroLix.HELPERS.Families;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.IO;

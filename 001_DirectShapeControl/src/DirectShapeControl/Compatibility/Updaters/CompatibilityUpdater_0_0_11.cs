@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Utils;
-using GALRINIX.FillPattern;
 using Galrinix;
 using Galrinix.Revit;
 using Galrinix.Revit.Filters;

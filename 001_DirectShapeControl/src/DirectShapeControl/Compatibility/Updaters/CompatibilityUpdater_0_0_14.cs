@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeControl.Model.Hangers.Settings.DirectShapeSettings.DirectShapes.Channels;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Utils;
 using System.ComponentModel.Composition;

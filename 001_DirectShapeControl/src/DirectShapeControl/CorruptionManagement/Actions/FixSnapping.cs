@@ -15,6 +15,7 @@ using DirectShapeControl.Ribbon;
 using DirectShapeControl.Static;
 using DirectShapeControl.UI.Bars;
 using DirectShapeControl.Utils;
+using HangerUtils = DirectShapeControl.Utils.HangerUtils;
 using Galrinix.Revit.Filters;
 using BradeLia.Common;
 using BradeLia.Revit.Controllers;

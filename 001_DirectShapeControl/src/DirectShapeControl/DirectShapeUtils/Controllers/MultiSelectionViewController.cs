@@ -4,7 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using DirectShapeControl.Static.Constants.UI;
+using static DirectShapeControl.Static.Constants.UI;
 using DirectShapeControl.UI.Bars;
 using DirectShapeControl.Ribbon;
 using DirectShapeControl.Utils.Filters;

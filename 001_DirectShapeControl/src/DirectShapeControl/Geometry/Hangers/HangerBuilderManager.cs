@@ -1,15 +1,10 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Base;
-using DirectShapeControl.Geometry.Hangers.Custom;
-using DirectShapeControl.Geometry.Hangers.Trapeze;
-using DirectShapeControl.Geometry.Spiral;
-using DirectShapeControl.Geometry.TimeMeasureUtils;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Composition;
 using DirectShapeControl.Model.Hangers;
-using DirectShapeControl.Model.Spiral;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeModel.Enums;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit;
@@ -19,10 +14,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Utils.Extensions.Classes;
-using Utils.Extensions.Classes.SpiralModel;
-using Utils.Extensions.Classes.TrapezeModel;
-using Utils.Formulas.Utils;
 
 namespace DirectShapeControl.Geometry.Hangers
 {

@@ -11,7 +11,6 @@ using DirectShapeControl.Geometry.BeamsLogic.BeamsManagement;
 using DirectShapeControl.Geometry.Clamp.HangerClampBuilders;
 using DirectShapeControl.Geometry.Couplers.Management;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
-using DirectShapeControl.Geometry.Hangers.Base.Hangers.Settings;
 using DirectShapeControl.Geometry.HangerClamps;
 using DirectShapeControl.Geometry.HangerClamps.Management;
 using DirectShapeControl.Geometry.Hardware.StrutNuts.Management;
@@ -24,7 +23,7 @@ using DirectShapeControl.Model.Couplers.Management;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils;
 
 using DirectShapeModel;
@@ -408,10 +407,10 @@ namespace DirectShapeControl.Geometry.Hangers
 			var hangerTopBoltBuilder = HangerTopBoltBuilderManager.GetInstance().GetHangerBoltGeometryByName("Bolt connection");
 			var strutNutBuilder = StrutNutBuilderManager.GetInstance().GetStrutNutGeometryByName("Strut Nut");
 
-			// Strut nut needs a Default or DoubleStrut first trapeze. In dockable-panel mode the
+			// Strut nut needs a Strut or DoubleStrut first trapeze. In dockable-panel mode the
 			// rod's current hardware decides; otherwise the global hanger-to-hanger mode decides.
 			// Any other case falls back to a bolt.
-			var isStrutNutAttachment = (firstTrapeze.Type == TrapezeHangerTierTypes.Default ||
+			var isStrutNutAttachment = (firstTrapeze.Type == TrapezeHangerTierTypes.Strut ||
 			firstTrapeze.Type == TrapezeHangerTierTypes.DoubleStrut) &&
 			(globalHangerSettings.AutomatedBeamDetectionSettings.ChangesByDockablePanelValue
 			? rodModel.RodTopHardware == RodTopHardware.StrutNut

@@ -1,8 +1,7 @@
 using Autodesk.Revit.DB;
 
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 
-using DirectShapeModel.Cables;
 using DirectShapeModel.Enums;
 using DirectShapeModel.Hangers.Settings;
 

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Enums;

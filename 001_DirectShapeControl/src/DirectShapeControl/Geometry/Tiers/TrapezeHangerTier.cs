@@ -3,13 +3,9 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 
 using DirectShapeModel.Catalogs;
-using DirectShapeModel.MEP_Content.Cornuces;
-using DirectShapeModel.MEP_Content.PipeClamps;
-using DirectShapeModel.MEP_Content.PipeClamps.ClampExtenders.Settings;
-using DirectShapeModel.MEP_Content.PipeClamps.Trapezes;
 
 using NLog;
 

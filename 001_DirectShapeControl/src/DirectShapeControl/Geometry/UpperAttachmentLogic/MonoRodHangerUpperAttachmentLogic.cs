@@ -15,7 +15,6 @@ using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeControl.Utils;
 using DirectShapeModel;
 using DirectShapeModel.Enums;
-using DirectShapeModel.Extensions.RodSettings;
 using DirectShapeModel.PrimaryAnchors;
 using BradeLia.Logging;
 using BradeLia.Maths;
@@ -358,7 +357,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
 
             // A strut nut applies only to strut tiers. The panel value, when it drives the choice,
             // overrides the global hanger-to-hanger mode.
-            var isStrutNut = (trapezeModel.Type == TrapezeHangerTierTypes.Uni_Strut || trapezeModel.Type == TrapezeHangerTierTypes.DoubleStrut) &&
+            var isStrutNut = (trapezeModel.Type == TrapezeHangerTierTypes.Strut || trapezeModel.Type == TrapezeHangerTierTypes.DoubleStrut) &&
                             (globalHangerSettings.AutomatedBeamDetectionSettings.ChangesByDockablePanelValue ?
                             settings.Rod.RodTopHardware == RodTopHardware.StrutNut :
                             globalHangerSettings.AttachmentSettings.HangerToHangerMode == RodTopHardware.StrutNut);

@@ -820,7 +820,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
             // Double strut nuts apply only to single- or double-strut tiers, and only when
             // StrutNut hardware is chosen: by the rod itself on panel edits, or by the global
             // hanger-to-hanger mode otherwise.
-            bool useDoubleStrut = (trapezeModel.Type is TrapezeHangerTierTypes.SingleStrut || trapezeModel.Type is TrapezeHangerTierTypes.DoubleStrut) &&
+            bool useDoubleStrut = (trapezeModel.Type is TrapezeHangerTierTypes.Strut || trapezeModel.Type is TrapezeHangerTierTypes.DoubleStrut) &&
                                   (globalHangerSettings.AutomatedBeamDetectionSettings.ChangesByDockablePanelValue ? rodModel.RodTopHardware == RodTopHardware.StrutNut :
                                                                                                                      globalHangerSettings.AttachmentSettings.HangerToHangerMode == RodTopHardware.StrutNut);
 

@@ -4,8 +4,9 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils;
+using HangerUtils = DirectShapeControl.Utils.HangerUtils;
 using DirectShapeModel;
 using BradeLia.Maths;
 using BradeLia.Net.Extensions.System_Classes;
@@ -973,6 +974,11 @@ namespace DirectShapeControl.Geometry.Utils
                 .Cast<T>();
         }
 
+        private static T extractFirst<T>(GeometryElement geometryElement)
+        {
+            return geometryElement == null ? default : geometryElement.OfType<T>().FirstOrDefault();
+        }
+
         public static XYZ GetNonMinYPoint(Line line)
         {
             XYZ start = line.GetEndPoint(0);
@@ -1042,7 +1048,7 @@ namespace DirectShapeControl.Geometry.Utils
             return SolidUtils.CreateTransformed(solid, firstReflecionTransform);
         }
 
-        public static XYZ ShiftByRodsSettings(IEnumerable<TrapezeRodModel> rods, XYZ point, Transform transform)
+        public static XYZ ShiftByRodsSettings(this IEnumerable<TrapezeRodModel> rods, XYZ point, Transform transform)
         {
             rods.ThrowIfNullOrEmpty(nameof(rods));
             point.ThrowIfNull(nameof(point));
@@ -1067,7 +1073,7 @@ namespace DirectShapeControl.Geometry.Utils
             return point - delta;
         }
 
-        public static XYZ ShiftByWiresSettings(IEnumerable<TrapezeWireModel> wires, XYZ point, Transform transform)
+        public static XYZ ShiftByWiresSettings(this IEnumerable<TrapezeWireModel> wires, XYZ point, Transform transform)
         {
             wires.ThrowIfNullOrEmpty(nameof(wires));
             point.ThrowIfNull(nameof(point));

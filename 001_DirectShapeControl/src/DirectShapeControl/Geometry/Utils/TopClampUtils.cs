@@ -7,7 +7,9 @@ using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils;
+using HangerUtils = DirectShapeControl.Utils.HangerUtils;
 using DirectShapeModel;
 using DirectShapeModel.Enums;
 using DirectShapeModel.Hangers.Settings;
@@ -328,7 +330,7 @@ namespace DirectShapeControl.Geometry.Utils
                                                                                                              true,
                                                                                                              attSetting.CloseClampAttachment);
 
-            if (calculationInfo.ClampAttachmentPoint.IsAlmostEqualTo(XYZ.Zero) && calculationInfo.BeamType == BeamType.None)
+            if (calculationInfo.ClampAttachmentPoint.IsAlmostEqualTo(XYZ.Zero) && calculationInfo.BeamType == BeamTypes.None)
                 return;
 
             // The left strap side clamped close also clears the metal thickness.
@@ -377,7 +379,7 @@ namespace DirectShapeControl.Geometry.Utils
                                                                                                              true,
                                                                                                              settings.UpperAttachmentSettings.CloseClampAttachment);
 
-            if (calculationInfo.ClampAttachmentPoint.IsAlmostEqualTo(XYZ.Zero) && calculationInfo.BeamType == BeamType.None)
+            if (calculationInfo.ClampAttachmentPoint.IsAlmostEqualTo(XYZ.Zero) && calculationInfo.BeamType == BeamTypes.None)
                 return;
 
             settings.SnappingRequireUpdate = true;

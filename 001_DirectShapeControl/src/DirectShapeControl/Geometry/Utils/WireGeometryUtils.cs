@@ -224,7 +224,7 @@ namespace DirectShapeControl.Geometry.Utils
 
             }
 
-            if (wire.WirePrimaryAnchorType != PrimaryAnchorType.None)
+            if (wire.WirePrimaryAnchorType != RodTopHardware.None)
             {            
                 var primaryAnchorBuilder = PrimaryAnchors.PrimaryAnchorBuilderManager.GetInstance().GetBuilder(wire.WirePrimaryAnchorType, primaryAnchorDimensions);
 

@@ -1,7 +1,7 @@
 using System.ComponentModel.Composition;
 using BradeLia.Maths.Units;
 using DirectShapeModel.Enums;
-using DirectShapeControl.Static.Constants.Anchors;
+using static DirectShapeControl.Static.Constants.Anchors;
 using BradeLia.Net.Extensions.Primitives;
 
 namespace DirectShapeControl.Model.HangerClamps

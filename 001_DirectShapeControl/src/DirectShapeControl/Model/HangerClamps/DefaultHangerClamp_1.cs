@@ -1,5 +1,4 @@
-using DirectShapeControl.Static.Constants.Anchors;
-using DirectShapeModel.Clamp;
+using static DirectShapeControl.Static.Constants.Anchors;
 using DirectShapeModel.Enums;
 using BradeLia.Maths.Units;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using DirectShapeControl.Model.HangerClamps;
 using DirectShapeControl.Model.HangerClamps.Management;
-using DirectShapeControl.Static.Constants.Anchors;
+using static DirectShapeControl.Static.Constants.Anchors;
 using DirectShapeModel.Enums;
 using BradeLia.Maths.Units;
 using System;

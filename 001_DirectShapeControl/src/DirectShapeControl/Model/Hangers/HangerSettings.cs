@@ -147,7 +147,7 @@ namespace DirectShapeControl.Model.Hangers
             get
             {
                 var condition = Conditions.FirstOrDefault();
-                return condition == null || condition.DuctShapeType != DuctShapeType.Round;
+                return condition == null || condition.DuctShapeType != global::Rules.DuctShapeType.ROUND;
             }
         }
 

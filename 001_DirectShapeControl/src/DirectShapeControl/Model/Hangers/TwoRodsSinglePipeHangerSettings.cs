@@ -1,11 +1,9 @@
 using DirectShapeControl.Model.Anchors.Management;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Rods;
-using DirectShapeControl.Model.PrimaryAnchors;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Model.Utils;
 using DirectShapeControl.Static;
-using DirectShapeControl.UI.ViewModel.ViewModelDataObjects.MEP;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Net.Parameters;
@@ -17,7 +15,6 @@ using System.Reflection;
 using DirectShapeModel.PrimaryAnchors;
 using DirectShapeModel.Enums;
 using DirectShapeControl.UI.ViewModel.Utils;
-using static global::Rules.Enums.Clamps;
 using global::Rules.Enums;
 
 namespace DirectShapeControl.Model.Hangers

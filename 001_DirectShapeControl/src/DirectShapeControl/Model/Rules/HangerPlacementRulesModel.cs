@@ -1,4 +1,3 @@
-using DirectShapeControl.Model.Rules.Parameters;
 using BradeLia.Revit.FabricationServices;
 using Newtonsoft.Json;
 using Rules;

@@ -1,5 +1,5 @@
 using DirectShapeControl.Geometry.Utils;
-using DirectShapeControl.Static.Constants.UI;
+using static DirectShapeControl.Static.Constants.UI;
 using DirectShapeControl.Utils;
 using DirectShapeControl.Utils.Model;
 using DirectShapeControl.Utils.Rules;

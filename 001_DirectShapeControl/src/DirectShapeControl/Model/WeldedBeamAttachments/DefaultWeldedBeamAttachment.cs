@@ -3,7 +3,7 @@ using DirectShapeModel.Enums;
 using BradeLia.Maths.Units;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using DirectShapeControl.Static.Constants.Anchors;
+using static DirectShapeControl.Static.Constants.Anchors;
 using BradeLia.Net.Extensions.Primitives;
 
 namespace DirectShapeControl.Model.WeldedBeamAttachments

@@ -1,5 +1,5 @@
-using DirectShapeModel.BeamAttachments.HangerClampModels.Base;
 using BradeLia.Maths.Units;
+using DirectShapeControl.Model.HangerClamps;
 using System.Collections.Generic;
 
 namespace DirectShapeControl.Model.WeldedBeamAttachments

@@ -14,6 +14,7 @@ using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeControl.Model.Utils;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.UI.ViewModel.Dialogs;
 using DirectShapeControl.UI.ViewModel.Utils;
 using DirectShapeModel;

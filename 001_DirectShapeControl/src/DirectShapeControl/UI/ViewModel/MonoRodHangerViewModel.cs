@@ -7,6 +7,7 @@ using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.UI.ViewModel.Dialogs;
 using DirectShapeControl.UI.ViewModel.SelectLists;
 using DirectShapeControl.UI.ViewModel.Utils;
@@ -18,14 +19,13 @@ using EvteRex.Commands;
 using BradeLia.Maths;
 using BradeLia.Net.Extensions.Primitives;
 using DirectShapeControl.Model.Hardware.HangerWashers.Management;
-using DirectShapeControl.Model.Hangers.Management;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Anchors;
 using DirectShapeModel.PrimaryAnchors;
 
 namespace DirectShapeControl.UI.ViewModel
 {
-    public class MonoRodHangerViewModel<T> : ViewModel<T>, IHangerViewModel, ISizeableViewModel where T : MonoHangerSettings, new()
+    public class MonoRodHangerViewModel<T> : IViewModel, ViewModel<T>, IHangerViewModel, ISizeableViewModel where T : MonoHangerSettings, new()
     {
         private List<string> anchorsList;
         private List<string> hangerToHangerAttachmentList;

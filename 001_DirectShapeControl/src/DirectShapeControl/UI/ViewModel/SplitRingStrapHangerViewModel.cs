@@ -1,5 +1,4 @@
 using DirectShapeModel.PrimaryAnchors;
-using DirectShapeModel.Utils;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using System;
@@ -17,6 +16,7 @@ using DirectShapeControl.Model.Utils;
 using System.Collections;
 using BradeLia.Maths;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 
 namespace DirectShapeControl.UI.ViewModel
 {

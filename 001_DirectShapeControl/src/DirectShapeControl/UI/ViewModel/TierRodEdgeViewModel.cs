@@ -1,11 +1,10 @@
 using DirectShapeModel.PrimaryAnchors;
-using DirectShapeModel.Utils;
 using BradeLia.Maths.Units;
 using System;
 
 namespace DirectShapeControl.UI.ViewModel
 {
-    public class TierRodEdgeViewModel : DirectShapeControl.UI.ViewModel.ViewModelBase
+    public class TierRodEdgeViewModel : DirectShapeControl.UI.ViewModelBase
     {
         private bool _isTierRodCrossChecked;
         private int _col;

@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Static;
-using DirectShapeControl.UI.Command;
-using DirectShapeControl.UI.Model;
 using DirectShapeControl.Model;
 using Constants = DirectShapeControl.Static.Constants;
 using BradeLia.Maths;

@@ -1,5 +1,3 @@
-using DirectShapeControl.Model.CableHangerSystems.Components.MonoCables;
-using DirectShapeControl.Model.CableHangerSystems.Components.MonoCables.DuctStrapHangers;
 
 namespace DirectShapeControl.UI.Views
 {

@@ -1,8 +1,4 @@
-using DirectShapeControl.Model.CableHangerSystems.Components.MonoCables;
-using DirectShapeControl.Model.CableHangerSystems.Components;
-using DirectShapeControl.Model.CableHangerSystems.Rods;
 using DirectShapeControl.Model.Anchors;
-using DirectShapeControl.Model.CableHangerSystems.Components.MonoCables.MonoRodHangers;
 
 
 namespace DirectShapeControl.UI.Views

@@ -1,5 +1,5 @@
 using DirectShapeControl.Model.Hangers;
-using BradeLia.Revit.PropertyData.PropDefs.BIMPro;
+using static BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;

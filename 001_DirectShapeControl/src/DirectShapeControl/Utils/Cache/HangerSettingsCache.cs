@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Model.Hangers;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

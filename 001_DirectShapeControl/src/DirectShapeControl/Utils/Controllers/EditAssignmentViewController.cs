@@ -1,6 +1,4 @@
 using DirectShapeControl.Model;
-using DirectShapeControl.Model.Constanst;
-using DirectShapeControl.Model.Elements;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Ribbon;
@@ -18,8 +16,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Galrinix;
 using Galrinix.Revit.Filters;
-using Galrinix.Revit.Models;
-using Galrinix.Revit.Shells;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Ribbon;
-using DirectShapeControl.Static.Constants.UI;
+using static DirectShapeControl.Static.Constants.UI;
 using DirectShapeControl.UI.Bars;
 using DirectShapeControl.Utils.Filters;
 using BradeLia.Revit.Controllers;

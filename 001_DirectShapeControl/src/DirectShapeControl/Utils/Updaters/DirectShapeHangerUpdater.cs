@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using static DirectShapeControl.DirectDockablePane.HangerHealthCheckDockablePaneUtils;
 using static DirectShapeControl.DirectDockablePane.Events.ApplyActionToFixCorruptionEvent;
-using DirectShapeControl.Utils.General;
 
 namespace DirectShapeControl.Utils.Updaters
 {

@@ -7,7 +7,7 @@ using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeControl.Model.Options;
 using DirectShapeControl.Model.Strategies;
 using DirectShapeControl.Model.Strategies.Options;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.UI.ViewModel;
 using DirectShapeControl.Utils;
 using DirectShapeControl.Utils.Cache;

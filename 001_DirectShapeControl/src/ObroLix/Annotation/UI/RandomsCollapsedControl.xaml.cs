@@ -1,15 +1,13 @@
 using System.Windows;
 using System.Windows.Controls;
 using ObroLix.Annotation.DataModel;
-using BIMPro.UI.DataModel;
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.UI.Extensions;
 // Avoiding Revit API Confilcts
-using Windows = System.Windows;
-using BradeLia.ComponentModel;
 
 namespace ObroLix.Annotation.UI
 {
+    using Windows = System.Windows;
     /// <summary>
     /// Interaction logic for RandomsCollapsedControl.xaml
     /// </summary>

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Linq;
 using System.Windows.Controls;
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 
 namespace ObroLix.Annotation.UI
 {

@@ -2,8 +2,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using ObroLix.Annotation.DataModel;
 using ObroLix.BRADELIA.WPF.Controls;
-using ObroLix.Services.CheckRevitMemoryAndBimProVersion;
-using ObroLix.ViewModels.Annotation.View3D.DataModel;
 using BradeLia.UI;
 using BradeLia.UI.Extensions;
 using System.Windows;

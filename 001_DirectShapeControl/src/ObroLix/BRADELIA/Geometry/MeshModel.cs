@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Numerics;
 using Autodesk.Revit.DB;
-using ObroLix.BRADELIA.Elements;
-using BradeLia.Common.Converters;
 using BradeLia.Common.Interfaces;
 using BradeLia.Geometry;
 using BradeLia.Maths.Vectors;
-using BradeLia.Revit.Geometry;
 using BradeLia.Revit.VectorMath;
 
 namespace ObroLix.BRADELIA.Geometry

@@ -11,10 +11,9 @@ using BradeLia.Revit.VectorMath;
 using BradeLia;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.ElementSets;
-using ObroLix.HangerSets.DataModel;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
-using BradeLia.Data.KeyDefs.BIMPro;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using ObroLix.Hangers.DataModel;
 
 namespace ObroLix.DrawingAndProductivity.DataModel

@@ -3,7 +3,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using ObroLix.HangerSets.DataModel;
 using ObroLix.Hangers.DataModel;
-using BradeLia.Data.KeyDefs.BIMPro;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Maths.Vectors;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.ElementSets;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using ObroLix.DrawingAndProductivity.DataModel;
-using ObroLix.ProjectVariableGroup.Data;
 using ObroLix.BRADELIA.WPF;
 using System.Linq;
 using BradeLia.UI.Extensions;
@@ -11,8 +10,6 @@ using ObroLix.HELPERS.Views;
 using BradeLia.Data;
 using System.Windows.Input;
 using System.Collections.Generic;
-using BradeLia.GraphicsSettings;
-using ObroLix.Settings.Data.Models.GraphicsSettings;
 
 namespace ObroLix.DrawingAndProductivity.UI
 {

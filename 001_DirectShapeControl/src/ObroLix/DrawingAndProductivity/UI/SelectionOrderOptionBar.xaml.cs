@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using ObroLix.HELPERS;
-using ObroLix.UTILITY;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 

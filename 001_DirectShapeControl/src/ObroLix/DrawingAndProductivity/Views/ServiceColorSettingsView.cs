@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Runtime.CompilerServices;
-using ObroLix.Properties;
-using BradeLia.Common.Helpers;
 using BradeLia.Common.Interfaces;
 using WinForms = System.Windows.Forms;
 using WpfMedia = System.Windows.Media;

@@ -3,7 +3,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs;
 using BradeLia.Revit;
 using BradeLia.Revit.Graphics;
 using BradeLia.Revit.VectorMath;

@@ -5,16 +5,15 @@ using BIMPro.Application;
 using BradeLia.Common.Products;
 using BradeLia.Fab.Authentication;
 using BradeLia.Logging;
-using BradeLia.Net.Extensions.Extensions;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.Ribbon;
-using BradeLia.Utilities;
 using ClashDetection.Revit.DockablePanes;
 using ObroLix.HELPERS.Updaters;
 using BradeLia.Revit.Utilities;
 using System.IO;
 using System.Reflection;
 using ObroLix.Spools.Utils;
+using ObroLix.RIBBONUI.BIMProRibbon;
 
 namespace ObroLix.HELPERS.Application
 {

@@ -14,8 +14,7 @@ using Autodesk.Revit.UI.Selection;
 
 using Microsoft.Win32;
 using BradeLia.Common.Products;
-using BradeLia.Data.KeyDefs;
-using BradeLia.Data.Spools;
+using BradeLia.Data;
 using BradeLia.Logging;
 using BradeLia.Logging.Analytics;
 using BradeLia.Logging.Commands;
@@ -25,9 +24,6 @@ using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 
-using ObroLix.Common.Utilities;
-using ObroLix.Pipe_Specs;
-using ObroLix.Properties;
 using ObroLix.HELPERS.Updaters;
 using ObroLix.Spools.Utils;
 using Autodesk.Windows;
@@ -36,6 +32,7 @@ using Autodesk.Revit.Attributes;
 using ClashDetection.Revit.DockablePanes;
 using DirectShapeControl.DirectDockablePane;
 using DirectShapeControl.Utils;
+using HangerUtils = DirectShapeControl.Utils.HangerUtils;
 using DirectShapeControl.Init;
 using DirectShapeParameters;
 using FieldPoints.Revit.FieldPointsControl;
@@ -262,7 +259,7 @@ namespace ObroLix.HELPERS.Application
                     transaction.Start();
                     foreach (var pipe in pipes)
                     {
-                        var weightParameter = pipe.get_Parameter(BIMPro.m_weight.GUID);
+                        var weightParameter = pipe.get_Parameter(KeyDefs.BIMPro.m_weight.GUID);
                         if (weightParameter == null)
                         {
                             break;
@@ -277,7 +274,7 @@ namespace ObroLix.HELPERS.Application
                     }
                     foreach (var hanger in hangers)
                     {
-                        var weightParameter = hanger.get_Parameter(BIMPro.m_weight.GUID);
+                        var weightParameter = hanger.get_Parameter(KeyDefs.BIMPro.m_weight.GUID);
                         // Instances without the weight parameter are skipped one by one.
                         if (weightParameter != null)
                         {

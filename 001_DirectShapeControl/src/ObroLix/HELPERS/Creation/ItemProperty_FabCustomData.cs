@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Fabrication;
 using BradeLia.Data;
 using BradeLia.Maths.Units;
-using BradeLia.Revit.Data;
 
 namespace ObroLix.HELPERS.Creation
 {

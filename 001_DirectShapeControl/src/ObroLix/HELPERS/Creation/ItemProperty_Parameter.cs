@@ -2,18 +2,11 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BradeLia.Common;
-using BradeLia.Common.Extensions;
-using BradeLia.Common.Utilities;
 using BradeLia.Logging;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 using BradeLia.Data;
-using BradeLia.Data.CoordinateSystem;
-using BIMPro.ItemProperties;
-using BIMPro.ItemProperties.DimensionProperties;
-using BradeLia.Data.Extensions;
-using BradeLia.Data.Utilities;
 
 namespace ObroLix.HELPERS.Creation
 {

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS.Application;
-using PriraFen.Enumerations;
 
 using System;
 using System.Collections.Generic;

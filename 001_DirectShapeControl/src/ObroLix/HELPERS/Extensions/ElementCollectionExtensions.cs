@@ -11,7 +11,7 @@ using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
 using BradeLia.Traversal;

@@ -26,12 +26,12 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elements = BradeLia.Revit.ElementDistillation.Elements;
 using uDims = BradeLia.Maths.Units.UserDimensions;
 using uLength = BradeLia.Maths.Units.Length;
 
 namespace ObroLix.HELPERS.Families
 {
+    using Elements = BradeLia.Revit.ElementDistillation.Elements;
     internal class DimensionBox_RollingOffset_4_4_2_2 : IBoxBasis_4_4_2_2
     {
         #region Class Variables

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using BradeLia.Revit.ElementDistillation;
-using ObroLix.BRADELIA.WPF.Messages;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
@@ -17,7 +16,6 @@ using System.Windows.Forms;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
-using BradeLia.Revit.InternalDefinitions;
 using BradeLia.Revit;
 using System.Windows.Controls.Primitives;
 

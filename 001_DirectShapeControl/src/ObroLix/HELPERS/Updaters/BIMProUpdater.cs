@@ -15,7 +15,6 @@ using BradeLia.Fab.Authentication;
 using BradeLia.Logging;
 
 using BradeLia.Revit.Extensions;
-using BradeLia.Common.Extensions;
 
 using ViewFrames_Revit;
 

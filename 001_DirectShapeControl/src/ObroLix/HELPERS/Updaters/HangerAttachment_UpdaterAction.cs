@@ -4,17 +4,16 @@ using ObroLix.Hangers;
 using ObroLix.HELPERS.Creation;
 using BradeLia.Data;
 using BradeLia.Logging;
-using BradeLia.Maths.Extensions;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using BIMPro = BradeLia.Data.KeyDefs.BIMPro;
 
 namespace ObroLix.HELPERS.Updaters
 {
+    using BIMPro = BradeLia.Data.KeyDefs.BIMPro;
     class HangerAttachment_UpdaterAction : IBIMProUpdaterCommand
     {
         List<ElementId> _idsToDelete;

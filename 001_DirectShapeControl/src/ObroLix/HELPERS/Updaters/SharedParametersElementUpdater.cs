@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using BradeLia.Data;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.PropertyData;
+using PropertyDefinitions = BradeLia.Revit.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.Utilities;
 using System;
 using System.Collections.Generic;

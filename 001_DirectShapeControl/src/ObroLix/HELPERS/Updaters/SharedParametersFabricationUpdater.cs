@@ -4,6 +4,7 @@ using BradeLia.Maths.Units;
 using BradeLia.Revit;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.PropertyData;
+using PropertyDefinitions = BradeLia.Revit.PropertyData.PropertyDefinitions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -75,7 +75,7 @@ namespace ObroLix.HELPERS.Updaters
             Dictionary<ElementProperty, string> updateValue = new Dictionary<ElementProperty, string>();
             foreach (FabricationPart fp in fabricationParts)
             {
-                var prop = PropDefs.ValteZo.m_ITM_dimensions.GetProperty(fp);
+                var prop = PropDefs.BIMPro.m_ITM_dimensions.GetProperty(fp);
                 if (prop.Property != null)
                 {
                     var dimValues = GetValues(doc, fp)
@@ -104,18 +104,18 @@ namespace ObroLix.HELPERS.Updaters
                 // throws if either stored value cannot be converted.
                 if (ShouldAddRandomToLength(fabPart))
                 {
-                    double random = Convert.ToDouble(PropDefs.ValteZo.m_random_length.GetProperty(fabPart).ReadValue(false));
+                    double random = Convert.ToDouble(PropDefs.BIMPro.m_random_length.GetProperty(fabPart).ReadValue(false));
                     length += random;
                 }
                 double weight = ElementUtils.GetWeight(fabPart);
-                PropDefs.ValteZo.m_length.GetProperty(fabPart).WriteValue(length, false);
-                PropDefs.ValteZo.m_weight.GetProperty(fabPart).WriteValue(weight, false);
+                PropDefs.BIMPro.m_length.GetProperty(fabPart).WriteValue(length, false);
+                PropDefs.BIMPro.m_weight.GetProperty(fabPart).WriteValue(weight, false);
             }
         }
 
         private static bool ShouldAddRandomToLength(FabricationPart fabPart)
         {
-            return Convert.ToBoolean(PropDefs.ValteZo.m_add_random_to_length.GetProperty(fabPart).ReadValue(false));
+            return Convert.ToBoolean(PropDefs.BIMPro.m_add_random_to_length.GetProperty(fabPart).ReadValue(false));
         }
 
         public static void UpdateGaugeAndPartThickness(Document doc, IEnumerable<FabricationPart> fabricationParts)
@@ -135,7 +135,7 @@ namespace ObroLix.HELPERS.Updaters
                     BradeLia.Logging.Log.Instance.Error("Cannot parse material thickness value");
                 }
 
-                PropDefs.ValteZo.m_part_material_thickness.GetProperty(part).WriteValue(materialThickness, false);
+                PropDefs.BIMPro.m_part_material_thickness.GetProperty(part).WriteValue(materialThickness, false);
             }
         }
 

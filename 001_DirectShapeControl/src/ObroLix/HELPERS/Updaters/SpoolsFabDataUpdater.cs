@@ -3,7 +3,6 @@ using ObroLix.HELPERS.Creation;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters;
-using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters.Framework;
 using BradeLia.Revit.Utilities;
 using System;
 using System.Linq;

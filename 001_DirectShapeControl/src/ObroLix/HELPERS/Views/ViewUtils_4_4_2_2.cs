@@ -7,7 +7,7 @@ using BradeLia.Common.Enumerations;
 using BradeLia.Common.Interfaces;
 using BradeLia.Common.Structs;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 using BradeLia.Revit;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;

@@ -2,19 +2,14 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using BradeLia.Revit.Controllers;
-using BradeLia.Revit.FabView;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using BradeLia.Revit.Utilities;
-using BradeLia.Revit.Wrappers;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.FabParts;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.StraightTraversal;
-using BradeLia.Revit.Tool_Paths;
 using ObroLix.HELPERS;
 
 namespace ObroLix.Hangers.Commands

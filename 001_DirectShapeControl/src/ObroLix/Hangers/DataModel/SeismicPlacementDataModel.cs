@@ -3,7 +3,6 @@ using System.Linq;
 using BradeLia.Common;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.FlatUI.ViewModels;
 using BradeLia.XMLSettings;
 using MelleVik.Commands;
 

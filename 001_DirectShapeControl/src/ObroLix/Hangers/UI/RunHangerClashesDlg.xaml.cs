@@ -12,7 +12,7 @@ using BradeLia;
 using BradeLia.Logging;
 using CydeVio;
 using CydeVio.UserControls;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Interop;

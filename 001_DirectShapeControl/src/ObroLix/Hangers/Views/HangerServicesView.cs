@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using BradeLia.Logging;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using Autodesk.Revit.UI;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;

@@ -19,7 +19,6 @@ using Control = System.Windows.Forms.Control;
 using System.ComponentModel;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Logging;
-using ObroLix.Services.CheckRevitMemoryAndBimProVersion;
 using BradeLia.Fab.Authentication;
 using CydeVio.Dialogs;
 

@@ -18,9 +18,9 @@ using ObroLix.BRADELIA.WPF.Controls;
 using ObroLix.ProjectManagement.Views;
 using BradeLia.Common.Enumerations;
 using BradeLia.Controllers;
-using BradeLia.Data.KeyDefs.BIMPro;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Logging;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 namespace ObroLix.ProjectManagement.UI;
 

@@ -1,6 +1,6 @@
 using BradeLia.Controllers;
 using BradeLia.Logging;
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 using PriraFen.Controllers_2_5;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using ObroLix.HELPERS;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 using PriraFen.Controllers_2_5;
 using System;
 using System.Collections.Generic;

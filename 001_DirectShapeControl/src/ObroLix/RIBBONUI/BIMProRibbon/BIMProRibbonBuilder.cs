@@ -5,6 +5,7 @@ using Autodesk.Windows;
 using BradeLia.Fab.Authentication;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.Ribbon;
+using ObroLix.HELPERS;
 
 namespace ObroLix.RIBBONUI.BIMProRibbon
 {

@@ -6,7 +6,7 @@ using ObroLix.Spools.Views;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.Application;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 using CydeVio.UserControls.ViewModels;
 using System;

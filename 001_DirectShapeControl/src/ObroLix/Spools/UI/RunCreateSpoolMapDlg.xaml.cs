@@ -1,10 +1,10 @@
 using BradeLia;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 using BradeLia.Services;
 using BradeLia.XMLSettings;
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.Application.FabPro1;
+using static ObroLix.HELPERS.Application.FabPro1;
 using ObroLix.HELPERS.Families;
 using ObroLix.BRADELIA.WPF.Controls;
 using ObroLix.BRADELIA.WPF.Validation;

@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using DirectShapeManagement.Models.SettingsConfiguration;
 using ObroLix.BRADELIA.WPF.Controls;
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 using BradeLia.UI.Extensions;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 using BradeLia.ViewModels;
 using System.Collections.Generic;
 

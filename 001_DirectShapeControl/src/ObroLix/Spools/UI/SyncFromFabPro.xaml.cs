@@ -1,8 +1,6 @@
 using System.Windows;
 using BradeLia.UI.Extensions;
 using Spooling;
-using ObroLix.HELPERS.UserNotification;
-using BradeLia.Net.Util.Logging;
 using System.Windows.Interop;
 using System.Windows.Forms;
 using ObroLix.HELPERS;

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BradeLia.Net.Extensions.Primitives;
-using ObroLix.Archivist;
 using ObroLix.Spools.Views;
 using BradeLia.Logging;
 using BradeLia.Revit.Application;

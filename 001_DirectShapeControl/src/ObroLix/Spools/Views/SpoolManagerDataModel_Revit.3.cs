@@ -6,7 +6,7 @@ using FabPro.Revit.Utilities;
 using ObroLix.Enumerations;
 using ObroLix.Events;
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.Annotations.TextNotes;
+using static ObroLix.HELPERS.Annotations.TextNotes;
 using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Parameters;
 using ObroLix.HELPERS.Shared;

@@ -27,7 +27,7 @@ namespace ObroLix.Spools.Views
     using PriraFen.Controllers_2_5;
     using BradeLia.Logging.Analytics;
     using System.Reflection;
-    using BradeLia.Logging.Analytics.Results;
+    using static BradeLia.Logging.Analytics.Results;
     using System.Windows.Controls;
     using CydeVio.UserControls.ViewModels;
     using BradeLia.Data;
@@ -264,7 +264,7 @@ namespace ObroLix.Spools.Views
                 _externalEventHandler,
                 packageName, packageID,
                 isSpoolSheet,
-                isSpoolSheetMismatched: false,
+                isUpToDate: true,
                 isPackageFromThisJob
                 );
             assignParams(dataModel, assembly);

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using BradeLia.Revit.Utilities;
 using AnchorConstants = DirectShapeControl.Static.Constants.Anchors;
 

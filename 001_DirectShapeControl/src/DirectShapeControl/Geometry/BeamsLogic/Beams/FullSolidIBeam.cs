@@ -4,7 +4,6 @@ using Autodesk.Revit.DB.Structure;
 using DirectShapeControl.Geometry.BeamsLogic.TypesLogic;
 using DirectShapeModel;
 using DirectShapeModel.Enums;
-using DirectShapeModel.Exceptions;
 using BradeLia.Maths;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.BeamsLogic.TypesLogic;
 using BradeLia.Maths;
-using DirectShapeModel.Data;
 using DirectShapeModel;
 using DirectShapeModel.Enums;
 using System.ComponentModel.Composition;

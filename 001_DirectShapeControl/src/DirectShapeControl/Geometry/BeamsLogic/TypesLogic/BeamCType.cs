@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeModel;
 using DirectShapeModel.Enums;
-using DirectShapeModel.StaticClasses;
 
 namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
 {

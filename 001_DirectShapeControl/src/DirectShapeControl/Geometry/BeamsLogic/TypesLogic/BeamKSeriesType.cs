@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using DirectShapeControl.Geometry.Helpers;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeModel;
 using DirectShapeModel.Enums;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Hardware.HangerNuts;
+using HangerNutManagement = DirectShapeControl.Geometry.Hardware.HangerNuts.HangerNutManagement;
 using DirectShapeControl.Geometry.HangerClamps;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;

@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Hardware.HangerNuts;
+using HangerNutManagement = DirectShapeControl.Geometry.Hardware.HangerNuts.HangerNutManagement;
 using DirectShapeControl.Geometry.HangerClamps;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;

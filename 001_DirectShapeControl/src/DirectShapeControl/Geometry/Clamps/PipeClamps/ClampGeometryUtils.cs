@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using DirectShapeControl.Static.Constants.Geometry;
+using static DirectShapeControl.Static.Constants.Geometry;
 using DirectShapeControl.Geometry.Utils;
 
 using System;

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.Enums;
-using DirectShapeControl.Static.Constants.Geometry;
+using static DirectShapeControl.Static.Constants.Geometry;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Clamps;
 using DirectShapeModel.Hangers.Clamps;

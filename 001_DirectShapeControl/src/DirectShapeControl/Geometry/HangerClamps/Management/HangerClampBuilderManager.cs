@@ -9,7 +9,7 @@ namespace DirectShapeControl.Geometry.HangerClamps.Management
     public class HangerClampBuilderManager : HangerClampManager
     {
         private static HangerClampBuilderManager _instance;
-        private HangerClampBuilderManager(IEnumerable<HangerClamp> hangerClamps) : base(hangerClamps)
+        private HangerClampBuilderManager(IEnumerable<SimpleHangerClamp> hangerClamps) : base(hangerClamps)
         {
         }
 
@@ -26,9 +26,9 @@ namespace DirectShapeControl.Geometry.HangerClamps.Management
         {
             if (_instance == null)
             {
-                // Each export is cast to HangerClamp, so a builder that does not derive from it
+                // Each export is cast to SimpleHangerClamp, so a builder that does not derive from it
                 // throws InvalidCastException here.
-                _instance = new HangerClampBuilderManager(Composition.CompositionContainer.GetExportedValues<IHangerClampBuilder>().Cast<HangerClamp>().ToList());
+                _instance = new HangerClampBuilderManager(Composition.CompositionContainer.GetExportedValues<IHangerClampBuilder>().Cast<SimpleHangerClamp>().ToList());
             }
             return _instance;
         }

@@ -4,7 +4,7 @@ using DirectShapeControl.Geometry.Hangers.Base.Hangers;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Dimensions;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils;
 using BradeLia.Maths;
 using BradeLia.Maths.Units;

@@ -3,7 +3,7 @@ using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Dimensions;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using BradeLia.Maths.Units;
 using System;
 using System.Collections.Generic;

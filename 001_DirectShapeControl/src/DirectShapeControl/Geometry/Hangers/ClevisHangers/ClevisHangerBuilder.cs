@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Autodesk.Revit.DB;
-using DVADbModel;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
 using DirectShapeControl.Model.Composition;
 using DirectShapeControl.Model.Enums;

@@ -4,7 +4,7 @@ using DirectShapeControl.Geometry.Hangers.Base.Hangers;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Dimensions;
-using DirectShapeControl.Static.Constants.Geometry;
+using static DirectShapeControl.Static.Constants.Geometry;
 
 namespace DirectShapeControl.Geometry.Hangers.JHangers
 {

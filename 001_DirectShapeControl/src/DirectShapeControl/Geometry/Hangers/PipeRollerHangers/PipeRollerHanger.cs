@@ -1,10 +1,8 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
-using DirectShapeControl.Model.Attachments;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Dimensions;
 using System.Collections.Generic;
-using DirectShapeControl.Model.Exceptions;
 using BradeLia.Logging;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Attachment;

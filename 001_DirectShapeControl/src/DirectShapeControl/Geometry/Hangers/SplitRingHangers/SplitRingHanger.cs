@@ -1,8 +1,6 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
 using DirectShapeControl.Model;
-using DirectShapeControl.Model.Data;
-using DirectShapeControl.Model.Data.DynamoScheduleFactories;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Dimensions;
 using DirectShapeControl.Model.Hangers.Settings;

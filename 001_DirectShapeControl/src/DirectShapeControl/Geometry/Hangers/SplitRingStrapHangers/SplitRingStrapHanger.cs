@@ -1,15 +1,10 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
-using DirectShapeControl.Geometry.Hangers.TwoRodSinglePipeHangers;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;
-using DirectShapeControl.Model.Catalogs;
-using DirectShapeControl.Model.Data;
-using DirectShapeControl.Model.Data.DynamoScheduleFactories;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeModel.Catalogs;
-using DirectShapeModel.Data;
 using DirectShapeModel.Hangers.Dimensions;
 using DirectShapeModel.Hangers.Settings;
 

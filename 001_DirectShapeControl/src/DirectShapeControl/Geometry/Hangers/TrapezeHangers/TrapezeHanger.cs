@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using DirectShapeControl.Geometry.Base.Rods;
 using DirectShapeControl.Geometry.Clamps.PipeClamps;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
 using DirectShapeControl.Geometry.Hardware;
@@ -8,7 +7,7 @@ using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeModel.Clamps;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.ElementDistillation;

@@ -19,10 +19,9 @@ using DirectShapeControl.Model.Composition;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeControl.Model.PrimaryAnchors.Management;
 using DirectShapeControl.Model.Rules;
-using DirectShapeControl.Model.Traverse.MepGrouping;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.Traverse;
 using DirectShapeControl.Utils;
 using DirectShapeManagement.Models;
@@ -138,7 +137,7 @@ namespace DirectShapeControl.Geometry.Hangers.TrapezeHangers
             HangerDocumentInfo documentInfo = HangerUtils.GetDocumentInfo(Document, hanger.Properties);
             Document doc = documentInfo.MepDocument;
 
-            if (hanger.Properties.IncludeInsulation.GetValueOrDefault() && hanger.Properties.InsulationInsert != InsulationInsertTypes.NONE && hanger.Properties.Clamps.Any())
+            if (hanger.Properties.IncludeInsulation.GetValueOrDefault() && hanger.Properties.InsulationInsert != InsulationInsertsTypes.None && hanger.Properties.Clamps.Any())
             {
                 geometries.AddRange(hanger.CreateInsulationInserts(doc, transform, center, documentInfo.GetRevitLinkTransform()));
             }

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.CableHangerSystems;
-using DirectShapeControl.Static.Constants.CableHangerSystemsDefaultValues;
+using static DirectShapeControl.Static.Constants.CableHangerSystemsDefaultValues;
 
 using DirectShapeModel.CableHangerSystems.Dimensions;
 using DirectShapeModel.Catalogs;

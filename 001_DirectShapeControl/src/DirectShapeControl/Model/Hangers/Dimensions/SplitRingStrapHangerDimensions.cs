@@ -2,7 +2,6 @@ using System;
 using BradeLia.Maths.Language;
 using DirectShapeControl.Model.Hangers.Dimensions;
 using DirectShapeControl.Model.Hangers.Dimensions.Base;
-using DirectShapeControl.Services;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Hangers.Dimensions.HangerDimensions.JsonModels;
 using BradeLia.Maths.Geometry;

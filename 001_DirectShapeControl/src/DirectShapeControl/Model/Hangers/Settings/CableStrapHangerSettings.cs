@@ -1,4 +1,3 @@
-using DirectShapeControl.Exceptions;
 using DirectShapeControl.Model.CableHangerSystems;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Rods;

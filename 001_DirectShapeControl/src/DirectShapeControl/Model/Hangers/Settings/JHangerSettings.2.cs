@@ -4,7 +4,7 @@ using System.Linq;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Utils;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeModel.Enums;
 using DirectShapeModel.Geometries;
 using BradeLia.Maths.Geometry.Shapes;

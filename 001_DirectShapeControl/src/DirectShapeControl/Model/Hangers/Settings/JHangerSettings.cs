@@ -1,6 +1,5 @@
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Rods;
-using DirectShapeControl.Media.ResourcesTools;
 using DirectShapeControl.Model.Hangers.Dimensions;
 using DirectShapeControl.Static;
 using BradeLia.Maths.Units;

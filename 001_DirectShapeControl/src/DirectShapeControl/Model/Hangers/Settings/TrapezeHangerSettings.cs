@@ -5,6 +5,7 @@ using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Model.Utils;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.UI.ViewModel.Utils;
 using DirectShapeControl.Utils;
 using DirectShapeModel;
@@ -17,7 +18,7 @@ using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Net.UI.Extensions;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using Newtonsoft.Json;
 using Rules;
 using Rules.Enums;
@@ -787,7 +788,7 @@ namespace DirectShapeControl.Model.Hangers.Settings
                 mepSizes.FirstOrDefault(m => m.Width == maxWidth) :
                 mepSizes.FirstOrDefault(m => ScalarMath.IsAlmostEqualTo(m.Width + m.Height, maxWidth));
             var firstConditions = Conditions.FirstOrDefault();
-            if (firstConditions != null && firstConditions.DuctShapeType == DuctHangerShapeTypes.SINGLE && Rule != null)
+            if (firstConditions != null && firstConditions.DuctShapeType == DuctShapeType.SQUARE && Rule != null)
             {
                 // When there are no more runs than the rule's minimum, a single-hanger condition
                 // is chosen for the widest run only.

@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using DirectShapeControl.Static.Constants.Anchors;
+using static DirectShapeControl.Static.Constants.Anchors;
 
 namespace DirectShapeControl.Model.Hardware.StrutNuts
 {

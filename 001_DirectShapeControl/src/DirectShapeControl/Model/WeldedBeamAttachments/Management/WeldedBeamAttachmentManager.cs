@@ -1,5 +1,4 @@
 using DirectShapeControl.Model.Composition;
-using DirectShapeControl.Utility;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -4,7 +4,7 @@ using System.Windows.Media;
 using DirectShapeControl.Model;
 using BradeLia.Maths.Units;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.Extensions.EmbeddedResource;
+using static BradeLia.UI.Extensions.EmbeddedResource;
 using BradeLia.ViewModels;
 using EvteRex.Commands;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Couplers.Management;
 using DirectShapeModel.Enums;
-using DirectShapeControl.UI.Properties;
 using BradeLia.ViewModels;
 
 namespace DirectShapeControl.UI.ViewModel.GlobalSettings

@@ -1,5 +1,4 @@
 using DirectShapeControl.Model;
-using DirectShapeControl.UI.Properties;
 using BradeLia.ViewModels;
 
 namespace DirectShapeControl.UI.ViewModel.GlobalSettings

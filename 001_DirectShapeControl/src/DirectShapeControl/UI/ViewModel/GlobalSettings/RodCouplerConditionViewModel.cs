@@ -93,7 +93,7 @@ namespace DirectShapeControl.UI.ViewModel.GlobalSettings
             }
         }
 
-        public Rules.ConditionOperators ConditionOperator
+        public global::Rules.ConditionOperators ConditionOperator
         {
             get
             {
@@ -105,7 +105,7 @@ namespace DirectShapeControl.UI.ViewModel.GlobalSettings
                 NotifyPropertyChanged(nameof(ConditionOperator));
                 // ONLY names a single size, so any end size left over is cleared, and that in turn
                 // updates the used ranges.
-                if (value == Rules.ConditionOperators.ONLY)
+                if (value == global::Rules.ConditionOperators.ONLY)
                 {
                     ConditionSize = null;
                 }
@@ -194,7 +194,7 @@ namespace DirectShapeControl.UI.ViewModel.GlobalSettings
         {
             fromNewValue = fromNewValue ?? Model.Condition.Size;
             // Under ONLY, or when no end is set, the range is the single start size.
-            Length toSize = Model.Condition.Operator != Rules.ConditionOperators.ONLY ?
+            Length toSize = Model.Condition.Operator != global::Rules.ConditionOperators.ONLY ?
                 (Model.Condition.Size ?? fromNewValue) :
                 fromNewValue;
             Parent.UpdateUsedSizeRanges(

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Windows.Data;
 using DirectShapeControl.Model.Comparers.CorruptedHanger;
 using DirectShapeControl.Model.Enums;
-using DirectShapeControl.UI.Properties;
 using BradeLia;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;

@@ -2,7 +2,6 @@ using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.UI.ViewModel.SelectLists;
-using DirectShapeControl.UI.View.Rules;
 using BradeLia.Net.Extensions.Primitives;
 using Rules;
 using Rules.Model;

@@ -15,13 +15,9 @@ using BradeLia.Maths;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;
-using RevitUtilities.UI.MVVM;
 using Rules;
 using Rules.Enums;
 using Rules.Model;
-using RulesUI.Validation.ModelValidation;
-using RulesUI.Validation.OptionValidations;
-using RulesUI.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -716,12 +712,12 @@ namespace DirectShapeControl.UI.ViewModel.Rules
 
         /// <summary>
         /// Keeps only the types whose maximum size can take the size of this condition. A
-        /// NotInInterval condition is measured by its own Size, and any other by the model Size.
+        /// TO condition is measured by its end Size (Condition.Size), and any other by the model Size.
         /// </summary>
         private List<string> FilterBySelectedSize(List<string> possibleTypes)
         {
             List<string> filteredTypes = new List<string>();
-            Length rodSize = Model.Condition.Operator == Operator.NotInInterval ? Model.Condition.Size : Model.Size;
+            Length rodSize = Model.Condition.Operator == ConditionOperators.TO ? Model.Condition.Size : Model.Size;
             // Without a size nothing is offered, so the type list goes empty and HangerType
             // becomes null.
             if (rodSize == null)

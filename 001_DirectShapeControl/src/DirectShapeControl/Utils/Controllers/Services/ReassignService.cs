@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Traverse;
 using DirectShapeControl.Utils;
 using BradeLia.Logging;
@@ -222,7 +222,7 @@ namespace DirectShapeControl.Utils.Controllers.Services
                 // The warning dialog replaces the logged error, so callers see no error text for
                 // duct cases.
                 this.errors.Clear();
-                MessageBox.Show(UI.DUCT_ASSIGN_WARNING_MESSAGE, UI.DUCT_ASSIGN_WARNING_TITLE, MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(Static.Constants.UI.DUCT_ASSIGN_WARNING_MESSAGE, Static.Constants.UI.DUCT_ASSIGN_WARNING_TITLE, MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
 
@@ -236,7 +236,7 @@ namespace DirectShapeControl.Utils.Controllers.Services
 
             if (!this.toDeleteLastMep.HasValue)
             {
-                var result = MessageBox.Show(UI.DISSOCIATE_LAST_MEP_CONFIRMATION, UI.CONFIRMATION_TITLE, MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                var result = MessageBox.Show(Static.Constants.UI.DISSOCIATE_LAST_MEP_CONFIRMATION, Static.Constants.UI.CONFIRMATION_TITLE, MessageBoxButton.OKCancel, MessageBoxImage.Question);
 
                 this.toDeleteLastMep = result == MessageBoxResult.OK;
             }

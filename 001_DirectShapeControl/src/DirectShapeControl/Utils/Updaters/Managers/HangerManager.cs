@@ -8,10 +8,8 @@ using DirectShapeControl.Extensions;
 using DirectShapeControl.Geometry.Hangers;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
-using DirectShapeControl.Model.Helpers;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Utils.HangerRunUpdate;
-using DirectShapeControl.Utils.Updaters.Other;
 using HangerWorksPro.RunSplitting;
 using HangerWorksPro_Revit;
 using HangerWorksPro_Revit.HangerPlacement;
@@ -22,7 +20,7 @@ using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementData;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 using BradeLia.Revit.Utilities;
 using Galrinix;
 using Galrinix.Revit;
@@ -198,7 +196,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
             // the MEP document.
             var updatedGalrinix = properties.MepIds.Select(pId => MepUtils.GetMep(documentInfo.MepDocument, pId)).ToList();
 
-            RunUnsafe(() =>
+            ExceptionsExtensions.RunUnsafe(() =>
                     hangerGeometry.RefreshSnappingProperties(origin, updatedGalrinix),
                     $"Updater HM: refresh snapping properties was failed during alignment update for {hanger?.Id.GetValue_Integer().ToString() ?? "null"}."
                     );
@@ -210,7 +208,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
                 // this hanger keeps only the first MEP.
                 if (properties is MultiHangerSettings multiHangerSettings && (multiHangerSettings.MepIds.Count <= multiHangerSettings.Rule.MinNumberOfRun))
                 {
-                    RunUnsafe(() =>
+                    ExceptionsExtensions.RunUnsafe(() =>
                     {
                         // Re-fetch when the counts differ, so Skip(1) lines up with the stored id
                         // order.
@@ -219,7 +217,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
                         var galrinix = updatedGalrinix.Skip(1).ToList();
                         HangerPlacer_DirectShapeHanger.PlaceHanger(documentInfo.HangerDocument, origin, properties, galrinix, new System.Numerics.Vector3(), false);
                     }, $"Updater HM: split trapeze hanger by min number of run was failed during alignment update for {hanger?.Id.GetValue_Integer().ToString() ?? "null"}.");
-                    RunUnsafe(() =>
+                    ExceptionsExtensions.RunUnsafe(() =>
                     {
                         // Settings are chosen by the first MEP's main size. If no condition
                         // matches, the previous settings and geometry stay.
@@ -238,7 +236,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
             if (properties.MepIds.Any())
             {
                 Transform transform = null;
-                RunUnsafe(() =>
+                ExceptionsExtensions.RunUnsafe(() =>
                 {
                     transform = hangerGeometry.GetNewAlignedDirectShapeTransform(origin);
                     // Properties are saved in the same step as the transform, so a failed
@@ -251,7 +249,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
             else
             {
                 // A hanger left with no GalriNix is deleted rather than kept floating.
-                RunUnsafe(() => hanger.Document.Delete(new List<ElementId>() { hanger.Id }),
+                ExceptionsExtensions.RunUnsafe(() => hanger.Document.Delete(new List<ElementId>() { hanger.Id }),
                     $"Updater HM: removing of hanger {hanger?.Id.GetValue_Integer().ToString() ?? "null"} was failed during alignment update.");
             }
         }
@@ -280,9 +278,9 @@ namespace DirectShapeControl.Utils.Updaters.Managers
                 var filteredGalrinix = galrinix.Where(mep => mep.GetLocationCurveLine() != null).ToList();
 
                 var hangerManger = new HangerBuilderManager(document, null, properties);
-                RunSafe(() =>
+                ExceptionsExtensions.RunSafe(() =>
                 {
-                    RunUnsafe(() => hangerManger.RefreshSnappingProperties(point, filteredGalrinix),
+                    ExceptionsExtensions.RunUnsafe(() => hangerManger.RefreshSnappingProperties(point, filteredGalrinix),
                     $"Updater HM: refresh snapping was failed during hanger's run creation for GalriNix {string.Join(", ", filteredGalrinix.Select(m => m?.Id.GetValue_Integer().ToString() ?? "null"))}.");
                     var transform = hangerManger.GetNewAlignedDirectShapeTransform(point);
                     HangerUtils.CreateHanger(document, properties, transform, galrinix.FirstOrDefault().GetCategory(), true);
@@ -333,7 +331,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
 
             HangerDocumentInfo documentInfo = HangerUtils.GetDocumentInfo(hanger, hangerSettings);
 
-            RunUnsafe(() =>
+            ExceptionsExtensions.RunUnsafe(() =>
             {
                 singleHangerRun = getSingleHangerRun(documentInfo, new Element[] { mep }, hangerSettings.ClassHangerType, m => true);
 
@@ -362,7 +360,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
 
             List<(IHangerRun, List<XYZ>)> runsAndInsertionPoints = null;
             DirectShape hangerFromRun = null;
-            RunUnsafe(() => 
+            ExceptionsExtensions.RunUnsafe(() => 
             {
                 var pool = new MEPElementPool(mep.Document);
                 var placer = new HangerPlacementOperator_DirectShape(new UIDocument(hanger.Document), mep.Document, pool);
@@ -404,7 +402,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
             // straight MEP elements are the ones passed on.
             if (runsAndInsertionPoints.Count > 0)
             {
-                RunUnsafe(() =>
+                ExceptionsExtensions.RunUnsafe(() =>
                 {
                     var runAndPoints = runsAndInsertionPoints.First();
                     List<XYZ> insertionPoints = runAndPoints.Item2;

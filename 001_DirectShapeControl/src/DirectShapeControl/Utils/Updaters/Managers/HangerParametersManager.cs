@@ -5,7 +5,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using DirectShapeControl.Extensions;
 using DirectShapeControl.Model;
-using DirectShapeControl.Utils.Updaters.Info;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 

@@ -4,9 +4,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using DirectShapeControl.Extensions;
-using DirectShapeControl.Static.Constants.Geometry;
+using static DirectShapeControl.Static.Constants.Geometry;
 using DirectShapeControl.Utils.Filters;
-using DirectShapeControl.Utils.Geometry;
 using DirectShapeControl.Utils.Updaters.Managers.Events;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
@@ -16,7 +15,6 @@ using BradeLia.Versioning;
 using Galrinix;
 using Galrinix.Revit.Filters;
 using BradeLia.Revit.VectorMath;
-using v2026.Compatibilty.Attributes;
 
 namespace DirectShapeControl.Utils.Updaters.Managers
 {

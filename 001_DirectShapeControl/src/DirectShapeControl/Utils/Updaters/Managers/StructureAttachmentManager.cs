@@ -1,12 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using DirectShapeControl.Extensions;
-using DirectShapeControl.Static.Constants.Geometry;
-using DirectShapeControl.Utils.Updaters.Info;
-using DirectShapeControl.Utils.Utilities;
+using static DirectShapeControl.Static.Constants.Geometry;
 using BradeLia.Revit.Utilities;
 using BradeLia.Versioning;
-using v2026.Compatibilty.Attributes;
 
 namespace DirectShapeControl.Utils.Updaters.Managers
 {

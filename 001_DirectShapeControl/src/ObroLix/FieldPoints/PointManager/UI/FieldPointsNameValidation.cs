@@ -1,5 +1,5 @@
 using ObroLix.FieldPoints.PointManager.ViewModels;
-using BradeLia.Net.Utilities.StringValidators;
+using static BradeLia.Net.Utilities.StringValidators;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Controls;

@@ -1,7 +1,7 @@
 #region Namespaces
 using ObroLix.FieldPoints.PointManager.ViewModels;
 using ObroLix.BRADELIA.WPF.Controls;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using System.Windows;
 #endregion
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Autodesk.Revit.DB;
-using DVADbModel;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.Composition;

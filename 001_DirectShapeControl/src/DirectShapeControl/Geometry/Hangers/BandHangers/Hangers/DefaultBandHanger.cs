@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Dimensions;
-using DirectShapeModel.Utils.Extensions;
 using DirectShapeControl.Model.Hangers.Dimensions.Base;
 
 namespace DirectShapeControl.Geometry.Hangers.BandHangers.Hangers

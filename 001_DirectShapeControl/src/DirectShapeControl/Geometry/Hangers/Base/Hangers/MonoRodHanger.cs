@@ -5,7 +5,7 @@ using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Dimensions.Base;
 using DirectShapeControl.Model.Hangers.Settings;
 using System.Collections.Generic;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using BradeLia.Net.Extensions.System_Classes;
 using System.ComponentModel.Composition;
 using DirectShapeControl.Model;
@@ -28,7 +28,7 @@ namespace DirectShapeControl.Geometry.Hangers.Base.Hangers
             // insert type other than NONE.
             if (Properties.IncludeInsulation == true)
             {
-                if (Properties is IInsulationInsertable settings && settings.InsulationInsert != InsulationInsertTypes.NONE)
+                if (Properties is IInsulationInsertable settings && settings.InsulationInsert != InsulationInsertsTypes.None)
                 {
                     geometry.Add(CreateInsulationInsert(transform, center, Properties.MepSize));
                 }
@@ -56,7 +56,7 @@ namespace DirectShapeControl.Geometry.Hangers.Base.Hangers
             transform.ThrowIfNull(nameof(transform));
             center.ThrowIfNull(nameof(center));
 
-            var insertLength = Constants.Geometry.INSULATION_INSERT_LENGTH;
+            var insertLength = Static.Constants.Geometry.INSULATION_INSERT_LENGTH;
             // The insert is centered on center along Y, with its length from a constant and its
             // diameter equal to the MEP size.
             return GeometryUtils.CreateCylinder(center - XYZ.BasisY.Multiply(insertLength / 2), XYZ.BasisY,

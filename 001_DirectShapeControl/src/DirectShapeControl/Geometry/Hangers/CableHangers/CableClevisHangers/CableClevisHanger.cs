@@ -6,7 +6,7 @@ using DirectShapeControl.Model.Hangers.Dimensions;
 using DirectShapeControl.Model.Enums;
 using DirectShapeModel.Hangers.Settings.Cable;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 
 namespace DirectShapeControl.Geometry.Hangers.CableHangers.CableClevisHangers
 {
@@ -76,7 +76,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableHangers.CableClevisHangers
             // on each side.
             var clevisInnerH = (C - B) * 2;
             var clevisOuterH = clevisInnerH + MaterialThickness * 2 + BottomMaterialThickness * 2;
-            var crossBoltL = CrossBolt / Constants.Geometry.Clevis.BOLT_SCALE;
+            var crossBoltL = CrossBolt / Static.Constants.Geometry.Clevis.BOLT_SCALE;
             // The bolt sticks out past the outer clevis by crossBoltL on each end, so its total
             // length is the outer height plus twice that.
             var crossBoltH = clevisOuterH + crossBoltL * 2;

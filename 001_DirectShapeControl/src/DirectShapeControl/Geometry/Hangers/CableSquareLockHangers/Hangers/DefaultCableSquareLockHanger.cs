@@ -5,7 +5,6 @@ using DirectShapeModel;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.CableHangerSystems.WireLockingDevices.Dimensions.SquareLocks;
 using DirectShapeModel.Enums;
-using DirectShapeModel.Extensions;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.VectorMath;
 using System;

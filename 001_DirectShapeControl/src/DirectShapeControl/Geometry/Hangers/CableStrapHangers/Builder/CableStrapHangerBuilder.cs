@@ -16,7 +16,7 @@ using BradeLia.Maths;
 using DirectShapeControl.Model.CableHangerSystems;
 using DirectShapeControl.Model.Hangers.Settings;
 using BradeLia.Basis;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using BradeLia.Revit.VectorMath;
 using System.Numerics;
 using DirectShapeModel.Catalogs;

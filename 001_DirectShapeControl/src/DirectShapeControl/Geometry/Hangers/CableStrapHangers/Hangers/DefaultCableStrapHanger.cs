@@ -1,10 +1,8 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.Enums;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using System.Collections.Generic;
-using DirectShapeModel.Hangers.CableStrap;
-using DirectShapeModel.Catalog.WireToughLock;
 using DirectShapeModel.Catalogs;
 using DirectShapeControl.Model.CableHangerSystems;
 

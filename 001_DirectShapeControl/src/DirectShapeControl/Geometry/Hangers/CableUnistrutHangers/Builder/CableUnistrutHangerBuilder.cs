@@ -8,7 +8,7 @@ using DirectShapeControl.Model.Composition;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Rules;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Traverse;
 using DirectShapeControl.Utils;
 using DirectShapeModel;
@@ -534,7 +534,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableUnistrutHangers.Builder
 
         private IEnumerable<GeometryObject> BuildClamps(Transform transform, XYZ center)
         {
-            if (Properties.ClampType == ClampType.NOT_SET || !Properties.Clamps.Any())
+            if (Properties.ClampType == PipeClampTypes.None || !Properties.Clamps.Any())
             {
                 return Enumerable.Empty<GeometryObject>();
             }

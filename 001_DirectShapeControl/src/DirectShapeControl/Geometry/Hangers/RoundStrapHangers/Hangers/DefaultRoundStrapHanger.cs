@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.Enums;
-using DirectShapeControl.Static.Constants.Geometry;
+using static DirectShapeControl.Static.Constants.Geometry;
 using DirectShapeModel;
 using DirectShapeControl.Geometry.HangerClamps;
 using DirectShapeControl.Geometry.HangerClamps.Management;

@@ -1,14 +1,10 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
-using DirectShapeControl.Geometry.Hangers.TwoRodSinglePipeHangers;
 using DirectShapeControl.Geometry.Hardware.HangerWashers.Management;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Composition;
-using DirectShapeControl.Model.Data;
-using DirectShapeControl.Model.Data.DynamoScheduleFactories;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
-using DirectShapeControl.Model.Hangers.Information_Classes;
 using DirectShapeControl.Model.Hangers.Settings;
 using BradeLia.Maths.Units;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Dimensions;
-using DirectShapeControl.Model.Hardware.Components;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using DirectShapeControl.Attachment;
 using DirectShapeControl.DirectDockablePane;
-using DirectShapeControl.DirectHangerInstall;
 using DirectShapeControl.Extensions;
 using DirectShapeControl.Init.FailureDefinitions;
 using DirectShapeControl.Init.FailureProcessors;
@@ -13,11 +12,7 @@ using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeControl.Utils.AutomaticHangerInstal;
 using DirectShapeControl.Utils.HangerRunUpdate;
-using DirectShapeControl.Utils.MepSelection;
-using DirectShapeControl.Utils.Snapping;
-using DirectShapeControl.Utils.Updaters.Managers.NewVersion;
 using Galrinix;
 using Galrinix.Revit;
 using Galrinix.Revit.Filters;
@@ -25,7 +20,6 @@ using BradeLia.Revit.Extensions;
 using System.Linq;
 using System.ComponentModel.Composition;
 using BradeLia.Revit.Forms.UowWindows;
-using DirectShapeControl.DirectHangerInstall.Utils;
 using Autodesk.Revit.UI.Selection;
 
 namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers

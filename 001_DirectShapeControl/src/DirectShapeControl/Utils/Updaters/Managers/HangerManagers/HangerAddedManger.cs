@@ -8,7 +8,6 @@ using DirectShapeControl.Model;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Routing;
 using DirectShapeControl.Traverse;
-using HangerWorksPro.Revit.MEP.RunSplitting;
 using HangerWorksPro.RunSplitting;
 using BradeLia.Logging;
 using Galrinix.Revit.Filters;

@@ -73,7 +73,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
                     {
                         // If the element the rod was attached to no longer exists, the rod
                         // attachment is reset to NONE.
-                        hangerSettings.RodAttachmentSettings = new RodAttachmentSettings(Model.Enums.RodAttachment.NONE,
+                        hangerSettings.RodAttachmentSettings = new RodAttachmentSettings(DirectShapeControl.Model.Enums.RodAttachment.NONE,
                             Constants.INVALID_GUID);
                         isAlignmentUpdated = true;
                     }

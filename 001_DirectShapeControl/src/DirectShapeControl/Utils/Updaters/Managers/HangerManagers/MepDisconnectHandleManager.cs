@@ -3,7 +3,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
     using Autodesk.Revit.ApplicationServices;
     using Autodesk.Revit.DB;
     using DirectShapeControl.Extensions;
-    using DirectShapeControl.Static.Constants.Geometry;
+    using static DirectShapeControl.Static.Constants.Geometry;
     using BradeLia.Revit.ElementDistillation;
     using System;
     using System.Collections.Generic;

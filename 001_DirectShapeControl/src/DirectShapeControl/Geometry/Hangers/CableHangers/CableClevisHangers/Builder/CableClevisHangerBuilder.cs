@@ -1,9 +1,7 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Attachment;
-using DirectShapeControl.Geometry.Hangers.Base.HangerBuilding;
 using DirectShapeControl.Geometry.Hangers.Base.Hangers;
 using DirectShapeControl.Geometry.Hardware;
-using DirectShapeControl.Geometry.Hardware.Trapeze;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Composition;

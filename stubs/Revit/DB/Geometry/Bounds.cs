@@ -1,0 +1,60 @@
+// Stand-in for the CAD host's API (not the host itself): written from the plug-in's callers.
+using System;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A box given by its corners in its own coordinates, placed in the model by Transform.</summary>
+    public class BoundingBoxXYZ
+    {
+        public XYZ Min { get; set; } = XYZ.Zero;
+        public XYZ Max { get; set; } = XYZ.Zero;
+        public Transform Transform { get; set; } = Transform.Identity;
+        public bool Enabled { get; set; } = true;
+    }
+
+    public class BoundingBoxUV
+    {
+        public BoundingBoxUV(double minU, double minV, double maxU, double maxV)
+        {
+            Min = new UV(minU, minV);
+            Max = new UV(maxU, maxV);
+        }
+
+        public UV Min { get; set; }
+        public UV Max { get; set; }
+    }
+
+    /// <summary>An axis-aligned box in model coordinates.</summary>
+    public class Outline
+    {
+        public Outline(XYZ minimumPoint, XYZ maximumPoint)
+        {
+            MinimumPoint = minimumPoint;
+            MaximumPoint = maximumPoint;
+        }
+
+        public XYZ MinimumPoint { get; set; }
+        public XYZ MaximumPoint { get; set; }
+
+        public bool IsValidObject => true;
+
+        public bool IsEmpty =>
+            MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
+
+        public void AddPoint(XYZ point)
+        {
+            MinimumPoint = new XYZ(Math.Min(MinimumPoint.X, point.X), Math.Min(MinimumPoint.Y, point.Y), Math.Min(MinimumPoint.Z, point.Z));
+            MaximumPoint = new XYZ(Math.Max(MaximumPoint.X, point.X), Math.Max(MaximumPoint.Y, point.Y), Math.Max(MaximumPoint.Z, point.Z));
+        }
+
+        public bool Contains(XYZ point, double tolerance) =>
+            point.X >= MinimumPoint.X - tolerance && point.X <= MaximumPoint.X + tolerance &&
+            point.Y >= MinimumPoint.Y - tolerance && point.Y <= MaximumPoint.Y + tolerance &&
+            point.Z >= MinimumPoint.Z - tolerance && point.Z <= MaximumPoint.Z + tolerance;
+
+        public bool Intersects(Outline outline, double tolerance) =>
+            MinimumPoint.X <= outline.MaximumPoint.X + tolerance && outline.MinimumPoint.X <= MaximumPoint.X + tolerance &&
+            MinimumPoint.Y <= outline.MaximumPoint.Y + tolerance && outline.MinimumPoint.Y <= MaximumPoint.Y + tolerance &&
+            MinimumPoint.Z <= outline.MaximumPoint.Z + tolerance && outline.MinimumPoint.Z <= MaximumPoint.Z + tolerance;
+    }
+}

@@ -1,0 +1,78 @@
+// Stand-in for the CAD host's API (not the host itself): written from the plug-in's callers.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public enum AssemblyDetailViewOrientation { DetailSectionA, DetailSectionB, ElevationBack, ElevationOrientedBack, ElevationOrientedFront, ElevationOrientedLeft, ElevationOrientedRight, ElevationTop, HorizontalDetail }
+
+    /// <summary>An assembly: keeps its members, whose AssemblyInstanceId points back at it.</summary>
+    public class AssemblyInstance : Element
+    {
+        private readonly List<ElementId> memberIds = new List<ElementId>();
+
+        internal ElementId NamingCategoryId { get; set; } = ElementId.InvalidElementId;
+
+        public string AssemblyTypeName { get; set; } = string.Empty;
+
+        /// <summary>Adds an assembly of the elements to the document.</summary>
+        public static AssemblyInstance Create(Document document, ICollection<ElementId> assemblyMemberIds, ElementId namingCategoryId)
+        {
+            var assembly = document.AddElement(new AssemblyInstance { NamingCategoryId = namingCategoryId });
+            assembly.AddMemberIds(assemblyMemberIds);
+            return assembly;
+        }
+
+        public static bool IsValidNamingCategory(Document document, ElementId namingCategoryId, ICollection<ElementId> assemblyMemberIds) =>
+            assemblyMemberIds.Any(id => document.GetElement(id)?.Category?.Id == namingCategoryId);
+
+        public ICollection<ElementId> GetMemberIds() => memberIds.ToList();
+
+        public void AddMemberIds(ICollection<ElementId> memberIdsToAdd)
+        {
+            foreach (ElementId id in memberIdsToAdd.Where(id => !memberIds.Contains(id)))
+            {
+                memberIds.Add(id);
+                if (Document?.GetElement(id) is Element member)
+                    member.AssemblyInstanceId = Id;
+            }
+        }
+
+        public void RemoveMemberIds(ICollection<ElementId> memberIdsToRemove)
+        {
+            foreach (ElementId id in memberIdsToRemove.Where(memberIds.Remove))
+            {
+                if (Document?.GetElement(id) is Element member)
+                    member.AssemblyInstanceId = ElementId.InvalidElementId;
+            }
+        }
+
+        /// <summary>Frees the members and deletes the assembly; returns the freed member ids.</summary>
+        public ICollection<ElementId> Disassemble()
+        {
+            var members = GetMemberIds();
+            RemoveMemberIds(members);
+            Document?.Delete(Id);
+            return members;
+        }
+    }
+
+    /// <summary>Makes the views of an assembly: each is added to the document and tied to the assembly.</summary>
+    public static class AssemblyViewUtils
+    {
+        public static View3D Create3DOrthographic(Document document, ElementId assemblyInstanceId) =>
+            document.AddElement(new View3D { AssociatedAssemblyInstanceId = assemblyInstanceId });
+
+        public static ViewSection CreateDetailSection(Document document, ElementId assemblyInstanceId, AssemblyDetailViewOrientation direction) =>
+            document.AddElement(new ViewSection { AssociatedAssemblyInstanceId = assemblyInstanceId });
+
+        public static ViewSheet CreateSheet(Document document, ElementId assemblyInstanceId, ElementId titleBlockId) =>
+            document.AddElement(new ViewSheet { AssociatedAssemblyInstanceId = assemblyInstanceId });
+
+        public static ViewSchedule CreatePartList(Document document, ElementId assemblyInstanceId, ElementId viewTemplateId, bool isAssigned) =>
+            document.AddElement(new ViewSchedule { AssociatedAssemblyInstanceId = assemblyInstanceId, ViewTemplateId = isAssigned ? viewTemplateId : ElementId.InvalidElementId });
+
+        public static ViewSchedule CreateSingleCategorySchedule(Document document, ElementId assemblyInstanceId, ElementId scheduleCategoryId, ElementId viewTemplateId, bool isAssigned) =>
+            document.AddElement(new ViewSchedule { AssociatedAssemblyInstanceId = assemblyInstanceId, CategoryId = scheduleCategoryId, ViewTemplateId = isAssigned ? viewTemplateId : ElementId.InvalidElementId });
+    }
+}
