@@ -1,4 +1,4 @@
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using BradeLia.Maths;
 using BradeLia.Maths.Units;
 

@@ -2,22 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using DirectShapeAssignParameters.Data_Objects_Management;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeManagement.Models.MonoSettings;
-using DirectShapeManagement.Models.Settings.BeamHanger;
 using DirectShapeManagement.Utils;
 using DirectShapeManagement.ViewModels;
 using DirectShapeModel.Enums;
 using DirectShapeModel.Hangers;
 using DirectShapeModel.Hangers.Settings;
-using DirectShapeRevitManagement.GapSettings;
 using HangerWorksPro_Revit.Settings;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.ElementDistillation;
 using EvteRex;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 namespace DirectShapeParameters
 {

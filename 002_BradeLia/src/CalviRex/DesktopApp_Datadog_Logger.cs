@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using BradeLia.Fab.Authentication;
 using BradeLia.Logging.Analytics;

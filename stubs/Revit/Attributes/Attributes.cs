@@ -5,14 +5,12 @@ namespace Autodesk.Revit.Attributes
 {
     public enum TransactionMode
     {
-        Automatic,
         Manual,
         ReadOnly
     }
 
     public enum RegenerationOption
     {
-        Automatic,
         Manual
     }
 

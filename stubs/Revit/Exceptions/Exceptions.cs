@@ -3,34 +3,13 @@ using System;
 
 namespace Autodesk.Revit.Exceptions
 {
-    public class ApplicationException : Exception
+    public class InternalException : Exception
     {
-        public ApplicationException()
-        {
-        }
-
-        public ApplicationException(string message) : base(message)
-        {
-        }
     }
 
-    public class InternalException : ApplicationException
+    /// <summary>What a pick ends with when the user cancels it.</summary>
+    public class OperationCanceledException : Exception
     {
-        public InternalException()
-        {
-        }
-
-        public InternalException(string message) : base(message)
-        {
-        }
-    }
-
-    public class OperationCanceledException : ApplicationException
-    {
-        public OperationCanceledException()
-        {
-        }
-
         public OperationCanceledException(string message) : base(message)
         {
         }

@@ -82,11 +82,6 @@ namespace Autodesk.Revit.UI
 
     public enum DockPosition
     {
-        Top,
-        Left,
-        Right,
-        Bottom,
-        Floating,
         Tabbed
     }
 

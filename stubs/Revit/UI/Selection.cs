@@ -1,5 +1,6 @@
 // Stand-in for the CAD host's API (not the host itself): written from the plug-in's callers.
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI.Selection
@@ -15,16 +16,12 @@ namespace Autodesk.Revit.UI.Selection
         Nothing,
         Element,
         PointOnElement,
-        Edge,
-        Face,
         LinkedElement
     }
 
     public enum PickBoxStyle
     {
-        Crossing,
-        Enclosing,
-        Directional
+        Enclosing
     }
 
     public class PickedBox
@@ -46,6 +43,8 @@ namespace Autodesk.Revit.UI.Selection
 
         public void SetElementIds(ICollection<ElementId> elementIds) => _elementIds = new List<ElementId>(elementIds);
 
+        public void SetReferences(IList<Reference> references) => _elementIds = references.Select(reference => reference.ElementId).ToList();
+
         public Reference PickObject(ObjectType objectType) => throw cancelled();
 
         public Reference PickObject(ObjectType objectType, string statusPrompt) => throw cancelled();
@@ -61,6 +60,8 @@ namespace Autodesk.Revit.UI.Selection
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) => throw cancelled();
 
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => throw cancelled();
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, IList<Reference> pPreSelected) => throw cancelled();
 
         public XYZ PickPoint() => throw cancelled();
 

@@ -3,7 +3,7 @@ using Data;
 using Elements;
 using BradeLia.Common.Enumerations;
 using BradeLia.Common.Helpers;
-using BradeLia.Controllers.Creation;
+using Creation;
 using BradeLia.Data;
 using BradeLia.Geometry;
 using PriraFen.Controllers_2_5;

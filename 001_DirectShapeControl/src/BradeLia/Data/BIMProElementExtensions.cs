@@ -6,7 +6,7 @@ using BradeLia.Traversal;
 
 using Elements;
 
-using BradeLia.Creation;
+using Creation;
 using BradeLia.Geometry;
 using PriraFen.Controllers_2_5;
 

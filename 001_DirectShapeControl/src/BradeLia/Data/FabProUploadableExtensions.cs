@@ -1,5 +1,5 @@
 using BradeLia.Common.Enumerations;
-using BradeLia.Creation;
+using Creation;
 
 namespace BradeLia.Data
 {

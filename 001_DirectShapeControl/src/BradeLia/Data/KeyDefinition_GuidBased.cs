@@ -77,6 +77,22 @@ namespace BradeLia.Data
 
     }
 
+    /// <summary>
+    /// A shared parameter of the hanger model (KeyDefs.HangerWorksPro), written as (guid, parameter name).
+    /// </summary>
+    internal class KeyDefinition_SharedParam_HangerWorksPro : KeyDefinition_GUID
+    {
+        public string PropertyName { get; }
+
+        public KeyDefinition_SharedParam_HangerWorksPro(string guid, string propertyName) : base(new Guid(guid))
+        {
+            PropertyName = propertyName;
+        }
+
+        public static implicit operator KeyDefinition_SharedParam_HangerWorksPro((string guid, string propertyName) parameter) =>
+            new KeyDefinition_SharedParam_HangerWorksPro(parameter.guid, parameter.propertyName);
+    }
+
     internal class KeyDefinition_SharedParam_SysQue : KeyDefinition_GUID
     {
         public KeyDefinition_SharedParam_SysQue(string guid) : base(new Guid(guid)) { }

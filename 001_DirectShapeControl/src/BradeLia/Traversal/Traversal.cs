@@ -1,5 +1,5 @@
 using BradeLia.Common.Enumerations;
-using BradeLia.Creation;
+using Creation;
 using BradeLia.Data;
 using BradeLia.Geometry;
 using BradeLia.Logging;
@@ -394,16 +394,16 @@ namespace BradeLia.Traversal
 		/// effect only the form-type rules and the allowed set bound the walk. traversed is shared
 		/// with the caller and gathers every id taken or passed through.
 		/// </summary>
-		internal static Dictionary<string, List<Elements.BIMProElement>> TraverseToDepth(List<Elements.BIMProElement> allowedElements, ConnectorData startConnector, ref HashSet<string> traversed,
+		internal static Dictionary<string, List<global::Elements.BIMProElement>> TraverseToDepth(List<global::Elements.BIMProElement> allowedElements, ConnectorData startConnector, ref HashSet<string> traversed,
 		HashSet<FormType> takeAndStops, HashSet<FormType> takeAndContinues, HashSet<FormType> skipAndStops, HashSet<FormType> skipAndContinues)
 		{
 			//catch up the start connector
-			Elements.BIMProElement _startElement = allowedElements.FirstOrDefault(p => p.Id == startConnector.Owner.Id);
+			global::Elements.BIMProElement _startElement = allowedElements.FirstOrDefault(p => p.Id == startConnector.Owner.Id);
 			if (_startElement == null)
 			{
-				return new Dictionary<string, List<Elements.BIMProElement>>();
+				return new Dictionary<string, List<global::Elements.BIMProElement>>();
 			}
-			Dictionary<string, List<Elements.BIMProElement>> gatheredWithDepths = new Dictionary<string, List<Elements.BIMProElement>>() { { "0", new List<Elements.BIMProElement>() { _startElement } } };
+			Dictionary<string, List<global::Elements.BIMProElement>> gatheredWithDepths = new Dictionary<string, List<global::Elements.BIMProElement>>() { { "0", new List<global::Elements.BIMProElement>() { _startElement } } };
 			if (!traversed.Contains(_startElement.Id))
 			{
 				traversed.Add(_startElement.Id);
@@ -411,7 +411,7 @@ namespace BradeLia.Traversal
 			traverseToDepth(allowedElements, ref gatheredWithDepths, ref traversed, startConnector, null, allowedElements.Count, 1, takeAndStops, takeAndContinues, skipAndStops, skipAndContinues);
 			return gatheredWithDepths;
 		}
-		private static void traverseToDepth(List<Elements.BIMProElement> allowedElements, ref Dictionary<string, List<Elements.BIMProElement>> gatheredWithDepths, ref HashSet<string> traversed,
+		private static void traverseToDepth(List<global::Elements.BIMProElement> allowedElements, ref Dictionary<string, List<global::Elements.BIMProElement>> gatheredWithDepths, ref HashSet<string> traversed,
 			ConnectorData currentConnector, ConnectorData previousConnector, int allowedDepth, int currentDepth,
 			HashSet<FormType> takeAndStops, HashSet<FormType> takeAndContinues, HashSet<FormType> skipAndStops, HashSet<FormType> skipAndContinues)
 		{
@@ -446,7 +446,7 @@ namespace BradeLia.Traversal
 					return;
 				}
 				//class match
-				Elements.BIMProElement _bimProTmp = allowedElements.FirstOrDefault(p => p.Id == _otherConnector.Owner.Id);
+				global::Elements.BIMProElement _bimProTmp = allowedElements.FirstOrDefault(p => p.Id == _otherConnector.Owner.Id);
 				if (_bimProTmp == null)
 				{
 					return;
@@ -472,7 +472,7 @@ namespace BradeLia.Traversal
 					}
 					else
 					{
-						gatheredWithDepths.Add(_depthToString, new List<Elements.BIMProElement>() { _bimProTmp });
+						gatheredWithDepths.Add(_depthToString, new List<global::Elements.BIMProElement>() { _bimProTmp });
 					}
 					// A take-and-stop element is recorded but not added to traversed, and the walk
 					// does not go past it.
@@ -486,7 +486,7 @@ namespace BradeLia.Traversal
 					}
 					else
 					{
-						gatheredWithDepths.Add(_depthToString, new List<Elements.BIMProElement>() { _bimProTmp });
+						gatheredWithDepths.Add(_depthToString, new List<global::Elements.BIMProElement>() { _bimProTmp });
 					}
 
 				}
@@ -671,7 +671,7 @@ namespace BradeLia.Traversal
 			{
 				// This collects only the direct neighbours of path elements whose FormType counts
 				// as an olet or tap.
-				_tonsFound.AddRange(_graph.AdjacencyList[_bimProElement].Where(t => Elements.FormTypes.IsOLetOrTap(t.FormType)));
+				_tonsFound.AddRange(_graph.AdjacencyList[_bimProElement].Where(t => global::Elements.FormTypes.IsOLetOrTap(t.FormType)));
 			}
 
 			return _tonsFound.Distinct();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Security;
 using JetBrains.Annotations;
 using NLog.Layouts;
@@ -29,7 +30,7 @@ namespace BradeLia.ViewModels
 				}
 			}
 		}
-		public string SelectedOverride { get => Get<string>(defaultValue: BradeLiaFabRestClient.Instance.DefaultApiUrl); set => SetNotify(value); }
+		public string SelectedOverride { get => Get<string>(defaultValue: BradeLiaFabRestClient.Instance.DefaultApiUrl.ToString()); set => SetNotify(value); }
 
 		public SecureString Password { get; set; }
 		public string UserName { get; set; }
@@ -85,7 +86,7 @@ namespace BradeLia.ViewModels
 #endif
 			}
 		}
-		public Dictionary<string, string> UrlList { get; } = BradeLiaFabRestClient.Instance.AcceptedApiUrls;
+		public Dictionary<string, string> UrlList { get; } = BradeLiaFabRestClient.Instance.AcceptedApiUrls.ToDictionary(x => x.Key, x => x.Value.ToString());
 
 		public string CustomApiUrl { get => Get<string>(); set => SetNotify(value,new[] {nameof(ShowOtherApiUrlExample)}); }
 		public bool UseCustomApiUrl { get => Get<bool>(); set => SetNotify(value, new[] { nameof(ShowOtherApiUrlExample) }); }

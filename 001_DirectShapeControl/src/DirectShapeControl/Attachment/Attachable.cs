@@ -51,7 +51,7 @@ namespace DirectShapeControl.Attachment
         public static bool IsAutomatic(RodAttachment type, string uniqueId)
         {
             // A LEVEL_ABOVE with no chosen level counts as automatic. A null uniqueId throws here.
-            return type == RodAttachment.AUTOMATIC || (type == RodAttachment.LEVEL_ABOVE && uniqueId.Equals(Static.Constants.INVALID_GUID));
+            return type == RodAttachment.NEAREST_STRUCTURE || (type == RodAttachment.LEVEL_ABOVE && uniqueId.Equals(Static.Constants.INVALID_GUID));
         }
 
         protected virtual bool IsAutoModeOnly => false;

@@ -18,7 +18,7 @@ namespace DirectShapeControl.Attachment
 
         #region Methods
 
-        (XYZ position, Element attach) GetAttachPosition(XYZ location, Document document, List<ElementId> excludedElements = null);
+        (XYZ Position, Element Element) GetAttachPosition(XYZ location, Document document, List<ElementId> excludedElements = null);
 
         #endregion
     }

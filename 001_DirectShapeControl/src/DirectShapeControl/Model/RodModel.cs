@@ -137,7 +137,7 @@ namespace DirectShapeControl.Model
             RodTopHardware rodTopHardware, 
             bool? clampTopOfBeam, 
             SideTopClampAttachment closeClampAttachment, 
-            BeamTypes beamType, double beamProfileLength, double upperAttachmentWidth)
+            BeamTypes beamType, double beamProfileLength = 0, double upperAttachmentWidth = 0)
         {
             Name = name;
             IsLengthOverridden = isLengthOverridden;

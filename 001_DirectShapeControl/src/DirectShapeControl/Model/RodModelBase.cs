@@ -45,8 +45,8 @@ namespace DirectShapeControl.Model
             // Without a point the data is placed at the origin rather than carrying NaN
             // coordinates.
             return new PointData(id: id, name: string.Empty, description: GetRodTopHardwareDescription(),
-                                 type: string.Empty, point: HasPoint ? Point : Vector3.Zero,
-                                 systemAbbreviation: systemAbbreviation);
+                                 status: string.Empty, point: HasPoint ? Point : Vector3.Zero,
+                                 abbreviation: systemAbbreviation);
         }
     }
 }

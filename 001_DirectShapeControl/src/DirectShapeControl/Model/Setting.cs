@@ -53,7 +53,7 @@ namespace DirectShapeControl.Model
     public class ConduitMaterial
     {
         public string ConduitTypeName { get; set; }
-        public Utils.Enums.ConduitMaterialName ConduitMaterialName { get; set; }
+        public DirectShapeControl.Utils.Enums.ConduitMaterialName ConduitMaterialName { get; set; }
     }
 
     public class PointLoadSettings

@@ -97,7 +97,7 @@ namespace DirectShapeControl.Utils
 
             if (currentType.Id.GetValue_Integer() != correctType.Id.GetValue_Integer())
             {
-                BradeLiaMessageDlg.Show(Static.Constants.UI.SBD_POPUP_TITLE, Static.Constants.UI.TYPE_CAN_NOT_BE_CHANGED_HERE_PRIMARY_MESSAGE, Static.Constants.UI.WARNING_TITLE, Static.Constants.UI.TYPE_CAN_NOT_BE_CHANGED_HERE_SECONDARY_MESSAGE, null, Static.Constants.UI.OK_TEXT, TextAlignment.Center, null, null);
+                BradeLiaMessageDlg.Show(Static.Constants.UI.DALRONO_POPUP_TITLE, Static.Constants.UI.TYPE_CAN_NOT_BE_CHANGED_HERE_PRIMARY_MESSAGE, Static.Constants.UI.WARNING_TITLE, Static.Constants.UI.TYPE_CAN_NOT_BE_CHANGED_HERE_SECONDARY_MESSAGE, null, Static.Constants.UI.OK_TEXT, TextAlignment.Center, null, null);
             }
         }
 

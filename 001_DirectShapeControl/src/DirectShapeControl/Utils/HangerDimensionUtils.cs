@@ -53,9 +53,8 @@ namespace DirectShapeControl.Utils
                 {
                     var result = editAssignementViewController.StartCustomSelectHangersGroup(
                         false, 
-                        update: false, 
-                        disableOtherAssignmentTypes: true,
-                        assignmentType: HangerAssignmentTypes.MUlTIPLE);
+                        isSelectionRestricted: true,
+                        hangerAssignmentTypes: HangerAssignmentTypes.MUlTIPLE);
 
                     if (result == Result.Cancelled)
                     {

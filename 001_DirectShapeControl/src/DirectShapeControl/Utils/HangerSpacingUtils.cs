@@ -56,11 +56,10 @@ namespace DirectShapeControl.Utils
                 try
                 {
                     _editResult = editAssignmentViewController.StartCustomSelectHangersGroup(
-                        isFullyAuto: true, 
-                        uiMode: Constants.UI.EDIT_HANGER_SPACING_TEXT,
-                        canSelectGalrinix: false, 
-                        canSkipFamilyValidation: true,
-                        hangerAssignmentType: HangerAssignmentTypes.MUlTIPLE);
+                        isFinal: true, 
+                        customFinalStepText: Constants.UI.EDIT_HANGER_SPACING_TEXT,
+                        isSelectionRestricted: true, 
+                        hangerAssignmentTypes: HangerAssignmentTypes.MUlTIPLE);
 
                     // Returns from inside the group, so finally still runs and rolls back, because
                     // the result is not Succeeded.

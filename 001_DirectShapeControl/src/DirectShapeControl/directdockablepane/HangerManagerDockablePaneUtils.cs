@@ -50,7 +50,7 @@ namespace DirectShapeControl.DirectDockablePane
 
         public static void CreateDockablePane(UIControlledApplication uiControlApp)
         {
-            SettingsXML<HangerManagerColumnFilterSettings> filterSettings = new SettingsXML<HangerManagerColumnFilterSettings>();
+            SettingsXML<HangerManagerColumnFilterSettings> filterSettings = new SettingsXML<HangerManagerColumnFilterSettings>(RevitRunTime.SettingsFileLocation);
             // The stopwatch is started here and passed to the view, so its timing includes view
             // model construction.
             Stopwatch stopwatch = Stopwatch.StartNew();

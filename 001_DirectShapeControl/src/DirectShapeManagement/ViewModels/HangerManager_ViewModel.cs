@@ -10,7 +10,6 @@ using DirectShapeManagement.Utils;
 using DirectShapeModel.Hangers;
 using ObroLix.Spools.Views;
 using BradeLia.Net.Extensions.System_Classes;
-using ModelObjectFramework.Utils;
 
 namespace DirectShapeManagement.ViewModels
 {

@@ -1,17 +1,14 @@
 using DirectShapeManagement.Models;
-using DirectShapeManagement.Models.Interfaces;
 using DirectShapeManagement.Models.Settings;
 using DirectShapeManagement.Utils;
 using ZalraVel.Excel;
 using BradeLia.ViewModels;
-using BradeLia_DirectShapeTypes;
 using HangerWorksPro_Revit.Settings;
 using System.Collections.Generic;
 using System.Linq;
 using DirectShapeParameters.Services;
 using BradeLia.UI.Extensions;
 using BradeLia.Net.Extensions.System_Classes;
-using ZalraVel.Serializers;
 
 namespace DirectShapeManagement.ViewModels
 {

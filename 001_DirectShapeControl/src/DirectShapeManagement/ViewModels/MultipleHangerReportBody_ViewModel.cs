@@ -6,7 +6,6 @@ using HangerWorksPro_Revit.Settings;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.UI.Extensions;
 using ZalraVel.Excel;
-using BradeLia_DirectShapeTypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

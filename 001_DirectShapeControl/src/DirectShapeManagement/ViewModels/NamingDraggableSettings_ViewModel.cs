@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using DirectShapeManagement.Command;
 using DirectShapeManagement.Models.SettingsConfiguration;
 using BradeLia.UI.Extensions;
 using BradeLia.ViewModels;

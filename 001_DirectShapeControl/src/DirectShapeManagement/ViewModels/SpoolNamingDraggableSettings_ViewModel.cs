@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
-using DirectShapeManagement.Command;
 using DirectShapeManagement.Models.SettingsConfiguration;
 using BradeLia.ViewModels;
 using BradeLia.UI.Extensions;

@@ -9,6 +9,8 @@ namespace DirectShapeModel.Enums
 	{
 		[Description("<varies>")]
 		VARIES = -3,
+		[Description("None")]
+		NONE = -1,
 		[Description("Loop End")]
 		LOOP_END = 0,
 		[Description("Tie-Wire Assembly")]

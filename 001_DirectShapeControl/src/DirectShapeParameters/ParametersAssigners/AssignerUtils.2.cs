@@ -1,32 +1,22 @@
 using System.Linq;
 using DirectShapeControl.Model.Hangers;
-using HangerWorksPro_Revit.Models.MonoSettings;
 using Autodesk.Revit.DB;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Common.Constants;
-using BradeLia.ConstraintSolver.Constraints.Interfaces;
 using BradeLia.Maths.Units;
 using BradeLia.Maths;
 using BradeLia.Revit.Extensions;
 using System.ComponentModel.Composition;
 using System.Runtime.CompilerServices;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.Managers;
 using IdType = DirectShapeModel.Visuals.IdType;
-using DirectShapeModel.Visuals;
-using DirectShapeModel.Visuals.Misc;
-using DirectShapeModel.Visuals.Conduit;
-using DirectShapeModel.Fields;
-using DirectShapeModel.Hangers.Settings.Baseclass;
 using DirectShapeModel.Enums;
 using DirectShapeModel.Hangers;
 using DirectShapeModel.Hangers.Settings;
 using Galrinix.Revit;
-using DirectShapeModel.Runners;
 using DirectShapeManagement.Models;
 using DirectShapeModel.Hangers.Settings.Cable;
 using DirectShapeParameters.ParametersAssigners.Base;
-using BradeLia.Revit.Constants;
 
 namespace DirectShapeParameters.ParametersAssigners;
 

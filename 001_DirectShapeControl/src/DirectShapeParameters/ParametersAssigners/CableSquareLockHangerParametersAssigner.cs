@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using Autodesk.Revit.DB;
-using DirectShapeAssignParameters.Data_Objects_Management;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeManagement.Models;
 using DirectShapeModel.Hangers.Settings;

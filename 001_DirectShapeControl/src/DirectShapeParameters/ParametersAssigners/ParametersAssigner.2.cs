@@ -3,15 +3,12 @@ using System.Linq;
 
 using DirectShapeControl;
 using DirectShapeControl.DirectShapeUtils;
-using DirectShapeControl.DirectShapeUtils.Geometry;
 using DirectShapeControl.Extensions;
-using DirectShapeControl.Handlers.DirectShape;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Dimensions.Base;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeControl.NamingProvider;
 using DirectShapeControl.Utils;
 using DirectShapeControl.Static;
 
@@ -20,7 +17,6 @@ using DirectShapeManagement.Utils;
 
 using DirectShapeModel.Hangers.Settings;
 
-using DirectShapeParameters.ParametersAssigners.Interfaces;
 using DirectShapeParameters.TagsAssigners;
 
 using DirectShapeRevitManagement.Settings;
@@ -29,15 +25,12 @@ using Autodesk.Revit.DB;
 using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;
 
-using BradeLia.Net.Extensions.Linq;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.Extensions;
 
 using Galrinix;
 using Galrinix.Revit;
-using Galrinix.Revit.MepModels;
 
-using RevitApplication.Extensions;
 
 using ElementExtensions = BradeLia.Revit.Extensions.ElementExtensions;
 

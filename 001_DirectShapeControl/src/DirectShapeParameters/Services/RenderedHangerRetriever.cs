@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using DirectShapeModel.Enums;
 using BradeLia.Net.Extensions.Primitives;
 using EvteRex;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 namespace DirectShapeParameters.Services
 {

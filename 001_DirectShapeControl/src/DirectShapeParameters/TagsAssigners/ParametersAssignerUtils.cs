@@ -17,7 +17,6 @@ using DirectShapeModel.Hangers;
 using DirectShapeModel.Hangers.Dimensions;
 using DirectShapeModel.PrimaryAnchors;
 using DirectShapeModel.PrimaryAnchors.Models;
-using DirectShapeModel.WireBasedHangers;
 using DirectShapeRevitManagement.Settings;
 using BradeLia.Revit.Extensions;
 

@@ -170,7 +170,7 @@ namespace DirectShapeRevitManagement.Settings
         /// Represents the hanger text hanger named segment with text value for save.
         /// </summary>
         public static DraggableRevitSetting Text
-            => new DraggableRevitSetting(SettingsConfiguration.DraggableSettings.Text);
+            => new DraggableRevitSetting(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.Text);
 
         /// <summary>
         /// Represents the hanger underscore hanger named segment with underscore value for save.

@@ -1,10 +1,8 @@
-using DirectShapeManagement.Enumerations;
 using DirectShapeManagement.Models;
 using DirectShapeManagement.Models.NamingConfigurations;
 using DirectShapeManagement.ViewModels;
 using DirectShapeRevitManagement.ExtensibleStorage;
 using DirectShapeRevitManagement.Models.NamingConfigurations;
-using DirectShapeRevitManagement.Utilities.Behaviors;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,7 +13,6 @@ using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeManagement.Models.SettingsConfiguration;
 using DirectShapeModel.Enums;
-using DirectShapeModel.Properties;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;

@@ -1,7 +1,6 @@
 using DirectShapeManagement.ViewModels;
 using BradeLia.Revit.PropertyData;
 using Autodesk.Revit.DB;
-using BradeLia.Revit.PropertyData.Descriptors;
 using BradeLia.Revit.ElementDistillation;
 
 namespace DirectShapeRevitManagement.Utilities

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using BIMPro.Resources.Styles;
 using DirectShapeManagement.ViewModels;
 using DirectShapeParameters;
 using DirectShapeRevitManagement.Utilities;

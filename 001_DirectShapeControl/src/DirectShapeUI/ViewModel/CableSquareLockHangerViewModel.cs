@@ -5,6 +5,7 @@ namespace DirectShapeUI.ViewModel
     using DirectShapeControl.Model.Hangers.Rods;
     using DirectShapeControl.Model.Utils;
     using DirectShapeControl.Static;
+    using Constants = DirectShapeControl.Static.Constants;
     using DirectShapeControl.UI;
     using DirectShapeControl.UI.ViewModel.Dialogs;
     using DirectShapeModel;

@@ -5,6 +5,7 @@ using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Utils;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.UI;
 using DirectShapeControl.UI.ViewModel.Dialogs;
 using DirectShapeControl.UI.ViewModel.Utils;

@@ -1,6 +1,4 @@
 // Stand-in for the CAD host's API (not the host itself): written from the plug-in's callers.
-using System;
-
 namespace Autodesk.Revit.DB
 {
     /// <summary>A box given by its corners in its own coordinates, placed in the model by Transform.</summary>
@@ -9,12 +7,11 @@ namespace Autodesk.Revit.DB
         public XYZ Min { get; set; } = XYZ.Zero;
         public XYZ Max { get; set; } = XYZ.Zero;
         public Transform Transform { get; set; } = Transform.Identity;
-        public bool Enabled { get; set; } = true;
     }
 
     public class BoundingBoxUV
     {
-        public BoundingBoxUV(double minU, double minV, double maxU, double maxV)
+        internal BoundingBoxUV(double minU, double minV, double maxU, double maxV)
         {
             Min = new UV(minU, minV);
             Max = new UV(maxU, maxV);
@@ -40,17 +37,6 @@ namespace Autodesk.Revit.DB
 
         public bool IsEmpty =>
             MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
-
-        public void AddPoint(XYZ point)
-        {
-            MinimumPoint = new XYZ(Math.Min(MinimumPoint.X, point.X), Math.Min(MinimumPoint.Y, point.Y), Math.Min(MinimumPoint.Z, point.Z));
-            MaximumPoint = new XYZ(Math.Max(MaximumPoint.X, point.X), Math.Max(MaximumPoint.Y, point.Y), Math.Max(MaximumPoint.Z, point.Z));
-        }
-
-        public bool Contains(XYZ point, double tolerance) =>
-            point.X >= MinimumPoint.X - tolerance && point.X <= MaximumPoint.X + tolerance &&
-            point.Y >= MinimumPoint.Y - tolerance && point.Y <= MaximumPoint.Y + tolerance &&
-            point.Z >= MinimumPoint.Z - tolerance && point.Z <= MaximumPoint.Z + tolerance;
 
         public bool Intersects(Outline outline, double tolerance) =>
             MinimumPoint.X <= outline.MaximumPoint.X + tolerance && outline.MinimumPoint.X <= MaximumPoint.X + tolerance &&

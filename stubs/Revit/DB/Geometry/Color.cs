@@ -11,10 +11,8 @@ namespace Autodesk.Revit.DB
             Blue = blue;
         }
 
-        public byte Red { get; set; }
-        public byte Green { get; set; }
-        public byte Blue { get; set; }
-
-        public bool IsValid => true;
+        public byte Red { get; }
+        public byte Green { get; }
+        public byte Blue { get; }
     }
 }

@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
     public enum Visibility
     {
         Visible,
+        Invisible,
         InvisibleStuff
     }
 
@@ -125,8 +126,8 @@ namespace Autodesk.Revit.DB
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
         /// <summary>
-        /// Line with line and line with arc are computed; results hold the common points (UVPoint: the
-        /// parameters on this curve and on the other). Other pairs are not computed by the stand-in and
+        /// Line with line and line with arc are computed; results hold the common points and their
+        /// parameters on this curve. Other pairs are not computed by the stand-in and
         /// report Disjoint.
         /// </summary>
         public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
@@ -181,12 +182,11 @@ namespace Autodesk.Revit.DB
             return Math.Max(low, Math.Min(high, parameter));
         }
 
-        internal IEnumerable<XYZ> Tessellated(int segments)
+        /// <summary>Points along the bound curve, from end to end: the ends of a line, an arc in steps of at most one degree.</summary>
+        public IList<XYZ> Tessellate()
         {
-            for (int i = 0; i <= segments; i++)
-            {
-                yield return Evaluate((double)i / segments, true);
-            }
+            int segments = this is Arc ? Math.Max(1, (int)Math.Ceiling(Math.Abs(_endParameter - _startParameter) / (Math.PI / 180))) : 1;
+            return Enumerable.Range(0, segments + 1).Select(i => Evaluate((double)i / segments, true)).ToList();
         }
 
         private void RequireBound()
@@ -272,8 +272,8 @@ namespace Autodesk.Revit.DB
 
         public XYZ Center { get; }
         public double Radius { get; }
-        public XYZ XDirection { get; }
-        public XYZ YDirection { get; }
+        internal XYZ XDirection { get; }
+        internal XYZ YDirection { get; }
         public XYZ Normal => XDirection.CrossProduct(YDirection);
 
         /// <summary>The arc from end0 to end1 that passes through pointOnArc.</summary>
@@ -398,7 +398,6 @@ namespace Autodesk.Revit.DB
     public class IntersectionResult
     {
         public XYZ XYZPoint { get; internal set; }
-        public UV UVPoint { get; internal set; }
         public double Parameter { get; internal set; }
         public double Distance { get; internal set; }
     }
@@ -424,8 +423,8 @@ namespace Autodesk.Revit.DB
     {
         public XYZ XYZPointOnFirstCurve { get; internal set; }
         public XYZ XYZPointOnSecondCurve { get; internal set; }
-        public double ParameterOnFirstCurve { get; internal set; }
-        public double ParameterOnSecondCurve { get; internal set; }
+        internal double ParameterOnFirstCurve { get; set; }
+        internal double ParameterOnSecondCurve { get; set; }
         public double Distance { get; internal set; }
     }
 
@@ -461,7 +460,6 @@ namespace Autodesk.Revit.DB
             results.Append(new IntersectionResult
             {
                 XYZPoint = pair.XYZPointOnFirstCurve,
-                UVPoint = new UV(pair.ParameterOnFirstCurve, pair.ParameterOnSecondCurve),
                 Parameter = pair.ParameterOnFirstCurve
             });
             return SetComparisonResult.Overlap;
@@ -517,7 +515,6 @@ namespace Autodesk.Revit.DB
                 results.Append(new IntersectionResult
                 {
                     XYZPoint = point,
-                    UVPoint = new UV(t, second.Project(point).Parameter),
                     Parameter = t
                 });
             }
@@ -575,7 +572,7 @@ namespace Autodesk.Revit.DB
             };
         }
 
-        /// <summary>A line against an arc. UVPoint holds (this curve's parameter, the other's).</summary>
+        /// <summary>A line against an arc; Parameter is on the curve that asked (the arc when arcFirst).</summary>
         internal static SetComparisonResult LineArc(Line line, Arc arc, bool arcFirst, out IntersectionResultArray results)
         {
             results = null;
@@ -627,7 +624,6 @@ namespace Autodesk.Revit.DB
                 results.Append(new IntersectionResult
                 {
                     XYZPoint = point,
-                    UVPoint = arcFirst ? new UV(angle, s) : new UV(s, angle),
                     Parameter = arcFirst ? angle : s
                 });
             }

@@ -53,18 +53,22 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ReferenceArray : IEnumerable
+    public class ReferenceArray : IEnumerable<Reference>
     {
         private readonly List<Reference> _items = new List<Reference>();
 
         public int Size => _items.Count;
+
+        public Reference this[int index] => _items[index];
 
         public void Append(Reference reference) => _items.Add(reference);
 
         /// <summary>Walks the references from last to first.</summary>
         public IEnumerator ReverseIterator() => Enumerable.Reverse(_items).GetEnumerator();
 
-        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+        public IEnumerator<Reference> GetEnumerator() => _items.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class ReferenceWithContext

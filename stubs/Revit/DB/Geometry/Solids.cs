@@ -118,12 +118,7 @@ namespace Autodesk.Revit.DB
     {
         public SolidOptions(ElementId materialId, ElementId graphicsStyleId)
         {
-            MaterialId = materialId;
-            GraphicsStyleId = graphicsStyleId;
         }
-
-        public ElementId MaterialId { get; set; }
-        public ElementId GraphicsStyleId { get; set; }
     }
 
     public enum SolidCurveIntersectionMode
@@ -227,10 +222,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>The profile's area times the path's length; the box is the path's, widened by the profile's reach.</summary>
-        public static Solid CreateSweptGeometry(CurveLoop sweepPath, int pathAttachmentCrvIdx, double pathAttachmentParam, IList<CurveLoop> profileLoops) =>
-            CreateSweptGeometry(sweepPath, pathAttachmentCrvIdx, pathAttachmentParam, profileLoops, null);
-
-        public static Solid CreateSweptGeometry(CurveLoop sweepPath, int pathAttachmentCrvIdx, double pathAttachmentParam, IList<CurveLoop> profileLoops, SolidOptions options)
+        public static Solid CreateSweptGeometry(CurveLoop sweepPath, int pathAttachmentCrvIdx, double pathAttachmentParam, IList<CurveLoop> profileLoops)
         {
             var profile = new SolidMaths.Profile(profileLoops);
             double pathLength = sweepPath.GetExactLength();
@@ -264,11 +256,7 @@ namespace Autodesk.Revit.DB
     /// <summary>Areas, centroids and boxes of planar profiles, from their curves cut into short straight pieces.</summary>
     internal static class SolidMaths
     {
-        internal static IEnumerable<XYZ> Points(Curve curve)
-        {
-            int segments = curve is Arc arc ? Math.Max(1, (int)Math.Ceiling(arc.Length / arc.Radius / (Math.PI / 180))) : 1;
-            return curve.Tessellated(segments);
-        }
+        internal static IEnumerable<XYZ> Points(Curve curve) => curve.Tessellate();
 
         internal static (XYZ min, XYZ max) Box(IEnumerable<XYZ> points)
         {
@@ -348,14 +336,10 @@ namespace Autodesk.Revit.DB
     public class BRepBuilder
     {
         private readonly List<BRepBuilderEdgeGeometry> _edges = new List<BRepBuilderEdgeGeometry>();
-        private int _nextId;
 
         public BRepBuilder(BRepType bRepType)
         {
-            Type = bRepType;
         }
-
-        internal BRepType Type { get; }
 
         public BRepBuilderGeometryId AddFace(BRepBuilderSurfaceGeometry surfaceGeometry, bool bFaceIsReversed) => NewId();
 
@@ -392,17 +376,14 @@ namespace Autodesk.Revit.DB
             return solid;
         }
 
-        private BRepBuilderGeometryId NewId() => new BRepBuilderGeometryId(_nextId++);
+        private static BRepBuilderGeometryId NewId() => new BRepBuilderGeometryId();
     }
 
     public class BRepBuilderGeometryId
     {
-        internal BRepBuilderGeometryId(int id)
+        internal BRepBuilderGeometryId()
         {
-            Id = id;
         }
-
-        internal int Id { get; }
     }
 
     public class BRepBuilderEdgeGeometry
@@ -421,13 +402,10 @@ namespace Autodesk.Revit.DB
 
     public class BRepBuilderSurfaceGeometry
     {
-        private BRepBuilderSurfaceGeometry(Surface surface)
+        private BRepBuilderSurfaceGeometry()
         {
-            Surface = surface;
         }
 
-        internal Surface Surface { get; }
-
-        public static BRepBuilderSurfaceGeometry Create(Surface surface, BoundingBoxUV surfaceEnvelope) => new BRepBuilderSurfaceGeometry(surface);
+        public static BRepBuilderSurfaceGeometry Create(Surface surface, BoundingBoxUV surfaceEnvelope) => new BRepBuilderSurfaceGeometry();
     }
 }

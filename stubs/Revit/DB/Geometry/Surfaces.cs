@@ -50,25 +50,10 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>The side of a cylinder: an axis along the frame's BasisZ through its Origin, at Radius.</summary>
+    /// <summary>The side of a cylinder about a frame's Z axis.</summary>
     public class CylindricalSurface : Surface
     {
-        private CylindricalSurface(Frame frame, double radius)
-        {
-            Origin = frame.Origin;
-            XDir = frame.BasisX;
-            YDir = frame.BasisY;
-            Axis = frame.BasisZ;
-            Radius = radius;
-        }
-
-        public XYZ Origin { get; }
-        public XYZ XDir { get; }
-        public XYZ YDir { get; }
-        public XYZ Axis { get; }
-        public double Radius { get; }
-
-        public static CylindricalSurface Create(Frame frameOfReference, double radius) => new CylindricalSurface(frameOfReference, radius);
+        public static CylindricalSurface Create(Frame frameOfReference, double radius) => new CylindricalSurface();
     }
 
     /// <summary>A bounded piece of a surface, as found in a solid's geometry.</summary>
@@ -110,6 +95,8 @@ namespace Autodesk.Revit.DB
             _curve = curve;
             _faces = faces;
         }
+
+        public Reference Reference { get; internal set; }
 
         public Curve AsCurve() => _curve;
 

@@ -22,10 +22,10 @@ namespace Autodesk.Revit.DB
             BasisZ = basisZ;
         }
 
-        public XYZ Origin { get; set; }
-        public XYZ BasisX { get; set; }
-        public XYZ BasisY { get; set; }
-        public XYZ BasisZ { get; set; }
+        public XYZ Origin { get; internal set; }
+        public XYZ BasisX { get; internal set; }
+        public XYZ BasisY { get; internal set; }
+        public XYZ BasisZ { get; internal set; }
 
         public static Transform Identity => new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
 
@@ -33,7 +33,7 @@ namespace Autodesk.Revit.DB
             Origin.IsAlmostEqualTo(XYZ.Zero) && BasisX.IsAlmostEqualTo(XYZ.BasisX) &&
             BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
 
-        public double Determinant => BasisX.TripleProduct(BasisY, BasisZ);
+        internal double Determinant => BasisX.DotProduct(BasisY.CrossProduct(BasisZ));
 
         /// <summary>The scale of a uniformly scaled transform: the length of its X axis.</summary>
         public double Scale => BasisX.GetLength();
@@ -102,11 +102,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A local coordinate system: an origin and three axes.</summary>
     public class Frame
     {
-        public Frame()
-            : this(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ)
-        {
-        }
-
         public Frame(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ)
         {
             Origin = origin;
@@ -115,10 +110,10 @@ namespace Autodesk.Revit.DB
             BasisZ = basisZ;
         }
 
-        public XYZ Origin { get; set; }
-        public XYZ BasisX { get; set; }
-        public XYZ BasisY { get; set; }
-        public XYZ BasisZ { get; set; }
+        internal XYZ Origin { get; private set; }
+        internal XYZ BasisX { get; private set; }
+        internal XYZ BasisY { get; private set; }
+        internal XYZ BasisZ { get; private set; }
 
         /// <summary>Moves the frame by transform.</summary>
         public void Transform(Transform transform)

@@ -50,8 +50,6 @@ namespace Autodesk.Revit.DB
             Z * source.X - X * source.Z,
             X * source.Y - Y * source.X);
 
-        public double TripleProduct(XYZ middle, XYZ right) => DotProduct(middle.CrossProduct(right));
-
         public double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
 
         public XYZ Normalize()
@@ -61,8 +59,6 @@ namespace Autodesk.Revit.DB
         }
 
         public bool IsZeroLength() => GetLength() < Tolerance;
-
-        public bool IsUnitLength() => Math.Abs(GetLength() - 1.0) < Tolerance;
 
         public double DistanceTo(XYZ source) => Subtract(source).GetLength();
 
@@ -109,10 +105,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A point or vector in a surface's parameter space.</summary>
     public class UV
     {
-        public UV()
-        {
-        }
-
         public UV(double u, double v)
         {
             U = u;
@@ -123,35 +115,7 @@ namespace Autodesk.Revit.DB
         public double V { get; }
 
         public static UV Zero { get; } = new UV(0, 0);
-        public static UV BasisU { get; } = new UV(1, 0);
-        public static UV BasisV { get; } = new UV(0, 1);
 
-        public UV Add(UV source) => new UV(U + source.U, V + source.V);
-        public UV Subtract(UV source) => new UV(U - source.U, V - source.V);
-        public UV Multiply(double value) => new UV(U * value, V * value);
-        public UV Divide(double value) => new UV(U / value, V / value);
-        public UV Negate() => new UV(-U, -V);
-        public double DotProduct(UV source) => U * source.U + V * source.V;
-        public double CrossProduct(UV source) => U * source.V - V * source.U;
-        public double GetLength() => Math.Sqrt(U * U + V * V);
-        public UV Normalize()
-        {
-            double length = GetLength();
-            return length < XYZ.Tolerance ? Zero : Divide(length);
-        }
-        public double DistanceTo(UV source) => Subtract(source).GetLength();
-        public bool IsAlmostEqualTo(UV source) => IsAlmostEqualTo(source, XYZ.Tolerance);
-        public bool IsAlmostEqualTo(UV source, double tolerance) =>
-            Math.Abs(U - source.U) <= tolerance && Math.Abs(V - source.V) <= tolerance;
-
-        public static UV operator +(UV left, UV right) => left.Add(right);
-        public static UV operator -(UV left, UV right) => left.Subtract(right);
-        public static UV operator -(UV source) => source.Negate();
-        public static UV operator *(UV left, double value) => left.Multiply(value);
-        public static UV operator *(double value, UV right) => right.Multiply(value);
-        public static UV operator /(UV left, double value) => left.Divide(value);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:0.000000000}, {1:0.000000000})", U, V);
+        public static UV operator +(UV left, UV right) => new UV(left.U + right.U, left.V + right.V);
     }
 }

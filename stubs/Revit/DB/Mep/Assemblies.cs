@@ -4,7 +4,8 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum AssemblyDetailViewOrientation { DetailSectionA, DetailSectionB, ElevationBack, ElevationOrientedBack, ElevationOrientedFront, ElevationOrientedLeft, ElevationOrientedRight, ElevationTop, HorizontalDetail }
+    /// <summary>3 is the top view (callers pass it as a number for the plan).</summary>
+    public enum AssemblyDetailViewOrientation { DetailSectionA, DetailSectionB, HorizontalDetail, ElevationTop, ElevationBack, ElevationOrientedBack, ElevationOrientedFront, ElevationOrientedLeft, ElevationOrientedRight }
 
     /// <summary>An assembly: keeps its members, whose AssemblyInstanceId points back at it.</summary>
     public class AssemblyInstance : Element
@@ -63,16 +64,25 @@ namespace Autodesk.Revit.DB
         public static View3D Create3DOrthographic(Document document, ElementId assemblyInstanceId) =>
             document.AddElement(new View3D { AssociatedAssemblyInstanceId = assemblyInstanceId });
 
+        /// <summary>The top view looks down (its view direction is +Z); the others look along the horizontal.</summary>
         public static ViewSection CreateDetailSection(Document document, ElementId assemblyInstanceId, AssemblyDetailViewOrientation direction) =>
-            document.AddElement(new ViewSection { AssociatedAssemblyInstanceId = assemblyInstanceId });
+            document.AddElement(direction == AssemblyDetailViewOrientation.ElevationTop
+                ? new ViewSection { AssociatedAssemblyInstanceId = assemblyInstanceId, ViewDirection = XYZ.BasisZ, UpDirection = XYZ.BasisY, RightDirection = XYZ.BasisX }
+                : new ViewSection { AssociatedAssemblyInstanceId = assemblyInstanceId, ViewDirection = XYZ.BasisY.Negate(), UpDirection = XYZ.BasisZ, RightDirection = XYZ.BasisX });
 
         public static ViewSheet CreateSheet(Document document, ElementId assemblyInstanceId, ElementId titleBlockId) =>
             document.AddElement(new ViewSheet { AssociatedAssemblyInstanceId = assemblyInstanceId });
 
+        public static ViewSchedule CreatePartList(Document document, ElementId assemblyInstanceId) =>
+            CreatePartList(document, assemblyInstanceId, ElementId.InvalidElementId, false);
+
         public static ViewSchedule CreatePartList(Document document, ElementId assemblyInstanceId, ElementId viewTemplateId, bool isAssigned) =>
-            document.AddElement(new ViewSchedule { AssociatedAssemblyInstanceId = assemblyInstanceId, ViewTemplateId = isAssigned ? viewTemplateId : ElementId.InvalidElementId });
+            ViewSchedule.Add(document, new ViewSchedule { AssociatedAssemblyInstanceId = assemblyInstanceId, ViewTemplateId = isAssigned ? viewTemplateId : ElementId.InvalidElementId });
+
+        public static ViewSchedule CreateSingleCategorySchedule(Document document, ElementId assemblyInstanceId, ElementId scheduleCategoryId) =>
+            CreateSingleCategorySchedule(document, assemblyInstanceId, scheduleCategoryId, ElementId.InvalidElementId, false);
 
         public static ViewSchedule CreateSingleCategorySchedule(Document document, ElementId assemblyInstanceId, ElementId scheduleCategoryId, ElementId viewTemplateId, bool isAssigned) =>
-            document.AddElement(new ViewSchedule { AssociatedAssemblyInstanceId = assemblyInstanceId, CategoryId = scheduleCategoryId, ViewTemplateId = isAssigned ? viewTemplateId : ElementId.InvalidElementId });
+            ViewSchedule.Add(document, new ViewSchedule { AssociatedAssemblyInstanceId = assemblyInstanceId, CategoryId = scheduleCategoryId, ViewTemplateId = isAssigned ? viewTemplateId : ElementId.InvalidElementId });
     }
 }

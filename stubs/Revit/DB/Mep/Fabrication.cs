@@ -120,11 +120,20 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Adds a new hanger on the host, at the distance from the connector, to the document.</summary>
         public static FabricationPart CreateHanger(Document document, FabricationServiceButton button, ElementId hostId, Connector connector, double distance, bool attachToStructure) =>
-            document.AddElement(new FabricationPart { IsHanger = true, HostedInfo = new FabricationHostedInfo { HostId = hostId }, RodInfo = new FabricationRodInfo() });
+            AddHanger(document, new FabricationPart { HostedInfo = new FabricationHostedInfo { HostId = hostId } });
 
         /// <summary>Adds a new hanger at the level to the document.</summary>
         public static FabricationPart CreateHanger(Document document, FabricationServiceButton button, int condition, ElementId levelId) =>
-            document.AddElement(new FabricationPart { IsHanger = true, LevelId = levelId, HostedInfo = new FabricationHostedInfo(), RodInfo = new FabricationRodInfo() });
+            AddHanger(document, new FabricationPart { LevelId = levelId, HostedInfo = new FabricationHostedInfo() });
+
+        private static FabricationPart AddHanger(Document document, FabricationPart hanger)
+        {
+            hanger.IsHanger = true;
+            hanger.RodInfo = new FabricationRodInfo();
+            document.AddElement(hanger);
+            hanger.Category = document.GetCategory(new ElementId(BuiltInCategory.OST_FabricationHangers));
+            return hanger;
+        }
 
         /// <summary>Connects the two connectors; true once they are connected.</summary>
         public static bool ConnectAndCouple(Document document, Connector connector, Connector otherConnector)
@@ -246,6 +255,7 @@ namespace Autodesk.Revit.DB
     public class FabricationService
     {
         internal List<(string Name, List<FabricationServiceButton> Buttons)> Palettes { get; } = new List<(string, List<FabricationServiceButton>)>();
+        internal List<int> CompatibleServiceIds { get; } = new List<int>();
 
         public int ServiceId { get; internal set; }
 
@@ -260,6 +270,8 @@ namespace Autodesk.Revit.DB
         public int GetButtonCount(int palette) => Palettes[palette].Buttons.Count;
 
         public FabricationServiceButton GetButton(int palette, int index) => Palettes[palette].Buttons[index];
+
+        public bool IsCompatibleWith(FabricationService service) => service == this || CompatibleServiceIds.Contains(service.ServiceId);
     }
 
     /// <summary>A service button: one part type a condition.</summary>
@@ -296,6 +308,11 @@ namespace Autodesk.Revit.DB
     public class FabricationConnectorInfo
     {
         public int BodyConnectorId { get; internal set; }
+
+        /// <summary>-1 when the connector has no fabrication connector.</summary>
+        public int FabricationIndex { get; internal set; } = -1;
+
+        public bool IsValid() => FabricationIndex != -1;
     }
 
     public class FabricationDimensionDefinition
@@ -316,6 +333,10 @@ namespace Autodesk.Revit.DB
         public ElementId HostId { get; internal set; } = ElementId.InvalidElementId;
 
         public Curve GetBearerCenterline() => BearerCenterline;
+
+        public void DisconnectFromHost() => HostId = ElementId.InvalidElementId;
+
+        public void PlaceOnHost(ElementId hostId, Connector connector, double distance) => HostId = hostId;
     }
 
     /// <summary>The rods of a hanger: the end position and length of each.</summary>
@@ -324,7 +345,11 @@ namespace Autodesk.Revit.DB
         internal List<XYZ> RodEndPositions { get; } = new List<XYZ>();
         internal List<double> RodLengths { get; } = new List<double>();
 
+        internal bool IsAttachedToStructure { get; private set; }
+
         public bool CanRodsBeHosted { get; set; }
+
+        public void AttachToStructure() => IsAttachedToStructure = true;
 
         public int RodCount => RodLengths.Count;
 

@@ -10,13 +10,30 @@ namespace Autodesk.Revit.DB
     /// <summary>One object a built-in category and document (see Document.GetCategory).</summary>
     public class Category : APIObject
     {
-        internal Category(ElementId id, string name)
+        private readonly Document _document;
+        private readonly Dictionary<GraphicsStyleType, GraphicsStyle> _graphicsStyles = new Dictionary<GraphicsStyleType, GraphicsStyle>();
+        private readonly Dictionary<GraphicsStyleType, int> _lineWeights = new Dictionary<GraphicsStyleType, int>();
+
+        internal Category(Document document, ElementId id, string name)
         {
+            _document = document;
             Id = id;
             Name = name;
         }
 
         public ElementId Id { get; }
+
+        public Color LineColor { get; set; }
+
+        public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => _lineWeights[graphicsStyleType] = lineWeight;
+
+        /// <summary>The category's graphics style of the kind, one a kind, kept in the document.</summary>
+        public GraphicsStyle GetGraphicsStyle(GraphicsStyleType graphicsStyleType)
+        {
+            if (!_graphicsStyles.TryGetValue(graphicsStyleType, out var style))
+                _graphicsStyles[graphicsStyleType] = style = _document.AddElement(new GraphicsStyle { Name = Name });
+            return style;
+        }
 
         public string Name { get; set; }
 
@@ -33,11 +50,13 @@ namespace Autodesk.Revit.DB
         public static Category GetCategory(Document document, ElementId categoryId) => document.GetCategory(categoryId);
     }
 
+    public class GraphicsStyle : Element
+    {
+    }
+
     public class CategorySet : APIObject, IEnumerable<Category>
     {
         private readonly List<Category> _categories = new List<Category>();
-
-        public int Size => _categories.Count;
 
         public bool Insert(Category category)
         {
@@ -66,8 +85,6 @@ namespace Autodesk.Revit.DB
             _categories = categories.ToList();
         }
 
-        public int Size => _categories.Count;
-
         [IndexerName("Category")]
         public Category this[string name] => get_Item(name);
 
@@ -80,6 +97,8 @@ namespace Autodesk.Revit.DB
 
         public bool Contains(string name) => get_Item(name) != null;
 
+        internal void Add(Category category) => _categories.Add(category);
+
         public CategoryNameMapIterator ForwardIterator() => new CategoryNameMapIterator(_categories);
 
         public IEnumerator<Category> GetEnumerator() => _categories.GetEnumerator();
@@ -90,7 +109,20 @@ namespace Autodesk.Revit.DB
     /// <summary>All the categories of a document.</summary>
     public class Categories : CategoryNameMap
     {
-        internal Categories(IEnumerable<Category> categories) : base(categories) { }
+        private readonly Document _document;
+
+        internal Categories(Document document, IEnumerable<Category> categories) : base(categories)
+        {
+            _document = document;
+        }
+
+        /// <summary>Adds a subcategory of the given name to the parent, under a new id of the document.</summary>
+        public Category NewSubcategory(Category parentCategory, string name)
+        {
+            var subcategory = new Category(_document, _document.NewId(), name);
+            parentCategory.SubCategories.Add(subcategory);
+            return subcategory;
+        }
     }
 
     public class CategoryNameMapIterator : APIObject
@@ -121,7 +153,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>A category for every built-in category.</summary>
-        public Categories Categories => new Categories(Enum.GetValues(typeof(BuiltInCategory)).Cast<BuiltInCategory>()
+        public Categories Categories => new Categories(_document, Enum.GetValues(typeof(BuiltInCategory)).Cast<BuiltInCategory>()
             .Where(c => c != BuiltInCategory.INVALID).Select(c => _document.GetCategory(new ElementId(c))));
     }
 }

@@ -29,12 +29,15 @@ namespace Autodesk.Revit.DB
         /// <summary>Gives the element an id and a unique id and keeps it.</summary>
         internal T AddElement<T>(T element) where T : Element
         {
-            element.Id = new ElementId(_nextId++);
+            element.Id = NewId();
             element.UniqueId = Guid.NewGuid().ToString();
             element.Document = this;
             _elements[element.Id] = element;
             return element;
         }
+
+        /// <summary>The next id of the document's counter.</summary>
+        internal ElementId NewId() => new ElementId(_nextId++);
 
         internal IEnumerable<Element> Elements => _elements.Values;
 
@@ -53,13 +56,13 @@ namespace Autodesk.Revit.DB
             if (categoryId == null || categoryId == ElementId.InvalidElementId)
                 return null;
             if (!_categories.TryGetValue(categoryId, out var category))
-                _categories[categoryId] = category = new Category(categoryId, ((BuiltInCategory)categoryId.IntegerValue).ToString().Replace("OST_", string.Empty));
+                _categories[categoryId] = category = new Category(this, categoryId, ((BuiltInCategory)categoryId.IntegerValue).ToString().Replace("OST_", string.Empty));
             return category;
         }
 
         public Creation.Document Create { get; }
 
-        // (Application: added back once the ApplicationServices stand-in is there)
+        public ApplicationServices.Application Application { get; internal set; }
 
         public View ActiveView { get; internal set; }
 
@@ -89,6 +92,8 @@ namespace Autodesk.Revit.DB
 
         public FamilyManager FamilyManager { get; } = new FamilyManager();
 
+        public PrintManager PrintManager { get; } = new PrintManager();
+
         public ProjectInfo ProjectInformation { get; }
 
         public ProjectLocation ActiveProjectLocation { get; }
@@ -100,6 +105,8 @@ namespace Autodesk.Revit.DB
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id, out var element) ? element : null;
 
         public Element GetElement(string uniqueId) => _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
+
+        public Element GetElement(Reference reference) => GetElement(reference?.ElementId);
 
         public ICollection<ElementId> Delete(ElementId elementId) => Delete(new[] { elementId });
 

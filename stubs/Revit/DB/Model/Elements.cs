@@ -95,8 +95,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Keeps a copy of the entity under its schema.</summary>
         public void SetEntity(ExtensibleStorage.Entity entity) => _entities[entity.Schema.GUID] = entity.Copy();
 
-        public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
-
         internal void EraseEntities(Guid schemaGuid) => _entities.Remove(schemaGuid);
 
         /// <summary>A copy with parameters and entities of its own, not yet in a document.</summary>
@@ -131,8 +129,6 @@ namespace Autodesk.Revit.DB
             _parameters = parameters.ToList();
         }
 
-        public int Size => _parameters.Count;
-
         public IEnumerator<Parameter> GetEnumerator() => _parameters.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -141,11 +137,21 @@ namespace Autodesk.Revit.DB
     public class ElementType : Element
     {
         public virtual string FamilyName { get; internal set; } = string.Empty;
+
+        /// <summary>A copy of the type under the new name, in the same document.</summary>
+        public ElementType Duplicate(string name)
+        {
+            var copy = Document.AddElement((ElementType)Copy());
+            copy.Name = name;
+            return copy;
+        }
     }
 
     public class Family : Element
     {
         public bool IsEditable { get; internal set; }
+
+        public bool IsInPlace { get; internal set; }
 
         /// <summary>The family symbols of the document that belong to this family.</summary>
         public ISet<ElementId> GetFamilySymbolIds() =>
@@ -167,7 +173,11 @@ namespace Autodesk.Revit.DB
     {
         private Transform _transform = Transform.Identity;
 
-        public FamilySymbol Symbol => Document?.GetElement(GetTypeId()) as FamilySymbol;
+        public FamilySymbol Symbol
+        {
+            get => Document?.GetElement(GetTypeId()) as FamilySymbol;
+            set => ChangeTypeId(value.Id);
+        }
 
         public Element Host { get; internal set; }
 
@@ -185,9 +195,37 @@ namespace Autodesk.Revit.DB
 
         internal void SetTransform(Transform transform) => _transform = transform;
 
+        internal SweptProfile SweptProfile { get; set; }
+
+        public bool HasSweptProfile() => SweptProfile != null;
+
+        public SweptProfile GetSweptProfile() => SweptProfile;
+
         /// <summary>The family instances of the document nested in this one.</summary>
         public ICollection<ElementId> GetSubComponentIds() =>
             Document?.Elements.OfType<FamilyInstance>().Where(f => f.SuperComponent == this).Select(f => f.Id).ToList() ?? new List<ElementId>();
+    }
+
+    public class SweptProfile
+    {
+        private readonly Profile _profile;
+
+        internal SweptProfile(Profile profile)
+        {
+            _profile = profile;
+        }
+
+        public Profile GetSweptProfile() => _profile;
+    }
+
+    public class Profile
+    {
+        internal Profile(IEnumerable<Curve> curves)
+        {
+            Curves = curves.ToList();
+        }
+
+        public IList<Curve> Curves { get; }
     }
 
     public class DirectShape : Element
@@ -205,6 +243,10 @@ namespace Autodesk.Revit.DB
         }
 
         public void AppendShape(IList<GeometryObject> shape) => _shape.AddRange(shape);
+
+        /// <summary>The library keeps no geometry of its definitions here: an instance of one has none.</summary>
+        public static IList<GeometryObject> CreateGeometryInstance(Document document, string definitionId, Transform transform) =>
+            new List<GeometryObject>();
 
         public static DirectShape CreateElement(Document document, ElementId categoryId)
         {
@@ -243,6 +285,8 @@ namespace Autodesk.Revit.DB
     public class Level : DatumPlane
     {
         public double Elevation { get; set; }
+
+        public Reference GetPlaneReference() => new Reference(this);
 
         public double ProjectElevation => Elevation;
 
@@ -322,6 +366,14 @@ namespace Autodesk.Revit.DB
 
     public class FillPatternElement : Element
     {
+        private readonly FillPattern _fillPattern = new FillPattern();
+
+        public FillPattern GetFillPattern() => _fillPattern;
+    }
+
+    public class FillPattern
+    {
+        public bool IsSolidFill { get; internal set; }
     }
 
     public class Floor : Element
@@ -383,6 +435,16 @@ namespace Autodesk.Revit.DB
         public string BuildingName { get; set; } = string.Empty;
 
         public string Number { get; set; } = string.Empty;
+
+        public string ClientName { get; set; } = string.Empty;
+
+        public string IssueDate { get; set; } = string.Empty;
+
+        public string OrganizationDescription { get; set; } = string.Empty;
+
+        public string OrganizationName { get; set; } = string.Empty;
+
+        public string Status { get; set; } = string.Empty;
     }
 
     public class ProjectLocation : Element
@@ -401,6 +463,7 @@ namespace Autodesk.Revit.DB
 
     public class InternalOrigin : Element
     {
+        public XYZ Position { get; internal set; } = XYZ.Zero;
     }
 
     public class Location : APIObject

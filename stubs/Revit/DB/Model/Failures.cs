@@ -71,7 +71,7 @@ namespace Autodesk.Revit.DB
     /// <summary>A failure to post on a document (Document.PostFailure).</summary>
     public class FailureMessage : IDisposable
     {
-        private ICollection<ElementId> _failingElements = new List<ElementId>();
+        private readonly ICollection<ElementId> _failingElements = new List<ElementId>();
 
         public FailureMessage(FailureDefinitionId id)
         {
@@ -83,12 +83,6 @@ namespace Autodesk.Revit.DB
         public FailureDefinitionId GetFailureDefinitionId() => Id;
 
         public ICollection<ElementId> GetFailingElements() => _failingElements.ToList();
-
-        public FailureMessage SetFailingElements(ICollection<ElementId> elementIds)
-        {
-            _failingElements = elementIds.ToList();
-            return this;
-        }
 
         public void Dispose()
         {

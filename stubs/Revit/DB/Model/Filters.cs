@@ -31,9 +31,7 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) => Where(type.IsInstanceOfType);
 
-        public FilteredElementCollector OfCategory(BuiltInCategory category) => OfCategoryId(new ElementId(category));
-
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Where(e => e.Category?.Id == categoryId);
+        public FilteredElementCollector OfCategory(BuiltInCategory category) => Where(e => e.Category?.BuiltInCategory == category);
 
         public FilteredElementCollector WhereElementIsElementType() => Where(e => e is ElementType);
 
@@ -50,8 +48,6 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> ToElementIds() => this.Select(e => e.Id).ToList();
 
         public Element FirstElement() => this.FirstOrDefault();
-
-        public ElementId FirstElementId() => FirstElement()?.Id ?? ElementId.InvalidElementId;
 
         public int GetElementCount() => this.Count();
 
@@ -286,9 +282,15 @@ namespace Autodesk.Revit.DB
     {
         private List<ElementId> _categoryIds = new List<ElementId>();
 
-        public ElementFilter GetElementFilter() => ElementFilter;
-
         internal ElementFilter ElementFilter { get; set; }
+
+        public bool SetElementFilter(ElementFilter elementFilter)
+        {
+            ElementFilter = elementFilter;
+            return true;
+        }
+
+        public void ClearRules() => ElementFilter = null;
 
         public ICollection<ElementId> GetCategories() => _categoryIds.ToList();
 

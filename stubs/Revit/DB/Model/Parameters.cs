@@ -24,8 +24,6 @@ namespace Autodesk.Revit.DB
 
         public Element Element { get; internal set; }
 
-        public bool UserModifiable { get; internal set; } = true;
-
         public bool HasValue => _value != null;
 
         /// <summary>The built-in parameter's id; shared parameters have none here.</summary>
@@ -95,9 +93,20 @@ namespace Autodesk.Revit.DB
         public bool IsInstance { get; internal set; }
     }
 
+    public class FamilyParameterSet : APIObject, IEnumerable<FamilyParameter>
+    {
+        private readonly List<FamilyParameter> _parameters = new List<FamilyParameter>();
+
+        public IEnumerator<FamilyParameter> GetEnumerator() => _parameters.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
     /// <summary>The family parameters of a family document.</summary>
     public class FamilyManager : APIObject
     {
+        public FamilyParameterSet Parameters { get; } = new FamilyParameterSet();
+
         public FamilyParameter GetAssociatedFamilyParameter(Parameter elementParameter) => null;
     }
 
@@ -123,17 +132,13 @@ namespace Autodesk.Revit.DB
         public BuiltInParameter BuiltInParameter { get; internal set; } = BuiltInParameter.INVALID;
 
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
+
+        public bool Visible { get; internal set; } = true;
     }
 
     public class ExternalDefinition : Definition
     {
         public Guid GUID { get; internal set; }
-
-        public string Description { get; internal set; } = string.Empty;
-
-        public bool Visible { get; internal set; } = true;
-
-        public bool UserModifiable { get; internal set; } = true;
     }
 
     public class ExternalDefinitionCreationOptions
@@ -160,12 +165,9 @@ namespace Autodesk.Revit.DB
     /// <summary>A shared parameter file: its groups of definitions.</summary>
     public class DefinitionFile : APIObject
     {
-        internal DefinitionFile(string filename)
+        internal DefinitionFile()
         {
-            Filename = filename;
         }
-
-        public string Filename { get; }
 
         public DefinitionGroups Groups { get; } = new DefinitionGroups();
     }
@@ -208,9 +210,6 @@ namespace Autodesk.Revit.DB
                 Name = options.Name,
                 DataType = options.Type,
                 GUID = options.GUID,
-                Description = options.Description,
-                UserModifiable = options.UserModifiable,
-                Visible = options.Visible,
             };
             _definitions.Add(definition);
             return definition;
@@ -232,7 +231,7 @@ namespace Autodesk.Revit.DB
             Categories = categories;
         }
 
-        public CategorySet Categories { get; set; }
+        public CategorySet Categories { get; }
     }
 
     public class InstanceBinding : ElementBinding
@@ -251,6 +250,8 @@ namespace Autodesk.Revit.DB
         private readonly List<KeyValuePair<Definition, Binding>> _bindings = new List<KeyValuePair<Definition, Binding>>();
 
         public bool Contains(Definition definition) => _bindings.Any(b => b.Key == definition);
+
+        public Binding this[Definition key] => _bindings.FirstOrDefault(b => b.Key == key).Value;
 
         public bool Insert(Definition definition, Binding binding) => Insert(definition, binding, definition.ParameterGroup);
 

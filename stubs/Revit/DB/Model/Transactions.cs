@@ -16,9 +16,11 @@ namespace Autodesk.Revit.DB
 
         internal Document Document { get; }
 
-        public string Name { get; set; }
+        internal string Name { get; set; }
 
         public TransactionStatus GetStatus() => _status;
+
+        public string GetName() => Name;
 
         public bool HasStarted() => _status != TransactionStatus.Uninitialized;
 

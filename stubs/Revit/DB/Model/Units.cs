@@ -35,7 +35,7 @@ namespace Autodesk.Revit.DB
 
         public double Accuracy { get; set; }
 
-        public ForgeTypeId GetUnitTypeId() => _unitTypeId;
+        internal ForgeTypeId UnitTypeId => _unitTypeId;
 
         public void SetUnitTypeId(ForgeTypeId unitTypeId) => _unitTypeId = unitTypeId;
     }
@@ -70,7 +70,7 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        private static ForgeTypeId UnitOf(FormatOptions options) => options.GetUnitTypeId() ?? new ForgeTypeId();
+        private static ForgeTypeId UnitOf(FormatOptions options) => options.UnitTypeId ?? new ForgeTypeId();
     }
 
     public static class UnitUtils

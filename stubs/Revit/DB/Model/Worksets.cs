@@ -10,9 +10,7 @@ namespace Autodesk.Revit.DB
     {
         public WorksetId Id { get; internal set; } = WorksetId.InvalidWorksetId;
 
-        public string Name { get; internal set; } = string.Empty;
-
-        public WorksetKind Kind { get; internal set; } = WorksetKind.UserWorkset;
+        internal WorksetKind Kind { get; set; } = WorksetKind.UserWorkset;
 
         public bool IsValidObject => true;
     }

@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB
 
         public Curve Curve { get; internal set; }
 
-        public DimensionType DimensionType { get; internal set; }
+        public DimensionType DimensionType => Document?.GetElement(GetTypeId()) as DimensionType;
 
         public double? Value { get; internal set; }
 
@@ -43,10 +43,12 @@ namespace Autodesk.Revit.DB
         /// <summary>Adds an angular dimension along the arc between the references to the document.</summary>
         public static AngularDimension Create(Document document, View dbView, Arc arc, IList<Reference> references, DimensionType dimensionType)
         {
-            var dimension = new AngularDimension { Curve = arc, DimensionType = dimensionType, OwnerViewId = dbView.Id };
+            var dimension = new AngularDimension { Curve = arc, OwnerViewId = dbView.Id };
             foreach (Reference reference in references)
                 dimension.References.Append(reference);
-            return document.AddElement(dimension);
+            document.AddElement(dimension);
+            dimension.ChangeTypeId(dimensionType.Id);
+            return dimension;
         }
     }
 
@@ -149,8 +151,12 @@ namespace Autodesk.Revit.DB
     {
         public string Path { get; internal set; } = string.Empty;
 
-        public static ImageType Create(Document document, ImageTypeOptions options) =>
-            document.AddElement(new ImageType { Path = options.Path, Name = System.IO.Path.GetFileName(options.Path) });
+        public static ImageType Create(Document document, ImageTypeOptions options)
+        {
+            var imageType = document.AddElement(new ImageType { Path = options.Path, Name = System.IO.Path.GetFileName(options.Path) });
+            imageType.Category = document.GetCategory(new ElementId(BuiltInCategory.OST_RasterImages));
+            return imageType;
+        }
     }
 
     public class ImageInstance : Element
@@ -160,6 +166,7 @@ namespace Autodesk.Revit.DB
         public static ImageInstance Create(Document document, View view, ElementId typeId, ImagePlacementOptions options)
         {
             var image = document.AddElement(new ImageInstance { OwnerViewId = view.Id, PlacementOptions = options });
+            image.Category = document.GetCategory(new ElementId(BuiltInCategory.OST_RasterImages));
             image.ChangeTypeId(typeId);
             return image;
         }

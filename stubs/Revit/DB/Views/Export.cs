@@ -74,6 +74,6 @@ namespace Autodesk.Revit.DB
 
     public class ViewSheetSet
     {
-        public ViewSet Views { get; set; } = new ViewSet();
+        public ViewSet Views { get; set; }
     }
 }

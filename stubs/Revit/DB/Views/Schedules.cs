@@ -35,7 +35,15 @@ namespace Autodesk.Revit.DB
         public TableData GetTableData() => tableData;
 
         public static ViewSchedule CreateSchedule(Document document, ElementId categoryId) =>
-            document.AddElement(new ViewSchedule { CategoryId = categoryId });
+            Add(document, new ViewSchedule { CategoryId = categoryId });
+
+        /// <summary>Adds the schedule to the document under the schedules category.</summary>
+        internal static ViewSchedule Add(Document document, ViewSchedule schedule)
+        {
+            document.AddElement(schedule);
+            schedule.Category = document.GetCategory(new ElementId(BuiltInCategory.OST_Schedules));
+            return schedule;
+        }
     }
 
     /// <summary>The fields, filters and sort/group fields of a schedule.</summary>
@@ -58,6 +66,8 @@ namespace Autodesk.Revit.DB
 
         public bool ShowHeaders { get; set; } = true;
 
+        public bool IsItemized { get; set; } = true;
+
         public IList<SchedulableField> GetSchedulableFields() => SchedulableFields.ToList();
 
         public ScheduleField AddField(SchedulableField schedulableField)
@@ -66,6 +76,8 @@ namespace Autodesk.Revit.DB
             fields.Add(field);
             return field;
         }
+
+        public ScheduleField GetField(ScheduleFieldId fieldId) => fields.FirstOrDefault(f => f.FieldId.Equals(fieldId));
 
         public void RemoveField(ScheduleFieldId fieldId) => fields.RemoveAll(f => f.FieldId.Equals(fieldId));
 
@@ -112,6 +124,8 @@ namespace Autodesk.Revit.DB
         public ScheduleHorizontalAlignment HorizontalAlignment { get; set; }
 
         public double GridColumnWidth { get; set; }
+
+        public double SheetColumnWidth { get; set; }
 
         public string GetName() => name;
     }

@@ -1,5 +1,4 @@
 // Stand-in for the CAD host's API (not the host itself): written from the plug-in's callers.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -124,6 +123,16 @@ namespace Autodesk.Revit.DB
         public void EnableRevealHiddenMode() => TemporaryViewModes.Activate(TemporaryViewMode.RevealHiddenElements);
 
         public void DisableTemporaryViewMode(TemporaryViewMode mode) => TemporaryViewModes.DeactivateMode(mode);
+
+        public bool CanEnableTemporaryViewPropertiesMode() => true;
+
+        public bool EnableTemporaryViewPropertiesMode(ElementId viewTemplateId)
+        {
+            TemporaryViewModes.Activate(TemporaryViewMode.TemporaryViewProperties);
+            return true;
+        }
+
+        public bool IsTemporaryViewPropertiesModeEnabled() => TemporaryViewModes.IsModeActive(TemporaryViewMode.TemporaryViewProperties);
     }
 
     /// <summary>The temporary modes active on a view.</summary>
@@ -215,12 +224,33 @@ namespace Autodesk.Revit.DB
 
     public class ViewPlan : View
     {
+        private PlanViewRange viewRange = new PlanViewRange();
+
+        public PlanViewRange GetViewRange() => viewRange;
+
+        public void SetViewRange(PlanViewRange newViewRange) => viewRange = newViewRange;
+
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
         {
             var view = document.AddElement(new ViewPlan { LevelId = levelId });
             view.ChangeTypeId(viewFamilyTypeId);
             return view;
         }
+    }
+
+    /// <summary>The level and offset of each plane of a plan's view range.</summary>
+    public class PlanViewRange
+    {
+        private readonly Dictionary<PlanViewPlane, ElementId> levelIds = new Dictionary<PlanViewPlane, ElementId>();
+        private readonly Dictionary<PlanViewPlane, double> offsets = new Dictionary<PlanViewPlane, double>();
+
+        internal ElementId GetLevelId(PlanViewPlane plane) => levelIds.TryGetValue(plane, out var id) ? id : ElementId.InvalidElementId;
+
+        internal double GetOffset(PlanViewPlane plane) => offsets.TryGetValue(plane, out var offset) ? offset : 0.0;
+
+        public void SetLevelId(PlanViewPlane plane, ElementId levelId) => levelIds[plane] = levelId;
+
+        public void SetOffset(PlanViewPlane plane, double offset) => offsets[plane] = offset;
     }
 
     public class ViewSection : View
@@ -261,11 +291,8 @@ namespace Autodesk.Revit.DB
         private XYZ BoxCenter => (Location as LocationPoint)?.Point ?? XYZ.Zero;
     }
 
-    public class ViewSet : IEnumerable
+    public class ViewSet
     {
-        private readonly List<View> items = new List<View>();
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     /// <summary>The graphic overrides of an element, category or filter in a view.</summary>

@@ -4,12 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security;
-using BradeLia.Authentication.Extensions.Net;
-using BradeLia.Common.Extensions.Primitives;
 using BradeLia.Common.Products;
 using BradeLia.Logging;
-using BradeLia.Net.Http;
-using BradeLia.Net.Http.Interfaces;
 using RestSharp;
 using RestSharp.Authenticators;
 

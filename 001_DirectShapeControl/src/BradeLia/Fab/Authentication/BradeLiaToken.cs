@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using BradeLia.Security.Auth;
 using Newtonsoft.Json;
 
 namespace BradeLia.Fab.Authentication

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.Secrets;
 using Newtonsoft.Json;
 
 namespace BradeLia.Fab.Authentication

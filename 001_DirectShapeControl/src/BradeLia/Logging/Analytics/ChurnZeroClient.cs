@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using BradeLia.Common.Products;
 using BradeLia.Fab.Authentication;
 using BradeLia.Logging.Commands;
-using BradeLia.Logging.Reflection;
 using BradeLia.Net.Extensions.Primitives;
 using Newtonsoft.Json;
 

@@ -117,7 +117,7 @@ namespace BradeLia.Maths.Units
 
             // Values are compared in each type's internal units, so "1 ft" and "12 in" compare as
             // equal lengths.
-            return leftValue.evaluateAsNumericComparison(evaluationType
+            return evaluationType.evaluateAsNumericComparison(leftValue
                 , rightValue
                 , tolerance);
         }
@@ -138,7 +138,7 @@ namespace BradeLia.Maths.Units
         {
             if (!evaluationType.IsNumericEvaluation())
             { return evaluationType.EvaluateAsStringComparison(value.ToString(), other.ToString(), stringComparison); }
-            return value.evaluateAsNumericComparison(evaluationType, other, tolerance);
+            return evaluationType.evaluateAsNumericComparison(value, other, tolerance);
         }
         internal static bool TryParseAsMeasurement(this string stringValue, out IDisplayValueParsible parsed)
         {

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS.Creation;
-using ObroLix.Model;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.Extensions;
 using System;

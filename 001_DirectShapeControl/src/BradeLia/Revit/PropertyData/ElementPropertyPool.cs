@@ -1,4 +1,4 @@
-using BradeLia.Creation;
+using Creation;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
 using System;
 using System.Collections.Generic;

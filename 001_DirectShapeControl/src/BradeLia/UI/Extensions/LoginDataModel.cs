@@ -35,7 +35,7 @@ namespace BradeLia.UI.Extensions
             if (RunningInDebug) { UseCustomApiUrl = _xmlLoginHistory.XMLSettings.UseCustomApiUrl; }
             // Without a last-used URL the default is taken; otherwise the custom URL wins when
             // enabled, else the last used one.
-            SelectedOverride = string.IsNullOrWhiteSpace(_xmlLoginHistory.XMLSettings.LastedUsedApiUrl) ? BradeLiaFabRestClient.Instance.DefaultApiUrl : UseCustomApiUrl ? CustomApiUrl : _xmlLoginHistory.XMLSettings.LastedUsedApiUrl;
+            SelectedOverride = string.IsNullOrWhiteSpace(_xmlLoginHistory.XMLSettings.LastedUsedApiUrl) ? BradeLiaFabRestClient.Instance.DefaultApiUrl.ToString() : UseCustomApiUrl ? CustomApiUrl : _xmlLoginHistory.XMLSettings.LastedUsedApiUrl;
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using BradeLia.Logging;
-using BradeLia.Net.Extensions.Reflections;
 using BradeLia.Net.Extensions.System_Classes;
 using Application = System.Windows.Application;
 using FlowDirection = System.Windows.FlowDirection;

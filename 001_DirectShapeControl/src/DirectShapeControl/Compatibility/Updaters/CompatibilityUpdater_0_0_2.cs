@@ -38,20 +38,20 @@ namespace DirectShapeControl.Compatibility.Updaters
                                                     NAME_PATTERN,
                                                     1
                                                 ),
-                                                isRodDownwards: false,
+                                                isLengthOverridden: false,
                                                 length: monoSettings.RodLength,
-                                                isPlacedManually: false,
+                                                isDiameterOverridden: false,
                                                 diameter: monoSettings.RodDiameter,
                                                 anchor: monoSettings.Anchor,
                                                 weldedBeamAttachment: monoSettings.WeldedBeamAttachment,
-                                                linkDataJson: string.Empty,
-                                                adjustableClampOffset: monoSettings.ClampZOffset,
-                                                topHardware: RodTopHardware.Anchor,
-                                                isClampInverted: false,
-                                                sideClampAttachment: SideTopClampAttachment.None,
-                                                topSideAttachment: BeamTypes.None,
-                                                clampAngle: 0,
-                                                horizontalOffset: 0
+                                                couplingRodToRodAttachment: string.Empty,
+                                                clampZOffset: monoSettings.ClampZOffset,
+                                                rodTopHardware: RodTopHardware.Anchor,
+                                                clampTopOfBeam: false,
+                                                closeClampAttachment: SideTopClampAttachment.None,
+                                                beamType: BeamTypes.None,
+                                                beamProfileLength: 0,
+                                                upperAttachmentWidth: 0
                                                 );
                 }
                 HangerParametersUtils.SetHangerProperties(hanger, hangerSettings);

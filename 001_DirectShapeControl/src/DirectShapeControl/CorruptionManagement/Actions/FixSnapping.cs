@@ -86,7 +86,7 @@ namespace DirectShapeControl.CorruptionManagement.Actions
                     {
                         viewController.HighlightPrimaryElement(hangers.Cast<Element>().ToList(), mepElements,
                             linkInstance);
-                        var filter = MepFilter.GetInstance();
+                        var filter = MepFilter.GetInstance(Galrinix.MepSystemShape.ANY);
                         filter.AllowLinkedModels = isLinked;
                         var mepReference = uiDocument.Selection.PickObject(isLinked ? ObjectType.LinkedElement : ObjectType.Element,filter);
                         // The Ctrl state is read straight after the pick, so it reflects the click
@@ -216,7 +216,7 @@ namespace DirectShapeControl.CorruptionManagement.Actions
                         // Marks the hanger so that UpdateHanger re-snaps it to the new MEP ids.
                         settings.SnappingRequireUpdate = true;
                         HangerParametersUtils.SetHangerProperties(hanger, settings);
-                        fixHangersInfo.Success += HangerUtils.UpdateHanger(hanger) ? 1 : 0;
+                        fixHangersInfo.Success += HangerUtils.UpdateHanger(hanger).Status == Utils.Enums.DirectShapeStatus.Success ? 1 : 0;
                     }
                     else
                     {

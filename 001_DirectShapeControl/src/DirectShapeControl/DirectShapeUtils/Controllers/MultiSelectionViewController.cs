@@ -100,7 +100,7 @@ namespace DirectShapeControl.DirectShapeUtils.Controllers
             {
                 // The option bar state tells a cancel apart from a finish, because both end the
                 // loop by throwing.
-                if (opbar.State == SelectionOptionBar.SelectionOptionBarState.UNDEFINED ||
+                if (opbar.State == SelectionOptionBar.SelectionOptionBarState.INITIAL ||
                     opbar.State == SelectionOptionBar.SelectionOptionBarState.CANCEL)
                 {
                     return Result.Cancelled;

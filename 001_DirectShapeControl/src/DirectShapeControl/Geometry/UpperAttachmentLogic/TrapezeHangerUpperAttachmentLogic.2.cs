@@ -834,7 +834,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
 
             return new HangerToHangerCalculationResult(offset,
                                                        attachmentPointOffset,
-                                                       useDoubleStrut ? RodTopHardware.DoubleStrutNut : RodTopHardware.StrutNut);
+                                                       useDoubleStrut ? RodTopHardware.StrutNut : RodTopHardware.Bolt);
         }
 
         private bool GetRodToRodAttachment(DirectShape dh, XYZ attachPoint, TrapezeRodModel rodModel)

@@ -319,7 +319,7 @@ namespace DirectShapeControl.Init.FailureProcessors
 
             if (isDistributed)
             {
-                conditions = defineRules.TryCombineConditions(placementRule, conditionsByMep, validGalrinix);
+                conditions = defineRules.TryCombineConditions(placementRule, conditionsByMep, validGalrinix, maxDepth: 3);
 
                 // Splitting runs a fixed three times; each pass works on the previous pass's
                 // output.

@@ -38,7 +38,7 @@ namespace DirectShapeControl.Model.Enums
         /// Types with no entry fall back to their own description. A type whose subtype list is
         /// empty would call GetDescription on null.
         /// </summary>
-        public static string GetDefault(HangerTypes hangerType)
+        public static string GetDefault(this HangerTypes hangerType)
         {
             return TypeToSubTypes.ContainsKey(hangerType) ? TypeToSubTypes[hangerType].FirstOrDefault().GetDescription() : hangerType.GetDescription();
         }
@@ -47,7 +47,7 @@ namespace DirectShapeControl.Model.Enums
         /// Subtypes are compared by their description text, exactly and case-sensitively. A null,
         /// empty or unmapped subtype is invalid.
         /// </summary>
-        public static bool IsSubTypeValidForType(HangerTypes hangerType, string subType)
+        public static bool IsSubTypeValidForType(this HangerTypes hangerType, string subType)
         {
             if (string.IsNullOrEmpty(subType) || !TypeToSubTypes.ContainsKey(hangerType))
                 return false;
@@ -59,7 +59,7 @@ namespace DirectShapeControl.Model.Enums
         /// Converts the enum to its description and delegates, so an enum from a different type
         /// that shares the same description still passes.
         /// </summary>
-        public static bool IsSubTypeValidForType(HangerTypes hangerType, System.Enum subType)
+        public static bool IsSubTypeValidForType(this HangerTypes hangerType, System.Enum subType)
         {
             return IsSubTypeValidForType(hangerType, subType.GetDescription());
         }

@@ -156,7 +156,7 @@ namespace DirectShapeControl.Model.Hangers
            InsulationSpecification insulationSpecification = null,
            string systemAbbreviation = null,
            string linkedModel = null,
-           HangerFittingRotation rotation = HangerFittingRotation.RotateCounterclockwise,
+           HangerFittingRotation rotation = HangerFittingRotation.DEFAULT,
            bool? isInsulationInsertOverriden = false,
            InsulationInsertsTypes insulationInsert = InsulationInsertsTypes.None,
            double elevationFromStructure = 0.05,

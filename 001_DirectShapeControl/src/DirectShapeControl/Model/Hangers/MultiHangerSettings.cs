@@ -62,7 +62,7 @@ namespace DirectShapeControl.Model.Hangers
             InsulationSpecification insulationSpecification = null,
             string systemAbbreviation = null,
             string linkedModel = null,
-            HangerFittingRotation rotation = HangerFittingRotation.RotateCounterclockwise,
+            HangerFittingRotation rotation = HangerFittingRotation.DEFAULT,
             List<ClampModel> clamps = null,
             PipeClampTypes clampType = PipeClampTypes.UBolt) : base(version, level, includeInsulation, rodAttachmentSettings, mepIds, snappingRequireUpdate,
                    spacingAndOffsets, conditions, hardwareQuantity, couplingJamNutQuantity,

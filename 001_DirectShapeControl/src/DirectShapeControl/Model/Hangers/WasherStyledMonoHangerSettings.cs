@@ -42,7 +42,7 @@ namespace DirectShapeControl.Model.Hangers
             RodAttachmentSettings rodAttachmentSettings = null, List<string> mepIds = null, bool snappingRequireUpdate = true,
             SpacingAndOffsets spacingAndOffsets = null, List<HangerSettingsConditions> conditions = null, int hardwareQuantity = 2,
             int couplingJamNutQuantity = 2, InsulationSpecification insulationSpecification = null, string systemAbbreviation = null,
-            string linkedModel = null, HangerFittingRotation rotation = HangerFittingRotation.RotateCounterclockwise, bool? isInsulationInsertOverriden = false,
+            string linkedModel = null, HangerFittingRotation rotation = HangerFittingRotation.DEFAULT, bool? isInsulationInsertOverriden = false,
             InsulationInsertsTypes insulationInsert = InsulationInsertsTypes.None, double elevationFromStructure = 0.05, double elevationFloor = 0.0,
             bool? isHangerTypeOverriden = false, string overridenHangerType = "") : base(version, mepSize, rod, level, includeInsulation,
                       rodAttachmentSettings, mepIds, snappingRequireUpdate, spacingAndOffsets, conditions, hardwareQuantity,

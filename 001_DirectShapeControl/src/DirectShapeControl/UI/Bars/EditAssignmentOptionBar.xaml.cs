@@ -100,8 +100,9 @@ namespace DirectShapeControl.UI.Bars
             {
                 return;
             }
-            // An indeterminate (null) check state counts as SWITCH_OFF.
-            this.State = element.IsChecked.GetValueOrDefault() ? EditAssignmentOptionBarState.SWITCH_ON : EditAssignmentOptionBarState.SWITCH_OFF;
+            // Checked switches to the second mode; unchecked, or an indeterminate (null) check
+            // state, clears back to the first.
+            this.State = element.IsChecked.GetValueOrDefault() ? EditAssignmentOptionBarState.SWITCH : EditAssignmentOptionBarState.CLEAR;
             throw new Exception();
         }
 

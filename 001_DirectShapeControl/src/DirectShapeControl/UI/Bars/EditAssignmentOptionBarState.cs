@@ -7,6 +7,7 @@ namespace DirectShapeControl.UI.Bars
         FINISH ,
         CANCEL ,
         SWITCH ,
-        LINKED_SWITCH
+        LINKED_SWITCH ,
+        CLEAR
     }
 }

@@ -673,7 +673,7 @@ namespace DirectShapeControl.UI.ViewModel
             Rotation = hangerSettings.Select(properties => properties.Rotation).GetVariesValue();
             // This runs before the rod processing, because that step reads MepSize and
             // ClassHangerType from the model filled here.
-            hangerSettings.SetSimpleParametersToViewModel(Model, typeof(T));
+            DirectShapeVariesParameterUtils.SetSimpleParametersToViewModel(hangerSettings, Model, typeof(T));
             RodAttachmentSettings = hangerSettings.Select(properties => properties.RodAttachmentSettings).GetVariesValue();
             ProcessMonoRodProperties(monoHangerSettings);
 
@@ -698,7 +698,7 @@ namespace DirectShapeControl.UI.ViewModel
             // Rod values are merged into a fresh RodModel first and then copied field by field.
             // This keeps Model.Rod as the same instance.
             var rod = new RodModel();
-            rodModels.SetSimpleParametersToRodModel(rod);
+            DirectShapeVariesParameterUtils.SetSimpleParametersToRodModel(rodModels, rod);
             Model.Rod.RodTopHardware = rod.RodTopHardware;
             Model.Rod.CloseClampAttachment = rod.CloseClampAttachment;
             Model.Rod.ClampTopOfBeam = rod.ClampTopOfBeam;

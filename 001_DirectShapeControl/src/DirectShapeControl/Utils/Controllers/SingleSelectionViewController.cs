@@ -81,7 +81,7 @@ internal class SingleSelectionViewController
             // An exception counts as success only if the option bar was not cancelled or idle and
             // both a valid element and a point were captured. Otherwise the result is Cancelled.
             if (optionBar.State == SelectionOptionBar.SelectionOptionBarState.CANCEL
-                || optionBar.State == SelectionOptionBar.SelectionOptionBarState.NONE
+                || optionBar.State == SelectionOptionBar.SelectionOptionBarState.INITIAL
                 || selectedElement is null
                 || !selectedElement.Id.IsValidAndExists(UIDocument.Document)
                 || selectedPoint is null)

@@ -88,9 +88,9 @@ internal class HangerFilter : ISelectionFilter
             return true;
         }
 
-        // MONO accepts mono and wire-based hangers; any other type accepts only multi-hanger
+        // SINGLE accepts mono and wire-based hangers; any other type accepts only multi-hanger
         // settings.
-        if (hangerSelectionType == HangerAssignmentTypes.MONO)
+        if (hangerSelectionType == HangerAssignmentTypes.SINGLE)
         {
             return hangerProp is MonoHangerSettings || hangerProp is IWireBased;
         }

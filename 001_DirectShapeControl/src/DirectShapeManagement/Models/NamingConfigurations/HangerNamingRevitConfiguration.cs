@@ -1,6 +1,3 @@
-using DirectShapeRevitManagement.Converters;
-using DirectShapeRevitManagement.Extensions;
-using DirectShapeRevitManagement.HangerBIM.Settings;
 using DirectShapeRevitManagement.Settings;
 using Newtonsoft.Json;
 

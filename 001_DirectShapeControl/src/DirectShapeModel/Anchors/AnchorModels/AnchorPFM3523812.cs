@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using DirectShapeControl.Static.Constants.Anchors;
+using static DirectShapeControl.Static.Constants.Anchors;
 using BradeLia.Maths.Units;
 
 namespace DirectShapeModel.Anchors.AnchorModels

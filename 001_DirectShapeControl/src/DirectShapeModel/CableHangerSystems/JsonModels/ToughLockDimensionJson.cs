@@ -1,6 +1,5 @@
 using DirectShapeModel.CableHangerSystems.JsonModels;
 using Newtonsoft.Json;
-using DirectShapeModel.CableHangerSystems.Serialization.JsonConverters;
 using System.Windows.Media.Media3D;
 using BradeLia.Maths.Units;
 

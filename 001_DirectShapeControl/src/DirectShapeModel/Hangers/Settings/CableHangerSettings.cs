@@ -1,7 +1,7 @@
-using DirectShapeControl.Interfaces;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
+using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Static;
 using DirectShapeControl.UI.ViewModel.Utils;
@@ -37,6 +37,11 @@ namespace DirectShapeModel.Hangers.Settings
 
         [JsonIgnore]
         public virtual double MepHeight => MepSize;
+
+        /// <summary>
+        /// A cable hanger is sized by the element it holds.
+        /// </summary>
+        public override double GetHangerSize() => MepSize;
 
         /// <summary>
         /// This is the first wire in the list. With a single wire, LeftWire and RightWire are the

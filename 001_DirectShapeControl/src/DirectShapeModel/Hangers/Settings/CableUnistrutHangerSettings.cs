@@ -1,4 +1,3 @@
-using DirectShapeControl.Interfaces;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.CableHangerSystems;
 using DirectShapeControl.Model.Enums;
@@ -6,6 +5,7 @@ using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Clamps;

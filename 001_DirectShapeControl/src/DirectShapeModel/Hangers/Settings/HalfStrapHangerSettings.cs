@@ -2,6 +2,7 @@ using DirectShapeModel.Hangers.Settings.Base;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,10 +1,10 @@
 using DirectShapeModel.Hangers.Settings.Base;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
-using DirectShapeControl.Model.Hangers.Additional;
 using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Utils;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
 using Galrinix;
 using BradeLia.Maths;
 using BradeLia.Net.Extensions;

@@ -3,7 +3,6 @@ using DirectShapeModel.PrimaryAnchors.Dimensions;
 using System;
 using System.Linq;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.Maths.Math.Algebra;
 using System.ComponentModel.Composition;
 
 namespace DirectShapeModel.PrimaryAnchors.Models

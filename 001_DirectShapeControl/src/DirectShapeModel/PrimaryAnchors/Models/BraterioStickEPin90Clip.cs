@@ -1,6 +1,5 @@
 using DirectShapeModel.Enums;
 using DirectShapeModel.PrimaryAnchors.Dimensions;
-using BradeLia.Maths.Math.Algebra;
 using BradeLia.Net.Extensions.Primitives;
 using System;
 using System.ComponentModel.Composition;

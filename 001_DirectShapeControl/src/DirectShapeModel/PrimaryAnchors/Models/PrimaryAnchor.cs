@@ -2,7 +2,6 @@ using DirectShapeControl.DirectShapeUtils;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Clamps.Dimensions.PrimaryAnchors;
 using DirectShapeModel.Enums;
-using BradeLia.Maths.Math.Algebra;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;

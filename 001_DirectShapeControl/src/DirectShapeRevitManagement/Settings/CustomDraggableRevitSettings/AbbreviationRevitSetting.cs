@@ -14,7 +14,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="AbbreviationRevitSetting"/> class.
         /// </summary>
-        public AbbreviationRevitSetting() : base(SettingsConfiguration.DraggableSettings.Abbreviation)
+        public AbbreviationRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.Abbreviation)
         {
         }
 

@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="AnchorRevitSetting"/> class.
         /// </summary>
-        public AnchorRevitSetting() : base(SettingsConfiguration.DraggableSettings.Anchor)
+        public AnchorRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.Anchor)
         {
         }
 

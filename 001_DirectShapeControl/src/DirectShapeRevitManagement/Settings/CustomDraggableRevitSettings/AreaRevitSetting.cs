@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="AreaRevitSetting"/> class.
         /// </summary>
-        public AreaRevitSetting() : base(SettingsConfiguration.DraggableSettings.Area)
+        public AreaRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.Area)
         {
         }
 

@@ -13,7 +13,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="DashRevitSetting"/> class.
         /// </summary>
-        public DashRevitSetting() : base(SettingsConfiguration.DraggableSettings.Dash)
+        public DashRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.Dash)
         {
         }
 

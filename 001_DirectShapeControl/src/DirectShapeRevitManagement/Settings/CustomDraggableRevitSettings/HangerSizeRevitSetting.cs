@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="HangerSizeRevitSetting"/> class.
         /// </summary>
-        public HangerSizeRevitSetting() : base(SettingsConfiguration.DraggableSettings.HangerSize)
+        public HangerSizeRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.HangerSize)
         {
         }
 

@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="HangerTypeRevitSetting"/> class.
         /// </summary>
-        public HangerTypeRevitSetting() : base(SettingsConfiguration.DraggableSettings.HangerType)
+        public HangerTypeRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.HangerType)
         {
         }
 

@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="HardwareQuantityRevitSetting"/> class.
         /// </summary>
-        public HardwareQuantityRevitSetting() : base(SettingsConfiguration.DraggableSettings.HardwareQuantity)
+        public HardwareQuantityRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.HardwareQuantity)
         {
         }
 

@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="HardwareRevitSetting"/> class.
         /// </summary>
-        public HardwareRevitSetting() : base(SettingsConfiguration.DraggableSettings.Hardware)
+        public HardwareRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.Hardware)
         {
         }
 

@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="InsulationSpecificationRevitSetting"/> class.
         /// </summary>
-        public InsulationSpecificationRevitSetting() : base(SettingsConfiguration.DraggableSettings.InsulationSpecification)
+        public InsulationSpecificationRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.InsulationSpecification)
         {
         }
 

@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="InsulationThicknessRevitSetting"/> class.
         /// </summary>
-        public InsulationThicknessRevitSetting() : base(SettingsConfiguration.DraggableSettings.InsulationThickness)
+        public InsulationThicknessRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.InsulationThickness)
         {
         }
 

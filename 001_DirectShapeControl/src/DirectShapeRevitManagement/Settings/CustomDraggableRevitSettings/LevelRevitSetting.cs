@@ -19,7 +19,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="LevelRevitSetting"/> class.
         /// </summary>
-        public LevelRevitSetting() : base(SettingsConfiguration.DraggableSettings.Level)
+        public LevelRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.Level)
         {
         }
 

@@ -1,4 +1,4 @@
-using DirectShapeManagement.Models.NamingConfigurations.HangerNamingConfiguration;
+using DirectShapeManagement.Models.NamingConfigurations;
 using DirectShapeManagement.Models.SettingsConfiguration;
 using DirectShapeParameters;
 using DirectShapeRevitManagement.Models.NamingConfigurations;

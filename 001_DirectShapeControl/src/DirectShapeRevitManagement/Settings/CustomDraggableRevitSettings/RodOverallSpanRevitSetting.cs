@@ -2,12 +2,12 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeManagement.Models.SettingsConfiguration;
-using DirectShapeManagement.Settings.CustomDraggableRevitSettings;
+using DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings;
 using DirectShapeModel.Hangers.Settings;
 using DirectShapeRevitManagement.Models.NamingConfigurations;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.PropertyData.PropDefs.BIMPro;
+using static BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 using System;
 
 namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings

@@ -1,9 +1,9 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeManagement.Models.SettingsConfiguration;
-using DirectShapeManagement.Settings.CustomDraggableRevitSettings;
+using DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings;
 using DirectShapeRevitManagement.Models.NamingConfigurations;
-using BradeLia.Revit.PropertyData.PropDefs.BIMPro;
+using static BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 using DirectShapeControl.DirectShapeUtils;
 
 namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeManagement.Models.SettingsConfiguration;
-using DirectShapeManagement.Settings.CustomDraggableRevitSettings;
+using DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings;
 using DirectShapeRevitManagement.Models.NamingConfigurations;
 using BradeLia.Maths.Units;
 using System;

@@ -1,11 +1,11 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeManagement.Models.SettingsConfiguration;
-using DirectShapeManagement.Settings.CustomDraggableRevitSettings;
+using DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings;
 using DirectShapeRevitManagement.Models.NamingConfigurations;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.PropertyData.PropDefs.BIMPro;
+using static BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 
 namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
 { 

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeManagement.Models.SettingsConfiguration;
-using DirectShapeManagement.Settings.CustomDraggableRevitSettings;
+using DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings;
 using DirectShapeParameters;
 using DirectShapeRevitManagement.Models.NamingConfigurations;
 

@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="TotalStrapLengthRevitSetting"/> class.
         /// </summary>
-        public TotalStrapLengthRevitSetting() : base(SettingsConfiguration.DraggableSettings.TotalStrapLength)
+        public TotalStrapLengthRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.TotalStrapLength)
         {
         }
 

@@ -16,7 +16,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="ToughwireAttachmentAbbreviationRevitSetting"/> class.
         /// </summary>
-        public ToughwireAttachmentAbbreviationRevitSetting() : base(SettingsConfiguration.DraggableSettings.ToughwireAttachmentAbbreviation)
+        public ToughwireAttachmentAbbreviationRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.ToughwireAttachmentAbbreviation)
         {
         }
 

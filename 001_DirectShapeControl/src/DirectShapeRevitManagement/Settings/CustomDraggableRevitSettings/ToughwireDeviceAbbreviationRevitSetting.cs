@@ -14,7 +14,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="ToughwireDeviceAbbreviationRevitSetting"/> class.
         /// </summary>
-        public ToughwireDeviceAbbreviationRevitSetting() : base(SettingsConfiguration.DraggableSettings.ToughwireDeviceAbbreviation)
+        public ToughwireDeviceAbbreviationRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.ToughwireDeviceAbbreviation)
         {
         }
 

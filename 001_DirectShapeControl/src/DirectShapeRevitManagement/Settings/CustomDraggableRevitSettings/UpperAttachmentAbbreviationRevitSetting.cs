@@ -18,7 +18,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="UpperAttachmentAbbreviationRevitSetting"/> class.
         /// </summary>
-        public UpperAttachmentAbbreviationRevitSetting() : base(SettingsConfiguration.DraggableSettings.UpperAttachmentAbbreviation)
+        public UpperAttachmentAbbreviationRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.UpperAttachmentAbbreviation)
         {
         }
 

@@ -15,7 +15,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="WireLengthRevitSetting"/> class.
         /// </summary>
-        public WireLengthRevitSetting() : base(SettingsConfiguration.DraggableSettings.WireLength)
+        public WireLengthRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.WireLength)
         {
         }
 

@@ -14,7 +14,7 @@ namespace DirectShapeRevitManagement.Settings.CustomDraggableRevitSettings
         /// <summary>
         /// Initializes a new instance of the <see cref="WireSizeRevitSetting"/> class.
         /// </summary>
-        public WireSizeRevitSetting() : base(SettingsConfiguration.DraggableSettings.WireSize)
+        public WireSizeRevitSetting() : base(DirectShapeManagement.Models.SettingsConfiguration.DraggableSettings.WireSize)
         {
         }
 

@@ -810,7 +810,7 @@ namespace FieldPoints.PointManager.Revit
                             var y = selectedPoint.Y.ConvertTo(LengthUnits.Meters);
                             var z = selectedPoint.Z.ConvertTo(LengthUnits.Meters);
 
-                            var pointType = Brimeto.FieldLink.Data.PointType.Normal;
+                            var pointType = Brimeto.FieldLink.Data.PointType.Design;
                             // Both the legacy type name "Control" and the new type name "Control
                             // Point" map to the control point type.
                             if (string.Equals(selectedPoint.Type, "Control", StringComparison.OrdinalIgnoreCase) ||

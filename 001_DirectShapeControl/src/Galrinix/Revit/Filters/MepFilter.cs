@@ -3,7 +3,7 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI.Selection;
-using Galrinix.Revit.Rules;
+using Rules;
 using Galrinix.Static;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -264,6 +264,14 @@ namespace Galrinix.Revit.Filters
         /// Union removes duplicates, so a category listed in both lists appears once.
         /// </summary>
         public static readonly IEnumerable<BuiltInCategory> SUPPORTED_GALRINIX = SUPPORTED_SYSTEM_GALRINIX.Union(SUPPORTED_FAB_GALRINIX).ToList();
+
+        /// <summary>
+        /// One category filter per supported MEP category, joined with OR.
+        /// </summary>
+        public static LogicalOrFilter CreateCategoryFilter()
+        {
+            return new LogicalOrFilter(SUPPORTED_GALRINIX.Select(cat => new ElementCategoryFilter(cat)).ToList<ElementFilter>());
+        }
 
         public static readonly IEnumerable<BuiltInCategory> SIZE_TYPE_CHANGEABLE_GALRINIX = new List<BuiltInCategory>
         {

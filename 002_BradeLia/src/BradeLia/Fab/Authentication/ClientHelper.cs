@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using BradeLia.Logging;
 using BradeLia.Logging.Analytics.DataDog;
 using RestSharp;

@@ -58,8 +58,8 @@ namespace DirectShapeControl.Geometry.Clamps.PipeClamps
 
             foreach (var clamp in clamps)
             {
-                // Virtual clamps produce no solid.
-                if (clamp.ClampType == PipeClampTypes.Virtual)
+                // Clamps of type None produce no solid.
+                if (clamp.ClampType == PipeClampTypes.None)
                 {
                     continue;
                 }

@@ -142,7 +142,7 @@ namespace DirectShapeControl.Geometry.Hangers.TrapezeHangers
                 geometries.AddRange(hanger.CreateInsulationInserts(doc, transform, center, documentInfo.GetRevitLinkTransform()));
             }
 
-            if (hanger.Properties.ClampType != ClampTypes.NONE && hanger.Properties.Clamps.Any())
+            if (hanger.Properties.ClampType != PipeClampTypes.None && hanger.Properties.Clamps.Any())
             {
                 geometries.AddRange(ClampBuilderManager.BuildGeometry(doc, hanger.Properties, transform, shiftedCenter, documentInfo.GetRevitLinkTransform()));
             }

@@ -515,7 +515,7 @@ namespace DirectShapeControl.Model.Hangers.Dimensions
                   materialThickness: materialThickness,
                   materialWidth: materialWidth,
                   crossbolt: crossbolt,
-                  crossboltThickness: materialThickness,
+                  distanceBetweenNuts: materialThickness,
                   rodTakeOut: rodTakeOut,
                   rodExtensionBelow: rodExtensionBelow
                   )

@@ -114,13 +114,13 @@ namespace DirectShapeControl.Model.Hangers.Settings
             // the rod size and as the default MEP size.
             double rodSize = new Length("3/8\"", LengthUnits.FractionalFootInches).Value;
             RodModel rod = new(string.Format(Constants.Rods.NAME_PATTERN, 1),
-                               IsVariesLength: false,
-                               StripNumeratorLength: 1.0,
-                               IsVariesRodSize: false,
+                               isLengthOverridden: false,
+                               length: 1.0,
+                               isDiameterOverridden: false,
                                rodSize,
-                               SKU: "07542-PWR",
-                               Description: "Welded Beam Attachment",
-                               ImageUrl: "",
+                               anchor: "07542-PWR",
+                               weldedBeamAttachment: "Welded Beam Attachment",
+                               couplingRodToRodAttachment: "",
                                0, RodTopHardware.Anchor, false, SideTopClampAttachment.None, BeamTypes.None, 0.0, 0.0);
 
             // Default settings: attach to the nearest structure with AUTO, no MEP ids, no

@@ -139,13 +139,13 @@ namespace DirectShapeControl.Model.Hangers.Settings
             // size and as the default MEP size.
             double rodSize = new Length("3/8\"", LengthUnits.FractionalFootInches).Value;
             RodModel rod = new(string.Format(Constants.Rods.NAME_PATTERN, 1),
-                               IsVariesLength: false,
-                               StripNumeratorLength: 1.0,
-                               IsVariesRodSize: false,
+                               isLengthOverridden: false,
+                               length: 1.0,
+                               isDiameterOverridden: false,
                                rodSize,
-                               SKU: "07542-PWR",
-                               Description: "Welded Beam Attachment",
-                               ImageUrl: "",
+                               anchor: "07542-PWR",
+                               weldedBeamAttachment: "Welded Beam Attachment",
+                               couplingRodToRodAttachment: "",
                                0, RodTopHardware.Anchor, false, SideTopClampAttachment.None, BeamTypes.None, 0.0, 0.0);
 
             // Unlike the swivel ring default, these defaults set a flat washer and a hex nut with

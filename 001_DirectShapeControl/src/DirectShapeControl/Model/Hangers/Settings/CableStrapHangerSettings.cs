@@ -166,7 +166,7 @@ namespace DirectShapeControl.Model.Hangers.Settings
             double maxWidth = mepSizes.Select(m => m.Width).Max();
             Galrinix.MepSize mepSize = mepSizes.FirstOrDefault(m => m.Width == maxWidth);
             return Conditions.FirstOrDefault(
-                cond => cond.HangerType.IsSingleHangerType()
+                cond => HangerModelUtils.IsSingleHangerType(cond.HangerType)
                         && ScalarMath.IsGreaterThanEqualTo(Math.Max(mepSize.Width, mepSize.Height), cond.MepSizeMin, 1e-06)
                         && ScalarMath.IsLessThanEqualTo(Math.Max(mepSize.Width, mepSize.Height), cond.MepSizeMax, 1e-06));
         }

@@ -795,7 +795,7 @@ namespace DirectShapeControl.Model.Hangers.Settings
                 if (Rule.MinNumberOfRun >= mepSizes.Count)
                 {
                     return Conditions.FirstOrDefault(c =>
-                        c.HangerType.IsSingleHangerType() &&
+                        HangerModelUtils.IsSingleHangerType(c.HangerType) &&
                         ScalarMath.IsGreaterThanEqualTo(mepSize.Width, c.MepSizeMin) &&
                         ScalarMath.IsLessThanEqualTo(mepSize.Width, c.MepSizeMax));
                 }

@@ -72,7 +72,7 @@ namespace DirectShapeControl.UI.ViewModel.Dialogs
             _dataModel.ReferencePlanes = _planes;
             _dataModel.Levels = _levels;
 
-            _dataModel.Type = (currentSettings != null) ? currentSettings.Type : Model.Enums.RodAttachment.UNDEFINED;
+            _dataModel.Type = (currentSettings != null) ? currentSettings.Type : Model.Enums.RodAttachment.NONE;
             _dataModel.AttachedToUniqueId = currentSettings?.AttachedToUniqueId ?? Constants.INVALID_GUID;
 
             attachmentDlg.DataContext = _dataModel;

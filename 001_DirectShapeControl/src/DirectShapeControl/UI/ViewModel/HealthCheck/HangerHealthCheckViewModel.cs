@@ -69,7 +69,7 @@ namespace DirectShapeControl.UI.ViewModel.HealthCheck
 
         public bool IsUpdateRequired { get => !String.IsNullOrEmpty(UpdateMessage); }
         public string UpdateMessage { get => Get<string>(); set => SetNotify(value, nameof(IsUpdateRequired)); }
-        public bool IsEnabled { get => Get(false); set => SetNotify(value); }
+        public bool IsEnabled { get => Get(defaultValue: false); set => SetNotify(value); }
         /// <summary>
         /// A hanger counts as an error whenever its issues do not include Valid, so a hanger
         /// carrying Valid alongside other issues is not counted.
@@ -110,7 +110,7 @@ namespace DirectShapeControl.UI.ViewModel.HealthCheck
 
         #endregion FILTERS
 
-        public ScanMode ScanMode { get => Get(ScanMode.EntireModel); set => SetNotify(value); }
+        public ScanMode ScanMode { get => Get(defaultValue: ScanMode.EntireModel); set => SetNotify(value); }
         public string SearchText { get => Get<string>(); set { SetNotify(value); FilterHangers(); } }
         public bool IsSelectVisible => SelectedHangers?.Any() == true;
         /// <summary>

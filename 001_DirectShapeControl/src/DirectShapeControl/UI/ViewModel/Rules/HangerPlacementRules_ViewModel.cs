@@ -21,7 +21,7 @@ namespace DirectShapeControl.UI.ViewModel.Rules
         {
             // Builds new row view models on each get, so state held by a row view model lasts only
             // until the next ServiceRules notification.
-            get => Rules.Rules.Select(r => new HangerPlacementRule_ViewModel(r as HangerPlacementRule, this)).ToList();
+            get => Rules.Rules.Select(r => (Rule_ViewModel<Dictionary<HangerRuleAssignment, List<HangerPlacementRulesCondition>>>)new HangerPlacementRule_ViewModel(r as HangerPlacementRule, this)).ToList();
             set
             {
                 Rules.Rules = value.Select(r => r.Rules).ToList();
@@ -30,7 +30,7 @@ namespace DirectShapeControl.UI.ViewModel.Rules
         }
         public override List<ParametersRules_ViewModel<Dictionary<HangerRuleAssignment, List<HangerPlacementRulesCondition>>>> ParametersRules
         {
-            get => Rules.ParametersRules.Select(r => new HangerPlacementParametersRules_ViewModel(r as HangerPlacementParametersRules, this)).ToList();
+            get => Rules.ParametersRules.Select(r => (ParametersRules_ViewModel<Dictionary<HangerRuleAssignment, List<HangerPlacementRulesCondition>>>)new HangerPlacementParametersRules_ViewModel(r as HangerPlacementParametersRules, this)).ToList();
             set
             {
                 Rules.ParametersRules = value.Select(r => r.Rules).ToList();

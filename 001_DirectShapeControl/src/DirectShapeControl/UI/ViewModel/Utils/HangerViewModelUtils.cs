@@ -292,7 +292,7 @@ namespace DirectShapeControl.UI.ViewModel.Utils
 
         internal static BeamAttachmentSideModes GetBeamAttachmentSideMode(RodModel rod)
         {
-            if (rod == null || rod.BeamType == BeamTypes.NONE)
+            if (rod == null || rod.BeamType == BeamTypes.None)
                 return BeamAttachmentSideModes.None;
             var type = rod.BeamType;
             var attachment = rod.CenterBeamAttachment;
@@ -310,7 +310,7 @@ namespace DirectShapeControl.UI.ViewModel.Utils
 
         internal static BeamAttachmentSideModes GetBeamAttachmentSideMode(StrapUpperAttachmentSettings strapPartsettings)
         {
-            if (strapPartsettings == null || strapPartsettings.BeamType == BeamTypes.NONE)
+            if (strapPartsettings == null || strapPartsettings.BeamType == BeamTypes.None)
                 return BeamAttachmentSideModes.None;
 
             var type = strapPartsettings.BeamType;

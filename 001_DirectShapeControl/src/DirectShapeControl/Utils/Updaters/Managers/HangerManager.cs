@@ -333,7 +333,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
 
             ExceptionsExtensions.RunUnsafe(() =>
             {
-                singleHangerRun = getSingleHangerRun(documentInfo, new Element[] { mep }, hangerSettings.ClassHangerType, m => true);
+                singleHangerRun = getSingleHangerRun(documentInfo, new Element[] { mep }, hangerSettings.HangerShape, m => true);
 
                 hangerRunGalrinix = getAllHangersGalrinix(mep.Document, singleHangerRun);
 

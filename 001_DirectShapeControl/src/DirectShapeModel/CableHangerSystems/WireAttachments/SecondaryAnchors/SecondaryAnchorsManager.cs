@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DirectShapeControl.BIM;
 using DirectShapeControl.DirectShapeUtils;
 using DirectShapeControl.Model.CableHangerSystems;
 using DirectShapeControl.Model.Composition;
-using DirectShapeControl.Model.Considerations.Catalogs;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeModel.CableHangerSystems.WireAttachments.Dimensions.WireAttachment;
 using DirectShapeModel.Catalogs;

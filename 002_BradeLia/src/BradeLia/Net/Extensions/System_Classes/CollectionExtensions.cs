@@ -221,6 +221,11 @@ namespace BradeLia.Net.Extensions.System_Classes
         public static List<T> AsList<T>(this IEnumerable<T> enumerable) => enumerable as List<T> ?? enumerable.ToList();
 
         /// <summary>
+        /// The items that are not null.
+        /// </summary>
+        internal static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> items) where T : class => items.Where(x => x != null);
+
+        /// <summary>
         /// Moves an element from one index of the given <see cref="IList"/> 
         /// to another, inclusive.
         /// </summary>

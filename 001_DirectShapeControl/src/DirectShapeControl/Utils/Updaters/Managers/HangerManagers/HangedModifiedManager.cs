@@ -466,7 +466,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
         {
             updateHangersByCondition(document, (properties) =>
             {
-                return properties.RodAttachmentSettings.Type.IsAutomatic(properties.RodAttachmentSettings.AttachedToUniqueId);
+                return Attachable.IsAutomatic(properties.RodAttachmentSettings.Type, properties.RodAttachmentSettings.AttachedToUniqueId);
             });
         }
 

@@ -1,14 +1,10 @@
-using DirectShapeModel.CableHangerSystems.Geometrics.JSONModels.PrimitiverRepresentation;
-using DirectShapeModel.CableHangerSystems.Geometrics.WireAttachments;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.CableHangerSystems.JsonModels;
 using DirectShapeModel.Enums;
 using BradeLia.Maths.Units;
 using Newtonsoft.Json;
-using DirectShapeModel.CableHangerSystems.Geometrics.JSONModels;
 using System;
 using DirectShapeControl.Model.CableHangerSystems;
-using DirectShapeControl.Model.CableHangerSystems.Geometrics.WireAttachments;
 using Autodesk.Revit.DB;
 
 namespace DirectShapeModel.CableHangerSystems.WireAttachments.Dimensions.WireAttachment

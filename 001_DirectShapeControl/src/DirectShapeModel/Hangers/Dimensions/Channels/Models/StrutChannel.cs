@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DirectShapeControl.Model.Enums;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
-using DirectShapeControl.Static.Constants.Geometry;
+using static DirectShapeControl.Static.Constants.Geometry;
 
 namespace DirectShapeModel.Hangers.Dimensions.Channels.Models
 {

@@ -4,7 +4,7 @@ using DirectShapeControl.Model.Enums;
 using DirectShapeModel.Enums;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
-using DirectShapeControl.Static.Constants.Geometry;
+using static DirectShapeControl.Static.Constants.Geometry;
 
 namespace DirectShapeModel.Hangers.Dimensions.Channels.Models
 {
