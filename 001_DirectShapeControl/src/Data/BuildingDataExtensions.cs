@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using BradeLia.ClassExtentions;
 using Autodesk.Revit.DB;
-using BradeLia.GeneralUtilities.Helpers;
 using BradeLia.Logging;
 using System.Text.RegularExpressions;
 using BradeLia.Data;
-using BradeLia.ProductSpecificationDB;
 
 namespace Data
 {

@@ -1,6 +1,4 @@
 using System;
-using BIMPro.UI.Engine.DimensionBuilder;
-using BoardPro.Shared.UI.Common;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BradeLia.XMLSettings;
 using Dimensions.UI;
 using System.Xml.Serialization;
-using BradeLia.Systems.Logging;
 using Dimensions.Common.Interfaces;
 using Dimensions.DimensionRules;
 

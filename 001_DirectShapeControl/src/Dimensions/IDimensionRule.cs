@@ -6,11 +6,7 @@ using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
 using Dimensions.DimensionRules;
 using Dimensions.UI;
-using ObroLix.BIMPro.UI.UserControls;
-using BradeLia.Common.DynamoTypes;
 using BradeLia.Revit;
-using BIMPro.UI.UserControls.SharedEngine;
-using BIMPro.UI.UserControls.SharedRules;
 using Elements;
 
 

@@ -3,8 +3,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Dimensions;
 using Dimensions.UI.DataModels;
-using ObroLix.HELPERS.SettingsAndConfiguration;
-using BIMPro.UI.Functions.Dimensions;
 using Dimensions_Revit.UI;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;

@@ -1,21 +1,11 @@
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
-using BradeLia.Common.NamingConventions;
 using BradeLia.Common.Enumerations;
 using BradeLia.Common;
-using BradeLia.Common.Geometry;
-using BradeLia.Common.Elements;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Extensions.Reference.CommonLibrary;
-using BradeLia.Revit.Extensions.Reference.CommonLibrary.Interfaces;
-using BradeLia.Revit.ParameterGetterMethods;
-using BradeLia.Revit.ParameterMapping;
-using BradeLia.Revit.Setup;
 using BradeLia.Revit.Utilities;
-using BradeLia.Revit.Utilities.Detailing;
 using BradeLia.Revit.VectorMath;
-using BradeLia.SettingsMapping;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,8 +16,6 @@ using FabrictationPart = Autodesk.Revit.DB.FabricationPart;
 using ModelCurve = Autodesk.Revit.DB.ModelCurve;
 using Parameter = Autodesk.Revit.DB.Parameter;
 using Line = Autodesk.Revit.DB.Line;
-using Phase = Autodesk.Revit.DB.Phase;
-using PhaseArray = Autodesk.Revit.DB.PhaseArray;
 using Point = Autodesk.Revit.DB.Point;
 using Reference = Autodesk.Revit.DB.Reference;
 using Dimensions.Common.Interfaces;
@@ -265,8 +253,8 @@ namespace Dimensions_Revit
                         // dimensions added in earlier passes are reflected in the grid geometry.
                         view.Document.Regenerate();
 
-                        var endPoint1 = GeometryUtils.GetGeometryObjects(view, _rotatedMaxGrid)?.OfType<Line>()?.FirstOrDefault()?.Origin;
-                        var endPoint2 = GeometryUtils.GetGeometryObjects(view, minGrid)?.OfType<Line>()?.FirstOrDefault()?.Origin;
+                        var endPoint1 = GeometryUtils_4_4_2_2.GetGeometryObjects(view, _rotatedMaxGrid)?.OfType<Line>()?.FirstOrDefault()?.Origin;
+                        var endPoint2 = GeometryUtils_4_4_2_2.GetGeometryObjects(view, minGrid)?.OfType<Line>()?.FirstOrDefault()?.Origin;
 
                         if (endPoint1 != null && endPoint2 != null)
                         {
@@ -329,12 +317,12 @@ namespace Dimensions_Revit
                 }
                 else if ((_connector.Shape == ConnectorProfileType.Round || _connector.Shape == ConnectorProfileType.Oval))
                 {
-                    elementReference = (element as FabricationPart).GetLineByEndCoord(_connector.Origin).Reference.ConvertToLongReference(element);
+                    elementReference = GeometryUtils_4_4_2_2.GetLineByEndCoord(element as FabricationPart, _connector.Origin, false).Reference.ConvertToLongReference(element);
                 }
             }
             else if (element is FabricationPart && element.Category.Id.GetValue_Integer() == -2008208)
             {
-                elementReference = (element as FabricationPart).GetLineByEndCoord(_connector.Origin).Reference.ConvertToLongReference(element);
+                elementReference = GeometryUtils_4_4_2_2.GetLineByEndCoord(element as FabricationPart, _connector.Origin, false).Reference.ConvertToLongReference(element);
             }
             else if (element is MEPCurve)
             {
@@ -344,7 +332,7 @@ namespace Dimensions_Revit
                 }
                 else if (_connector.Shape == ConnectorProfileType.Round || _connector.Shape == ConnectorProfileType.Oval)
                 {
-                    elementReference = (GeometryUtils.GetLines(view, element).FirstOrDefault() as Curve).Reference;
+                    elementReference = (GeometryUtils_4_4_2_2.GetLines(view, element).FirstOrDefault() as Curve).Reference;
                 }
             }
 

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using BradeLia.Revit.GeometryConversion;
 using BradeLia.Revit.VectorMath;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.Extensions;
@@ -27,8 +26,8 @@ namespace Dimensions_Revit
 
             if (reference.Element.Element as FabricationPart is { } part)
             {
-                var closestPlanarFaceByCoord = BradeLia.Revit.Utilities.GeometryUtils.GetClosestFaceByCoord(part, reference.Coord);
-                var closestLine = BradeLia.Revit.Utilities.GeometryUtils.GetLineByEndCoord(part, reference.Coord);
+                var closestPlanarFaceByCoord = GeometryUtils_4_4_2_2.GetFaceByCoord(part, reference.Coord);
+                var closestLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(part, reference.Coord, false);
 
                 // A face is used only when its normal is parallel to the dimension direction, so
                 // the dimension measures along that normal; any other face falls back to the end
@@ -53,7 +52,7 @@ namespace Dimensions_Revit
                 // since its direction is read below.
                 var elementLine = ((dimensionedElement.Element.Location as LocationCurve)?.Curve) as Line;
                 var referenceLines =
-                    BradeLia.Revit.Utilities.GeometryUtils.GetLines(reference.ReferencePoint).ToList();
+                    GeometryUtils_4_4_2_2.GetLines(reference.ReferencePoint).ToList();
                 // Picks the first line through the reference point whose direction differs from
                 // the element line, so the chosen line does not run along the element itself.
                 if (referenceLines.FirstOrDefault(p => !p.Direction.IsAlmostEqualTo(elementLine.Direction)) is { } refLine)

@@ -3,7 +3,6 @@ using ObroLix.HELPERS;
 using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Extensions;
 using BradeLia.Common.Enumerations;
-using BradeLia.Common.Extensions_CommonUtils;
 using BradeLia.Common.Interfaces;
 using BradeLia.Revit.Extensions;
 using System;

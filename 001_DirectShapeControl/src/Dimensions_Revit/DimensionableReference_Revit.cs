@@ -10,9 +10,7 @@ using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.GeometryConversion;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Properties;
 using BradeLia.Common.Interfaces;
 using BradeLia.Traversal;
 
@@ -22,7 +20,6 @@ using ObroLix.HELPERS.Parameters;
 using ObroLix.HELPERS.Creation;
 
 using Elements;
-using BradeLia.Revit.GeometryHelpers;
 using static Autodesk.Revit.DB.SpecTypeId;
 using System;
 

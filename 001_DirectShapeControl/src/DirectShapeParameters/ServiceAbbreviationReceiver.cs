@@ -33,8 +33,8 @@ namespace DirectShapeParameters
 
             ItemDataSet itemDataSet = new ItemDataSet(
                 propertyDirector: new PropertyDirector_Revit(element.Document, new ElementDataPool.Options(ElementDataPool.Include.All), fabricationConfiguration, partCustomData),
-                directContextObject: element,
-                keyString: element?.Id.GetValue_Integer().ToString());
+                element: element,
+                key: element?.Id.GetValue_Integer().ToString());
 
             // Fabrication parts take their service abbreviation straight from the fabrication
             // data.

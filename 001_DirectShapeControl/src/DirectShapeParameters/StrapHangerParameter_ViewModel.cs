@@ -49,6 +49,8 @@ namespace DirectShapeParameters
             ReportViewModel = new StrapHangerReportBody_ViewModel(viewModel.ReportViewModel);
         }
 
+        public override HangerParameter_ViewModel Clone() => new StrapHangerParameter_ViewModel(this);
+
         /// <summary>
         /// Builds the strap rows before InitializeReportBody runs, so the base initialisation sees
         /// a report body that already holds them.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using BradeLia.Common.Enumerations;
-using BradeLia.Common.Extensions;
 
 namespace Elements
 {

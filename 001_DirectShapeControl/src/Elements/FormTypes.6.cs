@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 namespace Elements
 {
-    public static class FormTypes
+    public static partial class FormTypes
     {
         /// <summary>
         /// All sets here are public, mutable static fields, so code that adds to a set changes it

@@ -255,5 +255,61 @@ namespace Elements
 			}
 			return result;
 		}
+		/// <summary>
+		/// Looks a fabrication part up by its item custom id (CID). The table starts empty: the code
+		/// holds no CID entries, so a fabrication part stays None here and is classified later from
+		/// its geometry by the callers.
+		/// </summary>
+		private static FormType GetFabPartFormType(int itemCustomId, string familyName, int connectorCount)
+		{
+			if (_itemCustomIdFormTypeDefinitions == null)
+			{
+				_itemCustomIdFormTypeDefinitions = new Dictionary<int, List<FormTypeDefinition>>();
+			}
+			FormType result = FormType.None;
+			if (_itemCustomIdFormTypeDefinitions.TryGetValue(itemCustomId, out List<FormTypeDefinition> formTypeDefinitions))
+			{
+				FormTypeDefinition formTypeDefinition = formTypeDefinitions.FirstOrDefault(p => p.IsEquivalentTo(familyName, connectorCount, itemCustomId));
+				if (formTypeDefinition != null)
+				{
+					result = formTypeDefinition.FormType;
+				}
+			}
+			return result;
+		}
+		/// <summary>
+		/// Cable tray and conduit fittings: the electrical part type names the fitting, whatever the
+		/// family or type name. A part type with no entry gives None.
+		/// </summary>
+		private static FormType GetFormTypeElectricalFamily(string familyName, string typeName, int connectorCount, RevitPartType revitPartType)
+		{
+			// The table is built once, on first use, and is reused for the rest of the process.
+			if (_electricalRevitPartTypeFormTypeDefinitions == null)
+			{
+				var partTypeFormTypes = new Dictionary<FormType, RevitPartType[]>
+				{
+					{ FormType.Elbow, new[] { RevitPartType.Elbow, RevitPartType.JunctionBoxElbow, RevitPartType.ChannelCableTrayElbow, RevitPartType.ChannelCableTrayVerticalElbow, RevitPartType.LadderCableTrayElbow, RevitPartType.LadderCableTrayVerticalElbow } },
+					{ FormType.Tee, new[] { RevitPartType.Tee, RevitPartType.JunctionBoxTee, RevitPartType.ChannelCableTrayTee, RevitPartType.LadderCableTrayTee } },
+					{ FormType.Cross, new[] { RevitPartType.Cross, RevitPartType.JunctionBoxCross, RevitPartType.ChannelCableTrayCross, RevitPartType.LadderCableTrayCross } },
+					{ FormType.Transition, new[] { RevitPartType.Transition, RevitPartType.ChannelCableTrayTransition, RevitPartType.LadderCableTrayTransition } },
+					{ FormType.Union, new[] { RevitPartType.Union, RevitPartType.ChannelCableTrayUnion, RevitPartType.LadderCableTrayUnion } },
+					{ FormType.Offset, new[] { RevitPartType.Offset, RevitPartType.ChannelCableTrayOffset, RevitPartType.LadderCableTrayOffset } },
+					{ FormType.Cap, new[] { RevitPartType.Cap, RevitPartType.EndCap } }
+				};
+				_electricalRevitPartTypeFormTypeDefinitions = partTypeFormTypes
+					.SelectMany(p => p.Value.Select(partType => new { partType, formType = p.Key }))
+					.ToDictionary(p => p.partType, p => new List<FormTypeDefinition> { new FormTypeDefinition { FormType = p.formType, RevitPartType = p.partType } });
+			}
+			FormType result = FormType.None;
+			if (_electricalRevitPartTypeFormTypeDefinitions.TryGetValue(revitPartType, out List<FormTypeDefinition> formTypeDefinitions))
+			{
+				FormTypeDefinition formTypeDefinition = formTypeDefinitions.FirstOrDefault(p => p.IsEquivalentTo(familyName + ": " + typeName, connectorCount, revitPartType));
+				if (formTypeDefinition != null)
+				{
+					result = formTypeDefinition.FormType;
+				}
+			}
+			return result;
+		}
 	}
 }

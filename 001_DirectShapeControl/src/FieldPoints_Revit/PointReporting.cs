@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using ObroLix.FieldPoints;
 using ObroLix.FieldPoints.UI;
-using ObroLix.FieldPoints.Views;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Parameters;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HangerWorksPro.HangerPlacement;
 using HangerWorksPro_Revit.HangerPlacement;
 
 namespace HangerWorksPro_Revit

@@ -3,12 +3,9 @@ using Autodesk.Revit.UI;
 using HangerWorksPro.Settings;
 using HangerWorksPro_Revit.Families;
 using HangerWorksPro_Revit.HangerSizing;
-using BradeLia.Enums;
-using BradeLia.Errors;
 using BradeLia.Logging;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.ElementData;
-using BradeLia.Revit.Messages;
 using BradeLia.Revit.VectorMath;
 using CydeVio.UserControls;
 using CydeVio.UserControls.Settings;
@@ -26,7 +23,7 @@ using BradeLia.Revit.ElementDistillation;
 using BradeLia.Data;
 using HangerWorksPro.Spacing;
 using HangerWorksPro.HangerSizing;
-using Elements = BradeLia.Elements;
+using BradeLia.Elements;
 using Autodesk.Revit.DB.Mechanical;
 using ObroLix.HELPERS;
 
@@ -265,7 +262,7 @@ namespace HangerWorksPro_Revit
             var anchorSymbolDataPool = new AnchorSymbolDataPool(Doc);
             foreach (var (hangerRun, hangers) in runsAndTheirHangers)
             {
-                var runElements = hangerRun.Straights.Select<Elements.IElement_MEP, ElementSizable_Revit>(x =>
+                var runElements = hangerRun.Straights.Select<IElement_MEP, ElementSizable_Revit>(x =>
                     new ElementSizable_Revit(x as Element_MEP_Revit)).ToList<IElementSizable>();
 
                 foreach (var hvac_AutoHanger in hangers)
@@ -360,7 +357,7 @@ namespace HangerWorksPro_Revit
             
         }
 
-        protected List<(IHangerRun, List<XYZ>)> getInsertionPoints(
+        protected List<(IHangerRun hangerRun, List<XYZ> insertionPoints)> getInsertionPoints(
             IHangerRule_Settings rule,
             List<IHangerRun> runs)
         {
@@ -447,7 +444,7 @@ namespace HangerWorksPro_Revit
             // A rack rule is passed on only when the selected hanger type can support multiple
             // runs and the rule asks to place across multiple runs. In every other case it is
             // null, so each run is handled on its own.
-            HangerRackRun_Settings hangerRackingRule =
+            RackHanger_Settings hangerRackingRule =
                                         rule.HangerSelection?.Hanger?.HangerType?.CanSupportMultiRun == true ?
                                         rule.RackHanger.PlaceAcrossMultipleRuns ?
                                         rule.RackHanger : null : null;
@@ -637,7 +634,7 @@ namespace HangerWorksPro_Revit
             if (validStructureIds.Count == 0) return;
             foreach (var valueTuple in rodSizables.Select(x =>
                          (x, x.GetNearestStructureInDirection(
-                             validStructureIds, Doc, true)))
+                             validStructureIds, Doc)))
                          .Where(x => x.Item2.Item2 != 0))
             {
                 var structure = valueTuple.Item2.Item1;

@@ -2,28 +2,17 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Hangers;
-using FabPro;
 using ObroLix.HELPERS;
-using HangerWorksPro.Graphics;
-using HangerWorksPro.HangerPlacement;
 using HangerWorksPro.HangerSizing;
 using HangerWorksPro.RunSplitting;
-using HangerWorksPro.RunSplitting.Rules;
 using HangerWorksPro.Settings;
 using HangerWorksPro.Spacing;
-using HangerWorksPro.Spacing.Direction;
 using HangerWorksPro_Revit.HangerPlacement;
 using HangerWorksPro_Revit.Spacing;
 using BradeLia.Logging;
 using BradeLia.Maths.Geometry;
-using BradeLia.Maths.Statistics;
-using BradeLia.Maths.Statistics.Intervals;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.ElementData;
-using BradeLia.Revit.ModelState;
-using BradeLia.Revit.Serialisation.Models.Data;
-using BradeLia.Revit.View3D.ElementDrawing;
-using BradeLia.Revit.View3D.Math.Algorithms;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -148,7 +137,7 @@ namespace HangerWorksPro_Revit
             // duct. Only the first condition is checked; otherwise layoutType stays null.
             if (hangerSettings is IMultiHangerSettings multiHangerSettings)
             {
-                if (hangerSettings.Conditions?.Any() == true && hangerSettings.Conditions.FirstOrDefault().DuctShapeType == ConnectorProfileType.Round)
+                if (hangerSettings.Conditions?.Any() == true && hangerSettings.Conditions.FirstOrDefault().DuctShapeType == global::Rules.DuctShapeType.ROUND)
                 {
                     layoutType = multiHangerSettings.Rule;
                 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using HangerWorksPro.HangerPlacement;
 using HangerWorksPro_Revit.HangerPlacement;
 
 namespace HangerWorksPro_Revit

@@ -11,7 +11,7 @@ namespace Hangers
         public bool Selected
         {
             get => Get<bool>("Selected", null, false);
-            set => SetNotify(value, null, "Selected");
+            set => SetNotify(value, propertyName: "Selected");
         }
 
         public int AnchorId { get; set; }

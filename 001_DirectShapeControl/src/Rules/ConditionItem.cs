@@ -1,4 +1,3 @@
-using BradeLia.Services;
 
 namespace Rules
 {

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BradeLia.Data.Extensions;
 using BradeLia.Logging;
 using Revit_Core.Commands;
 using Revit_Core.Extensions;

@@ -1,9 +1,7 @@
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.Communication;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Views;
 using BradeLia.Data;
-using BradeLia.Profiles;
 using BradeLia.Revit.ElementDistillation;
 using Tags.Model;
 using System;

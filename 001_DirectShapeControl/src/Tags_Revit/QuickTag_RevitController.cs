@@ -13,9 +13,7 @@ using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
-using BradeLia.Settings.StaticClasses;
 using BradeLia.Traversal;
-using BradeLia.Utilities;
 using CydeVio.Dialogs.ViewModels.Message;
 using SelectAllLike.Model;
 using System;
@@ -398,7 +396,7 @@ namespace Tags_Revit
         private BIMProViewGrid buildGrid(IEnumerable<QuickTagRule> quickTagRules, List<Element> elements)
         {
             var bboxes = elements.Select(x => x.get_BoundingBox(null));
-            var gridInput = GeometryUtils.MergeBBoxes(bboxes);
+            var gridInput = GeometryUtils_4_4_2_2.MergeBBoxes(bboxes);
             var tagNames = new HashSet<string>(quickTagRules.Select(p => p.TagName).Distinct());
             var tagFamilySymbols = new FilteredElementCollector(uiDoc.Document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().Where(p => tagNames.Contains(BIMProFamilyName.GetFullName(p.FamilyName, p.Name))).Select(p => new FamilySymbolSize(p)).ToList();
             var gridHeight = 0d;

@@ -23,7 +23,7 @@ namespace CalviRex
 
 			// Success and Canceled map to their own statuses; every other status, including Error,
 			// counts as Failed.
-			var resultStatus = response.Status == ResponseStatus.Success ? Results.Status.Succeeded : response.Status == ResponseStatus.Canceled ? Results.Status.Cancelled : Results.Status.Failed;
+			var resultStatus = response.Status == ResponseStatus.Successed ? Results.Status.Succeeded : response.Status == ResponseStatus.Canceled ? Results.Status.Cancelled : Results.Status.Failed;
 			if (resultStatus == Results.Status.Succeeded)
 			{
 				logUploadCollectionToDatadog(response.Drawings, resultStatus, response.TimeSpent, "Drawings");
@@ -149,15 +149,15 @@ namespace CalviRex
 			response.ErrorMessage = errorMessage;
 			// One Error response is made per item, each holding only that item, so the failure
 			// count matches the number of items in the package.
-			var drawingResultCount = package.Drawings.Select(x => new ResponseData<DrawingDataMessage>(ResponseStatus.Error, packageId, new List<DrawingDataMessage> { x })).ToList();
+			var drawingResultCount = package.Drawings.Select(x => new ResponseData<DrawingDataMessage>(ResponseStatus.Failed, packageId, new List<DrawingDataMessage> { x })).ToList();
 			response.Drawings = drawingResultCount;
-			var fabProResultCount = package.FabProObjects.Select(x => new ResponseData<FabProDataMessage>(ResponseStatus.Error, packageId, new List<FabProDataMessage> { x })).ToList();
+			var fabProResultCount = package.FabProObjects.Select(x => new ResponseData<FabProDataMessage>(ResponseStatus.Failed, packageId, new List<FabProDataMessage> { x })).ToList();
 			response.FabProObjects = fabProResultCount;
-			var conduitBendResultCount = package.ConduitBends.Select(x => new ResponseData<ConduitDataMessage>(ResponseStatus.Error, packageId, new List<ConduitDataMessage> { x })).ToList();
+			var conduitBendResultCount = package.ConduitBends.Select(x => new ResponseData<ConduitDataMessage>(ResponseStatus.Failed, packageId, new List<ConduitDataMessage> { x })).ToList();
 			response.ConduitBendInfos = conduitBendResultCount;
 			// Status is set last, after all collections are replaced, so it describes the response
 			// as rebuilt.
-			response.Status = ResponseStatus.Error;
+			response.Status = ResponseStatus.Failed;
 		}
 		/// <summary>
 		/// Conduit bend results are reported only when either of these feature locks is enabled on

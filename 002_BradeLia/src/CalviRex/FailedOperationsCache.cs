@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
-using BradeLia.DesktopApp.HttpManagers.Exceptions;
+using System.Threading.Tasks;
 using BradeLia.Logging;
-using MitaVel.UI.Dialogs.ViewModels;
-using MitaVel.UI.UserControls.ViewModels;
+using CalviRex.Helpers.Enums;
 using Newtonsoft.Json;
 
 namespace CalviRex
@@ -15,11 +17,19 @@ namespace CalviRex
         /// dictionary.
         /// </summary>
         private static ConcurrentDictionary<string, PackageData> _failedOperations = new();
-        public static async Task Reupload(PackageViewModel packageViewModel)
+        /// <summary>
+        /// Shows a message to the user; the desktop window shows it in a message box. Replaceable,
+        /// so that a run without a window (or a test) can take the message instead.
+        /// </summary>
+        internal static Action<string> ShowError { get; set; } = message => System.Windows.MessageBox.Show(message);
+
+        /// <summary>
+        /// Uploads a failed package of a batch again, from the step it failed at.
+        /// <paramref name="onPackageProcessingFinished"/> (the package row of the window, for
+        /// instance) is told when the package is done.
+        /// </summary>
+        public static async Task Reupload(Guid batchGuid, int packageId, string packageName, EventHandler<EventArgs> onPackageProcessingFinished = null)
         {
-            var batchGuid = packageViewModel.BatchGuid;
-            var packageId = packageViewModel.PackageId.Value;
-            var packageName = packageViewModel.Name;
             var keyValue = GetKey(batchGuid, packageId);
             if (_failedOperations.TryGetValue(keyValue, out var package))
             {
@@ -30,7 +40,10 @@ namespace CalviRex
                     handleAbscentPackage(packageId, packageName);
                     return;
                 }
-                package.ServicePackageProcessingFinished += packageViewModel.OnServicePackageProcessingFinished;
+                if (onPackageProcessingFinished != null)
+                {
+                    package.ServicePackageProcessingFinished += onPackageProcessingFinished;
+                }
                 await PipesCache.StartTask(batchGuid, packageId, package, async () =>
                 {
                     var uploadResult = new IxviDex.Entities.Responses.BatchResponse();
@@ -55,7 +68,7 @@ namespace CalviRex
         {
             var errorMsg = $"Package \"{packageName}\", with id \"{packageId}\", was not found within a chosen batch";
             Log.Instance.Error(errorMsg);
-            MessageBox.Show(errorMsg);
+            ShowError?.Invoke(errorMsg);
         }
 
         public static void Add(PackageData packageData)
@@ -76,13 +89,17 @@ namespace CalviRex
             _failedOperations = JsonConvert.DeserializeObject<ConcurrentDictionary<string, PackageData>>(json);
         }
 
-        public static void RegisterMainEvents(MainViewModel mainViewModel)
+        /// <summary>
+        /// Hands every cached package to <paramref name="reattachEvents"/> (the main window's
+        /// handler wiring).
+        /// </summary>
+        public static void RegisterMainEvents(Action<PackageData> reattachEvents)
         {
             foreach (var failedOperation in _failedOperations)
             {
                 // Event handlers are not part of the JSON, so after loading, each package must be
                 // wired to the main view model again.
-                mainViewModel.ReatachEventsToPackageData(failedOperation.Value);
+                reattachEvents(failedOperation.Value);
             }
         }
 

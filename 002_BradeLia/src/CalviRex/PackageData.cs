@@ -12,6 +12,7 @@ using CalviRex.ColumnMapping;
 using CalviRex.Helpers.Enums;
 using CalviRex.Helpers.EventArguments;
 using RestSharp;
+using ResponseStatus = IxviDex.Entities.Messages.ResponseMessages.ResponseStatus;
 
 namespace CalviRex;
 public class PackageData
@@ -153,7 +154,7 @@ public class PackageData
 	/// <param name="jobId">The job identifier.</param>
 	/// <param name="packageId">The package identifier.</param>
 	/// <param name="response">The response.</param>
-	internal void HandleCancelation(Guid batchGuid, int? jobId, int? packageId, BatchResponse response)
+	internal void HandleCancelation(Guid batchGuid, int? jobId, int? packageId, BatchResponse response = null)
 	{
 		// Without a response object, nothing is known of the finished steps, so only drawings are
 		// reported as cancelled.
@@ -320,7 +321,7 @@ public class PackageData
 			// Indicate the packaging process has succeeded (though it actually didn't fully, the final configuration did).
 			if (response != null)
 			{
-				response.Status = ResponseStatus.Success;
+				response.Status = ResponseStatus.Successed;
 			}
 			Status = PackageUploadStatus.Success;
 			return;
@@ -342,7 +343,7 @@ public class PackageData
 		{
 			if (response != null)
 			{
-				response.Status = ResponseStatus.Success;
+				response.Status = ResponseStatus.Successed;
 			}
 
 			return;
@@ -459,7 +460,7 @@ public class PackageData
 			}
 
 			response?.Drawings?.Add(new ResponseData<DrawingDataMessage>(
-				drawingResponse.StatusCode == System.Net.HttpStatusCode.OK ? ResponseStatus.Success : ResponseStatus.Failed,
+				drawingResponse.StatusCode == System.Net.HttpStatusCode.OK ? ResponseStatus.Successed : ResponseStatus.Failed,
 				packageId,
 				drawingResponse.Data.Select(d => d.AsDrawingInfo()).ToList()));
 
@@ -597,7 +598,7 @@ public class PackageData
 				this.SavedFabProDataMessages = fabProResponse.Data.ResultData;
 
 				response?.FabProObjects?.Add(new ResponseData<FabProDataMessage>(
-					fabProResponse.StatusCode == System.Net.HttpStatusCode.OK ? ResponseStatus.Success : ResponseStatus.Failed,
+					fabProResponse.StatusCode == System.Net.HttpStatusCode.OK ? ResponseStatus.Successed : ResponseStatus.Failed,
 					packageId,
 					fabProResponse.Data.ResultData));
 
@@ -647,7 +648,7 @@ public class PackageData
 				}
 
 				response?.FabProObjects?.Add(new ResponseData<FabProDataMessage>(
-					ResponseStatus.Success,
+					ResponseStatus.Successed,
 					packageId,
 					package.FabProObjects));
 
@@ -776,14 +777,14 @@ public class PackageData
 				&& conduitBendResponse.Data.ResultData.Any())
 			{
 				response?.ConduitBendInfos?.Add(new ResponseData<ConduitDataMessage>(
-					conduitBendResponse.StatusCode == System.Net.HttpStatusCode.OK ? ResponseStatus.Success : ResponseStatus.Failed,
+					conduitBendResponse.StatusCode == System.Net.HttpStatusCode.OK ? ResponseStatus.Successed : ResponseStatus.Failed,
 					package.PackageId.Value,
 					conduitBendResponse.Data.ResultData));
 
 				this.InvokeConduitBendsProcessSuccess(batchGuid, jobId, packageId);
 				if (response != null)
 				{
-					response.Status = ResponseStatus.Success;
+					response.Status = ResponseStatus.Successed;
 				}
 
 				// Only this point and the no-conduit path in PostConduitBends set the package

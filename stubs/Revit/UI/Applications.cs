@@ -16,7 +16,9 @@ namespace Autodesk.Revit.UI
     /// </summary>
     public class UIControlledApplication
     {
-        private readonly Dictionary<string, List<RibbonPanel>> _ribbonPanels = new Dictionary<string, List<RibbonPanel>>();
+        // The host has one ribbon (Autodesk.Windows.ComponentManager.Ribbon), so its add-in panels
+        // are kept for every application object alike.
+        private static readonly Dictionary<string, List<RibbonPanel>> ribbonPanels = new Dictionary<string, List<RibbonPanel>>();
 
         public UIControlledApplication(ControlledApplication controlledApplication)
         {
@@ -62,17 +64,17 @@ namespace Autodesk.Revit.UI
             findTab(tabName).Panels.Add(windowsPanel);
 
             var panel = new RibbonPanel(tabName, panelName, windowsPanel);
-            if (!_ribbonPanels.ContainsKey(tabName))
+            if (!ribbonPanels.ContainsKey(tabName))
             {
-                _ribbonPanels[tabName] = new List<RibbonPanel>();
+                ribbonPanels[tabName] = new List<RibbonPanel>();
             }
-            _ribbonPanels[tabName].Add(panel);
+            ribbonPanels[tabName].Add(panel);
             return panel;
         }
 
         public List<RibbonPanel> GetRibbonPanels(string tabName)
         {
-            return _ribbonPanels.TryGetValue(tabName, out List<RibbonPanel> panels) ? panels.ToList() : new List<RibbonPanel>();
+            return ribbonPanels.TryGetValue(tabName, out List<RibbonPanel> panels) ? panels.ToList() : new List<RibbonPanel>();
         }
 
         /// <summary>Records the pane; its provider sets up the pane's content and initial state at once.</summary>

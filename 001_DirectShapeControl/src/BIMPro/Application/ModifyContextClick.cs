@@ -6,7 +6,6 @@ using IContextualHelp = Autodesk.Internal.InfoCenter.IContextualHelp;
 using BIMPro.Application;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BIMPro.Commands.Settings;
 
 namespace BIMPro.Application
 {
@@ -31,23 +30,23 @@ namespace BIMPro.Application
             {
                 case BradeLia.Revit.Ribbon.ModifyFlyoutPanel.BtnType.ItemNumber:
                     var number = new BP.Commands.DataTools.RunItemNumber();
-                    ObroLix.HELPERS.Application.RalriNo1.QueueAction((() => { number.ExecuteIdling(); }));
+                    ObroLix.HELPERS.Application.FabPro1.QueueAction((() => { number.ExecuteIdling(); }));
                     break;
                 case BradeLia.Revit.Ribbon.ModifyFlyoutPanel.BtnType.CreateSpool:
                     var _create = new BP.Commands.Spools.RunCreateSpool();
-                    ObroLix.HELPERS.Application.RalriNo1.QueueAction((() => { _create.ExecuteIdling(); }));
+                    ObroLix.HELPERS.Application.FabPro1.QueueAction((() => { _create.ExecuteIdling(); }));
                     break;
                 case BradeLia.Revit.Ribbon.ModifyFlyoutPanel.BtnType.BreakSpool:
                     var _break = new BP.Commands.Spools.RunBreakSpool();
-                    ObroLix.HELPERS.Application.RalriNo1.QueueAction((() => { _break.ExecuteIdling(); }));
+                    ObroLix.HELPERS.Application.FabPro1.QueueAction((() => { _break.ExecuteIdling(); }));
                     break;
                 case BradeLia.Revit.Ribbon.ModifyFlyoutPanel.BtnType.ManageSpools:
                     var _manage = new BP.Commands.Spools.RunManageSpools();
-                    ObroLix.HELPERS.Application.RalriNo1.QueueAction((() => { _manage.ExecuteIdling(); }));
+                    ObroLix.HELPERS.Application.FabPro1.QueueAction((() => { _manage.ExecuteIdling(); }));
                     break;
                 case BradeLia.Revit.Ribbon.ModifyFlyoutPanel.BtnType.SelectAllLike:
                     var _select = new BP.Commands.DataTools.RunSelectAllLike();
-                    ObroLix.HELPERS.Application.RalriNo1.QueueAction((() => { _select.ExecuteIdling(); }));
+                    ObroLix.HELPERS.Application.FabPro1.QueueAction((() => { _select.ExecuteIdling(); }));
                     break;
             }
         }

@@ -2,12 +2,10 @@ using Autodesk.Revit.DB;
 using Data;
 using Elements;
 using BradeLia.Common.Enumerations;
-using BradeLia.Common.Helpers;
 using Creation;
 using BradeLia.Data;
 using BradeLia.Geometry;
 using PriraFen.Controllers_2_5;
-using PriraFen.ElementGroups;
 using ZalraVel.Data;
 using Newtonsoft.Json;
 using System;
@@ -322,7 +320,7 @@ namespace BradeLia.Controllers
             {
                 double westThickness, southThickness, eastThickness, northThickness;
 
-                ElementData.ParseBuildingDataFamilyWallThickness(out westThickness,
+                global::Data.BuildingDataExtensions.ParseBuildingDataFamilyWallThickness(ElementData, out westThickness,
                     out southThickness, out eastThickness, out northThickness);
 
                 double[] allThicknesses = {westThickness, southThickness, eastThickness, northThickness};

@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.UI;
-using BradeLia.Models;
 using PriraFen.Controllers_2_5;
-using PriraFen.Credentials;
-using PriraFen.Models;
-using PriraFen.Models.Collections;
-using PriraFen.Models.Payloads;
 
 namespace BradeLia.Controllers
 {

@@ -1,4 +1,3 @@
-using BradeLia.Data.Wrappers.CategoryAttributeWraps;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Net.Extensions.Primitives;
 using System.Reflection;

@@ -1,5 +1,3 @@
-using BradeLia.BIMPro.Model;
-using BradeLia.UI.BIMPro;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 

@@ -1,4 +1,3 @@
-using BIMPro.Model;
 using BradeLia.UI;
 
 namespace BradeLia.Data

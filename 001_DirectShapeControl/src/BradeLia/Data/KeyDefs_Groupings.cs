@@ -1,5 +1,4 @@
 using BradeLia.UI;
-using BradeLia.UI.BIMPro;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using BradeLia.UI.BIMPro;
 
 namespace BradeLia.Data
 {

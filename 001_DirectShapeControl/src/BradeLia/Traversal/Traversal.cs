@@ -682,7 +682,7 @@ namespace BradeLia.Traversal
 		/// allowedSpoolId keeps all elements. "-1" keeps only non-spool elements. Any other id
 		/// keeps non-spool elements plus that spool's elements.
 		/// </summary>
-		public static Graph<ITraversable> CreateITraversableGraph(ObjectPool<ITraversable> elementPool, IEnumerable<ITraversable> bimproElements, List<ConnectorData> allUnconnectedConnectors, string allowedSpoolId)
+		public static Graph<ITraversable> CreateITraversableGraph(ObjectPool<ITraversable> elementPool, IEnumerable<ITraversable> bimproElements, List<ConnectorData> allUnconnectedConnectors, string allowedSpoolId = null)
 		{
 
 			List<ITraversable> filteredBIMProList = bimproElements.ToList();
@@ -780,7 +780,7 @@ namespace BradeLia.Traversal
 		/// groups. Each other group is gathered by a depth-first search started from a
 		/// not-yet-gathered end, meaning an element with exactly one neighbour.
 		/// </summary>
-		public static List<Graph<ITraversable>> SplitITraversableGraphByConnectivity(ObjectPool<ITraversable> elementPool, Graph<ITraversable> _fullGraph, List<ConnectorData> allUnconnectedConnectors, string allowedSpoolId)
+		public static List<Graph<ITraversable>> SplitITraversableGraphByConnectivity(ObjectPool<ITraversable> elementPool, Graph<ITraversable> _fullGraph, List<ConnectorData> allUnconnectedConnectors, string allowedSpoolId = null)
 		{
 			List<HashSet<ITraversable>> _sets = new List<HashSet<ITraversable>>();
 			List<ITraversable> gatheredIds = new List<ITraversable>();
@@ -804,7 +804,7 @@ namespace BradeLia.Traversal
 				if (startElement == null)
 					break;
 
-				List<ITraversable> nextList = Graph<ITraversable>.DepthFirstSearch(_fullGraph, startElement);
+				var nextList = Graph<ITraversable>.DepthFirstSearch(_fullGraph, startElement);
 				//rebuild a new HashSet from DFS result
 				HashSet<ITraversable> _nextSet = new HashSet<ITraversable>(nextList);
 

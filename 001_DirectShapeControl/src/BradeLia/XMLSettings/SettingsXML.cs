@@ -139,7 +139,7 @@ namespace BradeLia.XMLSettings
                     XMLSettings.SettingsVersion = new BRADELIA_Version(Assembly.GetCallingAssembly().GetName().Version);
                     serializer.Serialize(textWriter, XMLSettings);
                 }
-                Analytics.CommandStack.UpdateTrackedSettings(filePathName);
+                Logging.Analytics.CommandStack.UpdateTrackedSettings(filePathName);
                 return true;
             }
             catch (Exception e)
@@ -165,7 +165,7 @@ namespace BradeLia.XMLSettings
                 XMLSettings = new T();
             }
 
-            Analytics.CommandStack.UpdateTrackedSettings(filePathName);
+            Logging.Analytics.CommandStack.UpdateTrackedSettings(filePathName);
         }
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace BradeLia.XMLSettings
 		        returnedSettings.SettingsVersion = callingVersion;
 	        }
 
-	        Analytics.CommandStack.UpdateTrackedSettings(filePathName);
+	        Logging.Analytics.CommandStack.UpdateTrackedSettings(filePathName);
 			return returnedSettings;
         }
 

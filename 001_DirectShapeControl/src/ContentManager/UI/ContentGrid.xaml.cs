@@ -7,9 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
-using BradeLia.RevitSupport.Extensions;
 using Autodesk.Revit.DB;
-using BradeLia.Revit.PropertyData.PropertyDefinitionGroupings;
 using Autodesk.Revit.DB.Plumbing;
 
 

@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Autodesk.Revit.UI;
-using ContentManager.UI.Service;
 using ContentManager.UI.ViewModels;
-using ContentManager.UI.Beta;
 
 
 namespace ContentManager.UI

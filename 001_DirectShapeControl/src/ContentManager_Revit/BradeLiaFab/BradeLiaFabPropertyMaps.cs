@@ -1,4 +1,4 @@
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using BradeLia.Common.Products;
-using BradeLia.Direct;
 using BradeLia.Net.Utilities;
 using BradeLia.UI.Extensions;
 using CydeVio.Dialogs.ViewModels;

@@ -1,7 +1,6 @@
 using BradeLia.Logging;
 using BradeLia.UI.Extensions;
 using CydeVio.UserControls.MultiEditDataGridColumns;
-using CydeVio.UserControls.MultiEditDataGridColumns.Extras;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using BIMPro.Extensions;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
 using Dimensions.UI;

@@ -1,6 +1,5 @@
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
-using ObroLix.Libraries.Extensions;
 using BradeLia.UI.Extensions;
 using Newtonsoft.Json;
 

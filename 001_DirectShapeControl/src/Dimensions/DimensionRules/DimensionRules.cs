@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Dimensions.Common.Attributes;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
 using Dimensions.UI;

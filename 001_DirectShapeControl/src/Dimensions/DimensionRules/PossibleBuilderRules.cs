@@ -1,4 +1,3 @@
-using Dimensions.Common.Attributes;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
 using Dimensions.UI;

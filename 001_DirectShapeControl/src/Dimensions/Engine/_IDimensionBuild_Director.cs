@@ -1,11 +1,7 @@
 using Dimensions.DimensionRules;
 using Elements;
-using Elements.Dimensions.Extensions;
-using Elements.Dimensions.Services;
-using Elements.Import.EntityMappers;
 using BradeLia.Common;
 using BradeLia.Common.Enumerations;
-using BradeLia.Common.Extensions;
 using BradeLia.Data;
 using BradeLia.Geometry;
 using BradeLia.Maths.Geometry;

@@ -1,11 +1,8 @@
 using Dimensions.Common.Interfaces;
-using ObroLix.BIMPro.UI.UserControls.SharedRules;
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Common.Interfaces;
-using BradeLia.Net.Extensions.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using ValueConverters = EvteRex.Extensions.ValueConverters;
 
 namespace Dimensions.UI
 {

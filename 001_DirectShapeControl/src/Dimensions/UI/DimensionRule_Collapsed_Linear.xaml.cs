@@ -1,19 +1,15 @@
-using ObroLix.BIMPro.UI.UserControls.SharedRules;
 using System.Windows.Controls;
 using ObroLix.BRADELIA.WPF.Controls;
-using ValueConverters = EvteRex.Extensions.ValueConverters;
 using Dimensions.Common.Interfaces;
 using Dimensions.UI;
 using BradeLia.Common.Interfaces;
 using System.Windows;
 using Newtonsoft.Json;
-using BIMPro.UI.UserControls.SharedEngine;
 using System.Windows.Media.Animation;
 using Dimensions.DimensionRules;
 using Dimensions;
-using BradeLia.Net.Extensions.Collections.Generic;
 using System.Runtime.CompilerServices;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 namespace Dimensions.UI
 {

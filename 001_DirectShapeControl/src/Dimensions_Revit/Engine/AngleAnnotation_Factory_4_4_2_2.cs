@@ -15,7 +15,6 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Families;
-using ObroLix.HELPERS.GeometryManipulation;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

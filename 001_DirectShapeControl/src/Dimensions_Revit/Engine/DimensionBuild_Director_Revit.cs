@@ -6,9 +6,6 @@ using Dimensions.Engine;
 using Dimensions.Engine.DimensionBuilders;
 using Dimensions_Revit.Engine.DimensionBuilders;
 using Dimensions_Revit.Families;
-using Dimensions_Revit.HELPERS;
-using Dimensions_Revit.HELPERS.Structs;
-using ObroLix.Environment;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.Hangers;
@@ -420,7 +417,7 @@ namespace Dimensions_Revit.Engine
                 {
                     var taps_ConnectorData = _oletOrTap.ConnectorDatas.Where(x => x.IsPrimary).First();
 
-                    var surfaces = GeometryUtils.GetPlanarFaces(straight.Element);
+                    var surfaces = GeometryUtils_4_4_2_2.GetPlanarFaces(straight.Element);
 
                     foreach (var item in surfaces)
                     {
@@ -934,7 +931,7 @@ private List<DimensionDefinition_Revit> convertToDatumDimensions(
             if (!_set.Any(x => x.GeometryObjectType.Equals(Dimensions.Common.Constants.GeometryObjectTypes.PlanarFace, StringComparison.InvariantCultureIgnoreCase)))
             {
                 var _ref = _set.FirstOrDefault(x => x.Element.IsStraight) ??
-                           _set.FirstOrDefault(x => GeometryUtils.GetClosestFaceByCoord(x.Element.Element, x.Coord) != null);
+                           _set.FirstOrDefault(x => GeometryUtils_4_4_2_2.GetFaceByCoord(x.Element.Element, x.Coord) != null);
 
                 _ref?.UpdateRefToClosestPlaneOrLine(_ref.Element, direction);
             }

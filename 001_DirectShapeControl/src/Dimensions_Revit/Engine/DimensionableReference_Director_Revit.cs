@@ -2,8 +2,6 @@ using Autodesk.Revit.DB;
 
 using Dimensions.Engine;
 using Dimensions_Revit.Engine.DimensionableBIMProElements;
-using Dimensions_Revit.RevitDimensions;
-using Dimensions_Revit.RevitDimensions.Families;
 
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;

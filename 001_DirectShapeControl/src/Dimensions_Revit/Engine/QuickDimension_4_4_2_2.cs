@@ -5,7 +5,7 @@ using ObroLix.HELPERS.Views;
 using BradeLia.Common.Enumerations;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.XMLSettings;
 using Dimensions;

@@ -13,7 +13,6 @@ using BradeLia.Maths.Vectors;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
-using IGeometryObject = Dimensions.Common.Interfaces.IGeometryObject;
 
 namespace Dimensions_Revit.Families
 {

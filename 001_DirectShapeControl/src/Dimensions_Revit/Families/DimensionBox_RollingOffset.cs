@@ -4,7 +4,6 @@ using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Families;
-using ObroLix.HELPERS.Utilities;
 using BradeLia.Common.Enumerations;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;

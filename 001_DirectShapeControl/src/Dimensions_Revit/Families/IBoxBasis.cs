@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Families;
-using BradeLia.Bentley.IES.Data.AutoEntities_Models;
 using BradeLia.Maths.Vectors;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.Utilities;

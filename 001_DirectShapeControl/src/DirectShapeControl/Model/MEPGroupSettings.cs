@@ -1,4 +1,3 @@
-using BradeLia.Common.Messengers;
 
 namespace DirectShapeControl.Model
 {

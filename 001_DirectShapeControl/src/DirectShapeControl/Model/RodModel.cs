@@ -116,6 +116,12 @@ namespace DirectShapeControl.Model
         [JsonProperty( NullValueHandling = NullValueHandling.Ignore )]
         public virtual string CouplingRodToRodAttachment { get; set; } = string.Empty;
 
+        /// <summary>
+        ///     The coupler the rod coupler settings give for this rod's size and length.
+        /// </summary>
+        [JsonProperty( NullValueHandling = NullValueHandling.Ignore )]
+        public virtual string Coupler { get; set; } = string.Empty;
+
         
         [JsonProperty( NullValueHandling = NullValueHandling.Ignore )]
         public virtual double ClampAngle { get; set; } = 0.03d;

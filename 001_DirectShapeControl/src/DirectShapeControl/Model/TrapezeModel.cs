@@ -318,7 +318,7 @@ namespace DirectShapeControl.Model
         /// true if trapeze's struts are connected to nuts and nuts are connected to structural framing
         /// false if trapeze's struts are connected to structural framing
         /// </param>
-        public (double x, double y) GetStrutNutAttachmentPoint(double hardwareOffset, bool isStrutNutConnection)
+        public (double Distance, double Offset) GetStrutNutAttachmentPoint(double hardwareOffset, bool isStrutNutConnection)
         {
             // These constants come from Trapeze.TIER_MATERIAL_THICKNESS and KINK_HEIGHT. Changing
             // them moves every attachment point below.

@@ -10,7 +10,6 @@ using Galrinix.Revit.Filters;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Util.Constants;
 using BradeLia.Revit.VectorMath;
 using System;
 using System.Collections.Generic;
@@ -52,7 +51,7 @@ namespace DirectShapeControl.Traverse
         /// The start element is never returned; the result is null when no connected element with
         /// hangers is reached.
         /// </summary>
-        internal static Element GetFirstMepWithHangerRun(Element mep)
+        internal static Element GetFirstMepWithHangerRun(this Element mep)
         {
             return getFirstMep(mep, mep, new List<int>());
         }

@@ -10,6 +10,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Plumbing;
 using BradeLia.Revit.Application;
+using FabricationService = DirectShapeControl.Model.FabricationService;
 
 namespace DirectShapeControl.Utils
 {

@@ -21,12 +21,6 @@ using BradeLia.Logging;
 using BradeLia.Maths;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
-using BradeLia.Maths.Vectors.Extensions;
-using BradeLia.Maths.Vectors.VectorMath;
-using BradeLia.Maths.Vectors.VectorMath.Enums;
-using BradeLia.Maths.Vectors.VectorMath.Types2D;
-using BradeLia.Maths.Vectors.VectorMath.Types3D;
-using BradeLia.Maths.Vectors.VectorMath.Utility;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
@@ -39,7 +33,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
-using CurveCollection = Autodesk.Revit.DB.CurveCollection;
 using Line = Autodesk.Revit.DB.Line;
 using Plane = Autodesk.Revit.DB.Plane;
 
@@ -475,7 +468,7 @@ namespace DirectShapeControl.Utils
 
                 UpdateDirectionInformation(doc, newSettings, dir);
                 var transSplit = splitter.GetNewAlignedDirectShapeTransform(point);
-                var hanger = HangerUtils.CreateHanger(doc, newSettings, transSplit, pipe.GetCategory());
+                var hanger = HangerUtils.CreateHanger(doc, newSettings, transSplit, pipe.GetCategory(), false);
                 hangers.Add(hanger);
                 last = point;
             }
@@ -517,6 +510,30 @@ namespace DirectShapeControl.Utils
             UpdateSplittedAssignment(document, hangerOrigin, settings, revitLinkTransform, new List<IEnumerable<Element>>());
         }
 
+        /// <summary>
+        /// After a run is split into several elements, points the hanger at the element of each of
+        /// its runs that now lies under it. Ids that no longer resolve are kept as they are. The
+        /// traversals are kept in existenceTraverses, so hangers on one run share one traversal.
+        /// </summary>
+        internal static void UpdateSplittedAssignment(Document document, XYZ hangerOrigin, HangerSettings settings, Transform revitLinkTransform, List<IEnumerable<Element>> existenceTraverses)
+        {
+            var mepIds = new List<string>();
+            foreach (var mepId in settings.MepIds)
+            {
+                var mep = document.GetElement(mepId);
+                if (mep == null)
+                {
+                    mepIds.Add(mepId);
+                    continue;
+                }
+
+                var nearest = mep.GetTraverseByMep(existenceTraverses, _ => true).GetNearestByLocationCurve(hangerOrigin, revitLinkTransform);
+                mepIds.Add((nearest ?? mep).UniqueId);
+            }
+
+            settings.MepIds = mepIds.Distinct().ToList();
+        }
+
         internal static Transform GetAlignedTransform(this Element mep, XYZ hangerPosition, HangerFittingRotation rotation, Transform revitLinkTransform, bool includeInsulation, double elbowEvaluation = 0.5, bool isPositionEvaluated = false)
         {
             XYZ dir = null;
@@ -534,11 +551,11 @@ namespace DirectShapeControl.Utils
 
                 if (mep.IsElbow())
                 {
-                    if (mep.IsAngled())
+                    if (MepFilter.IsAngled(mep))
                     {
                         ductCurve = GetAngledElbowCenterLine(mep, revitLinkTransform, hangerPosition, elbowEvaluation, isPositionEvaluated, out dir, out pointOnCurve);
                     }
-                    else if (mep.IsRectMepSystem(true))
+                    else if (MepFilter.IsRectMepSystem(mep, true))
                     {
                         ductCurve = GetSquareDuctElbowCenterLine(mep, rotation, includeInsulation, revitLinkTransform, out dir);
                         // Rotated fittings are hung at the middle of the centre line. The default
@@ -627,7 +644,7 @@ namespace DirectShapeControl.Utils
             // the corner into the bend. For two perpendicular legs this is the 45 degree bisector.
             XYZ meetingDir = (directions[0] + directions[1]).Normalize().Negate();
 
-            var width = mep.GetOuterMepSize(includeInsulation, precise: true)?.Width ?? 1;
+            var width = mep.GetOuterMepSize(includeInsulation, considerOrientation: true)?.Width ?? 1;
             // Half the elbow width times the square root of two is half the diagonal of a square
             // with that side. For example, a width of 2 gives about 1.414, so the line runs that
             // far either side of the meeting point. If the size cannot be read, a width of 1 is
@@ -880,7 +897,7 @@ namespace DirectShapeControl.Utils
             }
         }
 
-        internal static IEnumerable<Element> GetTraverseByMep(Element mep)
+        internal static IEnumerable<Element> GetTraverseByMep(this Element mep)
         {
             return GetTraverseByMep(mep, new List<IEnumerable<Element>>(), _ => true);
         }
@@ -890,7 +907,7 @@ namespace DirectShapeControl.Utils
             return GetEntireTraverseByMep(mep, new List<IEnumerable<Element>>());
         }
 
-        internal static IEnumerable<Element> GetTraverseByMep(Element mep, List<IEnumerable<Element>> existenceTraverses, Func<Element, bool> filter)
+        internal static IEnumerable<Element> GetTraverseByMep(this Element mep, List<IEnumerable<Element>> existenceTraverses, Func<Element, bool> filter)
         {
             IEnumerable<Element> mepSelectedTraverse = null;
             // Reuses a cached traverse only if all its elements are still valid and it contains
@@ -966,7 +983,7 @@ namespace DirectShapeControl.Utils
                 {
                     // A point inside a curve's scope wins at once, even if a later element would
                     // be closer.
-                    if (mepCurve.IsPointInsideLineScope(point))
+                    if (GeometryUtils.IsPointInsideLineScope(point, mepCurve))
                         return mep;
                     var distance = mepCurve.Distance(point);
 
@@ -1027,7 +1044,7 @@ namespace DirectShapeControl.Utils
             var existenceTraverses = new List<IEnumerable<Element>>();
             // Keeps the services in galrinix1 whose run, filtered to the category of some service in
             // galrinix2, reaches that service. Traverses are cached across the whole call.
-            return galrinix1.Where(mep1 => galrinix2.Any(mep2 => mep1.GetTraverseByMep(existenceTraverses, e => e.Category.HasBuiltInCategory(mep2.GetCategory().GetBuiltInCategory())).Any(m => m.Id.GetValue_Integer() == mep2.Id.GetValue_Integer()))).ToList();
+            return galrinix1.Where(mep1 => galrinix2.Any(mep2 => mep1.GetTraverseByMep(existenceTraverses, e => e.Category?.BuiltInCategory == mep2.GetCategory()).Any(m => m.Id.GetValue_Integer() == mep2.Id.GetValue_Integer()))).ToList();
         }
 
         public static bool isHangerInMEPScope(XYZ hangerOrigin, Element mep)

@@ -6,7 +6,6 @@ using DirectShapeControl.UI.Views.Rules;
 using DirectShapeControl.Utils.Cache;
 using DirectShapeControl.Utils.Controllers;
 using DirectShapeControl.Utils.Updaters.Managers.HangerManagers;
-using BradeLia.Math.Mathematics;
 using BradeLia.Maths.Sequences;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.Extensions;

@@ -28,7 +28,6 @@ using ObroLix.BRADELIA.WPF;
 using BradeLia.Maths;
 using BradeLia.Logging;
 using BradeLia.Common.Interfaces;
-using BradeLia.Revit.Common.Model.Interface;
 using BradeLia.Revit.Extensions;
 using static BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 using BradeLia.Revit.Utilities;
@@ -219,7 +218,7 @@ namespace DirectShapeControl.Utils
     /// </summary>
     /// <param name="document"></param>
     /// <returns></returns>
-    public static List<DirectShape> GetAllDirectShapeHangers(Document document)
+    public static List<DirectShape> GetAllDirectShapeHangers(this Document document)
     {
       return new FilteredElementCollector(document)
                   .WhereElementIsNotElementType()
@@ -254,7 +253,7 @@ namespace DirectShapeControl.Utils
     /// Updates hangers (called from Dynamic Update). Returns the numbers of successfully updated and failed hangers.
     /// </summary>
     /// <param name="hangers"></param>
-    internal static FixHangersInfo UpdateHangers(IEnumerable<DirectShape> hangers)
+    internal static FixHangersInfo UpdateHangers(this IEnumerable<DirectShape> hangers)
     {
       // Holds the hangers that lack a geometry instance; they are passed to the repair step after
       // the loop.
@@ -300,7 +299,7 @@ namespace DirectShapeControl.Utils
     /// </summary>
     /// <param name="document"></param>
     /// <param name="hangers"></param>
-    internal static List<int> FixOrRemoveBrokenHangers(Document document, IEnumerable<DirectShape> hangers, out FixHangersInfo fixHangersInfo)
+    internal static List<int> FixOrRemoveBrokenHangers(this Document document, IEnumerable<DirectShape> hangers, out FixHangersInfo fixHangersInfo)
     {
       var assignedHangerIds = new List<int>();
       fixHangersInfo = new FixHangersInfo();
@@ -406,7 +405,7 @@ namespace DirectShapeControl.Utils
       return HangerTypes.INVALID;
     }
 
-    internal static DirectShapeStatusMessage UpdateHanger(DirectShape hanger, Transform transform)
+    internal static DirectShapeStatusMessage UpdateHanger(this DirectShape hanger, Transform transform)
     {
       hanger.ThrowIfNotHanger();
 
@@ -512,7 +511,7 @@ namespace DirectShapeControl.Utils
       return GetDocumentInfo(hanger.Document, properties);
     }
 
-    internal static DirectShapeControl.Model.HangerDocumentInfo GetDocumentInfo(Document document, HangerSettings properties)
+    internal static DirectShapeControl.Model.HangerDocumentInfo GetDocumentInfo(this Document document, HangerSettings properties)
     {
       var mepDocument = document;
       RevitLinkInstance revitLinkInstance = null;
@@ -698,7 +697,7 @@ namespace DirectShapeControl.Utils
 
     }
 
-    internal static HangerSettings RefreshConditionsSettings(DirectShape hanger, HangerSettings currentSettings, List<Element> galrinix)
+    internal static HangerSettings RefreshConditionsSettings(this DirectShape hanger, HangerSettings currentSettings, List<Element> galrinix)
     {
       if (currentSettings.SnappingRequireUpdate is true && galrinix.IsNullOrEmpty() is false && galrinix.Contains(null) is false)
       {

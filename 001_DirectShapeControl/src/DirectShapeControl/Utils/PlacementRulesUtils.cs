@@ -18,7 +18,7 @@ using HangerWorksPro.Settings;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Maths;
 using BradeLia.Revit.FabricationServices;
-using BradeLia.Revit.Geometry.Matrices;
+using FabricationUtils = BradeLia.Revit.FabricationServices.FabricationUtils;
 using Autodesk.Revit.DB.Mechanical;
 using Galrinix.Revit.Filters;
 

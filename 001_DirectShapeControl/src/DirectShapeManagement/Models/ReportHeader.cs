@@ -96,14 +96,14 @@ namespace DirectShapeManagement.Models
         public string PackageName
         {
             get { return Get<string>("PackageName"); }
-            set { SetNotify(value, null, "PackageName"); }
+            set { SetNotify(value, propertyName: "PackageName"); }
         }
 
         [JsonProperty()]
         public string Area
         {
             get { return Get<string>("Area"); }
-            set { SetNotify(value, null, "Area"); }
+            set { SetNotify(value, propertyName: "Area"); }
         }
 
         /// <summary>

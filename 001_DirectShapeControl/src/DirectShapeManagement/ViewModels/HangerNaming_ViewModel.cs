@@ -145,8 +145,7 @@ namespace DirectShapeManagement.ViewModels
         {
             // Read and written through the base class's named-value store rather than a field.
             get => Get<bool>();
-            // The null passes no extra action to run after the change.
-            set => SetNotify(value, null);
+            set => SetNotify(value);
         }
 
 

@@ -9,7 +9,6 @@ using BradeLia.Revit.Extensions;
 using System.ComponentModel.Composition;
 using System.Runtime.CompilerServices;
 using BradeLia.Revit.ElementDistillation;
-using IdType = DirectShapeModel.Visuals.IdType;
 using DirectShapeModel.Enums;
 using DirectShapeModel.Hangers;
 using DirectShapeModel.Hangers.Settings;
@@ -17,6 +16,7 @@ using Galrinix.Revit;
 using DirectShapeManagement.Models;
 using DirectShapeModel.Hangers.Settings.Cable;
 using DirectShapeParameters.ParametersAssigners.Base;
+using BradeLia.Revit.Constants;
 
 namespace DirectShapeParameters.ParametersAssigners;
 

@@ -32,7 +32,6 @@ using Galrinix;
 using Galrinix.Revit;
 
 
-using ElementExtensions = BradeLia.Revit.Extensions.ElementExtensions;
 
 namespace DirectShapeParameters.ParametersAssigners
 {
@@ -82,7 +81,7 @@ namespace DirectShapeParameters.ParametersAssigners
 
                         // With no inserts the size is cleared; otherwise the overall size text is
                         // converted to a value in feet.
-                        if (insulationInsertableSetttings.InsulationInsert == InsulationInsertsTypes.NoInserts)
+                        if (insulationInsertableSetttings.InsulationInsert == InsulationInsertsTypes.None)
                             insertSizeParameter.ClearValue();
                         else
                             insertSizeParameter.Set(AssignerUtils.ConvertStringMeasurementToDoubleFeet(settings.InsulationSpecification.OveralSize));
@@ -275,7 +274,7 @@ namespace DirectShapeParameters.ParametersAssigners
             Parameter insertQuantityParameter = HangerSettingsParameters.GetHangerParameter(directShape, HangerSettingsParameters.Hanger_Insulation_Insert_Quantity);
 
             // With no inserts only the insert type is cleared; the quantity is left untouched.
-            if (insulationInsertableSetttings.InsulationInsert == InsulationInsertsTypes.NoInserts)
+            if (insulationInsertableSetttings.InsulationInsert == InsulationInsertsTypes.None)
             {
                 insertTypeParameter?.ClearValue();
                 return;

@@ -8,6 +8,7 @@ using DirectShapeControl.Model.Hangers.Dimensions;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeModel.Hangers.Settings;
 using DirectShapeParameters.ParametersAssigners;
+using BradeLia.Revit.Extensions;
 using LengthUnits = BradeLia.Maths.Units.LengthUnits;
 
 namespace DirectShapeParameters.TagsAssigners

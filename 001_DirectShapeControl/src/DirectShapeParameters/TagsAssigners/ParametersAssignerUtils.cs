@@ -264,7 +264,7 @@ namespace DirectShapeParameters.TagsAssigners
             rodTopHardwareSKUParameter?.Set(settings.Rod.GetRodTopHardwareDescription());
             // The anchor is looked up first by name, then by catalog number as a fallback; if
             // neither finds it, the catalog parameter gets null.
-            var primaryAnchor = PrimaryAnchorManager.GetInstance().GetAnchor(settings.Rod.Anchor, 1) ?? PrimaryAnchorManager.GetInstance().GetAnchorByCatalogNumber(settings.Rod.Anchor);
+            var primaryAnchor = PrimaryAnchorManager.GetInstance().GetAnchorByDescription(settings.Rod.Anchor, 1) ?? PrimaryAnchorManager.GetInstance().GetAnchorByCatalogNumber(settings.Rod.Anchor);
             rodTopHardwareSKUCatalogNumberParameter?.Set(primaryAnchor?.NameCatalog);
 
             lengthParameter?.SetLength(rodLength);

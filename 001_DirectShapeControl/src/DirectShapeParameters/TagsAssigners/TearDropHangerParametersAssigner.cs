@@ -9,7 +9,6 @@ using DirectShapeModel.Hangers.Dimensions;
 using DirectShapeParameters.ParametersAssigners;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.Extensions;
-using ParameterUtils = MEP.HVAC.Direct_Shape_Apps.DirectShapeUtils.ParameterUtils;
 using Autodesk.Revit.DB.Plumbing;
 
 namespace DirectShapeParameters.TagsAssigners

@@ -8,8 +8,9 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.DirectShapeUtils;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
+using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
-using static DirectShapeControl.Static.Constants;
+using DirectShapeControl.Static;
 using DirectShapeControl.UI.ViewModel;
 using DirectShapeControl.Utils;
 using DirectShapeManagement.Models;
@@ -337,7 +338,7 @@ namespace DirectShapeParameters.TagsAssigners
 
                         // The anchor is looked up by name first and then by catalog number; if
                         // neither matches, the catalog name is set to null.
-                        var anchor = DirectShapeModel.PrimaryAnchors.PrimaryAnchorManager.GetInstance().GetAnchor(rod.Anchor, 1) ?? DirectShapeModel.PrimaryAnchors.PrimaryAnchorManager.GetInstance().GetAnchorByCatalogNumber(rod.Anchor);
+                        var anchor = DirectShapeModel.PrimaryAnchors.PrimaryAnchorManager.GetInstance().GetAnchorByDescription(rod.Anchor, 1) ?? DirectShapeModel.PrimaryAnchors.PrimaryAnchorManager.GetInstance().GetAnchorByCatalogNumber(rod.Anchor);
 
                         anchorNameCatalogParameter?.Set(anchor?.NameCatalog);
 

@@ -1041,7 +1041,7 @@ namespace DirectShapeRevitManagement.ViewModels
         List<HangerParameter_ViewModel> list2 = new List<HangerParameter_ViewModel>();
         List<HangerParameter_ViewModel> list3 = HangerNamesCreator.Rename(Doc, list1).ToList<HangerParameter_ViewModel>();
         list2.AddRange((IEnumerable<HangerParameter_ViewModel>) list3);
-        CalculateQuantity((IEnumerable<HangerParameter_ViewModel>) list2);
+        CalculateQuantity(list2);
         this.ReselectHangers((IEnumerable<HangerParameter_ViewModel>) parameterViewModelList);
         SelectedProcessedHangers.Clear();
         UpdateHangerView();
@@ -1146,12 +1146,12 @@ namespace DirectShapeRevitManagement.ViewModels
 
     private bool ParametersUpToDate()
     {
-      if (this.Doc.ParametersUpToDate())
+      if (ModelMaintenanceUtils.ParametersUpToDate(this.Doc))
         return true;
       // Model maintenance is opened once; the parameters are then checked again, and the refresh
       // is skipped if they are still outdated.
       ModelMaintenanceManager.OpenModelMaintenance(this.Doc);
-      return this.Doc.ParametersUpToDate();
+      return ModelMaintenanceUtils.ParametersUpToDate(this.Doc);
     }
 
     private void TryOpenSavedWorkbook(string filePath)

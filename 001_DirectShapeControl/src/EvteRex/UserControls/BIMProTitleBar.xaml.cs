@@ -1,6 +1,6 @@
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Logging.Analytics;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using CydeVio;
 using System.Windows;
 using System.Windows.Controls;

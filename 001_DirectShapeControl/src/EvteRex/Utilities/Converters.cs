@@ -1,4 +1,3 @@
-using EvteRex.Interfaces;
 using Rules;
 using System;
 using System.Globalization;

@@ -1,18 +1,12 @@
-using BIM_Resources.HELPERS.Extensions;
 using Elements;
-using ESFab_Utilities.Helpers;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Extensions;
-using ObroLix.OBJECTPROPERTIES;
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.PropertyData.PropertyDefinitionBuilders;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
-using BradeLia.RevitSupport.Builders;
-using SplitRvtProject.PropertydData.PropertyDefinitions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ViewFrames_Revit.Common.Extensions;
 using ViewFrames_Revit.Sheets;
 using static ObroLix.HELPERS.Creation;
 

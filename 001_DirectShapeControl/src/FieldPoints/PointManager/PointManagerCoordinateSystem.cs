@@ -1,4 +1,3 @@
-using BradeLia.Maths.Extensions;
 using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;
 using System;

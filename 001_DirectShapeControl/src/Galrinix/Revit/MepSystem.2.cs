@@ -10,6 +10,7 @@ using BradeLia.Revit.ElementDistillation;
 using Galrinix.Revit.Filters;
 using Galrinix.Revit.Systems;
 using Galrinix.Static;
+using Constants = Galrinix.Static.Constants;
 using BradeLia.Maths;
 using System.Collections.Generic;
 using System;

@@ -10,7 +10,7 @@ using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.ElementDistillation;
 using Galrinix.Revit.Filters;
 using Galrinix.Revit.Systems;
-using Galrinix.Rules;
+using Rules;
 using System.Collections.Generic;
 using System.Linq;
 using DirectShapeControl.Geometry.Utils;
@@ -131,8 +131,8 @@ namespace Galrinix.Revit
                 MepFilter galrinix = MepFilter.GetInstance(hangerRuleAssignment, withFittings);
                 galrinix.AllowLinkedModels = false;
                 // The pick is repeated after each interruption so the user can toggle linked-model
-                // selection on the option bar; only a cancelled state ends the loop without a
-                // selection.
+                // selection on the option bar; an interruption that is not a switch on the bar (a
+                // cancelled pick) ends the loop without a selection.
                 while (true)
                 {
                     try
@@ -149,7 +149,7 @@ namespace Galrinix.Revit
                         // The filter follows the bar's linked toggle before the next pick, and the
                         // old bar is removed so a new one can be shown.
                         galrinix.AllowLinkedModels = placementOptionBar.IsLinked;
-                        if (placementOptionBar.State == PlacementOptionBarState.CANCELLED)
+                        if (placementOptionBar.State != PlacementOptionBarState.SWITCH)
                         {
                             Log.Instance.Error(e);
                             break;

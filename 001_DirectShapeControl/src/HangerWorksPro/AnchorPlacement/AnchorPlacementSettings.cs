@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using HangerWorksPro.AnchorPlacement.OldSettings._6_0_0_0;
-using static BradeLia.FamilySettings.FamilyRepository_v92;
 using System.Xml.Serialization;
 using BradeLia.ViewModels;
 using SelectAllLike.Model;

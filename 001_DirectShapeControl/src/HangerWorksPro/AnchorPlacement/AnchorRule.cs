@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using HangerWorksPro.Anchors;
-using HangerWorksPro.Extensions;
 using BradeLia.Data;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;

@@ -1,5 +1,4 @@
 using BradeLia.Data;
-using BradeLia.Data.Api;
 
 namespace HangerWorksPro.AnchorPlacement {
     /// <summary>

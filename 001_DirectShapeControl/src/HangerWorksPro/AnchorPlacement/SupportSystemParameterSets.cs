@@ -1,15 +1,10 @@
 using Autodesk.Revit.DB;
-using BradeLia.DataModel;
-using BradeLia.General;
 using BradeLia.Maths.Vectors;
-using BradeLia.Model.Anchors;
 using BradeLia.ViewModels;
 using BradeLia.XMLSettings;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Numerics;
-using static HangerWorksPro.AnchorPlacement.OldSettings._9_1_0_0;
-using static BradeLia.FamilySettings.FamilyRepository_v92;
 
 namespace HangerWorksPro.AnchorPlacement
 {

@@ -1,12 +1,8 @@
-using HangerWorksPro.Constants;
 using HangerWorksPro.Settings;
 using HangerWorksPro.ViewModels;
-using BradeLia.IO;
 using BradeLia.Maths.Sequences;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.UI.Common;
 using BradeLia.ViewModels;
-using BradeLia.ViewModels.Creation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

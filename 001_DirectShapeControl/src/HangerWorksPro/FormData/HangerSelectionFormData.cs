@@ -1,4 +1,3 @@
-using HangerWorksPro.Constants;
 using HangerWorksPro.Settings;
 using HangerWorksPro.ViewModels;
 using BradeLia.ViewModels;
@@ -18,7 +17,7 @@ namespace HangerWorksPro.FormData
         public List<HangerSupport_ViewModel> HangerSupports
         {
             // Reads as an empty list until set, never null.
-            get => Get<List<HangerSupport_ViewModel>>(() => new List<HangerSupport_ViewModel>());
+            get => Get<List<HangerSupport_ViewModel>>(initializer: () => new List<HangerSupport_ViewModel>());
             set => SetNotify(value);
         }
         public ViewModelCollection<Hanger_ViewModel, Hanger_Settings> Hangers { get; set; }

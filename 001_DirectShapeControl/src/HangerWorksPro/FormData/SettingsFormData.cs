@@ -1,6 +1,5 @@
 using HangerWorksPro.Spacing;
 using HangerWorksPro.ViewModels;
-using BradeLia.UI.Common.Logic;
 using BradeLia.ViewModels;
 using System.Collections.Generic;
 using HangerWorksPro.Settings;

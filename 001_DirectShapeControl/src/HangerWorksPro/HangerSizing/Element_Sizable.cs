@@ -3,7 +3,6 @@ using BradeLia.Elements;
 using BradeLia.Maths.Units;
 using System.Linq;
 using System.Numerics;
-using Connector = BradeLia.Elements.Connector;
 
 namespace HangerWorksPro.HangerSizing
 {

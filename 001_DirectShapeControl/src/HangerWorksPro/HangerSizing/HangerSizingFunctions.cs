@@ -103,7 +103,7 @@ namespace HangerWorksPro.HangerSizing
         /// </summary>
         private static Vector3 getOuterPoint(IElementSizable element, Vector3 point, Vector3 direction, OuterPointsCalcOption option, bool IncludeInsulation)
         {
-            Length translationLenth = new Length(0); ;
+            Length translationLenth = new Length(0d); ;
             if (element.ConnectorShape == ConnectorShape.Round)
             {
                 translationLenth = element.Diameter / 2;

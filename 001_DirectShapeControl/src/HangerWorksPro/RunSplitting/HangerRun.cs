@@ -9,6 +9,7 @@ namespace HangerWorksPro.RunSplitting
     using BradeLia.Maths.Geometry;
     using BradeLia.Maths.Vectors;
     using BradeLia.Net.Extensions.System_Classes;
+    using BradeLia.Net.Extensions.Primitives;
 
     /// <summary>
     /// A class containing a <see cref="GroupingLine"/> and the <see cref="IHangerSpaceable"/> components belonging to it.

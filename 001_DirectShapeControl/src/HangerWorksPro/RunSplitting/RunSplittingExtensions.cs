@@ -3,15 +3,12 @@ using BradeLia.Maths.Units;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using BradeLia.Maths.Constants;
 using BradeLia.Common.Enumerations;
 using BradeLia.Maths.Geometry;
 using BradeLia.Elements;
 using System.Numerics;
-using BradeLia.Elements.Runs;
 using BradeLia.Net.Extensions.System_Classes;
-using BradeLia.Elements.FormShape;
-using HangerWorksPro.AppCode.Extensions.MEP;
+using BradeLia.Net.Extensions.Primitives;
 using HangerWorksPro.Spacing;
 using Autodesk.Revit.DB;
 
@@ -70,7 +67,7 @@ namespace HangerWorksPro.RunSplitting
         {
             GroupingLineOptions ops = options ?? new GroupingLineOptions();
             GroupingLine.Check checks = GroupingLine.Check.Parallel | GroupingLine.Check.Colinear;
-            IEnumerable<IHangerSpaceable> hs = hangerSpaceables?.Where(x => FormTypes.IsStraight(x.Element_MEP.FormType));
+            IEnumerable<IHangerSpaceable> hs = hangerSpaceables?.Where(x => global::Elements.FormTypes.IsStraight(x.Element_MEP.FormType));
             if (hs == null || !hs.Any())
             {
                 return new Dictionary<GroupingLine, List<IHangerSpaceable>>();
@@ -90,7 +87,7 @@ namespace HangerWorksPro.RunSplitting
                                             connectorsInDirection: hangerSpaceable.Element_MEP.GetOuterConnectorsInDirection(direction, ops.ParallelTolerance)
                                         )))
                                         .Where(x => x.connectorsInDirection.Count == 2)
-                                        .GroupBy(x => x.connectorsInDirection[0].Origin.ToGroupingLineUnbound(x.connectorsInDirection[1].Direction, checks, 1d, ops))
+                                        .GroupBy(x => x.connectorsInDirection[0].Origin.ToGroupingLineUnbound(x.connectorsInDirection[1].Direction, checks, 1f, ops))
                                         .ToDictionary(x => x.Key, x => x
                                         .Select(y => y.hangerSpaceable).Distinct().ToList());
             return result;
@@ -121,7 +118,7 @@ namespace HangerWorksPro.RunSplitting
             }
             if (connectorsToConsider.Count == 2)
             {
-                return connectorsToConsider.First().Origin.ToGroupingLineBound(connectorsToConsider.Last().Origin, checks: checks, ops: ops);
+                return connectorsToConsider.First().Origin.ToGroupingLineBound(connectorsToConsider.Last().Origin, checks: checks, options: ops);
             }
             return null;
         }

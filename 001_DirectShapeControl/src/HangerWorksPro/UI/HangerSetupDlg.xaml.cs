@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using HangerWorksPro.Model;
-using HangerWorksPro.HangerPlacement;
 using BradeLia.UI.Extensions;
 
 namespace HangerWorksPro.UI

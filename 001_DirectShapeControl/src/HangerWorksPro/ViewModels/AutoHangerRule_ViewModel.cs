@@ -12,7 +12,7 @@ using SelectAllLike.ViewModel;
 
 namespace HangerWorksPro.ViewModels
 {
-    public class AutoHangerRule_ViewModel : ViewModel<AutoHangerRule_Settings>, IBIMProSettingsRuleExpandable
+    public class AutoHangerRule_ViewModel : IViewModel, ViewModel<AutoHangerRule_Settings>, IBIMProSettingsRuleExpandable
     {
         internal AutoHangerRule_Settings Settings { get; set; }
 

@@ -13,6 +13,7 @@ using BradeLia.Logging;
 using System.Diagnostics;
 using Autodesk.Revit.DB;
 using Boolean = System.Boolean;
+using Face = BradeLia.Maths.Geometry.Face;
 
 namespace HangerWorksPro_Revit.AnchorPlacement
 {

@@ -2,10 +2,11 @@ using Autodesk.Revit.DB;
 using HangerWorksPro_Revit.FabPartHangerUpdating;
 using HangerWorksPro_Revit.Structures;
 using BradeLia.Logging;
+using BradeLia.Maths.Units;
+using BradeLia.Net.Extensions.System_Classes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static BradeLia.Utilities.UtilityUI;
 
 namespace HangerWorksPro_Revit.AnchorPlacement
 {

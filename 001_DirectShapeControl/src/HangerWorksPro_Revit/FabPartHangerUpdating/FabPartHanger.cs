@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using ObroLix.ODB;
 using BradeLia.Data;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Utilities;

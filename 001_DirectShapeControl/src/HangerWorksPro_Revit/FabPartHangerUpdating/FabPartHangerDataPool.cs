@@ -1,9 +1,9 @@
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS.Creation;
 using HangerWorksPro_Revit.AnchorPlacement;
-using HangerWorksPro_Revit.FabricationPart;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
+using Creation;
 using System;
 using System.Collections.Generic;
 

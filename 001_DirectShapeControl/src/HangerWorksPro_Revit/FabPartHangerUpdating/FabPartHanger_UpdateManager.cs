@@ -221,7 +221,7 @@ internal class FabPartHanger_UpdateManager
 
         // A missing extension parameter counts as zero. For example, a 3'-5" rod with a 2"
         // extension gives a 3'-7" cut length before rounding.
-        var rodExtension = param_RodAnchorExtension?.AsDouble().AsLength() ?? new Length("0'");
+        var rodExtension = param_RodAnchorExtension?.AsDouble().AsLength(LengthUnits.DecimalFeet) ?? new Length("0'");
         // Rounding applies only when it is enabled and the rounding length is greater than zero.
         bool roundLength = HWPSettingsPool.Instances[supportSystem.Rod.Hanger.Document]?.HWPSettings?.GlobalSettings?.RoundRodLength == true &&
                            HWPSettingsPool.Instances[supportSystem.Rod.Hanger.Document]?.HWPSettings?.GlobalSettings?.RodRoundingLength > new Length("0'");
@@ -257,7 +257,7 @@ internal class FabPartHanger_UpdateManager
         var itmRods = hangers.SelectMany(x => x.Rods).OfType<FabPartRod>().ToList();
         // The bounding box, padded by 1/4", is a coarse prefilter. The exact point match happens
         // in getAnchorByRod.
-        var rodFilter = AnchorPlacementExtensions.GetBoundingBoxFilter(itmRods.Select(x => x.AnchorInsertPoint.AsXYZ()), "1/4''".AsLength());
+        var rodFilter = AnchorPlacementExtensions.GetBoundingBoxFilter(itmRods.Select(x => x.AnchorInsertPoint.AsXYZ()), new Length("1/4''"));
 
         var anchors = new FilteredElementCollector(Doc, AnchorData.FilteredElementCollectorAnchorIds)
             .WherePasses(rodFilter)

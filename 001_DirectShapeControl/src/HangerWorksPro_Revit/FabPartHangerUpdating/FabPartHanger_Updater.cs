@@ -6,7 +6,6 @@ using BradeLia.Logging;
 using System;
 using System.Collections.Generic;
 using BradeLia;
-using BradeLia.Revit.SchemaUpgrade;
 
 namespace HangerWorksPro_Revit.FabPartHangerUpdating
 {

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Utils;
+using HangerUtils = DirectShapeControl.Utils.HangerUtils;
 using HangerWorksPro.RunSplitting;
 using BradeLia.Elements;
 using BradeLia.Net.Extensions.System_Classes;
@@ -40,8 +41,8 @@ namespace HangerWorksPro_Revit.HangerPlacement
             List<IPlacedHanger> placedHangers = new List<IPlacedHanger>();
 
             HangerDocumentInfo documentInfo = HangerUtils.GetDocumentInfo(doc, properties);
-            var hangerManager = DirectShapeControl.Geometry.Hangers.HangerBuilderManager
-                .CreateBuilderManager(documentInfo.HangerDocument, null, properties);
+            var hangerManager = new DirectShapeControl.Geometry.Hangers.HangerBuilderManager(
+                documentInfo.HangerDocument, null, properties);
             hangerManager.RefreshSnappingProperties(point, galrinix);
             if (properties.MepIds.Count == 0)
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using BradeLia;
-using BradeLia.Data.KeyDefs;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementData;
@@ -14,7 +13,6 @@ using Autodesk.Revit.DB;
 using System.Data;
 using ObroLix.HELPERS.Creation;
 using HangerWorksPro_Revit.HangerRodSizing;
-using ZalraVel.Hangers;
 using BradeLia.Revit.Utilities;
 
 namespace HangerWorksPro_Revit.HangerSizing
@@ -79,7 +77,7 @@ namespace HangerWorksPro_Revit.HangerSizing
                 RodSizables = parallelToZ_Connectors.Select(x =>
                         RodSizable_FabPart.Create(FabHanger, x))
                     .Where(x => x != null)
-                    .ToList();
+                    .ToList<RodSizable_Base>();
             }
         }
 
@@ -273,7 +271,7 @@ namespace HangerWorksPro_Revit.HangerSizing
             var roundedIncrementLength = new Length(
                 Math.Abs(((globalSettings.RoundAttachmentLength &&
                            globalSettings.AttachmentRoundingLength > "0''"
-                    ? totalExtensionLength.RoundTo_Ceiling(globalSettings.AttachmentRoundingLength)
+                    ? totalExtensionLength.RoundTo_Ceiling<Length, LengthUnits>(globalSettings.AttachmentRoundingLength)
                     : totalExtensionLength) -
                           totalExtensionLength)[LengthUnits.DecimalFeet]), LengthUnits.DecimalFeet);
 

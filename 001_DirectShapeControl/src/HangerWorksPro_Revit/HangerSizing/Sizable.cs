@@ -81,7 +81,7 @@ internal class HangerSizable_Family : HangerSizable_Revit
 			// can be shorter than the nested anchor list.
 			RodSizables = (from x in nestedFamilyAnchors.Select((global::Autodesk.Revit.DB.FamilyInstance x) => RodSizable_Family.Create(FamilyInstance, x))
 				where x != null
-				select x).ToList();
+				select x).ToList<RodSizable_Base>();
 		}
 	}
 
@@ -123,7 +123,7 @@ internal class HangerSizable_Family : HangerSizable_Revit
 		global::BradeLia.Maths.Units.Length length2 = spanLength + cutSettings.RodOffsetFromElementLength * 2.0 + cutSettings.AttachmentExtensionLength * 2.0 + length / 2.0;
 		// The excess is zero when rounding is off or the rounding length is not positive. Abs
 		// keeps it non-negative.
-		global::BradeLia.Maths.Units.Length value = new global::BradeLia.Maths.Units.Length(global::System.Math.Abs((((globalSettings.RoundAttachmentLength && globalSettings.AttachmentRoundingLength > global::BradeLia.Maths.Units.Length.Zero) ? length2.RoundTo_Ceiling(globalSettings.AttachmentRoundingLength) : length2) - length2)[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]), LengthUnits.DecimalFeet);
+		global::BradeLia.Maths.Units.Length value = new global::BradeLia.Maths.Units.Length(global::System.Math.Abs((((globalSettings.RoundAttachmentLength && globalSettings.AttachmentRoundingLength > global::BradeLia.Maths.Units.Length.Zero) ? length2.RoundTo_Ceiling<Length, LengthUnits>(globalSettings.AttachmentRoundingLength) : length2) - length2)[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]), LengthUnits.DecimalFeet);
 
 		global::BradeLia.Maths.Units.Length length3 = spanLength + cutSettings.RodOffsetFromElementLength * 2.0 + length / 2.0 + value;
 		global::Autodesk.Revit.DB.Parameter mB_StrutSpanBetweenRods = MB_StrutSpanBetweenRods;

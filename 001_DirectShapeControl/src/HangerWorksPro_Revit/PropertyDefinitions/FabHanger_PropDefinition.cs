@@ -1,9 +1,7 @@
 using Autodesk.Revit.DB;
 using BradeLia.Revit.ElementSets;
-using BradeLia.Revit.ElementUtilities;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
 using BradeLia.PropertyData.PropertyDefinitions;
-using BradeLia.Metric.PropertyDefinitions;
 using BradeLia.Revit.Utilities;
 
 namespace HangerWorksPro_Revit.PropertyDefinitions
@@ -78,7 +76,7 @@ namespace HangerWorksPro_Revit.PropertyDefinitions
         internal View3D GetHangerView(Element element)
         {
             if (view3D == null)
-                view3D = element?.Document.GetHangerView3D();
+                view3D = element?.Document.GetHangerView();
             return view3D;
         }
     }

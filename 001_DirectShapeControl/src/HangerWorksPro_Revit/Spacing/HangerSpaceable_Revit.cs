@@ -3,7 +3,6 @@ using Elements;
 using BradeLia.Common;
 using BradeLia.Common.Enumerations;
 using BradeLia.Elements;
-using BradeLia.Elements.Sections.Insulation;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.ElementData;

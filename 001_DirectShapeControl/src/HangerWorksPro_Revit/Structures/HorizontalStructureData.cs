@@ -122,7 +122,7 @@ namespace HangerWorksPro_Revit.Structures
 
             // A face is dropped when its normal is perpendicular to Z within tolerance. Vertical
             // sides go, while tops, bottoms and sloped faces stay.
-            return structure.GetPlanarFaces().Where(x => !x.FaceNormal.IsOrthogonalTo(XYZ.BasisZ, 1d / 384)).Select(x => x.AsFace()).ToList();
+            return ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetPlanarFaces(structure).Where(x => !x.FaceNormal.IsOrthogonalTo(XYZ.BasisZ, 1d / 384)).Select(x => x.AsFace()).ToList();
         }
     }
 

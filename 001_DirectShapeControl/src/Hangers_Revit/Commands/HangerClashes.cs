@@ -9,7 +9,6 @@ using System.Linq;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Creation;
 using Autodesk.Revit.DB.Structure;
-using ObroLix.HELPERS.Process;
 
 namespace Hangers_Revit.Commands
 {

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Fabrication;
 using Autodesk.Revit.UI;
-using ObroLix.CommandManager;
+using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS;
 using ObroLix.Hangers;
 using ObroLix.Hangers.UI;

@@ -756,7 +756,7 @@ namespace MelleVik.Common
         /// <summary>
         /// Looks for a parameter by name. Caller must check for null before using value.
         /// </summary>
-        public static Parameter LookupParameter(Element element, string parameterName, bool wantProjectParameter)
+        public static Parameter LookupParameter(Element element, string parameterName, bool wantProjectParameter = false)
         {
             var parameter = LookupParameter(element, parameterName);
 
@@ -887,7 +887,7 @@ namespace MelleVik.Common
         /// Will look for a parameter.
         /// Caller must check for null before using the value of the parameter.
         /// </summary>
-        public static Parameter LookupParameterAssert(Element element, string parameterName, bool wantProjectParameter)
+        public static Parameter LookupParameterAssert(Element element, string parameterName, bool wantProjectParameter = false)
         {
             //Look for the parameter and use it if present.
             var p = LookupParameter(element, parameterName, wantProjectParameter);

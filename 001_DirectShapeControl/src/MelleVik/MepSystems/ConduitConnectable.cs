@@ -5,6 +5,7 @@ using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using SydeNor.MepSystems.Geometry;
+using Point = SydeNor.MepSystems.Geometry.Point;
 using SydeNor.MepSystems.Model;
 using MelleVik.Common;
 using System;

@@ -1,7 +1,7 @@
 namespace MelleVik.MepSystems
 {
    /// <summary>
-   /// Alphabetical apart from Unknown, so members are not grouped by kind.
+   /// Alphabetical apart from Unknown and None (no fitting: the run itself), so members are not grouped by kind.
    /// </summary>
    public enum FittingType
    {
@@ -19,6 +19,7 @@ namespace MelleVik.MepSystems
       Union,
       Unknown,
       VerticalInsideBend,
-      VerticalOutsideBend
+      VerticalOutsideBend,
+      None
    }
 }

@@ -2,13 +2,11 @@
 using Autodesk.Revit.DB;
 using ObroLix;
 using ObroLix.Hangers;
-using ObroLix.Hangers.Anchors;
 using ObroLix.Hangers.DataModel;
 using BradeLia.Common.Enumerations;
 using BradeLia.Logging;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
-using BradeLia.VectorMath;
 using SydeNor.MepSystems.Model;
 using MelleVik.Common;
 using MelleVik.HELPERS;
@@ -147,7 +145,7 @@ namespace MelleVik.MepSystems
             }
             double _length = _hangerMaxElev.Value - _hangerElev.Value;
 
-            return GeometryUtils.CreateRectangularPrism(_startingPoint, hangerNormal, hanger.FacingOrientation,
+            return ObroLix.HELPERS.GeometryUtils_4_4_2_2.CreateRectangularPrism(_startingPoint, hangerNormal, hanger.FacingOrientation,
                 1.0 / 48.0,
                 _widthParam.Value + (2 * horizontalTolerance), _length + 0.5);
         }
@@ -246,7 +244,7 @@ namespace MelleVik.MepSystems
             IsLocked = false;
             
             var _lockedParameter =
-                ParameterHelper.LookupParameterAssert(element, ParameterName.Locked, shouldRecurse: false);
+                ParameterHelper.LookupParameterAssert(element, ParameterName.Locked);
             if (_lockedParameter != null)
             {
                 var _lockedParameterValue = _lockedParameter.AsInteger();
@@ -322,9 +320,9 @@ namespace MelleVik.MepSystems
                         // The span is the distance between the two rods. Each rod sits half a span
                         // from the attachment point, perpendicular to Direction. For example, a 2
                         // ft span puts the rods 1 ft to either side.
-                        _levelElevation = ParameterHelper.LookupParameter(element, ParameterName.CalculatedSupportSpan, shouldRecurse: false).AsDouble();
+                        _levelElevation = ParameterHelper.LookupParameter(element, ParameterName.CalculatedSupportSpan).AsDouble();
                         var _baseAttachmentElevationParam =
-                            ParameterHelper.LookupParameterAssert(element, ParameterName.Attachment1Elevation, shouldRecurse: false);
+                            ParameterHelper.LookupParameterAssert(element, ParameterName.Attachment1Elevation);
                         var _attachmentPoint = new XYZ(_intersectionPoint.X, _intersectionPoint.Y,
                             _intersectionPoint.Z + _baseAttachmentElevationParam.AsDouble());
                         var _plumbPoint1 = _attachmentPoint - Direction.PerpVector(XYZ.BasisZ) * _levelElevation / 2.0;
@@ -341,7 +339,7 @@ namespace MelleVik.MepSystems
                     case "Gripple Seismic Kit":
                     case "BRATERIO Seismic Support":
                         var _baseAttachmentElevationParam2 =
-                            ParameterHelper.LookupParameterAssert(element, ParameterName.Attachment1Elevation, shouldRecurse: false);
+                            ParameterHelper.LookupParameterAssert(element, ParameterName.Attachment1Elevation);
                         var _attachmentPoint2 = new XYZ(_intersectionPoint.X, _intersectionPoint.Y,
                             _intersectionPoint.Z + _baseAttachmentElevationParam2.AsDouble());
                         // Seismic families get a fixed 1/12 ft (1 inch) half-length on each side,
@@ -360,14 +358,14 @@ namespace MelleVik.MepSystems
                     case "BRATERIO RT-04":
                     case "BRATERIO RT-05":
                         IsSingleHanger = false;
-                        _levelElevation = ParameterHelper.LookupParameterAssert(element, ParameterName.SupportSpan, shouldRecurse: false).AsDouble();
+                        _levelElevation = ParameterHelper.LookupParameterAssert(element, ParameterName.SupportSpan).AsDouble();
 
                         // Reads up to five attachment elevations and stops at the first one
                         // missing, so attachments must be numbered without gaps.
                         for (int _attachment = 1; _attachment <= 5; _attachment++)
                         {
                             var _attachmentElevationParam = ParameterHelper.LookupParameter(element,
-                                ParameterName.GetAttachmentElevationParameterName(_attachment), shouldRecurse: false);
+                                ParameterName.GetAttachmentElevationParameterName(_attachment));
 
                             if (_attachmentElevationParam == null)
                             {
@@ -434,12 +432,12 @@ namespace MelleVik.MepSystems
                 // Braces are sorted by their facing vector within 1 degree. Parallel to the
                 // hanger's facing makes a brace longitudinal, parallel to its hand makes it
                 // transverse, and anything else is splayed.
-                if (_hangerFacingOrientation.IsParallelTo(_seismicFacingOrientation, Converter.UnitConverter.DegreesToRadians(1.0)))
+                if (_hangerFacingOrientation.IsParallelTo(_seismicFacingOrientation, BradeLia.Maths.ScalarMath.ToRadians(1.0)))
                 {
                     LongitudinalSeismicSupports.Add(_seismic);
                 }
                 else if (_hangerHandOrientation.IsParallelTo(_seismicFacingOrientation,
-                             Converter.UnitConverter.DegreesToRadians(1.0)))
+                             BradeLia.Maths.ScalarMath.ToRadians(1.0)))
                 {
                     TransverseSeismicSupports.Add(_seismic);
                 }
@@ -465,7 +463,7 @@ namespace MelleVik.MepSystems
             IsHanger = true;
             IsLocked = false;
             var _lockedParameter =
-                ParameterHelper.LookupParameterAssert(element, ParameterName.Locked, shouldRecurse: false);
+                ParameterHelper.LookupParameterAssert(element, ParameterName.Locked);
             if (_lockedParameter != null)
             {
                 var _lockedParameterValue = _lockedParameter.AsInteger();
@@ -534,12 +532,12 @@ namespace MelleVik.MepSystems
                 XYZ _seismicFacingOrientation = _seismicSupport.FacingOrientation;
                 SeismicSupport _seismic = new SeismicSupport(_seismicSupport, this);
 
-                if (_hangerFacingOrientation.IsParallelTo(_seismicFacingOrientation, Converter.UnitConverter.DegreesToRadians(1.0)))
+                if (_hangerFacingOrientation.IsParallelTo(_seismicFacingOrientation, BradeLia.Maths.ScalarMath.ToRadians(1.0)))
                 {
                     LongitudinalSeismicSupports.Add(_seismic);
                 }
                 else if (_hangerHandOrientation.IsParallelTo(_seismicFacingOrientation,
-                             Converter.UnitConverter.DegreesToRadians(1.0)))
+                             BradeLia.Maths.ScalarMath.ToRadians(1.0)))
                 {
                     TransverseSeismicSupports.Add(_seismic);
                 }
@@ -826,7 +824,7 @@ namespace MelleVik.MepSystems
         public void SetSeismicSupportParameterValue()
         {
             var _parameter =
-                ParameterHelper.LookupParameter(Element, ParameterName.SeismicSupports, shouldRecurse: false);
+                ParameterHelper.LookupParameter(Element, ParameterName.SeismicSupports);
             if (_parameter != null)
             {
                 var _seismicSupportsString =
@@ -848,16 +846,16 @@ namespace MelleVik.MepSystems
 
             if (tierIndex.Equals(1))
             {
-                _parameter = ParameterHelper.LookupParameter(Element, ParameterName.Attachment1Elevation, shouldRecurse: false);
+                _parameter = ParameterHelper.LookupParameter(Element, ParameterName.Attachment1Elevation);
 
                 if (_parameter == null)
                 {
-                    _parameter = ParameterHelper.LookupParameter(Element, ParameterName.GetAttachmentElevationParameterName(tierIndex), shouldRecurse: false);
+                    _parameter = ParameterHelper.LookupParameter(Element, ParameterName.GetAttachmentElevationParameterName(tierIndex));
                 }
             }
             else
             {
-                _parameter = ParameterHelper.LookupParameter(Element, ParameterName.GetAttachmentElevationParameterName(tierIndex), shouldRecurse: false);
+                _parameter = ParameterHelper.LookupParameter(Element, ParameterName.GetAttachmentElevationParameterName(tierIndex));
             }
 
             // The elevation change is relative: it is added to the current parameter value.
@@ -866,24 +864,21 @@ namespace MelleVik.MepSystems
 
             foreach (SeismicSupport _seismicSupport in LongitudinalSeismicSupports)
             {
-                var _seismicElevationParameter = ParameterHelper.LookupParameterAssert(_seismicSupport.Element, ParameterName.Attachment1Elevation,
-                    shouldRecurse: false);
+                var _seismicElevationParameter = ParameterHelper.LookupParameterAssert(_seismicSupport.Element, ParameterName.Attachment1Elevation);
                 var _adjustementValue = _seismicElevationParameter.AsDouble() + elevationChange;
                 ParameterHelper.SetParameterValueWithRetry(_seismicElevationParameter, _adjustementValue, 4);
             }
 
             foreach (SeismicSupport _seismicSupport in TransverseSeismicSupports)
             {
-                var _seismicElevationParameter = ParameterHelper.LookupParameterAssert(_seismicSupport.Element, ParameterName.Attachment1Elevation,
-                    shouldRecurse: false);
+                var _seismicElevationParameter = ParameterHelper.LookupParameterAssert(_seismicSupport.Element, ParameterName.Attachment1Elevation);
                 var _adjustementValue = _seismicElevationParameter.AsDouble() + elevationChange;
                 ParameterHelper.SetParameterValueWithRetry(_seismicElevationParameter, _adjustementValue, 4);
             }
 
             foreach (SeismicSupport _seismicSupport in SplayedSeismicSupports)
             {
-                var _seismicElevationParameter = ParameterHelper.LookupParameterAssert(_seismicSupport.Element, ParameterName.Attachment1Elevation,
-                    shouldRecurse: false);
+                var _seismicElevationParameter = ParameterHelper.LookupParameterAssert(_seismicSupport.Element, ParameterName.Attachment1Elevation);
                 var _adjustementValue = _seismicElevationParameter.AsDouble() + elevationChange;
                 ParameterHelper.SetParameterValueWithRetry(_seismicElevationParameter, _adjustementValue, 4);
             }
@@ -915,19 +910,19 @@ namespace MelleVik.MepSystems
             var _supportTypeStrings = new List<string>();
             foreach (SeismicSupport _support in transverseSeismicSupports)
             {
-                var _paramValue = ParameterHelper.LookupParameterAssert(_support.Element, ParameterName.PrefabID, shouldRecurse: false);
+                var _paramValue = ParameterHelper.LookupParameterAssert(_support.Element, ParameterName.PrefabID);
                 _supportTypeStrings.Add(_paramValue.AsString());
             }
 
             foreach (SeismicSupport _support in longitudinalSeismicSupports)
             {
-                var _paramValue = ParameterHelper.LookupParameterAssert(_support.Element, ParameterName.PrefabID, shouldRecurse: false);
+                var _paramValue = ParameterHelper.LookupParameterAssert(_support.Element, ParameterName.PrefabID);
                 _supportTypeStrings.Add(_paramValue.AsString());
             }
 
             foreach (SeismicSupport _support in splayedSeismicSupports)
             {
-                var _paramValue = ParameterHelper.LookupParameterAssert(_support.Element, ParameterName.PrefabID, shouldRecurse: false);
+                var _paramValue = ParameterHelper.LookupParameterAssert(_support.Element, ParameterName.PrefabID);
                 _supportTypeStrings.Add(_paramValue.AsString());
             }
 
@@ -985,7 +980,7 @@ namespace MelleVik.MepSystems
         {
             if (Element != null)
             {
-                var _loadResultParameter = ParameterHelper.LookupParameter(Element, ParameterName.LoadResult, shouldRecurse: true);
+                var _loadResultParameter = ParameterHelper.LookupParameter(Element, ParameterName.LoadResult);
                 if (_loadResultParameter != null)
                 {
                     var _loadResultValue = _loadResultParameter.AsString();
@@ -1259,7 +1254,7 @@ namespace MelleVik.MepSystems
             }
             _toRemove.ForEach(x => TransverseSeismicSupports.Remove(x));
 
-            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(Element, ParameterName.SeismicSupports, shouldRecurse: false), string.Empty, 4);
+            ParameterHelper.SetParameterValueWithRetry(ParameterHelper.LookupParameterAssert(Element, ParameterName.SeismicSupports), string.Empty, 4);
         }
 
 
@@ -1277,7 +1272,7 @@ namespace MelleVik.MepSystems
                 var _type = Element.Document.GetElement(Element.GetTypeId());
                 if (_type != null)
                 {
-                    var _attachmentParam = ParameterHelper.LookupParameter(_type, ParameterName.GetAttachmentParameterName(tierID), shouldRecurse: false);
+                    var _attachmentParam = ParameterHelper.LookupParameter(_type, ParameterName.GetAttachmentParameterName(tierID));
                     if (_attachmentParam != null)
                     {
                         var _attachmentId = _attachmentParam.AsElementId();
@@ -1286,10 +1281,10 @@ namespace MelleVik.MepSystems
                             var _attachmentElement = Element.Document.GetElement(_attachmentId);
                             if (_attachmentElement != null)
                             {
-                                var _tierIsDoubleStrutBool = ParameterHelper.LookupParameterAssert(_attachmentElement, ParameterName.DoubleStrut, shouldRecurse: false).AsInteger();
+                                var _tierIsDoubleStrutBool = ParameterHelper.LookupParameterAssert(_attachmentElement, ParameterName.DoubleStrut).AsInteger();
                                 if (_tierIsDoubleStrutBool.Equals(1))
                                 {
-                                    _profileHeight = ParameterHelper.LookupParameterAssert(_attachmentElement, ParameterName.ProfileHeight, shouldRecurse: false).AsDouble() * 2;
+                                    _profileHeight = ParameterHelper.LookupParameterAssert(_attachmentElement, ParameterName.ProfileHeight).AsDouble() * 2;
                                 }
                             }
                         }
@@ -1339,7 +1334,7 @@ namespace MelleVik.MepSystems
                         return 0.0;
                 }
 
-                var _supportParam = ParameterHelper.LookupParameter(_type, _strngParameterName, shouldRecurse: false);
+                var _supportParam = ParameterHelper.LookupParameter(_type, _strngParameterName);
                 if (_supportParam != null)
                 {
                     var _supportId = _supportParam.AsElementId();
@@ -1348,7 +1343,7 @@ namespace MelleVik.MepSystems
                         var _supportElement = Element.Document.GetElement(_supportId);
                         if (_supportElement != null)
                         {
-                            var _supportDiameterParam = ParameterHelper.LookupParameter(_supportElement, "Support Diameter", shouldRecurse: false);
+                            var _supportDiameterParam = ParameterHelper.LookupParameter(_supportElement, "Support Diameter");
                             if (_supportDiameterParam != null)
                             {
                                 _diameter = _supportDiameterParam.AsDouble();
@@ -1390,7 +1385,7 @@ namespace MelleVik.MepSystems
                         var _cutoffLevelZero =  CutoffElevationElements[0] as Level;
                         if (_cutoffLevelZero != null && levelCutoffAdjustments.ContainsKey(_cutoffLevelZero.UniqueId))
                         {
-                            var _parameter = ParameterHelper.LookupParameter(Element, ParameterName.Anchor1Elevation, shouldRecurse: false);
+                            var _parameter = ParameterHelper.LookupParameter(Element, ParameterName.Anchor1Elevation);
                             if (_parameter != null)
                             {
                                 // Converts to an offset from the hanger's own level. For example,
@@ -1410,7 +1405,7 @@ namespace MelleVik.MepSystems
                             var _cutoffLevelOne = CutoffElevationElements[1] as Level;
                             if (_cutoffLevelOne != null && levelCutoffAdjustments.ContainsKey(_cutoffLevelOne.UniqueId))
                             {
-                                var _parameter = ParameterHelper.LookupParameter(Element, ParameterName.Anchor2Elevation, shouldRecurse: false);
+                                var _parameter = ParameterHelper.LookupParameter(Element, ParameterName.Anchor2Elevation);
                                 if (_parameter != null)
                                 {
                                     var _anchor2Elevation = levelCutoffAdjustments[_cutoffLevelOne.UniqueId] - _hangerLevel.ProjectElevation;

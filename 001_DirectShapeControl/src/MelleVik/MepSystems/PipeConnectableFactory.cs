@@ -2,8 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using BradeLia.Revit.Extensions;
 using MelleVik.MepSystems;
-using MelleVik.MepSystems.Base;
-using SydeNor.MepSystems.ExtensionMethods;
 using System.Collections.Generic;
 
 namespace MelleVik.MepSystems

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml.Linq;
 using SydeNor.MepSystems.Geometry;
 using SydeNor.MepSystems.Model;
-using SydeNor.MepSystems.Enums;
 using BradeLia.Extensions;
 using MelleVik.Common;
 

@@ -1,10 +1,5 @@
 using Autodesk.Revit.DB;
-using SydeNor.MepSystems.Interfaces;
 using SydeNor.MepSystems.Model;
-using SydeNor.MepSystems.Model.ExtensionMethods;
-using MelleVik.Integrations;
-using MelleVik.MepSystems.Base;
-using MelleVik.Model.MepSystems;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using MelleVik.MepSystems.Base;
 
 namespace MelleVik.MepSystems
 {

@@ -2,6 +2,7 @@ using System;
 
 using Autodesk.Revit.DB;
 using SydeNor.MepSystems.Geometry;
+using Point = SydeNor.MepSystems.Geometry.Point;
 
 namespace MelleVik.MepSystems {
     public static class XYZExtensions_Deprecated {

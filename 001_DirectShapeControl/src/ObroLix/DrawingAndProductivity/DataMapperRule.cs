@@ -21,7 +21,7 @@ namespace ObroLix.DrawingAndProductivity
     /// Rule card for the data mapper: chooses source items and an operator that combine values from
     /// a source component into one target property, and builds preview strings for the card.
     /// </summary>
-    public class DataMapperRule : ViewModel, IBIMProSettingsRuleExpandable, ICloneable<IBIMProSettingsRuleBase>, IEquatable<DataMapperRule>
+    public class DataMapperRule : IViewModel, IBIMProSettingsRuleExpandable, ICloneable<IBIMProSettingsRuleBase>, IEquatable<DataMapperRule>
     {
         /// <summary>
         /// Equality and the hash code depend only on this ID, so two rules with the same settings

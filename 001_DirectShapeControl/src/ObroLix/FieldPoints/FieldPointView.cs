@@ -2,6 +2,7 @@ using FieldPoints;
 using BradeLia.Net.Extensions.Primitives;
 using System;
 using System.Collections.Generic;
+using FieldPoints.Revit;
 
 namespace ObroLix.FieldPoints
 {

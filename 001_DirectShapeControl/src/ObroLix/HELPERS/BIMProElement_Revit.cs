@@ -367,7 +367,7 @@ namespace ObroLix.HELPERS
             _modelXyzs = new List<XYZ>();
             // GetCoordsByGeometry may return null or an empty list; in that case ModelXyZs keeps
             // pointing at the previous collection.
-            _modelXyzs = GeometryUtils.GetCoordsByGeometry(this);
+            _modelXyzs = GeometryUtils_4_4_2_2.GetCoordsByGeometry(this);
 
             if (_modelXyzs != null && _modelXyzs.Count > 0)
             {
@@ -478,7 +478,7 @@ namespace ObroLix.HELPERS
 
                 // Points are projected into the view and joined into lines, dropping segments
                 // shorter than the application's short-curve tolerance, which Revit cannot create.
-                retval = GeometryUtils.ConvertCoordsToLines(GenericAnnotations.TranslateCoordsToView(sketchableView, coords), document.Application.ShortCurveTolerance);
+                retval = GeometryUtils_4_4_2_2.ConvertCoordsToLines(GenericAnnotations.TranslateCoordsToView(sketchableView, coords), document.Application.ShortCurveTolerance);
 
                 _sketchableViewLines.Add(sketchableView, retval);
                 SketchableViewLines = new ReadOnlyDictionary<SketchableView_Revit, List<RevitLine>>(_sketchableViewLines);

@@ -7,7 +7,6 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Views;
 using ObroLix.BRADELIA.WPF;
-using BradeLia.BIMpro.Commands.Export.Excel;
 using BradeLia.Data;
 using BradeLia.Fab.Authentication;
 using BradeLia.Logging;

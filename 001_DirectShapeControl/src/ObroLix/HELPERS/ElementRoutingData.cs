@@ -1,11 +1,7 @@
 using Autodesk.Revit.DB;
 using BradeLia.Common.Constants;
 using BradeLia.Common.Enumerations;
-using BradeLia.Common.RoutingKBUnits;
-using BradeLia.PipingKMB.Routing.Utilities;
 using BradeLia.Revit.ElementSets;
-using BradeLia.Utilities.Extensions;
-using PSEntity;
 
 namespace ObroLix.HELPERS
 {

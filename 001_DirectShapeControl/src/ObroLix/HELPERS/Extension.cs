@@ -1,20 +1,17 @@
 namespace ObroLix.HELPERS
 {
     using Autodesk.Revit.DB;
-    using ObroLix.Spools.Map;
-    using ObroLix.Utils;
     using FamilyUtils = ObroLix.HELPERS.Families.FamilyUtils;
     using System;
     using System.Linq;
-    using ViewFrames_Revit.Annotations;
     using ViewFrames_Revit.Views;
     using BradeLia.Common.Enumerations;
     using BradeLia.Common;
     using Autodesk.Revit.UI;
-    using ObroLix.Elements;
     using BradeLia.Revit.FabricationParts;
     using BradeLia.Revit.Data;
     using BradeLia.Revit.Utilities;
+    using Elements;
 
     /// <summary>
     /// Date formatting and element-classification extensions shared by the spool commands. The

@@ -13,7 +13,6 @@ using BradeLia.Revit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BradeLia.Maths.Vectors.Flat;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Point = ObroLix.HELPERS.GeometryUtils_4_4_2_2.Point;

@@ -138,7 +138,7 @@ namespace ObroLix.HELPERS
             // Two or more selected parts: widen their combined bounding box by 10 so that the
             // connecting run between them is gathered, then search only the active view inside
             // that box.
-            BoundingBoxXYZ boudningBox = GeometryUtils.GetElementsBBox(selectedElements).GetEnlargedBBox(10);
+            BoundingBoxXYZ boudningBox = GeometryUtils_4_4_2_2.GetElementsBBox(selectedElements).GetEnlargedBBox(10);
             var allBoxElements = GetAllTraversableElements(doc, doc.ActiveView, boudningBox);
 
             var _viewTraversables = allBoxElements.Select(p => elementPool[p]).OfType<ITraversable_Revit>().ToList();

@@ -4,17 +4,13 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
-using BradeLia.HList;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.Selection;
 using BradeLia.Logging;
 using BradeLia.Logging.Analytics;
 using BradeLia.Data;
 using ctrActions = ObroLix.Hangers.HangerSettingsControl.ctrActions;
-using ObroLix.SelectionFilters;
-using PowersRevit.StandardLibrary.Tools.Selection;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Families;
 

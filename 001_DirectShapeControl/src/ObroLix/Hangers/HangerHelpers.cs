@@ -668,7 +668,7 @@ namespace ObroLix.Hangers
 			if (straights.Count < 1)
 				return straights;
 
-			var bbox = GeometryUtils.GetElementsBBox(new List<Element> { fabricationHanger });
+			var bbox = GeometryUtils_4_4_2_2.GetElementsBBox(new List<Element> { fabricationHanger });
 			var outline = new Outline(bbox.Min, bbox.Max);
 			var bbfil = new BoundingBoxIntersectsFilter(outline);
 
@@ -1638,7 +1638,7 @@ namespace ObroLix.Hangers
 			var _insulation = _insulationThickness ?? 0.0;
 			var _halfSize = 0.0;
 
-			foreach (var _solid in GeometryUtils.GetSolids(_element))
+			foreach (var _solid in GeometryUtils_4_4_2_2.GetSolids(_element))
 			{
 				foreach (Edge _edge in _solid.Edges)
 				{

@@ -5,9 +5,7 @@ using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Families;
 using ObroLix.Hangers.DataModel;
 using ObroLix.Hangers.UI;
-using ObroLix.Hangers.UI.CloseHandlers;
 using ObroLix.BRADELIA.WPF;
-using BradeLia.Convert;
 using BradeLia.Data;
 using BradeLia.Logging;
 using static BradeLia.Revit.Traversal.Selections;
@@ -333,7 +331,7 @@ namespace ObroLix.Hangers
 
             // Convert the hangers into ValteZoElement_Revits so they can be used in post-processing in techdata and the protocol.
             var hangersValteZo = ruleDefinitionPair.Item2?.Where(x => x.Hanger != null)
-                .Select(x => ValteZoElement_Revit.Create(x.Hanger as Element, DataModel.ElementPool))
+                .Select(x => BIMProElement_Revit.Create(x.Hanger as Element, DataModel.ElementPool))
                 .Where(x => x != null).ToList();
 
             // A null hanger list goes through CancelAndLogReason, which also rolls back the

@@ -1,9 +1,4 @@
 using ObroLix.HELPERS.Extensions;
-using ObroLix.Hangers.UI.CloseHandlers;
-using ObroLix.Reports;
-using ObroLix.Reports.Calculations;
-using ObroLix.Reports.Schedules;
-using ObroLix.Reports.Tests.Length;
 using BradeLia.Data;
 using BradeLia.Logging;
 using BradeLia.XMLSettings;

@@ -5,10 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using ObroLix.BRADELIA.WPF.Controls;
-using MEPKit;
 using BradeLia.Data;
-using EvteRex.ApplicationState;
-using EvteRex.Data;
 using BradeLia.UI.Extensions;
 using Path = System.IO.Path;
 

@@ -1,6 +1,5 @@
 using BradeLia.Maths.Units;
 using BradeLia.ViewModels;
-using BradeLia.Windows;
 using BradeLia.XMLSettings;
 using OldRevitHangers = MelleVik;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using ObroLix.Creation;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using RevitDevelopmentMethod.ObroLix.HELPERS.FabParts;
@@ -37,6 +36,7 @@ using BradeLia.Net.Extensions.Primitives;
 
 using PriraFen.Controllers_2_5;
 using PriraFen.Data;
+using Creation;
 
 namespace ObroLix.ProjectManagement
 {

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.Fabrication;
 using ObroLix.HELPERS;
 using BradeLia.Data;
 using BradeLia.Controllers;
-using BradeLia.Creation;
 using BradeLia.Common.Enumerations;
 using BradeLia.Elements;
 using BradeLia.Maths.Units;
@@ -19,6 +18,7 @@ using System;
 using BradeLia.Revit.Utilities;
 using Dimensions_Revit;
 using Hangers_Revit;
+using Creation;
 
 namespace ObroLix.ProjectManagement
 {

@@ -5,15 +5,10 @@ using Dimensions_Revit;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
-using ObroLix.HELPERS.RevitProcedures;
 using BradeLia.Data;
-using BradeLia.Data.Configuration;
 using BradeLia.Logging;
-using BradeLia.OperationResponses.Dimensions;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
-using BradeLia.Revit.Utilities.ParameterMapping;
-using BradeLia.Revit.Utilities.ParameterMapping.Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -29,8 +24,8 @@ namespace ObroLix.Spools
     {
         private Document _doc;
         private ElementFilter _validElementsFilter;
-        private List<ValteZoElement_Revit> _modifiedValteZoElements;
-        private ValteZoElementPool _elementPool;
+        private List<BIMProElement_Revit> _modifiedValteZoElements;
+        private BIMProElementPool _elementPool;
         /// <summary>
         /// Only these MEP categories are watched; elements of other categories never reach the
         /// reference point update.
@@ -53,7 +48,7 @@ namespace ObroLix.Spools
         };
         public ReferencePointEventHandler(Document doc)
         {
-            _modifiedValteZoElements = new List<ValteZoElement_Revit>();
+            _modifiedValteZoElements = new List<BIMProElement_Revit>();
             _doc = doc;
             _validElementsFilter = GetFilter();
         }
@@ -70,8 +65,8 @@ namespace ObroLix.Spools
             {
                 return;
             }
-            _elementPool = new ValteZoElementPool(_doc);
-            _modifiedValteZoElements = new List<ValteZoElement_Revit>();
+            _elementPool = new BIMProElementPool(_doc);
+            _modifiedValteZoElements = new List<BIMProElement_Revit>();
             ElementId eltId;
             for (int i1 =0; i1 < modifiedElementIds.Count; ++i1)
             {
@@ -83,7 +78,7 @@ namespace ObroLix.Spools
                 {
                     continue;
                 }
-                ValteZoElement_Revit foundValteZoElement = Selections.GetValteZoElement(_elementPool, element, false);
+                BIMProElement_Revit foundValteZoElement = Selections.GetBIMProElement(_elementPool, element, false);
                 // Different element ids can map to the same wrapper, so a wrapper is queued once.
                 if (foundValteZoElement != null && !_modifiedValteZoElements.Contains(foundValteZoElement))
                 {

@@ -4,9 +4,6 @@ using ObroLix.HELPERS;
 using System.Windows;
 using BradeLia.Logging;
 using BradeLia.Revit.Utilities;
-using BradeLia.DataAccess.Elements;
-using BradeLia.Revit.Utilities.ParameterMapping;
-using BradeLia.Revit.Utilities.ParameterMapping.Model;
 using BradeLia.Revit.Extensions;
 using System.Reflection;
 using System.Linq;
@@ -22,9 +19,9 @@ namespace ObroLix.Spools
 {
     internal class SpoolAssembly
     {
-        private List<ValteZoElement_Revit> _spoolElements;
+        private List<BIMProElement_Revit> _spoolElements;
         private AssemblyInstance _assembly;
-        internal List<ValteZoElement_Revit> SpoolElements { get => _spoolElements; set => _spoolElements = value; }
+        internal List<BIMProElement_Revit> SpoolElements { get => _spoolElements; set => _spoolElements = value; }
         /// <summary>
         /// A new list is built on each read; editing it does not change SpoolElements.
         /// </summary>
@@ -60,7 +57,7 @@ namespace ObroLix.Spools
         /// Bounds and Center are computed once here and do not follow later changes to
         /// SpoolElements.
         /// </summary>
-        public SpoolAssembly(List<ValteZoElement_Revit> valteZoElements, AssemblyInstance assembly)
+        public SpoolAssembly(List<BIMProElement_Revit> valteZoElements, AssemblyInstance assembly)
         {
             _spoolElements = valteZoElements;
             _assembly = assembly;
@@ -68,15 +65,15 @@ namespace ObroLix.Spools
             // comes from the assembly's elements. The list must not be null.
             if (valteZoElements.All(valteZoElt => valteZoElt.Bounds != null))
             {
-                Bounds = GeometryUtils.MergeBBoxes(valteZoElements.Where(x => x?.Bounds != null).Select(valteZoElt => valteZoElt.Bounds));
+                Bounds = GeometryUtils_4_4_2_2.MergeBBoxes(valteZoElements.Where(x => x?.Bounds != null).Select(valteZoElt => valteZoElt.Bounds));
             }
             else
             {
                 // With a null assembly this path depends on how GetAssemblyElementsBBox handles
                 // null.
-                Bounds = GeometryUtils.GetAssemblyElementsBBox(Assembly);
+                Bounds = GeometryUtils_4_4_2_2.GetAssemblyElementsBBox(Assembly);
             }
-            Center = GeometryUtils.GetBBoxCenter(Bounds);
+            Center = GeometryUtils_4_4_2_2.GetBBoxCenter(Bounds);
         }
         /// <summary>
         /// Json.NET writes only public members, so the element list, bounds and center are left out

@@ -8,7 +8,6 @@ using Autodesk.Revit.DB.Mechanical;
 
 using ObroLix.HELPERS;
 using ObroLix.ProjectManagement;
-using ObroLix.Interfaces;
 
 using BradeLia;
 using BradeLia.Common.Enumerations;
@@ -22,22 +21,15 @@ using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
 
 using ZalraVel;
-using BradeLia_Entities.Common;
-using ZalraVel.Common;
 using ZalraVel.Data;
-using ZalraVel.IO;
-using BradeLia_Entities.Traversal;
 using ZalraVel.Utilities;
 
 using System.Windows;
 using System.Numerics;
-using BradeLia.Revit.GeometryConversion;
 using System.Windows.Media.Media3D;
 using System.IO;
-using BradeLia.Common.Extensions.BuiltInCategories;
 using ObroLix.Hangers;
 using BradeLia.Revit;
-using ObroLix.Helpers;
 using BradeLia.Common;
 using Plane = Autodesk.Revit.DB.Plane;
 
@@ -386,7 +378,7 @@ namespace ObroLix.Spools
 
             if (finalBbox != null)
             {
-                var finalCenter = BradeLia.Revit.Utilities.GeometryUtils.GetBBoxCenter(finalBbox);
+                var finalCenter = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetBBoxCenter(finalBbox);
                 var basisX = Line.CreateBound(finalCenter.Add(XYZ.BasisX.Multiply(10000)), finalCenter.Add(XYZ.BasisX.Multiply(-10000)));
                 var lengthLine = Line.CreateBound(basisX.Project(finalBbox.Min).XYZPoint, basisX.Project(finalBbox.Max).XYZPoint);
 

@@ -1,26 +1,22 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ObroLix.Geometry;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.ProjectManagement;
-using ObroLix.Spools.Command.Test;
 using BradeLia;
 using BradeLia.Common.Enumerations;
-using BradeLia.Creation;
 using BradeLia.Data;
 using BradeLia.Geometry;
 using BradeLia.Logging;
 using BradeLia.Revit;
-using BradeLia.Revit.Command;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Traversal;
-using BradeLia.Utils;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Creation;
 
 namespace ObroLix.Spools
 {

@@ -2,14 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ObroLix.Family_Instances.Connections;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Families.Creation;
 using static BradeLia.Revit.Traversal.Selections;
-using BradeLia.Revit.Updates;
 using BradeLia.Data;
 
 namespace ObroLix.Spools

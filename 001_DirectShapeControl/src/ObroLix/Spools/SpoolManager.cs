@@ -4,10 +4,7 @@ using Autodesk.Revit.UI.Selection;
 using ObroLix.DrawingAndProductivity.UI;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Extensions;
-using ObroLix.Spools.Forms;
 using BradeLia;
-using BradeLia.Common.CustomExtensionMethods;
-using BradeLia.Common.Extensions.Assembly;
 using static BradeLia.Data.KeyDefs;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
@@ -24,6 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using static ViewFrames_Revit.Sheets.SpoolSheetSettings;
 using static System.StringComparison;
+using BradeLia.Data;
 
 namespace ObroLix.Spools
 {

@@ -1,13 +1,11 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Dimensions_Revit;
-using Dimensions_Revit.Enums;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Families;
 using BradeLia;
 using BradeLia.Data;
-using BradeLia.Data.Enums;
 using BradeLia.Extensions;
 using BradeLia.Logging;
 using BradeLia.Revit.Application;
@@ -238,7 +236,7 @@ namespace ObroLix.Spools
             var sharedParameters = new FilteredElementCollector(doc).OfClass(typeof(SharedParameterElement)).Cast<SharedParameterElement>().ToList();
             // The union of the assembly boxes. It sets the plan levels, the crop box and the 3D
             // section box.
-            _modelBoundingBox = GeometryUtils.GetElementsBBox(this.Spools.Select(spool => spool.Assembly));
+            _modelBoundingBox = GeometryUtils_4_4_2_2.GetElementsBBox(this.Spools.Select(spool => spool.Assembly));
 
             Autodesk.Revit.DB.View view = null;
             Autodesk.Revit.DB.View3D view3d = view as Autodesk.Revit.DB.View3D;
@@ -395,7 +393,7 @@ namespace ObroLix.Spools
             }
             #endregion
             // The view is centred on the merged spool bounds, not on the assembly box used above.
-            var viewCenter = GeometryUtils.GetBBoxCenter(GeometryUtils.MergeBBoxes(this.Spools.Select(p => p.Bounds)));
+            var viewCenter = GeometryUtils_4_4_2_2.GetBBoxCenter(GeometryUtils_4_4_2_2.MergeBBoxes(this.Spools.Select(p => p.Bounds)));
             
             if (defaultView)
             {
@@ -592,12 +590,12 @@ namespace ObroLix.Spools
         internal void ApplyLayoutDimensions(Document doc, Autodesk.Revit.DB.View view, List<SpoolAssembly> spools)
         {
             
-            List<ObroLix.HELPERS.ValteZoElement_Revit> valteZo = new List<ObroLix.HELPERS.ValteZoElement_Revit>();
-            List<ObroLix.HELPERS.ValteZoElement_Revit> selectedElements = new List<HELPERS.ValteZoElement_Revit>();
+            List<ObroLix.HELPERS.BIMProElement_Revit> valteZo = new List<ObroLix.HELPERS.BIMProElement_Revit>();
+            List<ObroLix.HELPERS.BIMProElement_Revit> selectedElements = new List<HELPERS.BIMProElement_Revit>();
 
             foreach(SpoolAssembly spool in spools)
             {
-                foreach(ObroLix.HELPERS.ValteZoElement_Revit eleItem in spool.SpoolElements)
+                foreach(ObroLix.HELPERS.BIMProElement_Revit eleItem in spool.SpoolElements)
                 {
                     selectedElements.Add(eleItem);
                 }
@@ -669,7 +667,7 @@ namespace ObroLix.Spools
             else
             {
                 // With one view, the viewport is centred on the title block box.
-                var targetLocation = GeometryUtils.GetBBoxCenter(titleblockBBox);
+                var targetLocation = GeometryUtils_4_4_2_2.GetBBoxCenter(titleblockBBox);
                 var moveVector = targetLocation.Subtract(viewportCenter);
                 this.ViewPort.Location.Move(moveVector);
             }

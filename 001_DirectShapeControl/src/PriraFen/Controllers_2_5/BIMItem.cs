@@ -1,12 +1,12 @@
 namespace PriraFen.Controllers_2_5
 {
     using BradeLia.Fab.Authentication;
+    using Elements;
     using Newtonsoft.Json;
     using System.Collections.Generic;
     using Newtonsoft.Json.Linq;
     using Newtonsoft.Json.Converters;
     using System;
-    using PriraFen.Controllers_2_5.Elements;
 
     /// <summary>
     /// Item record exchanged with the service. It also serves as the cut, joint, material and

@@ -43,7 +43,7 @@ namespace PriraFen.Controllers_2_5
 
             // Uses the shared singleton client, so the request carries whatever session that
             // instance holds.
-            return ClientHelper.GetOne<CuttingMachineItemSet>(route, query: query, client: BradeLiaFabRestClient.Instance.Client);
+            return ClientHelper.GetOne<CuttingMachineItemSet>(route, parameters: query, client: BradeLiaFabRestClient.Instance.Client);
         }
     }
 }

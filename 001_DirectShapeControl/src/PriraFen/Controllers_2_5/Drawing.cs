@@ -72,7 +72,7 @@ namespace PriraFen.Controllers_2_5
         /// <summary>
         /// Only active drawings are returned, because is_active is fixed to "1".
         /// </summary>
-        public static List<Drawing> GetMany(int packageId) => ClientHelper.GetMany<Drawing>("/api/drawings", getParams: new Dictionary<string, string> {
+        public static List<Drawing> GetMany(int packageId) => ClientHelper.GetMany<Drawing>("/api/drawings", parameters: new Dictionary<string, string> {
             {"packageIds", packageId.ToString() },
             {"is_active", "1" }
         }, client: BradeLiaFabRestClient.Instance.Client);
@@ -86,18 +86,18 @@ namespace PriraFen.Controllers_2_5
         /// <summary>
         /// The ids value carries a leading comma, so id 12 is sent as ",12".
         /// </summary>
-        public static Drawing GetOne(int drawingId) => ClientHelper.GetOne<Drawing>($"/api/drawings/{drawingId}", getParams: new Dictionary<string, string>
+        public static Drawing GetOne(int drawingId) => ClientHelper.GetOne<Drawing>($"/api/drawings/{drawingId}", parameters: new Dictionary<string, string>
         {
             { $"ids", $",{drawingId}" }
         }, client: BradeLiaFabRestClient.Instance.Client);
 
-        public static Drawing GetOne_PendingApproval(int drawingId) => ClientHelper.GetOne<Drawing>($"/api/drawings/pending-approval", getParams: new Dictionary<string, string>
+        public static Drawing GetOne_PendingApproval(int drawingId) => ClientHelper.GetOne<Drawing>($"/api/drawings/pending-approval", parameters: new Dictionary<string, string>
         {
             { "app_type", "fab" },
             { "drawing_id", drawingId.ToString() }
         }, client: BradeLiaFabRestClient.Instance.Client);
 
-        public static List<Drawing> GetMany_PendingApproval(int packageId) => ClientHelper.GetMany<Drawing>($"/api/drawings/pending-approval", getParams: new Dictionary<string, string>
+        public static List<Drawing> GetMany_PendingApproval(int packageId) => ClientHelper.GetMany<Drawing>($"/api/drawings/pending-approval", parameters: new Dictionary<string, string>
         {
             { "app_type", "fab" },
             { "package_id", packageId.ToString() }

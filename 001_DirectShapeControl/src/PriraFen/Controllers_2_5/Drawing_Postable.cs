@@ -36,8 +36,8 @@ namespace PriraFen.Controllers_2_5
             // field.
             return ClientHelper.PostOne_MultiPart<Drawing_Postable, List<Drawing>>(
                     "/api/drawings",
-                    pathSegments: null,
-                    getParams: null,
+                    serializable: null,
+                    headers: null,
                     new List<RestParameterDefinition>()
                     {
                         new RestParameterDefinition { Name = "package_id", Value = packageId.ToString() },
@@ -69,8 +69,8 @@ namespace PriraFen.Controllers_2_5
         {
             return ClientHelper.PostOne_MultiPart<Drawing_Postable, List<Drawing>>(
                         "/api/drawings",
-                        pathSegments: null,
-                        getParams: null,
+                        serializable: null,
+                        headers: null,
                         new List<RestParameterDefinition>()
                         {
                             new RestParameterDefinition { Name = "package_id", Value = packageId.ToString() },
@@ -113,8 +113,8 @@ namespace PriraFen.Controllers_2_5
             // without the Drawing_Postable wrapper.
             return ClientHelper.PostOne_MultiPart<List<Drawing_Simple>, List<Drawing>>(
                         "/api/drawings",
-                        pathSegments: null,
-                        getParams: null,
+                        serializable: null,
+                        headers: null,
                         new List<RestParameterDefinition>()
                         {
                             new RestParameterDefinition { Name = "package_id", Value = packageId.ToString() },

@@ -27,7 +27,7 @@ namespace PriraFen.Controllers_2_5
                 Area = drawing.DrawingArea,
                 OriginalName = drawing.Name,
             }
-        }, getParams: new Dictionary<string, string>
+        }, parameters: new Dictionary<string, string>
         {
             { "ids", drawing.Id.ToString() }
         }, client: client);

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
 using System.Security.Authentication;
 using System.Threading.Tasks;
 
@@ -94,7 +93,7 @@ namespace PriraFen.Controllers_2_5
                 }.Where(p => p.Value != null && p.Value != null).ToDictionary(p => p.Key, p => p.Value);
                 // The legacy list route sits under jobs, while the v2 route is a top-level
                 // resource; both filter by job_id.
-                return ClientHelper.GetMany<ForgeModel>(route1, query: query1, client: BradeLiaFabRestClient.Instance.Client);
+                return ClientHelper.GetMany<ForgeModel>(route1, parameters: query1, client: BradeLiaFabRestClient.Instance.Client);
             }
 
             var route = "/api/forgev2";
@@ -103,7 +102,7 @@ namespace PriraFen.Controllers_2_5
                     { "job_id", jobId.ToString() }
                 }.Where(p => p.Value != null && p.Value != null).ToDictionary(p => p.Key, p => p.Value);
 
-            return ClientHelper.GetMany<ForgeModel>(route, query: query, client: BradeLiaFabRestClient.Instance.Client);
+            return ClientHelper.GetMany<ForgeModel>(route, parameters: query, client: BradeLiaFabRestClient.Instance.Client);
         }
 
         /// <summary>
@@ -120,7 +119,7 @@ namespace PriraFen.Controllers_2_5
                     { "id", id.ToString() }
                 }.Where(p => p.Value != null && p.Value != null).ToDictionary(p => p.Key, p => p.Value);
 
-                return ClientHelper.GetOne<ForgeModel>(route1, query: query1, client: BradeLiaFabRestClient.Instance.Client);
+                return ClientHelper.GetOne<ForgeModel>(route1, parameters: query1, client: BradeLiaFabRestClient.Instance.Client);
             }
 
             var route = $"/api/forgev2/{id}";
@@ -129,7 +128,7 @@ namespace PriraFen.Controllers_2_5
                 { "id", id.ToString() }
             }.Where(p => p.Value != null && p.Value != null).ToDictionary(p => p.Key, p => p.Value);
 
-            return ClientHelper.GetOne<ForgeModel>(route, query: query, client: BradeLiaFabRestClient.Instance.Client);
+            return ClientHelper.GetOne<ForgeModel>(route, parameters: query, client: BradeLiaFabRestClient.Instance.Client);
         }
 
         /// <summary>

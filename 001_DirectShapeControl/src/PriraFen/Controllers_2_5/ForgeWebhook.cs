@@ -45,7 +45,7 @@ namespace PriraFen.Controllers_2_5
                         { "system", system }
                 }.Where(p => p.Value != null && p.Value != null).ToList();
 
-                var forgeWebhook = ClientHelper.GetOne<ForgeWebhook>(routeh2v2, getParams: getParamse?.ToDictionary(p => p.Key, p => p.Value), client: BradeLiaFabRestClient.Instance.Client);
+                var forgeWebhook = ClientHelper.GetOne<ForgeWebhook>(routeh2v2, parameters: getParamse?.ToDictionary(p => p.Key, p => p.Value), client: BradeLiaFabRestClient.Instance.Client);
 
                 return forgeWebhook;
             }
@@ -58,7 +58,7 @@ namespace PriraFen.Controllers_2_5
                     { "system", system }
                 }.Where(p => p.Value != null && p.Value != null).ToList();
 
-            var forgeWebhook2 = ClientHelper.GetOne<ForgeWebhook>(route, getParams: getParams?.ToDictionary(p => p.Key, p => p.Value), client: BradeLiaFabRestClient.Instance.Client);
+            var forgeWebhook2 = ClientHelper.GetOne<ForgeWebhook>(route, parameters: getParams?.ToDictionary(p => p.Key, p => p.Value), client: BradeLiaFabRestClient.Instance.Client);
 
             return forgeWebhook2;
         }

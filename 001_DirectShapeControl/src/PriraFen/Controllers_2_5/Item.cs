@@ -252,7 +252,7 @@ namespace PriraFen.Controllers_2_5
                 { "grouped", grouped.HasValue ? grouped.Value.ToString() : null }
             }.Where(p => p.Value != null && p.Value != null).ToDictionary(p => p.Key, p => p.Value);
 
-            return ClientHelper.GetMany<Item>(route, query: query, client: BradeLiaFabRestClient.Instance.Client);
+            return ClientHelper.GetMany<Item>(route, parameters: query, client: BradeLiaFabRestClient.Instance.Client);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace PriraFen.Controllers_2_5
 
         public static T PostOne(string route, Job_Postable<T> postableCollection)
             => ClientHelper.PostOne<Job_Postable<T>, T>(route: route,
-                                                        postable: postableCollection,
+                                                        serializable: postableCollection,
                                                         client: BradeLiaFabRestClient.Instance.Client);
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace PriraFen.Controllers_2_5
         /// </summary>
         public static T PostOne(string route, T postable, RestClient client = null)
             => ClientHelper.PostOne<Job_Postable<T>, T>(route: route,
-                                                        postable: new Job_Postable<T>()
+                                                        serializable: new Job_Postable<T>()
                                                         {
                                                             CallParams = new CallParams<T>()
                                                             {

@@ -261,7 +261,7 @@ namespace PriraFen.Controllers_2_5
         /// </summary>
         public static List<Package> GetMany(int jobId)
             => ClientHelper.GetMany<Package>(route: "/api/packages",
-                                             queryStringParams: new Dictionary<string, string>()
+                                             parameters: new Dictionary<string, string>()
                                                 {
                                                     { "job_ids", jobId.ToString() },
                                                 },
@@ -273,7 +273,7 @@ namespace PriraFen.Controllers_2_5
         /// <param name="packageId">ID returned from the Package Properties</param>
         public static Package GetOne(int packageId)
             => ClientHelper.GetOne<Package>(route: $"/api/packages/{packageId.ToString()}",
-                                            queryStringParams: new Dictionary<string, string>()
+                                            parameters: new Dictionary<string, string>()
                                             {
                                                 { "ids", $",{packageId}"},
                                             },

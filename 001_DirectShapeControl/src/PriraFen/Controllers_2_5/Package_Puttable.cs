@@ -27,7 +27,7 @@ namespace PriraFen.Controllers_2_5
         /// </summary>
         public static Package PutOne(string route, Package package, RestClient client = null)
             => ClientHelper.PutOne<Package_Puttable, Package>(route: route,
-                                                             putOperation: new Package_Puttable()
+                                                             serializable: new Package_Puttable()
                                                              {
                                                                   CallParam = new Package_Puttable_Data()
                                                                   {

@@ -46,7 +46,7 @@ namespace PriraFen.Controllers_2_5
                 { "urn", urn },
             }.Where(p => p.Value != null && p.Value != null).ToDictionary(p => p.Key, p => p.Value);
 
-            return ClientHelper.GetMany<RevitConnection>(route, getParams: getParams, client: BradeLiaFabRestClient.Instance.Client);
+            return ClientHelper.GetMany<RevitConnection>(route, parameters: getParams, client: BradeLiaFabRestClient.Instance.Client);
         }
     }
 }

@@ -90,7 +90,7 @@ namespace PriraFen.Controllers_2_5
                 { "revit_item_ids", ids == null || ids.Count == 0 ? null : string.Join(",", ids.Distinct()) }
             }.Where(p => p.Value != null && p.Value != null).ToDictionary(p => p.Key, p => p.Value);
 
-            return ClientHelper.GetMany<RevitVertex>(route, getParams: getParams, client: BradeLiaFabRestClient.Instance.Client);
+            return ClientHelper.GetMany<RevitVertex>(route, parameters: getParams, client: BradeLiaFabRestClient.Instance.Client);
         }
     }
 }

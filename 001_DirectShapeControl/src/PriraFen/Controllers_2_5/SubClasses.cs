@@ -11,6 +11,14 @@ namespace PriraFen.Controllers_2_5
         string EndPrep2 { get; set; }
     }
 
+    /// <summary>
+    /// A joint item: the joint builder sets nothing beyond the common item fields, so it adds no
+    /// members.
+    /// </summary>
+    public interface IJoint
+    {
+    }
+
     public interface IMaterial
     {
         string EndPrep1 { get; set; }

@@ -81,7 +81,7 @@ namespace PriraFen.Controllers_2_5
         /// </summary>
         public static List<Workflow> GetMany(string appType = null, bool? includeArchived = null)
             => ClientHelper.GetMany<Workflow>(route: "/api/work-flows/",
-                                                    queryStringParams: new Dictionary<string, string>()
+                                                    parameters: new Dictionary<string, string>()
                                                     {
                                                         { "app_type", appType },
                                                         { "include_archived", includeArchived?.ToString() }
@@ -96,7 +96,7 @@ namespace PriraFen.Controllers_2_5
         /// </summary>
         public static List<Workflow> GetMany(List<int> ids)
             => ClientHelper.GetMany<Workflow>(route: "/api/work-flows/",
-                                                    queryStringParams: new Dictionary<string, string>()
+                                                    parameters: new Dictionary<string, string>()
                                                     {
                                                         { "ids", ids == null || ids.Count == 0 ? null : string.Join(",", ids.Distinct()) }
                                                     }

@@ -1,5 +1,3 @@
-using CADToNavis;
-using CADToNavis.Entities;
 using BradeLia;
 using BradeLia.Fab.Authentication;
 using PriraFen.Controllers_2_5;

@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using Job = PriraFen.Controllers_2_5.Job;
 using Package = PriraFen.Controllers_2_5.Package;
+using Drawing = PriraFen.Controllers_CAD.Drawing;
 
 namespace PriraFen.Data_CAD
 {
@@ -120,7 +121,7 @@ namespace PriraFen.Data_CAD
         public DateTime GetDueDate(Package pm)
         {
             Package q = Packages.Where((Package p) => pm.Id == p.Id).FirstOrDefault();
-            return q != null ? q.DueDate : DateTime.Now;
+            return q != null ? q.DueDateTime : DateTime.Now;
         }
     }
 }

@@ -1,5 +1,4 @@
 using ObroLix.BRADELIA.WPF.Controls;
-using BradeLia.Common.Utility;
 using BradeLia.UI.Extensions;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using BradeLia.Logging;
-using BradeLia.Mechanical.HVAC.Hawkeye;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Utilities;

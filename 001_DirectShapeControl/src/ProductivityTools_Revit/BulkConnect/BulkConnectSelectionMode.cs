@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.Identification;
 using ObroLix.HELPERS.UI;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;

@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ObroLix.ProductivityTools.DataModel;
-using ObroLix.ProductivityTools.UI;
 using BradeLia.Revit.Application;
 using Revit_Core.Commands;
 

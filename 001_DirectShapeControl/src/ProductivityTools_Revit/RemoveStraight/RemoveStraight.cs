@@ -5,8 +5,6 @@ using BradeLia.Logging;
 using BradeLia.Revit.ElementData;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Utilities;
-using ProductivityTools_Revit.Event_Handler;
-using ProductivityToolUtilities;
 using Revit_Core.Commands;
 using System.Collections.Generic;
 using System.Linq;

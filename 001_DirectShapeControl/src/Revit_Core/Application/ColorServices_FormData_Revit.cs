@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BradeLia.XMLSettings;
 using EvteRex.DataModels.Colors;
-using EvteRex.DataModels.Colors.Enums;
 
 namespace Revit_Core.Application
 {

@@ -1,6 +1,5 @@
 using BradeLia.Net.Extensions.Primitives;
 using EvteRex.DataModels.ColumnMapper;
-using EvteRex.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +8,6 @@ using Autodesk.Revit.DB;
 using BradeLia.Data;
 using BradeLia.Revit.SharedParameters;
 using BradeLia.Revit.ElementDistillation;
-using Revit_Core.IntegrationTools.ColumnMapper.Control;
 using ObroLix.HELPERS.Creation;
 
 namespace Revit_Core.Application

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using ProjectManager_Revit.DataModels.Project;
 using ObroLix.HELPERS.Extensions;
-using BradeLia.Net.Extensions.CollectionExtensions;
 using PriraFen.Controllers_2_5;
 using Job = PriraFen.Controllers_2_5.Job;
 using Package = PriraFen.Controllers_2_5.Package;

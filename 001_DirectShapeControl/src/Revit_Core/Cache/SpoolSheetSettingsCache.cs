@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using BradeLia_Revit;
 using System.Collections.Generic;
 using System.Linq;
 using ViewFrames_Revit.Sheets;

@@ -8,7 +8,6 @@ using PriraFen.Controllers_2_5;
 using IxviDex.Entities;
 using EvteRex.DataModels.ColumnMapper;
 using Revit_Core.Application;
-using RevitUtilities.Core.Utilities;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

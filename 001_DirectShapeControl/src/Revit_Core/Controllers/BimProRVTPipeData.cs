@@ -3,27 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Autodesk.Revit.DB;
-using ObroLix.HELPERS.Content;
-using ObroLix.HELPERS.Entities;
 using ObroLix.HELPERS.Extensions;
-using ObroLix.HELPERS.Family;
-using ObroLix.HELPERS.Geometry;
 using ObroLix.HELPERS.UI;
 using ObroLix.BRADELIA.WPF;
 using Autodesk.Revit.UI;
 using ObroLix.HELPERS;
 using System.Windows;
 using BradeLia.Logging;
-using BradeLia.Revit.View.ProjectManagement.SetInfo.ViewModels;
-using BradeLia.Revit.Properties;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.PropertyData;
-using ZalraVel.Extensions;
 using BIMPro.Properties;
-using BradeLia.Revit.View;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using BradeLia2_Service_Requests;
 
 namespace Revit_Core.Controllers
 {

@@ -6,8 +6,6 @@ using ObroLix.BRADELIA.WPF;
 using BradeLia.Logging;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.Utilities;
-using BradeLia.Revit.View.ProjectManagement.SetInfo.ViewModels;
-using BradeLia2_Service_Requests;
 using PriraFen.Controllers_2_5;
 using EvteRex.DataModels.ColumnMapper;
 using EvteRex.DataModels.Project;

@@ -1,5 +1,4 @@
 using Autodesk.Revit.UI;
-using Revit_Core.Revit.RevitExventWrapper;
 using System.ComponentModel;
 using System.Windows;
 

@@ -5,7 +5,6 @@ using BradeLia.Revit.Extensions;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters;
 using Rev = Autodesk.Revit.DB;
-using Revit_Core.Data.Creation;
 using System;
 using System.Collections.Generic;
 using Elements = BradeLia.Common.Elements;

@@ -9,7 +9,6 @@ using BradeLia.Revit.Extensions;
 using BradeLia.Revit.PropertyData;
 using PriraFen.Controllers_2_5;
 using ZalraVel.Data;
-using Revit_Core.Elements;
 
 namespace Revit_Core.Extensions;
 

@@ -5,7 +5,6 @@ using BradeLia.Controllers;
 using BradeLia.Geometry;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
-using Revit_Core.Elements;
 using PriraFen.Data;
 using IxviDex.Entities;
 

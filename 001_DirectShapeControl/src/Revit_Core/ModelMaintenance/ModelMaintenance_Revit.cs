@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using FabProJSON.Extensions;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Updaters;
 using BradeLia.Common.Enumerations;
@@ -7,7 +6,7 @@ using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 using BradeLia.Revit.SharedParameters;
 using BradeLia.Revit.Utilities;
 using BradeLia.XMLSettings;

@@ -9,7 +9,6 @@ using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.PropertyData;
 using ZalraVel;
 using Revit_Core.Controllers;
-using Revit_Core.Utilities.MEP.Splitting;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -5,7 +5,7 @@ using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.SharedParameters;

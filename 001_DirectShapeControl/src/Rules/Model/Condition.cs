@@ -21,7 +21,7 @@ namespace Rules.Model
 
         public Condition Clone()
         {
-            return new Condition(Operator, Size?.Clone());
+            return new Condition(Operator, Size?.Clone() as Length);
         }
     }
 }

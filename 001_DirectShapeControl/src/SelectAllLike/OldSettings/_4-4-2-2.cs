@@ -1,9 +1,6 @@
 using BradeLia.Common.Enumerations;
 using BradeLia.Maths.Units;
-using BradeLia.PipeEntities.Enumerations;
-using BradeLia.PipeEntities.PartProperties;
 using BradeLia.Revit.Extensions;
-using BradeLia.Utility.Extensions;
 using BradeLia.XMLSettings;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

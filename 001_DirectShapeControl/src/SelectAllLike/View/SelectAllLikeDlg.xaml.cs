@@ -1,5 +1,4 @@
 using ObroLix.BRADELIA.WPF.Controls;
-using BradeLia.Direct.XMLSettings;
 using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 using SelectAllLike.Model;

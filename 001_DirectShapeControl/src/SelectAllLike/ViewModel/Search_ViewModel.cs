@@ -1,6 +1,5 @@
 using BradeLia.Common.Enumerations;
 using BradeLia.UI.Extensions;
-using BradeLia.Utility.Extensions;
 using BradeLia.ViewModels;
 using SelectAllLike.Model;
 using System;

@@ -9,7 +9,7 @@ using ObroLix.DrawingAndProductivity.UI;
 using ObroLix.HELPERS;
 using ObroLix.BRADELIA.WPF;
 using BradeLia.Data;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs;
 using BradeLia.Data.KeyDefs.ValteZo;
 using BradeLia.Logging;
 using BradeLia.Revit.Extensions;

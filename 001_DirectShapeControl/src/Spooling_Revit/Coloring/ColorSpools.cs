@@ -8,7 +8,7 @@ using ObroLix.DrawingAndProductivity.UI;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Parameters;
 using ObroLix.BRADELIA.WPF;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs;
 using BradeLia.Data.KeyDefs.ValteZo;
 using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;

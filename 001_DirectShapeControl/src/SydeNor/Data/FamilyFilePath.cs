@@ -73,7 +73,7 @@ namespace SydeNor.Data
         /// </summary>
         internal static string GetLocalPath(string resourceFolderPath, FamilyFileType familyFileType)
         {
-            return System.IO.Path.Combine(resourceFolderPath, Application.FabPro1.RevitVersionNumber, GetFileName(familyFileType));
+            return System.IO.Path.Combine(resourceFolderPath, ObroLix.HELPERS.Application.FabPro1.RevitVersionNumber, GetFileName(familyFileType));
         }
         /// <summary>
         /// Returns an empty string rather than throwing when the type has no mapping.

@@ -2,8 +2,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Windows;
 using ObroLix.BRADELIA.WPF.Controls;
 using Tags.Model;
-using Tags.Properties;
-using BradeLia.UI.Convert;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;

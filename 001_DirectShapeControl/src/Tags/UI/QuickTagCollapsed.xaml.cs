@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.Shell;
 using BradeLia.UI.Extensions;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using BradeLia.UI.Native;
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.UI.Extensions;
 using SelectAllLike.Model;

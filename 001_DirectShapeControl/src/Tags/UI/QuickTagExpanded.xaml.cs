@@ -1,13 +1,9 @@
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS.Views;
-using ObroLix.BRADELIA.WPF.Converts;
-using ObroLix.BRADELIA.WPF.Models;
-using BradeLia.Profiles;
 using BradeLia.Revit;
 using SelectAllLike.Model;
 using SelectAllLike.ViewModel;
 using Tags.Model;
-using Autodesk.RC.Domain;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using BradeLia.Logging;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using ViewFrames_UI.ViewModels;
 
 namespace ViewFrames.UI
 {

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using BradeLia.Data;
 using System.Collections.Generic;
 using ViewFrames_Revit.Sheets;
+using ViewFrames.Sheets;
 
 namespace ViewFrames_Revit.Schedules
 {
@@ -60,7 +61,7 @@ namespace ViewFrames_Revit.Schedules
 
 			// Stays at the origin when the BOM location is NotUsed.
 			insertionPt = XYZ.Zero;
-			if (settings.BomLocation != eElementAlignments.NotUsed)
+			if (settings.BomLocation != SheetPositionType.None)
 			{
 				// Remember this for later in case the BOM table is rendered above the view grid.
 				insertionPt = ScheduleDefinition.GetInsertionPoint();

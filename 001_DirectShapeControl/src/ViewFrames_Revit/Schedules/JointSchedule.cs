@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using ViewFrames.Schedules;
 using ViewFrames_Revit.Sheets;
+using ViewFrames.Sheets;
 using ViewFrames_Revit.Views;
 
 namespace ViewFrames_Revit.Schedules
@@ -104,7 +105,7 @@ namespace ViewFrames_Revit.Schedules
             // For sheet-relative placement the instance stays at the origin. Otherwise the
             // insertion point is found, moved off overlaps, aligned under the element above it,
             // and the bottom-left corner is derived from the height.
-            if (settings.JointTrackingLocation != ScheduleLocation.Sheet)
+            if (settings.JointTrackingLocation != SheetPositionType.None)
             {
                 newPoint = ScheduleDefinition.GetInsertionPoint();
                 newPoint = ScheduleDefinition.AdjustScheduleInsertionPointForOverlaps(newPoint);

@@ -153,9 +153,9 @@ namespace ViewFrames_Revit.Schedules
         /// nothing when no field has that name.
         /// </summary>
         public ScheduleField AppendInstanceParameterField(Document currentDocument, 
-            string parameterName, string headerName, bool isHidden,
+            string parameterName, string headerName, bool isHidden = false,
             ScheduleHorizontalAlignment horizontalAlignment = ScheduleHorizontalAlignment.Left, 
-            double columnWidthOptionalMultiplier = 1)
+            double width = 1)
         {
             ScheduleField newScheduleField = null;
 
@@ -175,10 +175,19 @@ namespace ViewFrames_Revit.Schedules
                 newScheduleField.HorizontalAlignment = horizontalAlignment;
                 // The multiplier scales the width Revit assigned by default, so 1 keeps it and 1.5
                 // widens it by half.
-                newScheduleField.GridColumnWidth *= columnWidthOptionalMultiplier;
+                newScheduleField.GridColumnWidth *= width;
             }
 
             return newScheduleField;
+        }
+
+        /// <summary>
+        /// A visible field, in the form the schedule builders call it.
+        /// </summary>
+        public ScheduleField AppendInstanceParameterField(Document currentDocument, string parameterName, string headerName,
+            ScheduleHorizontalAlignment horizontaAlignment, double columnWidthInInches = 1)
+        {
+            return AppendInstanceParameterField(currentDocument, parameterName, headerName, false, horizontaAlignment, columnWidthInInches);
         }
 
         /// <summary>

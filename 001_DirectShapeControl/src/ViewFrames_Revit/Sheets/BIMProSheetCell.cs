@@ -1,5 +1,4 @@
 using BIMPro;
-using Revit.Extensions;
 using System.Linq;
 
 namespace ViewFrames_Revit.Sheets

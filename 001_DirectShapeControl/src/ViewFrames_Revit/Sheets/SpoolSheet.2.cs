@@ -16,20 +16,15 @@ namespace ViewFrames_Revit.Sheets
     using Autodesk.Revit.DB;
 
     // BIMPro: FabPro_Revit.Cache
-    using ObroLix.Cache;
-    using ObroLix.Content.BuildList.Model;
-    using ObroLix.Content.Estimator.Model;
     using ObroLix.HELPERS;
 
     // BIMPro: FabPro_Revit.ProjectManagement
     using ObroLix.ProjectManagement;
 
     // BIMPro: FabPro_Revit.Rendering
-    using ObroLix.Rendering;
     using ObroLix.Spools.Views;
 
     // BIMPro: BradeLia.Common
-    using BradeLia.Common.Extensions;
 
     // BIMPro: BradeLia.Common.Enumerations
     using BradeLia.Common.Enumerations;
@@ -39,7 +34,7 @@ namespace ViewFrames_Revit.Sheets
     using BradeLia.Data;
 
     // BIMPro: BradeLia.Data.KeyDefs.BIMPro
-    using BradeLia.Data.KeyDefs.BIMPro;
+    using static BradeLia.Data.KeyDefs.BIMPro;
 
     // BIMPro: BradeLia.Logging
     using BradeLia.Logging;
@@ -48,8 +43,7 @@ namespace ViewFrames_Revit.Sheets
     using BradeLia.Revit.PropertyData;
 
     // BIMPro: BradeLia.Revit.Definitions
-    using BradeLia.Revit.Definitions;
-    using BradeLia.Revit.Traversal.Selections;
+    using static BradeLia.Revit.Traversal.Selections;
 
     // BIMPro: Revit_Core.Cache
     using Revit_Core.Cache;
@@ -58,21 +52,16 @@ namespace ViewFrames_Revit.Sheets
     using Revit_Core.Data;
 
     // BIMPro: Revit_Core.Revit
-    using Revit_Core.Revit;
 
     // BIMPro: Revit_Core.Revit.Elements
-    using Revit_Core.Revit.Elements;
 
     // BIMPro: Revit_Core.Revit.Elements.Spools
-    using Revit_Core.Revit.Elements.Spools;
 
     // BIMPro: Revit_Core.Service
-    using Revit_Core.Service;
 
     // BIMPro: Sheets
     using Sheets;
     using Tags.Model;
-    using UiColor = BradeLia.Common.UiColor;
 
     // BIMPro: ViewFrames_Revit
     using ViewFrames_Revit;
@@ -558,8 +547,8 @@ namespace ViewFrames_Revit.Sheets
                     SetNodeTagNumbers(objectstoNumber, newObjects, concatMaterials, sortMaterials, bomSortOrder, treatNonBoughtOutCapsAsCuts, treatNonBoughtOutNipplesAsCuts, treatNonBoughtOutOLetsAsCuts,
                         overrideExistingValues, jointTagRule, numberingApproach);
                     break;
-                case NumberingApproach.SetNewAlways:
-                case NumberingApproach.SetNewWhenNotSet:
+                case NumberingApproach.SetAllOnce:
+                case NumberingApproach.SetEmptyValuesOnly:
                 default:
                     // Passes the objects that are not in newObjects, together with newObjects
                     // itself. The default branch also covers any approach not listed.

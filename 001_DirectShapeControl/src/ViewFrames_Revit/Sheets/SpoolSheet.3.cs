@@ -6,11 +6,12 @@ using Autodesk.Revit.DB;
 using BradeLia.Common.Enumerations;
 using BradeLia.Controllers;
 using BradeLia.Data;
-using BradeLia.Data.KeyDefs.BIMPro;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Revit.Utilities;
 using BradeLia.Logging;
 using ZalraVel.Data;
 using ViewFrames_Revit.Views;
+using ViewFrames.Sheets;
 using ObroLix.HELPERS;
 using ObroLix.ProjectManagement;
 using ObroLix.HELPERS.Parameters;
@@ -307,7 +308,7 @@ namespace ViewFrames_Revit.Sheets
             if (string.IsNullOrEmpty(settings.Logo) || !File.Exists(settings.Logo))
                 return;
 
-            if (!useBimProTitleblock && settings.LogoLocation == LogoLocation.None)
+            if (!useBimProTitleblock && settings.LogoLocation == SheetPositionType.None)
                 return;
 
             try
@@ -327,7 +328,7 @@ namespace ViewFrames_Revit.Sheets
                     iType = doc.GetImageType(settings.Logo, false);
                     imgInstance = ImageInstance.Create(doc, Sheet, iType.Id, options);
                     View imgView = doc.GetElement(imgInstance.OwnerViewId) as View;
-                    var translation = GeometryUtils.GetBBoxCenter(imgInstance.get_BoundingBox(Sheet)).Negate();
+                    var translation = GeometryUtils_4_4_2_2.GetBBoxCenter(imgInstance.get_BoundingBox(Sheet)).Negate();
                     var transform = Transform.CreateTranslation(translation);
                     var cpoptions = new CopyPasteOptions();
                     var newIds = ElementTransformUtils.CopyElements(imgView, new List<ElementId>() { imgInstance.Id }, Sheet, transform, cpoptions).ToList();
@@ -343,7 +344,7 @@ namespace ViewFrames_Revit.Sheets
                     // the same way. The original instance is kept.
                     imgInstance = iType.GetFirstInstance(doc);
                     View imgView = doc.GetElement(imgInstance.OwnerViewId) as View;
-                    var translation = GeometryUtils.GetBBoxCenter(imgInstance.get_BoundingBox(imgView)).Negate();
+                    var translation = GeometryUtils_4_4_2_2.GetBBoxCenter(imgInstance.get_BoundingBox(imgView)).Negate();
                     var transform = Transform.CreateTranslation(translation);
                     var cpoptions = new CopyPasteOptions();
                     var newIds = ElementTransformUtils.CopyElements(imgView, new List<ElementId>() { imgInstance.Id }, Sheet, transform, cpoptions).ToList();

@@ -3,7 +3,7 @@ using ObroLix.HELPERS.Parameters;
 using ObroLix.ProjectManagement;
 using ObroLix.Spools;
 using BradeLia.Data;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.ElementDistillation;
 using Autodesk.Revit.DB;

@@ -1,17 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ObroLix.Events;
 using ObroLix.HELPERS.Families;
-using ObroLix.Items;
-using ObroLix.SheetBuilder;
 using ObroLix.Spools;
-using BradeLia.Helpers;
 using BradeLia.Logging;
 using BradeLia.Maths;
-using BradeLia.MSView.NA;
-using BradeLia.StepFunctions;
-using BradeLia.Views;
-using Revit_ValteZo.Templates;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,15 +79,15 @@ namespace ViewFrames_Revit.Sheets
         {
             try
             {
-                foreach (ValteZoViewPlan view in this.PlanViews)
+                foreach (BIMProViewPlan view in this.PlanViews)
                 {
                     applyViewScale(view.SketchableView, view.Definition, view.Setting);
                 }
-                foreach (ValteZoViewElevation view in this.ElevationViews)
+                foreach (BIMProViewElevation view in this.ElevationViews)
                 {
                     applyViewScale(view.SketchableView, view.Definition, view.Setting);
                 }
-                foreach (ValteZoViewIsometric view in this.IsometricViews)
+                foreach (BIMProViewIsometric view in this.IsometricViews)
                 {
                     applyViewScale(view.SketchableView, view.Definition, view.Setting);
                 }
@@ -386,9 +378,9 @@ namespace ViewFrames_Revit.Sheets
 
             // The lists are replaced on each call, so views from an earlier call are no longer
             // tracked here.
-            this.PlanViews = new List<ValteZoViewPlan>();
-            this.ElevationViews = new List<ValteZoViewElevation>();
-            this.IsometricViews = new List<ValteZoViewIsometric>();
+            this.PlanViews = new List<BIMProViewPlan>();
+            this.ElevationViews = new List<BIMProViewElevation>();
+            this.IsometricViews = new List<BIMProViewIsometric>();
             // create plan views
             foreach (var viewCreationPlanSetting in settings.PlanViewSettings)
             {
@@ -399,7 +391,7 @@ namespace ViewFrames_Revit.Sheets
 
                 // A null result means creation failed and was already logged, so the view is
                 // skipped and the loop goes on with the others.
-                ValteZoViewPlan newView = this.createPlanView(viewCreationPlanSetting, settings.NorthArrowSize, true);
+                BIMProViewPlan newView = this.createPlanView(viewCreationPlanSetting, settings.NorthArrowSize, true);
 
                 if (newView != null)
                 {
@@ -415,7 +407,7 @@ namespace ViewFrames_Revit.Sheets
                 if (viewCreationElevationSetting.Placement == SheetPositionType.None)
                 { continue; }
 
-                ValteZoViewElevation newView = this.createElevationView(viewCreationElevationSetting, true);
+                BIMProViewElevation newView = this.createElevationView(viewCreationElevationSetting, true);
 
                 if (newView != null)
                 {
@@ -429,7 +421,7 @@ namespace ViewFrames_Revit.Sheets
                 if (viewCreationIsometricSetting.Placement == SheetPositionType.None)
                 { continue; }
 
-                ValteZoViewIsometric newView = this.createIsoView(viewCreationIsometricSetting, true);
+                BIMProViewIsometric newView = this.createIsoView(viewCreationIsometricSetting, true);
 
                 if (newView != null)
                 {
@@ -445,10 +437,10 @@ namespace ViewFrames_Revit.Sheets
         /// <param name="setting"></param>
         /// <param name="hideInsulation"></param>
         /// <returns></returns>
-        private ValteZoViewElevation createElevationView(
+        private BIMProViewElevation createElevationView(
             ViewCreationElevationSetting setting, bool hideInsulation)
         {
-            ValteZoViewElevation newView = null;
+            BIMProViewElevation newView = null;
 
             try
             {
@@ -645,7 +637,7 @@ namespace ViewFrames_Revit.Sheets
 
                 this.ComputeCellsAndAssignContents(sheetElementDefinition, setting);
 
-                newView = new ValteZoViewElevation(
+                newView = new BIMProViewElevation(
                     new SketchableView_Revit(sectionView, this.SpoolAssembly.Center), sheetElementDefinition, setting);
             }
             catch (ViewSheetOrientationException ex)

@@ -3,14 +3,11 @@ using ObroLix.HELPERS;
 using ObroLix.HELPERS.Families;
 using ObroLix.Spools;
 using BradeLia.Logging;
-using BradeLia.Revit.MEP.ReadElements;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ViewFrames;
 using ViewFrames.Sheets;
-using ViewFrames_Revit.Families;
-using ViewFrames_Revit.HELPERS;
 using ViewFrames_Revit.Views;
 using DB = Autodesk.Revit.DB;
 

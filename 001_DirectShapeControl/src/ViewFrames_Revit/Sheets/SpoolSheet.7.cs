@@ -16,7 +16,6 @@ using ZalraVel.Data;
 using EvteRex.DataModels.Colors;
 using Revit_Core.Application;
 using Revit_Core.Controllers;
-using Revit_Core.DocumentManagment;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,32 +10,16 @@ using ObroLix.HELPERS.Views;
 using ObroLix.Spools;
 using BradeLia.Logging;
 using BradeLia.Revit;
-using BradeLia.Registry;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.Utilities;
-using ViewFrames.AnnotationPresets;
-using ViewFrames.Data.ScheduleViews.Model;
-using ViewFrames.Direcs;
-using ViewFrames.Properties;
 using ViewFrames.Schedules;
 using ViewFrames.Sheets;
-using ViewFrames.Tags.Model;
-using ViewFrames_Revit.Farm.Service.JobConnect;
-using ViewFrames_Revit.Farm.Service.JobConnect.Geometry;
-using ViewFrames_Revit.Farm.Service.JobConnect.Spools;
 using ViewFrames_Revit.Schedules;
 using ViewFrames_Revit.Schedules.ConduitBends;
 using ViewFrames_Revit.Schedules.ViewTemplateFactory;
 using ViewFrames_Revit.Views;
-using ViewFrames.Sheets.Positioning;
-using ViewFrames_Revit.Farm.Service.JobConnect.Materials;
-using BradeLia.Net.Utilities.StringValidators;
-using FabProData.JobConnect.Geometry.Finishing;
-using FabProData.JobConnect.Materials;
-using ViewFrames.Tags.Model.Support.Resolvers;
-using BradeLia.Extensions.Distil;
-using ViewFrames_Revit.Resources;
+using static BradeLia.Net.Utilities.StringValidators;
 
 namespace ViewFrames_Revit.Sheets
 {

@@ -24,7 +24,7 @@ namespace ViewFrames_Revit.Sheets
         /// size tags and node tags. If SketchableView or its View is null, every one of these is
         /// left unchanged.
         /// </summary>
-        public static void ReadPlanViewAnnotations(ViewSheet viewSheet, ValteZoViewPlan planView)
+        public static void ReadPlanViewAnnotations(ViewSheet viewSheet, BIMProViewPlan planView)
         {
             var _doc = viewSheet.Document;
             var _eIgnoreCase = StringComparison.InvariantCultureIgnoreCase;
@@ -148,7 +148,7 @@ namespace ViewFrames_Revit.Sheets
         /// Same as the plan reader but without distance-to-grid annotations. If SketchableView or
         /// its View is null, nothing is changed.
         /// </summary>
-        public static void ReadElevViewAnnotations(ViewSheet viewSheet, ValteZoViewElevation elevationView)
+        public static void ReadElevViewAnnotations(ViewSheet viewSheet, BIMProViewElevation elevationView)
         {
             var _doc = viewSheet.Document;
             var _eIgnoreCase = StringComparison.InvariantCultureIgnoreCase;
@@ -245,7 +245,7 @@ namespace ViewFrames_Revit.Sheets
         /// Isometric views get dimensions, text notes and node tags only; no size tags and no north
         /// arrow are read.
         /// </summary>
-        public static void ReadIsoViewAnnotations(ViewSheet viewSheet, ValteZoViewIsometric isometricView)
+        public static void ReadIsoViewAnnotations(ViewSheet viewSheet, BIMProViewIsometric isometricView)
         {
             var _doc = viewSheet.Document;
             var _eIgnoreCase = StringComparison.InvariantCultureIgnoreCase;
@@ -298,7 +298,7 @@ namespace ViewFrames_Revit.Sheets
         /// the view shown in that viewport.
         /// </summary>
         public static SheetElementDefinition ReadViewDefinition(
-            ViewSheet viewSheet, ValteZoSheetGrid sheetGrid, Viewport viewport)
+            ViewSheet viewSheet, BIMProSheetGrid sheetGrid, Viewport viewport)
         {
             var _doc = viewSheet.Document;
             var view = _doc.GetElement(viewport.ViewId) as View;
@@ -408,7 +408,7 @@ namespace ViewFrames_Revit.Sheets
         }
 
         static void PlaceScheduleOnSheet(Document _doc,
-            ViewSchedule viewSchedule, SheetPositionType positionType, ViewSheet sheet, ValteZoSheetGrid sheetGrid)
+            ViewSchedule viewSchedule, SheetPositionType positionType, ViewSheet sheet, BIMProSheetGrid sheetGrid)
         {
             var insertionPoint = XYZ.Zero;
             // The schedule is placed at the origin first because its real height and width are

@@ -1,8 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
-using BIM_Production_v_9._9.EXTENSIONS;
-using BIM_Production_v_9._9.FUNCTIONS;
 using Dimensions_Revit;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Annotations;
@@ -11,14 +9,12 @@ using BradeLia.Extensions;
 using BradeLia.Logging;
 using BradeLia.Revit;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
-using SketchingRevit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ViewExportFramesRevit;
 using ViewFrames;
 using ViewFrames_Revit;
 

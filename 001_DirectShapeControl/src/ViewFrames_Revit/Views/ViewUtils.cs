@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.ElementHelpers;
 using ObroLix.HELPERS.Families;
 using ObroLix.Spools;
 using BradeLia.Common.Enumerations;
@@ -12,7 +11,6 @@ using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
-using ViewFrames.Helpers;
 
 namespace ViewFrames_Revit.Views
 {
@@ -748,7 +746,7 @@ namespace ViewFrames_Revit.Views
                     {
                         // The connector face normal stands in for the direction of that end of the
                         // fitting.
-                        PlanarFace connectorFace = GeometryUtils.GetClosestFaceByCoord(
+                        PlanarFace connectorFace = GeometryUtils_4_4_2_2.GetFaceByCoord(
                             elt.Geometry.Where(p => p is Solid).Cast<Solid>(),
                             c.Origin
                         );
@@ -832,7 +830,7 @@ namespace ViewFrames_Revit.Views
                         }
                         if (!skipForAcceptableCheck)
                         {
-                            PlanarFace connectorFace = GeometryUtils.GetClosestFaceByCoord(
+                            PlanarFace connectorFace = GeometryUtils_4_4_2_2.GetFaceByCoord(
                                 elt.Geometry.Where(p => p is Solid).Cast<Solid>(),
                                 c.Origin
                             );
@@ -867,7 +865,7 @@ namespace ViewFrames_Revit.Views
                     XYZ primaryAxis = null;
                     foreach (Connector c in connectors)
                     {
-                        PlanarFace tConnFace = GeometryUtils.GetClosestFaceByCoord(
+                        PlanarFace tConnFace = GeometryUtils_4_4_2_2.GetFaceByCoord(
                             elt.Geometry.Where(p => p is Solid).Cast<Solid>(),
                             c.Origin
                         );
@@ -894,7 +892,7 @@ namespace ViewFrames_Revit.Views
                                 if (c.Id != otherConn.Id)
                                 {
                                     PlanarFace otherConnFace =
-                                        GeometryUtils.GetClosestFaceByCoord(
+                                        GeometryUtils_4_4_2_2.GetFaceByCoord(
                                             elt.Geometry
                                                 .Where(p => p is Solid)
                                                 .Cast<Solid>(),
@@ -946,7 +944,7 @@ namespace ViewFrames_Revit.Views
                         XYZ perpDirection = null;
                         foreach (Connector c in connectors)
                         {
-                            PlanarFace tConnFace = GeometryUtils.GetClosestFaceByCoord(
+                            PlanarFace tConnFace = GeometryUtils_4_4_2_2.GetFaceByCoord(
                                 elt.Geometry.Where(p => p is Solid).Cast<Solid>(),
                                 c.Origin
                             );
@@ -973,7 +971,7 @@ namespace ViewFrames_Revit.Views
                                     if (c.Id != otherConn.Id)
                                     {
                                         PlanarFace otherConnFace =
-                                            GeometryUtils.GetClosestFaceByCoord(
+                                            GeometryUtils_4_4_2_2.GetFaceByCoord(
                                                 elt.Geometry
                                                     .Where(p => p is Solid)
                                                     .Cast<Solid>(),

@@ -1,4 +1,3 @@
-using BradeLia.Common.Contracts;
 
 namespace ZalraVel.Data
 {

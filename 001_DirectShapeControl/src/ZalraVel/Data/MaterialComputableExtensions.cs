@@ -1,5 +1,4 @@
 using Data;
-using Extensions.Enums;
 using BradeLia.Common.Enumerations;
 using BradeLia.Data;
 using BradeLia.Logging;
@@ -250,7 +249,7 @@ namespace ZalraVel.Data
         /// Initials of each word with digits removed, then all digits appended, upper-cased; "Cast
         /// Iron 40" gives "CI40".
         /// </summary>
-        public static string GetAbbreviationFromMaterial(string material)
+        public static string GetAbbreviationFromMaterial(this string material)
         {
             if (material == null)
             {

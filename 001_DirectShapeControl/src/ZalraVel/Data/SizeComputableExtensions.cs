@@ -1,4 +1,3 @@
-using Extensions.Enums;
 using BradeLia.Common.Enumerations;
 using BradeLia.Data;
 using BradeLia.Geometry;

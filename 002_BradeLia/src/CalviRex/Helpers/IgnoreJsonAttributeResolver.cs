@@ -27,15 +27,22 @@ namespace CalviRex.Helpers
             foreach (var property in properties)
             {
                 // Properties marked IgnoreOnPost are always dropped.
-                if (property.Converter is IgnoreOnPostConverter)
+                if (property.Converter is IxviDex.Helpers.IgnoreOnPostConverter || property.Converter is BradeLia.Fab.Authentication.IgnoreOnPostConverter)
                 {
                     property.Ignored = true;
                 }
-                else if (property.Converter is IgnoreIfFeatureLockedConverter ignoreIfFeatureLockedConverter)
+                else if (property.Converter is IxviDex.Helpers.IgnoreIfFeatureLockedConverter ignoreIfFeatureLockedConverter)
                 {
                     // A feature-locked property is kept only when the callback returns true for
                     // its lock.
                     if (!_isFeatureLock(ignoreIfFeatureLockedConverter.FeatureLock))
+                    {
+                        property.Ignored = true;
+                    }
+                }
+                else if (property.Converter is BradeLia.Fab.Authentication.IgnoreIfFeatureLockedConverter bradeLiaFeatureLockedConverter)
+                {
+                    if (!_isFeatureLock(bradeLiaFeatureLockedConverter.FeatureLock))
                     {
                         property.Ignored = true;
                     }

@@ -7,7 +7,6 @@ using IxviDex.Entities.Responses;
 using CalviRex.Helpers;
 using CalviRex.Helpers.EventArguments;
 using CalviRex.Services.Abstractions;
-using RestSharp_BIMPro;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -52,7 +51,7 @@ namespace CalviRex.Services
             if (batch?.Packages == null || !batch.Packages.Any())
             {
                 DataRetrievingFailed?.Invoke(this, new OnServiceDataRetrievingFailedArgs(batch?.Id ?? Guid.Empty));
-                return new BatchResponse { Status = ResponseStatus.Error };
+                return new BatchResponse { Status = ResponseStatus.Failed };
             }
             ServiceProcessingStarted?.Invoke(this, new BatchProcessingStartedEventArgs(batch.Id, batch.Packages));
 

@@ -1,7 +1,6 @@
 using IxviDex.Entities;
 using CalviRex.Helpers.EventArguments;
 using CalviRex.Services.Abstractions;
-using RestSharp_BIMPro;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

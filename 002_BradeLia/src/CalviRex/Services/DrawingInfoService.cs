@@ -5,7 +5,6 @@ using IxviDex.Entities.Messages.InitialMessages;
 using IxviDex.Entities.Messages.ResponseMessages;
 using CalviRex.Helpers.EventArguments;
 using CalviRex.Services.BaseClasses;
-using RestSharp_BIMPro;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -3,7 +3,6 @@ using IxviDex.Entities.Messages.InitialMessages;
 using IxviDex.Entities.Responses;
 using CalviRex.Helpers.EventArguments;
 using CalviRex.Services.BaseClasses;
-using RestSharp_BIMPro;
 
 namespace CalviRex.Services
 {

@@ -6,7 +6,6 @@ using IxviDex.Entities.Messages.ResponseMessages;
 using IxviDex.Entities.Responses;
 using CalviRex.Helpers.EventArguments;
 using CalviRex.Services.BaseClasses;
-using RestSharp_BIMPro;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB.Events
 {
-    public enum UndoOperation { TransactionCommitted, TransactionUndone, TransactionRedone, TransactionGroupRolledBack, OperationUndone, OperationRedone }
+    public enum UndoOperation { TransactionCommitted }
 
     /// <summary>The event arguments that name a document.</summary>
     public class RevitAPIPostDocEventArgs : EventArgs

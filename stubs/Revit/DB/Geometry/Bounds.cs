@@ -30,8 +30,8 @@ namespace Autodesk.Revit.DB
             MaximumPoint = maximumPoint;
         }
 
-        public XYZ MinimumPoint { get; set; }
-        public XYZ MaximumPoint { get; set; }
+        public XYZ MinimumPoint { get; }
+        public XYZ MaximumPoint { get; }
 
         public bool IsValidObject => true;
 

@@ -284,6 +284,8 @@ namespace Autodesk.Revit.DB
         public int ConditionCount => PartTypes.Count;
 
         public bool ContainsFabricationPartType(FabricationPartType partType) => PartTypes.Contains(partType);
+
+        public System.Drawing.Bitmap GetImage() => null;
     }
 
     public class FabricationAncillaryUsage

@@ -35,7 +35,7 @@ namespace Autodesk.Revit.DB
             return style;
         }
 
-        public string Name { get; set; }
+        public string Name { get; internal set; }
 
         public BuiltInCategory BuiltInCategory => (BuiltInCategory)Id.IntegerValue;
 

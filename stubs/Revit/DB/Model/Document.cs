@@ -16,6 +16,9 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<ElementId, Element> _elements = new Dictionary<ElementId, Element>();
         private readonly Dictionary<ElementId, Category> _categories = new Dictionary<ElementId, Category>();
         private readonly Units _units = new Units();
+        private readonly HashSet<ElementId> _added = new HashSet<ElementId>();
+        private readonly HashSet<ElementId> _modified = new HashSet<ElementId>();
+        private readonly HashSet<ElementId> _deleted = new HashSet<ElementId>();
         private long _nextId = 1;
 
         internal Document()
@@ -33,7 +36,36 @@ namespace Autodesk.Revit.DB
             element.UniqueId = Guid.NewGuid().ToString();
             element.Document = this;
             _elements[element.Id] = element;
+            _added.Add(element.Id);
             return element;
+        }
+
+        /// <summary>Notes a change of one of the document's elements, for the next commit to report.</summary>
+        internal void Changed(Element element)
+        {
+            if (element.Document == this && !_added.Contains(element.Id))
+                _modified.Add(element.Id);
+        }
+
+        /// <summary>The first transaction started: changes are noted from here on.</summary>
+        internal void BeginChanges()
+        {
+            _added.Clear();
+            _modified.Clear();
+            _deleted.Clear();
+        }
+
+        /// <summary>
+        /// The last transaction committed: the application's handlers process the failures posted, then learn
+        /// the elements added, modified and deleted.
+        /// </summary>
+        internal void CommitChanges(string transactionName)
+        {
+            if (PostedFailures.Count > 0)
+                Application?.RaiseFailuresProcessing(new Events.FailuresProcessingEventArgs(new FailuresAccessor(this)));
+            Application?.RaiseDocumentChanged(new Events.DocumentChangedEventArgs(this, _added.ToList(), _modified.ToList(),
+                _deleted.ToList(), new List<string> { transactionName }, Events.UndoOperation.TransactionCommitted));
+            BeginChanges();
         }
 
         /// <summary>The next id of the document's counter.</summary>
@@ -119,6 +151,9 @@ namespace Autodesk.Revit.DB
                 {
                     element.IsValidObject = false;
                     deleted.Add(id);
+                    _modified.Remove(id);
+                    if (!_added.Remove(id))
+                        _deleted.Add(id);
                 }
             }
             return deleted;
@@ -264,7 +299,7 @@ namespace Autodesk.Revit.Creation
             instance.ChangeTypeId(symbol.Id);
             instance.Category = symbol.Category;
             instance.Location = new LocationPoint(location);
-            instance.SetTransform(Transform.CreateTranslation(location));
+            instance.Transform = Transform.CreateTranslation(location);
             return instance;
         }
     }

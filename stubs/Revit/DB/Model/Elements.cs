@@ -26,7 +26,7 @@ namespace Autodesk.Revit.DB
 
         public bool IsValidObject { get; internal set; } = true;
 
-        public Category Category { get; set; }
+        public Category Category { get; internal set; }
 
         public virtual string Name { get; set; } = string.Empty;
 
@@ -76,6 +76,7 @@ namespace Autodesk.Revit.DB
         public ElementId ChangeTypeId(ElementId typeId)
         {
             _typeId = typeId;
+            Document?.Changed(this);
             return typeId;
         }
 
@@ -93,7 +94,11 @@ namespace Autodesk.Revit.DB
             schema != null && _entities.TryGetValue(schema.GUID, out var entity) ? entity.Copy() : new ExtensibleStorage.Entity();
 
         /// <summary>Keeps a copy of the entity under its schema.</summary>
-        public void SetEntity(ExtensibleStorage.Entity entity) => _entities[entity.Schema.GUID] = entity.Copy();
+        public void SetEntity(ExtensibleStorage.Entity entity)
+        {
+            _entities[entity.Schema.GUID] = entity.Copy();
+            Document?.Changed(this);
+        }
 
         internal void EraseEntities(Guid schemaGuid) => _entities.Remove(schemaGuid);
 
@@ -169,10 +174,18 @@ namespace Autodesk.Revit.DB
         public void Activate() => IsActive = true;
     }
 
-    public class FamilyInstance : Element
+    /// <summary>An element placed with a transform of its own.</summary>
+    public class Instance : Element
     {
-        private Transform _transform = Transform.Identity;
+        internal Transform Transform { get; set; } = Transform.Identity;
 
+        public Transform GetTransform() => new Transform(Transform);
+
+        public Transform GetTotalTransform() => new Transform(Transform);
+    }
+
+    public class FamilyInstance : Instance
+    {
         public FamilySymbol Symbol
         {
             get => Document?.GetElement(GetTypeId()) as FamilySymbol;
@@ -185,15 +198,9 @@ namespace Autodesk.Revit.DB
 
         public MEPModel MEPModel { get; internal set; }
 
-        public XYZ HandOrientation => _transform.BasisX;
+        public XYZ HandOrientation => Transform.BasisX;
 
-        public XYZ FacingOrientation => _transform.BasisY;
-
-        public Transform GetTransform() => new Transform(_transform);
-
-        public Transform GetTotalTransform() => new Transform(_transform);
-
-        internal void SetTransform(Transform transform) => _transform = transform;
+        public XYZ FacingOrientation => Transform.BasisY;
 
         internal SweptProfile SweptProfile { get; set; }
 
@@ -284,7 +291,7 @@ namespace Autodesk.Revit.DB
 
     public class Level : DatumPlane
     {
-        public double Elevation { get; set; }
+        public double Elevation { get; internal set; }
 
         public Reference GetPlaneReference() => new Reference(this);
 
@@ -303,10 +310,6 @@ namespace Autodesk.Revit.DB
         public Curve Curve { get; internal set; }
 
         public bool IsCurved => !(Curve is Line);
-    }
-
-    public class GridType : ElementType
-    {
     }
 
     public class ReferencePlane : Element
@@ -384,17 +387,11 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    public class RevitLinkInstance : Element
+    public class RevitLinkInstance : Instance
     {
         internal Document LinkDocument { get; set; }
 
-        internal Transform Transform { get; set; } = Transform.Identity;
-
         public Document GetLinkDocument() => LinkDocument;
-
-        public Transform GetTransform() => new Transform(Transform);
-
-        public Transform GetTotalTransform() => new Transform(Transform);
     }
 
     public class RevitLinkType : ElementType
@@ -477,7 +474,7 @@ namespace Autodesk.Revit.DB
 
     public class LocationCurve : Location
     {
-        public Curve Curve { get; set; }
+        public Curve Curve { get; internal set; }
 
         public override bool Move(XYZ translation) => Transformed(Transform.CreateTranslation(translation));
 
@@ -503,7 +500,7 @@ namespace Autodesk.Revit.DB
             Point = point;
         }
 
-        public XYZ Point { get; set; }
+        public XYZ Point { get; internal set; }
 
         public double Rotation { get; internal set; }
 
@@ -531,8 +528,12 @@ namespace Autodesk.Revit.DB
 
     public static class ElementTransformUtils
     {
-        public static void MoveElement(Document document, ElementId elementId, XYZ translation) =>
-            document.GetElement(elementId)?.Location?.Move(translation);
+        public static void MoveElement(Document document, ElementId elementId, XYZ translation)
+        {
+            var element = document.GetElement(elementId);
+            if (element?.Location?.Move(translation) == true)
+                document.Changed(element);
+        }
 
         public static void MoveElements(Document document, ICollection<ElementId> elementIds, XYZ translation)
         {
@@ -540,8 +541,12 @@ namespace Autodesk.Revit.DB
                 MoveElement(document, id, translation);
         }
 
-        public static void RotateElement(Document document, ElementId elementId, Line axis, double angle) =>
-            document.GetElement(elementId)?.Location?.Rotate(axis, angle);
+        public static void RotateElement(Document document, ElementId elementId, Line axis, double angle)
+        {
+            var element = document.GetElement(elementId);
+            if (element?.Location?.Rotate(axis, angle) == true)
+                document.Changed(element);
+        }
 
         public static void RotateElements(Document document, ICollection<ElementId> elementIds, Line axis, double angle)
         {

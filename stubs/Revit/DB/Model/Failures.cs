@@ -68,6 +68,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>The resolution that deletes the failing elements.</summary>
+    public class DeleteElements
+    {
+    }
+
     /// <summary>A failure to post on a document (Document.PostFailure).</summary>
     public class FailureMessage : IDisposable
     {

@@ -24,6 +24,8 @@ namespace Autodesk.Revit.DB
 
         public Element Element { get; internal set; }
 
+        public bool UserModifiable { get; internal set; } = true;
+
         public bool HasValue => _value != null;
 
         /// <summary>The built-in parameter's id; shared parameters have none here.</summary>
@@ -62,6 +64,7 @@ namespace Autodesk.Revit.DB
             if (IsReadOnly)
                 return false;
             _value = null;
+            Element?.Document?.Changed(Element);
             return true;
         }
 
@@ -82,6 +85,7 @@ namespace Autodesk.Revit.DB
             if (IsReadOnly || StorageType != storageType)
                 return false;
             _value = value;
+            Element?.Document?.Changed(Element);
             return true;
         }
     }

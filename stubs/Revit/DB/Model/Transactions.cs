@@ -77,9 +77,17 @@ namespace Autodesk.Revit.DB
 
         public Transaction(Document document, string name) : base(document, name) { }
 
-        private protected override void OnStarted() => Document.OpenTransactions++;
+        private protected override void OnStarted()
+        {
+            if (Document.OpenTransactions++ == 0)
+                Document.BeginChanges();
+        }
 
-        private protected override void OnEnded() => Document.OpenTransactions--;
+        private protected override void OnEnded()
+        {
+            if (--Document.OpenTransactions == 0 && GetStatus() == TransactionStatus.Committed)
+                Document.CommitChanges(Name);
+        }
     }
 
     public class TransactionGroup : TransactionBase

@@ -1,5 +1,5 @@
 // Stand-in for the CAD host's API (not the host itself): written from the plug-in's callers.
 namespace Autodesk.Revit.DB.Structure
 {
-    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
+    public enum StructuralType { NonStructural }
 }

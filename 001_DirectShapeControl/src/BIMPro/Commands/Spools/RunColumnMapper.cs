@@ -18,7 +18,6 @@ using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Utilities;
 using BradeLia.UI.Extensions;
 using Revit_Core.ModelMaintenance;
-using Revit_Core.ModelMaintenance.Update;
 using System;
 using System.Linq;
 

@@ -19,7 +19,6 @@ using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Utilities;
 using BradeLia.UI.Extensions;
 using Revit_Core.ModelMaintenance;
-using Revit_Core.ModelMaintenance.Update;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using BradeLia.Maths.Units;
 using BradeLia.Revit.Ribbon;
 using BradeLia.UI.Extensions;
 using Autodesk.Revit.UI;
-using DirectShapeControl.Helpers;
 using DirectShapeModel;
 
 namespace BM.Commands.NewBradeLiaBIMHangers

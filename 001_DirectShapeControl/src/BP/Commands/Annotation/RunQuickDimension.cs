@@ -29,10 +29,10 @@ namespace BP.Commands.Annotation
                     GroupName = "Annotation",
                     SplitName = "QuickDimension",
                     Order = 1.2,
-                    SmallIcon = EvteRex.Extensions.EmbeddedResource.QuickDimension_32.IntPtr,
-                    LargeIcon = EvteRex.Extensions.EmbeddedResource.QuickDimension_32.IntPtr,
-                    LargeDarkIcon = EvteRex.Extensions.EmbeddedResource.QuickDimension_32_Dark.IntPtr,
-                    SmallDarkIcon = EvteRex.Extensions.EmbeddedResource.QuickDimension_16_Dark.IntPtr,
+                    SmallIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickDimension_32.IntPtr,
+                    LargeIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickDimension_32.IntPtr,
+                    LargeDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickDimension_32_Dark.IntPtr,
+                    SmallDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickDimension_16_Dark.IntPtr,
                     ToolTip = ToolTipDes,
                     VisibilityPredicate = () => RibbonBuilder.VisibilityDefault()
                 };
@@ -68,10 +68,10 @@ namespace BP.Commands.Annotation
                     GroupName = "Annotation",
                     SplitName = "QuickDimension",
                     Order = 1.1,
-                    SmallIcon = EvteRex.Extensions.EmbeddedResource.QuickDimension_16.IntPtr,
-                    LargeIcon = EvteRex.Extensions.EmbeddedResource.QuickDimension_32.IntPtr,
-                    LargeDarkIcon = EvteRex.Extensions.EmbeddedResource.QuickDimension_32_Dark.IntPtr,
-                    SmallDarkIcon = EvteRex.Extensions.EmbeddedResource.QuickDimension_16_Dark.IntPtr,
+                    SmallIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickDimension_16.IntPtr,
+                    LargeIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickDimension_32.IntPtr,
+                    LargeDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickDimension_32_Dark.IntPtr,
+                    SmallDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickDimension_16_Dark.IntPtr,
                     ToolTip = ToolTipDes,
                     VisibilityPredicate = () => RibbonBuilder.VisibilityDefault()
                 };

@@ -25,10 +25,10 @@ namespace BP.Commands.Annotation
                     SplitName = "QuickTag",
                     GroupName = "Annotation",
                     Order = 1.3,
-                    SmallIcon = EvteRex.Extensions.EmbeddedResource.QuickTag_16.IntPtr,
-                    LargeIcon = EvteRex.Extensions.EmbeddedResource.QuickTag_32.IntPtr,
-                    LargeDarkIcon = EvteRex.Extensions.EmbeddedResource.QuickTag_32_Dark.IntPtr,
-                    SmallDarkIcon = EvteRex.Extensions.EmbeddedResource.QuickTag_16_Dark.IntPtr,
+                    SmallIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickTag_16.IntPtr,
+                    LargeIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickTag_32.IntPtr,
+                    LargeDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickTag_32_Dark.IntPtr,
+                    SmallDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.QuickTag_16_Dark.IntPtr,
                     ToolTip = RunQuickTag_Setup.ToolTipDes,
                     VisibilityPredicate = () => RibbonBuilder.VisibilityDefault()
                 };

@@ -1,7 +1,7 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using ObroLix.HELPERS;
-using EvteRex.Extensions.EmbeddedResource;
+using static BradeLia.UI.Extensions.EmbeddedResource;
 using BradeLia.Logging;
 using BradeLia.Revit.Ribbon;
 using BradeLia.XMLSettings;

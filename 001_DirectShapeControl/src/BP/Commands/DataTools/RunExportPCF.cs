@@ -4,7 +4,7 @@ using ObroLix.HELPERS;
 using ObroLix.ProjectManagement.UI;
 using BradeLia.Logging;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using System;
 
 namespace BP.Commands.DataTools

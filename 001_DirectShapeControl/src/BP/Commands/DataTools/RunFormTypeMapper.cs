@@ -6,7 +6,7 @@ using ObroLix.DrawingAndProductivity.UI;
 using ObroLix.HELPERS;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 
 namespace BP.Commands.DataTools

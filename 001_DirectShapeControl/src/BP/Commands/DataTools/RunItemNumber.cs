@@ -2,7 +2,8 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
+using ObroLix.HELPERS;
 
 namespace BP.Commands.DataTools
 {

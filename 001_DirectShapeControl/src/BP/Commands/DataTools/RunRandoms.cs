@@ -1,11 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ObroLix.Annotation.DataModel;
 using ObroLix.Annotation.UI;
-using BP.Creation;
 using ObroLix.Annotation;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
@@ -17,16 +17,15 @@ using BradeLia.Geometry;
 using BradeLia.Logging;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
-using BradeLia.Revit.Common.DataModel_Revit;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.Ribbon;
-using BradeLia.Revit.Traversal.Connectors;
-using BradeLia.Revit.Traversal.Selections;
-using EvteRex.Extensions;
+using static BradeLia.Revit.Traversal.Selections;
+using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 using ZalraVel.Data;
+using Creation;
 
 namespace BP.Commands.DataTools;
 
@@ -64,7 +63,7 @@ public class RunRandoms : IBIMProCommand
                 return null;
             }
 
-            _elementPool = new BIMProElementPool(Doc, null);
+            _elementPool = new BIMProElementPool(Doc, (List<Element>)null);
             return _elementPool;
         }
     }

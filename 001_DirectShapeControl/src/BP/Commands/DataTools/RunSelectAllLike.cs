@@ -2,7 +2,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using ObroLix.HELPERS;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using SelectAllLike_Revit;
 
 namespace BP.Commands.DataTools;

@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BradeLia.Controllers_CAD;
 
 namespace BP.Commands.DataTools
 {
@@ -37,10 +38,10 @@ namespace BP.Commands.DataTools
                     ButtonID = Name,
                     GroupName = "Data Tools",
                     Order = 6,
-                    SmallIcon = EvteRex.Extensions.EmbeddedResource.ValidateMAJ_16.IntPtr,
-                    LargeIcon = EvteRex.Extensions.EmbeddedResource.ValidateMAJ_32.IntPtr,
-                    LargeDarkIcon = EvteRex.Extensions.EmbeddedResource.ValidateMAJ_32_Dark.IntPtr,
-                    SmallDarkIcon = EvteRex.Extensions.EmbeddedResource.ValidateMAJ_16_Dark.IntPtr,
+                    SmallIcon = BradeLia.UI.Extensions.EmbeddedResource.ValidateMAJ_16.IntPtr,
+                    LargeIcon = BradeLia.UI.Extensions.EmbeddedResource.ValidateMAJ_32.IntPtr,
+                    LargeDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.ValidateMAJ_32_Dark.IntPtr,
+                    SmallDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.ValidateMAJ_16_Dark.IntPtr,
                     ToolTip = ToolTipDes,
                     VisibilityPredicate = () => RibbonBuilder.VisibilityDefault()
                 };

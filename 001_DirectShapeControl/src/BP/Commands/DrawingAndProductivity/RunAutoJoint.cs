@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ObroLix.HELPERS;
 using ObroLix.DrawingAndProductivity;
-using BIMPro.HELPERS.CustomExceptions;
 using Autodesk.Revit.DB.Plumbing;
 using ObroLix.DrawingAndProductivity.UI;
 using System.Collections.Generic;
@@ -25,13 +24,8 @@ using Autodesk.Revit.DB.Fabrication;
 using Autodesk.Revit.DB.Mechanical;
 using ObroLix.HELPERS.FabParts;
 using Microsoft.Win32;
-using BradeLia.ElementDistillation.ElementDistilling;
 using BradeLia.Logging;
-using EvteRex.Extensions;
-using EvteRex.WPF.DialogWindows;
-using BIMPro.ViewModels;
-using BIMPro.Revit.UI.MsTaskDialog;
-using BIMPro.HELPERS;
+using BradeLia.UI.Extensions;
 
 namespace BP.Commands.DrawingAndProductivity
 {
@@ -89,7 +83,7 @@ namespace BP.Commands.DrawingAndProductivity
                 // when there is no Doc.
                 if (_elementPool == null && Doc != null)
                 {
-                    _elementPool = new BIMProElementPool(Doc, null);
+                    _elementPool = new BIMProElementPool(Doc, (List<Element>)null);
                 }
                 return _elementPool;
             }

@@ -18,10 +18,8 @@ using System.Windows.Documents;
 using BRADELIA.WPF.Dialogs;
 using CydeVio.Dialogs.ViewModels.Message;
 using System.Windows;
-using BradeLia.Revit.DrawingAndProductivity.Helpers;
 
 using System.Windows.Controls;
-using Screen = BradeLia.Revit.UI.Screen;
 
 namespace BP.Commands.DrawingAndProductivity
 {

@@ -8,6 +8,7 @@ using ObroLix.HELPERS;
 using BradeLia.Logging;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Utilities;
+using ElementUtils = ObroLix.HELPERS.ElementUtils;
 using BradeLia.UI.Extensions;
 using ProductivityTools_Revit;
 using System;
@@ -17,9 +18,9 @@ using System.Windows.Documents;
 using BRADELIA.WPF.Dialogs;
 using CydeVio.Dialogs.ViewModels.Message;
 using System.Windows;
-using BradeLia.Revit.DrawingAndProductivity.Helpers;
 using System.Windows.Controls;
-using Screen = BradeLia.Revit.UI.Screen;
+using BradeLia.Revit.Extensions;
+using BradeLia.Revit.ElementDistillation;
 
 namespace BP.Commands.DrawingAndProductivity
 {

@@ -16,9 +16,6 @@ using System.Windows.Controls;
 using BRADELIA.WPF.Dialogs;
 using CydeVio.Dialogs.ViewModels.Message;
 using System.Windows;
-using BradeLia.Revit.DrawingAndProductivity.Helpers;
-using BradeLia.Revit.UI;
-using Screen = BradeLia.Revit.UI.Screen;
 
 namespace BP.Commands.DrawingAndProductivity
 {

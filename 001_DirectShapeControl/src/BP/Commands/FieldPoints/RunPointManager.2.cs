@@ -6,7 +6,6 @@ using BradeLia.XMLSettings;
 using ObroLix.FieldPoints.PointManager.UI;
 using System.Diagnostics;
 using FieldPoints.PointManager.Revit;
-using ObroLix.Properties;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

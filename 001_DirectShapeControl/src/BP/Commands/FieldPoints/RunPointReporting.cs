@@ -1,10 +1,8 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
-using BP.Properties;
 using ObroLix.HELPERS;
-using ObroLix.MISC;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using System;
 
 namespace BP.Commands.FieldPoints

@@ -1,33 +1,20 @@
 using DocumentFormat.OpenXml.Wordprocessing;
-using ObroLix.Proxies;
 using HangerWorksPro_Revit;
 using Hangers_Revit.Commands;
-using Hangers_Revit.Controllers;
-using Hangers_Revit.Utility;
-using BradeLia.Enums;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.Proxy;
-using BradeLia.Utilities;
 using System;
-using XlDlls;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BradeLia.Revit.Utilities;
 using Autodesk.Revit.UI.Selection;
-using ObroLix.Logging;
-using SpreadsheetLight;
 using Autodesk.Revit.DB.Events;
 using System.Windows.Threading;
-using ShortlistReport.Engine;
 using DocumentFormat.OpenXml.Office.CustomUI;
-using Hangers_Revit.Dialogs.HangerReporting;
 using System.Windows;
-using ObroLix.E.Generics;
 using BradeLia.Revit.Ribbon;
 using ObroLix.HELPERS;
-using DirectShapeHanger = DirectShapeControl.Model.Hangers.DirectShapeHanger;
 
 namespace BP.Commands.Hangers
 {

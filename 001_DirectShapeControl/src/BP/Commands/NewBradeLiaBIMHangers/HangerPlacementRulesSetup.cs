@@ -1,5 +1,5 @@
 using Autodesk.Revit.UI;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Utils;
 using BradeLia.Logging;
 

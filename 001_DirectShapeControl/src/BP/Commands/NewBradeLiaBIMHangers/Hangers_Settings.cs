@@ -1,5 +1,4 @@
 using Autodesk.Revit.Attributes;
-using DirectShapeControl.ToolSettings;
 using DirectShapeControl.Utils;
 using BradeLia.Revit.Ribbon;
 using System;

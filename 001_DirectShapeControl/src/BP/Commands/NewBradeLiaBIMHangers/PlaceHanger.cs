@@ -3,31 +3,25 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BP.Code;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Rules;
-using DirectShapeControl.Static.FamilyContents;
 using Galrinix.Revit.Filters;
-using Galrinix.Revit.MepVaultModel;
-using DirectShapeControl.Static.Constants.UI;
+using static DirectShapeControl.Static.Constants.UI;
 using DirectShapeControl.Utils;
 using DirectShapeControl.Utils.HangerRunUpdate;
 using DirectShapeControl.Utils.Rules;
-using DirectShapeModel.Hangers.Rods;
 using DirectShapeControl.Model.Hardware.HangerWashers.Management;
 using BradeLia.Logging;
-using DirectShapeModel.Utils.Comparers;
-using Galrinix.Revit.MepVaultModel.Revit.MepVaultModel;
 using ObroLix.HELPERS;
 using Galrinix;
 using HangerWorksPro_Revit;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
+using HangerUtils = DirectShapeControl.Utils.HangerUtils;
 using BradeLia.Logging.Analytics;
 using DirectShapeControl.Model.Hangers.Settings;
-using DirectShapeModel.Utils;
 using DirectShapeControl.Utils.Model;
 using BradeLia.Revit.ElementData;
 using BradeLia.Revit.ElementDistillation;
@@ -451,7 +445,7 @@ namespace BP.Commands.NewBradeLiaBIMHangers
         {
             ResultTracker resultTracker = new ResultTracker(runPlaceHangers);
 
-            resultTracker.Results = new Results(Results.Status.Succeeded, $"{hangersCount} hangers placed.", hangersCount);
+            resultTracker.Results = new Results(Results.Status.Succeeded, $"{hangersCount} hangers placed.", hangersCount, 0);
             // Disposing the tracker right away is what submits the result, so it must follow the
             // Results assignment.
             resultTracker.Dispose();

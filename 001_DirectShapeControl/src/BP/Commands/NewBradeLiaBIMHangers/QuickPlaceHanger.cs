@@ -6,7 +6,7 @@ using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Rules;
-using DirectShapeControl.Static.Constants;
+using static DirectShapeControl.Static.Constants;
 using DirectShapeControl.Traverse;
 using DirectShapeControl.UI.Bars;
 using DirectShapeControl.Utils;
@@ -23,10 +23,12 @@ using BradeLia.Revit.Controllers;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
+using HangerUtils = DirectShapeControl.Utils.HangerUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using DirectShapeControl.Static;
 
 namespace BP.Commands.NewBradeLiaBIMHangers
 {
@@ -319,7 +321,7 @@ namespace BP.Commands.NewBradeLiaBIMHangers
                     return;
                 }
 
-                if (Connectors.GetConnectorsByType(validMep, ConnectorType.End).Count() > 2 && GeometryUtils.IsPointByCenterIntersection(GeometryUtils.ExtractGeometryInstance(validMep), pickedPoint))
+                if (Connectors.GetConnectorsByType(validMep, ConnectorType.End).Count() > 2 && GeometryUtils.IsPointByCenterIntersection(GeometryUtils.ExtractGeometryInstance(validMep), pickedPoint, true))
                 {
                     hangerSettings.Rotation = HangerFittingRotation.DEFAULT;
                 }
@@ -368,7 +370,7 @@ namespace BP.Commands.NewBradeLiaBIMHangers
                     {
                         // Ghosts the chosen group in the active view while picking; ResetGhost
                         // must run on every exit.
-                        viewController.VisibilityGhost(group.ElementIds.Select(eId => group.Document.GetElement(eId)).ToList(), linkedInstance: group.LinkInstance);
+                        viewController.VisibilityGhost(group.ElementIds.Select(eId => group.Document.GetElement(eId)).ToList(), revitLinkInstance: group.LinkInstance);
                     }
                 }
 

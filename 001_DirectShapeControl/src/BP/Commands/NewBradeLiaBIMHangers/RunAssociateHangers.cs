@@ -1,7 +1,6 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BP.Code;
 using DirectShapeControl.Utils;
 using ObroLix.HELPERS;
 using BradeLia.Revit.Ribbon;

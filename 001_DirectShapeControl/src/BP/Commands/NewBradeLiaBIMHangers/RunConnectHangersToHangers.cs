@@ -1,8 +1,5 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
-using BP.Code;
-using DirectShapeControl.Model.Settings;
-using DirectShapeControl.Static.FamilyContents;
 using DirectShapeControl.Utils;
 using ObroLix.HELPERS;
 using BradeLia.Revit.Ribbon;

@@ -1,6 +1,4 @@
 using Autodesk.Revit.Attributes;
-using BIM_Resources.BIM_Resources;
-using BP.Commands.NewBradeLiaBIMHangers.ToolRules;
 using System;
 using System.Windows;
 

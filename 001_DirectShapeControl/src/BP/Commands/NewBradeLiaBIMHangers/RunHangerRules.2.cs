@@ -6,7 +6,6 @@ using Autodesk.Revit.UI.Selection;
 using BradeLia.Revit.Ribbon;
 using System;
 using System.Windows;
-using static BIM_Resources.BIM_Resources.Curve_v2;
 
 namespace BP.Commands.NewBradeLiaBIMHangers
 {
@@ -48,7 +47,7 @@ namespace BP.Commands.NewBradeLiaBIMHangers
         /// </summary>
         private protected override Autodesk.Revit.UI.Result RunMethod()
         {
-            var hrs = new ToolRules.HangerPlacementRulesSetup(this);
+            var hrs = new HangerPlacementRulesSetup(this);
             return hrs.RunMethod();
         }
     }

@@ -1,5 +1,4 @@
 using Autodesk.Revit.Attributes;
-using BP.Commands.NewBradeLiaBIMHangers.ToolRules;
 using System;
 using System.Windows;
 

@@ -1,8 +1,6 @@
 using Autodesk.Revit.Attributes;
-using BP.Commands.NewBradeLiaBIMHangers.ToolRules;
 using System;
 using System.Windows;
-using static BIM_Resources.BIM_Resources.Curve_v2;
 
 namespace BP.Commands.NewBradeLiaBIMHangers
 {

@@ -1,11 +1,7 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
-using BP.Global.Objects;
-using ObroLix.ELEMENTS;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Parameters;
-using ObroLix.HELPERS.Utility;
-using ObroLix.UI.Extensions;
 using BradeLia.Common.Enumerations;
 using BradeLia.Common.Interfaces;
 using BradeLia.Revit.Extensions;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
-using BP.BRADELIA.WPF;
 using System.Reflection;
 using Newtonsoft.Json;
 using PriraFen.Controllers_2_5;
@@ -92,10 +91,10 @@ Cloud",
                     ButtonID = Name,
                     GroupName = @"Project",
                     Order = 1,
-                    SmallIcon = EvteRex.Extensions.EmbeddedResource.SyncFromCloud_16.IntPtr,
-                    LargeIcon = EvteRex.Extensions.EmbeddedResource.SyncFromCloud_32.IntPtr,
-                    LargeDarkIcon = EvteRex.Extensions.EmbeddedResource.SyncFromCloud_32_Dark.IntPtr,
-                    SmallDarkIcon = EvteRex.Extensions.EmbeddedResource.SyncFromCloud_16_Dark.IntPtr,
+                    SmallIcon = BradeLia.UI.Extensions.EmbeddedResource.SyncFromCloud_16.IntPtr,
+                    LargeIcon = BradeLia.UI.Extensions.EmbeddedResource.SyncFromCloud_32.IntPtr,
+                    LargeDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.SyncFromCloud_32_Dark.IntPtr,
+                    SmallDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.SyncFromCloud_16_Dark.IntPtr,
                     ToolTip = ToolTipDes,
                     VisibilityPredicate = BradeLia.Revit.Ribbon.RibbonBuilder.VisiblityEnabledBIMProClassic
                 };

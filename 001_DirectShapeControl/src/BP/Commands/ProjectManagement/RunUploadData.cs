@@ -7,7 +7,6 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.BRADELIA.WPF;
 using ObroLix.ProjectManagement;
-using ObroLix.ProjectManagement.DataModel;
 using ObroLix.ProjectManagement.UI;
 using BradeLia.Controllers;
 using BradeLia.Data;
@@ -16,7 +15,7 @@ using BradeLia.Logging;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 using PriraFen.Controllers_2_5;
 using ZalraVel.Data;
@@ -24,6 +23,7 @@ using Revit_Core.Extensions;
 using System.Collections.Generic;
 using static System.Environment;
 using System.Linq;
+using Creation;
 
 namespace BP.Commands.ProjectManagement
 {
@@ -422,7 +422,7 @@ namespace BP.Commands.ProjectManagement
                     // Without this check, a batch with no bends would make an empty PostMany call.
                     if (revitConduitBends == null || revitConduitBends.Count == 0) return new List<RevitConduitBend>();
 
-                    return RevitConduitBend.PostMany(splitSet.Values.ToList().AsConduitBendData().AsRevitConduitBends(true));
+                    return RevitConduitBend.PostMany(splitSet.Values.ToList().AsConduitBendData().AsRevitConduitBends(true), false);
                 }
 
                 // Records must be posted before the bends, because the bends are built from

@@ -4,8 +4,8 @@ using System.Windows;
 using System;
 using System.Resources;
 using BradeLia.Revit.Ribbon;
-using BradeLia.Revit.Ribbon.Model;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
+using JALLEVIO.Commands.Spools;
 
 #endregion
 

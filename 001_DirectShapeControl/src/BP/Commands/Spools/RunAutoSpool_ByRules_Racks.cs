@@ -1,6 +1,7 @@
 using Autodesk.Revit.Attributes;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
+using JALLEVIO.Commands.Spools;
 
 namespace BP.Commands.Spools
 {

@@ -16,7 +16,7 @@ using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Utilities;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using Newtonsoft.Json;
 using Revit_Core.Extensions;
 using Revit_Core.Utilities;

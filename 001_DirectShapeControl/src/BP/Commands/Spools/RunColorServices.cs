@@ -4,7 +4,7 @@ using BP.Commands.Utilities;
 using ObroLix.HELPERS;
 using BradeLia.Logging;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 using ZalraVel;
 using EvteRex.DataModels.Colors;

@@ -15,12 +15,12 @@ using ObroLix.Spools;
 using BradeLia.Common.Enumerations;
 using BradeLia.Controllers;
 using BradeLia.Data;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Utilities;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 using ZalraVel;
 using Revit_Core.Controllers;
@@ -56,10 +56,10 @@ namespace BP.Commands.Spools
                     ButtonID = Name,
                     GroupName = "Spools",
                     Order = 4,
-                    SmallIcon = EvteRex.Extensions.EmbeddedResource.ConvertSpools_16.IntPtr,
-                    LargeIcon = EvteRex.Extensions.EmbeddedResource.ConvertSpools_32.IntPtr,
-                    LargeDarkIcon = EvteRex.Extensions.EmbeddedResource.ConvertSpools_32_Dark.IntPtr,
-                    SmallDarkIcon = EvteRex.Extensions.EmbeddedResource.ConvertSpools_16_Dark.IntPtr,
+                    SmallIcon = BradeLia.UI.Extensions.EmbeddedResource.ConvertSpools_16.IntPtr,
+                    LargeIcon = BradeLia.UI.Extensions.EmbeddedResource.ConvertSpools_32.IntPtr,
+                    LargeDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.ConvertSpools_32_Dark.IntPtr,
+                    SmallDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.ConvertSpools_16_Dark.IntPtr,
                     ToolTip = ToolTipDes,
                     VisibilityPredicate = () => { return BradeLia.Revit.Ribbon.RibbonBuilder.VisibilityDefault(); },
                 };
@@ -211,11 +211,9 @@ namespace BP.Commands.Spools
             // naming them, and one for post-processing. For example, 3 spools give 3*2+1 = 7.
             var SPOOL_PROGRESS = new ProgressForm(
                 title: "Converting CAD models",
-                intialMessage: "Creating Assemblies" + Environment.NewLine,
+                message: "Creating Assemblies" + Environment.NewLine,
                 maxValue: (spools.Count * 2) + 1,
-                cancel: false,
-                visible: true,
-                oneOff: true);
+                isCancellable: false);
 
             //Define all spools as assemblies
             List<AssemblyInstance> createdSpoolAssemblies = new FilteredElementCollector(document)

@@ -8,7 +8,7 @@ using BradeLia.Common.Enumerations;
 using BradeLia.Data;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Utilities;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 using System;
 using System.ComponentModel.Composition;
@@ -47,10 +47,10 @@ namespace BP.Commands.Spools
                     ButtonID = Name,
                     GroupName = "Spools",
                     Order = 1,
-                    SmallIcon = EvteRex.Extensions.EmbeddedResource.CreateSpool_16.IntPtr,
-                    LargeIcon = EvteRex.Extensions.EmbeddedResource.CreateSpool_32.IntPtr,
-                    LargeDarkIcon = EvteRex.Extensions.EmbeddedResource.CreateSpool_32_Dark.IntPtr,
-                    SmallDarkIcon = EvteRex.Extensions.EmbeddedResource.CreateSpool_16_Dark.IntPtr,
+                    SmallIcon = BradeLia.UI.Extensions.EmbeddedResource.CreateSpool_16.IntPtr,
+                    LargeIcon = BradeLia.UI.Extensions.EmbeddedResource.CreateSpool_32.IntPtr,
+                    LargeDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.CreateSpool_32_Dark.IntPtr,
+                    SmallDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.CreateSpool_16_Dark.IntPtr,
                     ToolTip = ToolTipDes,
                     VisibilityPredicate = () => { return BradeLia.Revit.Ribbon.RibbonBuilder.VisibilityDefault(); },
                 };

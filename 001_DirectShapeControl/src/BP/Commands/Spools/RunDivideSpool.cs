@@ -9,7 +9,7 @@ using BradeLia.Data;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Revit.Utilities;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using System;
 using System.ComponentModel.Composition;
 using System.Linq;
@@ -46,10 +46,10 @@ namespace BP.Commands.Spools
                     ButtonID = Name,
                     GroupName = "Spools",
                     Order = 4.1,
-                    SmallIcon = EvteRex.Extensions.EmbeddedResource.DivideSpools_16.IntPtr,
-                    LargeIcon = EvteRex.Extensions.EmbeddedResource.DivideSpools_32.IntPtr,
-                    LargeDarkIcon = EvteRex.Extensions.EmbeddedResource.DivideSpools_32_Dark.IntPtr,
-                    SmallDarkIcon = EvteRex.Extensions.EmbeddedResource.DivideSpools_16_Dark.IntPtr,
+                    SmallIcon = BradeLia.UI.Extensions.EmbeddedResource.DivideSpools_16.IntPtr,
+                    LargeIcon = BradeLia.UI.Extensions.EmbeddedResource.DivideSpools_32.IntPtr,
+                    LargeDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.DivideSpools_32_Dark.IntPtr,
+                    SmallDarkIcon = BradeLia.UI.Extensions.EmbeddedResource.DivideSpools_16_Dark.IntPtr,
                     ToolTip = ToolTipDes,
                     VisibilityPredicate = () => { return BradeLia.Revit.Ribbon.RibbonBuilder.VisibilityDefault(); },
                 };

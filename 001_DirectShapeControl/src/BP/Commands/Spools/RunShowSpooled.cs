@@ -4,7 +4,7 @@ using ObroLix.HELPERS;
 using ObroLix.BRADELIA.WPF;
 using BradeLia.Logging;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using Revit_Core.Utilities;
 using System;
 using System.Collections.Generic;

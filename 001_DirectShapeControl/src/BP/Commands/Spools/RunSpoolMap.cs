@@ -2,8 +2,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.Application.FabPro1;
-using ObroLix.HELPERS.Application.Revit;
+using static ObroLix.HELPERS.Application.FabPro1;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Families;
@@ -15,9 +14,6 @@ using BradeLia.UI.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ViewFrames.Families;
-using ViewFrames.Sheets;
-using ViewFrames_Revit.Geometry;
 using ViewFrames_Revit.Sheets;
 
 namespace BP.Commands.Spools
@@ -56,7 +52,7 @@ namespace BP.Commands.Spools
         /// The pool is created lazily on first access and reused for every element wrapped during
         /// this command; it stays null while Doc is null.
         /// </summary>
-        internal BIMProElementPool ElementPool { get { if (_elementPool == null && Doc != null) { _elementPool = new BIMProElementPool(Doc, null); } return _elementPool; } }
+        internal BIMProElementPool ElementPool { get { if (_elementPool == null && Doc != null) { _elementPool = new BIMProElementPool(Doc, (List<Element>)null); } return _elementPool; } }
 
         private protected override Result RunMethod()
         {
@@ -136,7 +132,7 @@ namespace BP.Commands.Spools
                     progressForm = new ProgressForm(
                         "Creating Spool Map",
                         $"Creating Spool Map:{Environment.NewLine}",
-                        timeCount, runTimer: true, showTimerOnClose: true, showConsoleWindow: true);
+                        timeCount);
 
 
                     string progressMsg = $"Get Assemblies:" + Environment.NewLine;

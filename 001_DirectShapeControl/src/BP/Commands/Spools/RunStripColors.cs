@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
 using BradeLia.Logging;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using Revit_Core.Utilities;
 using System;
 using System.Collections.Generic;

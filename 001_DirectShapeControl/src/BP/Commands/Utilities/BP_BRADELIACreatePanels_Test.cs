@@ -10,7 +10,6 @@ using BradeLia.Revit.Application;
 using Revit_Core.Utilities;
 using Autodesk.Revit.UI.Events;
 using Revit_Core.ModelMaintenance;
-using BradeLia.AutoUpdate.Shared.CurrentVersionInfo;
 using Autodesk.Revit.UI;
 
 namespace BP.Commands.Utilities

@@ -7,7 +7,7 @@ using System.Windows;
 using BradeLia.ParameterTransition.Revit;
 using BradeLia.Revit;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using Autodesk.Revit.UI;
 using BradeLia.Common.Products;
 

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Numerics;
 using BradeLia.Maths.Geometry;
-using BradeLia.Maths.Transformations;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using System.Runtime.CompilerServices;

@@ -7,7 +7,6 @@ using BradeLia.Common.Enumerations;
 using System.Collections.Generic;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
-using BradeLia.Physical;
 
 namespace BradeLia.Elements.Containers
 {

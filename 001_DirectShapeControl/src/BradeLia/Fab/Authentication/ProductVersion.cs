@@ -82,7 +82,7 @@ namespace BradeLia.Fab.Authentication
                 { "build_date", buildDate.AsUnix().ToString() }
             };
 
-            var productVersion = ClientHelper.GetOne<ProductVersion>(URL_PATH, queryParams: queryParams,
+            var productVersion = ClientHelper.GetOne<ProductVersion>(URL_PATH, parameters: queryParams,
                 client: BradeLiaFabRestClient.Instance.Client);
 
             return productVersion;
@@ -98,7 +98,7 @@ namespace BradeLia.Fab.Authentication
                 { "build_date", buildDate.AsUnix().ToString() }
             };
             
-            var productVersions = ClientHelper.GetMany<ProductVersion>(URL_PATH, queryParams: queryParams,
+            var productVersions = ClientHelper.GetMany<ProductVersion>(URL_PATH, parameters: queryParams,
                 client: BradeLiaFabRestClient.Instance.Client);
 
             if (!ignoreCurrentVersion)

@@ -19,7 +19,7 @@ namespace BradeLia.Logging.Analytics
     /// </summary>
     public static class ChurnZeroClient
     {
-        private const string churnUrl = @"https://analytics.churnzero.net/i";
+        private static readonly string churnUrl = AnalyticsUrl.ChurnZero;
         private const string churnAction = @"trackEvent";
         private const string churnAppKey = @"YOUR_CHURNZERO_APP_KEY";
         /// <summary>

@@ -19,8 +19,8 @@ namespace BradeLia.Logging.Analytics
 
         private static readonly IReadOnlyDictionary<System.Type, string> _typeRouteMap = new Dictionary<System.Type, string>
         {
-            { typeof(Event), "https://api.datadoghq.com/api/v1/events" },
-            { typeof(LogEvent), "https://http-intake.logs.datadoghq.com/api/v2/logs" }
+            { typeof(Event), AnalyticsUrl.DataDogEvents },
+            { typeof(LogEvent), AnalyticsUrl.DataDogLogs }
         };
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace BradeLia.Logging.Analytics
                         if (!string.IsNullOrEmpty(logEvent?.Command?.SubGroup)
                             && logEvent.Command.SubGroup != "Updater"
                             && logEvent.Command.SubGroup != "Event Handler"
-                            && BradeLiaFabRestClient.Instance?.Client?.BaseUrl?.ToString() == "https://api.vendor.example/")
+                            && BradeLiaFabRestClient.Instance?.Client?.BaseUrl?.ToString() == ApiUrl.Production.ToString())
                         {
                             logEvent.PostToMixPanel(addBody);
                         }

@@ -1,4 +1,3 @@
-using SpoolIt.Configuration.Model;
 using System.Net.NetworkInformation;
 
 namespace BradeLia.Logging.Analytics;

@@ -15,7 +15,7 @@ namespace BradeLia.Logging.Analytics
         {
             var mixPanelEvent = new MixPanelEvent(new MixPanelProperties(logEvent));
 
-            var restClient = new RestClient("https://api.mixpanel.com/track");
+            var restClient = new RestClient(AnalyticsUrl.MixPanel);
             var request = new RestRequest(Method.POST);
             request.AddHeader("accept", "text/plain");
             request.AddHeader("content-type", "application/json");

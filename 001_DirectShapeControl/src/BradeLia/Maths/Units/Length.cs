@@ -263,6 +263,7 @@ namespace BradeLia.Maths.Units
 				return;
 			}
 
+			StringParseSuccess = true;
 			if (readUnits == LengthUnits.None)
 			{
 				// A bare number is in the units shown.
@@ -270,14 +271,12 @@ namespace BradeLia.Maths.Units
 			}
 			else
 			{
-				_value = negative ? -value : value;
 				if (adoptUnits)
 				{
 					Units = readUnits;
 				}
+				setInternalValue(negative ? -value : value);
 			}
-
-			StringParseSuccess = true;
 		}
 
 		/// <summary>
@@ -372,6 +371,14 @@ namespace BradeLia.Maths.Units
 		#region --- Cloning ---
 
 		public object Clone() => this.Clone<Length>();
+
+		#endregion
+
+		#region --- Implicit Conversions ---
+
+		public static implicit operator Length(string displayValue) => new Length(displayValue);
+
+		public static implicit operator Length((double value, LengthUnits units) length) => new Length(length.value, length.units);
 
 		#endregion
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 using BradeLia.Maths.Sequences;
 
@@ -12,7 +13,7 @@ namespace BradeLia.Maths.Units
 	/// the interfaces (<see cref="IDisplayValueParsible.Value"/>, <see cref="ISequenceItem.Value"/>) work in the
 	/// internal units, so measurements shown in different units compare and add up alike.
 	/// </summary>
-	public abstract class Measurement : IDisplayValue, IDisplayValueParsible, ISequenceItem
+	public abstract class Measurement : IDisplayValue, IDisplayValueParsible, ISequenceItem, INotifyPropertyChanged
 	{
 		/// <summary>
 		/// The value of a measurement that was never set, or whose text could not be read.
@@ -73,14 +74,62 @@ namespace BradeLia.Maths.Units
 
 		private protected abstract Enum _internalUnits { get; }
 
+		public event PropertyChangedEventHandler PropertyChanged;
+
 		/// <summary>
 		/// The units the value is shown and set in; the internal units until set.
 		/// </summary>
 		public Enum Units
 		{
 			get => _units ?? _internalUnits;
-			set => _units = value;
+			set
+			{
+				_units = value;
+				notifyValueChanged();
+			}
 		}
+
+		private double _minValue = double.NegativeInfinity;
+
+		private double _maxValue = double.PositiveInfinity;
+
+		/// <summary>
+		/// The smallest value, in internal units, the measurement takes; smaller values are raised to it.
+		/// </summary>
+		public double MinValue
+		{
+			get => _minValue;
+			set
+			{
+				_minValue = value;
+				setInternalValue(_value);
+			}
+		}
+
+		/// <summary>
+		/// The largest value, in internal units, the measurement takes; larger values are lowered to it.
+		/// </summary>
+		public double MaxValue
+		{
+			get => _maxValue;
+			set
+			{
+				_maxValue = value;
+				setInternalValue(_value);
+			}
+		}
+
+		/// <summary>
+		/// The range, in internal units, a value is expected in; a value outside it is kept but flagged.
+		/// </summary>
+		public double MinExpectedValue { get; set; } = double.NegativeInfinity;
+
+		public double MaxExpectedValue { get; set; } = double.PositiveInfinity;
+
+		/// <summary>
+		/// True when the value lies within the expected range, or has no value.
+		/// </summary>
+		public bool IsInExpectedRange => !IsValid || (_value >= MinExpectedValue && _value <= MaxExpectedValue);
 
 		/// <summary>
 		/// Whether the display text ends with the units' symbol.
@@ -117,7 +166,7 @@ namespace BradeLia.Maths.Units
 		public double this[Enum units]
 		{
 			get => _value * getConversion(units);
-			set => _value = value / getConversion(units);
+			set => setInternalValue(value / getConversion(units));
 		}
 
 		public string DisplayValue
@@ -143,7 +192,33 @@ namespace BradeLia.Maths.Units
 
 		public T Clone<T>() where T : Measurement
 		{
-			return (T)MemberwiseClone();
+			var clone = (T)MemberwiseClone();
+			clone.PropertyChanged = null;
+			return clone;
+		}
+
+		/// <summary>
+		/// How a value, in internal units, shows in this measurement's units; "-∞" or "+∞" beyond the
+		/// range a length in inches can hold, null when it is not a number.
+		/// </summary>
+		public string ApplyFormattingTo(double value)
+		{
+			if (double.IsNaN(value))
+			{
+				return null;
+			}
+			if (value <= -double.MaxValue / 12)
+			{
+				return "-∞";
+			}
+			if (value >= double.MaxValue / 12)
+			{
+				return "+∞";
+			}
+
+			var copy = Clone<Measurement>();
+			copy._value = value;
+			return copy.DisplayValue;
 		}
 
 		public abstract void setByDisplayValue(string displayValue);
@@ -170,6 +245,21 @@ namespace BradeLia.Maths.Units
 		public override string ToString()
 		{
 			return DisplayValue;
+		}
+
+		/// <summary>
+		/// Sets the value in internal units, kept within <see cref="MinValue"/> and <see cref="MaxValue"/>, and tells the listeners.
+		/// </summary>
+		private protected void setInternalValue(double value)
+		{
+			_value = double.IsNaN(value) ? value : Math.Min(Math.Max(value, _minValue), _maxValue);
+			notifyValueChanged();
+		}
+
+		private protected void notifyValueChanged()
+		{
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayValue)));
 		}
 
 		private double getConversion(Enum units)

@@ -81,7 +81,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="normal">normal vector</param>
         /// <param name="origin">origin point</param>
         /// <returns>plane</returns>
-        public static Plane CreatePlane_ByNormalAndOrigin(Vector3 normal, Vector3 origin)
+        public static Plane CreatePlane_ByNormalAndOrigin(this Vector3 normal, Vector3 origin)
         {
             return new Plane(normal, (float)Vector3.Zero.DistanceTo_Signed(origin, normal));
         }

@@ -28,7 +28,7 @@ namespace BradeLia.Net.Parameters
         }
     }
 
-    internal class VariesParameterUtils
+    internal static class VariesParameterUtils
     {
         /// <summary>
         /// Reads every writable property of type from each object and writes the shared value, or
@@ -129,20 +129,20 @@ namespace BradeLia.Net.Parameters
         /// Rounds the stored number to toleranceDigits before comparing, so 2.0000001 with 3 digits
         /// matches a marker of 2.
         /// </summary>
-        internal static bool IsNumberVaries(PropertyInfo propInfo, object valueModel, int variesValue, int toleranceDigits)
+        internal static bool IsNumberVaries(this PropertyInfo propInfo, object valueModel, int variesValue, int toleranceDigits)
         {
             return (propInfo.PropertyType == typeof(double) || propInfo.PropertyType == typeof(int))
                 && (Math.Round(Convert.ToDouble(propInfo.GetValue(valueModel)), toleranceDigits) == variesValue);
         }
 
-        internal static bool IsStringVaries(PropertyInfo propInfo, object valueModel, string variesValue)
+        internal static bool IsStringVaries(this PropertyInfo propInfo, object valueModel, string variesValue)
         {
             return propInfo.PropertyType == typeof(string)
                 && propInfo.GetValue(valueModel) != null
                 && propInfo.GetValue(valueModel).ToString().Equals(variesValue);
         }
 
-        internal static bool IsBoolVaries(PropertyInfo propInfo, object valueModel)
+        internal static bool IsBoolVaries(this PropertyInfo propInfo, object valueModel)
         {
             if (propInfo.PropertyType == typeof(bool?))
             {

@@ -1,3 +1,4 @@
+using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;
 using System;
 using System.Collections.Generic;

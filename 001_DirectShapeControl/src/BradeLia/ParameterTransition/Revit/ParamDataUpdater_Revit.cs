@@ -31,7 +31,7 @@ namespace BradeLia.ParameterTransition.Revit
             // The data pool is built before families and parameters are reloaded inside the
             // transaction.
             var elementDataPool = new ElementDataPool(doc: Doc, ElementDataPool.Include.Parameters, elements);
-            var progressform = new ProgressForm("Update Project Data", "Updating BradeLia parameters and families. This may take some time..." + System.Environment.NewLine, elements.Count, showStopBottom: true, showOpenAfterBottom: true, showErrorLog: true);
+            var progressform = new ProgressForm("Update Project Data", "Updating BradeLia parameters and families. This may take some time..." + System.Environment.NewLine, elements.Count, isCancellable: true);
 
             using (var tr = new Transaction(Doc, "Project Data Update"))
             {

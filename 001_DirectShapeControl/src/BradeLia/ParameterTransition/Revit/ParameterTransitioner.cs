@@ -1,11 +1,8 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.Hierarchy;
 using BradeLia.Data;
-using BradeLia.Net.Extensions.Microsoft_Office.Word.Table;
 using BradeLia.ParametersTransition;
 using BradeLia.ParametersTransition.UI;
 using BradeLia.ParametersTransition.ViewModels;

@@ -20,7 +20,7 @@ public abstract class SettingsUpgrade_Base<T> : SettingsUpgrade_Base where T : I
     {
         if (SettingsExsist)
         {
-            SettingsXML<T> settings = new(SettingsDirectory, isComponent: true);
+            SettingsXML<T> settings = new(SettingsDirectory, isAlsoGeneric: true);
 
             UpgradeSettings(settings);
 

@@ -12,9 +12,27 @@ namespace BradeLia.PropertyData.PropertyDefinitions
         PropertyKey PropertyKey { get; }
     }
 
+    /// <summary>
+    /// The typed form, for a property of type TProp found on a TSource.
+    /// </summary>
+    public interface IPropertyDefinition<in TSource, in TProp> : IPropertyDefinition, IPropertyDisplayValueReadable<TSource, TProp>, IPropertyValueReadable<TSource, TProp>, IPropertyValueWritable<TSource, TProp>
+    {
+    }
+
     public interface IClass_PropertyDefintion : IPropertyDefinition
     {
         PropertyInfo PropertyInfo { get; }
+    }
+
+    public interface IClass_PropertyDefintion<in TSource, in TProp> : IClass_PropertyDefintion, IPropertyDefinition<TSource, TProp>
+    {
+    }
+
+    /// <summary>
+    /// A definition whose value is computed rather than stored.
+    /// </summary>
+    public interface IFunctionPropertyDefinition : IPropertyDefinition
+    {
     }
 
     /// <summary>

@@ -418,7 +418,7 @@ $"Model: {(modelInfo?.FileSize_MB ?? 0)}\n" +
 
         private Analytics.ResultTracker createEventTracker(string eventHandlerName)
         {
-            return new Analytics.ResultTracker(new Analytics.LogEventHandler(eventHandlerName, RevitRunTime.UiApp?.ActiveUIDocument?.Document?.Title, Log.ApplicationYear, BradeLiaProducts.ApplicationProduct, "Event Handler"), addGUID: true);
+            return new Analytics.ResultTracker(new Analytics.LogEventHandler(eventHandlerName, RevitRunTime.UiApp?.ActiveUIDocument?.Document?.Title, Log.ApplicationYear, BradeLiaProducts.ApplicationProduct, "Event Handler"));
         }
 
         private void setSubVersion(UIControlledApplication application)

@@ -9,7 +9,6 @@ using BradeLia.Logging;
 using RestSharp;
 using BradeLia.Logging.Analytics.DataDog;
 using BradeLia.Revit.PropertyData;
-using Utilities;
 using BradeLia.UI.Extensions;
 using BradeLia.Revit.Ribbon;
 using BradeLia.Net.Utilities;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Flowlines;
 using BradeLia.Revit.Utilities;
 using System;
 using System.Collections.Generic;

@@ -220,8 +220,8 @@ namespace BradeLia.Revit.Controllers
                 ensureOverridesAllowed(view3d);
                 // The combined bounding box is enlarged by 3 through GeometryUtils, so the framed
                 // elements are not clipped at the box faces.
-                BoundingBoxXYZ bb1 = GeometryUtils.GetEnlargedBBox(
-                    GeometryUtils.GetElementsBBox(this.UiDoc.Document, elementIds), 3);
+                BoundingBoxXYZ bb1 = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetEnlargedBBox(
+                    ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetElementsBBox(this.UiDoc.Document, elementIds), 3);
                 view3d.SetSectionBox(bb1);
             }, "Set Section Box");
         }

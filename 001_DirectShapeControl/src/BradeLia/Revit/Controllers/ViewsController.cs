@@ -1422,7 +1422,7 @@ namespace BradeLia.Revit.Controllers
 
                 // The box around the visible elements is enlarged by 3 in model units (feet)
                 // before use, giving some room around the elements.
-                var bbox = UiDoc.Document.GetElementsBBox(ids).GetEnlargedBBox(3);
+                var bbox = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetEnlargedBBox(ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetElementsBBox(UiDoc.Document, ids), 3);
                 // The pre-change section box is captured only once per view, so repeated calls
                 // still reset to the box the user had.
                 if (!_originalSectionBoxesByView.ContainsKey(view.Id))
@@ -1465,10 +1465,9 @@ namespace BradeLia.Revit.Controllers
 
                     if (visibleMainIds.Count > 0)
                     {
-                        var hostBbox = hostElements
+                        var hostBbox = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetElementsBBox(hostElements
                             .Where(e => visibleMainIds.Contains(e.Id))
-                            .ToList()
-                            .GetElementsBBox();
+                            .ToList());
                         if (hostBbox != null)
                         {
                             bboxes.Add(hostBbox);
@@ -1478,7 +1477,7 @@ namespace BradeLia.Revit.Controllers
 
                 foreach (var info in linkedInfos)
                 {
-                    var elementBbox = new[] { info.Element }.ToList().GetElementsBBox();
+                    var elementBbox = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetElementsBBox(new[] { info.Element }.ToList());
                     if (elementBbox != null)
                     {
                         var transform = info.LinkInstance.GetTotalTransform();
@@ -1494,7 +1493,7 @@ namespace BradeLia.Revit.Controllers
                     continue;
                 }
 
-                var merged = bboxes.MergeBBoxes().GetEnlargedBBox(3);
+                var merged = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetEnlargedBBox(ObroLix.HELPERS.GeometryUtils_4_4_2_2.MergeBBoxes(bboxes), 3);
                 if (!_originalSectionBoxesByView.ContainsKey(view.Id))
                 {
                     _originalSectionBoxIsActiveByView[view.Id] = view.IsSectionBoxActive;

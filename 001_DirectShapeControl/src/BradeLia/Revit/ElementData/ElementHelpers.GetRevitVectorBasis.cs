@@ -28,7 +28,7 @@ namespace BradeLia.Revit.ElementData
         /// </summary>
         public static Connector GetPrimaryConnector(this Element element)
         {
-            List<Connector> connectors = element.GetConnectorsSortedById(primaryFirst: true);
+            List<Connector> connectors = element.GetConnectorsSortedById();
             Connector primaryConnector = connectors.FirstOrDefault(x => (x.GetMEPConnectorInfo()?.IsPrimary) ?? false);
 
             if (primaryConnector == null && connectors.Count > 0)
@@ -49,7 +49,7 @@ namespace BradeLia.Revit.ElementData
             {
                 return new VectorBasis_Revit(
                     primaryConnector.CoordinateSystem.BasisZ,
-                    GeometryUtils.GetCenter(element, formType));
+                    ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetCenter(element, formType));
             }
 
             //If Element has no connectors (like pipe or conduit) then try to get the location curve
@@ -59,7 +59,7 @@ namespace BradeLia.Revit.ElementData
             {
                 return new VectorBasis_Revit(
                     locationCurveLine.Direction,
-                    GeometryUtils.GetCenter(element, formType));
+                    ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetCenter(element, formType));
             }
 
             return null;

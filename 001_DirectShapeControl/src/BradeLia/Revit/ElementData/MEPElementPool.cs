@@ -4,7 +4,7 @@ using BradeLia.Geometry;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,7 @@ using BradeLia.Geometry;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using AdWin = System.Windows;
 
 namespace BradeLia.Revit.ElementData

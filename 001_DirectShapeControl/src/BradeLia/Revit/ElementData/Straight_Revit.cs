@@ -7,8 +7,7 @@ using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Geometric;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.VectorMath;
 using System;
 using System.Collections.Generic;
@@ -20,7 +19,7 @@ namespace BradeLia.Revit.ElementData
     /// Straight-run view of an element; length, basis, form type and connectors are computed lazily
     /// on first access.
     /// </summary>
-    internal class Straight_Revit : IStraight
+    internal class Straight_Revit : IStraight, ITraversable_Revit
     {
         #region position and vectorBasis
         private Lazy<Length> _length;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using ClashDetection.UI.Utils;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

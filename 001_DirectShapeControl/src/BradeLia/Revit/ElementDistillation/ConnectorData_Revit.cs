@@ -6,10 +6,11 @@ using BradeLia.Data;
 using BradeLia.Geometry;
 using BradeLia.Logging;
 using BradeLia.Maths.Units;
-using BradeLia.Revit.Creation;
+using Creation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.VectorMath;
 using Newtonsoft.Json;
+using Constants = BradeLia.Common.Constants;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -93,7 +94,7 @@ namespace BradeLia.Revit.ElementDistillation
 				// The neighbour's owner comes from the pool, so the new data object shares that
 				// pool's instance for the same element id.
 				ITraversable connectedOwner
-								= elementPool.Get(_otherConnector.Owner.Id);
+								= ((IObjectPoolPublicGetter<ITraversable>)elementPool).Get(_otherConnector.Owner.Id);
 				connectedConnectorData = new ConnectorData_Revit(elementPool, connectedOwner, _otherConnector);
 				// Recorded as a side effect, so reading the lazy neighbour also sets
 				// ConnectedConnectorOwnerId on this instance.

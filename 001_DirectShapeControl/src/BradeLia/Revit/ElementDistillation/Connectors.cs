@@ -71,7 +71,7 @@ namespace BradeLia.Revit.ElementDistillation
             return null;
         }
 
-        internal static List<Connector> GetConnectorsSortedById(this Element element, bool mustHaveOrigin)
+        internal static List<Connector> GetConnectorsSortedById(this Element element, bool mustHaveOrigin = true)
         {
             try
             {

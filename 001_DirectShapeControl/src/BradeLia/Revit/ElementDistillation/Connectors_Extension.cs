@@ -4,7 +4,7 @@ using BradeLia.Data;
 using BradeLia.Common.Enumerations;
 using BradeLia.Geometry;
 using BradeLia.Maths.Units;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using System.Collections.Generic;
 using System.Linq;
 using Creation;

@@ -2,9 +2,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Elements;
 using BradeLia.Common.Enumerations;
-using BradeLia.Data.KeyDefs;
+using static BradeLia.Data.KeyDefs;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.Ribbons.ExtensionsSdk.RevitExtensions.ElementExtensions;
 using BradeLia.Revit.Utilities;
 using BradeLia.XMLSettings;
 using System;
@@ -239,7 +238,7 @@ namespace BradeLia.Revit.ElementDistillation
 			{
 				Connector firstConn = null, secondConn = null;
 				PlanarFace firstFace = null, secondFace = null;
-				IEnumerable<PlanarFace> faces = duct.GetPlanarFaces();
+				IEnumerable<PlanarFace> faces = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetPlanarFaces(duct);
 				foreach (Connector conn in duct.ConnectorManager.Connectors)
 				{
 					// Blank, undefined or logical connectors leave no usable end to compare, so
@@ -252,12 +251,12 @@ namespace BradeLia.Revit.ElementDistillation
 					if (firstConn == null)
 					{
 						firstConn = conn;
-						firstFace = faces.GetClosestFaceByCoord(conn.Origin);
+						firstFace = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetFaceByCoord(faces, conn.Origin);
 					}
 					else
 					{
 						secondConn = conn;
-						secondFace = faces.GetClosestFaceByCoord(conn.Origin);
+						secondFace = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetFaceByCoord(faces, conn.Origin);
 					}
 				}
 
@@ -402,7 +401,7 @@ namespace BradeLia.Revit.ElementDistillation
 			{
 				Connector firstConn = null, secondConn = null;
 				PlanarFace firstFace = null, secondFace = null;
-				IEnumerable<PlanarFace> faces = pipe.GetPlanarFaces();
+				IEnumerable<PlanarFace> faces = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetPlanarFaces(pipe);
 				foreach (Connector conn in pipe.ConnectorManager.Connectors)
 				{
 					// For pipe a blank-end connector means a cap, whereas the duct methods return
@@ -419,12 +418,12 @@ namespace BradeLia.Revit.ElementDistillation
 					if (firstConn == null)
 					{
 						firstConn = conn;
-						firstFace = faces.GetClosestFaceByCoord(conn.Origin);
+						firstFace = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetFaceByCoord(faces, conn.Origin);
 					}
 					else
 					{
 						secondConn = conn;
-						secondFace = faces.GetClosestFaceByCoord(conn.Origin);
+						secondFace = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetFaceByCoord(faces, conn.Origin);
 					}
 				}
 
@@ -591,7 +590,7 @@ namespace BradeLia.Revit.ElementDistillation
 				{
 					Connector firstConn = null, secondConn = null;
 					PlanarFace firstFace = null, secondFace = null;
-					IEnumerable<PlanarFace> faces = duct.GetPlanarFaces();
+					IEnumerable<PlanarFace> faces = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetPlanarFaces(duct);
 					foreach (Connector conn in mgr.Connectors)
 					{
 						if (conn.ConnectorType == ConnectorType.BlankEnd || conn.ConnectorType == ConnectorType.Undefined ||
@@ -602,12 +601,12 @@ namespace BradeLia.Revit.ElementDistillation
 						if (firstConn == null)
 						{
 							firstConn = conn;
-							firstFace = faces.GetClosestFaceByCoord(conn.Origin);
+							firstFace = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetFaceByCoord(faces, conn.Origin);
 						}
 						else
 						{
 							secondConn = conn;
-							secondFace = faces.GetClosestFaceByCoord(conn.Origin);
+							secondFace = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetFaceByCoord(faces, conn.Origin);
 						}
 					}
 
@@ -775,7 +774,7 @@ namespace BradeLia.Revit.ElementDistillation
 			{
 				Connector firstConn = null, secondConn = null;
 				PlanarFace firstFace = null, secondFace = null;
-				IEnumerable<PlanarFace> faces = pipe.GetPlanarFaces();
+				IEnumerable<PlanarFace> faces = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetPlanarFaces(pipe);
 				foreach (Connector conn in mgr.Connectors)
 				{
 					if (conn.ConnectorType == ConnectorType.BlankEnd || conn.ConnectorType == ConnectorType.Undefined ||
@@ -787,12 +786,12 @@ namespace BradeLia.Revit.ElementDistillation
 					if (firstConn == null)
 					{
 						firstConn = conn;
-						firstFace = faces.GetClosestFaceByCoord(conn.Origin);
+						firstFace = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetFaceByCoord(faces, conn.Origin);
 					}
 					else
 					{
 						secondConn = conn;
-						secondFace = faces.GetClosestFaceByCoord(conn.Origin);
+						secondFace = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetFaceByCoord(faces, conn.Origin);
 					}
 				}
 
@@ -913,7 +912,7 @@ namespace BradeLia.Revit.ElementDistillation
 		private static bool isJointByMeshes(FabricationPart part)
 		{
 			int meshVerticesCount = 0;
-			foreach (var mesh in part.GetMeshes().ToList())
+			foreach (var mesh in ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetMeshes(part).ToList())
 			{
 				meshVerticesCount += mesh.Vertices.Count;
 			}
@@ -929,7 +928,7 @@ namespace BradeLia.Revit.ElementDistillation
 		private static bool isJointBySolids(FamilyInstance famInst)
 		{
 			int facesCount = 0;
-			foreach (var solid in famInst.GetSolids().ToList())
+			foreach (var solid in ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetSolids(famInst).ToList())
 			{
 				facesCount += solid.Faces.Size;
 			}

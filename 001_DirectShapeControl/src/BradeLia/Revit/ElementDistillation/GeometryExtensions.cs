@@ -15,7 +15,7 @@ namespace BradeLia.Revit.ElementDistillation
         internal static Length GetDiameterByMesh(this Element element)
         {
             double diameter = 0;
-            foreach (Solid solid in GeometryUtils.GetSolids(element))
+            foreach (Solid solid in ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetSolids(element))
             {
                 foreach (Edge edge in solid.Edges)
                 {
@@ -37,7 +37,7 @@ namespace BradeLia.Revit.ElementDistillation
         internal static Length GetWidthByMesh(this Element element)
         {
             double width = 0;
-            foreach (Solid solid in GeometryUtils.GetSolids(element))
+            foreach (Solid solid in ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetSolids(element))
             {
                 foreach (Edge edge in solid.Edges)
                 {
@@ -64,7 +64,7 @@ namespace BradeLia.Revit.ElementDistillation
         internal static Length GetHeightByMesh(this Element element)
         {
             double height = 0;
-            foreach (Solid solid in GeometryUtils.GetSolids(element))
+            foreach (Solid solid in ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetSolids(element))
             {
                 foreach (Edge edge in solid.Edges)
                 {

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Elements;
 using BradeLia.Data;
-using BradeLia.ElementExporterTools;
 using System;
 using BradeLia.Logging;
 

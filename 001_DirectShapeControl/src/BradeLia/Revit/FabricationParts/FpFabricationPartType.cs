@@ -1,15 +1,8 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.MEP;
 using BradeLia.Common.Enumerations;
 using BradeLia.Fab.Authentication;
 using BradeLia.Data;
-using BradeLia.Extentions;
-using BradeLia.Extentions.MathExtentions;
 using BradeLia.Geometry;
-using BradeLia.Geometry.Extension_Methods;
-using BradeLia.Revit.FabricationParts.Extension_Methods;
-using BradeLia.Revit.Parameters;
-using BradeLia.Revit.Parameters.Extensions;
 using BradeLia.Revit.SharedParameters;
 using Newtonsoft.Json.Linq;
 using System;

@@ -5,7 +5,6 @@ using BradeLia.Net.Utilities;
 
 using BradeLia.Revit.Utilities;
 
-using BradeLia.Shared.Extensions.System_Classes;
 
 using System.Collections.Generic;
 using System.Linq;

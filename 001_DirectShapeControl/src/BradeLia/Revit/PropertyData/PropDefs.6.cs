@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.ElectricalAnalysis;
 using BradeLia.Common.Constants;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;

@@ -1,11 +1,7 @@
 namespace BradeLia.Revit.PropertyData
 {
-    using CommonVariables;
-    using Enums;
-    using ID_Properties;
     using PropertyDefinitions;
     using PropertyDefinitions.Parameters;
-    using PropertyDefinitions.PropertySets;
     using System;
 
     [Serializable]

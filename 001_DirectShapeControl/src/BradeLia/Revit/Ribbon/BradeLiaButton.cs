@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using Autodesk.Windows;
-using BradeLia.Common.Commands;
 using BradeLia.UI.Extensions;
 
 namespace BradeLia.Revit.Ribbon

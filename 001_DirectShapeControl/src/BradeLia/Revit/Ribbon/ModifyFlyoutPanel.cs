@@ -3,7 +3,6 @@ using System.Linq;
 
 using BradeLia.Common.Products;
 using BradeLia.UI.Extensions;
-using BradeLia.Common.Configuration;
 using BradeLia.Fab.Authentication;
 
 using Autodesk.Revit.Attributes;

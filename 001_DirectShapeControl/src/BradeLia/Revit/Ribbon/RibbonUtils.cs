@@ -446,7 +446,7 @@ namespace BradeLia.Revit.Ribbon
 	/// </summary>
 	class AlwaysAvailable : IExternalCommandAvailability
 	{
-		public bool IsCommandAvailable(UIApplication uiApp, CategorySet categories)
+		public bool IsCommandAvailable(UIApplication uiApp, Autodesk.Revit.DB.CategorySet categories)
 		{
 			return true;
 		}

@@ -3,10 +3,8 @@ using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters;
 using BradeLia.Data;
 using BradeLia.Fab.Authentication;
-using BradeLia.Revit.AppCache.DbEntity.DataTypes;
 using Autodesk.Revit.DB;
 using BradeLia.Common.Enumerations;
-using BradeLia.External.Common;
 
 
 namespace BradeLia.Revit.SharedParameters

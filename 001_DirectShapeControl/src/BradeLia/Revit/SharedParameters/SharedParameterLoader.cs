@@ -1,6 +1,8 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
+using BradeLia.Common.Enumerations;
 using BradeLia.Revit.Utilities;
+using BradeLia.Net.Extensions.Primitives;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -8,7 +8,7 @@ using BradeLia.Data;
 using BradeLia.Geometry;
 using BradeLia.Logging;
 
-using BradeLia.Revit.Creation;
+using Creation;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 

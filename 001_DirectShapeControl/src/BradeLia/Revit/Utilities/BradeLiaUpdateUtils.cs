@@ -1,5 +1,5 @@
 using BradeLia.Fab.Authentication;
-using BradeLia.Revit.Application.RevitRunTime;
+using static BradeLia.Revit.Application.RevitRunTime;
 using BradeLia.UI;
 using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;

@@ -25,7 +25,7 @@ namespace BradeLia.Revit.Utilities
             // Assemblies use the combined box of their members, because their own box may not
             // enclose the parts.
             return element is AssemblyInstance
-                ? GeometryUtils.GetAssemblyElementsBBox((AssemblyInstance)element)
+                ? ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetAssemblyElementsBBox((AssemblyInstance)element)
                 : element.get_BoundingBox(null);
         }
 

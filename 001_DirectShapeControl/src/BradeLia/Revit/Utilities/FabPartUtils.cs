@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BradeLia.Localization;
 using BradeLia.Logging;
 using BradeLia.Revit.Data;
 using BradeLia.Revit.FabricationParts;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Util;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;

@@ -27,7 +27,7 @@ namespace BradeLia.Revit.Utilities
             var projPt = line.Project(point).XYZPoint;
             var thickness = fabPart.InsulationThickness;
             var radius = 0.0;
-            var solids = GeometryUtils.GetSolids(fabPart);
+            var solids = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetSolids(fabPart);
             // Radius comes from the first arc edge found, or half the length of the first line
             // edge whose direction has a positive Z; the break only leaves the inner loop, so a
             // later solid can overwrite it.

@@ -49,7 +49,7 @@ namespace BradeLia.Revit.Utilities
 
         internal static double GetTopOfHangerAttachmentElevation(this FabricationPart hanger)
         {
-            var geo = hanger.GetGeometryObjects();
+            var geo = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetGeometryObjects(hanger);
 
             var levels = new List<Tuple<double, List<XYZ>>>();
             foreach (var mesh in geo.OfType<Mesh>().ToList())
@@ -102,9 +102,9 @@ namespace BradeLia.Revit.Utilities
             rodInfo = rodInfo ?? fabricationHanger.GetRodInfo();
             var rod1EndPoint = rodInfo.GetRodEndPosition(0);
 
-            var lines = GeometryUtils.GetGeometryObjects(fabricationHanger)
+            var lines = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetGeometryObjects(fabricationHanger)
                 .OfType<Line>()
-                .Where(x => x.Direction.IsParallelTo(XYZ.BasisZ, 1.DegreesToRadians()))
+                .Where(x => x.Direction.IsParallelTo(XYZ.BasisZ, 1d.ToRadians()))
                 .GroupBy(x => new ValueTuple<double, double>(x.Distance(rod1EndPoint), x.Length))
                 .OrderBy(x => x.Key.Item1)
                 .ToList()
@@ -229,7 +229,7 @@ namespace BradeLia.Revit.Utilities
             try
             {
                 var diameterFeet = 0d;
-                var geo = hanger.GetGeometryObjects();
+                var geo = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetGeometryObjects(hanger);
                 var line =
                     geo.OfType<Line>().FirstOrDefault(p => Math.Abs(p.Direction.Z) - 1.0 <= 0.000000001);
                 if (line is null) return new Length();

@@ -1,9 +1,7 @@
 using Autodesk.Revit.DB;
-using BradeLia.Maths.Extensions;
 using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
-using BradeLia.Revit.GeometryReporting.BoundingBox;
 using BradeLia.Revit.Utilities;
 using System;
 using System.Collections.Generic;
@@ -51,6 +49,10 @@ namespace BradeLia.Revit.VectorMath
         public Line LineZ => Line.CreateUnbound(XYZ.Zero, Z);
 
         internal VectorBasis_Revit(GroupingLine line) : this(line.Direction.AsXYZ(), null)
+        {
+
+        }
+        internal VectorBasis_Revit(XYZ xDirection, XYZ origin = null) : base(xDirection.AsVector3(), origin?.AsVector3())
         {
 
         }
@@ -113,14 +115,14 @@ namespace BradeLia.Revit.VectorMath
             {
 
                 // The connector's local Z axis serves as the primary direction.
-                return new VectorBasis_Revit(con.CoordinateSystem.BasisZ, element.GetCenter(traversable.FormType));
+                return new VectorBasis_Revit(con.CoordinateSystem.BasisZ, ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetCenter(element, traversable.FormType));
             }
             else
             {
                 Line line = BradeLia.Revit.ElementDistillation.ElementLocation.GetLocationCurveLine(element);
                 if (line != null)
                 {
-                    return new VectorBasis_Revit(line.Direction, element.GetCenter(traversable.FormType));
+                    return new VectorBasis_Revit(line.Direction, ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetCenter(element, traversable.FormType));
                 }
                 // Returns null when the element has neither a connector nor a line location.
                 return null;

@@ -96,25 +96,25 @@ namespace BradeLia.Revit.VectorMath
 			var otherXyz = (other.Location as LocationPoint)?.Point;
 			if (xyz == null || otherXyz == null)
 				return double.NaN;
-			return VectorFunctions.DistanceTo(AsVector3(xyz), AsVector3(otherXyz), AsVector3(direction));
+			return ScalarFunctions.DistanceTo(AsVector3(xyz), AsVector3(otherXyz), AsVector3(direction));
 		}
 		public static double DistanceTo(this XYZ xyz, Line line)
 		{
 			// Measures the perpendicular distance to the infinite line through Origin along
 			// Direction. The line's end points are ignored.
-			return VectorFunctions.DistanceTo(AsVector3(xyz), AsVector3(xyz).ProjectOnto(AsVector3(line.Direction), AsVector3(line.Origin)));
+			return ScalarFunctions.DistanceTo(AsVector3(xyz), AsVector3(xyz).ProjectOnto(AsVector3(line.Direction), AsVector3(line.Origin)));
 		}
 		public static double DistanceTo(this XYZ xyz, XYZ other, Line line)
 		{
-			return VectorFunctions.DistanceTo(AsVector3(xyz), AsVector3(other), AsVector3(line.Direction));
+			return ScalarFunctions.DistanceTo(AsVector3(xyz), AsVector3(other), AsVector3(line.Direction));
 		}
 		public static double DistanceTo(this XYZ xyz, XYZ other, XYZ direction)
 		{
-			return VectorFunctions.DistanceTo(AsVector3(xyz), AsVector3(other), AsVector3(direction));
+			return ScalarFunctions.DistanceTo(AsVector3(xyz), AsVector3(other), AsVector3(direction));
 		}
 		public static double DistanceTo(this XYZ xyz, XYZ other, Autodesk.Revit.DB.Plane projectionPlane)
 		{
-			return VectorFunctions.DistanceTo(AsVector3(xyz), AsVector3(other), projectionPlane.AsNumericsPlane());
+			return ScalarFunctions.DistanceTo(AsVector3(xyz), AsVector3(other), projectionPlane.AsNumericsPlane());
 		}
 		public static double DistanceTo_Signed(this XYZ xyz, XYZ other, XYZ direction)
 		{
@@ -358,7 +358,7 @@ namespace BradeLia.Revit.VectorMath
 		/// <summary>
 		/// This tolerance is an angle, one degree by default, not a distance.
 		/// </summary>
-		public static bool IsParallelTo(this XYZ xyz, XYZ other,double tolerance = BradeLia.Maths.Units.AngleUnits.Degree)
+		public static bool IsParallelTo(this XYZ xyz, XYZ other,double tolerance = BradeLia.Maths.Constants.OneDegree_Radians)
 		{
 			return xyz.AsVector3().IsParallelTo(other.AsVector3(), tolerance);
 		}

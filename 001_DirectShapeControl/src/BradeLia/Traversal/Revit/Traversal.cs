@@ -38,7 +38,7 @@ namespace BradeLia.Traversal.Revit
             connectedGalrinixIds = traverseConnected(mep, connectedGalrinixIds, allowedDepth, 0, withoutFittings, withJoints);
             // With joints, angled elements are dropped. Without joints, only elements the MEP
             // filter accepts are kept.
-            return connectedGalrinixIds.Select(pId => mep.Document.GetElement(ElementIdUtils.New(pId))).Where(fp => withJoints ? !fp.IsAngled() : MepFilter.GetInstance(MepSystemShape.ANY).AllowElement(fp)).ToList();
+            return connectedGalrinixIds.Select(pId => mep.Document.GetElement(ElementIdUtils.New(pId))).Where(fp => withJoints ? !MepFilter.IsAngled(fp) : MepFilter.GetInstance(MepSystemShape.ANY).AllowElement(fp)).ToList();
         }
 
         #endregion
@@ -187,7 +187,7 @@ namespace BradeLia.Traversal.Revit
             // Angled elements stop the walk, and the element itself is still kept if it was
             // already added. The !withJoints && withoutFittings part also stops at elements that
             // are not in an MEP work system.
-            if (currentDepth > allowedDepth || !withJoints && withoutFittings && !mep.IsMepWorkSystem(false) || mep.IsAngled())
+            if (currentDepth > allowedDepth || !withJoints && withoutFittings && !MepFilter.IsMepWorkSystem(mep, false) || MepFilter.IsAngled(mep))
                 return connectedGalrinixIds;
             var cm = mep.GetConnectorManager();
             if (cm == null) return connectedGalrinixIds;
@@ -219,7 +219,7 @@ namespace BradeLia.Traversal.Revit
         {
             // There is no run-line or angle check here. Every connected owner is collected down to
             // the allowed depth.
-            if (currentDepth > allowedDepth || !withJoints && withoutFittings && !mep.IsMepWorkSystem(false))
+            if (currentDepth > allowedDepth || !withJoints && withoutFittings && !MepFilter.IsMepWorkSystem(mep, false))
                 return connectedGalrinixIds;
             var cm = mep.GetConnectorManager();
             if (cm == null) return connectedGalrinixIds;
@@ -250,8 +250,8 @@ namespace BradeLia.Traversal.Revit
             }
 
             // elements without a location line count as connected unless they are splitters
-            if (mepLine == null && !mep.IsNotSplitter()) return false;
-            if (otherMepLine == null && !otherMep.IsNotSplitter()) return false;
+            if (mepLine == null && !MepFilter.IsNotSplitter(mep)) return false;
+            if (otherMepLine == null && !MepFilter.IsNotSplitter(otherMep)) return false;
             return true;
         }
 

@@ -11,6 +11,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
+using CydeVio.UserControls;
 
 namespace BradeLia.UI.Extensions
 {

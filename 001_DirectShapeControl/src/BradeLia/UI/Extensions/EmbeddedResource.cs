@@ -1,9 +1,7 @@
-using BIM_Resources_5_2;
 using BradeLia.Common;
 using BradeLia.Common.Products;
 using BradeLia.Logging;
 using BradeLia.UI.Extensions;
-using RestSharp_BIMPro;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -168,7 +166,12 @@ namespace BradeLia.UI.Extensions
                 //this automatically formats the resource name for us 
                 var formattedResourceName = resourceName.StartsWith(rfolder) ? resourceName : rfolder + resourceName;
 
-                var assm = typeof(BIM_ResourceLoader).Assembly;
+                var assm = getResourcesAssembly();
+                if (assm == null)
+                {
+                    Log.Instance.Error("Resources assembly not found: " + BradeLiaProducts.ApplicationProduct.ResourcesAssemblyName);
+                    return null;
+                }
                 if (_embeddedResourceNames == null)
                 {
                     _embeddedResourceNames = new HashSet<string>(assm.GetManifestResourceNames());
@@ -228,6 +231,32 @@ namespace BradeLia.UI.Extensions
                 retVal = null;
             }
             return retVal;
+        }
+
+        /// <summary>
+        /// The assembly that carries the images: the product's resources assembly
+        /// (BradeLiaProduct.ResourcesAssemblyName, e.g. "BIM_Resources_5_2"), whether already loaded or
+        /// loadable by name; when it cannot be found, this assembly, which may embed the same
+        /// "&lt;name&gt;.Resources.*" names itself. Null when neither holds any such resource.
+        /// </summary>
+        private static System.Reflection.Assembly getResourcesAssembly()
+        {
+            var name = BradeLiaProducts.ApplicationProduct?.ResourcesAssemblyName;
+            if (string.IsNullOrEmpty(name))
+                return null;
+            var loaded = AppDomain.CurrentDomain.GetAssemblies()
+                .FirstOrDefault(a => string.Equals(a.GetName().Name, name, StringComparison.OrdinalIgnoreCase));
+            if (loaded != null)
+                return loaded;
+            try
+            {
+                return System.Reflection.Assembly.Load(new System.Reflection.AssemblyName(name));
+            }
+            catch (Exception ex) when (ex is FileNotFoundException || ex is FileLoadException || ex is BadImageFormatException)
+            {
+                var own = typeof(EmbeddedResource).Assembly;
+                return own.GetManifestResourceNames().Any(n => n.StartsWith(name + ".Resources.", StringComparison.Ordinal)) ? own : null;
+            }
         }
 
         #region Decryption

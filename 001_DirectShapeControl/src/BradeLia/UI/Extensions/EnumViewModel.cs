@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
-using BradeLia.Localization;
+using BradeLia.Common.Attributes;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.ViewModels;
 
@@ -22,6 +22,18 @@ namespace BradeLia.UI.Extensions
         public string DisplayValue => _displayValue.Value;
         public string ToolTip => _toolTip.Value;
         public ImageSource PreviewImage => _previewImage.Value;
+
+        /// <summary>
+        /// Shows <paramref name="displayValue"/>, or the value's description when it is null, with the
+        /// tooltip and preview image its attributes name.
+        /// </summary>
+        public EnumViewModel(Enum enumValue, string displayValue = null)
+        {
+            EnumValue = enumValue;
+            _displayValue = new Lazy<string>(() => displayValue ?? enumValue.GetDescription());
+            _toolTip = new Lazy<string>(() => enumValue.GetTooltip());
+            _previewImage = new Lazy<ImageSource>(() => enumValue.GetPreviewImage());
+        }
 
         public bool IsSelected
         {

@@ -1,4 +1,3 @@
-using BradeLia.Localization;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -6,7 +5,6 @@ using System.Reflection;
 using BradeLia.Fab.Authentication;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Net.Utilities;
-using BradeLia.UI.Dialogs;
 using BradeLia.ViewModels;
 using BradeLia.XMLSettings;
 using RestSharp;

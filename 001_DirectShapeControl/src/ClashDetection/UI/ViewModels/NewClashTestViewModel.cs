@@ -5,7 +5,6 @@ using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.ViewModels;
-using BradeLia.WPF.ValueConverters;
 using ZalraVel.ImportExportUtilities;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ClashDetection.UI.ViewModels;
-using BradeLia.UI.Views;
 using BradeLia.UI.Extensions;
 using CydeVio.Utils;
 using System.Windows.Input;

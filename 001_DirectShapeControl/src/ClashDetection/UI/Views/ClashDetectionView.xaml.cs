@@ -1,7 +1,5 @@
 using ClashDetection.UI.ViewModels;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.ViewModels;
-using BradeLia.UI.Views;
 using System.Windows.Controls;
 
 namespace ClashDetection.UI.Views

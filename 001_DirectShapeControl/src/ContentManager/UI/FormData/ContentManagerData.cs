@@ -1,4 +1,3 @@
-using ContentManager.Revit.UpdatableProperties;
 using ContentManager.Settings;
 using ContentManager.UI.ViewModels;
 using BradeLia.Common.Enumerations;

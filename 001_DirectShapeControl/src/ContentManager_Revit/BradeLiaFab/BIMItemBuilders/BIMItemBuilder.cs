@@ -1,5 +1,5 @@
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 using PriraFen.Controllers_2_5;
 using System.Collections.Generic;
 using System.Diagnostics.Eventing.Reader;

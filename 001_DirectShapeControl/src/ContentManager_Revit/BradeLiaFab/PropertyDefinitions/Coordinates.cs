@@ -6,7 +6,6 @@ using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using BradeLia.Common.Enumerations;
 using BradeLia.PropertyData.PropertyDefinitions;
-using static BradeLia.Geometry.Geometry;
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.PropertyData.PropertyDefinitionBuilders;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 {

@@ -6,7 +6,7 @@ using BradeLia.Net.Extensions.Primitives;
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 {

@@ -5,7 +5,7 @@ using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.Data;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 using Autodesk.Revit.DB;
 
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions

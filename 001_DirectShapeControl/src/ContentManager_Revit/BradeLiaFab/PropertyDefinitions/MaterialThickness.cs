@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.PropertyData;
-using static BradeLia.Geometry.Geometry;
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 {
     /// <summary>

@@ -4,7 +4,7 @@ using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
-using BradeLia.Revit.PropertyData.PropDefs;
+using static BradeLia.Revit.PropertyData.PropDefs;
 
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 {

@@ -11,7 +11,6 @@ using BradeLia.Net.Extensions.Primitives;
 using BradeLia.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Utilities;
-using static BradeLia.Geometry.Geometry;
 namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using CSharpExtensions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;

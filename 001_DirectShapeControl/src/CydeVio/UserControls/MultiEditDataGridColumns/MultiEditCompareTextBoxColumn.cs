@@ -1,6 +1,4 @@
 using BradeLia.Common;
-using BradeLia.Net.Common;
-using BradeLia.Net.Model;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;

@@ -1,4 +1,3 @@
-using CADCommon;
 using BradeLia.Common.Enumerations;
 using BradeLia.ViewModels;
 using System;

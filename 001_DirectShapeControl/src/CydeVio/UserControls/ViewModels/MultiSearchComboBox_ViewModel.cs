@@ -5,8 +5,7 @@ using System.Linq;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.ViewModels;
 using CydeVio.UserControls.MultiSearchComboBoxItems;
-using RevitApps.MEP.Extensions;
-using Brimeto.FieldLink.Measurements;
+using BradeLia.Net.Extensions.Primitives;
 
 namespace CydeVio.UserControls.ViewModels
 {

@@ -1,4 +1,3 @@
-using BradeLia.Helpers;
 using CydeVio.UserControls.Settings;
 using System.Collections.Generic;
 using System.Linq;

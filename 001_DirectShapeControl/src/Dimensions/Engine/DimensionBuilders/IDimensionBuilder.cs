@@ -1,12 +1,8 @@
 using Creation;
-using Dimensions.Common.Models;
-using Dimensions.Core;
 using Dimensions.Utilities;
 using Elements;
 using BradeLia.Common.Interfaces;
-using BradeLia.Common.Models;
 using BradeLia.Data;
-using BradeLia.Maths.Algebra;
 using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Vectors;
 using System;

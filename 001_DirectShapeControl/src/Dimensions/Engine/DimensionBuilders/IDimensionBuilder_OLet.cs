@@ -1,11 +1,6 @@
-using Common.Configuration;
-using Common.Interfaces;
-using BradeLia.Collections.Immutable;
 using BradeLia.Common;
 using BradeLia.Common.Interfaces;
-using BradeLia.Common.Legacy;
 using BradeLia.Data;
-using BradeLia.Geometry.ImmutableGeometry;
 using BradeLia.Geometry;
 using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;

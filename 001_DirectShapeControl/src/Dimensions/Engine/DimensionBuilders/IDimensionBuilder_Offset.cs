@@ -1,15 +1,11 @@
 using Creation;
 using Dimensions.Common.Constants;
-using Dimensions.Common.Models;
-using Dimensions.Core;
 using Dimensions.Utilities;
 using Elements;
 using BradeLia.Common.Enumerations;
 using BradeLia.Common.Interfaces;
-using BradeLia.Common.Models;
 using BradeLia.Data;
 using BradeLia.Geometry;
-using BradeLia.Maths.Numeric;
 using BradeLia.Maths.Vectors;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Common.Interfaces;
-using BradeLia.Collections.Immutable;
 using BradeLia.Common.Interfaces;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;

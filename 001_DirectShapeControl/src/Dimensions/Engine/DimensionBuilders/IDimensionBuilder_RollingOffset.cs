@@ -1,8 +1,5 @@
-using Common.Enumerations;
 using System.Collections.Generic;
-using Dimensions.Engine.DimensionComponents;
 using Elements;
-using BradeLia.Collections.Immutable;
 using BradeLia.Common.Interfaces;
 using BradeLia.Maths.Vectors;
 using BradeLia.Data;

@@ -1,16 +1,8 @@
-using Common.Configuration;
 using BradeLia.Common.Enumerations;
-using Common.Interfaces;
-using Dimensions.Engine.DimensionComponents;
 using Dimensions.Utilities;
 using Elements;
-using FittingCategories;
-using BradeLia.Collections.Immutable;
 using BradeLia.Common;
-using BradeLia.Common.Legacy;
 using BradeLia.Data;
-using BradeLia.DB;
-using BradeLia.Geometry.ImmutableGeometry;
 using BradeLia.Geometry;
 using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;

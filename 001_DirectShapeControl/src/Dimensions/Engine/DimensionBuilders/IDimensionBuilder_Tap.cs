@@ -1,4 +1,3 @@
-using BIMPro.Extensions;
 using Dimensions.DimensionRules;
 using Elements;
 using BradeLia.Common.Interfaces;

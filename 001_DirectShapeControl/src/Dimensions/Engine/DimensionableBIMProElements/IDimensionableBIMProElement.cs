@@ -3,7 +3,6 @@ using BradeLia.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BradeLia.Utilities;
 using Elements;
 using BradeLia.Common.Interfaces;
 using BradeLia.Common.Enumerations;

@@ -1,8 +1,7 @@
 using Dimensions.Common.Interfaces;
 using Dimensions.UI;
-using ObroLix.BIMPro.UI.Settings.Rules;
 using ObroLix.BRADELIA.WPF.Controls;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using BradeLia.ViewModels;
 using Newtonsoft.Json;
 using System.Windows;

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
 using BradeLia.Common.Interfaces;
-using BradeLia.Revit.Core;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;
 using Dimensions_Revit.Families;

@@ -2,8 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
-using BradeLia.Common.AsyncFunctions;
-using BradeLia.Revit.Core;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;
 using ObroLix.HELPERS;

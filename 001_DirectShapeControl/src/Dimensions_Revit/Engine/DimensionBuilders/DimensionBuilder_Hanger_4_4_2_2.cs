@@ -1,14 +1,11 @@
 using Autodesk.Revit.DB;
 using Dimensions;
 using DocumentFormat.OpenXml;
-using ObroLix.EXTENSIONS;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Views;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.XYZ_and_Vector;
-using BradeLia.VectorMath;
 using System;
 using System.Collections.Generic;
 using System.Linq;

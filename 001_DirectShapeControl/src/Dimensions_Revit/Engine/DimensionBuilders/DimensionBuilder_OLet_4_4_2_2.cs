@@ -7,7 +7,6 @@ using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Views;
 using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;
-using BradeLia.Maths.Units.UnitTypes;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;

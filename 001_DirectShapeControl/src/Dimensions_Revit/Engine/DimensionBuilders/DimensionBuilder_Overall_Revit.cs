@@ -6,7 +6,6 @@ using Dimensions_Revit.Families;
 using ObroLix.HELPERS;
 using BradeLia.Data;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.VectorMath.angles;
 using System.Collections.Generic;
 using System.Linq;
 using Elements;

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Dimensions.Common.Constants;
 using Dimensions.Common.Interfaces;
-using ObroLix.Dimensions.Revit;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using BradeLia.Logging;

@@ -5,7 +5,6 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Views;
-using BradeLia.Common.Extensions;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.VectorMath;
 using System.Collections.Generic;

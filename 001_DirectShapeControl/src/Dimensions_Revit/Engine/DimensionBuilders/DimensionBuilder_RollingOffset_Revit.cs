@@ -8,7 +8,6 @@ using Elements;
 using BradeLia.Common.Interfaces;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.VectorMath.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
 using ViewFrames;

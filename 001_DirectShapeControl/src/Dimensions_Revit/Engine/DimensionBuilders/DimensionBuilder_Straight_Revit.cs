@@ -7,7 +7,6 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.VectorMath.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,6 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Views;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.VectorMath.angles;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -40,7 +40,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             {
                 familySymbol.Activate();
             }
-            FamilyInstance familyInstance = GeometryUtils.CreateReferencePoint(familySymbol, coord);
+            FamilyInstance familyInstance = GeometryUtils_4_4_2_2.CreateReferencePoint(familySymbol, coord);
             // FpOwnerId records the owner element's integer id, which ties the point back to the
             // fitting it was placed for.
             ParameterHelpers.SetParameterValue(KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(familyInstance), element.Id.GetValue_Integer(), element.Id.GetValue_Integer().ToString());

@@ -1,12 +1,5 @@
 using Autodesk.Revit.DB;
-using Dimensions.Common.Setup;
-using Dimensions.Core.LinearAlgebra;
-using Dimensions.Core.PrimitivesStructs.Vertorization;
 using Dimensions.Engine.DimensionableBIMProElements;
-using Dimensions.Engine.Providers;
-using Dimensions.Engine.Providers.BIMProObjects;
-using Dimensions.Setup;
-using Dimensions_Revit.Engine.Providers.BIMProObjects;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using BradeLia.Common.Enumerations;
@@ -136,7 +129,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                     // Each connector picks the planar face nearest to it, and the smallest of
                     // those faces wins. A null face on the first pass leaves the fallback unset
                     // until a later connector finds one.
-                    var _closestFace = GeometryUtils.GetClosestFaceByCoord(_planarFaces, _connectorData.VectorCoordinate.AsXYZ());
+                    var _closestFace = GeometryUtils_4_4_2_2.GetFaceByCoord(_planarFaces, _connectorData.VectorCoordinate.AsXYZ());
                     if (_smallestFace == null)
                         _smallestFace = _closestFace;
                     else if (_closestFace.Area < _smallestFace.Area)

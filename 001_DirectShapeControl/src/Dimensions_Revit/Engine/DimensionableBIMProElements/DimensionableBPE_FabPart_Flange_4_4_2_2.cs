@@ -4,7 +4,6 @@ using Autodesk.Revit.DB.Plumbing;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
-using ObroLix.HELPERS.Extensions.ConnectorManagerExtensions;
 using BradeLia.Geometry;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementDistillation;

@@ -1,13 +1,10 @@
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.ElementProxies;
-using ObroLix.HELPERS.Extensions.ConnectorManagerExtensions;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.VectorMath;
 using System.Collections.Generic;
 using System.Linq;
 using ObroLix.HELPERS.Extensions;
-using DatumPlane = ObroLix.HELPERS.ElementProxies.DatumPlane;
 
 namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 {

@@ -5,7 +5,6 @@ using ObroLix.HELPERS.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using BradeLia.Common.Enumerations;
-using ObroLix.HELPERS.Extensions.ConnectorManagerExtensions;
 
 
 namespace Dimensions_Revit.Engine.DimensionableBIMProElements

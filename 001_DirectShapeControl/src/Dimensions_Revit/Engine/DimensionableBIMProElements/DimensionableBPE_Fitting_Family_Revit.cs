@@ -48,7 +48,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
         public override List<IDimensionableReference> GetDimensionReferences()
         {
             var dimensionableReferences = new List<IDimensionableReference>();
-            var coord = GeometryUtils.CalculateFittingCenterCoordinate(Fitting);
+            var coord = GeometryUtils_4_4_2_2.CalculateFittingCenterCoordinate(Fitting);
             // Id 0 is used because the center is not tied to any one connector.
             FamilyInstance reference_point = this.GetReferencePoint(ExistingReferencePoints, BIMProElement, 0, coord);
             DimensionableReference_Revit revitPointRef = new DimensionableReference_Revit(BIMProElement)

@@ -65,12 +65,12 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             double width = 0;
             double height = 0;
             XYZ coord = null;
-            var geometries = GeometryUtils.GetGeometryObjects(Hanger);
+            var geometries = GeometryUtils_4_4_2_2.GetGeometryObjects(Hanger);
 
             DimensionableReference_Revit primaryReference = null;
             if (primary != null )
             {
-                var closestPoint = GeometryUtils.GetClosestPointByCoord(geometries.OfType<Autodesk.Revit.DB.Point>(), primary.VectorCoordinate.AsXYZ());
+                var closestPoint = GeometryUtils_4_4_2_2.GetPointByCoord(geometries.OfType<Autodesk.Revit.DB.Point>(), primary.VectorCoordinate.AsXYZ());
                 primaryReference = new DimensionableReference_Revit(BIMProElement)
                 {
                     DimensionableBPE_Builder = nameof(DimensionableBPE_Hanger_FabPart_Revit)
@@ -91,7 +91,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             {
                 // The line is chosen because it ends at the secondary connector; if no hanger line
                 // ends there, the method returns only the point reference.
-                var line = GeometryUtils.GetLineByEndCoord(geometries.OfType<Autodesk.Revit.DB.Line>(), secondary.VectorCoordinate.AsXYZ());
+                var line = GeometryUtils_4_4_2_2.GetLineByEndCoord(geometries.OfType<Autodesk.Revit.DB.Line>(), secondary.VectorCoordinate.AsXYZ(), false);
                 if (line != null)
                 {
                     var secondaryReference = new DimensionableReference_Revit(BIMProElement)

@@ -56,8 +56,8 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             // The basis is built from the first connector's direction and position, which assumes
             // at least one connector; with none this throws.
             var planeBasis = new ObroLix.HELPERS.PlaneBasis_Revit(new VectorBasis_Revit(SortedConnectors.FirstOrDefault().VectorDirection.AsXYZ()), SortedConnectors.First().VectorCoordinate.AsXYZ());
-            var pointsOnXzPlane = GeometryUtils.GetPoints(Offset).Where(x => x.Coord.IsOnPlane(planeBasis.XZ, 0.001)).ToList();
-            var pointsOnXyPlane = GeometryUtils.GetPoints(Offset).Where(x => x.Coord.IsOnPlane(planeBasis.XY, 0.001)).ToList();
+            var pointsOnXzPlane = GeometryUtils_4_4_2_2.GetPoints(Offset).Where(x => x.Coord.IsOnPlane(planeBasis.XZ, 0.001)).ToList();
+            var pointsOnXyPlane = GeometryUtils_4_4_2_2.GetPoints(Offset).Where(x => x.Coord.IsOnPlane(planeBasis.XY, 0.001)).ToList();
             // Takes the plane holding more points, the XZ plane if it has strictly more and the XY
             // plane otherwise, so the references stay in one plane.
             foreach (var _point in (pointsOnXzPlane.Count() > pointsOnXyPlane.Count()) ? pointsOnXzPlane : pointsOnXyPlane)

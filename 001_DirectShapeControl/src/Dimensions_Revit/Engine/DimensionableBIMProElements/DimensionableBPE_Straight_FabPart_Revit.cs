@@ -92,7 +92,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 
             // The closest geometry point is computed but not used; Coord is the connector's own
             // position.
-            var pnt = GeometryUtils.GetClosestPointByCoord(straight, connector.VectorCoordinate.AsXYZ());
+            var pnt = GeometryUtils_4_4_2_2.GetPointByCoord(straight, connector.VectorCoordinate.AsXYZ());
             dimRef.Coord = connector.VectorCoordinate.AsXYZ();
             dimRef.GeometryObjectType = GeometryObjectTypes.Point;
 

@@ -60,7 +60,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                         // Taps and angled taps use the primary connector. If there is none,
                         // connection is null and the next line throws.
                         connection = SortedConnectors.OfType<ConnectorData>().FirstOrDefault(p => p?.IsPrimary ?? false);
-                        var line = GeometryUtils.GetLineByEndCoord(Tap, connection.VectorCoordinate.AsXYZ(), false);
+                        var line = GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap, connection.VectorCoordinate.AsXYZ(), false);
                         if (line != null)
                         {
                             drefRevit = new DimensionableReference_Revit(BIMProElement)
@@ -87,7 +87,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                 // Prefers the last connector with valid fabrication connector info, then the first
                 // connector. With no connectors this stays null and the next line throws.
                 connection = SortedConnectors.Where(x=>isFabricationConnectorValid(x)).LastOrDefault() ?? SortedConnectors.OfType<ConnectorData>().FirstOrDefault();
-                var line = GeometryUtils.GetLineByEndCoord(Tap, connection.VectorCoordinate.AsXYZ(), false);
+                var line = GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap, connection.VectorCoordinate.AsXYZ(), false);
                 if (line != null)
                 {
                     drefRevit.Coord = connection.VectorCoordinate.AsXYZ();
@@ -96,7 +96,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                     drefRevit.GeometryDirection = line.Direction;
                     drefRevit.GeometryOrigin = line.Origin;
                 }
-                else if (GeometryUtils.GetClosestPointByCoord(Tap, connection.VectorCoordinate.AsXYZ()) != null) 
+                else if (GeometryUtils_4_4_2_2.GetPointByCoord(Tap, connection.VectorCoordinate.AsXYZ()) != null) 
                 {
                     drefRevit.Coord = connection.VectorCoordinate.AsXYZ();
                     IDimensionableBIMProElement.parseShapeFromConnectorShape(drefRevit, connection);

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Dimensions.Common;
 using Dimensions.Common.Constants;
 using ObroLix.HELPERS;
-using ObroLix.HELPERS.Geometry;
 using BradeLia.Common.Interfaces;
 using BradeLia.Data;
 using BradeLia.Geometry;
@@ -204,7 +203,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             if (cap != null)
             {
                 // The result of this lookup is not used.
-                BradeLia.Revit.Utilities.GeometryUtils.GetClosestPointByCoord(Cap, cap.VectorCoordinate.AsXYZ());
+                GeometryUtils_4_4_2_2.GetPointByCoord(Cap, cap.VectorCoordinate.AsXYZ());
                 reference = new DimensionableReference_Revit(BIMProElement);
 
                 reference.DimensionableBPE_Builder = "DimensionableBPE_Cap_FabPart_Revit";
@@ -242,8 +241,8 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
         public override List<BradeLia.Common.Interfaces.IDimensionableReference> GetDimensionReferences()
         {
             var returning = new List<BradeLia.Common.Interfaces.IDimensionableReference>();
-            Autodesk.Revit.DB.Point referenceOnFitting = BradeLia.Revit.Utilities.GeometryUtils.GetFittingCenter(Fitting);
-            XYZ fittingCenter = BradeLia.Revit.Utilities.GeometryUtils.CalculateFittingCenterCoordinate(Fitting);
+            Autodesk.Revit.DB.Point referenceOnFitting = GeometryUtils_4_4_2_2.GetFittingCenter(Fitting);
+            XYZ fittingCenter = GeometryUtils_4_4_2_2.CalculateFittingCenterCoordinate(Fitting);
 
             DimensionableReference_Revit reference = new DimensionableReference_Revit(BIMProElement);
 
@@ -261,7 +260,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                 //Lots of overkill here, but if this gets used a bunch of time it can easily be moved to a helper function.
                 foreach (ConnectorData connector in SortedConnectors)
                 {
-                    Line cLine = BradeLia.Revit.Utilities.GeometryUtils.GetLineByEndCoord(Fitting, connector.VectorCoordinate.AsXYZ(), false);
+                    Line cLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(Fitting, connector.VectorCoordinate.AsXYZ(), false);
                     reference.ReferenceLines.Add(cLine);
                 }
                 // Throws if there are no connectors, since no lines would have been added. If
@@ -363,7 +362,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             //if not quite so.
             if (!normal.HasValue)
             {
-                var vertexList = BradeLia.Revit.Utilities.GeometryUtils.GetMeshes(Flange).ToList().SelectMany(p => p.Vertices).ToList();
+                var vertexList = GeometryUtils_4_4_2_2.GetMeshes(Flange).ToList().SelectMany(p => p.Vertices).ToList();
 
                 // Per connector, keeps the largest distance from its coordinate to any mesh
                 // vertex; starting at 0 means a flange with no vertices leaves every entry at 0.
@@ -405,7 +404,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 
             // A null normal is passed as the zero vector rather than skipping the face lookup.
             Autodesk.Revit.DB.Point referenceOnFitting =
-                BradeLia.Revit.Utilities.GeometryUtils.GetFlangeFacePoint(Flange, normal?.AsXYZ() ?? System.Numerics.Vector3.Zero.AsXYZ());
+                GeometryUtils_4_4_2_2.GetFlangeFacePoint(Flange, normal?.AsXYZ() ?? System.Numerics.Vector3.Zero.AsXYZ());
 
             DimensionableReference_Revit reference = new DimensionableReference_Revit(BIMProElement);
             reference.DimensionableBPE_Builder = "DimensionableBPE_Flange_FabPart_Revit";

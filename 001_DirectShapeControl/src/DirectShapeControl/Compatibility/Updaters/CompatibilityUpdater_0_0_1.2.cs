@@ -3,7 +3,6 @@ using DirectShapeControl.Model;
 using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeControl.Utils;
-using BradeLia.Maths.Extensions;
 using System.ComponentModel.Composition;
 
 namespace DirectShapeControl.Compatibility.Updaters

@@ -18,7 +18,7 @@ namespace DirectShapeControl.Geometry.BeamsLogic
         /// Returns the beam's placement transform and its location line, both in host coordinates
         /// when the beam comes from a linked model.
         /// </summary>
-        public static (Transform simpleBeamTransform, Line lineInLocalResult) GetSimpleBeamTypeTransform(
+        public static (Transform Transform, Line Line) GetSimpleBeamTypeTransform(
             Document hostDoc,
             FamilyInstance fi,
             Line locationLine)

@@ -19,7 +19,6 @@ using System.Numerics;
 using DirectShapeControl.Geometry.PrimaryAnchors;
 using DirectShapeModel.PrimaryAnchors;
 using BradeLia.Net.Extensions.System_Classes;
-using BradeLia.Maths.Actions;
 using BradeLia.Revit;
 using DirectShapeControl.Geometry.Couplers;
 using DirectShapeControl.Geometry.Couplers.Management;

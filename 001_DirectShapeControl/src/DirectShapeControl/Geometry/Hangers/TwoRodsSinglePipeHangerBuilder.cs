@@ -42,10 +42,7 @@ using static DirectShapeControl.Geometry.Utils.TopClampUtils;
 using static DirectShapeControl.Model.RodModel;
 using static DirectShapeControl.Utils.HangerParametersUtils;
 using static BradeLia.Maths.ScalarMath;
-using static BradeLia.Net.Constants.StringValues;
-using static BradeLia.Net.Extensions.System_Classes.GenericExtensions;
 using static BradeLia.Revit.ElementDistillation.ElementLocation;
-using static BradeLia.Revit.VectorMath.Constants;
 using static BradeLia.Revit.VectorMath.XyzExtensions;
 
 namespace DirectShapeControl.Geometry.Hangers
@@ -248,7 +245,7 @@ namespace DirectShapeControl.Geometry.Hangers
 			// coupling, then a trapeze. Anything else runs the side-clamp search, but only when a
 			// beam attach mode is enabled. If the weld attempt returns 0, the result is 0 and the
 			// side-clamp search is not tried.
-			if (attachElement is not null && IsBeamCategory(attachElement))
+			if (attachElement is not null && attachElement.IsBeamCategory())
 			{
 				var weldBeamAttachment = GetWeldBeamAttachment(attachElement, attachPoint, rodModel, doc, pipeLine, beamSettings, rod, transform);
 				if (weldBeamAttachment != 0) return weldBeamAttachment;
@@ -300,7 +297,7 @@ namespace DirectShapeControl.Geometry.Hangers
 						// tolerances, or within 0.01 of the minimum. It must also lie below the
 						// located attach point and leave its rod end above the rod base, so the
 						// length stays positive. The nearest clamp in 3D wins.
-						if (((offsetFromPoint <= maxToleranceUnion && offsetFromPoint >= minTolerance) || IsAlmostEqualTo(offsetFromPoint, minTolerance, 0.01)) &&
+						if (((offsetFromPoint <= maxToleranceUnion && offsetFromPoint >= minTolerance) || offsetFromPoint.IsAlmostEqualTo(minTolerance, 0.01)) &&
 							attachmentDistance < minLength &&
 							(attachPoint is null || clampInfo.ClampAttachmentPoint.Z < attachPoint.Z) &&
 							(clampInfo.ClampAttachmentPoint.Z - clampInfo.AdjustedDistance > rod.Z))
@@ -395,7 +392,7 @@ namespace DirectShapeControl.Geometry.Hangers
 			GlobalHangerSettings globalHangerSettings, bool isChangesByDockablePanelValue)
 		{
 			// Only trapeze hangers qualify, and only their first trapeze is used.
-			if (!(GetHangerProperties(directShapeHanger) is TrapezeHangerSettings trapezeAttachmentSettings))
+			if (!(directShapeHanger.GetHangerProperties() is TrapezeHangerSettings trapezeAttachmentSettings))
 			{
 				return 0;
 			}
@@ -439,7 +436,7 @@ namespace DirectShapeControl.Geometry.Hangers
 
 		private bool GetRodToRodAttachment(DirectShape directShapeHanger, XYZ attachPoint, RodModel rodModel)
 		{
-			var rodsPointData = GetRodsPointData(directShapeHanger);
+			var rodsPointData = directShapeHanger.GetRodsPointData();
 
 			if (rodsPointData.IsNullOrEmpty())
 			{
@@ -537,7 +534,7 @@ namespace DirectShapeControl.Geometry.Hangers
 					rodModel.Length = attachToCoordinate.Item1.Z - rodPoint.Z + deckOffset + anchorOffset;
 				}
 				else if (topHardware == RodTopHardware.Clamp &&
-						!IsAlmostEqualTo(offset, 0, 1e-6))
+						!offset.IsAlmostEqualTo(0, 1e-6))
 				{
 					// The rod continues past the clamp by BeamClampRodExtension.
 					rodModel.Length = offset - rodPoint.Z + globalHangerSettings.AutomatedBeamDetectionSettings.BeamClampRodExtension;
@@ -547,7 +544,7 @@ namespace DirectShapeControl.Geometry.Hangers
 						topHardware == RodTopHardware.Weld ||
 						topHardware == RodTopHardware.Heavy ||
 						topHardware == RodTopHardware.Coupling) &&
-						!IsAlmostEqualTo(offset, 0, 1e-6))
+						!offset.IsAlmostEqualTo(0, 1e-6))
 				{
 					rodModel.Length = offset - rodPoint.Z;
 				}

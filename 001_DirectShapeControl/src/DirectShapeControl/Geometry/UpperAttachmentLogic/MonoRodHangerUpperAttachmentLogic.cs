@@ -20,7 +20,6 @@ using BradeLia.Logging;
 using BradeLia.Maths;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.System_Classes;
-using BradeLia.Net.Extensions.System_Enums;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;
 using System;

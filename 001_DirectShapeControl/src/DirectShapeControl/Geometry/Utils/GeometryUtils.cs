@@ -48,7 +48,7 @@ namespace DirectShapeControl.Geometry.Utils
                 }
             }
 
-            return bboxes.MergeBBoxes();
+            return ObroLix.HELPERS.GeometryUtils_4_4_2_2.MergeBBoxes(bboxes);
         }
 
         internal static bool IsPointInsideLineScope(XYZ point, Line line)
@@ -72,12 +72,12 @@ namespace DirectShapeControl.Geometry.Utils
                    IsPointInsideLineScope(line.GetEndPoint(1), otherLine);
         }
 
-        internal static GeometryInstance ExtractGeometryInstance(Element element)
+        internal static GeometryInstance ExtractGeometryInstance(this Element element)
         {
             return ExtractGeometryInstance(ExtractGeometry(element));
         }
 
-        internal static GeometryInstance ExtractGeometryInstance(Element element, bool computeReferences)
+        internal static GeometryInstance ExtractGeometryInstance(this Element element, bool computeReferences)
         {
             return ExtractGeometryInstance(ExtractGeometry(element, computeReferences));
         }
@@ -112,7 +112,7 @@ namespace DirectShapeControl.Geometry.Utils
         }
 
         internal static Line ExtractNearestLine(
-            GeometryInstance geometryInstance,
+            this GeometryInstance geometryInstance,
             XYZ point,
             Transform revitLinkTransform,
             HangerFittingRotation rotation = HangerFittingRotation.NONE)
@@ -163,7 +163,7 @@ namespace DirectShapeControl.Geometry.Utils
         }
 
         internal static Curve ExtractNearestCurve(
-            GeometryInstance geometryInstance,
+            this GeometryInstance geometryInstance,
             XYZ point)
         {
             return geometryInstance.SymbolGeometry
@@ -177,14 +177,14 @@ namespace DirectShapeControl.Geometry.Utils
                 .Key;
         }
 
-        internal static T ExtractFirstGeometry<T>(GeometryInstance geometryInstance)
+        internal static T ExtractFirstGeometry<T>(this GeometryInstance geometryInstance)
         {
-            return extractGeometry<T>(geometryInstance).FirstOrDefault(g => g != null);
+            return ExtractGeometry<T>(geometryInstance).FirstOrDefault(g => g != null);
         }
 
         internal static T ExtractLastGeometry<T>(GeometryInstance geometryInstance)
         {
-            return extractGeometry<T>(geometryInstance).LastOrDefault(g => g != null);
+            return ExtractGeometry<T>(geometryInstance).LastOrDefault(g => g != null);
         }
 
         internal static Transform GetRotationTransformByTwoVectors(XYZ start, XYZ end)
@@ -200,12 +200,12 @@ namespace DirectShapeControl.Geometry.Utils
                 point);
         }
 
-        internal static bool PointIsInsideBBoxOfXYPlane(XYZ point, BoundingBoxXYZ bb)
+        internal static bool PointIsInsideBBoxOfXYPlane(this XYZ point, BoundingBoxXYZ bb)
         {
             return (bb.Min.X <= point.X) && (bb.Min.Y <= point.Y) && (bb.Max.X >= point.X) && (bb.Max.Y >= point.Y);
         }
 
-        internal static XYZ CenterByTwoPoints(XYZ point1, XYZ point2)
+        internal static XYZ CenterByTwoPoints(this XYZ point1, XYZ point2)
         {
             return (point1 + point2).Multiply(0.5);
         }
@@ -235,7 +235,7 @@ namespace DirectShapeControl.Geometry.Utils
             return null;
         }
 
-        internal static XYZ ProjectOntoXYPlane(XYZ point)
+        internal static XYZ ProjectOntoXYPlane(this XYZ point)
         {
             return new XYZ(point.X, point.Y, 0);
         }
@@ -797,7 +797,7 @@ namespace DirectShapeControl.Geometry.Utils
         }
 
         internal static List<Element> GetIntersectedElementsByCylinder(
-            Document doc,
+            this Document doc,
             XYZ point,
             double radius,
             double height, 
@@ -837,7 +837,7 @@ namespace DirectShapeControl.Geometry.Utils
                 .FirstOrDefault(link => link.GetLinkDocument() != null && link.GetLinkDocument().Equals(linkedDoc));
         }
 
-        internal static Line GetBBoxDiagonal(Document hostDocument, Element element)
+        internal static Line GetBBoxDiagonal(this Document hostDocument, Element element)
         {
             BoundingBoxXYZ bb = element.get_BoundingBox(null);
             if (bb == null)
@@ -967,7 +967,7 @@ namespace DirectShapeControl.Geometry.Utils
             return Math.Acos(start.DotProduct(end) / (start.GetLength() * end.GetLength()));
         }
 
-        private static IEnumerable<T> extractGeometry<T>(GeometryInstance geometryInstance)
+        internal static IEnumerable<T> ExtractGeometry<T>(this GeometryInstance geometryInstance)
         {
             return geometryInstance.SymbolGeometry
                 .Where(g => g is T)
@@ -979,7 +979,7 @@ namespace DirectShapeControl.Geometry.Utils
             return geometryElement == null ? default : geometryElement.OfType<T>().FirstOrDefault();
         }
 
-        public static XYZ GetNonMinYPoint(Line line)
+        public static XYZ GetNonMinYPoint(this Line line)
         {
             XYZ start = line.GetEndPoint(0);
             XYZ end = line.GetEndPoint(1);
@@ -991,7 +991,7 @@ namespace DirectShapeControl.Geometry.Utils
             return end;
         }
 
-        public static XYZ GetNonMaxYPoint(Line line)
+        public static XYZ GetNonMaxYPoint(this Line line)
         {
             XYZ start = line.GetEndPoint(0);
             XYZ end = line.GetEndPoint(1);
@@ -1036,7 +1036,7 @@ namespace DirectShapeControl.Geometry.Utils
         }
 
         public static Solid MirrorSolid(
-            Solid solid,
+            this Solid solid,
             Plane mirrorPlane = null)
         {
             solid.ThrowIfNull(nameof(solid));
@@ -1097,7 +1097,7 @@ namespace DirectShapeControl.Geometry.Utils
         /// Classifies by the dominant axis of BasisX. If the Y component is at least the X
         /// component, a positive Y counts. Otherwise a negative X counts.
         /// </summary>
-        public static bool IsInSouthEastDirection(Transform transform)
+        public static bool IsInSouthEastDirection(this Transform transform)
         {
             transform.ThrowIfNull(nameof(transform));
 
@@ -1113,7 +1113,7 @@ namespace DirectShapeControl.Geometry.Utils
             return ScalarMath.IsLessThan(basisX.X, 0);
         }
 
-        public static Line GetTransformedLocationLine(Document document, Element fi)
+        public static Line GetTransformedLocationLine(this Document document, Element fi)
         {
             var locationLine = ElementLocation.GetLocationCurveLine(fi);
 
@@ -1231,7 +1231,7 @@ namespace DirectShapeControl.Geometry.Utils
         /// Treats an element as vertical when its world bounding box is taller than it is wide and
         /// deep. A box with no extent in any direction is not vertical.
         /// </summary>
-        public static bool IsVertical(Element element)
+        public static bool IsVertical(this Element element)
         {
             var boundingBox = element.get_BoundingBox(null);
             if (boundingBox == null) {

@@ -93,7 +93,7 @@ namespace DirectShapeControl.Geometry.Utils
                 ChangeDuctStrapHangerPositionBySidePanel(doc, hanger, hangerTransform, dsNew, dsOld);
         }
 
-        public static bool IsBeamCategory(Element element)
+        public static bool IsBeamCategory(this Element element)
         {
             if (element == null || element.Category == null)
             {
@@ -110,7 +110,7 @@ namespace DirectShapeControl.Geometry.Utils
         /// with targetLine, carrying the Z of targetLine at that spot, and a flag for whether the
         /// crossing falls on the pipe.
         /// </summary>
-        public static (XYZ, bool) FindIntersection(Line targetLine, Line pipeLine, XYZ point, bool isPerpendicular)
+        public static (XYZ result, bool hasIntersection) FindIntersection(this Line targetLine, Line pipeLine, XYZ point, bool isPerpendicular = false)
         {
             bool isValid = true;
 

@@ -67,9 +67,9 @@ namespace DirectShapeControl.Geometry.Utils
 
             CurveLoop bottomRect = GeometryUtils.CreateRectangleExtrusionProfile(
                 center: rectCenterPoint, 
-                sideDirection: XYZ.BasisY, 
-                heightDirection: XYZ.BasisZ, 
-                length: materialWidth, 
+                widthDir: XYZ.BasisY, 
+                heightDir: XYZ.BasisZ, 
+                width: materialWidth, 
                 height: legHeight, 
                 transform: transform);
             // The hole shares the rectangle's centre, and passing it as a second loop makes it a
@@ -89,9 +89,9 @@ namespace DirectShapeControl.Geometry.Utils
             XYZ topLegRectCenter = GetTopRectCenterPoint(topPoint, topExtention, materialThickness, isInverted);
             CurveLoop topRect = GeometryUtils.CreateRectangleExtrusionProfile(
                 center: topLegRectCenter,
-                sideDirection: XYZ.BasisX,
-                heightDirection: XYZ.BasisY,
-                length: topLegRectHeight,
+                widthDir: XYZ.BasisX,
+                heightDir: XYZ.BasisY,
+                width: topLegRectHeight,
                 height: materialWidth,
                 transform: transform);
 
@@ -224,7 +224,7 @@ namespace DirectShapeControl.Geometry.Utils
 
             }
 
-            if (wire.WirePrimaryAnchorType != RodTopHardware.None)
+            if (wire.WirePrimaryAnchorType != DirectShapeModel.Enums.RodTopHardware.None)
             {            
                 var primaryAnchorBuilder = PrimaryAnchors.PrimaryAnchorBuilderManager.GetInstance().GetBuilder(wire.WirePrimaryAnchorType, primaryAnchorDimensions);
 

@@ -4,6 +4,8 @@ using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Model.Utils;
 using DirectShapeControl.Static;
+using Constants = DirectShapeControl.Static.Constants;
+using BradeLia.Maths;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Net.Parameters;

@@ -1,5 +1,4 @@
 using DirectShapeControl.Static;
-using Microsoft.WindowsAPICodePack.Win32Native;
 using BradeLia.Logging;
 using System;
 using System.Windows;

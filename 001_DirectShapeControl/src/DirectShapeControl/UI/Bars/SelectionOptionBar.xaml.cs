@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.Win32Native;
 using System;
 using System.Windows;
 using System.Windows.Controls;

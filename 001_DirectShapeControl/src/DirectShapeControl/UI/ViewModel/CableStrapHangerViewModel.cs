@@ -21,7 +21,6 @@ using DirectShapeModel;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Enums;
 using DirectShapeUI.ViewModel.CableHangers;
-using BradeLia.MepEntities.Contracts;
 using EvteRex.Commands;
 
 namespace DirectShapeControl.UI.ViewModel

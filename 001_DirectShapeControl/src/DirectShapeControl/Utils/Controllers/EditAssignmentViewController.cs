@@ -5,7 +5,6 @@ using DirectShapeControl.Ribbon;
 using DirectShapeControl.Utils.Filters;
 using DirectShapeControl.UI.Bars;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.UI.Selection;
 using BradeLia.Traversal.Revit;
 using BradeLia.Revit.Controllers;
 using BradeLia.Revit.ElementDistillation;

@@ -38,6 +38,12 @@ internal class SingleSelectionViewController
         selectedPoint = null;
     }
 
+    public void Dispose()
+    {
+        revitViewController.Dispose();
+        revitViewController = null;
+    }
+
     internal Result SelectPoint()
     {
         return StartAction(() => {

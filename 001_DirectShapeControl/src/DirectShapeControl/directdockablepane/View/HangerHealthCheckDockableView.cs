@@ -2,7 +2,7 @@ namespace DirectShapeControl.DirectDockablePane.View
 {
     using System.Windows;
     using Autodesk.Revit.UI;
-    using Autodesk.Revit.UI.DockablePanes;
+    using static Autodesk.Revit.UI.DockablePanes;
     using DirectShapeControl.UI.ViewModel.HealthCheck;
     using DirectShapeControl.UI.Views.HealthCheck;
 

@@ -1,7 +1,7 @@
 namespace DirectShapeControl.DirectDockablePane.View
 {
     using Autodesk.Revit.UI;
-    using Autodesk.Revit.UI.DockablePanes;
+    using static Autodesk.Revit.UI.DockablePanes;
     using DirectShapeManagement.ViewModels;
     using DirectShapeManagement.Views;
     using System.Diagnostics;

@@ -16,6 +16,11 @@ public interface IChannel
     bool IsSameTrapezeHangerTierType(TrapezeHangerTierTypes hangerTierType);
 
     /// <summary>
+    /// The size as the tier size parameter shows it.
+    /// </summary>
+    string GetDisplayValue(ChannelSize cs);
+
+    /// <summary>
     /// Lists the depths as pick items. appendVaries adds a mixed entry.
     /// </summary>
     List<DefaultItem> GetDefaultItemFromAvailableChannelDepths(bool appendVaries = false);

@@ -219,8 +219,8 @@ namespace DirectShapeModel.Hangers.Settings
                     wire.Diameter = condition.RodDiameter;
                     // This runs after Diameter is set, because the primary anchor is chosen from
                     // it. The secondary anchor is then chosen from this primary anchor.
-                    wire.WirePrimaryAnchorSKU = condition.GetAvaliablePrimaryAnchor(Rules.Enums.WireRodTypes.WIRE, wire.Diameter, wire.WireSize);
-                    wire.WireSecondaryAnchorType = condition.GetAvaliableSecondaryAnchor(wire.WirePrimaryAnchorSKU, wire.WireSize);
+                    wire.WirePrimaryAnchorSKU = HangerViewModelUtils.GetAvaliablePrimaryAnchor(condition, Rules.Enums.WireRodTypes.WIRE, wire.Diameter, wire.WireSize);
+                    wire.WireSecondaryAnchorType = HangerViewModelUtils.GetAvaliableSecondaryAnchor(condition, wire.WirePrimaryAnchorSKU, wire.WireSize);
                 }
             });
         }

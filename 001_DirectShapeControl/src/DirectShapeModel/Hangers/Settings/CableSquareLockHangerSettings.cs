@@ -16,6 +16,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Galrinix;
 
 namespace DirectShapeModel.Hangers.Settings
 {

@@ -6,6 +6,7 @@ using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Rules;
 using DirectShapeControl.Static;
 using Constants = DirectShapeControl.Static.Constants;
+using DirectShapeControl.UI.ViewModel.Utils;
 using DirectShapeControl.Utils;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Clamps;
@@ -28,7 +29,7 @@ namespace DirectShapeModel.Hangers.Settings
     /// Multi-tier cable hanger on strut. The left and right wires bound the strut, and optional
     /// inner wires sit between them.
     /// </summary>
-    public class CableUnistrutHangerSettings : MultiHangerSettings, IPlacementConditionUpdateable, IWiredTrapezeClampsOwner
+    public class CableUnistrutHangerSettings : MultiHangerSettings, IPlacementConditionUpdateable, IWiredTrapezeClampsOwner, IWireBased
     {
         #region Properties
 
@@ -342,8 +343,8 @@ namespace DirectShapeModel.Hangers.Settings
                 {
                     wire.Diameter = condition.RodDiameter;
                     wire.WireLockingDeviceSKU = CatalogRegister.Instance.GetWireLockingDevice(WireLockingDeviceTypes.STRUTLOCK, wire.Diameter);
-                    wire.WirePrimaryAnchorSKU = condition.GetAvaliablePrimaryAnchor(Rules.Enums.WireRodTypes.WIRE, condition.RodDiameter, wire.WireSize);
-                    wire.WireSecondaryAnchorType = condition.GetAvaliableSecondaryAnchor(wire.WirePrimaryAnchorSKU, wire.WireSize);
+                    wire.WirePrimaryAnchorSKU = HangerViewModelUtils.GetAvaliablePrimaryAnchor(condition, Rules.Enums.WireRodTypes.WIRE, condition.RodDiameter, wire.WireSize);
+                    wire.WireSecondaryAnchorType = HangerViewModelUtils.GetAvaliableSecondaryAnchor(condition, wire.WirePrimaryAnchorSKU, wire.WireSize);
                 }
             });
         }
@@ -385,7 +386,7 @@ namespace DirectShapeModel.Hangers.Settings
                 mepSizes.FirstOrDefault(m => ScalarMath.IsAlmostEqualTo(m.Width + m.Height, maxWidth));
 
             // For rectangular ducts, the first condition is returned without any size check.
-            if (Conditions?.Any() == true && Conditions.FirstOrDefault().DuctShapeType == ShapeTypes.RECTANGULAR)
+            if (Conditions?.Any() == true && Conditions.FirstOrDefault().DuctShapeType == DuctShapeType.SQUARE)
             {
                 return Conditions.FirstOrDefault();
             }

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
+using Galrinix;
 
 namespace DirectShapeModel.Hangers.Settings
 {

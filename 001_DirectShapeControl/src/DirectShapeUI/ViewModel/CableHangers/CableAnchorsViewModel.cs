@@ -31,7 +31,7 @@ namespace DirectShapeUI.ViewModel.CableHangers
         /// Throws when Wires is empty, because LeftWire is then null and LeftWire.Length is read
         /// without a null check.
         /// </summary>
-        public PrimaryAnchor PrimaryAnchor => PrimaryAnchorManager.GetInstance().GetAnchor(SelectedPrimaryAnchor, LeftWire.Length);
+        public PrimaryAnchor PrimaryAnchor => PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
 
         public bool? AreAnchorsOverridden
         {
@@ -138,7 +138,7 @@ namespace DirectShapeUI.ViewModel.CableHangers
         {
             get
             {
-                var anchor = PrimaryAnchorManager.GetInstance().GetAnchor(SelectedPrimaryAnchor, LeftWire.Length);
+                var anchor = PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
 
                 if (anchor == null)
                 {

@@ -2,9 +2,7 @@ using BradeLia.Common.Interfaces;
 
 using ZalraVel;
 
-using EvteRex.DataModels.Colors.OldSettings._6_4_0_0;
 
-using EvteRex.ViewModel;
 
 namespace EvteRex.DataModels.Colors
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using BradeLia.XMLSettings;
-using BradeLia.XMLSettings.Interfaces;
 
-using EvteRex.DataModels.Colors.OldSettings._6_4_0_0;
 
 namespace EvteRex.DataModels.Colors
 {

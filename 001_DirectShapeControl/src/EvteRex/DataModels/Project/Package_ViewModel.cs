@@ -12,7 +12,7 @@ namespace EvteRex.DataModels.Project
     /// Wraps a Package. Its properties read and write the package fields directly, so edits reach
     /// the model immediately.
     /// </summary>
-    public class Package_ViewModel : ViewModel<Package>, IEqualityComparer<Package_ViewModel>, IEquatable<Package_ViewModel>
+    public class Package_ViewModel : IViewModel, ViewModel<Package>, IEqualityComparer<Package_ViewModel>, IEquatable<Package_ViewModel>
     {
         internal Package Package { get; set; }
 

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using static EvteRex.Extensions.WPFExtensions;
+using static BradeLia.UI.Extensions.WPFExtensions;
 using BIMProWindow = ObroLix.BRADELIA.WPF.Controls.BIMProWindow;
 using ColorServices_ViewModel = EvteRex.DataModels.Colors.ColorServices_ViewModel;
 using IColorController = EvteRex.DataModels.Colors.IColorController;

@@ -2,7 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static EvteRex.Extensions.WPFExtensions;
+using static BradeLia.UI.Extensions.WPFExtensions;
 using BIMProWindow = ObroLix.BRADELIA.WPF.Controls.BIMProWindow;
 using ColorSelection_ViewModel = EvteRex.DataModels.Colors.ColorSelection_ViewModel;
 using ColorSpools_ViewModel = EvteRex.DataModels.Colors.ColorSpools_ViewModel;

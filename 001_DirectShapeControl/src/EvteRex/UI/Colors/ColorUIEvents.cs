@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using ColorSelection_ViewModel = EvteRex.DataModels.Colors.ColorSelection_ViewModel;
 using IColorController = EvteRex.DataModels.Colors.IColorController;
 using IColorViewModel = EvteRex.DataModels.Colors.IColorViewModel;

@@ -1,6 +1,6 @@
 using ObroLix.BRADELIA.WPF;
 using ObroLix.BRADELIA.WPF.Controls;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using EvteRex.DataModels.ColumnMapper;
 using System;
 using System.Linq;

@@ -1,5 +1,5 @@
 using ObroLix.BRADELIA.WPF.Controls;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using EvteRex.DataModels.ColumnMapper;
 using System.Windows;
 using System.Windows.Controls;

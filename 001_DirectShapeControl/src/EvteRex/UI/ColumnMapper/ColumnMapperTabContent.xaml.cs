@@ -1,5 +1,4 @@
-using ObroLix.BRADELIA.WPF.Controls.V2;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using EvteRex.DataModels.ColumnMapper;
 using System;
 using System.Collections.ObjectModel;

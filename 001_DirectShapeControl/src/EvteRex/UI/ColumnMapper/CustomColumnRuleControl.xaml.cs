@@ -1,4 +1,4 @@
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using EvteRex.DataModels.ColumnMapper;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using ObroLix.BRADELIA.WPF.Controls;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using PriraFen.Controllers_2_5;
 using EvteRex.DataModels.Project;
 using System;

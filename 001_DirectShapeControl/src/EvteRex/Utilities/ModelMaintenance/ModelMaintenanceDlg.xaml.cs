@@ -1,7 +1,4 @@
 using ObroLix.BRADELIA.WPF.Controls;
-using BradeLia.Analytics.Segment.Models.Command;
-using BradeLia.Logging.Services;
-using BradeLia.Revit.Core.Services;
 using System.Windows;
 
 namespace EvteRex.Utilities.ModelMaintenance

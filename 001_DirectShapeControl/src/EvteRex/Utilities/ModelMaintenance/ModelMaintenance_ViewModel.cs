@@ -1,11 +1,5 @@
 using ObroLix.BRADELIA.WPF;
-using FabricationDataReader;
-using BradeLia.Common.Models;
 using BradeLia.Revit.FabricationServices;
-using BradeLia.Revit.FabricationServices.SmartnamingFramework;
-using BradeLia.Revit.RevitApp;
-using BradeLia.Revit.ViewModels;
-using BradeLia.Revit.ViewModels.Messages;
 using BradeLia.ViewModels;
 using CydeVio;
 using Revit_Core;

@@ -1,5 +1,4 @@
 using BradeLia.Revit.Families;
-using BradeLia.Revit.Sources;
 using System.IO;
 using Autodesk.Revit.DB;
 

@@ -1,4 +1,3 @@
-using BFL.Export.XML;
 using ObroLix.FieldPoints.PointManager.ViewModels;
 using BradeLia.Data;
 using BradeLia.Logging;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using BFL.Export.XML;
 using ObroLix.FieldPoints.PointManager.ViewModels;
 using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;

@@ -169,13 +169,13 @@ namespace Galrinix.Revit.Filters
         internal static bool IsRoundMepSystem(Element element, bool withFittings = false)
         {
             return IsFabricationRoundMep(element, withFittings) ||
-                      (IsSystemMep(element) && element.HasRoundConnectors());
+                      (IsSystemMep(element) && Connectors.HasRoundConnectors(element));
         }
 
         internal static bool IsRectMepSystem(Element element, bool withFittings = false)
         {
             return IsFabricationRectMep(element, withFittings) || 
-                    (IsSystemMep(element) && element.HasRectConnector());
+                    (IsSystemMep(element) && Connectors.HasRectConnector(element));
         }
 
         internal static bool IsMepWorkSystem(Element element, bool withFittings = false)
@@ -191,7 +191,7 @@ namespace Galrinix.Revit.Filters
             {
                 if (withFittings || isFabricationPartWork(element as FabricationPart, withFittings))
                 {
-                    if (element.HasRoundConnectors())
+                    if (Connectors.HasRoundConnectors(element))
                     {
                         // Without fittings, a straight location line is also required, which rules
                         // out curved or point-based parts.
@@ -208,7 +208,7 @@ namespace Galrinix.Revit.Filters
             {
                 if (withFittings || isFabricationPartWork(element as FabricationPart, withFittings))
                 {
-                    if (element.HasRectConnector())
+                    if (Connectors.HasRectConnector(element))
                     {
                         return withFittings || element.GetLocationCurveLine() != null;
                     }

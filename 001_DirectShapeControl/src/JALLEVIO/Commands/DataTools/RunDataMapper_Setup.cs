@@ -1,6 +1,6 @@
 using Autodesk.Revit.Attributes;
 using BradeLia.Revit.Ribbon;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 
 namespace JALLEVIO.Commands.DataTools
 {

@@ -3,7 +3,6 @@ namespace JALLEVIO.Commands.NewBradeLiaBIMHangers
     using Autodesk.Revit.UI;
     using DirectShapeControl.Utils;
     using ObroLix.HELPERS;
-    using System.Runtime.Remoting.Contexts;
 
     /// <summary>
     /// Not a command itself; it borrows the active UI document from the RunHangerRules command that

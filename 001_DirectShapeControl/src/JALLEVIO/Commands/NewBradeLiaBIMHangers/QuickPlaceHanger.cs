@@ -2,19 +2,12 @@ namespace JALLEVIO.Commands.NewBradeLiaBIMHangers
 {
     using Autodesk.Revit.DB;
     using Autodesk.Revit.UI;
-    using JALLEVIO.Commands.NewBradeLiaBIMHangers.Enum;
-    using JALLEVIO.Commands.NewBradeLiaBIMHangers.Functions;
-    using JALLEVIO.Commands.NewBradeLiaHangers;
-    using JALLEVIO.Commands.NewBradeLiaHangers.Utils;
-    using DirectShapeControl.ConfigRules;
     using DirectShapeControl.DirectDockablePane;
-    using DirectShapeControl.DirectShapeParameters;
     using DirectShapeControl.Geometry.Utils;
     using DirectShapeControl.Model;
     using DirectShapeControl.Model.Enums;
     using DirectShapeControl.Model.Hangers;
     using DirectShapeControl.Model.Rules;
-    using DirectShapeControl.Model.UI;
     using DirectShapeControl.Static;
     using DirectShapeControl.Traverse;
     using DirectShapeControl.UI.Bars;

@@ -4,10 +4,8 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using DirectShapeControl.Utils.Updaters;
-using ElementDistillationLayer;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
-using ObroLix.Imports;
 using ObroLix.ProjectManagement;
 using ObroLix.Spools;
 using ObroLix.Spools.Views;
@@ -19,25 +17,15 @@ using BradeLia.Revit;
 using BradeLia.Revit.Application;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.HostingExtensions;
 using BradeLia.Revit.Ribbon;
-using BradeLia.Revit.Traversal.Graphs.Revit;
-using BradeLia.Revit.Traversal.Selections;
+using static BradeLia.Revit.Traversal.Selections;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Settings;
-using BradeLia.Transaction;
-using EvteRex.Extensions;
-using EvteRex.Warnings;
+using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
-using BradeLia_Duct;
 using IxviDex;
-using BradeLia_Steel;
-using BradeLia_Steel.Forms;
 using Revit_Core.Controllers;
 using Revit_Core.Extensions;
-using Revit_Core.ModelData;
-using Revit_Core.Selection.ByFilter;
 using Revit_Core.Utilities;
 using SelectAllLike;
 using SelectAllLike.Model;
@@ -51,9 +39,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Controls;
-using ViewFrames.Data.Bill;
-using ViewFrames_Revit.Duct;
-using ViewFrames_Revit.Sheets.Bill;
 using ViewFrames_Revit.Views;
 using DirectShapeHangerUpdater = DirectShapeControl.Utils.Updaters.DirectShapeHangerUpdater;
 using FabProSheetSettings = ViewFrames.Data.Sheets.FabProSheetSettings;
@@ -61,6 +46,8 @@ using Line = Autodesk.Revit.DB.Line;
 using Plane = Autodesk.Revit.DB.Plane;
 using SpoolSheetSettings = ViewFrames_Revit.Sheets.SpoolSheetSettings;
 using Transaction = Autodesk.Revit.DB.Transaction;
+using Creation;
+using BP.Commands.Spools;
 
 namespace JALLEVIO.Commands.Spools
 {
@@ -456,8 +443,8 @@ namespace JALLEVIO.Commands.Spools
             // spool.
             selections = selections.Where(p => p.AssemblyInstanceId == ElementId.InvalidElementId).ToList();
 
-            ValteZoElementPool _elementPool = new ValteZoElementPool(Doc, null);
-            Dictionary<ElementId, ValteZoElement_Revit> allElements = selections.Select(p => _elementPool[p]).OfType<ValteZoElement_Revit>().Distinct().ToDictionary(p => p.Element.Id, p => p);
+            BIMProElementPool _elementPool = new BIMProElementPool(Doc, (List<Element>)null);
+            Dictionary<ElementId, BIMProElement_Revit> allElements = selections.Select(p => _elementPool[p]).OfType<BIMProElement_Revit>().Distinct().ToDictionary(p => p.Element.Id, p => p);
 
             SpoolAssemblySetting spoolAssemblySetting = new SpoolAssemblySetting
             {
@@ -466,7 +453,7 @@ namespace JALLEVIO.Commands.Spools
                 MaxHeight = 1.5
             };
 
-            List<List<ValteZoElement_Revit>> SetsByDirection = GetSetsByDirection(allElements.Values.Where(p => p.IsStraight).ToList());
+            List<List<BIMProElement_Revit>> SetsByDirection = GetSetsByDirection(allElements.Values.Where(p => p.IsStraight).ToList());
    
             List<SpoolAssembly> _spoolAssemblies2 = new List<SpoolAssembly>();
 
@@ -478,7 +465,7 @@ namespace JALLEVIO.Commands.Spools
                 {
                     HashSet<ElementId> _visited = new HashSet<ElementId>();
 
-                    foreach (List<ValteZoElement_Revit> parallel in SetsByDirection)
+                    foreach (List<BIMProElement_Revit> parallel in SetsByDirection)
                     {
                         if (parallel == null || parallel.Count == 0)
                         {
@@ -509,26 +496,26 @@ namespace JALLEVIO.Commands.Spools
                         // plane with MaxWidth, then each of those bands by height against the XY
                         // plane with MaxHeight. Each final group fits inside one width by height
                         // rack section.
-                        List<List<ValteZoElement_Revit>> sets = getGrouped(planeBasis.XZ, spoolAssemblySetting.MaxWidth, unsorted);
+                        List<List<BIMProElement_Revit>> sets = getGrouped(planeBasis.XZ, spoolAssemblySetting.MaxWidth, unsorted);
 
-                        List<List<ValteZoElement_Revit>> grouped = new List<List<ValteZoElement_Revit>>();
+                        List<List<BIMProElement_Revit>> grouped = new List<List<BIMProElement_Revit>>();
 
-                        foreach (List<ValteZoElement_Revit> set in sets)
+                        foreach (List<BIMProElement_Revit> set in sets)
                         {
                             List<Tuple<object, XYZ>> unsortedYz = getGroupable(set);
-                            List<List<ValteZoElement_Revit>> groupedYz = getGrouped(planeBasis.XY, spoolAssemblySetting.MaxHeight, unsortedYz);
+                            List<List<BIMProElement_Revit>> groupedYz = getGrouped(planeBasis.XY, spoolAssemblySetting.MaxHeight, unsortedYz);
 
                             grouped.AddRange(groupedYz);
                         }
 
-                        foreach (List<ValteZoElement_Revit> thisGroup in grouped)
+                        foreach (List<BIMProElement_Revit> thisGroup in grouped)
                         {
                             List<ITraversable_Revit> travPath = ObroLix.HELPERS.Selections.GetActiveViewElementsByShortestPathTraversal(_elementPool, Doc, thisGroup.Select(p => p.Element).ToList(), ElementId.InvalidElementId, false);
 
                             int count = 0;
                             int max = 10;
 
-                            HashSet<ValteZoElement_Revit> _thisVisited = new HashSet<ValteZoElement_Revit>();
+                            HashSet<BIMProElement_Revit> _thisVisited = new HashSet<BIMProElement_Revit>();
 
                             // Each pass walks the traversal path and fills one builder. An element
                             // that breaks the rules is removed unless AreRulesFollowed asks to
@@ -538,7 +525,7 @@ namespace JALLEVIO.Commands.Spools
                             // forever.
                             do {
                                 SpoolAssemblyBuilder spoolAssemblyBuilder = null;
-                                foreach (ValteZoElement_Revit traversable in travPath)
+                                foreach (BIMProElement_Revit traversable in travPath)
                                 {
                                     
                                     if (_thisVisited.Contains(traversable))
@@ -574,7 +561,7 @@ namespace JALLEVIO.Commands.Spools
                                             _spoolAssemblies2.Add(spoolAssembly);
                                         }
 
-                                        foreach (ValteZoElement_Revit traversable in spoolAssembly.SpoolElements)
+                                        foreach (BIMProElement_Revit traversable in spoolAssembly.SpoolElements)
                                         {
                                             if (!_thisVisited.Contains(traversable))
                                             {
@@ -609,9 +596,9 @@ namespace JALLEVIO.Commands.Spools
             return _spoolAssemblies2;
         }
 
-        private static List<List<ValteZoElement_Revit>> getGrouped(Autodesk.Revit.DB.Plane plane, double max, List<Tuple<object, XYZ>> unsorted)
+        private static List<List<BIMProElement_Revit>> getGrouped(Autodesk.Revit.DB.Plane plane, double max, List<Tuple<object, XYZ>> unsorted)
         {
-            List<List<ValteZoElement_Revit>> sets = new List<List<ValteZoElement_Revit>>();
+            List<List<BIMProElement_Revit>> sets = new List<List<BIMProElement_Revit>>();
 
             // Elements are sorted by their distance from the reference plane, farthest first. Each
             // set then starts a new plane through its first element, and every later element
@@ -620,16 +607,16 @@ namespace JALLEVIO.Commands.Spools
             // plane at 10.
             List<Tuple<object, XYZ>> orderedYZ = unsorted.OrderByDescending(p => p.Item2.DistanceTo(plane.ProjectOnto(p.Item2))).Select(p => new Tuple<object, XYZ>(p.Item1, p.Item2)).ToList();
 
-            List<ValteZoElement_Revit> set = null;
+            List<BIMProElement_Revit> set = null;
             Plane thisPlane = null;
 
             foreach (Tuple<object, XYZ> xyz in orderedYZ)
             {
-                ValteZoElement_Revit valtezoElement = xyz.Item1 as ValteZoElement_Revit;
+                BIMProElement_Revit valtezoElement = xyz.Item1 as BIMProElement_Revit;
 
                 if (set == null)
                 {
-                    set = new List<ValteZoElement_Revit>();
+                    set = new List<BIMProElement_Revit>();
                     thisPlane = BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(plane.Normal, xyz.Item2); ;
                 }
 
@@ -642,7 +629,7 @@ namespace JALLEVIO.Commands.Spools
                 else
                 {
                     sets.Add(set);
-                    set = new List<ValteZoElement_Revit>();
+                    set = new List<BIMProElement_Revit>();
 
                     thisPlane = BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(plane.Normal, xyz.Item2);
 
@@ -657,11 +644,11 @@ namespace JALLEVIO.Commands.Spools
             return sets;
         }
 
-        private static List<Tuple<object, XYZ>> getGroupable(IEnumerable<ValteZoElement_Revit> valtezoElementSet)
+        private static List<Tuple<object, XYZ>> getGroupable(IEnumerable<BIMProElement_Revit> valtezoElementSet)
         {
             List<Tuple<object, XYZ>> orderable = new List<Tuple<object, XYZ>>();
 
-            foreach (ValteZoElement_Revit direc in valtezoElementSet)
+            foreach (BIMProElement_Revit direc in valtezoElementSet)
             {
                 orderable.Add(new Tuple<object, XYZ>(direc, direc.CenterXYZ));
             }
@@ -669,17 +656,17 @@ namespace JALLEVIO.Commands.Spools
             return orderable;
         }
 
-        private static List<List<ValteZoElement_Revit>> GetSetsByDirection(IEnumerable<ValteZoElement_Revit> straights)
+        private static List<List<BIMProElement_Revit>> GetSetsByDirection(IEnumerable<BIMProElement_Revit> straights)
         {
-            List<List<ValteZoElement_Revit>> ParallelSets = new List<List<ValteZoElement_Revit>>();
-            HashSet<ValteZoElement_Revit> allElements = new HashSet<ValteZoElement_Revit>(straights.Where(p => p.IsStraight).Distinct());
+            List<List<BIMProElement_Revit>> ParallelSets = new List<List<BIMProElement_Revit>>();
+            HashSet<BIMProElement_Revit> allElements = new HashSet<BIMProElement_Revit>(straights.Where(p => p.IsStraight).Distinct());
 
             if (allElements.Count == 0)
             {
                 return ParallelSets;
             }
 
-            HashSet<ValteZoElement_Revit> _visited = new HashSet<ValteZoElement_Revit>();
+            HashSet<BIMProElement_Revit> _visited = new HashSet<BIMProElement_Revit>();
 
             int count = 0;
             int max = 100;
@@ -688,11 +675,11 @@ namespace JALLEVIO.Commands.Spools
             // collects every unvisited element parallel to it. The loop ends when all elements are
             // visited or after 100 passes, so at most 100 direction sets are produced.
             do {
-                List<ValteZoElement_Revit> thisParallel = new List<ValteZoElement_Revit>();
+                List<BIMProElement_Revit> thisParallel = new List<BIMProElement_Revit>();
 
                 XYZ selectedDirection = XYZ.Zero;
 
-                foreach (ValteZoElement_Revit element2 in straights)
+                foreach (BIMProElement_Revit element2 in straights)
                 {
                     if (_visited.Contains(element2))
                     {
@@ -733,10 +720,10 @@ namespace JALLEVIO.Commands.Spools
                 count++;
             } while (count < max && _visited.Count < allElements.Count);
 
-            List<List<ValteZoElement_Revit>> xParallel = new List<List<ValteZoElement_Revit>>();
-            List<List<ValteZoElement_Revit>> zParallel = new List<List<ValteZoElement_Revit>>();
+            List<List<BIMProElement_Revit>> xParallel = new List<List<BIMProElement_Revit>>();
+            List<List<BIMProElement_Revit>> zParallel = new List<List<BIMProElement_Revit>>();
 
-            foreach (List<ValteZoElement_Revit> straightSet in ParallelSets)
+            foreach (List<BIMProElement_Revit> straightSet in ParallelSets)
             {
                 Autodesk.Revit.DB.Line curve = ((straightSet.FirstOrDefault()?.Element.Location as LocationCurve)?.Curve as Autodesk.Revit.DB.Line);
 
@@ -761,7 +748,7 @@ namespace JALLEVIO.Commands.Spools
             return xParallel.Concat(zParallel).ToList();
         }
 
-        private static Solid GetCenterAlignedSolid(ValteZoElement_Revit straight, double maxWidth, double maxHeight, double maxLength)
+        private static Solid GetCenterAlignedSolid(BIMProElement_Revit straight, double maxWidth, double maxHeight, double maxLength)
         {
             if (!straight.IsStraight)
             {
@@ -800,7 +787,7 @@ namespace JALLEVIO.Commands.Spools
             return GeometryCreationUtilities.CreateExtrusionGeometry(new[] { curveLoop }, vb.X, maxLength, solidOptions);
         }
 
-        private static Solid GetAlignedSolid(ValteZoElement_Revit straight, XYZ origin, double maxWidth, double maxHeight, double maxLength)
+        private static Solid GetAlignedSolid(BIMProElement_Revit straight, XYZ origin, double maxWidth, double maxHeight, double maxLength)
         {
             if (!straight.IsStraight)
             {
@@ -838,7 +825,7 @@ namespace JALLEVIO.Commands.Spools
             return GeometryCreationUtilities.CreateExtrusionGeometry(new[] { curveLoop }, vb.X, maxLength, solidOptions);
         }
 
-        private double getEffectiveDiameter(ValteZoElement_Revit valtezoElement)
+        private double getEffectiveDiameter(BIMProElement_Revit valtezoElement)
         {
             double effectiveDiameter = 0.0;
 
@@ -865,7 +852,7 @@ namespace JALLEVIO.Commands.Spools
 
             foreach (SpoolAssembly spoolAssembly in spoolAssemblies)
             {
-                List<ValteZoElement_Revit> actualElements = spoolAssembly.SpoolElements;
+                List<BIMProElement_Revit> actualElements = spoolAssembly.SpoolElements;
                 List<Element> revitElements = ElementSelections.GetElements(Doc, spoolAssembly.SpoolElements.Select(p => p.Element.Id));
 
                 bool exact = false;
@@ -877,7 +864,7 @@ namespace JALLEVIO.Commands.Spools
                         name = SpoolHelpers_Revit.CreateSpoolNameByServiceAbbreviation(actualElements, assemblies, createSpoolSettings, out exact);
                         break;
                     case SpoolNameGenerationOption.ByExistingSpools:
-                        name = SpoolHelpers_Revit.CreateSpoolNameByCustomConventionMatching(actualElements, new ValteZoElementPool(Doc, revitElements), Doc, assemblies, createSpoolSettings, out exact, createSpoolSettings.Prefix);
+                        name = SpoolHelpers_Revit.CreateSpoolNameByCustomConventionMatching(actualElements, new BIMProElementPool(Doc, revitElements), Doc, assemblies, createSpoolSettings, out exact, createSpoolSettings.Prefix);
                         break;
                     case SpoolNameGenerationOption.ByPrefix:
                         name = SpoolHelpers_Revit.CreateSpoolNameByPrefix(createSpoolSettings.Prefix, assemblies, createSpoolSettings, out exact);

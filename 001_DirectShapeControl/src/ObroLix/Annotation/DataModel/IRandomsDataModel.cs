@@ -1,8 +1,6 @@
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Extensions;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.Interface;
-using BradeLia.UI.Interface.HighlightView;
 using BradeLia.ViewModels;
 using BradeLia.XMLSettings;
 using System.Collections.ObjectModel;

@@ -1,8 +1,5 @@
-using FabProErrors.BradeLia.Net.Errors.FabPro;
 using ObroLix.Annotation.DataModel;
 using ObroLix.BRADELIA.WPF.Controls;
-using ObroLix.Views.Dialogs;
-using BradeLia.DataModels.Exceptions;
 using BradeLia.UI.Extensions;
 using BradeLia.ViewModels;
 using System;
@@ -12,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using BradeLia.UI;
-using ObroLix.Services.CheckRevitMemoryAndBimProVersion;
 using System.Windows.Threading;
 
 namespace ObroLix.Annotation.UI

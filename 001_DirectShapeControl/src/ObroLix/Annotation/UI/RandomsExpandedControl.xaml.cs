@@ -1,15 +1,7 @@
-using FabProErrors.BradeLia.Net.Errors.FabPro;
 using ObroLix.Annotation.DataModel;
 using ObroLix.BRADELIA.WPF.Controls;
-using ObroLix.BRADELIA.WPF.Themes.Colors;
-using ObroLix.Services.CheckRevitMemoryAndBimProVersion;
-using ObroLix.Services.View;
-using ObroLix.ViewModels.Annotation.View3D.DataModel;
-using ObroLix.Views.Dialogs;
-using BradeLia.DataModels.Exceptions;
 using BradeLia.UI;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.Interface.HighlightView;
 using BradeLia.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

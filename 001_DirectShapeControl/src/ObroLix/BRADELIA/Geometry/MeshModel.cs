@@ -9,6 +9,7 @@ using BradeLia.Revit.VectorMath;
 namespace ObroLix.BRADELIA.Geometry
 {
     using Newtonsoft.Json;
+    using Elements;
     
     /// <summary>
     /// Serialized whole with Json.NET. Vertices are single-precision System.Numerics values.

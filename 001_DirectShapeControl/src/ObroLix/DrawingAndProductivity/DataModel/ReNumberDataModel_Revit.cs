@@ -10,7 +10,6 @@ using BradeLia.Revit.ElementSets;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
-using BradeLia.Revit.VectorMath.Extensions;
 using BradeLia.XMLSettings;
 using System;
 using System.Collections.Generic;

@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using static ObroLix.BRADELIA.WPF.Controls.ArrowGrid;
 
 namespace ObroLix.DrawingAndProductivity.UI
 {

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
+using BradeLia.Controllers_CAD;
 
 namespace ObroLix.DrawingAndProductivity.UI
 {

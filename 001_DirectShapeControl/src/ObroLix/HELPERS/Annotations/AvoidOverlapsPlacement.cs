@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using ValteZo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +14,7 @@ namespace ObroLix.HELPERS.Annotations
     /// </summary>
     internal abstract class AvoidOverlapsPlacement
     {
-        internal ValteZoElement_Revit ValteZoElement { get; private protected set; }
+        internal BIMProElement_Revit ValteZoElement { get; private protected set; }
         public Guid Id { get; private protected set; }
         public bool HasLeaderEnd { get; set; } = false;
         public XYZ HeadLocation { get; private protected set; }
@@ -328,7 +327,7 @@ namespace ObroLix.HELPERS.Annotations
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        public Dictionary<OverlapEdge, List<XYZ>> GetOverlapEdges(ValteZoElement_Revit element)
+        public Dictionary<OverlapEdge, List<XYZ>> GetOverlapEdges(BIMProElement_Revit element)
         {
             // An element's view lines are built lazily for each view and cached in
             // SketchableViewLines keyed by the view. They are built when the cache is empty or
@@ -391,7 +390,7 @@ namespace ObroLix.HELPERS.Annotations
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        public bool Overlaps(ValteZoElement_Revit element)
+        public bool Overlaps(BIMProElement_Revit element)
         {
             // Element lines are cached the same way as in the element overload of GetOverlapEdges,
             // keyed by this placement's view.

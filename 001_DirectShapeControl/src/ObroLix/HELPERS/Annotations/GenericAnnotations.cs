@@ -5,7 +5,6 @@ using Autodesk.Revit.UI;
 
 using static BradeLia.Data.KeyDefs;
 using BradeLia.Revit;
-using BradeLia.Revit.Graphics;
 using BradeLia.Revit.VectorMath;
 
 using System.Collections.Generic;

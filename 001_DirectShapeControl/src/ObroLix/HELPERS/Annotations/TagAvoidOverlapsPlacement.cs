@@ -6,9 +6,6 @@ using ViewFrames_Revit;
 using ViewFrames_Revit.Views;
 using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Annotations;
-using BIMProParameters;
-using ObroLix.HELPERS.Parameters.CommonProjectParams;
-using BIMProDocument;
 
 namespace ObroLix.HELPERS.Annotations
 {

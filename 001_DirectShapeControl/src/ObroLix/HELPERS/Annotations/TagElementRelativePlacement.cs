@@ -1,7 +1,5 @@
 using System.Linq;
 using Autodesk.Revit.DB;
-using BIMProDocument;
-using BIMProParameters;
 
 namespace ObroLix.HELPERS.Annotations
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Fabrication;
 using Creation;
-using ObroLix.HELPERS.Elements;
 using BradeLia.Data;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;

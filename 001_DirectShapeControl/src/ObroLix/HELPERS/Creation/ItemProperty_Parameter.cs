@@ -7,6 +7,7 @@ using BradeLia.Maths.Units;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 using BradeLia.Data;
+using Constants = BradeLia.Common.Constants;
 
 namespace ObroLix.HELPERS.Creation
 {

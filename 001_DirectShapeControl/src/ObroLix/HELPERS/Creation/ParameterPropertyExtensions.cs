@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using BradeLia.Logging;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
+using BradeLia.Maths.Units;
 
 namespace ObroLix.HELPERS.Creation
 {

@@ -19,6 +19,7 @@ using BradeLia.Revit.Utilities;
 using BradeLia.Revit;
 using BradeLia.Revit.Data;
 using BradeLia.Revit.ElementDistillation;
+using BradeLia.Fab.Authentication;
 
 namespace ObroLix.HELPERS.Creation
 {

@@ -5,7 +5,6 @@ using Dimensions_Revit.Engine.DimensionableBIMProElements;
 using ObroLix.HELPERS.Application;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
-using ObroLix.HELPERS.Model;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.VectorMath;
 using System;

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Elements;
-using FabProCommon.Extensions;
 using ObroLix.HELPERS.Creation;
 using ObroLix.Hangers;
 using BradeLia.Common.Enumerations;

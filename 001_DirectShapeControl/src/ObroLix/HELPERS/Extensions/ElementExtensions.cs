@@ -19,7 +19,6 @@ using BradeLia.Logging;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.ElementDistillation.ConnectorInfo;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;

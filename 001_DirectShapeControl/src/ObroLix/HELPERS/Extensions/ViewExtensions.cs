@@ -15,13 +15,13 @@ namespace ObroLix.HELPERS.Extensions
     internal static class ViewExtensions
     {
         /// <summary>
-        /// Safely sets a view as active if you are using RalriNo1 command types, and does nothing for Revit 2019.
+        /// Safely sets a view as active if you are using FabPro1 command types, and does nothing for Revit 2019.
         /// </summary>
         internal static void SetActiveView_Safe(this UIDocument uidoc, View viewToSet)
         {
             try
             {
-                if (RalriNo1.RevitSubVersionNumber == 2019) return;
+                if (FabPro1.RevitSubVersionNumber == 2019) return;
                 // Views are compared by document title, so a view from another open document is
                 // ignored.
                 if (!uidoc.Document.Title.Equals(viewToSet.Document.Title)) return;
@@ -29,7 +29,7 @@ namespace ObroLix.HELPERS.Extensions
                 // When the document is modifiable, read-only or inside an idling command, direct
                 // assignment of ActiveView is not used; the change is queued with
                 // RequestViewChange.
-                if (RalriNo1.IsIdlingCommand ||
+                if (FabPro1.IsIdlingCommand ||
                     uidoc.Document.IsReadOnly ||
                     uidoc.Document.IsModifiable) uidoc.RequestViewChange(viewToSet);
                 else uidoc.ActiveView = viewToSet;
@@ -49,7 +49,7 @@ namespace ObroLix.HELPERS.Extensions
         {
             try
             {
-                if (RalriNo1.RevitSubVersionNumber == 2019) return;
+                if (FabPro1.RevitSubVersionNumber == 2019) return;
 
                 viewToClose.Close();
             }

@@ -20,14 +20,14 @@ namespace ObroLix.HELPERS.Families
     class DimensionBox_AngularDims_4_4_2_2 : IBoxBasis_4_4_2_2
     {
         private XYZ _connectorOrigin;
-        private List<ValteZoElement_Revit> _existingBoxes;
+        private List<BIMProElement_Revit> _existingBoxes;
         private XYZ _referenceDirection;
         internal override VectorBasis_Revit VectorBasis { get; private protected set; }
         internal override XYZ InsertionPoint { get; private protected set; }
-        internal override ValteZoElement_Revit PlacementElement { get; private protected set; }
+        internal override BIMProElement_Revit PlacementElement { get; private protected set; }
         internal override bool IsValidToBox { get; private protected set; }
         private Length size = new Length("1/16\"");
-        public DimensionBox_AngularDims_4_4_2_2(XYZ connectorOrigin, ValteZoElement_Revit placementElement, VectorBasis_Revit vectorBasis, XYZ referenceDirection, List<ValteZoElement_Revit> existingBoxes, ValteZoElementPool elementPool) : base(elementPool)
+        public DimensionBox_AngularDims_4_4_2_2(XYZ connectorOrigin, BIMProElement_Revit placementElement, VectorBasis_Revit vectorBasis, XYZ referenceDirection, List<BIMProElement_Revit> existingBoxes, BIMProElementPool elementPool) : base(elementPool)
         {
             initialize(connectorOrigin, placementElement, vectorBasis, referenceDirection);
             _existingBoxes = existingBoxes;
@@ -37,7 +37,7 @@ namespace ObroLix.HELPERS.Families
             DimensionBox_BPElement.SetDimensionableReferences(getDimensionReferences(referenceDirection));
         }
 
-        public override ValteZoElement_Revit PlaceFamilyInstanceAndCreateBPElement()
+        public override BIMProElement_Revit PlaceFamilyInstanceAndCreateBPElement()
         {
             var existingBox = getExistingBox(_referenceDirection, InsertionPoint);
             if (existingBox != null)
@@ -46,7 +46,7 @@ namespace ObroLix.HELPERS.Families
             return base.PlaceFamilyInstanceAndCreateBPElement();
         }
 
-        void initialize(XYZ connectorOrigin, ValteZoElement_Revit placementElement, VectorBasis_Revit vectorBasis, XYZ referenceDirection)
+        void initialize(XYZ connectorOrigin, BIMProElement_Revit placementElement, VectorBasis_Revit vectorBasis, XYZ referenceDirection)
         {
             VectorBasis = vectorBasis;
             IsValidToBox = VectorBasis != null;
@@ -99,13 +99,13 @@ namespace ObroLix.HELPERS.Families
             return new List<DimensionableReference_4_4_2_2>() { endPiece };
         }
 
-        protected override ValteZoElement_Revit GetExistingBox()
+        protected override BIMProElement_Revit GetExistingBox()
         {
             return getExistingBox(_referenceDirection, InsertionPoint);
         }
 
 
-        private ValteZoElement_Revit getExistingBox(XYZ direction, XYZ insertPoint)
+        private BIMProElement_Revit getExistingBox(XYZ direction, XYZ insertPoint)
         {
             if (_existingBoxes == null)
                 return null;
@@ -129,7 +129,7 @@ namespace ObroLix.HELPERS.Families
             if (DimensionBoxFamilyInstance == null)
                 return null;
 
-            return DimensionBox_BPElement = ValteZoElement_Revit.Create(DimensionBoxFamilyInstance, _elementPool);
+            return DimensionBox_BPElement = BIMProElement_Revit.Create(DimensionBoxFamilyInstance, _elementPool);
         }
     }
 }

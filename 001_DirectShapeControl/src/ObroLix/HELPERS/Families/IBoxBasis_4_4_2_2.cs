@@ -27,14 +27,14 @@ namespace ObroLix.HELPERS.Families
         internal const string RotationAboutY = "RotationAboutY";
         internal const string RotationAboutZ = "RotationAboutZ";
         internal const string VisibilityParameter = "IsVisible";
-        protected ValteZoElementPool _elementPool;
+        protected BIMProElementPool _elementPool;
         /// <summary>
         /// All six length parameters; the subclass sets each to the box size.
         /// </summary>
         internal List<string> LengthParameters { get; } = new List<string> { LengthXParameter, LengthXParameter_Negated, LengthYParameter, LengthYParameter_Negated, LengthZParameter, LengthZParameter_Negated };
 
         internal FamilyInstance DimensionBoxFamilyInstance { get; set; }
-        internal ValteZoElement_Revit DimensionBox_BPElement { get; set; }
+        internal BIMProElement_Revit DimensionBox_BPElement { get; set; }
         /// <summary>
         /// The document comes from the placement element, so PlacementElement must be set before
         /// any call that uses doc.
@@ -42,11 +42,11 @@ namespace ObroLix.HELPERS.Families
         protected Document doc { get { return PlacementElement.Element.Document; } }
         internal abstract VectorBasis_Revit VectorBasis { get; private protected set; }
         internal abstract XYZ InsertionPoint { get; private protected set; }
-        internal abstract ValteZoElement_Revit PlacementElement { get; private protected set; }
+        internal abstract BIMProElement_Revit PlacementElement { get; private protected set; }
         internal abstract bool IsValidToBox { get; private protected set; }
-        public IBoxBasis_4_4_2_2(ValteZoElementPool elementPool) => _elementPool = elementPool;
+        public IBoxBasis_4_4_2_2(BIMProElementPool elementPool) => _elementPool = elementPool;
 
-        public virtual ValteZoElement_Revit PlaceFamilyInstanceAndCreateBPElement()
+        public virtual BIMProElement_Revit PlaceFamilyInstanceAndCreateBPElement()
         {
             // Reuse first: placing again would stack a second box at the same point.
             var existingBox = GetExistingBox();
@@ -63,7 +63,7 @@ namespace ObroLix.HELPERS.Families
             return DimensionBox_BPElement;
         }
 
-        protected virtual ValteZoElement_Revit placeFamilyAsValteZoElement()
+        protected virtual BIMProElement_Revit placeFamilyAsValteZoElement()
         {
             var familySymbol = getDimensionBoxFamilySymbol();
             DimensionBoxFamilyInstance = doc.Create.NewFamilyInstance(InsertionPoint, familySymbol, StructuralType.NonStructural);
@@ -76,7 +76,7 @@ namespace ObroLix.HELPERS.Families
             // Regenerates so the new instance has geometry before it is wrapped.
             doc.Regenerate();
 
-            return DimensionBox_BPElement = ValteZoElement_Revit.Create(DimensionBoxFamilyInstance, _elementPool);
+            return DimensionBox_BPElement = BIMProElement_Revit.Create(DimensionBoxFamilyInstance, _elementPool);
         }
 
         protected void setRotationAngles()
@@ -112,7 +112,7 @@ namespace ObroLix.HELPERS.Families
         protected void hideFamily(FamilyInstance family) => family.LookupParameter(VisibilityParameter).Set(0);
         protected bool showFamily() => showFamily(DimensionBoxFamilyInstance);
         protected bool showFamily(FamilyInstance family) => family.LookupParameter(VisibilityParameter).Set(1);
-        protected abstract ValteZoElement_Revit GetExistingBox();
+        protected abstract BIMProElement_Revit GetExistingBox();
         protected abstract void GetLengthParameters();
     }
 }

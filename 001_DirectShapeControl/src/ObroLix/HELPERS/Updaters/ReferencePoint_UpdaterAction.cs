@@ -11,7 +11,6 @@ using ObroLix.HELPERS.Extensions;
 
 using BradeLia.Logging;
 using BradeLia.Revit.Extensions;
-using BradeLia.Common.Extensions;
 
 using ViewFrames_Revit;
 
@@ -59,7 +58,7 @@ namespace ObroLix.HELPERS.Updaters
   public override void performUpdate(Document doc)
   {
    //RefPoint Move
-   var pool = new BIMProElementPool(doc, null);
+   var pool = new BIMProElementPool(doc);
 
    // The filtered elements are turned into dimensionable references, and only those of type
    // DimensionableReference_4_4_2_2 are moved.

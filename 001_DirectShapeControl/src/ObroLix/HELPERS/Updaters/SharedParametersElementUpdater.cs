@@ -4,6 +4,7 @@ using BradeLia.Maths.Units;
 using BradeLia.Revit.PropertyData;
 using PropertyDefinitions = BradeLia.Revit.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.Utilities;
+using ObroLix.HELPERS.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

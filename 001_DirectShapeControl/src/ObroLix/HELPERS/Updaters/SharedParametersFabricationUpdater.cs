@@ -5,6 +5,7 @@ using BradeLia.Revit;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.PropertyData;
 using PropertyDefinitions = BradeLia.Revit.PropertyData.PropertyDefinitions;
+using ObroLix.HELPERS.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

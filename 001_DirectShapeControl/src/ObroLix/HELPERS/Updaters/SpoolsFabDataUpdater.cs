@@ -4,6 +4,7 @@ using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters;
 using BradeLia.Revit.Utilities;
+using BradeLia.Net.Extensions.Primitives;
 using System;
 using System.Linq;
 using KeyDefs = BradeLia.Data.KeyDefs;

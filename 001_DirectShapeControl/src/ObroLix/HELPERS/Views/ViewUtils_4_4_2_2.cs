@@ -1,17 +1,11 @@
-using ACM_Common._3DM;
-using ACM_Common.Structs;
-using ObroLix.HELPERS.ExceptionMessages;
 using ObroLix.HELPERS.Families;
-using ObroLix.HELPERS.Fixtures;
 using BradeLia.Common.Enumerations;
 using BradeLia.Common.Interfaces;
-using BradeLia.Common.Structs;
 using BradeLia.Net.Extensions.Primitives;
 using static BradeLia.Net.Utilities.StringValidators;
 using BradeLia.Revit;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using RevitICUtilities._3D;
 using System;
 using System.Collections.Generic;
 using System.Linq;

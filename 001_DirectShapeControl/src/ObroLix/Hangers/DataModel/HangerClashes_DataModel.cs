@@ -4,7 +4,6 @@ using ObroLix.HELPERS.Extensions;
 using BradeLia.Common.Interfaces;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
-using BradeLia.Revit.FamilyEditor;
 using BradeLia.Revit.Utilities;
 using BradeLia.XMLSettings;
 using Newtonsoft.Json;

@@ -11,11 +11,9 @@ using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.ElementSets;
-using BradeLia.Revit.Utilities.Transactions;
 using BradeLia.Geometry.Grid;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit.Extensions;
-using BradeLia.MEP.Structural;
 
 using Autodesk.Revit.UI;
 
@@ -23,9 +21,7 @@ using Hangers_Revit;
 using MelleVik;
 using MelleVik.MepSystems;
 
-using csThickRod;
 
-using DirectShapeControl.Geometry.BaseModel;
 using DirectShapeControl.Geometry.Hangers;
 
 using DirectShapeControl.Model;

@@ -9,8 +9,6 @@ using BradeLia.Common;
 using BradeLia.Common.Enumerations;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.FlatUI.ViewModels;
-using BradeLia.UI.ViewModels.Base;
 using BradeLia.ViewModels;
 using BradeLia.XMLSettings;
 using MelleVik.Commands;

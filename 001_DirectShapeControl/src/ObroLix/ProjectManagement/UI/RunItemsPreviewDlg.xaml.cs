@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Autodesk.Revit.DB;
-using ObroLix.HELPERS.Fabrication;
 using ObroLix.HELPERS.UI.Views;
 using ObroLix.ProjectManagement.DataModel;
 using BradeLia.Controllers;

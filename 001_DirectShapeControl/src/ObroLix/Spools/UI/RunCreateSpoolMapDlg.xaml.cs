@@ -1,13 +1,11 @@
 using BradeLia;
 using BradeLia.Net.Extensions.Primitives;
 using static BradeLia.Net.Utilities.StringValidators;
-using BradeLia.Services;
 using BradeLia.XMLSettings;
 using ObroLix.HELPERS;
 using static ObroLix.HELPERS.Application.FabPro1;
 using ObroLix.HELPERS.Families;
 using ObroLix.BRADELIA.WPF.Controls;
-using ObroLix.BRADELIA.WPF.Validation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -20,9 +18,7 @@ using System.Windows.Input;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
-using BradeLia.Net.Models.Systems;
 using BradeLia.Logging;
-using BradeLia.Reflection.Expansions;
 using ViewFrames_Revit.Views;
 using Visibility = System.Windows.Visibility;
 
@@ -74,7 +70,7 @@ namespace ObroLix.Spools.UI
             _doc = doc;
             // Cancel stays the result unless Create passes every check, so closing the window any
             // other way reports Cancel.
-            Result = DialogResult.Cancel;
+            Result = ObroLix.HELPERS.Application.FabPro1.DialogResult.Cancel;
 
             var assemblyNames = new List<string>();
             foreach (var a in assemblies)
@@ -271,7 +267,7 @@ namespace ObroLix.Spools.UI
                 {
                     TaskDialog.Show("Spool Map already exists. Please change the name of the spool map to a new name.",
                         "Error: Spool Map Name(View) Already Exists");
-                    Result = DialogResult.Cancel;
+                    Result = ObroLix.HELPERS.Application.FabPro1.DialogResult.Cancel;
                     return;
                 }
 
@@ -280,7 +276,7 @@ namespace ObroLix.Spools.UI
                 {
                     TaskDialog.Show("Spool Map already exists. Please change the name of the spool map to a new name.",
                         "Error: Spool Map Name(Sheet) Already Exists");
-                    Result = DialogResult.Cancel;
+                    Result = ObroLix.HELPERS.Application.FabPro1.DialogResult.Cancel;
                     return;
                 }
 
@@ -300,7 +296,7 @@ namespace ObroLix.Spools.UI
             {
                 MessageBox.Show("Titleblock is missing. Please choose a titleblock to add to the sheet.",
                     "Error: Titleblock is Missing");
-                Result = DialogResult.Cancel;
+                Result = ObroLix.HELPERS.Application.FabPro1.DialogResult.Cancel;
                 return;
             }
 
@@ -334,7 +330,7 @@ namespace ObroLix.Spools.UI
             if (!Settings.IsValid())
                 return;
 
-            Result = DialogResult.Ok;
+            Result = ObroLix.HELPERS.Application.FabPro1.DialogResult.Ok;
             Close();
         }
 

@@ -2,7 +2,6 @@ using Autodesk.Revit.UI;
 using BradeLia.Logging;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.Events;
 using CydeVio;
 using CydeVio.UserControls;
 using CydeVio.UserControls.ViewModels;

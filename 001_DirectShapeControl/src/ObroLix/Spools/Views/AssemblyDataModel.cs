@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using ObroLix.HELPERS;
 using BradeLia.ViewModels;
+using CydeVio.UserControls.ViewModels;
 
 namespace ObroLix.Spools.Views
 {
@@ -30,7 +31,7 @@ namespace ObroLix.Spools.Views
             PackageName = packageName;
             PackageID = packageID;
             HasSheet = hasSheet;
-            IsUpToDate = isUpToDate;
+            SpoolUpToDate = isUpToDate;
             IsPackageValid = isPackageValid;
         }
 
@@ -56,7 +57,7 @@ namespace ObroLix.Spools.Views
         public string PackageName { get => Get<string>(); set => SetNotify(value); }
         public string PackageID { get => Get<string>(); set => SetNotify(value); }
         public bool HasSheet { get => Get<bool>(); set => SetNotify(value); }
-        public bool IsUpToDate { get => Get<bool>(); set => SetNotify(value); }
+        public bool SpoolUpToDate { get => Get<bool>(); set => SetNotify(value); }
         public bool IsPackageValid { get => Get<bool>(); set => SetNotify(value); }
         public bool Selected { get => Get<bool>(); set => SetNotify(value); }
 
@@ -64,15 +65,15 @@ namespace ObroLix.Spools.Views
         /// Setting the path also writes it to the spool, unless _writeSettingsToModelOnSet is
         /// false.
         /// </summary>
-        public string SettingsPath
+        public SettingsPath_View SettingsPath
         {
-            get => Get<string>();
+            get => Get<SettingsPath_View>();
             set
             {
                 SetNotify(value);
                 if (_writeSettingsToModelOnSet)
                 {
-                    SetSpoolSettingsPath(value);
+                    SetSpoolSettingsPath(value?.FullPath);
                 }
             }
         }

@@ -13,7 +13,6 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Parameters;
 using System.Windows;
 using BradeLia.Net.Utilities;
-using BradeLia.Net.Util.Logging;
 
 namespace ObroLix.Spools.Views {
     /// <summary>
@@ -67,9 +66,9 @@ namespace ObroLix.Spools.Views {
 
             // Print setting keeps its current value when the property is missing or not a string;
             // area and upload time become null instead.
-            PrintSetting = Assembly.GetProperty(PropDefs.BIMPro.m_print_setting)?.Value as string ?? PrintSetting;
-            Area = Assembly.GetProperty(PropDefs.BIMPro.m_area)?.Value as string;
-            UploadedDateTime = Assembly.GetProperty(PropDefs.BIMPro.m_uploaded_time)?.Value as string;
+            PrintSetting = PropDefs.BIMPro.m_print_setting.GetProperty(Assembly)?.Value as string ?? PrintSetting;
+            Area = PropDefs.BIMPro.m_area.GetProperty(Assembly)?.Value as string;
+            UploadedDateTime = PropDefs.BIMPro.m_uploaded_time.GetProperty(Assembly)?.Value as string;
         }
 
         public override void SetIsUpToDate(bool isUpToDate) {

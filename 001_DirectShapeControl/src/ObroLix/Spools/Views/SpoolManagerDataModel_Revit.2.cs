@@ -11,7 +11,6 @@ using BradeLia.Data;
 using BradeLia.Logging;
 using BradeLia.Revit.Utilities;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.Mvvm;
 using CydeVio.UserControls.ViewModels;
 using Spooling;
 using ViewFrames_Revit.Sheets;

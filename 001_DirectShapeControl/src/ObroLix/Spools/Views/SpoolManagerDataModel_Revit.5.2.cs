@@ -2,103 +2,42 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using ObroLix.Collections;
 using ObroLix.HELPERS;
 using ObroLix.ProjectManagement;
-using ObroLix.Spools.Tags;
-using ObroLix.ViewFrames_Revit.Sheets;
 using Microsoft.Win32;
 using BradeLia;
-using BradeLia.Character;
 using BradeLia.Common.Enumerations;
 using BradeLia.Controllers;
-using BradeLia.Settings;
 using BradeLia.UI.Extensions;
-using BradeLia.Utilities;
-using BradeLia.Utilities.BIM;
-using BradeLia.Utilities.Conversion;
-using BradeLia.Utilities.Math;
-using BradeLia.Utilities.Tasks;
-using BradeLia.WPF.Data;
-using BradeLiaRevitPipe;
 using PriraFen;
-using PriraFen.Authorizing;
 using PriraFen.Controllers_2_5;
-using PriraFen.SpoolUpload;
 using Newtonsoft.Json;
-using RestSharp_BIMPro;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using Task = System.Threading.Tasks.Task;
-using BradeLia.Common.BIM;
 using BradeLia.Revit.PropertyData;
-using BradeLia.UI.Appearance;
-using BradeLia.Utilities.Res;
-using BradeLiaRevitPipe.MaterialTakeoff;
 using System.Windows;
 using ViewFrames_Revit.Sheets;
-using BradeLia.Revit.Collections;
-using BradeLia.Revit.Conversion;
 using System.Windows.Threading;
-using BradeLia.Revit.Tags;
 using BradeLia.Revit.Utilities;
-using BradeLia.Revit.BIM;
 using ViewFrames_Revit;
-using ObroLix.Utilities;
-using BradeLia.Utilities.Extensions;
-using ObroLix.Utilities.Tasks;
-using ObroLix.UserControls;
 using System.ComponentModel;
-using LifRevit = BradeLia.Utilities.BIM.LIF_dotNET;
 using System.Threading.Tasks;
-using BradeLia.Revit.Geometry;
-using Autodesk.Revit.DB.IFC;
 using Dimensions_Revit;
 using BradeLia.Common;
-using BimProUI;
 using BradeLia.Revit;
-using BradeLia.Utilities.File;
-using BradeLia.Utilities.Random;
-using ObroLix.Spools.Views.Windows.Rename;
 using Application = Autodesk.Revit.ApplicationServices.Application;
-using BradeLia.Utilities.IO;
 using Data;
-using ObroLix.Spools.Tasks.Operations;
-using BradeLia.WPF.Controls.DropDownList;
-using BradeLia.WPF.Controls.DropDownList.Items;
-using ObroLix.Windows.Dialog;
-using ObroLix.Utilities.File;
-using SelectionValidator;
-using BradeLia.Common.Random;
-using BradeLia.Revit.Selection;
 using CydeVio.UserControls.ViewModels;
-using ObroLix.Utilities.Filtering;
-using ObroLix.Utilities.Data.ShopWare;
-using ShopWareDrawingList = System.Collections.Generic.List<ObroLix.Utilities.Data.ShopWare.Models.Spools.SpoolDrawing_Response>;
-using ShopWare = ObroLix.Utilities.Data.ShopWare.Models.Spools;
-using ObroLix.Utilities.Extensions;
-using ObroLix.Utilities.Response;
-using ObroLix.Windows.ProgressBar;
-using BradeLia.Utilities.Settings;
-using ObroLix.Windows.Dialog.DialogModel;
-using BradeLia.Controls.DropDownList.lData;
-using BradeLia.Revit.Utilities.Assembly;
-using ObroLix.HELPERS.Settings;
-using BradeLia.Utilities.File.SaveFileDialog;
-using BradeLia.Utilities.Costs;
 using System.Reflection;
 using System.Windows.Media.TextFormatting;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System.IO.Compression;
-using BradeLia.WPF.Windows.Dialog;
-using ObroLix.Spools.Views.Windows;
-using ObroLix.HELPERS.Settings.Tower;
 using ObroLix.HELPERS.Application;
 using Newtonsoft.Json.Linq;
-using BradeLia.Utilities.Constants;
 
 namespace ObroLix.Spools.Views
 {
@@ -177,7 +116,7 @@ namespace ObroLix.Spools.Views
                     // The selection is read in every mode because buildAssemblyDataModel receives
                     // these ids whatever the spool source is.
                     ICollection<ElementId> ids = _uiDoc.Selection.GetElementIds();      
-                    if(SpoolSource == SpoolSource.UserSelection)
+                    if(SpoolSource == SpoolSource.Selection)
                     {
                         // An empty selection yields no assemblies; passing an empty id collection
                         // to the collector constructor would throw.

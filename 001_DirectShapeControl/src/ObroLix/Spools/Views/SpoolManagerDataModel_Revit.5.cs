@@ -9,10 +9,7 @@ using CydeVio.UserControls.ViewModels;
 using System.Diagnostics;
 using ObroLix.ProjectManagement;
 using System.Threading.Tasks;
-using ObroLix.Filters_Revit;
 using ViewFrames_Revit.Sheets;
-using ObroLix.SpoolProduction;
-using Dimensions_Revit.Parameters;
 using Dimensions_Revit;
 using Autodesk.Revit.DB.Structure;
 using System.Threading;
@@ -20,27 +17,16 @@ using BradeLia.XMLSettings;
 using System.Linq;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
-using ObroLix.Dimensions;
 using BradeLia.Controllers;
 using BradeLia;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.ElementDistillation;
-using Elements.Families;
-using BradeLia.MaterialTakeOff;
 using BradeLia.Revit.PropertyData;
 using Elements;
 using System.IO;
-using BradeLia.CSV;
-using ObroLix.Burst.Raw;
 using System;
-using ObroLix.Burst.CSV;
-using ObroLix.Burst.Views;
 using BradeLia.Revit.Application;
-using BradeLia.Colors;
-using FabProTransfer.BIMPro;
 using System.Reflection;
-using FabProTransfer.BurstCarts;
-using OpenXmlPowerTools.HtmlToWml.WPF;
 using System.ComponentModel;
 
 
@@ -49,7 +35,6 @@ using DataGrid = System.Windows.Controls.DataGrid;
 using DataGridColumn = System.Windows.Controls.DataGridColumn;
 using static Autodesk.Revit.DB.SpecTypeId;
 using BradeLia.UI.Extensions;
-using ObroLix.PropertyClasses;
 
 namespace ObroLix.Spools.Views
 {
@@ -269,7 +254,7 @@ namespace ObroLix.Spools.Views
         /// If the print setting parameter is missing, the user may add it, but the method returns
         /// either way. The setting is not applied on that call and must be assigned again.
         /// </summary>
-        protected override void UpdatePrintSetting(AssemblyDataModel assemblyDataModel, string settingName)
+        protected internal override void UpdatePrintSetting(AssemblyDataModel assemblyDataModel, string settingName)
         {
             var parameter = GetSpoolParameter(PropDefs.BIMPro.m_drawing_pdf_setting);
             if (parameter is null)
@@ -406,7 +391,7 @@ namespace ObroLix.Spools.Views
                     ICollection<ElementId>? activeIds = _uiDoc.Selection.GetElementIds();
 
                     //Get Spools depending on SpoolSource setting
-                    if (SpoolSource == SpoolSource.CurrentSelection)
+                    if (SpoolSource == SpoolSource.Selection)
                     {
                         // A collector built from an id collection cannot take an empty set, so an
                         // empty selection gives an empty spool list instead.

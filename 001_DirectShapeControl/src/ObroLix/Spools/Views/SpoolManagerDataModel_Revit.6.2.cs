@@ -12,13 +12,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using BradeLia;
-using BradeLia.ActivityMonitoring;
-using BradeLia.Jobs;
-using BradeLia.Parameters;
 using BradeLia.UI.Extensions;
 using BradeLia.Logging;
-using BradeLia.Settings;
-using BradeLia.Spools;
 
 namespace ObroLix.Spools.Views
 {

@@ -8,15 +8,10 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 
 using BradeLia;
-using BradeLia.Properties;
 using BradeLia.Revit;
 using BradeLia.Revit.Application;
-using BradeLia.Revit.ExportClasses;
 using BradeLia.Revit.Data;
-using BradeLia.Revit.Utility;
 using BradeLia.Revit.PropertyData;
-using BradeLia.Revit.View;
-using BradeLia.Export;
 using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 
@@ -24,16 +19,10 @@ using PriraFen.Controllers_2_5;
 
 using Drawing = PriraFen.Controllers_2_5.Drawing;
 
-using ASM = Autodesk.Revit.DB.Structure.AreaReinforcement;
 
 using System.Windows.Media;
 using System.Windows.Threading;
-using ObroLix.Spools.Services;
-using BradeLia.WPF.Constants;
-using PriraFen.Controllers;
 using Color = System.Windows.Media.Color;
-using ObroLix.Orders;
-using ObroLix.Orders.ViewModels;
 using Window = System.Windows.Window;
 
 namespace ObroLix.Spools.Views

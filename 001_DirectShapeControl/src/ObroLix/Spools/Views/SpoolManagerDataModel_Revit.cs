@@ -14,11 +14,9 @@ namespace ObroLix.Spools.Views
     using System.Linq;
     using System.Windows;
     using BradeLia.Revit.Controllers;
-    using BradeLia.Extensions.Net.System_;
     using BradeLia.Revit.PropertyData;
     using BradeLia.Revit.PropertyData.PropertyDefinitions;
     using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters;
-    using BradeLia.Revit.Graphics;
     using BradeLia.Revit.Utilities;
     using BradeLia.UI.Extensions;
     using BradeLia.XMLSettings;
@@ -32,11 +30,24 @@ namespace ObroLix.Spools.Views
     using CydeVio.UserControls.ViewModels;
     using BradeLia.Data;
     using ObroLix.Spools.UI;
+    using ObroLix.DrawingAndProductivity.UI;
+    using Autodesk.Revit.UI.Selection;
+    using global::BRADELIA.WPF.Dialogs;
+    using CydeVio.Dialogs.ViewModels.Message;
     using ObroLix.ProjectManagement;
+    using ObroLix.ProjectManagement.Views;
     using ViewFrames_Revit.Sheets;
-    using System.Management.Instrumentation;
     using TaskDialog = Autodesk.Revit.UI.TaskDialog;
     using TaskDialogResult = Autodesk.Revit.UI.TaskDialogResult;
+    using System.Diagnostics;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using EvteRex.DataModels.DrawingAndProductivity;
+    using Spooling;
+    using Revit_Core.Controllers;
+    using ObroLix.HELPERS.Application;
+    using ObroLix.HELPERS.Creation;
+    using BradeLia.Net.Extensions.Primitives;
     #endregion
 
     /// <summary>
@@ -91,11 +102,11 @@ namespace ObroLix.Spools.Views
                 {
                     // By default the write goes through the external event so it can run from the
                     // WPF window. Pass false when the caller is already in a valid API context.
-                    _externalEventHandler.Raise(Document, () => Document.WrapInTransaction(() => fromPropertyData.WriteValue(pdfPath, markAsModified: false), "Set Pdf Path to Spool"));
+                    _externalEventHandler.Raise(Document, () => Document.WrapInTransaction(() => fromPropertyData.WriteValue(pdfPath), "Set Pdf Path to Spool"));
                 }
                 else
                 {
-                    Document.WrapInTransaction(() => fromPropertyData.WriteValue(pdfPath, markAsModified: false), "Set Pdf Path to Spool");
+                    Document.WrapInTransaction(() => fromPropertyData.WriteValue(pdfPath), "Set Pdf Path to Spool");
                 }
             }
             // The folder is remembered even when the spool lacks the pdf parameter and nothing was
@@ -111,7 +122,7 @@ namespace ObroLix.Spools.Views
             ElementProperty fromPropertyData = PropDefs.BIMPro.m_maj_path.GetProperty(assemblyDataModel.Assembly);
             if (fromPropertyData != null)
             {
-                Document.WrapInTransaction(() => fromPropertyData.WriteValue(majPath, markAsModified: false), "Set MAJ Path to Spool");
+                Document.WrapInTransaction(() => fromPropertyData.WriteValue(majPath), "Set MAJ Path to Spool");
             }
         }
 
@@ -153,7 +164,7 @@ namespace ObroLix.Spools.Views
             if (pi != null && value != null)
             {
                 pi.SetValue(spool, value);
-                Document.WrapInTransaction(() => paramDefinition.GetProperty(asm).WriteValue(value, markAsModified: false), "Update " + propertyName);
+                Document.WrapInTransaction(() => paramDefinition.GetProperty(asm).WriteValue(value), "Update " + propertyName);
             }
         }
 
@@ -164,7 +175,7 @@ namespace ObroLix.Spools.Views
             if (pi != null && value.HasValue)
             {
                 pi.SetValue(spool, value);
-                Document.WrapInTransaction(() => paramDefinition.GetProperty(asm).WriteValue(value, markAsModified: false), "Update " + propertyName);
+                Document.WrapInTransaction(() => paramDefinition.GetProperty(asm).WriteValue(value), "Update " + propertyName);
             }
         }
 
@@ -310,7 +321,7 @@ namespace ObroLix.Spools.Views
                 dlg.ShowDialog();
                 // Only an explicit Cancel counts as failure. Any other exit state returns the
                 // dialog's settings path.
-                if (dlg.ExitState == RunDiySpoolUpdaterExitStateEnum.Cancel)
+                if (dlg.ExitState == ObroLix.BRADELIA.WPF.Controls.BIMProWindow.ExitState.None)
                 {
                     return (false, "");
                 }
@@ -454,6 +465,579 @@ namespace ObroLix.Spools.Views
             });
         }
 		#endregion Helpers
+
+		#region Document, settings and loading
+
+		private readonly UIControlledApplication uiControlApp;
+		protected UIDocument _uiDoc;
+		protected ActionableEventHandler _externalEventHandler;
+		protected string _settingFolderPath;
+		private SpoolManagerSettings _spoolManagerSettings;
+		private UploadDrawingsSettings _settings;
+		private Dictionary<ElementId, ViewSheet> _sheets;
+		private string lastVisitedMajExportFolderPath;
+		private bool _autoRefreshSpools;
+		private FabProObjectFactory _factory;
+
+		/// <summary>
+		/// One model per project document; the event handler is shared by all of them.
+		/// </summary>
+		internal SpoolManagerDataModel_Revit(Document document, UIControlledApplication uiControlApplication, ActionableEventHandler actionableEventHandler, SpoolManagerSettings settings, ColumnFilterSettings columnFilterSettings, ExportMAJSettings exportMAJSettings, string settingFolderPath)
+		{
+			Document = document;
+			uiControlApp = uiControlApplication;
+			_uiDoc = new UIDocument(document);
+			_externalEventHandler = actionableEventHandler;
+			_spoolManagerSettings = settings;
+			ColumnFilterSettings = columnFilterSettings;
+			ExportMAJSettings = exportMAJSettings;
+			_settingFolderPath = settingFolderPath;
+		}
+
+		public Document Document { get; }
+
+		public ColumnFilterSettings ColumnFilterSettings { get; }
+
+		public ExportMAJSettings ExportMAJSettings { get; }
+
+		public new IEnumerable<AssemblyDataModel_Revit> SelectedSpools => base.SelectedSpools.OfType<AssemblyDataModel_Revit>();
+
+		public IEnumerable<AssemblyInstance> SelectedAssemblies => SelectedSpools.Select(s => s.Assembly);
+
+		/// <summary>
+		/// Built on first use, with default object settings.
+		/// </summary>
+		private FabProObjectFactory Factory => _factory ??= new FabProObjectFactory(Document, new Creation.FabProObjectSettings());
+
+		private Creation.ObjectPool<BradeLia.Data.ITraversable> ElementPool => Factory.ElementPool;
+
+		/// <summary>
+		/// Reloads the spools: a load still running is cancelled, the list is emptied, and
+		/// BuildJobs runs on a worker thread with the job and package stored in the model. Only a
+		/// load that was not cancelled reports back.
+		/// </summary>
+		public void InitializeData()
+		{
+			_cts?.Cancel();
+			_cts = new CancellationTokenSource();
+			token = _cts.Token;
+			var loadToken = token;
+
+			IsBusy = true;
+			IsDataAlreadyLoaded = false;
+			Spools.Clear();
+
+			int.TryParse(BimProExtensibleStorageManager.Instance.GetValue(BimProExtensibleStorageManager.Settings.JobID) as string, out int jobId);
+			int packageId = BimProExtensibleStorageManager.Instance.GetValue(BimProExtensibleStorageManager.Settings.PackageID) is int storedPackageId ? storedPackageId : 0;
+			var jobObject = new { JobId = jobId, PackageId = packageId, ActiveView = Document.ActiveView };
+
+			_loadTask = Task.Run(() =>
+			{
+				BuildJobs(jobObject);
+				if (loadToken.IsCancellationRequested)
+					return;
+
+				Dispatcher.Invoke(() =>
+				{
+					NotifyPropertyChanged("SpoolsView", () => SpoolsView.Refresh());
+					OnDataLoaded?.Invoke(this, EventArgs.Empty);
+					IsDataAlreadyLoaded = true;
+					UpdateAfterDataLoaded();
+				});
+			}, loadToken);
+		}
+
+		/// <summary>
+		/// While on, spools added, changed or deleted in this document update the list.
+		/// </summary>
+		public void SetAutoRefreshSpools(bool autoRefresh)
+		{
+			if (_autoRefreshSpools == autoRefresh)
+				return;
+
+			_autoRefreshSpools = autoRefresh;
+			if (autoRefresh)
+				uiControlApp.ControlledApplication.DocumentChanged += application_DocumentChanged;
+			else
+				uiControlApp.ControlledApplication.DocumentChanged -= application_DocumentChanged;
+		}
+
+		private void application_DocumentChanged(object sender, DocumentChangedEventArgs e)
+		{
+			// Changes of other open documents belong to their own models.
+			if (e.GetDocument()?.GetHashCode() != Document.GetHashCode())
+				return;
+
+			foreach (var deletedId in e.GetDeletedElementIds())
+				RemoveDeletedSpool(deletedId);
+			foreach (var modifiedId in e.GetModifiedElementIds())
+				UpdateModifiedSpool(modifiedId);
+			foreach (var addedId in e.GetAddedElementIds())
+				AddAsSpool(addedId);
+		}
+
+		/// <summary>
+		/// Stops any load and the auto refresh, and clears the view graphics.
+		/// </summary>
+		public void Dispose()
+		{
+			_cts?.Cancel();
+			SetAutoRefreshSpools(false);
+			Reset();
+		}
+
+		private AssemblyDataModel_Revit buildAssemblyDataModel(Autodesk.Revit.DB.Element element, IEnumerable<ElementId> selectedElementIds) => buildAssemblyDataModel(element, true, selectedElementIds);
+
+		protected IEnumerable<ElementId> IdsFromModelSelection() => _uiDoc.Selection.GetElementIds();
+
+		/// <summary>
+		/// The spool's unique id is kept on its first family instance member, where the spool
+		/// unique id updater writes it.
+		/// </summary>
+		protected Parameter GetSpoolUniqueIdParameter(AssemblyInstance assembly)
+		{
+			return ElementSelections.GetMembers(assembly, Document, false)
+				.OfType<FamilyInstance>()
+				.FirstOrDefault()?
+				.get_Parameter(KeyDefs.BIMPro.FpSpoolUniqueId.GUID);
+		}
+
+		protected string GetSpoolUniqueId(AssemblyInstance assembly) => GetSpoolUniqueIdParameter(assembly)?.AsString();
+
+		/// <summary>
+		/// The parameter on the first selected spool; null when no spool is selected or the
+		/// project lacks the parameter.
+		/// </summary>
+		protected Parameter GetSpoolParameter(SharedParameterDefinition definition)
+		{
+			var assembly = SelectedAssemblies.FirstOrDefault();
+			return assembly == null ? null : definition.RetrieveProperty(assembly);
+		}
+
+		/// <summary>
+		/// Adds the shared text parameter to the project for assemblies.
+		/// </summary>
+		protected void AddSpoolParameter(SharedParameterDefinition definition)
+		{
+			TransactionUtils.WrapInTransaction(Document, () =>
+			{
+				var categories = Document.Application.Create.NewCategorySet();
+				categories.Insert(Document.Settings.Categories.get_Item(BuiltInCategory.OST_Assemblies));
+				MelleVik.Common.ParameterHelper.CreateParameter(Document, definition.PropertyName, "BIMPro", SpecTypeId.String.Text, definition.Guid, string.Empty, true, true, categories);
+			}, "Add Spool Parameter");
+		}
+
+		/// <summary>
+		/// Makes the job the model's job, which also clears its package.
+		/// </summary>
+		protected void WriteJobToXML(Job job)
+		{
+			new ProjectManager_Controller_Revit(_uiDoc).AssignJobToModel(job, false);
+			_job = job;
+			CurrentJob = job;
+		}
+
+		protected void WritePackageToXML(Package package)
+		{
+			new ProjectManager_Controller_Revit(_uiDoc).AssignPackageToModel(package);
+			_package = package;
+			CurrentPackage = package;
+		}
+
+		/// <summary>
+		/// Writes each part's spool name into its fabrication notes; false when a part of the spool
+		/// has no notes to write.
+		/// </summary>
+		private bool writeToFabricationNotes(IEnumerable<FabricationPart> fabricationParts)
+		{
+			var parts = fabricationParts.ToList();
+			if (parts.Count == 0)
+				return false;
+
+			foreach (var part in parts)
+			{
+				var notes = part.get_Parameter(BuiltInParameter.FABRICATION_PART_NOTES);
+				if (notes == null || notes.IsReadOnly)
+					return false;
+				notes.Set(part.get_Parameter(KeyDefs.BIMPro.FpSpoolName.GUID)?.AsString() ?? string.Empty);
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Saves each spool's fabrication parts as one MAJ file named after the spool, and records
+		/// the file on the spool.
+		/// </summary>
+		private void SaveMAJFile(Document document, List<AssemblyDataModel_Revit> spools, string folderPath)
+		{
+			foreach (var spool in spools)
+			{
+				var partIds = spool.MemberIds.Where(id => document.GetElement(id) is FabricationPart).ToList();
+				if (partIds.Count == 0)
+					continue;
+
+				var majPath = Path.Combine(folderPath, spool.SpoolName + ".maj");
+				FabricationPart.SaveAsFabricationJob(document, new HashSet<ElementId>(partIds), majPath, new Autodesk.Revit.DB.Fabrication.FabricationSaveJobOptions(ExportMAJSettings.IncludeDynamicHoles));
+				spool.MAJPath = majPath;
+				setMAJPathToSpool(spool, majPath);
+			}
+		}
+
+		protected override (bool Proceed, SettingsPath_View packageSettings) AskUserForSettings(bool createNew = false)
+		{
+			return getSettingsFromUser(saveAsClose: createNew, saveClose: !createNew);
+		}
+
+		#endregion
+
+		#region Spool actions
+
+		public override void RefreshData()
+		{
+			InitializeData();
+		}
+
+		public override void SelectInModel()
+		{
+			if (AreAnySelectedSpoolsInvalid()) return;
+			ApplySelection(SelectedAssemblies.Select(a => a.Id).ToList());
+		}
+
+		/// <summary>
+		/// The user picks spools in the model; the picked ones become the selected rows.
+		/// </summary>
+		public override void SelectSpoolsInModel()
+		{
+			var pickedIds = getPickedItemIds()?.ToList();
+			if (pickedIds == null)
+				return;
+
+			foreach (var spool in Spools.OfType<AssemblyDataModel_Revit>())
+			{
+				spool.Selected = pickedIds.Contains(spool.AssemblyId);
+			}
+			SelectionChanged();
+		}
+
+		/// <summary>
+		/// Makes the sheet of each selected spool that has one an open view.
+		/// </summary>
+		public override void OpenSelectedSheets()
+		{
+			if (AreAnySelectedSpoolsInvalid()) return;
+			var sheets = new FilteredElementCollector(Document).OfClass(typeof(ViewSheet)).Cast<ViewSheet>().ToList();
+			foreach (var assembly in SelectedAssemblies)
+			{
+				var sheet = SpoolHelpers_Revit.GetSpoolViewSheet(assembly, sheets);
+				if (sheet != null)
+					_uiDoc.RequestViewChange(sheet);
+			}
+		}
+
+		public override void OpenSelectedPdfs()
+		{
+			foreach (var spool in SelectedSpools.Where(s => File.Exists(s.PdfPath)))
+			{
+				Process.Start(new ProcessStartInfo(spool.PdfPath) { UseShellExecute = true });
+			}
+		}
+
+		/// <summary>
+		/// Rebuilds the sheets of the spools from their settings: recreated from scratch, or
+		/// updated in place.
+		/// </summary>
+		public override void UpdateSheets(bool recreate, IEnumerable<AssemblyDataModel> spools)
+		{
+			var spoolsToUpdate = spools.OfType<AssemblyDataModel_Revit>().ToList();
+			if (recreate)
+				updateSpoolSheets(spoolsToUpdate, deleteAndRecreateSheets);
+			else
+				updateSpoolSheets(spoolsToUpdate, updateExistingSheets);
+		}
+
+		/// <summary>
+		/// Opens the sheet settings (those given, or new ones) and gives the selected spools the
+		/// settings the user saved.
+		/// </summary>
+		public override Task ModifySettings(string settingsPath)
+		{
+			var (successfullyGotPath, path) = getSettingsFromUser(settingsPath, saveClose: true);
+			if (successfullyGotPath)
+			{
+				foreach (var spool in SelectedSpools)
+					spool.SettingsPath = path;
+				UpdateFilters();
+			}
+			return Task.CompletedTask;
+		}
+
+		public override void BulkRename(string newName)
+		{
+			var existingNames = new FilteredElementCollector(Document).OfClass(typeof(AssemblyInstance))
+				.Cast<AssemblyInstance>().Select(a => a.AssemblyTypeName).ToList();
+			renameSelectedAssemblies(newName, SelectedAssemblies.ToList(), existingNames);
+			foreach (var spool in SelectedSpools)
+				spool.SpoolName = spool.Assembly.Name;
+			UpdateFilters();
+		}
+
+		/// <summary>
+		/// Writes the package into the spools' package parameters.
+		/// </summary>
+		public override void SetPackageData(List<AssemblyDataModel> spools, string packageName, string packageId)
+		{
+			var revitSpools = spools.OfType<AssemblyDataModel_Revit>().ToList();
+			_externalEventHandler.Raise(Document, () => Document.WrapInTransaction(() =>
+			{
+				foreach (var spool in revitSpools)
+				{
+					spool.Assembly.get_Parameter(KeyDefs.BIMPro.FpElementPackageName.GUID)?.SetParameterValue(packageName);
+					spool.Assembly.get_Parameter(KeyDefs.BIMPro.FpElementPackageId.GUID)?.SetParameterValue(packageId);
+				}
+			}, "Set Spool Package"));
+
+			foreach (var spool in revitSpools)
+			{
+				spool.PackageName = packageName;
+				spool.PackageID = packageId;
+			}
+		}
+
+		/// <summary>
+		/// Lets the user add a package to the current job and lists it.
+		/// </summary>
+		public override void CreatePackage()
+		{
+			var job = CurrentJob ?? _job;
+			if (job == null) return;
+
+			var package = new ProjectManager_Controller_Revit(_uiDoc).AddPackage(job);
+			if (package == null) return;
+
+			_packages?.Add(package);
+			CurrentPackages.Add(new CheckBoxPackageViewModel(package));
+			CurrentPackagesView.Refresh();
+		}
+
+		/// <summary>
+		/// Reads the uploaded spools' values from the FAB server into the spools and their
+		/// parameters.
+		/// </summary>
+		public override void FetchData()
+		{
+			var spools = SelectedSpools.Any() ? SelectedSpools.ToList() : Spools.OfType<AssemblyDataModel_Revit>().ToList();
+			foreach (var drawing in fetchData(spools))
+			{
+				foreach (var spool in spools.Where(s => s.BrimetoLinkNumber == drawing.Id))
+				{
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_status, nameof(AssemblyDataModel.ServerStatus), drawing.DrawingStatus);
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_workflow, nameof(AssemblyDataModel.WorkFlow), drawing.WorkFlowName);
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_budget, nameof(AssemblyDataModel.FpBudget), drawing.FpBudget?.ToString());
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_hours_left, nameof(AssemblyDataModel.HoursLeft), drawing.HoursAheadBehind?.ToString());
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_estimated_time_left, nameof(AssemblyDataModel.EstimatedTimeLeft), drawing.EstTimeLeft?.ToString());
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_work_items_count, nameof(AssemblyDataModel.WorkItemsCount), drawing.WorkItemCount);
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_percent_complete, nameof(AssemblyDataModel.PercentComplete), drawing.PercentComplete?.ToString());
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_completed_on, nameof(AssemblyDataModel.FabCompletedOn), drawing.FabCompletedOn);
+					setSpoolProperty(spool, PropDefs.BIMPro.m_FAB_due_date, nameof(AssemblyDataModel.DueDate), drawing.DueDate?.ToString());
+				}
+			}
+		}
+
+		/// <summary>
+		/// Uploads the selected spools with the upload settings of this model or user.
+		/// </summary>
+		public override void UploadSelectedSheets()
+		{
+			if (AreAnySelectedSpoolsInvalid()) return;
+			var settings = getSettings();
+			foreach (var spool in SelectedSpools)
+			{
+				settings.SelectedSpoolViews[spool.SpoolName] = new SpoolView_Revit(spool.Assembly);
+			}
+			_ = new Spooling_Revit.SpoolManagerUploader_Revit(_externalEventHandler).Execute(_uiDoc, settings);
+		}
+
+		// Ported from the other version (SpoolManagerDataModel_Revit.7.cs, kept out): the spool dialog renames by pick order.
+        private bool ChangeActiveView(List<ElementId> ids)
+        {
+            if (AreElementsVisibleInView(Document.ActiveView, ids))
+            {
+                return true;
+            }
+
+            var dlg = new BradeLiaMessageDlg(new BradeLiaMessage_ViewModel("Switching to 3D View",
+                "To select spools, we need to move you to a 3D view where these elements are visible",
+                "Switching to 3D View", "Proceed?", "Apply"), false, System.Windows.TextAlignment.Center);
+
+            dlg.ShowDialog();
+
+            if (!dlg.DialogResult.GetValueOrDefault())
+            {
+                return false;
+            }
+
+            View3D selectedView = null;
+
+            // The first non-template, non-assembly 3D view that shows every requested element is
+            // used. Collector order decides which view wins when several qualify.
+            foreach (var view3d in new FilteredElementCollector(Document)
+                .OfClass(typeof(View3D)).Cast<View3D>().Where(v => !v.IsTemplate && !v.IsAssemblyView).ToList())
+            {
+                if (AreElementsVisibleInView(view3d, ids))
+                {
+                    selectedView = view3d;
+
+                    break;
+                }
+            }
+
+            if (selectedView == null)
+            {
+                var errorDlg = new BradeLiaMessageDlg(new BradeLiaMessage_ViewModel("Switching to 3D View",
+                    "There is no 3D view that includes all the selected elements", "Switching to 3D View",
+                    "Please, create a correct 3D view and try again"), false, System.Windows.TextAlignment.Center);
+
+                errorDlg.ShowDialog();
+
+                return false;
+            }
+
+            // Isolation, ghosting and the section box are reset before the active view changes, so
+            // those overrides are not left on the view being left.
+            _externalEventHandler.Raise(Document, () => ViewsController.ResetAll(false, false));
+
+            _uiDoc.ActiveView = selectedView;
+
+            return true;
+        }
+
+        public override void RenameSelectedAssembliesBySelectionOrder(string suggestedName)
+        {
+            var selectedAssemblies = SelectedSpools.Select(p => p.Assembly).ToList();
+
+            if (!ChangeActiveView(selectedAssemblies.Select(p => p.Id).ToList()))
+            {
+                return;
+            }
+
+            var assignedCodes = new FilteredElementCollector(Document)
+                .OfClass(typeof(AssemblyInstance))
+                .Cast<AssemblyInstance>()
+                .Select(a => a.AssemblyTypeName)
+                .ToList();
+
+            var selectedCodes = selectedAssemblies.Select(p => p.AssemblyTypeName).ToList();
+
+            var vm = new RunSpoolNaming_DataModel(suggestedName, assignedCodes, selectedCodes);
+            var selectNameDlg = new RunSpoolNamingDlg(vm);
+
+            selectNameDlg.ShowDialog();
+
+            if (selectNameDlg.DialogResult != true)
+            {
+                return;
+            }
+
+            var newSpoolName = vm.SpoolName;
+
+            _externalEventHandler.Raise(Document, () => ViewsController.VisibilityIsolate(selectedAssemblies, false));
+
+            var renamingDlg = new SelectionOrderOptionBar(
+                "Use this if you want to rename the remaining items automatically",
+                "Cancel rename functionality without renaming items", null, false);
+
+            RibbonController.ShowOptionsBar(renamingDlg, true);
+
+            var pickedItems = new List<ElementId>();
+
+            // The loop runs until each selected assembly has been picked once. Picking an element
+            // a second time removes it from the order, and the ghosting is rebuilt from the
+            // remaining picks.
+            do
+            {
+                try
+                {
+                    // Nothing here checks that the picked element belongs to the selection. A
+                    // foreign pick adds to the count without matching any assembly, so the loop
+                    // can end before every assembly has been picked.
+                    var r = _uiDoc.Selection.PickObject(ObjectType.Element);
+                    var elementId = r.ElementId;
+
+                    if (pickedItems.Contains(elementId))
+                    {
+                        pickedItems.Remove(elementId);
+
+                        _externalEventHandler.Raise(Document, () => ViewsController.ResetGhost(false, false));
+
+                        _externalEventHandler.Raise(Document, () => ViewsController.VisibilityGhostElement(pickedItems));
+                    }
+                    else
+                    {
+                        pickedItems.Add(elementId);
+
+                        _externalEventHandler.Raise(Document, () => ViewsController.VisibilityGhostElement(new List<ElementId> { elementId }));
+                    }
+                }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                    _externalEventHandler.Raise(Document, () => ViewsController.ResetAll(false, false));
+                    RibbonController.HideOptionsBar();
+
+                    return;
+                }
+                catch (Exception)
+                {
+                    if (renamingDlg.Flag == SelectionModeState.Finish)
+                    {
+                        foreach (var item in selectedAssemblies)
+                        {
+                            if (!pickedItems.Contains(item.Id))
+                            {
+                                pickedItems.Add(item.Id);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        _externalEventHandler.Raise(Document, () => ViewsController.ResetAll(false, false));
+                        RibbonController.HideOptionsBar();
+
+                        return;
+                    }
+                }
+            } while (selectedAssemblies.Count != pickedItems.Count);
+
+            _externalEventHandler.Raise(Document, () => ViewsController.ResetAll(false, false));
+
+            RibbonController.HideOptionsBar();
+
+            // An id missing from pickedItems has IndexOf -1, so it would sort first. Every
+            // assembly reaching this point has been appended, so the order is the pick order.
+            selectedAssemblies = selectedAssemblies
+                .OrderBy(d => pickedItems.IndexOf(d.Id))
+                .ToList();
+
+            renameSelectedAssemblies(newSpoolName, selectedAssemblies, assignedCodes);
+
+            foreach (var spoolDataModel in SelectedSpools)
+            {
+                var asmInstance = spoolDataModel.Assembly;
+                spoolDataModel.SpoolName = asmInstance.Name;
+            }
+
+            // The sort description is added again on each rename, so repeated renames stack
+            // identical SpoolName sorts.
+            SpoolsView.SortDescriptions.Add(new System.ComponentModel.SortDescription("SpoolName",
+                System.ComponentModel.ListSortDirection.Ascending));
+        }
+
+		public override void ExportMAJs()
+		{
+			CreateMAJ();
+		}
+
+		#endregion
 
 	}
 }

@@ -11,6 +11,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
+using ObroLix.HELPERS;
 using IO = System.IO;
 
 
@@ -131,7 +132,7 @@ namespace ObroLix.Tests.ObjExport
         {
             Document doc = e.Document;
             int meshesParsed = 0;
-            var meshCollec = GeometryUtils.GetMeshes(e).ToList();
+            var meshCollec = GeometryUtils_4_4_2_2.GetMeshes(e).ToList();
 
             if (meshCollec.Count > 0)
                 meshesParsed = meshCollec.Where(mesh => ExportMesh(emitter, doc, mesh, color, shininess, transparency)).Count();

@@ -11,13 +11,9 @@ using System.Threading.Tasks;
 using ValleDex;
 using IxviDex.Entities;
 using BradeLia.Fab.Authentication;
-using IxviDex.Entities.Inventory;
-using IxviDex.Entities.RSS;
 using System.Net.Http;
-using IxviDex.Entities.Projekt;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
-using IxviDex.Entities.Action;
 using System.Windows.Forms;
 
 namespace SolmeRia.Revit.Commands

@@ -6,7 +6,11 @@ namespace SydeNor.MepSystems.Model
    public enum ConnectionType
    {
       Unspecified = 0,
-      Tap = 1
+      Tap = 1,
+      Curve = 2,
+      EndEnd = 3,
+      Union = 4,
+      End = 5
    }
 
    public enum WireType

@@ -1,4 +1,3 @@
-using ObroLix.HELPERS.Viewport;
 using BradeLia.Common.Enumerations;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.ViewModels;

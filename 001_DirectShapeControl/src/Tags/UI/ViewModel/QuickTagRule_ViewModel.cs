@@ -4,7 +4,6 @@ using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Common.Enumerations;
 using BradeLia.Common.Interfaces;
 using BradeLia.Net.Extensions.Primitives;
-using BradeLia.UI.Model;
 using BradeLia.UI.Extensions;
 using BradeLia.ViewModels;
 using Newtonsoft.Json;
@@ -15,7 +14,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Tags.Model;
-using Tags.UI.ViewModel.ValueConverters;
 using ViewFrames;
 
 namespace Tags.UI.ViewModel

@@ -2,7 +2,6 @@ using ObroLix.HELPERS.Annotations;
 using ObroLix.HELPERS.Views;
 using BradeLia.Common.Enumerations;
 using BradeLia.Data;
-using BradeLia.Util.WPF.Controls.BradeLiaControls;
 using BradeLia.ViewModels;
 using SelectAllLike.Model;
 using System;

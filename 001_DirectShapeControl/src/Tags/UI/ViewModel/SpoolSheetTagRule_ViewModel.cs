@@ -1,7 +1,6 @@
 using BradeLia.Common.Enumerations;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.ViewModels;
-using BradeLia.ViewModels.Dictionaries;
 using System.Collections.Generic;
 using System.Linq;
 using Tags.Model;

@@ -22,18 +22,21 @@ namespace ViewFrames_Revit.Schedules.ViewTemplateFactory
         }
 
         internal static Field Build(Parameter_PropDefinition paramPropDef,
-            bool isHidden, ScheduleHorizontalAlignment alignment, string heading = null)
+            bool isCalculated, ScheduleHorizontalAlignment alignment, string heading = null)
         {
-            return Build(paramPropDef.PropertyName, isHidden, alignment, heading);
+            return Build(paramPropDef.PropertyName, isCalculated, alignment, heading);
         }
 
-        internal static Field Build(string parameterName, bool isHidden,
+        /// <summary>
+        /// A calculated field (one the schedule filters, sorts or groups on) is a hidden column.
+        /// </summary>
+        internal static Field Build(string parameterName, bool isCalculated,
             ScheduleHorizontalAlignment alignment, string heading = null)
         {
             return new Field
             {
                 ParameterName = parameterName,
-                IsHidden = isHidden,
+                IsHidden = isCalculated,
                 HorizontalAlignment = alignment,
                 Heading = heading ?? parameterName
             };

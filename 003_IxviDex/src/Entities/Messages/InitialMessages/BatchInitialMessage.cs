@@ -13,7 +13,7 @@ namespace IxviDex.Entities.Messages.InitialMessages
         /// <summary>
         /// The data type is always the batch data message's type name; Max is left at zero.
         /// </summary>
-        public BatchInitialMessage(string modelName, string jobName, bool ignoreRevisions, string apiUrl) : base(apiUrl, nameof(BatchDataMessage))
+        public BatchInitialMessage(string modelName, string jobName, bool ignoreRevisions, string apiUrl) : base(apiUrl, nameof(IxviDex.Entities.Data.BatchDataMessage))
         {
             ModelName = modelName;
             JobName = jobName;

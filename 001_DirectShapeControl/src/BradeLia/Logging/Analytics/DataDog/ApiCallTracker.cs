@@ -48,24 +48,24 @@ namespace BradeLia.Logging.Analytics.DataDog
             string route,
             Dictionary<string, string> headers,
             Dictionary<string, string> parameters = null,
-            List<RestParameterDefinition> parameterDefinitions = null,
+            List<RestParameterDefinition> multiPartParameters = null,
             Dictionary<string, string> urlSegments = null,
             string filePropertyName = null,
-            List<string> filePathNames = null,
-            string json = null)
+            List<string> filePaths = null,
+            string jsonBody = null)
         {
             this.Route = route;
             MethodName = methodName;
             Headers = headers;
 
             Parameters = parameters;
-            ParameterDefinitions = parameterDefinitions;
+            ParameterDefinitions = multiPartParameters;
             UrlSegments = urlSegments;
             FilePropertyName = filePropertyName;
 
-            FilePathNames = filePathNames;
+            FilePathNames = filePaths;
 
-            this.JSON = json;
+            this.JSON = jsonBody;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Autodesk.Revit.DB.ExternalService;
 using BradeLia.Common.Products;
 using BradeLia.Fab.Authentication;
 using Newtonsoft.Json;

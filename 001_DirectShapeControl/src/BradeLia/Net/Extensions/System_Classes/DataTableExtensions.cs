@@ -66,6 +66,44 @@ namespace BradeLia.Net.Extensions.System_Classes
         }
 
         /// <summary>
+        /// Turns each row back into a new <typeparamref name="T"/>, setting the writable properties whose
+        /// name (or <see cref="DataTableColumnNameAttribute"/> name) is a column of the table. Empty
+        /// cells leave the property at its default; text is converted to the property's type.
+        /// </summary>
+        public static List<T> FromDataTable<T>(this DataTable table) where T : new()
+        {
+            var result = new List<T>();
+            if (table == null)
+            {
+                return result;
+            }
+
+            var properties = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(x => x.CanWrite && x.GetIndexParameters().Length == 0)
+                .Select(x => (property: x, column: table.Columns.Contains(x.Name) ? x.Name : x.GetCustomAttribute<DataTableColumnNameAttribute>()?.GetColumnName()))
+                .Where(x => x.column != null && table.Columns.Contains(x.column))
+                .ToList();
+
+            foreach (DataRow row in table.Rows)
+            {
+                var item = new T();
+                foreach (var (property, column) in properties)
+                {
+                    var value = row[column];
+                    if (value == null || value == DBNull.Value || (value is string text && text.Length == 0 && property.PropertyType != typeof(string)))
+                    {
+                        continue;
+                    }
+
+                    property.SetValue(item, convert(value, property.PropertyType));
+                }
+                result.Add(item);
+            }
+
+            return result;
+        }
+
+        /// <summary>
         /// Writes the table as tab-separated text, the column names first when <paramref name="includeHeaders"/> is set.
         /// </summary>
         public static void CreateTsv(this DataTable table, string filePath, bool includeHeaders = true, bool append = false)
@@ -115,6 +153,28 @@ namespace BradeLia.Net.Extensions.System_Classes
             return value.Contains(delimiter) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r")
                 ? "\"" + value.Replace("\"", "\"\"") + "\""
                 : value;
+        }
+
+        private static object convert(object value, Type type)
+        {
+            var targetType = Nullable.GetUnderlyingType(type) ?? type;
+            if (targetType.IsInstanceOfType(value))
+            {
+                return value;
+            }
+
+            var text = value.ToString();
+            if (targetType.IsEnum)
+            {
+                return Enum.Parse(targetType, text);
+            }
+
+            if (targetType == typeof(Guid))
+            {
+                return Guid.Parse(text);
+            }
+
+            return Convert.ChangeType(text, targetType, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static bool isSimple(Type type)

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.ElementDistillation.Serialized;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters;
 using System;

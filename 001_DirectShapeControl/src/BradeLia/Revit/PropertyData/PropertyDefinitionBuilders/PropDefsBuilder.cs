@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using BradeLia.Revit.ElementDistillation.Serialized;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using BradeLia.Revit.ElementDistillation.Serialized;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.PropertyData.PropertyDefinitionBuilders;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;

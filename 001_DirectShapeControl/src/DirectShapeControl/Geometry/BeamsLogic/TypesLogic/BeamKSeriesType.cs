@@ -325,7 +325,7 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
                 var start1 = GetMaxZEnd(curves[0]);
                 var start2 = GetMaxZEnd(curves[1]);
 
-                resultLines.Add(Line.CreateBound(start1, end: start2));
+                resultLines.Add(Line.CreateBound(start1, start2));
             }
 
             return resultLines;

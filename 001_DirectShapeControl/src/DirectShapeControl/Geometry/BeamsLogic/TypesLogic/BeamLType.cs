@@ -22,12 +22,12 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
             (XYZ Point, bool WasIntersectionFound) tuple = TopClampUtils.FindIntersection(profileLine, inputData.PipeLine, inputData.Position);
 
             // The first search is the default side and sets isDownSideUsed to true; only when it
-            // misses is the findDownSideIntersection search tried, which leaves the flag false.
+            // misses is the perpendicular search tried, which leaves the flag false.
             if (tuple.WasIntersectionFound)
                 isDownSideUsed = true;
             else
             {
-                tuple = TopClampUtils.FindIntersection(profileLine, inputData.PipeLine, inputData.Position, findDownSideIntersection: true);
+                tuple = TopClampUtils.FindIntersection(profileLine, inputData.PipeLine, inputData.Position, isPerpendicular: true);
 
                 if (tuple.WasIntersectionFound)
                     isDownSideUsed = false;

@@ -39,8 +39,8 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
             }
             else
             {
-                tupleFirstLine = TopClampUtils.FindIntersection(firstLine, inputData.PipeLine, inputData.Position, findDownSideIntersection: true);
-                tupleSecondLine = TopClampUtils.FindIntersection(secondLine, inputData.PipeLine, inputData.Position, findDownSideIntersection: true);
+                tupleFirstLine = TopClampUtils.FindIntersection(firstLine, inputData.PipeLine, inputData.Position, isPerpendicular: true);
+                tupleSecondLine = TopClampUtils.FindIntersection(secondLine, inputData.PipeLine, inputData.Position, isPerpendicular: true);
 
                 // The alternate search needs hits on both lines; otherwise the result is empty.
                 if (tupleFirstLine.WasIntersectionFound && tupleSecondLine.WasIntersectionFound)

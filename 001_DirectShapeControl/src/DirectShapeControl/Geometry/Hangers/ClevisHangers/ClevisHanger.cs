@@ -7,7 +7,6 @@ using static DirectShapeControl.Static.Constants;
 using BradeLia.Maths.Units;
 using System;
 using System.Collections.Generic;
-using static BradeLia.Revit.TypeId.Extensions.ForgeTypeIdExtensions;
 using DirectShapeModel.Catalogs;
 using BradeLia.Revit.VectorMath;
 using System.Numerics;

@@ -6,13 +6,11 @@ using System.Collections.Generic;
 using BradeLia.Logging;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Attachment;
-using BradeLia.Revit.StructureElements.Metals;
 using BradeLia.Revit.VectorMath;
 using BradeLia.Revit;
 using Autodesk.Revit.Attributes;
 using BradeLia.Revit.ElementDistillation;
 using System.Security.Cryptography;
-using BradeLia.Revit.Geometry;
 using DirectShapeModel.Hangers.Settings;
 
 namespace DirectShapeControl.Geometry.Hangers.PipeRollerHangers

@@ -11,7 +11,6 @@ using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeModel.Hangers.Settings;
 using BradeLia.Maths;
 using BradeLia.Revit;
-using BradeLia.Revit.StructureElements.Metals;
 using BradeLia.Revit.VectorMath;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

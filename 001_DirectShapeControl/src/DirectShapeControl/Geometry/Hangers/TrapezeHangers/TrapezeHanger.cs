@@ -86,7 +86,7 @@ namespace DirectShapeControl.Geometry.Hangers.TrapezeHangers
             // in the same order.
             var result = rodsCenters.Select((rodCenter, index) =>
                 GeometryUtils.CreateCylinder(rodCenter,
-                XYZ.BasisZ, Properties.Rods[index].Length, Properties.Rods[index].Diameter / 2, transform)).ToList();
+                XYZ.BasisZ, Properties.Rods[index].Length, Properties.Rods[index].Diameter / 2, transform)).ToList<GeometryObject>();
 
             // An axis line is added for each rod next to its solid cylinder.
             result.AddRange(rodsCenters.Select((created, index) =>

@@ -7,7 +7,6 @@ using DirectShapeControl.Model.Hardware;
 using DirectShapeControl.Model.HangerClamps;
 using DirectShapeControl.Model.WeldedBeamAttachment.WeldedBeamAttachmentDimensions;
 using DirectShapeControl.Model.WeldedBeamAttachments;
-using BradeLia.Maths.Statistics;
 using BradeLia.Maths.Units;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -1,12 +1,9 @@
 using System.Linq;
-using BradeLia.Maths.Language;
 using DirectShapeControl.Model.Hangers.Dimensions;
 using DirectShapeControl.Model.Hangers.Dimensions.Base;
 using BradeLia.Maths.Units;
 using System.Collections.Generic;
 using BradeLia.Maths.Geometry;
-using BradeLia.Maths.Geometry.Helpers;
-using BradeLia.Maths.Units.Helpers;
 
 namespace DirectShapeControl.Model.Hangers.Dimensions
 {

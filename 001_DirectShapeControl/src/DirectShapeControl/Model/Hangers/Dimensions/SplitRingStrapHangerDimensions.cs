@@ -1,11 +1,9 @@
 using System;
-using BradeLia.Maths.Language;
 using DirectShapeControl.Model.Hangers.Dimensions;
 using DirectShapeControl.Model.Hangers.Dimensions.Base;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Hangers.Dimensions.HangerDimensions.JsonModels;
 using BradeLia.Maths.Geometry;
-using BradeLia.Maths.Geometry.Helpers;
 using BradeLia.Maths.Units;
 using Newtonsoft.Json;
 

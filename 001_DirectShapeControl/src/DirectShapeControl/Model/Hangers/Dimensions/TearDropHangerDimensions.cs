@@ -2,7 +2,6 @@ using System;
 using DirectShapeModel.Catalogs;
 using DirectShapeModel.Hangers.Dimensions.HangerDimensions.JsonModels;
 using DirectShapeControl.Model.Hangers.Dimensions.Base;
-using BradeLia.Maths.Language;
 using BradeLia.Maths.Units;
 using Newtonsoft.Json;
 

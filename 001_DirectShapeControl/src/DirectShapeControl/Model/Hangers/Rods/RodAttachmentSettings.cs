@@ -1,7 +1,6 @@
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Static;
 using DirectShapeControl.UI;
-using BradeLia.Net.Extensions.Base;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

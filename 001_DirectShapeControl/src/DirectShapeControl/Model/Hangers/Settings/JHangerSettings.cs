@@ -5,13 +5,11 @@ using DirectShapeControl.Static;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.UI.Extensions;
-using BradeLia.UI.Extensions.BradeLia.UI.Extensions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Fitting = BradeLia.MEP.Extensions.Fitting;
 
 namespace DirectShapeControl.Model.Hangers.Settings
 {

@@ -7,7 +7,6 @@ using DirectShapeControl.UI;
 using DirectShapeControl.Utils;
 using Galrinix;
 using BradeLia.Maths.Units;
-using BradeLia.Net.Extensions.Base;
 using BradeLia.Net.Extensions.Primitives;
 using Newtonsoft.Json;
 using System;

@@ -17,7 +17,6 @@ using BradeLia.Maths;
 using BradeLia.Maths.Units;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Net.Extensions.System_Classes;
-using BradeLia.Net.UI.Extensions;
 using BradeLia.UI.Extensions;
 using Newtonsoft.Json;
 using Rules;

@@ -818,7 +818,7 @@ namespace DirectShapeControl.UI.ViewModel.Rules
 
         public string PipeClampType
         {
-            get => HangerPlacementRulesCondition.PipeClampType.GetEnumDescription();
+            get => HangerPlacementRulesCondition.PipeClampType.GetDescription();
             set
             {
                 // A description that matches no PipeClampTypes value stores the enum default.

@@ -28,7 +28,7 @@ namespace DirectShapeControl.UI.Views.Rules
         /// </summary>
         private void window_content_rendered(object sender, EventArgs e)
         {
-            Log.Instance.Info($"{this}: Time to open dialog: {Stopwatch.Elapsed}", printDate: true);
+            Log.Instance.Info($"{this}: Time to open dialog: {Stopwatch.Elapsed}");
         }
     }
 }

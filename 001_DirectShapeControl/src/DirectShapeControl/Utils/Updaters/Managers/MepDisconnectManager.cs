@@ -11,7 +11,6 @@ using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.Utilities;
 using BradeLia.Traversal.Revit;
-using BradeLia.Versioning;
 using Galrinix;
 using Galrinix.Revit.Filters;
 using BradeLia.Revit.VectorMath;

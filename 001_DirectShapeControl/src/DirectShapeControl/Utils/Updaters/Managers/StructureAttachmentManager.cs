@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.Structure;
 using DirectShapeControl.Extensions;
 using static DirectShapeControl.Static.Constants.Geometry;
 using BradeLia.Revit.Utilities;
-using BradeLia.Versioning;
 
 namespace DirectShapeControl.Utils.Updaters.Managers
 {

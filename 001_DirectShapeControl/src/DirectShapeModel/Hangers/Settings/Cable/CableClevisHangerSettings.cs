@@ -106,7 +106,7 @@ namespace DirectShapeModel.Hangers.Settings.Cable
 			// tolerance, so a size of exactly MepSizeMax still matches; returns null when no
 			// single-hanger condition covers it.
 			return Conditions.FirstOrDefault(cond =>
-				cond.HangerType.IsSingleHangerType() &&
+				HangerModelUtils.IsSingleHangerType(cond.HangerType) &&
 				ScalarMath.IsGreaterThanEqualTo(Math.Max(mepSize.Width, mepSize.Height), cond.MepSizeMin, 1e-06) &&
 				ScalarMath.IsLessThanEqualTo(Math.Max(mepSize.Width, mepSize.Height), cond.MepSizeMax, 1e-06));
 		}

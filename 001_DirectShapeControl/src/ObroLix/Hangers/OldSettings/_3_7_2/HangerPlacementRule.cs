@@ -1,4 +1,3 @@
-using FabPro_Common.Constants;
 using ObroLix.Hangers.UI;
 using ObroLix.Hangers.Views;
 using ObroLix.HELPERS;

@@ -1,17 +1,10 @@
-using BradeLia.Configuration;
 using BradeLia.Controllers;
-using BradeLia.Extensions.Object;
 using BradeLia.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.PropertyData;
 using BradeLia.ViewModels;
 using BradeLia.XMLSettings;
-using BIMPro_Applications.SnowmanGame;
-using BIMPro_Applications.SnowmanGame.UI;
-using BIMProLicensing.Controllers;
-using BIMProLicensing.ViewModels;
-using FabProDotNetModels.Database;
 using ObroLix.HELPERS;
 using ObroLix.ProjectManagement;
 using Autodesk.Revit.DB;

@@ -9,13 +9,10 @@ namespace BIMPro.Dev.Commands.Tools.ItemPropertyComparison
     using Creation;
     using BradeLia.Revit.ElementDistillation;
     using FabProObjectProperties_Revit.PropertyDefinitions;
-    using ObroLix.Curves;
     using ObroLix.HELPERS;
     using ObroLix.HELPERS.Creation;
     using ObroLix.HELPERS.Extensions;
     using ObroLix.ProjectManagement;
-    using ObroLix.ProjectManagement.ExternalEvents;
-    using ObroLix.ProjectManagement.Glossary;
     using HangerWorksPro_Revit.PropertyDefinitions;
     using BradeLia.Controllers;
     using BradeLia.PropertyData.PropertyDefinitions;
@@ -23,7 +20,6 @@ namespace BIMPro.Dev.Commands.Tools.ItemPropertyComparison
     using BradeLia.Revit.Utilities;
     using IxviDex.Entities;
     using BradeLia.Revit.PropertyData;
-    using BradeLia.Revit.PropertyData.ElementDataProviders;
     using BradeLia.Revit.PropertyData.PropertyDefinitions;
     using BradeLia.Revit.PropertyData.PropertyDefinitionBuilders;
     using BradeLia.Revit.PropertyData.PropertyKeyInterpreter;
@@ -41,7 +37,6 @@ namespace BIMPro.Dev.Commands.Tools.ItemPropertyComparison
     using System.Windows.Controls.Primitives;
     using System.Windows.Data;
     using System.Xml.Serialization;
-    using ViewFrames_Revit.Annotation;
     using ViewFrames_Revit.Sheets;
     using UIDocument = Autodesk.Revit.UI.UIDocument;
 

@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
 using BradeLia.PropertyData.PropertyDefinitions;
-using BradeLia.Tree.Revit;
-using BradeLia.Tree;
 using BradeLia.Revit.Extensions;
 
 namespace BradeLia.Revit.PropertyData.PropertyDefinitions.Class

@@ -21,4 +21,8 @@ namespace BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters
     {
         new IParameter_PropDefinition Clone();
     }
+
+    public interface IParameter_PropDefinition<TProp> : IParameter_PropDefinition, IElementPropertyDefinition<TProp>
+    {
+    }
 }

@@ -10,7 +10,6 @@ using DirectShapeControl.Utils;
 using DirectShapeModel.Enums;
 using DirectShapeModel.Hangers.Settings;
 using BradeLia.Revit.ElementDistillation;
-using BradeLia.Revit.ElementDistillation.DTO;
 using Galrinix.Revit;
 using Galrinix.Revit.Filters;
 

@@ -20,7 +20,6 @@ using DirectShapeModel.Enums;
 using DirectShapeModel.Hangers.Settings;
 using BradeLia.Maths;
 using BradeLia.Maths.Units;
-using BradeLia.Maths.Units.Geometry;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;
 using Galrinix.Revit;
@@ -168,8 +167,8 @@ namespace DirectShapeControl.Geometry.Hangers.RoundStrapHangers.Builder
                 var hangerCenter = GetGeometryCenterByCenter(XYZ.Zero);
                 var position = hangerCenter + XYZ.BasisZ.Multiply(fieldPointZOffset + depth)
                     + XYZ.BasisX * (0.5 * horizontalOffset);
-                // The point is converted to millimetres for the field point model.
-                var localPoint = transform.OfPoint(position).AsVector3(Galrinix.Utils.InternalUnitDisplayType.Mm);
+                // The point is kept in model units, as the other hangers' field points are.
+                var localPoint = transform.OfPoint(position).AsVector3(9);
                 var existingLeftPoint = _hanger.Properties.FieldPoints.FirstOrDefault();
                 
                 // Only the first field point is kept. It is created with index 0 when the list is

@@ -17,7 +17,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.Events
 
             // The prompt appears only when ParametersUpToDate returns true. The version is updated
             // only after the user clicks OK; Cancel leaves it unchanged.
-            if (document.ParametersUpToDate() && MessageBox.Show(Constants.UI.UPDATE_VERSION_INFO,
+            if (ModelMaintenanceUtils.ParametersUpToDate(document) && MessageBox.Show(Constants.UI.UPDATE_VERSION_INFO,
                     Constants.UI.INFO_TITLE,
                     MessageBoxButton.OKCancel, MessageBoxImage.Asterisk) == MessageBoxResult.OK)
                 cm.UpdateVersion();

@@ -19,7 +19,6 @@ using Galrinix.Revit.Filters;
 using BradeLia.Revit.Extensions;
 using System.Linq;
 using System.ComponentModel.Composition;
-using BradeLia.Revit.Forms.UowWindows;
 using Autodesk.Revit.UI.Selection;
 
 namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
@@ -357,7 +356,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
                     .Where(mep => mep != null)
                     .ToList();
 
-                var groupedGalrinix = galrinix.GroupGalrinixBySpacing(includeInsulation: trapezeHangerSettings.IncludeInsulation.GetValueOrDefault(), mSpacing: minTierHeight);
+                var groupedGalrinix = galrinix.GroupGalrinixBySpacing(includeInsulation: trapezeHangerSettings.IncludeInsulation.GetValueOrDefault(), tolerance: minTierHeight);
 
                 DistributeGalrinixBetweenSplitTiers(groupedGalrinix, tiers);
             }

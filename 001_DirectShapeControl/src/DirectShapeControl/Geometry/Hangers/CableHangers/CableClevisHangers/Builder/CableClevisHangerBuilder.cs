@@ -13,8 +13,6 @@ using DirectShapeModel.Hangers.Settings;
 using DirectShapeModel.Hangers.Settings.Cable;
 using DirectShapeControl.Utils;
 using Galrinix.Revit;
-using BradeLia.Maths.VectorMath.Vector3DVectorMath;
-using BradeLia.Net.Extensions.Enums;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.VectorMath;
 using System;

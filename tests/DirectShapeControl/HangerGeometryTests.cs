@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using DirectShapeControl.Attachment;
+using DirectShapeControl.Geometry.Utils;
+using DirectShapeControl.Model;
+using DirectShapeControl.Model.Enums;
+using DirectShapeModel;
+using Xunit;
+using static DirectShapeControl.Static.Constants;
+
+namespace BIMPro.Tests.DirectShapeControl
+{
+    // Where hanger parts go: tier attachment heights, trapeze centring and rod attachment mode.
+    public class HangerGeometryTests
+    {
+        private const double Depth = 0.15;
+        private const double Hardware = 0.05;
+
+        private static TrapezeModel Tier(TrapezeHangerTierTypes type, bool inverted) =>
+            new TrapezeModel { Type = type, IsInverted = inverted, TierSize = new ChannelSize(Depth, Depth, 0.01) };
+
+        // Distance is how far the attachment sits above the tier; Offset is the rod's clamp offset.
+        [Fact]
+        public void StrutTierAttachesOnTopOfTheChannel_InvertedOnTheMaterial()
+        {
+            var thickness = Geometry.Trapeze.TIER_MATERIAL_THICKNESS;
+
+            var upright = Tier(TrapezeHangerTierTypes.Strut, false).GetStrutNutAttachmentPoint(Hardware, false);
+            var inverted = Tier(TrapezeHangerTierTypes.Strut, true).GetStrutNutAttachmentPoint(Hardware, false);
+
+            Assert.Equal(Hardware + Depth, upright.Distance, 9);
+            Assert.Equal(Hardware + Depth, upright.Offset, 9);
+            Assert.Equal(Hardware + thickness, inverted.Distance, 9);
+            Assert.Equal(Hardware + Depth, inverted.Offset, 9);
+        }
+
+        [Fact]
+        public void DoubleStrutStacksTwoChannels_LAngleWithNutHasNoAttachment()
+        {
+            var thickness = Geometry.Trapeze.TIER_MATERIAL_THICKNESS;
+
+            var doubleStrut = Tier(TrapezeHangerTierTypes.DoubleStrut, false).GetStrutNutAttachmentPoint(Hardware, false);
+            var angleWithNut = Tier(TrapezeHangerTierTypes.LAngle, false).GetStrutNutAttachmentPoint(Hardware, true);
+
+            Assert.Equal(Depth + thickness + Hardware, doubleStrut.Distance, 9);
+            Assert.Equal(2 * Depth + Hardware, doubleStrut.Offset, 9);
+            Assert.Equal((0d, 0d), angleWithNut);
+        }
+
+        // The trapeze centre moves by half the difference of the outer rods, mirrored for hangers
+        // facing south or east.
+        [Fact]
+        public void TrapezeCentreShiftsByHalfTheOuterRodDifference()
+        {
+            var rods = new List<TrapezeRodModel> { new TrapezeRodModel { Diameter = 4, Strut = 2 }, new TrapezeRodModel { Diameter = 2 } };
+            var point = new XYZ(10, 5, 0);
+
+            var facingNorth = rods.ShiftByRodsSettings(point, Transform.Identity);
+            var facingSouth = rods.ShiftByRodsSettings(point, Transform.CreateRotation(XYZ.BasisZ, System.Math.PI));
+
+            Assert.True(facingNorth.IsAlmostEqualTo(new XYZ(8, 5, 0)));
+            Assert.True(facingSouth.IsAlmostEqualTo(new XYZ(12, 5, 0)));
+        }
+
+        [Fact]
+        public void RodAttachmentIsAutomaticForNearestStructureAndUnchosenLevelAbove()
+        {
+            Assert.True(Attachable.IsAutomatic(RodAttachment.NEAREST_STRUCTURE, "any"));
+            Assert.True(Attachable.IsAutomatic(RodAttachment.LEVEL_ABOVE, INVALID_GUID));
+            Assert.False(Attachable.IsAutomatic(RodAttachment.LEVEL_ABOVE, "level-id"));
+            Assert.False(Attachable.IsAutomatic(RodAttachment.REFERENCE_PLANE, INVALID_GUID));
+        }
+    }
+}

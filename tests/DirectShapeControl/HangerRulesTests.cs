@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Linq;
+using BradeLia.Maths.Units;
+using DirectShapeControl.Model;
+using DirectShapeControl.Model.Enums;
+using DirectShapeControl.Model.Rules;
+using DirectShapeControl.Utils;
+using Newtonsoft.Json;
+using Rules;
+using Rules.Model;
+using Xunit;
+
+namespace BIMPro.Tests.DirectShapeControl
+{
+    // Placement and coupler rules: which sizes a rule covers, and how stored rules load.
+    public class HangerRulesTests
+    {
+        private static Length Inches(string text) => new Length(text, LengthUnits.FractionalFootInches);
+
+        private static double Feet(string text) => Inches(text)[LengthUnits.DecimalFeet];
+
+        // A rod longer than a condition's maximum length gets that condition's coupler.
+        [Fact]
+        public void LongRodGetsTheCouplerOfTheConditionCoveringItsSize()
+        {
+            var settings = new RodCouplerSettings();
+            settings.RodCouplerConditions.Add(new RodCouplerCondition(Inches("3/8\""), new Condition(ConditionOperators.TO, Inches("1/2\""))) { Coupler = "Small", MaxLength = Inches("6'") });
+            settings.RodCouplerConditions.Add(new RodCouplerCondition(Inches("5/8\""), new Condition(ConditionOperators.ONLY, null)) { Coupler = "Large", MaxLength = Inches("6'") });
+
+            Assert.Equal("Small", settings.GetConditionByRodSizeAndLength(Feet("1/2\""), 8)?.Coupler);
+            Assert.Equal("Large", settings.GetConditionByRodSizeAndLength(Feet("5/8\""), 8)?.Coupler);
+            // Not longer than the maximum, or a size no condition covers: no coupler.
+            Assert.Null(settings.GetConditionByRodSizeAndLength(Feet("1/2\""), 6));
+            Assert.Null(settings.GetConditionByRodSizeAndLength(Feet("3/4\""), 8));
+        }
+
+        [Fact]
+        public void ConditionWithoutASizeOrAnEndNeverCoversARod()
+        {
+            var noStart = new RodCouplerCondition(null, new Condition(ConditionOperators.TO, Inches("1/2\"")));
+            var noEnd = new RodCouplerCondition(Inches("3/8\""), new Condition(ConditionOperators.TO, null));
+
+            Assert.False(noStart.InRange(Feet("3/8\"")));
+            Assert.False(noEnd.InRange(Feet("3/8\"")));
+        }
+
+        // Rules saved with the old hanger type names load under the current names.
+        [Fact]
+        public void StoredRulesWithOldHangerTypeNamesLoadUnderCurrentNames()
+        {
+            var rule = new HangerPlacementRule();
+            rule.Conditions[HangerRuleAssignment.SINGLE].Add(new HangerPlacementRulesCondition { HangerType = "J" });
+            rule.Conditions[HangerRuleAssignment.MUlTIPLE].Add(new HangerPlacementRulesCondition { HangerType = "P1000" });
+            var model = new HangerPlacementRulesModel { Name = "Pipe", HangerPlacementRules = new List<HangerPlacementRule> { rule } };
+
+            var json = JsonConvert.SerializeObject(new List<HangerPlacementRulesModel> { model });
+            var loaded = JsonConvert.DeserializeObject<List<HangerPlacementRulesModel>>(json,
+                new JsonSerializerSettings { Converters = new List<JsonConverter> { new PlacementRuleConverter() } });
+
+            var loadedRule = loaded.Single().HangerPlacementRules.Single();
+            Assert.Equal("J-Hanger", loadedRule.Conditions[HangerRuleAssignment.SINGLE].Single().HangerType);
+            Assert.Equal("Strut", loadedRule.Conditions[HangerRuleAssignment.MUlTIPLE].Single().HangerType);
+        }
+
+        [Fact]
+        public void OldTierTypeNamesReadAsTheCurrentTierTypes()
+        {
+            Assert.Equal(TrapezeHangerTierTypes.Strut, JsonConvert.DeserializeObject<TrapezeHangerTierTypes>("\"P1000\""));
+            Assert.Equal(TrapezeHangerTierTypes.LAngle, JsonConvert.DeserializeObject<TrapezeHangerTierTypes>("\"L\""));
+            Assert.Equal(TrapezeHangerTierTypes.DoubleStrut, JsonConvert.DeserializeObject<TrapezeHangerTierTypes>("\"1-5/8\\\" Double Strut\""));
+            Assert.Equal(TrapezeHangerTierTypes.StrongBack, JsonConvert.DeserializeObject<TrapezeHangerTierTypes>("\"StrongBack\""));
+        }
+
+        [Fact]
+        public void ClonedRuleIsIndependentOfTheOriginal()
+        {
+            var rule = new HangerPlacementRule();
+            rule.Conditions[HangerRuleAssignment.SINGLE].Add(new HangerPlacementRulesCondition { HangerType = "Clevis", Size = Inches("1\"") });
+
+            var copy = (HangerPlacementRule)rule.Clone();
+            copy.Conditions[HangerRuleAssignment.SINGLE].Single().HangerType = "J-Hanger";
+            copy.Conditions[HangerRuleAssignment.MUlTIPLE].Add(new HangerPlacementRulesCondition());
+
+            Assert.Equal("Clevis", rule.Conditions[HangerRuleAssignment.SINGLE].Single().HangerType);
+            Assert.Empty(rule.Conditions[HangerRuleAssignment.MUlTIPLE]);
+        }
+
+        // A new rule set takes the first free number after its name.
+        [Fact]
+        public void NewRuleSetNameSkipsNamesAlreadyTaken()
+        {
+            var model = new HangerPlacementRulesModel { Name = "Pipe" };
+            model.IncrementNameByExistenceRules(new List<string> { "Pipe", "Pipe 1" });
+            Assert.Equal("Pipe 2", model.Name);
+        }
+    }
+}
