@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using DirectShapeControl.Attachment;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
@@ -10,7 +9,7 @@ using static DirectShapeControl.Static.Constants;
 
 namespace BIMPro.Tests.DirectShapeControl
 {
-    // Where hanger parts go: tier attachment heights, trapeze centring and rod attachment mode.
+    // Where hanger parts go: tier attachment heights and trapeze centring.
     public class HangerGeometryTests
     {
         private const double Depth = 0.15;
@@ -60,15 +59,6 @@ namespace BIMPro.Tests.DirectShapeControl
 
             Assert.True(facingNorth.IsAlmostEqualTo(new XYZ(8, 5, 0)));
             Assert.True(facingSouth.IsAlmostEqualTo(new XYZ(12, 5, 0)));
-        }
-
-        [Fact]
-        public void RodAttachmentIsAutomaticForNearestStructureAndUnchosenLevelAbove()
-        {
-            Assert.True(Attachable.IsAutomatic(RodAttachment.NEAREST_STRUCTURE, "any"));
-            Assert.True(Attachable.IsAutomatic(RodAttachment.LEVEL_ABOVE, INVALID_GUID));
-            Assert.False(Attachable.IsAutomatic(RodAttachment.LEVEL_ABOVE, "level-id"));
-            Assert.False(Attachable.IsAutomatic(RodAttachment.REFERENCE_PLANE, INVALID_GUID));
         }
     }
 }

@@ -48,18 +48,15 @@ namespace BIMPro.Tests.DirectShapeControl
         [Fact]
         public void StoredRulesWithOldHangerTypeNamesLoadUnderCurrentNames()
         {
-            var rule = new HangerPlacementRule();
-            rule.Conditions[HangerRuleAssignment.SINGLE].Add(new HangerPlacementRulesCondition { HangerType = "J" });
-            rule.Conditions[HangerRuleAssignment.MUlTIPLE].Add(new HangerPlacementRulesCondition { HangerType = "P1000" });
-            var model = new HangerPlacementRulesModel { Name = "Pipe", HangerPlacementRules = new List<HangerPlacementRule> { rule } };
+            const string stored = "[{\"Name\":\"Pipe\",\"HangerPlacementRules\":[{\"Conditions\":{"
+                + "\"SINGLE\":[{\"HangerType\":\"J\"}],\"MUlTIPLE\":[{\"HangerType\":\"P1000\"},{\"HangerType\":\"Clevis\"}]}}]}]";
 
-            var json = JsonConvert.SerializeObject(new List<HangerPlacementRulesModel> { model });
-            var loaded = JsonConvert.DeserializeObject<List<HangerPlacementRulesModel>>(json,
+            var loaded = JsonConvert.DeserializeObject<List<HangerPlacementRulesModel>>(stored,
                 new JsonSerializerSettings { Converters = new List<JsonConverter> { new PlacementRuleConverter() } });
 
-            var loadedRule = loaded.Single().HangerPlacementRules.Single();
-            Assert.Equal("J-Hanger", loadedRule.Conditions[HangerRuleAssignment.SINGLE].Single().HangerType);
-            Assert.Equal("Strut", loadedRule.Conditions[HangerRuleAssignment.MUlTIPLE].Single().HangerType);
+            var conditions = loaded.Single().HangerPlacementRules.Single().Conditions;
+            Assert.Equal("J-Hanger", conditions[HangerRuleAssignment.SINGLE].Single().HangerType);
+            Assert.Equal(new[] { "Strut", "Clevis" }, conditions[HangerRuleAssignment.MUlTIPLE].Select(c => c.HangerType));
         }
 
         [Fact]

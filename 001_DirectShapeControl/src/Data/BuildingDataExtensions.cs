@@ -16,7 +16,7 @@ namespace Data
         /// part number and name. Each step consumes its piece from the shared remainder, so the
         /// order matters.
         /// </summary>
-        internal static void ParseBuildingDataFamilyName(BradeLia.Data.ItemDataSet elementData, out string manufacturer, out string material, out string materialSpecification, out string partNumberAndName, out string endPreps)
+        internal static void ParseBuildingDataFamilyName(this BradeLia.Data.ItemDataSet elementData, out string manufacturer, out string material, out string materialSpecification, out string partNumberAndName, out string endPreps)
         {
             string _familyName = elementData.GetProperty(BradeLia.Data.KeyDefs.Class.ElementType.FamilyName)?.DisplayValue;
             string _temp = string.Empty;

@@ -6,6 +6,7 @@ using BradeLia.Maths.Geometry;
 using BradeLia.Maths.Vectors;
 using BradeLia.Common.Interfaces;
 using BradeLia.Maths.Units;
+using BradeLia.Common.Enumerations;
 
 namespace Dimensions
 {
@@ -217,7 +218,7 @@ namespace Dimensions
             // Round profiles use the larger diameter of the two ends, and other profiles use the
             // largest width or height. Both ends must be non-null.
             double element_max_width;
-            if (LeftReference.Shape == BIMPro_Enumerations.BIMProShapes.Profiles.BIMPro_ShapeEnum.Round)
+            if (LeftReference.Shape == ConnectorShape.Round)
             {
                 element_max_width = Math.Max(LeftReference.Diameter, RightReference.Diameter);
             }

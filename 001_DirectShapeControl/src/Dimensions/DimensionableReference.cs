@@ -160,6 +160,15 @@ namespace Dimensions
         /// </summary>
         public DimensionableReference GetClosest(IEnumerable<DimensionableReference> others) => GetClosest(this, others) as DimensionableReference;
 
+        /// <summary>
+        /// Changes only the kind of geometry referenced (for example a face or line turned into a
+        /// point); the stored direction and origin are kept.
+        /// </summary>
+        public void UpdateDimensionableReference(string geometryObjectType)
+        {
+            GeometryObjectType = geometryObjectType;
+        }
+
         public void UpdateDimensionableReference(string geometryObjectType, Vector3? geometryDirection, Vector3? geometryOrigin)
         {
             GeometryObjectType = geometryObjectType;

@@ -17,6 +17,10 @@ namespace Dimensions_Revit
         public DimensionType DimensionType { get; }
         public double TextOffset { get; private set; }
         public double TextSize { get; private set; }
+        /// <summary>
+        /// Not read for these types; LineType throws if read, as for BIMPro_DimensionType_4_4_2_2.
+        /// </summary>
+        public BRADELIA_DimensionLineType LineType { get => throw new System.NotImplementedException(); }
 
         #endregion Properties
 

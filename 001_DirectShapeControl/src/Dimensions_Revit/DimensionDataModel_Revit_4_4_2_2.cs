@@ -5,6 +5,8 @@ using Dimensions.Common.Interfaces;
 using Dimensions.UI.DataModels;
 using ObroLix.HELPERS.Extensions;
 using BradeLia.Revit.Extensions;
+using BradeLia.Revit.VectorMath;
+using BradeLia.Maths.Vectors;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -20,6 +20,7 @@ using BradeLia.Common.Interfaces;
 using ViewFrames;
 using BradeLia.Revit.Extensions;
 using ViewFrames_Revit.Views;
+using ViewUtils = ViewFrames_Revit.Views.ViewUtils;
 
 namespace Dimensions_Revit
 {

@@ -25,6 +25,8 @@ using Grid = Autodesk.Revit.DB.Grid;
 using View = Autodesk.Revit.DB.View;
 using Level = Autodesk.Revit.DB.Level;
 using ViewFrames_Revit;
+using ObroLix.HELPERS.Extensions;
+using ElementUtils = ObroLix.HELPERS.ElementUtils;
 
 namespace Dimensions_Revit
 {
@@ -313,7 +315,7 @@ namespace Dimensions_Revit
             {
                 if (_connector.Shape == ConnectorProfileType.Rectangular)
                 {
-                    elementReference = (element as FabricationPart).GetClosestPoint(gridPoint).Reference.ConvertToLongReference(element);
+                    elementReference = GeometryUtils_4_4_2_2.GetClosestPoint((element as FabricationPart), gridPoint).Reference.ConvertToLongReference(element);
                 }
                 else if ((_connector.Shape == ConnectorProfileType.Round || _connector.Shape == ConnectorProfileType.Oval))
                 {
@@ -328,7 +330,7 @@ namespace Dimensions_Revit
             {
                 if (_connector.Shape == ConnectorProfileType.Rectangular)
                 {
-                    elementReference = (element as MEPCurve).GetClosestParallelEdge(gridPoint, bound_line.Direction).Reference;
+                    elementReference = GeometryUtils_4_4_2_2.GetClosestParallelEdge((element as MEPCurve), gridPoint, bound_line.Direction).Reference;
                 }
                 else if (_connector.Shape == ConnectorProfileType.Round || _connector.Shape == ConnectorProfileType.Oval)
                 {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
+using ObroLix.HELPERS.Extensions;
 using BradeLia.Traversal;
 
 namespace Dimensions_Revit
@@ -113,6 +114,84 @@ namespace Dimensions_Revit
             }
 
             return doesIt;
+        }
+
+        /// <summary>
+        /// The same as for a plain reference: a face whose normal is parallel to the dimension
+        /// direction, else the line ending at the reference, becomes the reference's geometry.
+        /// Returns false and leaves the reference unchanged when neither is found.
+        /// </summary>
+        public static bool UpdateRefToClosestPlaneOrLine(this DimensionableReference_4_4_2_2 reference,
+            BIMProElement_Revit dimensionedElement, XYZ dimensionDirection)
+        {
+            var element = reference.Element.Element;
+            var closestPlanarFaceByCoord = GeometryUtils_4_4_2_2.GetFaceByCoord(element, reference.Coord);
+            if (closestPlanarFaceByCoord != null && closestPlanarFaceByCoord.FaceNormal.IsParallelTo(dimensionDirection))
+            {
+                reference.UpdateDimensionableReference(closestPlanarFaceByCoord.Reference, closestPlanarFaceByCoord);
+                return true;
+            }
+
+            var closestLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(element, reference.Coord, false);
+            if (closestLine != null)
+            {
+                reference.UpdateDimensionableReference(closestLine.Reference, closestLine);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// True when the element on the far side of this reference's end connector is a
+        /// non-straight element that also belongs to the reference set.
+        /// </summary>
+        public static bool DimToFittingInsteadOfStriaght(this DimensionableReference_4_4_2_2 straightReference,
+            IEnumerable<DimensionableReference_4_4_2_2> referenceSet, BIMProElementPool elementPool)
+        {
+            var set = new HashSet<BIMProElement_Revit>(referenceSet.Select(x => x.Element));
+            var endConnector = straightReference.Element.ConnectorDatas.OfType<BradeLia.Revit.ElementDistillation.ConnectorData_Revit>()
+                .Where(p => p.RevitConnectorType != BradeLia.Common.Enumerations.RevitConnectorType.Curve)
+                .FirstOrDefault(p => p.CoordinateXYZ.IsAlmostEqualTo(straightReference.Coord));
+            if (endConnector == null)
+            {
+                return false;
+            }
+
+            return endConnector.TraverseToDepth(1)
+                .Any(conData => conData.Id != straightReference.Element.Element.Id.ToString()
+                    && conData is BIMProElement_Revit revitEl && !revitEl.IsStraight && set.Contains(revitEl));
+        }
+
+        /// <summary>
+        /// The Revit reference of the geometry the reference stands on: its reference point's, or
+        /// else its element's nearest geometry of the reference's kind, origin and direction.
+        /// </summary>
+        public static Reference GetClosestReference(this DimensionableReference_Revit reference)
+        {
+            Element element = (Element)reference.ReferencePoint ?? reference.Element?.Element;
+            if (element == null)
+            {
+                return null;
+            }
+
+            return GeometryUtils_4_4_2_2.GetGeometryObjects(element)
+                .GetClosestReferenceForDimensioning(element.Document, reference.Coord, reference.GeometryObjectType, reference.GeometryOrigin, reference.GeometryDirection)
+                ?.ConvertToLongReference(element);
+        }
+
+        public static Reference GetReference(this DimensionableReference_Revit reference) => reference.GetClosestReference();
+
+        /// <summary>
+        /// The references in order; references with no Revit reference are left out.
+        /// </summary>
+        public static ReferenceArray GetReferenceArray(this IEnumerable<DimensionableReference_Revit> references)
+        {
+            var referenceArray = new ReferenceArray();
+            foreach (var reference in references.Select(x => x.GetReference()).Where(x => x != null))
+            {
+                referenceArray.Append(reference);
+            }
+            return referenceArray;
         }
     }
 }

@@ -29,8 +29,8 @@ namespace Dimensions_Revit
     {
         public new ConnectorProfileType Shape
         {
-            get => base.Shape;
-            set => base.Shape = value;
+            get => (ConnectorProfileType)base.Shape;
+            set => base.Shape = (ConnectorShape)value;
         }
 
         public new BIMProElement_Revit Element
@@ -86,7 +86,7 @@ namespace Dimensions_Revit
         )
         {
             // The symbol must be active before instances of it can be placed.
-            var familySymbol = doc.GetFamilySymbol("FabPro_ReferencePoint.rfa", "FabPro_ReferencePoint");
+            var familySymbol = FamilyUtils.GetFamilySymbol(doc, "FabPro_ReferencePoint.rfa", "FabPro_ReferencePoint");
             if (familySymbol != null && !familySymbol.IsActive)
             {
                 familySymbol.Activate();
@@ -109,21 +109,21 @@ namespace Dimensions_Revit
                         // does not place duplicates.
                         if (_DimensionableReferenc.Coord != null && _DimensionableReferenc.ReferencePoint == null)
                         {
-                            FamilyInstance referencePoint = doc.CreateReferencePoint(familySymbol, _DimensionableReferenc.Coord);
+                            FamilyInstance referencePoint = GeometryUtils_4_4_2_2.CreateReferencePoint(familySymbol, _DimensionableReferenc.Coord);
                             _DimensionableReferenc.ReferencePoint = referencePoint;
                             // Tags the point with its owner's element id so it can be traced back
                             // to that element.
-                            referencePoint.SetOrCreateParameterValue(
-                                KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(),
+                            ParameterHelpers.SetParameterValue(
+                                KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(referencePoint),
                                 _DimensionableReferenc.Element.Element.Id.GetValue_Integer(),
-                                _DimensionableReferenc.Element.Element.Id.GetValue_Integer().ToString());
+                                _DimensionableReferenc.Element.Element.Id.GetValue_Integer().ToString(), true);
 
                             // Stores the id of the connector at the point's location, or 0 when no
                             // connector lies there.
                             int connId = allConnectors
                                 .FirstOrDefault(p => p.Origin.IsAlmostEqualTo(_DimensionableReferenc.Coord))?.Id ?? 0;
 
-                            referencePoint.get_Parameter(KeyDefs.BIMPro.FpPointId.GUID).SetOrCreateParameterValue(connId, connId.ToString());
+                            ParameterHelpers.SetParameterValue(referencePoint.get_Parameter(KeyDefs.BIMPro.FpPointId.GUID), connId, connId.ToString(), true);
 
                             // add reference points to assembly of their owner
                             var assemblyId = _DimensionableReferenc.Element.Element.AssemblyInstanceId;
@@ -163,7 +163,7 @@ namespace Dimensions_Revit
         {
             if (ReferencePoint == null || !(ReferencePoint.Category.Id.GetValue_Integer().Equals(-2000151)) || Coord == null || Coord.IsAlmostEqualTo(XYZ.Zero)) return;
 
-            var lineToUpdateWith = ReferencePoint.GetReferencePointLine();
+            var lineToUpdateWith = GeometryUtils_4_4_2_2.GetReferencePointLine(ReferencePoint);
             GeometryObjectType = GeometryObjectTypes.LineEnd0;
             GeometryDirection = lineToUpdateWith.Direction;
             GeometryOrigin = lineToUpdateWith.Origin;

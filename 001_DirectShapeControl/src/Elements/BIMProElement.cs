@@ -17,7 +17,7 @@ namespace Elements
     /// connectors, center, dimensions and item data. The host side (BIMProElement_Revit) fills
     /// these in; the form-type tests below read FormType, the parameter tests read the item data.
     /// </summary>
-    public abstract class BIMProElement : ITraversable, IHasCoordinates, IMaterialComputable, IServiceComputable, ISizeComputable, ILengthComputable, IDescriptionComputable
+    public abstract class BIMProElement : ITraversable, IHasCoordinates, IMaterialComputable, IServiceComputable, ISizeComputable, ILengthComputable, IDescriptionComputable, IEndPrepsComputable
     {
         /// <summary>
         /// Set by the host side; the item data is read on first use of ElementData.
@@ -70,6 +70,11 @@ namespace Elements
                 return new VectorBasis(firstConnector.VectorDirection, Center?.VectorCoordinate);
             }
         }
+
+        /// <summary>
+        /// The element id as a number; null when the id is not numeric.
+        /// </summary>
+        int? IEndPrepsComputable.Id => int.TryParse(Id, out int id) ? id : null;
 
         public CoordinateModel GetCenter()
         {

@@ -61,7 +61,7 @@ namespace FieldPoints_Revit
             {
                 if (this._elementPool == null && Doc != null)
                 {
-                    this._elementPool = new BIMProElementPool(Doc, null);
+                    this._elementPool = new BIMProElementPool(Doc);
                 }
                 return this._elementPool;
             }
@@ -73,8 +73,8 @@ namespace FieldPoints_Revit
 		internal Result RunPointConverting()
 		{
 			Log.Instance.Info("RunPointConverting start");
-			Log.Instance.Info(this.ActiveUIDoc.GetLogRevitModel());
-			Log.Instance.Info(this.ActiveUIDoc.GetLogCommandView());
+			Log.Instance.Info(ParameterNames.GetLogRevitModel(this.ActiveUIDoc));
+			Log.Instance.Info(ParameterNames.GetLogCommandView(this.ActiveUIDoc));
 			List<FamilySymbol> availableFamilySymbols = new FilteredElementCollector(this.ActiveUIDoc.Document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().ToList<FamilySymbol>();
 			// The first symbol of the point layout family is only a presence check here; the APL
 			// branch reassigns it for each point.

@@ -3,6 +3,7 @@ using Autodesk.Revit.UI.Selection;
 using ObroLix.FieldPoints;
 using ObroLix.FieldPoints.UI;
 using ObroLix.HELPERS;
+using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Families;
 using ObroLix.HELPERS.Parameters;
 using BradeLia.Data;
@@ -181,12 +182,12 @@ namespace FieldPoints_Revit
                                 XYZ _pt = new XYZ(Convert.ToDouble(_fieldPointComparisonView.XDelta), Convert.ToDouble(_fieldPointComparisonView.YDelta), Convert.ToDouble(_fieldPointComparisonView.ZDelta));
                                 FamilyInstance _fieldPointFI = Doc.Create.NewFamilyInstance((_pt - _dlg._basePoint) / _conversionFactor, fieldPointSymbol, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 
-                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointType.GUID).SetParameterValue(_fieldPointComparisonView.PointType, _fieldPointComparisonView.PointType);
-                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointName.GUID).SetParameterValue(_fieldPointComparisonView.Name, _fieldPointComparisonView.Name);
-                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointDescription.GUID).SetParameterValue(_fieldPointComparisonView.DescriptionDelta, _fieldPointComparisonView.DescriptionDelta);
-                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.m_point_status.GUID).SetParameterValue(_fieldPointComparisonView.PointStatus, _fieldPointComparisonView.PointStatus);
+                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointType.GUID).SetParameterValue(_fieldPointComparisonView.PointType);
+                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointName.GUID).SetParameterValue(_fieldPointComparisonView.Name);
+                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointDescription.GUID).SetParameterValue(_fieldPointComparisonView.DescriptionDelta);
+                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.m_point_status.GUID).SetParameterValue(_fieldPointComparisonView.PointStatus);
                                 // A new point has no owner, so the owner id is cleared.
-                                KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(_fieldPointFI).SetParameterValue(string.Empty, string.Empty);
+                                KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(_fieldPointFI).SetParameterValue(string.Empty);
                             }
                             else if (_fieldPointComparisonView.ChangeTypeDisplay == FieldPointChangeType.Update.GetDescription())
                             {
@@ -226,9 +227,9 @@ namespace FieldPoints_Revit
                                         _fieldPointFI.Location.Move(init / _conversionFactor);                                    
                                 }
 
-                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointType.GUID).SetParameterValue(_fieldPointComparisonView.PointType, _fieldPointComparisonView.PointType);
-                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointDescription.GUID).SetParameterValue(_importedFieldPoint.Description, _importedFieldPoint.Description);
-                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.m_point_status.GUID).SetParameterValue(_fieldPointComparisonView.PointStatus, _fieldPointComparisonView.PointStatus);
+                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointType.GUID).SetParameterValue(_fieldPointComparisonView.PointType);
+                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.FpPointDescription.GUID).SetParameterValue(_importedFieldPoint.Description);
+                                _fieldPointFI.get_Parameter(KeyDefs.BIMPro.m_point_status.GUID).SetParameterValue(_fieldPointComparisonView.PointStatus);
                             }
                         }
                         // All additions and updates are committed together or not at all.

@@ -42,7 +42,7 @@ namespace ProductivityTools_Revit
         /// <param name="firstConnector"></param> moving element
         /// <param name="secondConnector"></param> base element connector
         /// <returns></returns>
-        public static (TransactionStatus, bool) ConnectElements(this Document Doc, Element firstElement, Connector firstConnector, 
+        public static (TransactionStatus Status, bool) ConnectElements(this Document Doc, Element firstElement, Connector firstConnector, 
             Connector secondConnector, List<ElementId> additionalElementsIdForMove = null)
         {
             // A null list is replaced by an empty one so that Append below always has a list to
@@ -83,7 +83,7 @@ namespace ProductivityTools_Revit
 
                 status = Doc.WrapInTransaction(() =>
                 {
-                    _ = ElementTransformUtils.MoveElements(Doc, ElementsIdForMove, vector);
+                    ElementTransformUtils.MoveElements(Doc, ElementsIdForMove, vector);
                     // The connector is looked up again by id after the move rather than reused, so
                     // the connection uses the moved connector.
                     connectionStatus = FabricationPart.ConnectAndCouple(Doc, firstElement.FindConnectorById(firstConnectorId), secondConnector);
@@ -92,7 +92,7 @@ namespace ProductivityTools_Revit
             }
             status = Doc.WrapInTransaction(() =>
             {
-                _ = ElementTransformUtils.MoveElements(Doc, ElementsIdForMove, secondConnector.Origin - firstElement.FindConnectorById(firstConnectorId).Origin);
+                ElementTransformUtils.MoveElements(Doc, ElementsIdForMove, secondConnector.Origin - firstElement.FindConnectorById(firstConnectorId).Origin);
 
                 firstElement.FindConnectorById(firstConnectorId).ConnectTo(secondConnector);
             }, "Connect elements");
@@ -199,7 +199,7 @@ namespace ProductivityTools_Revit
             {
                 return Doc.WrapInTransaction(() =>
                 {
-                    _ = ElementTransformUtils.RotateElements(Doc, ids, rotationAxis, angle);
+                    ElementTransformUtils.RotateElements(Doc, ids, rotationAxis, angle);
 
                 }, " Match Rotation");
             }
@@ -218,7 +218,7 @@ namespace ProductivityTools_Revit
 
             return Doc.WrapInTransaction(() =>
             {
-                _ = ElementTransformUtils.MoveElements(Doc, ids, projPoint - connector.Origin);
+                ElementTransformUtils.MoveElements(Doc, ids, projPoint - connector.Origin);
             }, "Align Elements By Connectors");
         }
 
@@ -241,7 +241,7 @@ namespace ProductivityTools_Revit
 
             return Doc.WrapInTransaction(() =>
             {
-                _ = ElementTransformUtils.RotateElements(Doc, ids, rotationAxis, angle + Math.PI);
+                ElementTransformUtils.RotateElements(Doc, ids, rotationAxis, angle + Math.PI);
             }, "Align by slope");
         }
 
@@ -341,7 +341,7 @@ namespace ProductivityTools_Revit
         /// <param name="flangeConnector"></param>
         /// <returns></returns>
         public static (Element, Connector, Element, Connector)? GetNextFreeElementAndConnector(Element parentElement, Connector parentConnector,
-            Element flange, Connector flangeConnector)
+            Element flange = null, Connector flangeConnector = null)
         {
             // Takes the first reference owned by a different element. With more than one such
             // reference, the others are ignored.

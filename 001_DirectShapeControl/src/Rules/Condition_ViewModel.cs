@@ -21,7 +21,7 @@ namespace Rules
         {
             // Reading never returns null: a missing size reads as 0 decimal inches, and a clone is
             // returned so edits to it don't reach the model.
-            get => Condition.Size?.Clone() as Length ?? new Length(0, LengthUnits.DecimalInches);
+            get => Condition.Size?.Clone() ?? new Length(0, LengthUnits.DecimalInches);
             set
             {
                 var oldValue = Condition.Size;

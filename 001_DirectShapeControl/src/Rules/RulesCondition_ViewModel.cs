@@ -29,7 +29,7 @@ namespace Rules
         public Length Size
         {
             // Never returns null: a missing size reads as 0 decimal inches.
-            get => RulesCondition.Size?.Clone() as Length ?? new Length(0, LengthUnits.DecimalInches);
+            get => RulesCondition.Size?.Clone() ?? new Length(0, LengthUnits.DecimalInches);
             set
             {
                 var oldValue = RulesCondition.Size;

@@ -47,7 +47,7 @@ namespace Spooling_Revit
             using (var swg = WarningSuppressions.SuppressCreateSpoolSheetWarning(ActiveUIDoc.Application))
             {
                 using (var progress = new ObroLix.BRADELIA.WPF.ProgressForm("Manage Spools", "Refreshing Spool Data", assemblies.Count,
-                    allowCancel: true, allowMinimize: false, allowBusyIndicator: true))
+                    isCancellable: true))
                 {
                     // All assemblies share one transaction, so cancelling rolls back the changes
                     // already made to earlier assemblies too.

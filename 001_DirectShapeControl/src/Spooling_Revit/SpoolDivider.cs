@@ -84,7 +84,7 @@ namespace Spooling_Revit
           Element target,
           params SharedParameterDefinition[] definitions)
         {
-            GenericExtensions.ForEach<SharedParameterDefinition>((IEnumerable<SharedParameterDefinition>)definitions, (Action<SharedParameterDefinition>)(def => SpoolDivider.WriteProperty(source, target, def)));
+            BradeLia.Net.Extensions.System_Classes.CollectionExtensions.ForEach<SharedParameterDefinition>((IEnumerable<SharedParameterDefinition>)definitions, (Action<SharedParameterDefinition>)(def => SpoolDivider.WriteProperty(source, target, def)));
         }
 
         private static void WriteProperty(

@@ -17,13 +17,12 @@ using System.Windows.Threading;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Application;
 using ObroLix.HELPERS.Creation;
+using Creation;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.ProjectManagement;
 using ObroLix.ProjectManagement.Views;
 using ObroLix.ProjectManagement.UI;
 using ObroLix.BRADELIA.WPF;
-using ElementExtensions = BradeLia.Revit.Extensions.ElementExtensions;
-using RevitEntities = Elements.Entities.RevitEntities;
 using Revit_Core.Controllers;
 using IxviDex.Entities;
 using BradeLia.Revit.Utilities;
@@ -57,6 +56,16 @@ namespace Spooling_Revit
     /// </summary>
     public class SpoolManagerUploader_Revit
     {
+        /// <summary>
+        /// The word shown in the balloon when a batch upload ends.
+        /// </summary>
+        private enum BatchUploadStatus
+        {
+            Success,
+            Failure,
+            Error,
+        }
+
         private const string WPF_APP_NAME = "BradeLia_DesktopApp.exe";
         private const string DESKTOP_APP_PATH = @"C:\ProgramData\FabPro\BradeLia_DesktopApp";
 
@@ -173,7 +182,7 @@ namespace Spooling_Revit
                 // IDs, so the upload parameters carry those values.
                 var spoolViews = _settings.SelectedSpoolViews.Values.ToList();
 
-                TransactionUtils.WrapInTransaction(_doc, () => _settings.SetUploadParameters(spoolViews), "Upload Drawings");
+                TransactionUtils.WrapInTransaction(_doc, () => SpoolUploadFinished_ParameterExtensions.SetUploadParameters(_settings, spoolViews), "Upload Drawings");
             });
         }
 
@@ -403,7 +412,7 @@ namespace Spooling_Revit
                 if (jobId <= 0)
                 {
                     invalidElements.Add(
-                        ((fabProObject.BimProElement as BIMProElement_Revit)?.Element.Id).GetLogElementId());
+                        ParameterNames.GetLogElementId((fabProObject.BimProElement as BIMProElement_Revit)?.Element.Id));
                     continue;
                 }
 
@@ -411,7 +420,7 @@ namespace Spooling_Revit
                 if (packageId <= 0)
                 {
                     elementsWithoutPackageIds.Add(
-                        ((fabProObject.BimProElement as BIMProElement_Revit)?.Element.Id).GetLogElementId());
+                        ParameterNames.GetLogElementId((fabProObject.BimProElement as BIMProElement_Revit)?.Element.Id));
                     continue;
                 }
 
@@ -588,9 +597,9 @@ namespace Spooling_Revit
 
 
                 if (element.Element.Category != null
-                                        && ElementDistillation.CategoryHelpers.AssemblyCategories.Contains((BuiltInCategory)element.Element.Category.Id.GetValue_Integer()))
+                                        && BradeLia.Revit.ElementDistillation.CategoryHelpers.AssemblyCategories.Contains((BuiltInCategory)element.Element.Category.Id.GetValue_Integer()))
                 {
-                    if (ElementDistillation.CategoryHelpers.InvalidCatsForCalcs.Contains((BuiltInCategory)element.Element.Category.Id.GetValue_Integer()))
+                    if (BradeLia.Revit.ElementDistillation.CategoryHelpers.InvalidCatsForCalcs.Contains((BuiltInCategory)element.Element.Category.Id.GetValue_Integer()))
                         continue;
 
                     if (element.FormType == BradeLia.Common.Enumerations.FormType.Ignore)
@@ -1010,13 +1019,12 @@ namespace Spooling_Revit
                         updateFabProObjects(_response.FabProObjects.SelectMany(a => a.Results).ToList());
                     }
 
-                    // Failed maps to Failure and FailedOperation maps to Error; every other
-                    // status, including unknown ones, is reported as Success.
+                    // Failed maps to Failure; every other status, including unknown ones, is
+                    // reported as Success. (The first commit also mapped a FailedOperation status
+                    // to Error, but IxviDex's ResponseStatus has no such member.)
                     var status = _response.Status == ResponseStatus.Failed
-                        ? Status.Failure
-                        : _response.Status == ResponseStatus.FailedOperation
-                            ? Status.Error
-                            : Status.Success;
+                        ? BatchUploadStatus.Failure
+                        : BatchUploadStatus.Success;
 
                     BalloonManager.ShowBalloon(
                         "Batch uploading is finished",

@@ -41,7 +41,7 @@ namespace Spooling_Revit
                 transactionGroup.Start();
 
                 //Suppress the WarningMessagePopup for the unsheet/unplace assembly process
-                using (var Suppress = Application.WarningSuppressions.SuppressBreakSpoolWarning(uiDocument.Application))
+                using (var Suppress = BradeLia.Revit.Application.WarningSuppressions.SuppressBreakSpoolWarning(uiDocument.Application))
                 {
                     TransactionUtils.WrapInTransaction(document, () =>
                     {
@@ -62,7 +62,7 @@ namespace Spooling_Revit
                 var firstColorOptions = new List<ColorSelection>();
                 // When the settings file holds no colour entries, the defaults are loaded so the
                 // merged spool still gets coloured.
-                var spoolColorSettings = new SettingsXML<ColorSpoolsSettings>(Application.RevitRunTime.SettingsFileLocation);
+                var spoolColorSettings = new SettingsXML<ColorSpoolsSettings>(BradeLia.Revit.Application.RevitRunTime.SettingsFileLocation);
                 if (!spoolColorSettings.XMLSettings.Settings.Any())
                 {
                     spoolColorSettings.XMLSettings.GetDefaultSettings();

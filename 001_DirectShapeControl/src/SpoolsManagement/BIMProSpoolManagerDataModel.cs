@@ -15,6 +15,7 @@ using System.IO;
 using ObroLix.Spools.Views;
 using ObroLix.Spools;
 using ObroLix.HELPERS;
+using TaskDialog = Autodesk.Revit.UI.TaskDialog;
 
 namespace SpoolsManagement
 {
@@ -103,7 +104,7 @@ namespace SpoolsManagement
                             {
                                 item.PdfPath = pdfPath;
                                 item.HasPdf = true;
-                                setPdfPathToSpool(item, pdfPath, isFilePath: false);
+                                setPdfPathToSpool(item, pdfPath, wrapInEvent: false);
                                 UpdateFilters();
                             }
                         }
@@ -204,7 +205,7 @@ namespace SpoolsManagement
                             {
                                 selectedSpool.HasPdf = true;
                                 selectedSpool.PdfPath = pdfPath;
-                                setPdfPathToSpool(selectedSpool, pdfPath, isFilePath: false);
+                                setPdfPathToSpool(selectedSpool, pdfPath, wrapInEvent: false);
                             }
                         }
                     }));
@@ -249,9 +250,9 @@ namespace SpoolsManagement
                     {
                         selectedSpool.HasPdf = true;
                         selectedSpool.PdfPath = majFilePath;
-                        // Unlike the folder path, this write is not routed through the external
-                        // event handler, and it passes isFilePath: true.
-                        setPdfPathToSpool(selectedSpool, majFilePath, isFilePath: true);
+                        // Unlike the folder path, this runs straight from the UI callback, so the
+                        // write itself is routed through the external event (wrapInEvent: true).
+                        setPdfPathToSpool(selectedSpool, majFilePath, wrapInEvent: true);
                     }
                 }
             }

@@ -31,8 +31,8 @@ namespace Tags_Revit
             set => _modelParameters = new Lazy<List<PropertyView>>(() => value); 
         }
 
-        private ValteZoElementPool _elementPool;
-        internal ValteZoElementPool ElementPool
+        private BIMProElementPool _elementPool;
+        internal BIMProElementPool ElementPool
         {
             get
             {
@@ -41,7 +41,7 @@ namespace Tags_Revit
                 if (_elementPool == null && _uiDoc != null)
                 {
                     var selectedOrViewElements = Selections.GetSelectedOrActiveViewElements(_uiDoc);
-                    _elementPool = new ValteZoElementPool(_uiDoc.Document,
+                    _elementPool = new BIMProElementPool(_uiDoc.Document,
                         ElementDataPool.Include.Parameters, selectedOrViewElements);
                 }
 
@@ -59,7 +59,7 @@ namespace Tags_Revit
             // Deferred so the element pool is only built when parameters are first read. The list
             // is sorted by property name.
             _modelParameters = new Lazy<List<PropertyView>>(() => ElementPool.ElementDataPool.UniqueProperties
-                .Select(x => new PropertyView(x)).OrderBy(x => x.PropertyName).ToList());
+                .Select(x => new PropertyView(x, null)).OrderBy(x => x.PropertyName).ToList());
         }
 
         public bool TagExists(string tagName)
@@ -93,7 +93,7 @@ namespace Tags_Revit
                 .Cast<FamilySymbol>()
                 .Where(x => CategoryHelpers.SpoolAnnotationTagsCategories
                     .Contains((BuiltInCategory)x.Category.BuiltInCategory))
-                .Select(x => ValteZoFamilyName.GetFullName(x.FamilyName, x.Name))
+                .Select(x => BIMProFamilyName.GetFullName(x.FamilyName, x.Name))
                 .Distinct()
                 .ToList();
 

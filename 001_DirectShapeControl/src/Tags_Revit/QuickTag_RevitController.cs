@@ -21,7 +21,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Tags.Model;
 using Tags.UI;
-using Tags.ViewModel;
 using ViewFrames_Revit.Sheets;
 using ViewFrames_Revit.Views;
 
@@ -192,7 +191,7 @@ namespace Tags_Revit
         {
             var elements = GetSearchElements(search);
             return new HashSet<ItemProperty>(QuickTag_FormData.ElementPool.ElementDataPool.GetElementDataSets(elements).Where(x=>x != null).SelectMany(x => x.ItemProperties).Distinct())
-                .Select(p => new PropertyView(p))
+                .Select(p => new PropertyView(p, null))
                 .OrderBy(p => p.PropertyName)
                 .ToList();
         }
@@ -288,7 +287,7 @@ namespace Tags_Revit
                     // preferred; otherwise the first other element found is used. A connector with
                     // no neighbour adds nothing, so the list can be shorter than the connector
                     // count.
-                    var nodes = connector.TraverseToDepth(5).OfType<BIMProElement_Revit>().ToList();
+                    var nodes = Traversal.TraverseToDepth(connector, 5).OfType<BIMProElement_Revit>().ToList();
                     var nearestElement = nodes.FirstOrDefault(p => p.Element.Id != bimproElement.Element.Id && p.IsStraight);
                     if (nearestElement == null) nearestElement = nodes.FirstOrDefault(p => p.Element.Id != bimproElement.Element.Id);
                     if (nearestElement != null) pairs[bimproElement.Element].Add(nearestElement.Element);
@@ -411,7 +410,7 @@ namespace Tags_Revit
             // The padding keeps adjacent tags from touching.
             gridHeight += 0.05;
             gridWidth += 0.05;
-            var grid = new BIMProViewGrid(uiDoc.ActiveView, gridInput.GetBBoxCenter(), gridWidth, gridHeight);
+            var grid = new BIMProViewGrid(uiDoc.ActiveView, GeometryUtils_4_4_2_2.GetBBoxCenter(gridInput), gridWidth, gridHeight);
             var bimProElements = elements.Select(x => BIMProElement_Revit.Create(x, QuickTag_FormData.ElementPool)).Where(p => p != null).ToList();
             grid.AssignContents(bimProElements);
             return grid;

@@ -111,9 +111,8 @@ namespace CalviRex
 
         /// <summary>
         /// Creates or updates the fabrication items (POST to the revit-items route, with
-        /// ignore_revisions 1 or 0). A 502 proxy page, which the service is known to answer with
-        /// after it has saved the items, is read as a soft error: the data then has
-        /// <see cref="FabProResponse.IgnoreErrorResponse"/> set.
+        /// ignore_revisions 1 or 0). A failed answer comes with empty data; a 502 proxy page is read
+        /// as a soft error, with <see cref="FabProResponse.IgnoreErrorResponse"/> set.
         /// </summary>
         public static Task<RestResponse<FabProResponse>> PostFabProObjects(string apiUrl, IEnumerable<FabProDataMessage> fabProObjects, bool ignoreRevisions, CancellationToken cancellationToken = default)
         {
@@ -223,8 +222,8 @@ namespace CalviRex
 
         /// <summary>
         /// Sends the request and reads an OK body into <typeparamref name="T"/>. For a response
-        /// type that can ignore errors (<see cref="IIgnorableErrorResponse"/>), a failed answer the
-        /// type calls ignorable gives data with IgnoreErrorResponse set.
+        /// type that can ignore errors (<see cref="IIgnorableErrorResponse"/>), a failed answer gives
+        /// empty data whose IgnoreErrorResponse says whether the type calls the error ignorable.
         /// </summary>
         private static async Task<RestResponse<T>> executeAsync<T>(string apiUrl, IRestRequest request, CancellationToken cancellationToken) where T : class
         {
@@ -246,13 +245,11 @@ namespace CalviRex
             }
             else if (raw.StatusCode != HttpStatusCode.OK && typeof(IIgnorableErrorResponse).IsAssignableFrom(typeof(T)))
             {
+                // The caller reads the data of a failed answer to learn whether it may go on.
                 var ignorable = (IIgnorableErrorResponse)Activator.CreateInstance(typeof(T));
                 var error = new ErrorResponse { Status = raw.StatusCode, Message = raw.StatusDescription, Content = raw.Content ?? string.Empty };
-                if (ignorable.IsIgnorableError(error))
-                {
-                    ignorable.IgnoreErrorResponse = true;
-                    response.Data = (T)ignorable;
-                }
+                ignorable.IgnoreErrorResponse = ignorable.IsIgnorableError(error);
+                response.Data = (T)ignorable;
             }
 
             if (raw.StatusCode != HttpStatusCode.OK && string.IsNullOrEmpty(response.ErrorMessage))

@@ -47,6 +47,11 @@ namespace IxviDex.Entities
         /// Drawings starts as null here, unlike the empty lists used elsewhere. Callers must assign
         /// it before iterating.
         /// </summary>
+        /// <summary>
+        /// For reading the message back from the pipe.
+        /// </summary>
+        public DrawingResponseMessage() { }
+
         public DrawingResponseMessage(int successedMessages, int failedMessages, long timeSpent) : base(successedMessages, failedMessages, timeSpent)
         {
             Drawings = null;

@@ -8,6 +8,11 @@ namespace IxviDex.Entities
     public class FabProResponseMessage : ResponseMessage
     {
         public List<FabProResultInfo> FabProResults { get; set; }
+
+        /// <summary>
+        /// For reading the message back from the pipe.
+        /// </summary>
+        public FabProResponseMessage() { }
         
         /// <summary>
         /// The counts and time are kept by the base class; the result list is stored as given, so
@@ -24,6 +29,8 @@ namespace IxviDex.Entities
     {
         public string GloballyUniqueId { get; set; }
         public int? Id { get; set; }
+
+        public FabProResultInfo() { }
 
         /// <summary>
         /// Id is nullable, so a result can carry a GUID with no server id.

@@ -80,13 +80,15 @@ namespace BradeLia.Data
     /// <summary>
     /// A shared parameter of the hanger model (KeyDefs.HangerWorksPro), written as (guid, parameter name).
     /// </summary>
-    internal class KeyDefinition_SharedParam_HangerWorksPro : KeyDefinition_GUID
+    internal class KeyDefinition_SharedParam_HangerWorksPro : KeyDefinition_GUID, ISharedParameter
     {
-        public string PropertyName { get; }
+        public string Name { get; }
+
+        Guid ISharedParameter.GUID => GUID;
 
         public KeyDefinition_SharedParam_HangerWorksPro(string guid, string propertyName) : base(new Guid(guid))
         {
-            PropertyName = propertyName;
+            Name = propertyName;
         }
 
         public static implicit operator KeyDefinition_SharedParam_HangerWorksPro((string guid, string propertyName) parameter) =>

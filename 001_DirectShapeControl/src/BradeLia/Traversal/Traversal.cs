@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace BradeLia.Traversal
 {
-	public class Traversal
+	public static class Traversal
 	{
 		internal static HashSet<string> DisallowedTraversalCategoryIds = new HashSet<string>() { "OST_DuctInsulations", "OST_PipeInsulations", "OST_FabricationDuctworkInsulation", "OST_FabricationPipeworkInsulation", "OST_DuctCurvesInsulation", "OST_PipeCurvesInsulation", "OST_DuctFittingInsulation", "OST_PipeFittingInsulation", "OST_DuctSystem", "OST_PipingSystem", "OST_DuctLinings", "OST_FabricationDuctworkLining", "OST_DuctCurvesLining", "OST_DuctFittingLining" };
 
@@ -337,7 +337,7 @@ namespace BradeLia.Traversal
 			}
 		}
 
-		internal static List<BradeLia.Data.ITraversable> TraverseToDepth(ConnectorData startConnector, int allowedDepth)
+		internal static List<BradeLia.Data.ITraversable> TraverseToDepth(this ConnectorData startConnector, int allowedDepth)
 		{
 			List<BradeLia.Data.ITraversable> results = new List<BradeLia.Data.ITraversable>();
 			traverseToDepth(ref results, startConnector, null, allowedDepth, 0);

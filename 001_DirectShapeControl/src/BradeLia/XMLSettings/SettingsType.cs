@@ -66,6 +66,12 @@ namespace BradeLia.XMLSettings
         RandomsSettings,
 
         [Description("UploadDataSettings")]
-        UploadDataSettings
+        UploadDataSettings,
+
+        /// <summary>
+        /// Settings of the host model itself, kept in the settings file location as is.
+        /// </summary>
+        [Description("HostModel")]
+        HostModel
     }
 }

@@ -1,5 +1,6 @@
 using static BradeLia.Revit.PropertyData.PropDefs;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
+using ValteZo = BradeLia.Revit.PropertyData.PropDefs.BIMPro;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Dimensions.Common.Attributes;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
 using Dimensions.UI;

@@ -1,3 +1,4 @@
+using Dimensions.Common.Attributes;
 using Dimensions.Common.Enumerations;
 using Dimensions.Common.Interfaces;
 using Dimensions.UI;
@@ -115,7 +116,7 @@ namespace Dimensions.DimensionRules
         /// Each call builds a new card with a fresh outlet options object; the card is not cached.
         /// </summary>
         public UserControl GetExpandedCard() =>
-            new DimensionRule_Expanded_Linear(new DimensionBuilderOptions.OLetOptions());
+            new DimensionRule_Expanded_Linear(new UI.DimensionBuilderOptions.OLetOptions());
 
         public override IBIMProSettingsRuleBase Clone() =>
             CloneFields<DimensionRule_OLets_4_4_2_2>();
@@ -232,7 +233,7 @@ namespace Dimensions.DimensionRules
             new DimensionRule_Collapsed_Linear();
 
         public UserControl GetExpandedCard() =>
-            new DimensionRule_Expanded_Linear(new DimensionBuilderOptions.OverallRuns());
+            new DimensionRule_Expanded_Linear(new UI.DimensionBuilderOptions.OverallRuns());
 
         public override IBIMProSettingsRuleBase Clone() =>
             CloneFields<DimensionRule_OverallRun_4_4_2_2>();
@@ -305,7 +306,7 @@ namespace Dimensions.DimensionRules
         /// The expanded card uses the OverallSpool options, not options named after edge-to-edge.
         /// </summary>
         public UserControl GetExpandedCard() =>
-            new DimensionRule_Expanded_Linear(new DimensionBuilderOptions.OverallSpool());
+            new DimensionRule_Expanded_Linear(new UI.DimensionBuilderOptions.OverallSpool());
 
         public override IBIMProSettingsRuleBase Clone() =>
             CloneFields<DimensionRule_OverallEdgeToEdge_4_4_2_2>();
@@ -368,7 +369,7 @@ namespace Dimensions.DimensionRules
             new DimensionRule_Collapsed_Linear();
 
         public UserControl GetExpandedCard() =>
-            new DimensionRule_Expanded_Linear(new DimensionBuilderOptions.RollingOffsets());
+            new DimensionRule_Expanded_Linear(new UI.DimensionBuilderOptions.RollingOffsets());
 
         public override IBIMProSettingsRuleBase Clone() =>
             CloneFields<DimensionRule_RollingOffsets_4_4_2_2>();

@@ -19,6 +19,7 @@ using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.VectorMath;
 using BradeLia.UI.Extensions;
+using BradeLia.Revit.ElementDistillation;
 using View = Autodesk.Revit.DB.View;
 using Line = Autodesk.Revit.DB.Line;
 
@@ -342,7 +343,7 @@ namespace Dimensions_Revit.Engine
 
             // A separate pool is created for wrapping the box instances, apart from the factory's
             // ElementPool.
-            var _elementPool =  new BIMProElementPool(doc, null);
+            var _elementPool =  new BIMProElementPool(doc);
             return FamilyUtils.GetAllFamilyInstances(doc, familyName).Select(x => BIMProElement_Revit.Create(x, _elementPool));
             
         }

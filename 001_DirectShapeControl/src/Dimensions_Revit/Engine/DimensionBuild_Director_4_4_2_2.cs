@@ -581,11 +581,11 @@ namespace Dimensions_Revit.Engine
                     // its normal. Other views use the view's own sketch plane.
                     var _plane = _is3dView ? PlaneExtensions.CreateByNormalAndOrigin_Safe(hangerRef.Element.Basis.Z.AsXYZ(), hangerRef.Coord, false) : SketchableView.Plane;
                     var _doc = hangerRef.Element.Element.Document;
-                    var _origin = _plane.ProjectOnto(hangerRef.Coord);
+                    var _origin = hangerRef.Coord.ProjectOnto(_plane);
                     // References that project within 1/384 of the datum along the direction are
                     // dropped, since they would give a near-zero segment. In Revit's internal feet
                     // that is 1/32 inch.
-                    foreach (var _ref in refs.Where(x => _plane.ProjectOnto(x.Coord).DistanceTo(hangerRef.Coord, direction) > 1.0 / 384.0))
+                    foreach (var _ref in refs.Where(x => x.Coord.ProjectOnto(_plane).DistanceTo(hangerRef.Coord, direction) > 1.0 / 384.0))
                     {
                         // A straight is left out when DimToFittingInsteadOfStriaght says the
                         // fitting should carry the dimension instead.
@@ -755,7 +755,7 @@ namespace Dimensions_Revit.Engine
                         var _startElement = _hits.First();
                         // Hits are ordered by distance from the connector furthest from the first
                         // hit, so the list follows the run from one end.
-                        var _startConnector = ElementUtils_4_4_2_2.GetFurthestConnector(_startElement.CenterXYZ, _hits.Select(p => p.Element));
+                        var _startConnector = ObroLix.HELPERS.ElementUtils.GetFurthestConnector(_startElement.CenterXYZ, _hits.Select(p => p.Element));
                         _hits = _hits.OrderBy(p => p.CenterXYZ.DistanceTo(_startConnector.Origin)).ToList();
                     }
 
@@ -878,7 +878,7 @@ namespace Dimensions_Revit.Engine
             foreach (var _straight in _straights)
             {
                 List<BIMProElement_Revit> set = new List<BIMProElement_Revit>();
-                foreach (var connector in ElementUtils_4_4_2_2.GetConnectorsSortedById(_straight.Element, true))
+                foreach (var connector in BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(_straight.Element, true))
                 {
                     foreach (Connector _otherConnector in connector.AllRefs)
                     {
@@ -904,7 +904,7 @@ namespace Dimensions_Revit.Engine
             // Outlets already paired with a straight are excluded from the disconnected lookup.
             var _setMemberElementsNet = _olets.SelectMany(x => x.Select(y => y));
 
-            var _disconnectedTaps = _allOLets.Except(_setMemberElementsNet).GetDisconnectedOLetOrTaps().Where(x => x.IsOLet);
+            var _disconnectedTaps = Selections.GetDisconnectedOLetOrTaps(_allOLets.Except(_setMemberElementsNet)).Where(x => x.IsOLet);
             _olets.AddRange(groupDisconnectedOletsWithStraight(_straights, _disconnectedTaps));
 
             return _olets;
@@ -922,7 +922,7 @@ namespace Dimensions_Revit.Engine
 
             foreach (var _tap in _allTaps)
             {
-                foreach (var connector in ElementUtils_4_4_2_2.GetConnectorsSortedById(_tap.Element, true))
+                foreach (var connector in BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(_tap.Element, true))
                 {
                     foreach (Connector _otherConnector in connector.AllRefs)
                     {
@@ -939,7 +939,7 @@ namespace Dimensions_Revit.Engine
             }
             var _setMemberElementsNet = _taps.SelectMany(x => x.Select(y => y));
 
-            var _disconnectedTaps = _allTaps.Except(_setMemberElementsNet).GetDisconnectedOLetOrTaps().Where(x => x.IsTap);
+            var _disconnectedTaps = Selections.GetDisconnectedOLetOrTaps(_allTaps.Except(_setMemberElementsNet)).Where(x => x.IsTap);
             _taps.AddRange(groupDisconnectedOletsWithStraight(_straights, _disconnectedTaps));
 
             return _taps;
@@ -951,7 +951,7 @@ namespace Dimensions_Revit.Engine
             foreach (var _stranded in _disconnectedTaps)
             {
                 // Distances are measured from the stranded part's primary connector.
-                var _connector = ElementUtils_4_4_2_2.GetConnectorsSortedById(_stranded.Element, true).FirstOrDefault(p => p.GetMEPConnectorInfo().IsPrimary);
+                var _connector = BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(_stranded.Element, true).FirstOrDefault(p => p.GetMEPConnectorInfo().IsPrimary);
                 List<double> _distanceSet = new List<double>();
                 foreach (var _straightPiece in _straightElements)
                 {
@@ -983,7 +983,7 @@ namespace Dimensions_Revit.Engine
             if (_rule == null) return _offsetRolls;
 
             // Project coordinates use the world axes; every other choice uses the assembly basis.
-            var _basis = _rule.CoodinateSystem == CoodinateSystems.ProjectCoordinates ? new VectorBasis_Revit(XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ) : _rule.CoodinateSystem == CoodinateSystems.Global ? _assemblySet.Basis : _assemblySet.Basis;
+            var _basis = _rule.CoodinateSystem == CoodinateSystems.ProjectCoordinates ? new VectorBasis_Revit(XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ) : _rule.CoodinateSystem == CoodinateSystems.LongestStraight ? _assemblySet.Basis : _assemblySet.Basis;
             // Only sets whose first straight lies within 1 degree of no basis axis become
             // rolling-offset boxes.
             _offsetRolls.AddRange(getStraightSets(rule).Where(x => _basis.BasisVectors.Any(y => y.AsXYZ().IsParallelTo(x.FirstOrDefault(z => z.IsStraight)?.Basis.X.AsXYZ(), new Angle("1 deg")[AngleUnits.Radians])) == false).Select(x => new DimensionBox_RollingOffset_4_4_2_2(_basis as VectorBasis_Revit, x, ElementPool)));

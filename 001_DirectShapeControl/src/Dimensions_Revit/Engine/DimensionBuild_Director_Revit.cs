@@ -8,6 +8,7 @@ using Dimensions_Revit.Engine.DimensionBuilders;
 using Dimensions_Revit.Families;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
+using ObroLix.HELPERS.Extensions;
 using ObroLix.Hangers;
 using ObroLix.Spools;
 using BradeLia.Common.Enumerations;
@@ -528,7 +529,7 @@ namespace Dimensions_Revit.Engine
             // Both non-project options fall back to the assembly basis.
             var basis = parentRule.CoodinateSystem == CoodinateSystems.ProjectCoordinates ?
                 new VectorBasis_Revit(XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ) :
-                parentRule.CoodinateSystem == CoodinateSystems.XYZofSpool ?
+                parentRule.CoodinateSystem == CoodinateSystems.LongestStraight ?
                 _assemblySet.Basis : _assemblySet.Basis;
 
             sets.AddRange(getStraightSets(rule)
@@ -905,12 +906,12 @@ private List<DimensionDefinition_Revit> convertToDatumDimensions(
         var _set = new List<DimensionableReference_Revit> { hangerRef.Clone() };
 
         var _plane = _is3dView ? PlaneExtensions.CreateByNormalAndOrigin_Safe(hangerRef.Element.Basis.Z.AsXYZ(), hangerRef.Coord, false) : SketchableView.Plane;
-        var _origin = _plane.ProjectOnto(hangerRef.Coord);
+        var _origin = hangerRef.Coord.ProjectOnto(_plane);
 
         // References closer than 1/32 inch (1/12 ft × 0.03125 ≈ 0.0026 ft) to the datum along the
         // direction are dropped, so a reference that coincides with the datum is not dimensioned
         // to itself.
-        foreach (var _ref in refs.Where(x => _plane.ProjectOnto(x.Coord).DistanceTo(hangerRef.Coord, direction) > 1 / 12d * 0.03125))
+        foreach (var _ref in refs.Where(x => x.Coord.ProjectOnto(_plane).DistanceTo(hangerRef.Coord, direction) > 1 / 12d * 0.03125))
         {
             if (_ref.Element.IsStraight && _ref.DimToFittingInsteadOfStriaght(refs, ElementPool))
             {

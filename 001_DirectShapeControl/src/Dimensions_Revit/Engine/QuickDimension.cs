@@ -70,7 +70,7 @@ namespace Dimensions_Revit.Engine
             // Point-to-point mode expands the selection through a shortest-path walk over the
             // active view; otherwise only the selected elements that map to traversable pool
             // entries are kept.
-            _selectedBIMProElements = dataModel.PointToPointDimensions ? Selections.GetActiveViewElementsByShortestPathTraversal(ElementPool, Doc, _selectedElements) : _selectedElements.Select(x => ElementPool[x]).OfType<ITraversable_Revit>().ToList();
+            _selectedBIMProElements = dataModel.PointToPointDimensions ? Selections.GetActiveViewElementsByShortestPathTraversal(ElementPool, Doc, _selectedElements, ElementId.InvalidElementId) : _selectedElements.Select(x => ElementPool[x]).OfType<ITraversable_Revit>().ToList();
           
             // Default rules replace the loaded ones only when no generic settings file exists, so
             // a saved file always wins even if it holds no rules.

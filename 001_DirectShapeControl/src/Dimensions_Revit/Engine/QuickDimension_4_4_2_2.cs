@@ -73,7 +73,7 @@ namespace Dimensions_Revit.Engine
             // elements the user picked.
             var _selectedBIMProElements = _dataModel.PointToPointDimensions ? 
                                           ObroLix.HELPERS.Selections.
-                                          GetActiveViewElementsByShortestPathTraversal(ElementPool, Doc, _selectedElmts) : 
+                                          GetActiveViewElementsByShortestPathTraversal(ElementPool, Doc, _selectedElmts, ElementId.InvalidElementId) : 
                                           _selectedElmts.Select(x => ElementPool[x]).OfType<ITraversable_Revit>().ToList();
 
             // Default rules are built only when no generic settings file exists yet; a file

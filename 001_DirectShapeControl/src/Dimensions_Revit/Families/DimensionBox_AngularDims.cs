@@ -70,7 +70,7 @@ namespace Dimensions_Revit.Families
                 double length_DecimalFeet = size[LengthUnits.DecimalFeet];
 
                 // An invalid size stops the whole loop, leaving later parameters unset.
-                if (!length_DecimalFeet.IsValid())
+                if (!double.IsFinite(length_DecimalFeet))
                     return;
                 DimensionBoxFamilyInstance.LookupParameter(parameterName).Set(length_DecimalFeet);
             }
@@ -78,7 +78,7 @@ namespace Dimensions_Revit.Families
 
         private List<DimensionableReference_Revit> getDimensionReferences(Vector3 direction)
         {
-            IEnumerable<Autodesk.Revit.DB.Line> nearestLines = DimensionBox_BPElement.Element.GetLines();
+            IEnumerable<Autodesk.Revit.DB.Line> nearestLines = GeometryUtils_4_4_2_2.GetLines(DimensionBox_BPElement.Element);
             // Of the edges parallel to the direction, the one nearest the connector is used; if
             // none is parallel this is null and the property reads below throw.
             Autodesk.Revit.DB.Line nearestParallelLine_Face = nearestLines.Where(line => line.Direction.AsVector3().IsParallelTo(direction)).OrderBy(x => x.Origin.AsVector3().DistanceTo(this._connectorOrigin)).FirstOrDefault();
@@ -118,7 +118,7 @@ namespace Dimensions_Revit.Families
             doc.Regenerate();
 
             // Only the first matching box is reused, and it becomes this box's instance.
-            DimensionBoxFamilyInstance = components.FirstOrDefault(x => x.GetLines().Any(y => y.Direction.AsVector3().IsParallelTo(_referenceDirection)));
+            DimensionBoxFamilyInstance = components.FirstOrDefault(x => GeometryUtils_4_4_2_2.GetLines(x).Any(y => y.Direction.AsVector3().IsParallelTo(_referenceDirection)));
 
             if (DimensionBoxFamilyInstance == null)
                 return null;

@@ -95,7 +95,7 @@ namespace Dimensions_Revit.Families
 
         private void setParameterValuesForGivenDirection(string length_ParameterName, double length, string lengthNegated_ParameterName, double length_Negated, double tolerance)
         {
-            if (!length.IsValid())
+            if (!double.IsFinite(length))
                 return;
 
             // If both sides together are under tolerance, both get the tolerance value so the box
@@ -115,7 +115,7 @@ namespace Dimensions_Revit.Families
         {
             // Only visible edges count, so a side of the family that is hidden yields no
             // reference.
-            IEnumerable<Autodesk.Revit.DB.Line> lines = DimensionBoxFamilyInstance.GetLines().Where(x => x.Visibility == Visibility.Visible);
+            IEnumerable<Autodesk.Revit.DB.Line> lines = GeometryUtils_4_4_2_2.GetLines(DimensionBoxFamilyInstance).Where(x => x.Visibility == Visibility.Visible);
 
             // Edges are matched to each axis within one degree; the first match per axis wins.
             Autodesk.Revit.DB.Line xLine = lines.FirstOrDefault(line => line.Direction.IsParallelTo(VectorBasis.X.AsXYZ(), Math.PI / 180));

@@ -154,7 +154,7 @@ namespace Dimensions_Revit.Families
             {
                 var (dir, size) = Sizes[key];
                 // Stops at the first invalid size, leaving that and all later parameters unset.
-                if (!size.IsValid()) return;
+                if (!double.IsFinite(size)) return;
                 DimensionBoxFamilyInstance.LookupParameter(key).Set(size);
             }
         }
@@ -165,7 +165,7 @@ namespace Dimensions_Revit.Families
         /// </summary>
         private List<DimensionableReference_Revit> getDimensionReferences()
         {
-            var boxLines = DimensionBoxFamilyInstance.GetLines().Where(x => x.Visibility == Visibility.Visible);
+            var boxLines = GeometryUtils_4_4_2_2.GetLines(DimensionBoxFamilyInstance).Where(x => x.Visibility == Visibility.Visible);
             var tolerance = new Length("0.5''")[LengthUnits.DecimalFeet];
             System.Func<Line, bool> isNearElementEndConnector = line =>
                 PlacementElement.ConnectorDatas_Revit.Any(con => line.GetEndPoint(0).IsAlmostEqualTo(con.CoordinateXYZ, tolerance)) ||

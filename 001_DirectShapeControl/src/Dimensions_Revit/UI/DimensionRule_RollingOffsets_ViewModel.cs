@@ -49,9 +49,9 @@ namespace Dimensions_Revit.UI
 
                 switch (DimensionRule.CoodinateSystem)
                 {
-                    // ShortestStraight shows the LongestStraight image, the same one the default
+                    // LongestStraight shows the LongestStraight image, the same one the default
                     // branch uses for any other value.
-                    case CoodinateSystems.ShortestStraight:
+                    case CoodinateSystems.LongestStraight:
                         return EmbeddedResource.QuickDimension_RollingOffset_LongestStraight.BitmapImage;
                     case CoodinateSystems.ProjectCoordinates:
                         return EmbeddedResource.QuickDimension_RollingOffset_Project.BitmapImage;

@@ -22,8 +22,8 @@ namespace DirectShapeManagement.Utils
 			FormValues(estimatedHeadersNum, elements.Items, func);
 
 		/// <summary>
-		/// With zero slots the result is an empty string. If func returns "" for the first slots,
-		/// the first non-empty value is taken without a leading comma, so columns can shift.
+		/// With zero slots the result is an empty string. Every slot adds its fields, empty or not,
+		/// so the row keeps as many columns as the header.
 		/// </summary>
 		public static string FormValues<T>(int estimatedHeadersNum, IEnumerable<T> elements,
 			Func<T, string> func)
@@ -33,7 +33,7 @@ namespace DirectShapeManagement.Utils
 			{
 				T fittingsToAdd = elements.ElementAtOrDefault(i);
 				string valuesToAdd = func.Invoke(fittingsToAdd);
-				values = string.IsNullOrEmpty(values) ? valuesToAdd : string.Join(",", values, valuesToAdd);
+				values = i == 0 ? valuesToAdd : string.Join(",", values, valuesToAdd);
 			}
 
 			return values;

@@ -195,7 +195,7 @@ namespace DirectShapeRevitManagement.Services
             {
                 var upperAttachment = bom.Key;
 
-                var primaryAnchor = anchorManager.GetAnchor(upperAttachment);
+                var primaryAnchor = anchorManager.GetAnchorByDescription(upperAttachment);
 
                 // Attachments the anchor manager can't resolve are left out of the BOM.
                 if (primaryAnchor == null) continue;

@@ -19,7 +19,7 @@ namespace EvteRex.UserControls
         /// handler checks for that.
         /// </summary>
         private Window ParentWindow { get; set; }
-        public ImageSource LogoImage => BradeLia.Common.Products.BradeLiaProducts.CommandProduct.IconFileName.GetResourceByName()?.BitmapImage;
+        public ImageSource LogoImage => BradeLia.UI.Extensions.EmbeddedResource.GetResourceByName(BradeLia.Common.Products.BradeLiaProducts.CommandProduct.IconFileName)?.BitmapImage;
 
         public BIMProTitleBar()
         {

@@ -21,7 +21,7 @@ namespace EvteRex.Utilities
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return (bool)value ? ConditionOperators.TO : ConditionOperators.EQUAL;
+            return (bool)value ? ConditionOperators.TO : ConditionOperators.ONLY;
         }
     }
     #endregion

@@ -8,7 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ViewFrames_Revit.Sheets;
-using static ObroLix.HELPERS.Creation;
+using ObroLix.HELPERS.Creation;
+using Creation;
 
 namespace FabProObjectProperties_Revit.PropertyDefinitions
 {
@@ -31,7 +32,7 @@ namespace FabProObjectProperties_Revit.PropertyDefinitions
 			var elements = elementList.Select(x => FPO_Factory.ElementPool[x] as BIMProElement).Where(x => x != null).ToList();
 			// Dimensionable references are set on the Revit elements before the objects are read
 			// or created from them.
-			elements.OfType<BIMProElement_Revit>().SetDimensionableReferences(FPO_Factory.ElementPool as ObroLix.HELPERS.Creation.BIMProElementPool, false, asyncSetDimRefs: true);
+			elements.OfType<BIMProElement_Revit>().SetDimensionableReferences(FPO_Factory.ElementPool as ObroLix.HELPERS.Creation.BIMProElementPool, false, true);
 			var fpos = FPO_Factory.ReadOrCreateFabProObjects<ObroLix.ProjectManagement.FabProObject_Revit>(elements);
 
 			// Caution! You must return only one at a time for any tag_note_text_prop extentions that use this to work!!!

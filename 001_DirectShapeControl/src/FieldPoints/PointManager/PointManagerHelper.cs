@@ -75,7 +75,7 @@ namespace FieldPoints.PointManager
         /// <param name="pointName">The original point name.</param>
         /// 
         /// <returns>The non-numeric prefix of the pointname including the separator, or string.Empty if there is no match.</returns>
-        internal static string GetNamePrefixWithSeparator(string pointName)
+        internal static string GetNamePrefixWithSeparator(this string pointName)
         {
             if (string.IsNullOrEmpty(pointName))
             {                
@@ -99,7 +99,7 @@ namespace FieldPoints.PointManager
         /// <param name="pointName">The point name.</param>
         /// <param name="prefix">The (non-numeric) prefix portion of the point name.</param>
         /// <param name="suffixNum">The numeric suffix.</param>
-        internal static void GetNamePrefixSuffix(string pointName, out string prefix, out int suffixNum)
+        internal static void GetNamePrefixSuffix(this string pointName, out string prefix, out int suffixNum)
         {
             if (string.IsNullOrEmpty(pointName))
             {

@@ -29,6 +29,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Visibility = System.Windows.Visibility;
 
 namespace FieldPoints.Revit
 {

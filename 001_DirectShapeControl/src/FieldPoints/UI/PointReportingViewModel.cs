@@ -15,7 +15,7 @@ namespace FieldPoints.UI
         public ModelPointsFormData FormData
         {
             get { return Get<ModelPointsFormData>(); }
-            set { SetNotify(value, null, nameof(FormData)); }
+            set { SetNotify(value, default(string), nameof(FormData)); }
         }
         public IPointReportingController Controller { get; }
         public PointReportingFiltersViewModel Filters { get; set; }

@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using BradeLia.Maths.Units;
+using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.UI.Extensions;
 using BradeLia.ViewModels;
 using SelectAllLike.ViewModel;
@@ -117,6 +118,13 @@ namespace HangerWorksPro.AnchorPlacement {
         }
 
         AnchorRule ViewModel<AnchorRule>.Model => AnchorRule;
+
+        /// <summary>
+        /// Copies the rule, id included, and shares the form data with this instance.
+        /// </summary>
+        IBIMProSettingsRuleBase ICloneable<IBIMProSettingsRuleBase>.Clone() {
+            return new AnchorRule_ViewModel(AnchorRule.DeepCloneWithReflection(), FormData);
+        }
 
         System.Windows.Controls.UserControl IBIMProSettingsRule.GetCollapsedCard() {
             return new AnchorRule_Expanded();

@@ -3,6 +3,7 @@ using BradeLia.Maths.Units;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using static BradeLia.Maths.Constants;
 using BradeLia.Common.Enumerations;
 using BradeLia.Maths.Geometry;
 using BradeLia.Elements;

@@ -50,7 +50,7 @@ namespace HangerWorksPro_Revit.FabPartHangerUpdating
             Func<object, string> elemIdKeyGetter = elemId => (elemId as ElementId).GetValue_Integer().ToString();
 
             Func<object, FabPartHanger> elemIdIntGenerator
-                = elemIdInt => FabPartHanger.TryCreate(((int)elemIdInt).New(), ElementDataPool);
+                = elemIdInt => FabPartHanger.TryCreate(ElementIdUtils.New((int)elemIdInt), ElementDataPool);
 
             Func<object, string> elemIdIntKeyGetter = elemIdInt => ((int)elemIdInt).ToString();
 

@@ -229,7 +229,7 @@ internal class FabPartHanger_UpdateManager
 
         var cutLength = roundLength switch
         {
-            true => (rodLength + rodExtension).RoundTo_Ceiling(rodRoundingLength),
+            true => (rodLength + rodExtension).RoundTo_Ceiling<Length, LengthUnits>(rodRoundingLength),
             false => rodLength + rodExtension,
         };
 

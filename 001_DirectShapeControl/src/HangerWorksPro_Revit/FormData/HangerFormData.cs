@@ -7,6 +7,7 @@ using HangerWorksPro_Revit.HangerRodSizing;
 using BradeLia.Maths.Units;
 using BradeLia.Revit.Utilities;
 using BradeLia.UI.Extensions;
+using ZalraVel.Hangers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using BradeLia;
+using static BradeLia.Data.KeyDefs;
 using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementData;
@@ -13,6 +14,7 @@ using Autodesk.Revit.DB;
 using System.Data;
 using ObroLix.HELPERS.Creation;
 using HangerWorksPro_Revit.HangerRodSizing;
+using ZalraVel.Hangers;
 using BradeLia.Revit.Utilities;
 
 namespace HangerWorksPro_Revit.HangerSizing

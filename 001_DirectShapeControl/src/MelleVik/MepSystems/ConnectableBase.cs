@@ -1,3 +1,4 @@
+using Kryptec.Linq;
 using SydeNor.MepSystems.Geometry;
 using SydeNor.MepSystems.Model;
 using MelleVik.MepSystems;

@@ -178,7 +178,7 @@ namespace ObroLix.DrawingAndProductivity
                 {
                     // Built once per instance and reused for every element wrapped in the
                     // constructor.
-                    _elementPool = new BIMProElementPool(document, null);
+                    _elementPool = new BIMProElementPool(document, (List<Element>)null);
                 }
                 return _elementPool;
             }

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using BradeLia.Common.Interfaces;
 using Color = Autodesk.Revit.DB.Color;
-using MsColor = BradeLia.Common.ImageProperties.Color;
 
 namespace ObroLix.DrawingAndProductivity
 {

@@ -24,7 +24,7 @@ namespace ObroLix.HELPERS
 	/// Connector helpers for MEP elements. Connector lists come back ordered by Id, so
 	/// nearest-connector ties always go to the lower Id.
 	/// </summary>
-	internal static class ElementUtils
+	internal static class ElementUtils_4_4_2_2
 	{
 		/// <summary>
 		/// True only for connectors that have a position and are not in the piping or undefined

@@ -449,7 +449,7 @@ namespace ObroLix.HELPERS {
         /// connectors is found (the run), then the first connector whose face does not lie along
         /// that direction is returned.
         /// </summary>
-        internal static Connector GetTeeOrWyeBranchConnector(BIMProElement_Revit bimProElement) {
+        internal static Connector GetTeeOrWyeBranchConnector(this BIMProElement_Revit bimProElement) {
             Connector connector = null;
             try {
                 Document doc = bimProElement.Element.Document;

@@ -17,11 +17,10 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Point = ObroLix.HELPERS.GeometryUtils_4_4_2_2.Point;
 
-using static BradeLia.Common.Constants.Revit;
 
 namespace ObroLix.HELPERS
 {
-    using Elements = BradeLia.Common.Elements;
+    using Elements = global::Elements;
     internal static class GeometryUtils_4_4_2_2
     {
         #region Declarations
@@ -1409,11 +1408,11 @@ namespace ObroLix.HELPERS
             return list;
         }
 
-        public static IEnumerable<GeometryObject> GetGeometryObjects(Element element)
+        public static IEnumerable<GeometryObject> GetGeometryObjects(this Element element)
         {
             return GetGeometryObjects(element, ViewDetailLevel.Fine);
         }
-        public static IEnumerable<GeometryObject> GetGeometryObjects(Element element, ViewDetailLevel viewDetailLevel)
+        public static IEnumerable<GeometryObject> GetGeometryObjects(this Element element, ViewDetailLevel viewDetailLevel)
         {
             List<GeometryObject> list = new List<GeometryObject>();
             try

@@ -101,7 +101,7 @@ namespace ObroLix.HELPERS
             // The document comes from the first element only; all elements are taken to share it.
             var doc = Elements.FirstOrDefault()?.Document;
             if (doc == null) return new List<IElementSet>();
-            BIMProElementPool _elementPool = new BIMProElementPool(doc, null);
+            BIMProElementPool _elementPool = new BIMProElementPool(doc, (List<Element>)null);
             // Items that are not AssemblyInstance are dropped silently, so mixed selections only
             // return the spools.
             return Elements.Where(x => x is AssemblyInstance)

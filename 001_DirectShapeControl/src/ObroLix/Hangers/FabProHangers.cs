@@ -4,7 +4,6 @@ using BradeLia.Logging;
 using BradeLia.Maths.Units;
 using BradeLia.ViewModels;
 using System.Collections.Generic;
-using static BradeLia.UI.Controls.FCViewModel;
 using BradeLia.UI.Extensions;
 using BradeLia.XMLSettings;
 

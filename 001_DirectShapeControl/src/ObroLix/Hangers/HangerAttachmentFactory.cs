@@ -10,7 +10,6 @@ using BradeLia.Revit.ElementDistillation;
 using BradeLia.Logging;
 using BradeLia.Logging.Analytics;
 using BradeLia.Data;
-using ctrActions = ObroLix.Hangers.HangerSettingsControl.ctrActions;
 using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Families;
 

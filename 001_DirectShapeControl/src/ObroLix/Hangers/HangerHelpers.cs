@@ -21,10 +21,7 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
 using ObroLix.HELPERS.Parameters;
 using ObroLix.BRADELIA.WPF;
-using Ancillary = ObroLix.HELPERS.Ancillary;
-using Assembly = ObroLix.HELPERS.Assembly;
 using Enumerations = BradeLia.Common.Enumerations;
-using Namespaces = BradeLia.Revit.Namespaces;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using BradeLia.Data;
 using ZalraVel.Data;
@@ -32,7 +29,6 @@ using BradeLia.Common.Enumerations;
 using BradeLia.Revit.Data;
 using BradeLia.Revit;
 using ZalraVel.Hangers;
-using ZalraVel.Logging;
 
 
 namespace ObroLix.Hangers

@@ -105,7 +105,7 @@ namespace ObroLix.Hangers
             {
                 if (_elementPool == null && _doc != null)
                 {
-                    _elementPool = new BIMProElementPool(_doc, null);
+                    _elementPool = new BIMProElementPool(_doc, (List<Element>)null);
                 }
 
                 return _elementPool;

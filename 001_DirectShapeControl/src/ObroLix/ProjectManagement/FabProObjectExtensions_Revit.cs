@@ -355,7 +355,7 @@ namespace ObroLix.ProjectManagement
 						hangerCut = new HangerGripple(hanger, rodIndex);
 						break;
 					case "Wedgy":
-						hangerCut = new ObroLix.Hangers_Revit.HangerWedgy(hanger, rodIndex);
+						hangerCut = new Hangers_Revit.HangerWedgy(hanger, rodIndex);
 						break;
 				}
 
@@ -645,7 +645,7 @@ namespace ObroLix.ProjectManagement
                 {
                     foreach (var fabricationDimensionDefinition in fabricationPart.GetDimensions())
                     {
-                        var dimensionModel = ObroLix.Dimensions_Revit.DimensionModel_Revit.Create(fabricationPart, fabricationDimensionDefinition);
+                        var dimensionModel = Dimensions_Revit.DimensionModel_Revit.Create(fabricationPart, fabricationDimensionDefinition);
 
                         if (dimensionModel != null)
                         {
@@ -741,7 +741,7 @@ namespace ObroLix.ProjectManagement
 		//-----------------------------------------------  Connector Info  --------------------------------------------------
 		#region Connector Info
 			
-			internal static List<ConnectorData> GetConnectorCoordinates(BIMProElement_Revit _revitBIMProElement)
+			internal static List<ConnectorData> GetConnectorCoordinates(this BIMProElement_Revit _revitBIMProElement)
             {
                 var _connectorDatas = _revitBIMProElement.ConnectorDatas;
                 // Connectors are sorted by id in descending order before any size-based ordering,
@@ -1435,7 +1435,7 @@ namespace ObroLix.ProjectManagement
 
                 // A connector's AllRefs includes references back to the joint connector's own
                 // owner; those are skipped so the alternate connector comes from the other side.
-                foreach (var connectionRef in fabproObject.JointConnector.Connector.AllRefs)
+                foreach (Connector connectionRef in fabproObject.JointConnector.Connector.AllRefs)
                 {
 	                if (connectionRef.Owner.Id.ToString() == fabproObject.JointConnector.Owner.Id) continue;
 

@@ -64,7 +64,7 @@ namespace ObroLix.Spools
                 return;
             }
 
-            BimProElementPool = new BIMProElementPool(doc, null);
+            BimProElementPool = new BIMProElementPool(doc, (List<Element>)null);
 
             var nestedFamilyOption = settings.NestedFamilyOption;
 

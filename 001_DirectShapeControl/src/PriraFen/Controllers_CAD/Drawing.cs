@@ -95,7 +95,7 @@ namespace PriraFen.Controllers_CAD
 
         [Browsable(false)]
         [JsonIgnore]
-        public List<RalriNoObject> Items { get; set; } = new List<RalriNoObject>();
+        public List<FabProObject> Items { get; set; } = new List<FabProObject>();
 
         [JsonIgnore]
         public List<string> Files { get; set; } = new List<string>();

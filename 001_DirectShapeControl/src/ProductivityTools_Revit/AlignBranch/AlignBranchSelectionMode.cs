@@ -4,6 +4,7 @@ using Autodesk.Revit.UI.Selection;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.UI;
 using BradeLia.Revit.ElementDistillation;
+using BradeLia.Revit.Utilities;
 using System;
 using System.Collections.Generic;
 

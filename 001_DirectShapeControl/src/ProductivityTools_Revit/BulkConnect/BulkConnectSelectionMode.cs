@@ -5,6 +5,8 @@ using ObroLix.HELPERS;
 using ObroLix.HELPERS.UI;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;
+using BradeLia.Revit.Utilities;
+using Elements;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -60,7 +62,7 @@ namespace ProductivityTools_Revit.BulkConnect
         /// point is returned so the caller can find the connector nearest to where the user
         /// clicked.
         /// </summary>
-        public (Element element, XYZ point)? BaseElementAndPointSelection(List<ElementId> ids)
+        public (Element Element, XYZ Point)? BaseElementAndPointSelection(List<ElementId> ids)
         {
             Reference elementToCpyRef;
 
@@ -86,7 +88,7 @@ namespace ProductivityTools_Revit.BulkConnect
         /// ids are excluded from the target pick, and only elements with a free connector matching
         /// baseConnector are offered.
         /// </summary>
-        public (Element element, XYZ point)? TargetElementSelection(Connector baseConnector, List<ElementId> ids)
+        public (Element Element, XYZ Point)? TargetElementSelection(Connector baseConnector, List<ElementId> ids)
         {
             Reference reference = GetReference(new TargetElementFilter(baseConnector, ids), "Select target element near connector");
             if (reference == null)
@@ -208,9 +210,9 @@ namespace ProductivityTools_Revit.BulkConnect
 
                 // All three sizes must match exactly, and the connectors must face opposite ways
                 // so they could meet end to end.
-                if (baseConnectorDimensions.dimension1 != targetConnectorDimensions.dimension1
-                    || baseConnectorDimensions.dimension2 != targetConnectorDimensions.dimension2
-                    || baseConnectorDimensions.dimension3 != targetConnectorDimensions.dimension3
+                if (baseConnectorDimensions.diameter != targetConnectorDimensions.diameter
+                    || baseConnectorDimensions.height != targetConnectorDimensions.height
+                    || baseConnectorDimensions.wid != targetConnectorDimensions.wid
                     || XyzExtensions.IsAntidirected(baseConnector.CoordinateSystem.BasisZ, targetConnector.CoordinateSystem.BasisZ) == false)
                 {
                     continue;

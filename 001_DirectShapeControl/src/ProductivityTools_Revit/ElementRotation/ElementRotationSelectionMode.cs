@@ -9,7 +9,6 @@ using BradeLia.Revit.ElementDistillation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elements = BradeLia.Revit.Extensions.Elements;
 
 namespace ProductivityTools_Revit.ElementRotation
 {
@@ -167,7 +166,7 @@ namespace ProductivityTools_Revit.ElementRotation
             // other connector until it reaches an element of any other form type.
             Element parentElement1 = element0Connector.Owner;
 
-            if (isValidFormType(parentElement1.GetFormType()))
+            if (isValidFormType(FormTypeExtensions_Revit.GetFormType(parentElement1)))
             {
                 return parentElement1.Id;
             }

@@ -18,7 +18,6 @@ using Revit_Core.Commands;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elements = BradeLia.Revit.Extensions.Elements;
 
 namespace ProductivityTools_Revit.MatchSlopeToStructure
 {

@@ -5,6 +5,7 @@ using BradeLia.Logging;
 using BradeLia.Revit.ElementData;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Utilities;
+using Elements;
 using Revit_Core.Commands;
 using System.Collections.Generic;
 using System.Linq;
@@ -103,8 +104,8 @@ namespace ProductivityTools_Revit.RemoveStraight
 
                     // A non-straight neighbour in that case is passed along so it can move during
                     // the rejoin; a straight neighbour never is.
-                    List<ElementId> additionalElementsIdsFirstConnection = firstConnectedElementInfo.Value.Item3 != null && !firstConnectedElementInfo.Value.Item1.GetFormType().IsStraight() ? new List<ElementId> { firstConnectedElementInfo.Value.Item1.Id } : new List<ElementId>();
-                    List<ElementId> additionalElementsIdsSecondConnection = secondConnectedElementInfo.Value.Item3 != null && !secondConnectedElementInfo.Value.Item1.GetFormType().IsStraight() ? new List<ElementId> { secondConnectedElementInfo.Value.Item1.Id } : new List<ElementId>();
+                    List<ElementId> additionalElementsIdsFirstConnection = firstConnectedElementInfo.Value.Item3 != null && !FormTypeExtensions_Revit.GetFormType(firstConnectedElementInfo.Value.Item1).IsStraight() ? new List<ElementId> { firstConnectedElementInfo.Value.Item1.Id } : new List<ElementId>();
+                    List<ElementId> additionalElementsIdsSecondConnection = secondConnectedElementInfo.Value.Item3 != null && !FormTypeExtensions_Revit.GetFormType(secondConnectedElementInfo.Value.Item1).IsStraight() ? new List<ElementId> { secondConnectedElementInfo.Value.Item1.Id } : new List<ElementId>();
 
                     preprocessingRemoveStraight(selectedElementId, selectPoint, firstConnector, secondConnector, additionalElementsIdsFirstConnection,
                         additionalElementsIdsSecondConnection, connectedHangers, otherConnectedElements);

@@ -218,11 +218,11 @@ namespace Revit_Core.Application
                     // get Parameter property source
                     if (parameterDefinition is InternalDefinition intDef)
                     {
-                        source = ObroLix.HELPERS.Creation.ItemProperty_Parameter.GetPropertySource(Guid.Empty, intDef.BuiltInParameter);
+                        source = ObroLix.HELPERS.Creation.ItemProperty_Parameter.GetPropertySource(Guid.Empty, intDef.BuiltInParameter, null);
                     }
                     else if (parameterDefinition is ExternalDefinition extDef)
                     {
-                        source = ObroLix.HELPERS.Creation.ItemProperty_Parameter.GetPropertySource(extDef.GUID, BuiltInParameter.INVALID);
+                        source = ObroLix.HELPERS.Creation.ItemProperty_Parameter.GetPropertySource(extDef.GUID, BuiltInParameter.INVALID, null);
                     }
 
                     var paramObj = new BIMColumnParameter(paramName, categoryNames, groupType, source.GetDescription());

@@ -13,7 +13,7 @@ namespace Revit_Core.Application
         public Job SelectedJob { get; set; }
         public Package SelectedPackage { get; set; }
         public List<Job> Jobs { get; set; }
-        public List<(int? jobId, Package package)> Packages { get; set; }
+        public List<(int? PackageId, Package)> Packages { get; set; }
         public List<Workflow> Workflows { get; set; }
 
         /// <summary>
@@ -34,9 +34,9 @@ namespace Revit_Core.Application
             }
         }
 
-        private List<(int? jobId, Package package)> getPackages()
+        private List<(int? PackageId, Package)> getPackages()
         {
-            List<(int? jobId, Package package)> _packages = new List<(int? jobId, Package package)>();
+            List<(int? PackageId, Package)> _packages = new List<(int? PackageId, Package)>();
             // Each package is paired with its own JobId, taken from the package rather than the
             // selected job.
             Package.GetMany((int)SelectedJob.Id).ForEach(x => _packages.Add((x.JobId, x)));

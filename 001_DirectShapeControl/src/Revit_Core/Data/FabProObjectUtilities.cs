@@ -1,4 +1,5 @@
 using BradeLia.Common.Enumerations;
+using Creation;
 using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
@@ -7,7 +8,6 @@ using BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters;
 using Rev = Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
-using Elements = BradeLia.Common.Elements;
 
 namespace Revit_Core.Data
 {

@@ -29,6 +29,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Tags.Model;
 using ViewFrames_Revit.Views;
+using ObjectType = Autodesk.Revit.UI.Selection.ObjectType;
 
 namespace Revit_Core.Data
 {
@@ -62,7 +63,7 @@ namespace Revit_Core.Data
             {
                 if (_elementPool == null && Doc != null)
                 {
-                    _elementPool = new BIMProElementPool(Doc, null);
+                    _elementPool = new BIMProElementPool(Doc);
                 }
                 return _elementPool;
             }
@@ -92,6 +93,11 @@ namespace Revit_Core.Data
         internal static GeometryInstance ExtractGeometryInstance(GeometryElement geometryElement)
         {
             return extractFirst<GeometryInstance>(geometryElement);
+        }
+
+        private static T extractFirst<T>(GeometryElement geometryElement)
+        {
+            return geometryElement == null ? default : geometryElement.OfType<T>().FirstOrDefault();
         }
 
         /// <summary>
@@ -340,7 +346,7 @@ namespace Revit_Core.Data
         /// </summary>
         private BIMProViewGrid BuildGridFromDataModel(List<Element> elements, string tagName, View ActiveView)
         {
-            BoundingBoxXYZ boundingBoxXYZ = GeometryUtils.MergeBBoxes(from x in elements
+            BoundingBoxXYZ boundingBoxXYZ = GeometryUtils_4_4_2_2.MergeBBoxes(from x in elements
                                                                       select x.get_BoundingBox(null));
             HashSet<string> _tagNames = new HashSet<string>
             {
@@ -371,7 +377,7 @@ namespace Revit_Core.Data
             // A margin of 0.05 is added to each cell dimension so that adjacent tags do not touch.
             num += 0.05;
             num2 += 0.05;
-            BIMProViewGrid bimproViewGrid = new BIMProViewGrid(ActiveView, GeometryUtils.GetBBoxCenter(boundingBoxXYZ), num2, num);
+            BIMProViewGrid bimproViewGrid = new BIMProViewGrid(ActiveView, GeometryUtils_4_4_2_2.GetBBoxCenter(boundingBoxXYZ), num2, num);
             List<BIMProElement_Revit> bimproObjects = (from p in (from x in elements
                                                                   select BIMProElement_Revit.Create(x, ElementPool))
                                                        where p != null
@@ -404,7 +410,7 @@ namespace Revit_Core.Data
                     // locked orientation is in effect before tag placement.
                     if (((view3D = (activeView as View3D)) != null) && !view3D.IsLocked)
                     {
-                        string nextValidViewName = ViewUtils.GetNextValidViewName(uidoc.Document, ((Element)view3D).Name);
+                        string nextValidViewName = ViewFrames_Revit.Views.ViewUtils.GetNextValidViewName(uidoc.Document, ((Element)view3D).Name);
                         if (!nextValidViewName.Equals(((Element)view3D).Name))
                         {
                             ((Element)view3D).Name = nextValidViewName;

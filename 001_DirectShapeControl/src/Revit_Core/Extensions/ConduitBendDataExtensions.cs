@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Elements;
 using ObroLix.HELPERS.Creation;
 using BradeLia.Data;
 using BradeLia.Net.Extensions.Primitives;

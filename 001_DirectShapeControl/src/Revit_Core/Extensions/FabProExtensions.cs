@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Elements;
 using System.Reflection;
 using BradeLia.Controllers;
 using BradeLia.Geometry;
@@ -74,7 +75,7 @@ internal static class FabProExtensions
 		// coordinates leave them at their defaults.
 		if ((object)coordinateModel is ConnectorData connectorData)
 		{
-			coordinateInfo.ConnectorType = connectorData.RevitConnectorType;
+			coordinateInfo.ConnectorType = (IxviDex.Entities.Data.ConnectorType)connectorData.RevitConnectorType;
 			coordinateInfo.ConnectedConnectorOwnerId = connectorData.ConnectedConnectorOwnerId;
 			coordinateInfo.SizesDisplay = connectorData.SizesDisplay;
 			coordinateInfo.Coordinate = connectorData.Coordinate;

@@ -197,11 +197,11 @@ namespace Revit_Core.ModelMaintenance
                     return false;
                 }
 
-                var checkIfPartMaterialGaugeSharedParameterExists = BIMPro.m_part_material_gauge.GetProperty(fabParts.First());
-                var checkIfPartMaterialThickness = BIMPro.m_part_material_thickness.GetProperty(fabParts.First());
-                var checkIfDimensionExists = BIMPro.m_ITM_dimensions.GetProperty(fabParts.First());
-                var checkIfLengthExists = BIMPro.m_length.GetProperty(fabParts.First());
-                var checkIfWeightExist = BIMPro.m_weight.GetProperty(fabParts.First());
+                var checkIfPartMaterialGaugeSharedParameterExists = PropDefs.BIMPro.m_part_material_gauge.GetProperty(fabParts.First());
+                var checkIfPartMaterialThickness = PropDefs.BIMPro.m_part_material_thickness.GetProperty(fabParts.First());
+                var checkIfDimensionExists = PropDefs.BIMPro.m_ITM_dimensions.GetProperty(fabParts.First());
+                var checkIfLengthExists = PropDefs.BIMPro.m_length.GetProperty(fabParts.First());
+                var checkIfWeightExist = PropDefs.BIMPro.m_weight.GetProperty(fabParts.First());
 
                 if (checkIfDimensionExists.Property == null ||
                     checkIfLengthExists.Property == null ||

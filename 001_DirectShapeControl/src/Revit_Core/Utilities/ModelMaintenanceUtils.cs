@@ -138,7 +138,7 @@ namespace Revit_Core.Utilities
                 return result;
 
             var hangersBradeLiaSharedParams = allBradeliaSharedParams.Where(x => x.ParameterGroup == BradeLiaSharedParamGroup.BradeLiaHangers).ToList();
-            var paramType = typeof(BIMPro);
+            var paramType = typeof(PropDefs.BIMPro);
             var bradeliaHangersParamNames = hangersBradeLiaSharedParams.Select(x => x.ParameterName).ToList();
 
             var spElements = new FilteredElementCollector(Doc).OfClass(typeof(SharedParameterElement))

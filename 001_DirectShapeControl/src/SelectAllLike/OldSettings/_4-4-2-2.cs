@@ -1,5 +1,6 @@
 using BradeLia.Common.Enumerations;
 using BradeLia.Maths.Units;
+using SelectAllLike.Model;
 using BradeLia.Revit.Extensions;
 using BradeLia.XMLSettings;
 using Newtonsoft.Json;

@@ -7,10 +7,11 @@ using Autodesk.Revit.UI;
 using ObroLix.DrawingAndProductivity;
 using ObroLix.DrawingAndProductivity.UI;
 using ObroLix.HELPERS;
+using ObroLix.HELPERS.Creation;
 using ObroLix.BRADELIA.WPF;
 using BradeLia.Data;
 using static BradeLia.Data.KeyDefs;
-using BradeLia.Data.KeyDefs.ValteZo;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Logging;
 using BradeLia.Revit.Extensions;
 using Revit_Core.Commands;
@@ -69,7 +70,7 @@ namespace Spooling_Revit.Coloring
                 return Result.Cancelled;
             }
 
-            var _serviceNames = _elements.Select(p => p.GetElementServiceName(Doc)).Distinct().Where(p => p is object).ToList();
+            var _serviceNames = _elements.Select(p => ElementUtils.GetElementServiceName(p, Doc)).Distinct().Where(p => p is object).ToList();
 
             var _dlg = new RunColorServicesDlg(Doc.Title, _serviceNames);
             _dlg.ShowDialog();
@@ -99,7 +100,7 @@ namespace Spooling_Revit.Coloring
 
                 if (_element == null || !_element.IsValidObject) continue;
 
-                var _service = _element.GetElementServiceName(doc);
+                var _service = ElementUtils.GetElementServiceName(_element, doc);
 
                 if (_service == string.Empty) continue;
 
@@ -142,9 +143,9 @@ namespace Spooling_Revit.Coloring
                             {
                                 view.SetElementOverrides(_elem.Id, _ogs);
 
-                                _elem.get_Parameter(FpServiceColorName.GUID).SetParameterValue(_s.ColorName,_s.ColorName);
+                                _elem.get_Parameter(FpServiceColorName.GUID).SetParameterValue(_s.ColorName);
                                 var _rgb = $"{{\"A\":255,\"R\":{_s.R},\"G\":{_s.G},\"B\":{_s.B}}}";
-                                _elem.get_Parameter(FpServiceColorRgb.GUID).SetParameterValue(_rgb, _rgb);
+                                _elem.get_Parameter(FpServiceColorRgb.GUID).SetParameterValue(_rgb);
 
                                 if (_elem.AssemblyInstanceId == ElementId.InvalidElementId)
                                 {
@@ -190,7 +191,7 @@ namespace Spooling_Revit.Coloring
                         var _elem = doc.GetElement(_kvp.Key);
                         if (_elem != null && _elem.IsValidObject && _elem is AssemblyInstance _ai)
                         {
-                            _ai.get_Parameter(FpServiceColorName.GUID).SetParameterValue(_colorName, _colorName);
+                            _ai.get_Parameter(FpServiceColorName.GUID).SetParameterValue(_colorName);
                         }
                     }
 

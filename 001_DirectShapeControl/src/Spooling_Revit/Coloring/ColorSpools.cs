@@ -6,10 +6,11 @@ using Autodesk.Revit.UI;
 using ObroLix.DrawingAndProductivity;
 using ObroLix.DrawingAndProductivity.UI;
 using ObroLix.HELPERS;
+using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Parameters;
 using ObroLix.BRADELIA.WPF;
 using static BradeLia.Data.KeyDefs;
-using BradeLia.Data.KeyDefs.ValteZo;
+using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Logging;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.Extensions;
@@ -138,7 +139,7 @@ namespace Spooling_Revit.Coloring
 
                         var _rgb = $"{{\"A\":255,\"R\":{_settings.R},\"G\":{_settings.G},\"B\":{_settings.B}}}";
 
-                        _ai.get_Parameter(m_spool_color.GUID).SetParameterValue(_rgb, _rgb);
+                        _ai.get_Parameter(m_spool_color.GUID).SetParameterValue(_rgb);
 
                         foreach (var _mem in _ai.GetMemberIds().Select(p => doc.GetElement(p))
                             .Where(x => !CategoryHelpers.InvalidCatsForCalcs
@@ -147,7 +148,7 @@ namespace Spooling_Revit.Coloring
                         {
                             if(_mem is null) continue;
                             if(!_mem.IsValidObject) continue;
-                            _mem.get_Parameter(m_spool_color.GUID).SetParameterValue(_rgb, _rgb);
+                            _mem.get_Parameter(m_spool_color.GUID).SetParameterValue(_rgb);
                         }
 
 

@@ -34,7 +34,7 @@ namespace Spooling_Revit.ExternalEventHandlers
             // Selected elements that are not assemblies are dropped.
             var assemblies = ElementSelections.GetElements(uiDoc.Document, selectedIds, false).OfType<AssemblyInstance>().ToList();
 
-            using (var Suppress = Application.WarningSuppressions.SuppressBreakSpoolWarning(app))
+            using (var Suppress = BradeLia.Revit.Application.WarningSuppressions.SuppressBreakSpoolWarning(app))
             {
                 dataModel.MergeToAssemblies(assemblies);
             }

@@ -17,7 +17,7 @@ namespace Tags.UI
     /// <summary>
     /// Interaction logic for ImportQuickTagRuleDlg.xaml
     /// </summary>
-    public partial class ImportQuickTagRuleDlg : ValteZoWindow
+    public partial class ImportQuickTagRuleDlg : BIMProWindow
     {
         public ObservableCollection<QuickTagRule> Rules { get; set; }
 

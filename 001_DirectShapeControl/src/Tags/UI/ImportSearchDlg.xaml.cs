@@ -14,7 +14,7 @@ using MessageBox = System.Windows.MessageBox;
 
 namespace Tags.UI
 {
-    public partial class ImportSearchDlg : ValteZoWindow
+    public partial class ImportSearchDlg : BIMProWindow
     {
         public ObservableCollection<SelectAllLike.Model.Search> Searches { get; set; }
 

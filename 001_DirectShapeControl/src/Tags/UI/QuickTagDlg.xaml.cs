@@ -15,7 +15,7 @@ namespace Tags.UI
     /// <summary>
     /// Interaction logic for QuickTagDlg.xaml
     /// </summary>
-    public partial class QuickTagDlg : ValteZoWindow
+    public partial class QuickTagDlg : BIMProWindow
     {
         public QuickTag_ViewModel ViewModel { get; set; }
         private SettingsXML<QuickTagSettings> Settings { get; set; }

@@ -7,7 +7,7 @@ namespace Tags.UI
     /// <summary>
     /// Interaction logic for SpoolSheet_ContinuationRule.xaml
     /// </summary>
-    public partial class SpoolSheet_ContinuationRule : UserControl
+    public partial class SpoolSheet_ContinuationRule : SpoolSheetTagRuleControl
     {
         public SpoolSheet_ContinuationRule()
         {

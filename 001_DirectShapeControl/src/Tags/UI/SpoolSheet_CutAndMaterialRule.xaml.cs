@@ -7,7 +7,7 @@ namespace Tags.UI
     /// <summary>
     /// Interaction logic for SpoolSheet_CutAndMaterialRule.xaml
     /// </summary>
-    public partial class SpoolSheet_CutAndMaterialRule : UserControl
+    public partial class SpoolSheet_CutAndMaterialRule : SpoolSheetTagRuleControl
     {
         public SpoolSheet_CutAndMaterialRule()
         {

@@ -7,7 +7,7 @@ namespace Tags.UI
     /// <summary>
     /// Interaction logic for SpoolSheet_JointRule.xaml
     /// </summary>
-    public partial class SpoolSheet_JointRule : UserControl
+    public partial class SpoolSheet_JointRule : SpoolSheetTagRuleControl
     {
         public SpoolSheet_JointRule()
         {

@@ -8,7 +8,7 @@ namespace Tags.UI
     /// <summary>
     /// Interaction logic for SpoolSheet_SizeRule.xaml
     /// </summary>
-    public partial class SpoolSheet_SizeRule : UserControl
+    public partial class SpoolSheet_SizeRule : SpoolSheetTagRuleControl
     {
         public SpoolSheet_SizeRule()
         {

@@ -2,6 +2,7 @@ using BradeLia.Logging;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using ViewFrames.UI.ViewModels;
 
 namespace ViewFrames.UI
 {

@@ -76,7 +76,7 @@ namespace ViewFrames_Revit.Schedules
             Name = name;
 
             // Versions before 2019 always get a plain part list.
-            if (Application.FabPro1.RevitSubVersionNumber >= 2019)
+            if (ObroLix.HELPERS.Application.FabPro1.RevitSubVersionNumber >= 2019)
             {
                 // Both flags start true and are cleared by any relevant member that does not
                 // match, so an assembly with no counted members ends up as a pipework schedule.

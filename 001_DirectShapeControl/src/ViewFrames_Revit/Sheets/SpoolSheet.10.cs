@@ -170,7 +170,7 @@ namespace ViewFrames_Revit.Sheets
             ObservableCollection<IDimensionRule_4_4_2_2> dimensionRules = settings.Beta_DimensionSettings.DimensionRules;
 
             //Create dimension director
-            ObroLix.HELPERS.Creation.BIMProElementPool elementPool = new ObroLix.HELPERS.Creation.BIMProElementPool(doc, null);
+            ObroLix.HELPERS.Creation.BIMProElementPool elementPool = new ObroLix.HELPERS.Creation.BIMProElementPool(doc);
 
             // A single director and angle factory are shared by all views. The element pool and
             // rules are built once per sheet.

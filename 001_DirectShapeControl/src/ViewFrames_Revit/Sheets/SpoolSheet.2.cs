@@ -530,7 +530,7 @@ namespace ViewFrames_Revit.Sheets
             // Joint data elements are assigned here, before SetJointParameters.
             // SetElementScheduleVisiblityParameters skips any joint whose JointDataElement is
             // still null. The obsolete warning is turned off only around this call.
-            FabProJoints.SetJointDataElements(elements);
+            FabProObjectExtensions_Revit.SetJointDataElements(FabProJoints, elements);
 #pragma warning restore CS0618 // Type or member is obsolete
             SetJointParameters(FabProJoints, overrideExistingValues, ref paramReadOnlyIds);
 

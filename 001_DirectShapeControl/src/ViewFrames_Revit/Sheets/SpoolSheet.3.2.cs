@@ -33,7 +33,7 @@ namespace ViewFrames_Revit.Sheets
             {
                 try
                 {
-                    var revitElement = element.ToSimpleRevitElement(elements);
+                    var revitElement = new SimpleRevitElement(element, elements);
 
                     var fpSize = revitElement.GetSize(elements);
                     element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpSize.GUID)?.SetParameterValue(fpSize, fpSize, overrideExistingValues);
@@ -141,7 +141,7 @@ namespace ViewFrames_Revit.Sheets
             {
                 try
                 {
-                    var workingElement = element.ToSimpleRevitElement(elements);
+                    var workingElement = new SimpleRevitElement(element, elements);
 
                     var fpSize = workingElement.GetSize(elements);
                     element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpSize.GUID)?.SetParameterValue(fpSize, fpSize, overrideExistingValues);
@@ -159,7 +159,7 @@ namespace ViewFrames_Revit.Sheets
                     element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.m_weight.GUID)?.SetParameterValue(fpWeight, fpWeight?.ToString(), overrideExistingValues);
                     
                     // Set add random length already set by the user to false
-                    element.GetProperty(PropDefs.BIMPro.m_add_random_to_length).WriteValue(false);
+                    PropDefs.BIMPro.m_add_random_to_length.GetProperty(element).WriteValue(false);
 
                     var fpLength = workingElement.GetLength();
                     element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpLength.GUID)?.SetParameterValue(fpLength, fpLength.ToString(), overrideExistingValues);
@@ -203,7 +203,7 @@ namespace ViewFrames_Revit.Sheets
                         element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.m_weight.GUID)?.SetParameterValue(cut.DisplayWeight, cut.DisplayWeight.ToString(), overrideExistingValues);
 
                         // set add random length to false
-                        element.GetProperty(PropDefs.BIMPro.m_add_random_to_length).WriteValue(false);
+                        PropDefs.BIMPro.m_add_random_to_length.GetProperty(element).WriteValue(false);
                         
                         element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpLength.GUID)?.SetParameterValue(cut.Length, cut.Length.ToString(), overrideExistingValues);
                         element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpEndPrep1.GUID)?.SetParameterValue(cut.EndPrep1, cut.EndPrep1, overrideExistingValues);
@@ -381,7 +381,7 @@ namespace ViewFrames_Revit.Sheets
                     if (oldParameter != null)
                     {
                         var test = oldParameter.GetParameterValue();
-                        var ele = element.GetProperty(propDef);
+                        var ele = propDef.GetProperty(element);
                         ele.WriteValue(test, false);
                     }
                 }

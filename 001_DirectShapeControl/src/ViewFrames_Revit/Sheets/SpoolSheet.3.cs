@@ -315,7 +315,7 @@ namespace ViewFrames_Revit.Sheets
             {
                 Document doc = Sheet.Document;
                 Element logo = null;
-                ImageType iType = doc.GetImageType(settings.Logo, true);
+                ImageType iType = DrawingUtils.GetImageType(doc, settings.Logo, true);
                 Element imgInstance = null;
                 // This image file has no image type in the document yet. A type is loaded, placed
                 // at the sheet origin, then copied so that its bounding-box centre sits on the
@@ -325,7 +325,7 @@ namespace ViewFrames_Revit.Sheets
                     ImagePlacementOptions options = new ImagePlacementOptions();
                     options.PlacementPoint = BoxPlacement.TopLeft;
                     options.Location = XYZ.Zero;
-                    iType = doc.GetImageType(settings.Logo, false);
+                    iType = DrawingUtils.GetImageType(doc, settings.Logo, false);
                     imgInstance = ImageInstance.Create(doc, Sheet, iType.Id, options);
                     View imgView = doc.GetElement(imgInstance.OwnerViewId) as View;
                     var translation = GeometryUtils_4_4_2_2.GetBBoxCenter(imgInstance.get_BoundingBox(Sheet)).Negate();

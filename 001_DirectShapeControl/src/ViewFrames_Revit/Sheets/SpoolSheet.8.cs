@@ -43,7 +43,7 @@ namespace ViewFrames_Revit.Sheets
                 if (setting.ViewTemplateName == null || string.IsNullOrWhiteSpace(setting.ViewTemplateName)) continue;
                 // Template names are compared with case-sensitive Equals, so a setting whose
                 // ViewTemplateName differs only in case is skipped.
-                if (setting.Name.IsInvalid() ||
+                if (BradeLiaFabClient_NameValidator.IsInvalid(setting.Name) ||
                     !viewScheduleTemplates.Any(x => x.Name.Equals(setting.ViewTemplateName))) continue;
                 // Runs for every setting that passes the name checks, before the template is
                 // fetched.

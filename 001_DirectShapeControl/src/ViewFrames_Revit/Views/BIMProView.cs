@@ -19,6 +19,12 @@ namespace ViewFrames_Revit.Views
         public List<IndependentTag> NodeTags { get; set; }
 
         /// <summary>
+        /// The creation setting of the view's kind; null for a view read from a sheet until a
+        /// setting is assigned.
+        /// </summary>
+        internal abstract ViewCreationSettings ViewSetting { get; }
+
+        /// <summary>
         /// The constructor is protected, so only subclasses create views. Every property, including
         /// NodeTags, starts null.
         /// </summary>

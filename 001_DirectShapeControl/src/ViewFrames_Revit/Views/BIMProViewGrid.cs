@@ -34,7 +34,7 @@ namespace ViewFrames_Revit.Views
             // Center, so Center must be set before this is called.
             XYZ eyePosition = (view as View3D)?.GetSavedOrientation()?.EyePosition ?? Center;
 
-            Plane _viewPlane = view.ViewDirection.CreateByNormalAndOrigin_Safe(eyePosition);
+            Plane _viewPlane = BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(view.ViewDirection, eyePosition);
             // SketchPlane.Create adds an element to the document, so it needs an open transaction.
             SketchPlane _viewSketchPlane = SketchPlane.Create(view.Document, _viewPlane);
             SketchableView = new SketchableView_Revit(view, _viewSketchPlane);
@@ -117,7 +117,7 @@ namespace ViewFrames_Revit.Views
             foreach (var _element in elements)
             {
                 // An element with null or no coordinates adds nothing.
-                var _coords = _element.GetCoordsByGeometry();
+                var _coords = GeometryUtils_4_4_2_2.GetCoordsByGeometry(_element);
 
                 if (_coords != null && _coords.Count != 0)
                 {
@@ -177,7 +177,7 @@ namespace ViewFrames_Revit.Views
 
                     if (_referenceElement is FabricationPart _fabPart)
                     {
-                        var _geometry = _fabPart.GetGeometryObjects();
+                        var _geometry = GeometryUtils_4_4_2_2.GetGeometryObjects(_fabPart);
 
                         if (_reference.ElementReferenceType == ElementReferenceType.REFERENCE_TYPE_NONE)
                         {
@@ -237,7 +237,7 @@ namespace ViewFrames_Revit.Views
 
                             foreach (var _s in _geometry.OfType<Solid>())
                             {
-                                foreach (var _f in _s.Faces)
+                                foreach (Face _f in _s.Faces)
                                 {
                                     if (_f is PlanarFace && _f.Reference.ConvertToLongReference(_referenceElement).ConvertToStableRepresentation(_doc).Equals(_referenceLongString))
                                     {
@@ -262,7 +262,7 @@ namespace ViewFrames_Revit.Views
                         // point.
                         if (_fi.Symbol.FamilyName == "FabPro_ReferencePoint")
                         {
-                            var _referencePointLocation = _fi.GetReferencePointLine();
+                            var _referencePointLocation = GeometryUtils_4_4_2_2.GetReferencePointLine(_fi);
 
                             _coords.Add(_referencePointLocation.GetEndPoint(0));
                         }
@@ -355,7 +355,7 @@ namespace ViewFrames_Revit.Views
 
                     _lines.AddRange(_tempLines);
 
-                    var _pointsToAssign = _lines.GetCoordsFromGeometry();
+                    var _pointsToAssign = GeometryUtils_4_4_2_2.GetCoordsFromGeometry(_lines);
 
                     foreach (var _p in _pointsToAssign)
                     {
@@ -419,7 +419,7 @@ namespace ViewFrames_Revit.Views
                 _lines.Add(Line.CreateBound(_coord2, _coord1));
                 _lines.Add(Line.CreateBound(_coord0, _coord3));
 
-                var _coords = _lines.GetCoordsFromGeometry();
+                var _coords = GeometryUtils_4_4_2_2.GetCoordsFromGeometry(_lines);
 
                 foreach (var _p in _coords)
                 {

@@ -489,7 +489,7 @@ namespace ViewFrames_Revit.Views
                         p =>
                             p.Item2.Sum(
                                 a =>
-                                    a.Bounds.AsBradeLiaBBox().Size
+                                    a.Bounds.AsBradeLiaBBox().Size.Length()
                             )
                     )
                     .ThenBy(p => p.Item2.Count)
@@ -534,7 +534,7 @@ namespace ViewFrames_Revit.Views
             if (Math.Abs(angleToRotate) > spool.Assembly.Document.Application.AngleTolerance)
             {
                 var rotationAxis = Line.CreateUnbound(
-                    spool.Assembly.GetAssemblyElementsBBox().GetBBoxCenter(),
+                    GeometryUtils_4_4_2_2.GetBBoxCenter(spool.Assembly.GetAssemblyElementsBBox()),
                     XYZ.BasisZ
                 );
                 viewer.Location.Rotate(rotationAxis, angleToRotate);

@@ -269,7 +269,7 @@ namespace ZalraVel.Data
 		{
 			var _endPrep = string.Empty;
 			var _connectors = endPrepsComputable.ConnectorDatas;
-			var _connectedTraversables = elementPool.TraverseToDepth(_connector, 2)
+			var _connectedTraversables = Traversal.TraverseToDepth(elementPool, _connector, 2)
 				.Where(p => p.Id != endPrepsComputable.Id?.ToString()).ToList();
 			var _connectedElementConnectors = _connectors.ToList();
 			//For Connectors with Connected Connector
@@ -308,7 +308,7 @@ namespace ZalraVel.Data
 						// join.
 						if (!Elements.FormTypes.IsJoint(_connectedElement.FormType) &&
 							_endPrepsComputable.RevitElementType != RevitElementType.FabricationPart &&
-							_endPrepsComputable.RevitElementType != RevitElementType.Undefined)
+							_endPrepsComputable.RevitElementType != RevitElementType.None)
 						{
 							var _propLookup = _endPrepsComputable.ElementData.GetProperty(BradeLia.Data.KeyDefs.BuiltInRevit.FamilyAndType)
 								?.DisplayValue;

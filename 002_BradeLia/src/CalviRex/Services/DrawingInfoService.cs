@@ -9,7 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO.Pipes;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml.Serialization;
 using System.Threading;
 
 namespace CalviRex.Services
@@ -81,12 +81,13 @@ namespace CalviRex.Services
 
             if (processingStarted)
             {
-                var binaryFormatter = new BinaryFormatter();
+                // The reply is XML, the format of the other pipe messages.
+                var xmlSerializer = new XmlSerializer(typeof(DrawingResponseMessage));
 
                 var drawingInfoClient = new NamedPipeClientStream("DrawingInfoResponsePipe");
                 drawingInfoClient.Connect();
 
-                binaryFormatter.Serialize(
+                xmlSerializer.Serialize(
                     drawingInfoClient,
                     new DrawingResponseMessage(recievedCount, notRecievedCount, timer.ElapsedMilliseconds)
                     {

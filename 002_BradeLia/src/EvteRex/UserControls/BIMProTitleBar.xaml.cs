@@ -1,7 +1,7 @@
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Common.Products;
 using BradeLia.Logging.Analytics;
-using EvteRex.Extensions;
+using BradeLia.UI.Extensions;
 using EvteRex;
 using System.Windows;
 using System.Windows.Controls;

@@ -49,6 +49,10 @@ namespace Autodesk.Revit.DB.Events
 
         public ICollection<ElementId> GetModifiedElementIds() => _modified.ToList();
 
+        /// <summary>The modified elements that pass the filter.</summary>
+        public ICollection<ElementId> GetModifiedElementIds(ElementFilter filter) =>
+            _modified.Where(id => _document.GetElement(id) is Element element && filter.PassesFilter(element)).ToList();
+
         public ICollection<ElementId> GetDeletedElementIds() => _deleted.ToList();
 
         public IList<string> GetTransactionNames() => _transactionNames.ToList();

@@ -42,5 +42,11 @@ namespace Autodesk.Revit.DB
             MinimumPoint.X <= outline.MaximumPoint.X + tolerance && outline.MinimumPoint.X <= MaximumPoint.X + tolerance &&
             MinimumPoint.Y <= outline.MaximumPoint.Y + tolerance && outline.MinimumPoint.Y <= MaximumPoint.Y + tolerance &&
             MinimumPoint.Z <= outline.MaximumPoint.Z + tolerance && outline.MinimumPoint.Z <= MaximumPoint.Z + tolerance;
+
+        /// <summary>True when the other box lies within this one, widened by the tolerance.</summary>
+        public bool ContainsOtherOutline(Outline outline, double tolerance) =>
+            outline.MinimumPoint.X >= MinimumPoint.X - tolerance && outline.MaximumPoint.X <= MaximumPoint.X + tolerance &&
+            outline.MinimumPoint.Y >= MinimumPoint.Y - tolerance && outline.MaximumPoint.Y <= MaximumPoint.Y + tolerance &&
+            outline.MinimumPoint.Z >= MinimumPoint.Z - tolerance && outline.MaximumPoint.Z <= MaximumPoint.Z + tolerance;
     }
 }

@@ -38,6 +38,8 @@ namespace Autodesk.Revit.DB
     {
         public XYZ Coord { get; internal set; } = XYZ.Zero;
         public Reference Reference { get; internal set; }
+
+        public static Point Create(XYZ coord) => new Point { Coord = coord };
     }
 
     /// <summary>The geometry of an element: a list of geometry objects.</summary>

@@ -48,6 +48,9 @@ namespace Autodesk.Revit.DB
             uv = new UV(v.DotProduct(XVec), v.DotProduct(YVec));
             distance = Math.Abs(v.DotProduct(Normal));
         }
+
+        /// <summary>A plane is unbounded: it has no box (null).</summary>
+        public BoundingBoxUV GetBoundingBoxUV() => null;
     }
 
     /// <summary>The side of a cylinder about a frame's Z axis.</summary>
@@ -76,6 +79,9 @@ namespace Autodesk.Revit.DB
     {
         public XYZ Origin { get; internal set; } = XYZ.Zero;
         public XYZ FaceNormal { get; internal set; } = XYZ.BasisZ;
+
+        /// <summary>The plane the face lies in.</summary>
+        public Plane GetSurface() => Plane.CreateByNormalAndOrigin(FaceNormal, Origin);
     }
 
     public class CylindricalFace : Face
@@ -145,6 +151,15 @@ namespace Autodesk.Revit.DB
         public IList<XYZ> Vertices => _vertices;
 
         public int NumTriangles => _triangles.Count;
+
+        /// <summary>A copy with every vertex moved by the transform.</summary>
+        public Mesh get_Transformed(Transform transform)
+        {
+            var mesh = new Mesh();
+            mesh._vertices.AddRange(_vertices.Select(transform.OfPoint));
+            mesh._triangles.AddRange(_triangles);
+            return mesh;
+        }
 
         public MeshTriangle get_Triangle(int index)
         {

@@ -22,7 +22,7 @@ namespace Autodesk.Revit.DB
             BasisZ = basisZ;
         }
 
-        public XYZ Origin { get; internal set; }
+        public XYZ Origin { get; set; }
         public XYZ BasisX { get; internal set; }
         public XYZ BasisY { get; internal set; }
         public XYZ BasisZ { get; internal set; }
@@ -79,6 +79,10 @@ namespace Autodesk.Revit.DB
             new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
 
         public static Transform operator *(Transform left, Transform right) => left.Multiply(right);
+
+        /// <summary>The same origin, with each basis vector multiplied by the scale.</summary>
+        public Transform ScaleBasis(double scale) =>
+            new Transform(Origin, BasisX.Multiply(scale), BasisY.Multiply(scale), BasisZ.Multiply(scale));
 
         public Transform Inverse
         {

@@ -243,6 +243,8 @@ namespace Autodesk.Revit.DB
 
         public bool CustomDataExists(int customId) => CustomDataNames.ContainsKey(customId);
 
+        public IList<int> GetAllPartCustomData() => CustomDataNames.Keys.ToList();
+
         public string GetPartCustomDataName(int customId) => Name(CustomDataNames, customId);
 
         public FabricationCustomDataType GetPartCustomDataType(int customId) =>
@@ -271,6 +273,9 @@ namespace Autodesk.Revit.DB
 
         public FabricationServiceButton GetButton(int palette, int index) => Palettes[palette].Buttons[index];
 
+        /// <summary>The buttons of every palette, palette by palette.</summary>
+        public IList<FabricationServiceButton> GetServiceButtons() => Palettes.SelectMany(p => p.Buttons).ToList();
+
         public bool IsCompatibleWith(FabricationService service) => service == this || CompatibleServiceIds.Contains(service.ServiceId);
     }
 
@@ -280,6 +285,8 @@ namespace Autodesk.Revit.DB
         internal List<FabricationPartType> PartTypes { get; } = new List<FabricationPartType>();
 
         public string Name { get; internal set; } = string.Empty;
+
+        public bool IsAHanger { get; internal set; }
 
         public int ConditionCount => PartTypes.Count;
 

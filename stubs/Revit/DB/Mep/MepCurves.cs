@@ -32,6 +32,14 @@ namespace Autodesk.Revit.DB
         public ElementId HostElementId { get; set; } = ElementId.InvalidElementId;
 
         public double Thickness { get; set; }
+
+        /// <summary>Adds the insulation or lining of that type and thickness on the host element to the document.</summary>
+        internal static T Add<T>(Document document, ElementId hostElementId, ElementId typeId, double thickness) where T : InsulationLiningBase, new()
+        {
+            var insulation = document.AddElement(new T { HostElementId = hostElementId, Thickness = thickness });
+            insulation.ChangeTypeId(typeId);
+            return insulation;
+        }
     }
 
     /// <summary>The MEP part of a family instance: keeps its connectors.</summary>
@@ -88,6 +96,8 @@ namespace Autodesk.Revit.DB.Plumbing
 
     public class PipeInsulation : InsulationLiningBase
     {
+        public static PipeInsulation Create(Document document, ElementId pipeOrContentElementId, ElementId pipeInsulationTypeId, double thickness) =>
+            Add<PipeInsulation>(document, pipeOrContentElementId, pipeInsulationTypeId, thickness);
     }
 
     /// <summary>The pipe settings of a document: one element a document, holding the slopes.</summary>
@@ -110,6 +120,11 @@ namespace Autodesk.Revit.DB.Mechanical
 {
     public class Duct : MEPCurve
     {
+        public DuctType DuctType => Document?.GetElement(GetTypeId()) as DuctType;
+    }
+
+    public class DuctType : ElementType
+    {
     }
 
     public class FlexDuct : MEPCurve
@@ -118,10 +133,14 @@ namespace Autodesk.Revit.DB.Mechanical
 
     public class DuctInsulation : InsulationLiningBase
     {
+        public static DuctInsulation Create(Document document, ElementId ductOrContentElementId, ElementId ductInsulationTypeId, double thickness) =>
+            Add<DuctInsulation>(document, ductOrContentElementId, ductInsulationTypeId, thickness);
     }
 
     public class DuctLining : InsulationLiningBase
     {
+        public static DuctLining Create(Document document, ElementId ductOrContentElementId, ElementId ductLiningTypeId, double thickness) =>
+            Add<DuctLining>(document, ductOrContentElementId, ductLiningTypeId, thickness);
     }
 }
 

@@ -29,6 +29,13 @@ namespace Autodesk.Revit.DB
             ActiveProjectLocation = AddElement(new ProjectLocation());
         }
 
+        /// <summary>For the host program: a new document of the file at that path, titled by the file's name.</summary>
+        public Document(string pathName) : this()
+        {
+            PathName = pathName;
+            Title = System.IO.Path.GetFileNameWithoutExtension(pathName);
+        }
+
         /// <summary>Gives the element an id and a unique id and keeps it.</summary>
         internal T AddElement<T>(T element) where T : Element
         {

@@ -150,6 +150,9 @@ namespace Autodesk.Revit.DB
             copy.Name = name;
             return copy;
         }
+
+        /// <summary>Nothing is drawn here: a blank image of the size asked for.</summary>
+        public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => new System.Drawing.Bitmap(size.Width, size.Height);
     }
 
     public class Family : Element
@@ -248,6 +251,9 @@ namespace Autodesk.Revit.DB
             _shape.Clear();
             _shape.AddRange(shape);
         }
+
+        /// <summary>The shape becomes the builder's result.</summary>
+        public void SetShape(BRepBuilder shapeBuilder) => SetShape(new List<GeometryObject> { shapeBuilder.GetResult() });
 
         public void AppendShape(IList<GeometryObject> shape) => _shape.AddRange(shape);
 
@@ -570,6 +576,15 @@ namespace Autodesk.Revit.DB
                 copy.Location?.Move(translation);
                 copies.Add(copy.Id);
             }
+            return copies;
+        }
+
+        /// <summary>Copies the view-owned elements into the destination view, moved by the transform's translation.</summary>
+        public static ICollection<ElementId> CopyElements(View sourceView, ICollection<ElementId> elementIds, View destinationView, Transform additionalTransform, CopyPasteOptions options)
+        {
+            var copies = CopyElements(destinationView.Document, elementIds, additionalTransform?.Origin ?? XYZ.Zero);
+            foreach (var id in copies)
+                destinationView.Document.GetElement(id).OwnerViewId = destinationView.Id;
             return copies;
         }
     }

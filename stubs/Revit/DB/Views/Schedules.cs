@@ -173,6 +173,10 @@ namespace Autodesk.Revit.DB
 
         public void SetValue(double value) => Value = value;
 
+        public void SetValue(string value) => Value = value;
+
+        public void SetValue(ElementId value) => Value = value;
+
         public void SetNullValue() => Value = null;
     }
 

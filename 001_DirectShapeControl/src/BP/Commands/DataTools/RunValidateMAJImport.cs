@@ -15,7 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BradeLia.Controllers_CAD;
+using BIMProMajItem = Revit_Core.Controllers.ValteZoMajItem;
 
 namespace BP.Commands.DataTools
 {

@@ -21,6 +21,7 @@ using static BradeLia.Revit.ElementDistillation.CategoryHelpers;
 using WarningSuppressions = BradeLia.Revit.Application.WarningSuppressions;
 using BradeLia.Revit.Application;
 using BP.Commands.Spools;
+using Autodesk.Revit.UI;
 
 namespace BP.Commands.ProjectManagement
 {

@@ -654,7 +654,7 @@ namespace BP.Commands.Spools
                     double currentDiam = Math.Round(ElementUtils.GetDiameter(element), 5);
                     // Loose pieces that are over the length limit, already used, O-lets, excluded
                     // valves or equipment, or outside the diameter range are left out.
-                    if (addedIds.Contains(element.Id.GetValue_Integer()) || initLength > setting.MaxSpoolLength || element.IsOLetOrHalfCoupling() || (element.IsValve() && !setting.IncludeValves) || (element.IsEquipment() && !setting.SpoolEquipment) || !SpoolHelpers_Revit.IsValidForAssembly(element)
+                    if (addedIds.Contains(element.Id.GetValue_Integer()) || initLength > setting.MaxSpoolLength || element.IsOLetOrHalfCoupling() || (element.IsValve() && !setting.IncludeValves) || (Extension.IsEquipment(element) && !setting.SpoolEquipment) || !SpoolHelpers_Revit.IsValidForAssembly(element)
                         || currentDiam == 0 || currentDiam > setting.MaxDiameter || currentDiam < setting.MinDiameter)
                     {
                         progress.Increment();
@@ -680,7 +680,7 @@ namespace BP.Commands.Spools
                         {
                             bool isInSpool = SpoolHelpers_Revit.IsInSpool(new List<ElementId>() { connectedElement.Id }, this._existingSpoolIdWithMemberIds);
                             if (connectedElement.IsOLetOrHalfCoupling() || (connectedElement.IsValve() && !setting.IncludeValves) ||
-                            (connectedElement.IsEquipment() && !setting.SpoolEquipment) || (isInSpool && connectedElement.IsFlange() && setting.BreakAtFlanges))
+                            (Extension.IsEquipment(connectedElement) && !setting.SpoolEquipment) || (isInSpool && Extension.IsFlange(connectedElement) && setting.BreakAtFlanges))
                             {
                                 progress.Increment();
                                 continue;
@@ -1197,7 +1197,7 @@ namespace BP.Commands.Spools
                     // A flange is added to the spool and ends this branch. The exception is when
                     // the current element is a weld/joint: then the remaining connectors are still
                     // followed.
-                    if (_nextElement.IsFlange() == true && setting.BreakAtFlanges == true)
+                    if (Extension.IsFlange(_nextElement) == true && setting.BreakAtFlanges == true)
                     {
                         currSpoolSet.Add(_nextElement.Id);
                         if (bimProElt.Element.IsWeldOrJoint())

@@ -64,7 +64,7 @@ namespace BP.Commands.Spools
 
             // Null service names are dropped after Distinct, so elements with no service add
             // nothing, and each service name appears once.
-            List<string> serviceNames = ActiveUIDoc.GetSelectedOrActiveViewElements(false, false).Select(p => p.GetElementServiceName(Doc)).Distinct().Where(p => p != null).ToList();
+            List<string> serviceNames = ActiveUIDoc.GetSelectedOrActiveViewElements(false, false).Select(p => ObroLix.HELPERS.ElementUtils.GetElementServiceName(p, Doc)).Distinct().Where(p => p != null).ToList();
 
             // With no services there is nothing to color, so the command ends as Succeeded rather
             // than Cancelled, and no settings are read or written.

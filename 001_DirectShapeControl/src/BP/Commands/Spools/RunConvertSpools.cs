@@ -467,7 +467,7 @@ namespace BP.Commands.Spools
 
                             // Colouring is applied one assembly at a time, using only the id of
                             // the current assembly.
-                            Color_Controller_Revit color_Controller_Revit = new Color_Controller_Revit(ActiveUIDoc, ColorCommand.ConvertSpools, SELECTIONS, new() { ElementIdUtils.New(assembly.AssemblyId) });
+                            Color_Controller_Revit color_Controller_Revit = new Color_Controller_Revit(ActiveUIDoc, ColorCommand.ConvertSpools, SELECTIONS, new List<ElementId>() { ElementIdUtils.New(assembly.AssemblyId) });
                             color_Controller_Revit.ApplyColor();
 
                             settings2.SerializeToXML();

@@ -9,6 +9,7 @@ using Revit_Core.Utilities;
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.UI;
+using BradeLia.Revit.Utilities;
 
 namespace BP.Commands.Spools
 {
@@ -113,7 +114,7 @@ namespace BP.Commands.Spools
                     _ = tG.RollBack();
                     _pf.Close();
                     // Errors are logged, not rethrown, so the command still reports Succeeded.
-                    _ = Log.Instance.Error(ex);
+                    Log.Instance.Error(ex);
                 }
             }
 

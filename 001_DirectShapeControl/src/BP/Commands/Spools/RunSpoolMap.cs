@@ -88,8 +88,8 @@ namespace BP.Commands.Spools
                 return;
             }
             Log.Instance.Info("RunCreateSpoolMap start");
-            Log.Instance.Info(uiDoc.GetLogRevitModel());
-            Log.Instance.Info(uiDoc.GetLogCommandView());
+            Log.Instance.Info(ParameterNames.GetLogRevitModel(uiDoc));
+            Log.Instance.Info(ParameterNames.GetLogCommandView(uiDoc));
 
             SpoolMap spoolMap = null;
             ProgressForm progressForm = null;

@@ -76,7 +76,7 @@ namespace BP.Commands.Spools
                     // The result list is not read after this point; a failure only rolls back and
                     // logs, and the command still returns Succeeded.
                     uncoloredElements = null;
-                    _ = Log.Instance.Error(ex);
+                    Log.Instance.Error(ex);
                 }
             }
 

@@ -81,6 +81,11 @@ namespace BradeLia.Maths.Geometry
 		public Vector3 MidPoint => (Start + End) / 2;
 
 		/// <summary>
+		/// The two end points, start first.
+		/// </summary>
+		public IEnumerable<Vector3> Verticies => new[] { Start, End };
+
+		/// <summary>
 		/// True when the two segments cross or touch; parallel segments only when they overlap.
 		/// </summary>
 		public bool isIntersect(LineSegment other, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)

@@ -78,6 +78,11 @@ namespace BradeLia.Maths.Units
 
         #region CONSTRUCTORS
 
+        /// <summary>
+        /// The angle of <paramref name="degrees"/> degrees, in radians.
+        /// </summary>
+        public static double ConvertFromDegreesToRadians(double degrees) => new Angle(degrees, AngleUnits.Degrees)[AngleUnits.Radians];
+
         public Angle() : base() { }
         public Angle(string displayValue)
             : this()

@@ -16,11 +16,6 @@ namespace BradeLia.Maths.Units
 	[Serializable]
 	public class Length : Measurement<LengthUnits>, ICloneable
 	{
-		/// <summary>
-		/// Fractional inches are rounded to this many parts of an inch.
-		/// </summary>
-		private const int FractionDenominator = 256;
-
 		#region --- Constructors ---
 
 		public Length() { }
@@ -33,6 +28,18 @@ namespace BradeLia.Maths.Units
 		public Length(double value) : base(value) { }
 
 		/// <summary>
+		/// <paramref name="value"/> is in decimal feet; a whole number such as <c>new Length(0)</c> lands here
+		/// rather than being read as units.
+		/// </summary>
+		public Length(int value) : base(value) { }
+
+		/// <summary>
+		/// <paramref name="value"/> is in decimal feet; <paramref name="displaySymbol"/> says whether the unit
+		/// symbol is shown after the number.
+		/// </summary>
+		public Length(double value, bool displaySymbol) : base(value, displaySymbol) { }
+
+		/// <summary>
 		/// <paramref name="value"/> is expressed in <paramref name="units"/>, which are also the units shown.
 		/// </summary>
 		public Length(double value, LengthUnits units) : base(value, units) { }
@@ -42,7 +49,7 @@ namespace BradeLia.Maths.Units
 		/// <summary>
 		/// <paramref name="precision"/> is the number of decimals shown in decimal units.
 		/// </summary>
-		public Length(double value, LengthUnits units, bool displaySymbol, int precision) : base(value, units, displaySymbol)
+		public Length(double value, LengthUnits units, bool displaySymbol = true, int precision = 6) : base(value, units, displaySymbol)
 		{
 			Precision = precision;
 		}
@@ -114,6 +121,12 @@ namespace BradeLia.Maths.Units
 		/// </summary>
 		public int? Precision { get; set; }
 
+		/// <summary>
+		/// Fractional inches are shown rounded to this many parts of an inch: 16 shows sixteenths; a finer
+		/// value (64, 256) keeps small sizes readable.
+		/// </summary>
+		public int FractionalInchDenominator { get; set; } = 16;
+
 		[XmlIgnore]
 		[JsonIgnore]
 		public override Dictionary<Enum, double> Conversions { get; } = new Dictionary<Enum, double>()
@@ -181,9 +194,9 @@ namespace BradeLia.Maths.Units
 		/// </summary>
 		private string formatFeetAndInches()
 		{
-			long parts = (long)Math.Round(Math.Abs(this[LengthUnits.FractionalInches]) * FractionDenominator);
+			long parts = (long)Math.Round(Math.Abs(this[LengthUnits.FractionalInches]) * FractionalInchDenominator);
 			var sign = parts != 0 && _value < 0 ? "-" : string.Empty;
-			long partsPerFoot = 12L * FractionDenominator;
+			long partsPerFoot = 12L * FractionalInchDenominator;
 			long feet = parts / partsPerFoot;
 			long inchParts = parts % partsPerFoot;
 
@@ -195,22 +208,22 @@ namespace BradeLia.Maths.Units
 		/// </summary>
 		private string formatFractionalInches()
 		{
-			long parts = (long)Math.Round(Math.Abs(this[LengthUnits.FractionalInches]) * FractionDenominator);
+			long parts = (long)Math.Round(Math.Abs(this[LengthUnits.FractionalInches]) * FractionalInchDenominator);
 			var sign = parts != 0 && _value < 0 ? "-" : string.Empty;
 
 			return $"{sign}{formatInchParts(parts, false)}{(DisplaySymbol ? getSymbol(Units) : string.Empty)}";
 		}
 
-		private static string formatInchParts(long parts, bool alwaysShowWholeInches = true)
+		private string formatInchParts(long parts, bool alwaysShowWholeInches = true)
 		{
-			long whole = parts / FractionDenominator;
-			long numerator = parts % FractionDenominator;
+			long whole = parts / FractionalInchDenominator;
+			long numerator = parts % FractionalInchDenominator;
 			if (numerator == 0)
 			{
 				return whole.ToString(CultureInfo.InvariantCulture);
 			}
 
-			long denominator = FractionDenominator;
+			long denominator = FractionalInchDenominator;
 			while (numerator % 2 == 0)
 			{
 				numerator /= 2;
@@ -370,7 +383,9 @@ namespace BradeLia.Maths.Units
 
 		#region --- Cloning ---
 
-		public object Clone() => this.Clone<Length>();
+		public Length Clone() => this.Clone<Length>();
+
+		object ICloneable.Clone() => this.Clone<Length>();
 
 		#endregion
 
@@ -415,6 +430,15 @@ namespace BradeLia.Maths.Units
 		public static bool operator !=(Length value, Length other) => value.IsNotEqualTo<Length, LengthUnits>(other);
 
 		public bool IsBetweenInclusive(Length min, Length max, Length tolerance) => this.IsBetweenInclusive<Length, LengthUnits>(min, max, tolerance);
+
+		/// <summary>
+		/// <paramref name="tolerance"/> is in the units of <paramref name="min"/> (when min and max share units),
+		/// otherwise in decimal feet.
+		/// </summary>
+		public bool IsBetweenInclusive(Length min, Length max, double tolerance) =>
+			this.IsBetweenInclusive<Length, LengthUnits>(min, max, new Length(tolerance, min.Units == max.Units ? min.Units : InternalUnits));
+
+		public bool IsLessThanEqualTo(Length other) => this.IsLessThanEqualTo<Length, LengthUnits>(other);
 
 		public override bool Equals(object obj) => obj is Length other && this == other;
 

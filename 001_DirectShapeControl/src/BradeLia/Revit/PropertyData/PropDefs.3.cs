@@ -57,6 +57,22 @@ namespace BradeLia.Revit.PropertyData
                 BuiltInParameter: -1010103,
                 Source: ParameterSource.Type);
 
+            /// <summary>
+            /// The length of a curve element (pipe, duct, conduit and the like).
+            /// </summary>
+            public static BuiltInParameterDefinition CurveElementLength { get; } = (BuiltInParameterDefinition)(
+                Name: "Length",
+                BuiltInParameter: (int)Autodesk.Revit.DB.BuiltInParameter.CURVE_ELEM_LENGTH,
+                Source: ParameterSource.Instance);
+
+            /// <summary>
+            /// The length of a fabrication part.
+            /// </summary>
+            public static BuiltInParameterDefinition FabricationLength { get; } = (BuiltInParameterDefinition)(
+                Name: "Length",
+                BuiltInParameter: (int)Autodesk.Revit.DB.BuiltInParameter.FABRICATION_PART_LENGTH,
+                Source: ParameterSource.Instance);
+
             public static BuiltInParameterDefinition Family { get; } = (BuiltInParameterDefinition)(
                 Name: "Family",
                 BuiltInParameter: -1002051,

@@ -15,7 +15,7 @@ namespace ClashDetection.Revit.ExtensibleStorage
     {
       // A model that has never been saved with clash tests has no stored value, which yields an
       // empty list rather than null.
-      string jsonValue = ExtensibleStorageDataRetriever.GetValue<string>(document, Constants.ClashTest.FIELD);
+      string jsonValue = ExtensibleStorageDataRetriever.GetValue<string>(document, DirectShapeControl.Static.Constants.ClashTest.FIELD);
       if (string.IsNullOrEmpty(jsonValue)) return new List<ClashTestStorageDataModel>();
       try
       {
@@ -40,7 +40,7 @@ namespace ClashDetection.Revit.ExtensibleStorage
       {
         // The whole list is written as one JSON string, replacing whatever the model held before.
         string jsonValue = JsonConvert.SerializeObject(data);
-        ExtensibleStorageDataRetriever.SetValue(document, Constants.ClashTest.FIELD, jsonValue, SpecTypeId.String.Text,
+        ExtensibleStorageDataRetriever.SetValue(document, DirectShapeControl.Static.Constants.ClashTest.FIELD, jsonValue, SpecTypeId.String.Text,
             "Update BradeLia Storage.");
       }
       catch (Exception e)

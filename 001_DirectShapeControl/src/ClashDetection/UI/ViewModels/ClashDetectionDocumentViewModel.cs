@@ -47,25 +47,25 @@ namespace ClashDetection.UI.ViewModels
         public bool IsHighlighted
         {
             get { return Get<bool>(); }
-            set { SetNotify(value, default, "IsHighlighted"); }
+            set { SetNotify(value, default(string), "IsHighlighted"); }
         }
 
         public bool IsIsolated
         {
             get { return Get<bool>(); }
-            set { SetNotify(value, default, "IsIsolated"); }
+            set { SetNotify(value, default(string), "IsIsolated"); }
         }
 
         public bool IsGhosted
         {
             get { return Get<bool>(); }
-            set { SetNotify(value, default, "IsGhosted"); }
+            set { SetNotify(value, default(string), "IsGhosted"); }
         }
 
         public bool IsScopeBoxed
         {
             get { return Get<bool>(); }
-            set { SetNotify(value, default, "IsScopeBoxed"); }
+            set { SetNotify(value, default(string), "IsScopeBoxed"); }
         }
 
         public virtual bool IsScopeBoxable => true;
@@ -73,7 +73,7 @@ namespace ClashDetection.UI.ViewModels
         public bool RetainVisibilityGraphics
         {
             get { return Get<bool>(); }
-            set { SetNotify(value, default, "RetainVisibilityGraphics"); }
+            set { SetNotify(value, default(string), "RetainVisibilityGraphics"); }
         }
 
         public Visibility SelectButtonVisibility => Visibility.Visible;

@@ -1,5 +1,6 @@
 using ContentManager.Settings;
 using ContentManager.UI.FormData;
+using BradeLia.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -55,13 +55,13 @@ namespace ContentManager.UI.ViewModels
         }
 
         public bool SafeToSave { get => Get<bool>(); set => SetNotify(value); }
-        public System.Windows.Visibility WarningVisibility { get => Get<System.Windows.Visibility>(System.Windows.Visibility.Collapsed, null); set => SetNotify(value); }
+        public System.Windows.Visibility WarningVisibility { get => Get(nameof(WarningVisibility), null, System.Windows.Visibility.Collapsed); set => SetNotify(value); }
         public string WarningText { get => Get<string>(); set => SetNotify(value); }
         /// <summary>
         /// Defaults to true, so closing the dialog any way other than an explicit confirm reads as
         /// cancelled.
         /// </summary>
-        public bool Canceled { get => Get<bool>(true, null); set => SetNotify(value); }
+        public bool Canceled { get => Get(nameof(Canceled), null, true); set => SetNotify(value); }
 
         public ParamSetSave_VM(bool saveAsNew, BradeLia.ViewModels.ViewModelCollection<ParameterSet_VM, ContentManager.Settings.ParameterSet> parameterSets)
         {

@@ -26,6 +26,24 @@ namespace ContentManager_Revit.BradeLiaFab.BIMItemBuilders
         BIMItem IBIMItemBuilder.Build(Autodesk.Revit.DB.Element element) => this.Build(element);
 
         /// <summary>
+        /// A new item flagged with this builder's content type, holding the element's default and
+        /// common properties and then the properties particular to the content type.
+        /// </summary>
+        internal BIMItem Build(Autodesk.Revit.DB.Element element)
+        {
+            var item = new BIMItem();
+            setContentTypeFlag(item);
+            setNonUserFacingProperties(item, element);
+            setCommonUserFacingProperties(item, element);
+            if (item is T customItem)
+            {
+                SetCustomProperties(customItem, element);
+            }
+
+            return item;
+        }
+
+        /// <summary>
         /// Marks at most one kind flag, picked by ContentType. Any other content type leaves every
         /// flag untouched.
         /// </summary>
@@ -92,26 +110,26 @@ namespace ContentManager_Revit.BradeLiaFab.BIMItemBuilders
         /// </summary>
         void setCommonUserFacingProperties(BIMItem item, Autodesk.Revit.DB.Element element)
         {
-            item.Description = BIMPro.m_description.GetProperty( element )?.DisplayValue;
-            item.Gauge = BIMPro.m_gauge.GetProperty( element )?.Value as double?;
-            item.Insulation = BIMPro.m_insulation_name.GetProperty( element )?.DisplayValue;
-            item.InsulationGauge = BIMPro.m_insulation_gauge.GetProperty( element )?.Value as double?;
-            item.Length = BIMPro.m_length.GetProperty( element )?.Value as double?;
-            item.Manufacturer = BIMPro.m_manufacturer.GetProperty( element )?.DisplayValue;
-            item.MaterialAbbrv = BIMPro.m_material_abbreviation.GetProperty( element )?.DisplayValue;
+            item.Description = PropDefs.BIMPro.m_description.GetProperty( element )?.DisplayValue;
+            item.Gauge = PropDefs.BIMPro.m_gauge.GetProperty( element )?.Value as double?;
+            item.Insulation = PropDefs.BIMPro.m_insulation_name.GetProperty( element )?.DisplayValue;
+            item.InsulationGauge = PropDefs.BIMPro.m_insulation_gauge.GetProperty( element )?.Value as double?;
+            item.Length = PropDefs.BIMPro.m_length.GetProperty( element )?.Value as double?;
+            item.Manufacturer = PropDefs.BIMPro.m_manufacturer.GetProperty( element )?.DisplayValue;
+            item.MaterialAbbrv = PropDefs.BIMPro.m_material_abbreviation.GetProperty( element )?.DisplayValue;
             // MaterialGauge is read as int?, while Gauge and InsulationGauge are read as double?.
             // A value of the other numeric type gives null here.
-            item.MaterialGauge = BIMPro.m_part_material_gauge.GetProperty( element )?.Value as int?;
-            item.MaterialName = BIMPro.m_material_name.GetProperty( element )?.DisplayValue;
-            item.MaterialThickness = BIMPro.m_part_material_thickness.GetProperty( element )?.Value as double?;
-            item.Notes = BIMPro.m_notes.GetProperty( element )?.DisplayValue;
-            item.ServiceAbbreviation = BIMPro.m_service_abbreviation.GetProperty( element )?.DisplayValue;
-            item.ServiceName = BIMPro.m_service_name.GetProperty( element )?.DisplayValue;
-            item.ServiceType = BIMPro.m_service_type.GetProperty( element )?.DisplayValue;
-            item.Size = BIMPro.m_size.GetProperty( element )?.DisplayValue;
-            item.Specification = BIMPro.m_specification.GetProperty( element )?.DisplayValue;
-            item.SpecificationAbbreviation = BIMPro.m_specification_abbreviation.GetProperty( element )?.DisplayValue;
-            item.Weight = BIMPro.m_weight.GetProperty( element )?.Value as double?;
+            item.MaterialGauge = PropDefs.BIMPro.m_part_material_gauge.GetProperty( element )?.Value as int?;
+            item.MaterialName = PropDefs.BIMPro.m_material_name.GetProperty( element )?.DisplayValue;
+            item.MaterialThickness = PropDefs.BIMPro.m_part_material_thickness.GetProperty( element )?.Value as double?;
+            item.Notes = PropDefs.BIMPro.m_notes.GetProperty( element )?.DisplayValue;
+            item.ServiceAbbreviation = PropDefs.BIMPro.m_service_abbreviation.GetProperty( element )?.DisplayValue;
+            item.ServiceName = PropDefs.BIMPro.m_service_name.GetProperty( element )?.DisplayValue;
+            item.ServiceType = PropDefs.BIMPro.m_service_type.GetProperty( element )?.DisplayValue;
+            item.Size = PropDefs.BIMPro.m_size.GetProperty( element )?.DisplayValue;
+            item.Specification = PropDefs.BIMPro.m_specification.GetProperty( element )?.DisplayValue;
+            item.SpecificationAbbreviation = PropDefs.BIMPro.m_specification_abbreviation.GetProperty( element )?.DisplayValue;
+            item.Weight = PropDefs.BIMPro.m_weight.GetProperty( element )?.Value as double?;
         }
     }
 }

@@ -20,8 +20,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "Alias",
-                aliases: new List<string>()
+                name: "Alias",
+                data: new List<string>()
             )
         )
         { }

@@ -20,8 +20,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "Area",
-                aliases: new List<string>()
+                name: "Area",
+                data: new List<string>()
             )
         )
         { }

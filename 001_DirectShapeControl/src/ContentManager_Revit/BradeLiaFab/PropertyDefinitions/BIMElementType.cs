@@ -21,8 +21,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "BIMElementType",
-                aliases: new List<string>()
+                name: "BIMElementType",
+                data: new List<string>()
             )
         )
         { }

@@ -19,8 +19,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "BIMFileName",
-                aliases: new List<string>()
+                name: "BIMFileName",
+                data: new List<string>()
             )
         )
         { }

@@ -18,8 +18,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "BIMFilePath",
-                aliases: new List<string>()
+                name: "BIMFilePath",
+                data: new List<string>()
             )
         )
         { }

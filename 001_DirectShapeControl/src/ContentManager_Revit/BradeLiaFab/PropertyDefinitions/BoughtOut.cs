@@ -20,8 +20,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "BoughtOut",
-                aliases: new List<string>()
+                name: "BoughtOut",
+                data: new List<string>()
             )
         )
         { }

@@ -20,8 +20,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "CID",
-                aliases: new List<string>()
+                name: "CID",
+                data: new List<string>()
             )
         )
         { }

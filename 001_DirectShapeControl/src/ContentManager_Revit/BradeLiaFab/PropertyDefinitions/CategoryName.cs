@@ -21,8 +21,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "CategoryName",
-                aliases: new List<string>()
+                name: "CategoryName",
+                data: new List<string>()
             )
         )
         { }

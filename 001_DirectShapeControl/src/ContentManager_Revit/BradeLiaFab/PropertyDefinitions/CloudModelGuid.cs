@@ -19,8 +19,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "CloudModelGuid",
-                aliases: new List<string>()
+                name: "CloudModelGuid",
+                data: new List<string>()
             )
         )
         { }

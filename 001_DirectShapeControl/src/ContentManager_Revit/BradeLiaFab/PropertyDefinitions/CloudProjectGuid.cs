@@ -19,8 +19,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "CloudProjectGuid",
-                aliases: new List<string>()
+                name: "CloudProjectGuid",
+                data: new List<string>()
             )
         )
         { }

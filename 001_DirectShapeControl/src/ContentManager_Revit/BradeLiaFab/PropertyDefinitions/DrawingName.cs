@@ -20,8 +20,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "DrawingName",
-                aliases: new List<string>()
+                name: "DrawingName",
+                data: new List<string>()
             )
         )
         { }

@@ -23,8 +23,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "ElementId",
-                aliases: new List<string>()
+                name: "ElementId",
+                data: new List<string>()
             )
         )
         { }

@@ -23,8 +23,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "FormType",
-                aliases: new List<string>()
+                name: "FormType",
+                data: new List<string>()
             )
         )
         { }

@@ -20,8 +20,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "JobId",
-                aliases: new List<string>()
+                name: "JobId",
+                data: new List<string>()
             )
         )
         { }

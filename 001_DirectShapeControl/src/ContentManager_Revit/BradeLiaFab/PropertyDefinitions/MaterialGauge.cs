@@ -19,7 +19,7 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 		{
 			if( source is FabricationPart )
 			{
-				return BIMPro.m_part_material_gauge.GetProperty( source )?.Value as int?;
+				return PropDefs.BIMPro.m_part_material_gauge.GetProperty( source )?.Value as int?;
 			}
 			return BuiltInRevit.MaterialGauge.GetProperty( source )?.Value as int?;
 		}

@@ -18,7 +18,7 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 		{
 			if( source is FabricationPart )
 			{
-				return BIMPro.m_part_material_thickness.GetProperty( source )?.Value as double?;
+				return PropDefs.BIMPro.m_part_material_thickness.GetProperty( source )?.Value as double?;
 			}
 			return BuiltInRevit.PartMaterialThickness.GetProperty( source )?.Value as double?;
 		}

@@ -25,8 +25,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "MEPType",
-                aliases: new List<string>()
+                name: "MEPType",
+                data: new List<string>()
             )
         )
         { }

@@ -20,8 +20,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "PackageId",
-                aliases: new List<string>()
+                name: "PackageId",
+                data: new List<string>()
             )
         )
         { }

@@ -61,8 +61,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
                         connectorSizes = connectorSizes.OrderByDescending(x=> x).ToList() ;
                         // Ducts join dimensions with "x" and pipes with "-", e.g. a 12 by 8 duct
                         // gives "12x8".
-                        var size = isDuct ? string.Join("x", connectorSizes.Select(x => new Length(x , LengthUnits.FractionalInches).DisplayValue)):
-                            string.Join("-", connectorSizes.Select(x => new Length(x, LengthUnits.FractionalInches).DisplayValue)) ;                        
+                        var size = isDuct ? string.Join("x", connectorSizes.Select(x => new BradeLia.Maths.Units.Length(x , LengthUnits.FractionalInches).DisplayValue)):
+                            string.Join("-", connectorSizes.Select(x => new BradeLia.Maths.Units.Length(x, LengthUnits.FractionalInches).DisplayValue)) ;                        
                         if(hasOpenEnds)
                         {
                             sizes.Add(size);

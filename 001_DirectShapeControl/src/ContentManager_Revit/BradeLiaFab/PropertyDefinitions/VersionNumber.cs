@@ -20,8 +20,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             new PropertyKey
             (
                 type: Type,
-                field: "VersionNumber",
-                aliases: new List<string>()
+                name: "VersionNumber",
+                data: new List<string>()
             )
         )
         { }

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using static BradeLia.Common.DataGridHelper;
 
 namespace CydeVio.UserControls.MultiEditDataGridColumns
 {

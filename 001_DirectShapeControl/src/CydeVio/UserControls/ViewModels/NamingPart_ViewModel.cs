@@ -81,7 +81,7 @@ namespace CydeVio.UserControls.ViewModels
         /// </summary>
         public bool IsSelected
         {
-            get => Get(defaultVal: false);
+            get => Get(defaultValue: false);
             set => SetNotify(value);
         }
         #endregion

@@ -93,7 +93,7 @@ namespace Dimensions.Engine.DimensionBuilders
         {
             // When the plane's outward direction runs along the text, its upward direction is used
             // instead, so the offset always crosses the text line.
-            Vector3 direction = definition.Plane.GetOutwardDirection().IsParallelTo(definition.TextLine.Direction) ? definition.Plane.GetUpwardDirection() : definition.Plane.GetOutwardDirection();
+            Vector3 direction = PlaneFunctions.GetOutwardDirection(definition.Plane).IsParallelTo(definition.TextLine.Direction) ? PlaneFunctions.GetUpwardDirection(definition.Plane) : PlaneFunctions.GetOutwardDirection(definition.Plane);
             definition.TextLineOffsetDirection = direction.Negate();
         }
 

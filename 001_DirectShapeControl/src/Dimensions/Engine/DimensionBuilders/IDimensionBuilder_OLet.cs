@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
+using Elements;
 
 namespace Dimensions.Engine.DimensionBuilders
 {

@@ -5,6 +5,7 @@ using BradeLia.Maths.Vectors;
 using BradeLia.Data;
 using BradeLia.Maths.Units;
 using System.Numerics;
+using Creation;
 
 namespace Dimensions.Engine.DimensionBuilders
 {

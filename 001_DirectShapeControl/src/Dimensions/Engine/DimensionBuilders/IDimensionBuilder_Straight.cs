@@ -2,6 +2,7 @@ using BradeLia.Common.Enumerations;
 using Dimensions.Utilities;
 using Elements;
 using BradeLia.Common;
+using BradeLia.Common.Interfaces;
 using BradeLia.Data;
 using BradeLia.Geometry;
 using BradeLia.Maths.Geometry;
@@ -53,8 +54,8 @@ namespace Dimensions.Engine.DimensionBuilders
             // When the text line points along the view direction, its offset is taken from the
             // view's upward direction.
             var upDir = definition.TextLine.Direction.IsParallelTo(definition.SketchableView.ViewDirection, 0.1 * Math.PI / 180) ?
-                definition.SketchableView.Plane.GetUpwardDirection() :
-                definition.SketchableView.Plane.GetOutwardDirection();
+                PlaneFunctions.GetUpwardDirection(definition.SketchableView.Plane) :
+                PlaneFunctions.GetOutwardDirection(definition.SketchableView.Plane);
 
             // Prefers an elbow that turns within the view plane, meaning its connector cross
             // product is parallel to the plane normal; otherwise any elbow is used.
@@ -111,7 +112,7 @@ namespace Dimensions.Engine.DimensionBuilders
 
         private bool straightIsVertical => Basis.X.IsParallelTo(Vector3.UnitZ, new Angle("1 deg")[AngleUnits.Radians]);
 
-        internal (IDimensionableReference, IDimensionableReference, ViewFrames.SketchableView, BIMProElement)? getDimensionablePair()
+        internal (IDimensionableReference None, IDimensionableReference Start0, ViewFrames.SketchableView SketchableView, BIMProElement Element)? getDimensionablePair()
         {
             // Joints, couplings, O-lets, taps, hangers and untyped elements are left out when
             // picking the end points of the run.
@@ -152,16 +153,16 @@ namespace Dimensions.Engine.DimensionBuilders
                 var dimensionableReferences = GetDimensionableReferences(element);
                 // Taking the reference furthest from the first, and then the one furthest from
                 // that, gives the two extreme ends of the straight.
-                dimensionableReference1 = dimensionableReferences.FirstOrDefault().GetFurthest(dimensionableReferences);
-                dimensionableReference2 = dimensionableReference1.GetFurthest(dimensionableReferences);
+                dimensionableReference1 = DimensionableReference.GetFurthest(dimensionableReferences.FirstOrDefault(), dimensionableReferences);
+                dimensionableReference2 = DimensionableReference.GetFurthest(dimensionableReference1, dimensionableReferences);
                 formToPull = element;
             }
             else if (bimProElements.Count > 1)
             {
                 var centre = bimProElements.FirstOrDefault();
                 // Two furthest-from passes find the two outermost elements of the run.
-                var other = BIMProElement.GetFurthest(bimProElements, centre.Center.AsVector3());
-                var next = BIMProElement.GetFurthest(bimProElements, other.Center.AsVector3());
+                var other = BIMProElement.GetFurthest(bimProElements, centre.Center.AsVector3().Value);
+                var next = BIMProElement.GetFurthest(bimProElements, other.Center.AsVector3().Value);
  
                 
                 var otherReferences = GetDimensionableReferences(other);
@@ -171,22 +172,22 @@ namespace Dimensions.Engine.DimensionBuilders
                 {
                     // A straight end uses its far reference; a fitting end uses the reference
                     // nearest the other end.
-                    dimensionableReference1 = nextReferences.FirstOrDefault().GetFurthest(otherReferences);
+                    dimensionableReference1 = DimensionableReference.GetFurthest(nextReferences.FirstOrDefault(), otherReferences);
                     formToPull = other;
                 }
                 else
                 {
-                    dimensionableReference1 = nextReferences.FirstOrDefault().GetClosest(otherReferences);
+                    dimensionableReference1 = DimensionableReference.GetClosest(nextReferences.FirstOrDefault(), otherReferences);
                 }
 
                 if (next.IsStraight)
                 {
-                    dimensionableReference2 = otherReferences.FirstOrDefault().GetFurthest(nextReferences);
+                    dimensionableReference2 = DimensionableReference.GetFurthest(otherReferences.FirstOrDefault(), nextReferences);
                     formToPull = next;
                 }
                 else
                 {
-                    dimensionableReference2 = otherReferences.FirstOrDefault().GetClosest(nextReferences);
+                    dimensionableReference2 = DimensionableReference.GetClosest(otherReferences.FirstOrDefault(), nextReferences);
                 }
                 if (formToPull is null)
                 {

@@ -8,6 +8,7 @@ using BradeLia.Revit.VectorMath;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BradeLia.Revit.ElementDistillation;
 
 namespace Dimensions_Revit.Engine.AngularAndRotation
 {

@@ -67,7 +67,7 @@ namespace Dimensions_Revit.Engine.AngularAndRotation
         {
             // Prefers a model line ending at the connector; falls back to a dimension box
             // reference only when no such line exists.
-            Reference ref1 = (_rotatedElement.Element.GetLineByEndCoord(_rotatedConnector.CoordinateXYZ)?.Reference).ConvertToLongReference(_rotatedElement.Element);
+            Reference ref1 = (GeometryUtils_4_4_2_2.GetLineByEndCoord(_rotatedElement.Element, _rotatedConnector.CoordinateXYZ, false)?.Reference).ConvertToLongReference(_rotatedElement.Element);
 
             if (ref1 == null)
             {
@@ -77,7 +77,7 @@ namespace Dimensions_Revit.Engine.AngularAndRotation
 
             // This lookup uses the rotated connector's coordinate on the base element, not the
             // base connector's coordinate.
-            Reference ref2 = (_baseElement.Element.GetLineByEndCoord(_rotatedConnector.CoordinateXYZ)?.Reference).ConvertToLongReference(_baseElement.Element);
+            Reference ref2 = (GeometryUtils_4_4_2_2.GetLineByEndCoord(_baseElement.Element, _rotatedConnector.CoordinateXYZ, false)?.Reference).ConvertToLongReference(_baseElement.Element);
 
             if (ref2 == null)
             {

@@ -51,7 +51,7 @@ namespace Dimensions_Revit.Engine.AngularAndRotation
             // The centerline connector is projected onto the rotated connector's axis, giving the
             // arc center on that axis.
             InsertionPoint = CenterLineConnector.CoordinateXYZ.ProjectOnto(Autodesk.Revit.DB.Line.CreateUnbound(RotatedConnector.CoordinateXYZ, RotatedConnector.Direction));
-            ArcPlane = _centerLineDirectionXYZ.CreateByNormalAndOrigin_Safe(InsertionPoint, false);
+            ArcPlane = BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(_centerLineDirectionXYZ, InsertionPoint, false);
 
             // Both directions are projected into the arc plane, so only the rotation about the
             // centerline is measured.

@@ -6,6 +6,7 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Views;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.VectorMath;
+using Dimensions.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,7 +90,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         {
             // The text offset must not run along the pipe, so the other plane axis is used when
             // XVec lies within 1 degree of the element line.
-            var textDir = definition.Plane.XVec.IsParallelTo(definition.ElementLine.Direction, 1.degrees()) ? definition.Plane.YVec : definition.Plane.XVec;
+            var textDir = definition.Plane.XVec.IsParallelTo(definition.ElementLine.Direction, BradeLia.Maths.Constants.OneDegree_Radians) ? definition.Plane.YVec : definition.Plane.XVec;
             definition.TextLineOffsetDirection = textDir.Negate();
         }
 

@@ -6,6 +6,7 @@ using ObroLix.HELPERS.Views;
 using BradeLia.Revit.VectorMath;
 using System.Collections.Generic;
 using System.Linq;
+using BradeLia.Revit.ElementDistillation;
 
 namespace Dimensions_Revit.Engine.DimensionBuilders
 {

@@ -9,6 +9,7 @@ using BradeLia.Revit.VectorMath;
 using System.Collections.Generic;
 using System.Linq;
 using Elements;
+using Constants = Dimensions.Common.Constants;
 
 namespace Dimensions_Revit.Engine.DimensionBuilders
 {
@@ -51,7 +52,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                 if (line == null) continue;
 
                 // Skip GeometryLines that are parallel to the View Direction
-                if (line.Direction.IsParallelTo(SketchableView.ViewDirection.AsXYZ(), Angles.Standard.OneDegree))
+                if (line.Direction.IsParallelTo(SketchableView.ViewDirection.AsXYZ(), BradeLia.Maths.Constants.OneDegree_Radians))
                     continue;
 
                 // In 2D views, only add lines lying in the view plane

@@ -266,7 +266,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
         private DimensionableReference_4_4_2_2 getTapReference()
         {
-            var tapLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap.Element, TapOuterConnector.CoordinateXYZ);
+            var tapLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap.Element, TapOuterConnector.CoordinateXYZ, false);
             var straightLine = ((Straight?.Element.Location as LocationCurve)?.Curve) as Line;
 
             // The tap gets a line datum only when its edge is orthogonal to the straight's
@@ -334,7 +334,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
        private DimensionableReference_4_4_2_2 getReference_Line(BIMProElement_Revit element, XYZ coordinate)
         {
-           var line = GeometryUtils_4_4_2_2.GetLineByEndCoord(element.Element, coordinate);
+           var line = GeometryUtils_4_4_2_2.GetLineByEndCoord(element.Element, coordinate, false);
             return new DimensionableReference_4_4_2_2()
             {
                 Element = element,

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ViewFrames;
-using static ObroLix.Dimensions.Revit.DimensionBuilder_Revit;
 
 namespace Dimensions_Revit.Engine.DimensionBuilders
 {
@@ -91,7 +90,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             StraightFurthestConnector = _sortedStraightConnectors.LastOrDefault();
 
             // -- Points
-            var straightPoints = Straight.Element.GetPoints();
+            var straightPoints = GeometryUtils_4_4_2_2.GetPoints(Straight.Element);
 
             // The points are sorted along the negated up direction, so the first point is the
             // highest and the last is the lowest, relative to the straight's center.
@@ -206,11 +205,11 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         {
             // The plane's normal is the sideways tap axis and it passes through the tap center, so
             // the plane holds both the straight's axis and the tap's axis.
-            return TapYDirection.CreateByNormalAndOrigin_Safe(Tap.CenterXYZ);
+            return BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(TapYDirection, Tap.CenterXYZ);
         }
         private Plane getPlane_ThroughTapCenterLine_YDirection()
         {
-            return StraightClosestConnector.Direction.CreateByNormalAndOrigin_Safe(Tap.CenterXYZ);
+            return BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(StraightClosestConnector.Direction, Tap.CenterXYZ);
         }
 
         private List<DimensionableReference_Revit> getReferences_XDirection(bool includeFurthestEnd)
@@ -274,7 +273,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
         private DimensionableReference_Revit getTapReference()
         {
-            Line tapLine = Tap.Element.GetLineByEndCoord(TapOuterConnector.CoordinateXYZ);
+            Line tapLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap.Element, TapOuterConnector.CoordinateXYZ, false);
             Line straightLine = (Straight?.Element.Location as LocationCurve)?.Curve as Line;
 
             // The tap's line is used only when it is at right angles to the straight's location
@@ -291,7 +290,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
         private DimensionableReference_Revit getReference_Line(BIMProElement_Revit element , XYZ coordinate)
         {
-            var line = element.Element.GetLineByEndCoord(coordinate);
+            var line = GeometryUtils_4_4_2_2.GetLineByEndCoord(element.Element, coordinate, false);
 
             return new DimensionableReference_Revit(element)
             {
@@ -304,7 +303,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
         private DimensionableReference_Revit getReference_Plane(BIMProElement_Revit element, XYZ coordinate)
         {
-            var planarFaceByClosestCoord = element.Element.GetClosestFaceByCoord(coordinate);
+            var planarFaceByClosestCoord = GeometryUtils_4_4_2_2.GetFaceByCoord(element.Element, coordinate);
 
             return new DimensionableReference_Revit(element)
             {
@@ -326,7 +325,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
         private DimensionableReference_Revit getReference_Face(BIMProElement_Revit element, XYZ coordinate)
         {
-            var planarFaceByClosestCoord = element.Element.GetClosestFaceByCoord(coordinate);
+            var planarFaceByClosestCoord = GeometryUtils_4_4_2_2.GetFaceByCoord(element.Element, coordinate);
 
             return new DimensionableReference_Revit(element)
             {

@@ -95,7 +95,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             if (isVertical(dimDirection))
             {
                 var normal = dimDirection.CrossProduct(Straight.Basis.X.AsXYZ());
-                return normal.CreateByNormalAndOrigin_Safe(this.Straight.CenterXYZ);
+                return BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(normal, this.Straight.CenterXYZ);
             }
 
             // Picks the first basis vector of the box that is perpendicular to the dimension; this
@@ -121,7 +121,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                     .LastOrDefault()?.Coord ?? this.DimensionBox.PlacementElement.CenterXYZ
                 : this.DimensionBox.PlacementElement.CenterXYZ;
 
-            return planeNormal.CreateByNormalAndOrigin_Safe(planeOrigin);
+            return BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(planeNormal, planeOrigin);
 
         }
 

@@ -10,6 +10,7 @@ using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;
+using Dimensions.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,7 +45,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                 {
                     // A vertical run prefers a horizontal plane only when one of its elbows turns
                     // with some vertical component, more than 0.001 in Z.
-                    return _elementsToDimension.Any(x => x.GetElbowDirection().Z.Abs() > 0.001);
+                    return _elementsToDimension.Any(x => Math.Abs(x.GetElbowDirection().Z) > 0.001);
                 } else
                 {
                     return false;
@@ -80,7 +81,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
         protected override void DefinePlane(DimensionDefinition_4_4_2_2 definition)
         {
-            definition.Plane = _is3dView ? get3DPlaneNormal().CreateByNormalAndOrigin_Safe(Basis.Origin.AsXYZ(), true) : _viewPlane;
+            definition.Plane = _is3dView ? BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(get3DPlaneNormal(), Basis.Origin.AsXYZ(), true) : _viewPlane;
         }
 
         private XYZ get3DPlaneNormal()
@@ -109,7 +110,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             // The text is pushed toward the elbow direction, snapped to the plane axis nearest to
             // it.
             definition.TextLineOffsetDirection = referenceShape is not null && preferOffsetAwayFromElbows
-                ? referenceShape.GetElbowDirection().GetNearestParallelDirection(direction).DirectionInPlane(definition.Plane)
+                ? referenceShape.GetElbowDirection().AsXYZ().GetNearestParallelDirection(direction).DirectionInPlane(definition.Plane)
                 : direction.DirectionInPlane(definition.Plane);
         }
 

@@ -18,6 +18,7 @@ using ObroLix.HELPERS.Creation;
 using BradeLia.Common.Enumerations;
 using BradeLia.Maths.Geometry;
 using BradeLia.Revit.VectorMath;
+using Point = Autodesk.Revit.DB.Point;
 
 namespace Dimensions_Revit.Engine.DimensionBuilders
 {
@@ -60,7 +61,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         {
             // In 3D views the dimension lies in the plane whose normal is the straight's Y axis,
             // through its center. Flat views use the view plane.
-            definition.Plane = _is3dView ? DimensionedStraight.Basis.Y.AsXYZ().CreateByNormalAndOrigin_Safe(DimensionedStraight.CenterXYZ) : _viewPlane;
+            definition.Plane = _is3dView ? BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(DimensionedStraight.Basis.Y.AsXYZ(), DimensionedStraight.CenterXYZ) : _viewPlane;
         }
 
         protected override void DefineElementLine(DimensionDefinition_4_4_2_2 definition)
@@ -198,7 +199,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                 // This takes the connector on the first tap nearest its reference coord. Its
                 // BasisZ is the tap's outward direction, used below to orient the guide lines. If
                 // the definition holds no tap, First throws.
-                var _po = tapReferences.First().Coord.GetClosestConnector(tapReferences.First().Element.Element);
+                var _po = ObroLix.HELPERS.ElementUtils.GetClosestConnector(tapReferences.First().Coord, tapReferences.First().Element.Element);
                 XYZ _poNormal = _po.CoordinateSystem.BasisZ;
 
                 // In flat views the YZ plane is used only when the tap connector faces the viewer,
@@ -222,7 +223,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                             // along it picks the far side of the tap.
                             var _tapFacingNormalTowardsStraight = _poNormal.Negate().CrossProduct(_tapNormal);
                             var guideLine = Line.CreateBound((tapReference.GeometryObject as PlanarFace).Origin, (tapReference.GeometryObject as PlanarFace).Origin + _tapFacingNormalTowardsStraight * 100);
-                            var updatedPoint = tapReference.Element.Element.GetPointByCoord(guideLine.GetEndPoint(1));
+                            var updatedPoint = GeometryUtils_4_4_2_2.GetPointByCoord(tapReference.Element.Element, guideLine.GetEndPoint(1));
                             tapReference.UpdateDimensionableReference(updatedPoint.Reference, updatedPoint);
                             _returnDimension.TextLine = Line.CreateUnbound(_po.Origin, _tapFacingNormalTowardsStraight);
                         }
@@ -248,12 +249,12 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                             foreach (var tapReference in _returnDimension.LeftToRightReferences.Where(x => x.GeometryObject is PlanarFace))
                             {
                                 var guideLine = Line.CreateBound((tapReference.GeometryObject as PlanarFace).Origin, (tapReference.GeometryObject as PlanarFace).Origin + _tapFacingNormalTowardsStraight * 10);
-                                var updatedPoint = tapReference.Element.Element.GetPointByCoord(guideLine.GetEndPoint(1));
+                                var updatedPoint = GeometryUtils_4_4_2_2.GetPointByCoord(tapReference.Element.Element, guideLine.GetEndPoint(1));
                                 DimensionableReference_4_4_2_2 tapReferenceOtherEnd = tapReference.Clone();
                                 tapReferenceOtherEnd.UpdateDimensionableReference(updatedPoint.Reference, updatedPoint);
 
                                 guideLine = Line.CreateBound((tapReference.GeometryObject as PlanarFace).Origin, (tapReference.GeometryObject as PlanarFace).Origin + _tapFacingNormalTowardsStraight.Negate() * 10);
-                                var updatedPointNearEnd = tapReference.Element.Element.GetPointByCoord(guideLine.GetEndPoint(1));
+                                var updatedPointNearEnd = GeometryUtils_4_4_2_2.GetPointByCoord(tapReference.Element.Element, guideLine.GetEndPoint(1));
                                 tapReference.UpdateDimensionableReference(updatedPointNearEnd.Reference, updatedPointNearEnd);
 
                                 _returnDimension.LeftToRightReferences.Add(tapReferenceOtherEnd);
@@ -276,7 +277,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                         {
                             foreach (var tapReference in _returnDimension.LeftToRightReferences.Where(x => x.GeometryObject is PlanarFace))
                             {
-                                var tapLine = tapReference.Element.Element.GetLineByEndCoord((tapReference.GeometryObject as PlanarFace).Origin, false);
+                                var tapLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(tapReference.Element.Element, (tapReference.GeometryObject as PlanarFace).Origin, false);
                                 tapReference.UpdateDimensionableReference(tapLine.Reference, tapLine);
                             }
                         }
@@ -290,7 +291,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                     {
                         foreach (var tapReference in _returnDimension.LeftToRightReferences.Where(x => x.GeometryObject is Line))
                         {
-                            var updatedPoint = tapReference.Element.Element.GetPointByCoord((tapReference.GeometryObject as Line).Origin);
+                            var updatedPoint = GeometryUtils_4_4_2_2.GetPointByCoord(tapReference.Element.Element, (tapReference.GeometryObject as Line).Origin);
                             tapReference.UpdateDimensionableReference(updatedPoint.Reference, updatedPoint);
                         }
                         var _tapOrigin = ViewUtils_4_4_2_2.ProjectOnto(_returnDimension.Plane, _returnDimension.LeftReference.Coord);
@@ -322,26 +323,26 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
         private DimensionableReference_4_4_2_2 updateRectangularDuctStraightReference(BIMProElement_Revit straight, DimensionableReference_4_4_2_2 _straightReference, DimensionableReference_4_4_2_2 tapReference)
         {
-            var _points = straight.Element.GetPoints()?.ToList();
+            var _points = GeometryUtils_4_4_2_2.GetPoints(straight.Element)?.ToList();
             if (_points == null || !_points.Any())
             {
                 return _straightReference;
             }
 
             var _straightReferenceCoord = _straightReference.Coord;
-            var _planarFace = straight.Element.GetFaceByCoord(_straightReferenceCoord);
+            var _planarFace = GeometryUtils_4_4_2_2.GetFaceByCoord(straight.Element, _straightReferenceCoord);
             // The basis comes from the straight's edge line through the reference coord. Where no
             // such line exists, the face normal is used instead, so _planarFace must be non-null
             // on that path.
-            VectorBasis_Revit _basis = new VectorBasis_Revit((straight.Element.GetLineByEndCoord(_straightReferenceCoord, false)?.Direction ?? _planarFace.FaceNormal));
+            VectorBasis_Revit _basis = new VectorBasis_Revit((GeometryUtils_4_4_2_2.GetLineByEndCoord(straight.Element, _straightReferenceCoord, false)?.Direction ?? _planarFace.FaceNormal));
 
-            var _po = tapReference.Coord.GetClosestConnector(tapReference.Element.Element);
+            var _po = ObroLix.HELPERS.ElementUtils.GetClosestConnector(tapReference.Coord, tapReference.Element.Element);
             XYZ _poNormal = _po.CoordinateSystem.BasisZ;
 
             // If the tap has no line ending at its reference coord, an unbound line along the
             // connector's Z axis stands in for it, so the tap direction always comes from one of
             // the two.
-            Line _poLine = tapReference.Element.Element.GetLineByEndCoord(tapReference.Coord, false) ?? Line.CreateUnbound(tapReference.Coord, _poNormal);
+            Line _poLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(tapReference.Element.Element, tapReference.Coord, false) ?? Line.CreateUnbound(tapReference.Coord, _poNormal);
 
             XYZ NearestBasis = _poLine.Direction.GetNearestBasis(_basis);
             Point _newStraightRef = null;
@@ -359,7 +360,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             }
             else if (_poLine.Direction.IsAlmostEqualTo(_basis.Z) || _poLine.Direction.IsAlmostEqualTo(_basis.Z.Negate()))
             {
-                var _bottomPlaneOfStraight = _basis.Y.CreateByNormalAndOrigin_Safe(_straightReferenceCoord);
+                var _bottomPlaneOfStraight = BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(_basis.Y, _straightReferenceCoord);
                 // 1/384 is the offset threshold in Revit internal feet, which is 1/32 inch. It
                 // keeps only points that lie off the plane through the reference coord with normal
                 // Y, so points on that plane itself are never chosen.

@@ -16,6 +16,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ViewFrames;
 using ViewFrames_Revit.Views;
+using ElementUtils = ObroLix.HELPERS.ElementUtils;
+using ViewUtils = ViewFrames_Revit.Views.ViewUtils;
 
 namespace Dimensions_Revit.Engine.DimensionBuilders
 {
@@ -147,14 +149,14 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 							// line direction.
 							var continueDirection = projectByView;									
 							var line = Line.CreateBound(origin, origin + (continueDirection * 10));
-							var pCenter = tapRef.Element.Element.GetClosestPointByCoord(line.GetEndPoint(1));
+							var pCenter = GeometryUtils_4_4_2_2.GetPointByCoord(tapRef.Element.Element, line.GetEndPoint(1));
 
 							var cloneTapRef = tapRef.Clone();
 							cloneTapRef.UpdateDimensionableReference(GeometryObjectTypes.Point);
 
 							continueDirection = projectByView.Negate();
 							line = Line.CreateBound(origin, origin + (continueDirection * 10));
-							var bCenter = tapRef.Element.Element.GetClosestPointByCoord(line.GetEndPoint(1));
+							var bCenter = GeometryUtils_4_4_2_2.GetPointByCoord(tapRef.Element.Element, line.GetEndPoint(1));
 
 							tapRef.UpdateDimensionableReference(GeometryObjectTypes.Point);
 
@@ -173,7 +175,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 						foreach (var tapRef in _returnDimension.LeftToRightReferences.Where(x => x.GeometryObjectType.Equals(GeometryObjectTypes.PlanarFace, StringComparison.InvariantCultureIgnoreCase)))
 						{
 							var origin = tapRef.GeometryOrigin;
-							var tapLine = tapRef.Element.Element.GetLineByEndCoord(origin);
+							var tapLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(tapRef.Element.Element, origin, false);
 
 							// Round tap faces become the tap's centerline, with 9 passed to the
 							// vector conversions.
@@ -229,20 +231,20 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 		/// </summary>
 		private DimensionableReference_Revit updateRectangularDuctStraightReference(BIMProElement_Revit straight, DimensionableReference_Revit _straightReference, DimensionableReference_Revit tapReference)
 		{
-			var points = straight.Element.GetPoints()?.ToList();
+			var points = GeometryUtils_4_4_2_2.GetPoints(straight.Element)?.ToList();
 
 			if (points == null || !points.Any())
 				return _straightReference;
 
 			var pointCoord = _straightReference.Coord;
-			var straightPlanarFace = straight.Element.GetClosestFaceByCoord(pointCoord);
+			var straightPlanarFace = GeometryUtils_4_4_2_2.GetFaceByCoord(straight.Element, pointCoord);
 			// Uses the run's centerline direction when a line exists at that end, otherwise the
 			// closest face normal.
-			var straightBasis = new VectorBasis_Revit(straight.Element.GetLineByEndCoord(pointCoord)?.Direction ?? straightPlanarFace.FaceNormal);
+			var straightBasis = new VectorBasis_Revit(GeometryUtils_4_4_2_2.GetLineByEndCoord(straight.Element, pointCoord, false)?.Direction ?? straightPlanarFace.FaceNormal);
 
 			var tapConn = ElementUtils.GetClosestConnector(tapReference.Coord, tapReference.Element.Element);
 			var tapBasisZ = tapConn.CoordinateSystem.BasisZ;
-			var tapLine = tapReference.Element.Element.GetLineByEndCoord(tapReference.Coord) ?? Line.CreateUnbound(tapReference.Coord, tapBasisZ);
+			var tapLine = GeometryUtils_4_4_2_2.GetLineByEndCoord(tapReference.Element.Element, tapReference.Coord, false) ?? Line.CreateUnbound(tapReference.Coord, tapBasisZ);
 
 			// The tap's direction is snapped to the nearest axis of the straight's basis to pick
 			// the case.

@@ -16,7 +16,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
     /// Base for all dimension builders: subclasses supply empty definitions, references, plane,
     /// element line and text-line offset direction, and BuildDefinition runs them in order.
     /// </summary>
-    internal abstract class IDimensionBuilder
+    internal abstract class IDimensionBuilder_4_4_2_2
     {
         private protected Document _doc;
         internal bool isValidInView;
@@ -34,17 +34,17 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         /// 2D views.
         /// </summary>
         internal double _textToElementOffset => _is3dView ? 0.5 / 12.0 : 0.25 / 12.0;
-        public virtual ReadOnlyCollection<DimensionDefinition> DimensionDefinitions => _dimensionDefinitions.AsReadOnly();
-        public ReadOnlyCollection<DimensionableReference> References => _references.AsReadOnly();
-        protected virtual List<DimensionDefinition> _dimensionDefinitions { get; set; } = new List<DimensionDefinition>();
-        private protected List<DimensionableReference> _references { get; set; } = new List<DimensionableReference>();
+        public virtual ReadOnlyCollection<DimensionDefinition_4_4_2_2> DimensionDefinitions => _dimensionDefinitions.AsReadOnly();
+        public ReadOnlyCollection<DimensionableReference_4_4_2_2> References => _references.AsReadOnly();
+        protected virtual List<DimensionDefinition_4_4_2_2> _dimensionDefinitions { get; set; } = new List<DimensionDefinition_4_4_2_2>();
+        private protected List<DimensionableReference_4_4_2_2> _references { get; set; } = new List<DimensionableReference_4_4_2_2>();
         protected List<BIMProElement_Revit> _elementsToDimension;
-        public Dimensions.IDimensionRule Rule { get; }
-        public SketchableView SketchableView { get; private protected set; }
+        public Dimensions.IDimensionRule_4_4_2_2 Rule { get; }
+        public SketchableView_4_4_2_2 SketchableView { get; private protected set; }
         internal BIMProElementPool ElementPool { get; private set; }
         #endregion
 
-        public IDimensionBuilder(IEnumerable<BIMProElement_Revit> elementsToDimension, Dimensions.IDimensionRule rule, SketchableView sketchableView, Document doc, BIMProElementPool elementPool)
+        public IDimensionBuilder_4_4_2_2(IEnumerable<BIMProElement_Revit> elementsToDimension, Dimensions.IDimensionRule_4_4_2_2 rule, SketchableView_4_4_2_2 sketchableView, Document doc, BIMProElementPool elementPool)
         {
             // A null element list is kept as null rather than turned into an empty list, so
             // subclasses that enumerate it must handle null.
@@ -60,13 +60,13 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         /// Replaces any earlier definitions, so calling this again for another view discards the
         /// previous results.
         /// </summary>
-        public virtual void BuildDefinition(SketchableView view)
+        public virtual void BuildDefinition(SketchableView_4_4_2_2 view)
         {
             SketchableView = view;
             _dimensionDefinitions = buildEmptyDimensionDefinitions();
 
             //Build the definitions
-            foreach (DimensionDefinition definition in _dimensionDefinitions.Where(x => x != null))
+            foreach (DimensionDefinition_4_4_2_2 definition in _dimensionDefinitions.Where(x => x != null))
             {
                 if (string.IsNullOrEmpty(definition.DimensionBuilder)) definition.DimensionBuilder = BuilderName;
                 definition.Builder = this;
@@ -90,7 +90,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                     // In 3D views a plane is accepted unless its normal is almost perpendicular to
                     // the view direction (tolerance 1/384 ft); otherwise the normal must be within
                     // one degree of parallel to it.
-                    isValidInView = (_is3dView && !definition.Plane.Normal.IsOrthogonalTo(SketchableView.View.ViewDirection, 0.0026041666666666665)) || definition.Plane.Normal.IsParallelTo(SketchableView.View.ViewDirection, Angles.Standard.OneDegree);
+                    isValidInView = (_is3dView && !definition.Plane.Normal.IsOrthogonalTo(SketchableView.View.ViewDirection, 0.0026041666666666665)) || definition.Plane.Normal.IsParallelTo(SketchableView.View.ViewDirection, BradeLia.Maths.Constants.OneDegree_Radians);
                     if (!isValidInView) continue;
                     DefineTextLine(definition);
                     isValidInView = !(definition.TextLine == null);
@@ -103,14 +103,14 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         }
         #endregion
 
-        protected abstract List<DimensionDefinition> buildEmptyDimensionDefinitions();
+        protected abstract List<DimensionDefinition_4_4_2_2> buildEmptyDimensionDefinitions();
 
-        protected abstract void DefineDimensionableReferences(DimensionDefinition definition);
-        protected abstract void DefinePlane(DimensionDefinition definition);
-        protected abstract void DefineElementLine(DimensionDefinition definition);
-        protected abstract void DefineTextLineToElementDirection(DimensionDefinition definition);
+        protected abstract void DefineDimensionableReferences(DimensionDefinition_4_4_2_2 definition);
+        protected abstract void DefinePlane(DimensionDefinition_4_4_2_2 definition);
+        protected abstract void DefineElementLine(DimensionDefinition_4_4_2_2 definition);
+        protected abstract void DefineTextLineToElementDirection(DimensionDefinition_4_4_2_2 definition);
 
-        private void setBelowTextDirection(DimensionDefinition definition)
+        private void setBelowTextDirection(DimensionDefinition_4_4_2_2 definition)
         {
             //default below text to view up in circumstance where dimensions text directioned along mem
             XYZ defaultDirection = _is3dView ? XYZ.BasisZ : _viewDirection_Up;
@@ -121,12 +121,12 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
             // A dimension that runs along the default up direction is treated separately, and it
             // is reversed when it points against that direction.
-            bool isLeader = dimDirection.IsParallelTo(defaultDirection, Angles.Standard.OneDegree);
+            bool isLeader = dimDirection.IsParallelTo(defaultDirection, BradeLia.Maths.Constants.OneDegree_Radians);
             definition.IsReversed = isLeader ? dimDirection.GetNearestParallelDirection((defaultDirection)).IsAlmostEqualTo(defaultDirection.Negate(), 0.001) //<--negated
                 : viewDirection.GetNearestParallelDirection(_viewDirection_Right).IsAlmostEqualTo(_viewDirection_Right.Negate(), 0.001);
         }
 
-        private void DefineTextLine(DimensionDefinition _definition)
+        private void DefineTextLine(DimensionDefinition_4_4_2_2 _definition)
         {
             // A zero offset direction places the text line on the element line itself.
             if (_definition.TextLineOffsetDirection.IsAlmostEqualTo(XYZ.Zero))
@@ -138,7 +138,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             // leaves the text line on the element line.
             double textToElementRevitDist = this.GetTextToElementDistance(_definition, _textToElementOffset, _scale, _definition.GetDimensionType(_doc)).GetValueOrDefault();
             // With no offset direction set, the plane axis not parallel to the text line is used.
-            XYZ offsetDir = _definition.TextLineOffsetDirection ?? (_definition.Plane.YVec.IsParallelTo(_definition.TextLine.Direction, Angles.Standard.OneDegree) ? _definition.Plane.XVec : _definition.Plane.YVec);
+            XYZ offsetDir = _definition.TextLineOffsetDirection ?? (_definition.Plane.YVec.IsParallelTo(_definition.TextLine.Direction, BradeLia.Maths.Constants.OneDegree_Radians) ? _definition.Plane.XVec : _definition.Plane.YVec);
             XYZ offset = textToElementRevitDist * offsetDir;
 
             XYZ origin = _definition.ElementLine.Origin;
@@ -151,7 +151,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         /// Example: 1 ft round span, scale 48, text size and text offset both 0 gives (0.5 +
         /// 0.25/12*48)*1.25 = (0.5 + 1.0)*1.25 = 1.875 ft.
         /// </summary>
-        private double? GetTextToElementDistance(DimensionDefinition definition, double textToElementDistance, int scale, IMSUITE_DimensionType dimensionType)
+        private double? GetTextToElementDistance(DimensionDefinition_4_4_2_2 definition, double textToElementDistance, int scale, IMSUITE_DimensionType dimensionType)
         {
             //Get the cover-to-cover dimension and add text spacing calculations
             var dimSpan = definition.LeftReference.Shape == ConnectorProfileType.Round 

@@ -43,7 +43,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             FamilyInstance familyInstance = GeometryUtils_4_4_2_2.CreateReferencePoint(familySymbol, coord);
             // FpOwnerId records the owner element's integer id, which ties the point back to the
             // fitting it was placed for.
-            ParameterHelpers.SetParameterValue(KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(familyInstance), element.Id.GetValue_Integer(), element.Id.GetValue_Integer().ToString());
+            ParameterHelpers.SetParameterValue(KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(familyInstance), element.Id.GetValue_Integer(), element.Id.GetValue_Integer().ToString(), true);
             // The point is matched to a connector by coordinate; if no connector origin lies at
             // coord, FpPointId is written as 0.
             Connector connector = ownerBPE.ConnectorDatas.OfType<ConnectorData_Revit>().Select((ConnectorData_Revit p) => p.Connector).ToList().FirstOrDefault((Connector p) => p.Origin.IsAlmostEqualTo(coord));
@@ -52,7 +52,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             {
                 value = connector.Id;
             }
-            ParameterHelpers.SetParameterValue(((Element)familyInstance).get_Parameter(KeyDefs.BIMPro.FpPointId.GUID), value, value.ToString());
+            ParameterHelpers.SetParameterValue(((Element)familyInstance).get_Parameter(KeyDefs.BIMPro.FpPointId.GUID), value, value.ToString(), true);
             return familyInstance;
         }
 

@@ -17,6 +17,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using ViewFrames_Revit.Views;
+using ViewUtils = ViewFrames_Revit.Views.ViewUtils;
 
 namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 {
@@ -123,7 +124,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                  * then take the connector that lies farthest from the plane of that face.
                  */
                 PlanarFace _smallestFace = null;
-                var _planarFaces = Flange.GetPlanarFaces().OfType<PlanarFace>().ToList();
+                var _planarFaces = GeometryUtils_4_4_2_2.GetPlanarFaces(Flange).OfType<PlanarFace>().ToList();
                 foreach (var _connectorData in _sortedFlangeConnectorDatas)
                 {
                     // Each connector picks the planar face nearest to it, and the smallest of

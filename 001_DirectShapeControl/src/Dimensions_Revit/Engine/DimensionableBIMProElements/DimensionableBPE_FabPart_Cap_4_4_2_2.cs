@@ -30,7 +30,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             {
                 // The reference is the cap point at the connector origin, so the dimension
                 // measures to the open end.
-                var _point = this.Cap.GetPointByCoord(_connector.Origin);
+                var _point = GeometryUtils_4_4_2_2.GetPointByCoord(this.Cap, _connector.Origin);
 
                 longReference = new DimensionableReference_4_4_2_2
                 {

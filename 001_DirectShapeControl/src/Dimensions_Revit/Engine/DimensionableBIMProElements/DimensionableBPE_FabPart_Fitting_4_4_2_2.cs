@@ -26,8 +26,8 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             // When the fitting's center point matches the calculated center, that point is
             // referenced directly. Otherwise the reference comes from a connector centerline
             // endpoint lying on the center.
-            var _fittingCenter = this.Fitting.GetFittingCenter();
-            var _fittingCenterCoord = this.Fitting.CalculateFittingCenterCoordinate();
+            var _fittingCenter = GeometryUtils_4_4_2_2.GetFittingCenter(this.Fitting);
+            var _fittingCenterCoord = GeometryUtils_4_4_2_2.CalculateFittingCenterCoordinate(this.Fitting);
 
             longReference = new DimensionableReference_4_4_2_2
             {
@@ -46,7 +46,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 
                 foreach (var connector in this.SortedConnectors)
                 {
-                    var _line = this.Fitting.GetLineByEndCoord(connector.Origin);
+                    var _line = GeometryUtils_4_4_2_2.GetLineByEndCoord(this.Fitting, connector.Origin, false);
                     // Lines are added in sorted-connector order, so the first line belongs to the
                     // first sorted connector.
                     longReference.ReferenceLines.Add(_line);

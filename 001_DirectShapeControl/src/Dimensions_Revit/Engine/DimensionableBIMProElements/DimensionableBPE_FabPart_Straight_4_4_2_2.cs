@@ -5,6 +5,7 @@ using BradeLia.Revit.VectorMath;
 using System.Collections.Generic;
 using System.Linq;
 using ObroLix.HELPERS.Extensions;
+using BradeLia.Revit.ElementDistillation;
 
 namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 {

@@ -86,13 +86,13 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                  * aka our flange face vector.
                  */
                 PlanarFace? parralelFace = null;
-                var parralelFaces = Flange.GetPlanarFaces().OfType<PlanarFace>().ToList();
+                var parralelFaces = GeometryUtils_4_4_2_2.GetPlanarFaces(Flange).OfType<PlanarFace>().ToList();
 
                 //Find parallel faces
                 foreach (var connectorData in connectorDatas)
                 {
                     // Keeps the smallest-area face among those matched to the connectors.
-                    var currentParallelFace = parralelFaces.GetFaceByCoord(connectorData.VectorCoordinate.AsXYZ());
+                    var currentParallelFace = GeometryUtils_4_4_2_2.GetFaceByCoord(parralelFaces, connectorData.VectorCoordinate.AsXYZ());
                     if (parralelFace == null)
                         parralelFace = currentParallelFace;
                     else if (currentParallelFace.Area < parralelFace.Area)
@@ -132,7 +132,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 
             // The chosen vector is snapped back to a real connector so its id, origin, shape and
             // size can be read.
-            var closestConnector = ElementUtils_4_4_2_2.GetClosestConnector(vecToFlangeFace.Value.AsXYZ(), connectorDatas.OfType<ConnectorData_Revit>().Select(p => p.Connector).ToList());
+            var closestConnector = ObroLix.HELPERS.ElementUtils.GetClosestConnector(vecToFlangeFace.Value.AsXYZ(), connectorDatas.OfType<ConnectorData_Revit>().Select(p => p.Connector).ToList());
             var referencePoint = GetReferencePoint(ExistingReferencePoints, BIMProElement, closestConnector.Id, closestConnector.Origin);
 
 

@@ -11,6 +11,7 @@ using BradeLia.Revit.VectorMath;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ObroLix.HELPERS.Parameters;
 
 namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 {
@@ -109,7 +110,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             var referencePoint = GeometryUtils_4_4_2_2.CreateReferencePoint(familySymbol, coord);
 
             // The owner's id is written both as an integer and as text.
-            ObroLix.HELPERS.Parameters.ParameterHelpers.SetParameterValue(BradeLia.Data.KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(referencePoint) , owner.Id.GetValue_Integer(), owner.Id.GetValue_Integer().ToString());
+            ObroLix.HELPERS.Parameters.ParameterHelpers.SetParameterValue(BradeLia.Data.KeyDefs.BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(referencePoint) , owner.Id.GetValue_Integer(), owner.Id.GetValue_Integer().ToString(), true);
 
             // Links the point to the connector at the same coordinate; with no match the stored
             // point id stays 0.
@@ -117,7 +118,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 
             int associateConnId = 0;
             if (conn != null) associateConnId = conn.Id;
-            ObroLix.HELPERS.Parameters.ParameterHelpers.SetParameterValue(referencePoint.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpPointId.GUID) , associateConnId, associateConnId.ToString());
+            ObroLix.HELPERS.Parameters.ParameterHelpers.SetParameterValue(referencePoint.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpPointId.GUID) , associateConnId, associateConnId.ToString(), true);
             return referencePoint;
         }
 
@@ -375,7 +376,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                     foreach (var vertex in vertexList)
                     {
                         var distance =
-                            BradeLia.Maths.Vectors.ScalarFunctions.DistanceTo(connector.VectorCoordinate, vertex.AsVector3(ObroLix.HELPERS.Creation.Shared.XyzConversionMode.Divide35316));
+                            BradeLia.Maths.Vectors.ScalarFunctions.DistanceTo(connector.VectorCoordinate, vertex.AsVector3());
                         if (distance > meshDistance[connector.Id])
                             meshDistance[connector.Id] = distance;
                     }

@@ -29,8 +29,7 @@ namespace DirectShapeControl.UI.ViewModel
             // one that is not.
             var jSettings = hangerSettings.Cast<JHangerSettings>();
             // The JType values of all selected hangers are reduced to one value by GetVariesValue.
-            Model.JType = jSettings.Select(properties => properties.JType)
-                                   .GetVariesValue();
+            Model.JType = DirectShapeVariesParameterUtils.GetVariesValue(jSettings.Select(properties => properties.JType));
 
             base.UpdateBySettings(hangerSettings);
         }

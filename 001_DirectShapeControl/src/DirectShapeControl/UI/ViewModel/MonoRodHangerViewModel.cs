@@ -670,11 +670,11 @@ namespace DirectShapeControl.UI.ViewModel
         {
             var monoHangerSettings = hangerSettings.Cast<MonoHangerSettings>();
 
-            Rotation = hangerSettings.Select(properties => properties.Rotation).GetVariesValue();
+            Rotation = DirectShapeVariesParameterUtils.GetVariesValue(hangerSettings.Select(properties => properties.Rotation));
             // This runs before the rod processing, because that step reads MepSize and
             // ClassHangerType from the model filled here.
             DirectShapeVariesParameterUtils.SetSimpleParametersToViewModel(hangerSettings, Model, typeof(T));
-            RodAttachmentSettings = hangerSettings.Select(properties => properties.RodAttachmentSettings).GetVariesValue();
+            RodAttachmentSettings = DirectShapeVariesParameterUtils.GetVariesValue(hangerSettings.Select(properties => properties.RodAttachmentSettings));
             ProcessMonoRodProperties(monoHangerSettings);
 
             ProcessWasherStyledProperties();
@@ -724,7 +724,7 @@ namespace DirectShapeControl.UI.ViewModel
             List<InsulationInsertsTypes> possibleInsulationInserts = HangerSettings.GetPossibleInsulationInserts(Model.ClassHangerType);
             possibleInsulationInserts.Add(InsulationInsertsTypes.VARIES);
             PossibleInsulationInserts = new ObservableCollection<InsulationInsertsTypes>(possibleInsulationInserts);
-            InsulationInsert = monoHangerSettings.Select(properties => properties.InsulationInsert).GetVariesValue();
+            InsulationInsert = DirectShapeVariesParameterUtils.GetVariesValue(monoHangerSettings.Select(properties => properties.InsulationInsert));
             
             List<RodTopHardware> possibleSideClamps = DirectShapeConstants.BeamClampConstants.SideBeamClamps.ToList();
             possibleSideClamps.Add(RodTopHardware.VARIES);

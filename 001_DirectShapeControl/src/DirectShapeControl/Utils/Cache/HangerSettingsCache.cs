@@ -49,7 +49,7 @@ namespace DirectShapeControl.Utils.Cache
                 if (hanger != null)
                 {
                     var hangerSettings = _hangerSettings[id];
-                    BIMPro.directShapeProperties.RetrieveProperty(hanger).Set(JsonConvert.SerializeObject(hangerSettings));
+                    BradeLia.Revit.PropertyData.PropDefs.BIMPro.directShapeProperties.RetrieveProperty(hanger).Set(JsonConvert.SerializeObject(hangerSettings));
                 }
             }
 

@@ -1,6 +1,7 @@
 using BradeLia.Common.Interfaces;
 
 using ZalraVel;
+using ObroLix.DrawingAndProductivity;
 
 
 

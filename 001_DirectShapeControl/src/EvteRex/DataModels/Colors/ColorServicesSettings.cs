@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using BradeLia.XMLSettings;
+using ObroLix.DrawingAndProductivity;
 
 
 namespace EvteRex.DataModels.Colors
@@ -20,19 +21,19 @@ namespace EvteRex.DataModels.Colors
 
         public Type GetPreviousType(BRADELIA_Version version)
         {
-            return typeof(OldSettings._6_4_0_0.ServiceColorSettings);
+            return typeof(ServiceColorSettings);
         }
 
         public void BuildFromOldVersion<T>(T oldClass)
         {
             // Any other old type is ignored and leaves the settings unchanged.
-            if (oldClass is OldSettings._6_4_0_0.ServiceColorSettings)
+            if (oldClass is ServiceColorSettings)
             {
-                updateSettingsFrom_6_4_0_0(oldClass as OldSettings._6_4_0_0.ServiceColorSettings);
+                updateSettingsFrom_6_4_0_0(oldClass as ServiceColorSettings);
             }
         }
 
-        private void updateSettingsFrom_6_4_0_0(OldSettings._6_4_0_0.ServiceColorSettings oldSettings)
+        private void updateSettingsFrom_6_4_0_0(ServiceColorSettings oldSettings)
         {
             // Null entries in the old list are skipped; the rest are appended, so repeated calls
             // add duplicates.
@@ -46,6 +47,7 @@ namespace EvteRex.DataModels.Colors
 
         public void BuildFromOldVersion<T>(T oldClass, string folderPath)
         {
+            BuildFromOldVersion(oldClass);
         }
     }
 }

@@ -6,8 +6,6 @@ using Revit_Core;
 using Revit_Core.Utilities;
 using Spooling;
 using System.Windows.Media;
-using static BradeLia.Common.ComponentPropertyNames;
-using static BradeLia.Revit.ViewModels.Messages.ViewModelMessages.ModelMaintenance;
 
 namespace EvteRex.Utilities.ModelMaintenance
 {

@@ -238,7 +238,7 @@ namespace FieldPoints.PointManager.Revit
                     // a UniqueId.
                     if (int.TryParse(OwnerId, out ownerIdInt))
                     {
-                        owner = Document.GetElement(ownerIdInt.New());
+                        owner = Document.GetElement(ElementIdUtils.New(ownerIdInt));
                     }
                     else
                     {

@@ -42,7 +42,7 @@ namespace FieldPoints.PointManager.Revit
         /// <summary>
         /// Reads the data from the file.
         /// </summary>
-        public override void ReadData()
+        public override Task ReadData()
         {
             // Captures the header text before a bracketed suffix, so "X (ft)" maps to the property
             // name "X". A header without brackets is used unchanged.
@@ -60,7 +60,7 @@ namespace FieldPoints.PointManager.Revit
 
             // Reading runs on a worker task; anything that touches bound collections or flags goes
             // through the Dispatcher.
-            Task.Run(async () =>
+            return Task.Run(async () =>
             {
                 try
                 {

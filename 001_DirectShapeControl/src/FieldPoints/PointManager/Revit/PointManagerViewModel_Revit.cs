@@ -144,7 +144,7 @@ namespace FieldPoints.PointManager.Revit
                 var selectedElements = ElementSelections.GetSelectedElements(UIDocument).Where(e => e is FamilyInstance || e is DirectShape);
                 // If the current selection contains family instances or direct shapes the manager
                 // opens on the selection, otherwise on the entire model.
-                PointSource = selectedElements.Any() ? FieldPointSource.Selection : FieldPointSource.EntireModel;
+                PointSource = selectedElements.Any() ? FieldPointSource.Selection : FieldPointSource.Model;
             });
         }
 
@@ -339,19 +339,19 @@ namespace FieldPoints.PointManager.Revit
                                     {
                                         PropDefs.BIMPro.m_point_id_new
                                             .GetProperty(fieldPointInstance)
-                                            ?.WriteValue(point.IdParameter, markCustomized: false);
+                                            ?.WriteValue(point.IdParameter, false);
                                         PropDefs.BIMPro.m_point_name_new
                                             .GetProperty(fieldPointInstance)
-                                            ?.WriteValue(point.Name, markCustomized: false);
+                                            ?.WriteValue(point.Name, false);
                                         PropDefs.BIMPro.m_point_description_new
                                             .GetProperty(fieldPointInstance)
-                                            ?.WriteValue(point.Description, markCustomized: false);
+                                            ?.WriteValue(point.Description, false);
                                         PropDefs.BIMPro.m_point_status_new
                                             .GetProperty(fieldPointInstance)
-                                            ?.WriteValue(point.Status.GetDescription(), markCustomized: false);
+                                            ?.WriteValue(point.Status.GetDescription(), false);
                                         PropDefs.BIMPro.m_owner_id_new
                                             .GetProperty(fieldPointInstance)
-                                            ?.WriteValue(point.OwnerId, markCustomized: false);
+                                            ?.WriteValue(point.OwnerId, false);
                                     }
                                 },
                                 "Update Field Point");
@@ -428,7 +428,7 @@ namespace FieldPoints.PointManager.Revit
                     {
                         // Family points are deleted as elements. A hanger point is only removed
                         // from its hanger's stored data, so the hanger element stays.
-                        if (point.InstanceType == FieldPointInstanceType.FamilyInstance)
+                        if (point.InstanceType == FieldPointInstanceType.Family)
                         {
                             Document.Delete(point.RevitElement.Id);
 
@@ -508,7 +508,7 @@ namespace FieldPoints.PointManager.Revit
             }
 
             IEnumerable<FieldPointViewModel_Revit> fieldPointsToRename = SelectedPoints;
-            if (_renumberFieldPointsViewModel.NumberingOption == FieldPointRenumberOption.PickedOrder)
+            if (_renumberFieldPointsViewModel.NumberingOption == FieldPointRenumberOption.SelectionOrder)
             {
                 fieldPointsToRename = preparePointsToRenumberBySelectionOrder(_renumberFieldPointsViewModel);
                 // The option bar's flag is static and still holds the last state, so a Cancel
@@ -688,7 +688,7 @@ namespace FieldPoints.PointManager.Revit
                     // always removed in finally.
                     Document.Application.FailuresProcessing += application_FailuresProcessing;
 
-                    if (exportViewModel.SelectedCadFormat == FieldPointExportCadFormat.Dxf)
+                    if (exportViewModel.SelectedCadFormat == FieldPointExportCadFormat.DXF)
                     {
                         Document.Export(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path),
                             new List<ElementId>() { Document.ActiveView.Id }, new DXFExportOptions());
@@ -1840,7 +1840,7 @@ namespace FieldPoints.PointManager.Revit
                 return null;
             }
 
-            var overallBoundingBox = GeometryUtils.MergeBBoxes(bimProElements.Select(x =>
+            var overallBoundingBox = GeometryUtils_4_4_2_2.MergeBBoxes(bimProElements.Select(x =>
                                                                     x.Element.get_BoundingBox(null)));
             if (overallBoundingBox == null)
             {
@@ -1874,7 +1874,7 @@ namespace FieldPoints.PointManager.Revit
             maxWidth += 0.05;
             var viewGrid = new BIMProViewGrid(
                 activeView,
-                overallBoundingBox.GetBBoxCenter(),
+                GeometryUtils_4_4_2_2.GetBBoxCenter(overallBoundingBox),
                 maxWidth,
                 maxHeight);
             viewGrid.AssignContents(bimProElements);
@@ -1898,7 +1898,7 @@ namespace FieldPoints.PointManager.Revit
                             CategoryHelpers.QuickTagsCategories);
                         if (proElement != null)
                         {
-                            proElement.FormType = x.InstanceType == FieldPointInstanceType.FamilyInstance ?
+                            proElement.FormType = x.InstanceType == FieldPointInstanceType.Family ?
                                 BradeLia.Common.Enumerations.FormType.T : BradeLia.Common.Enumerations.FormType.C;
                         }
 
@@ -2007,25 +2007,25 @@ namespace FieldPoints.PointManager.Revit
                         {
                             PropDefs.BIMPro.m_point_name_new
                                 .GetProperty(fieldPointInstance)
-                                ?.WriteValue(sourceFieldPoint.Name, markCustomized: false);
+                                ?.WriteValue(sourceFieldPoint.Name, false);
 
                             PropDefs.BIMPro.m_point_description_new
                                 .GetProperty(fieldPointInstance)
-                                ?.WriteValue(sourceFieldPoint.Description, markCustomized: false);
+                                ?.WriteValue(sourceFieldPoint.Description, false);
 
                             PropDefs.BIMPro.m_point_status_new
                                 .GetProperty(fieldPointInstance)
-                                ?.WriteValue(sourceFieldPoint.Status.GetDescription(), markCustomized: false);
+                                ?.WriteValue(sourceFieldPoint.Status.GetDescription(), false);
 
                             if (sourceFieldPoint.Nested)
                             {
                                 PropDefs.BIMPro.m_point_id_new
                                     .GetProperty(fieldPointInstance)
-                                    ?.WriteValue(sourceFieldPoint.IdParameter, markCustomized: false);
+                                    ?.WriteValue(sourceFieldPoint.IdParameter, false);
 
                                 PropDefs.BIMPro.m_owner_id_new
                                     .GetProperty(fieldPointInstance)
-                                    ?.WriteValue(sourceFieldPoint.OwnerId, markCustomized: false);
+                                    ?.WriteValue(sourceFieldPoint.OwnerId, false);
                             }
                         }
                     },
@@ -2062,10 +2062,9 @@ namespace FieldPoints.PointManager.Revit
                     {
                         importedFieldPoint.UpdateLengtUnits(sourceFieldPoint.Units);
 
-                        // This multiplies by 1, not by 1/conversionFactor as the other paths do.
                         // The imported location is first converted to the point's own units, and
-                        // this path depends on that conversion.
-                        var pt = CurrentCoordinateSystem.GetTransformedPoint(Point.Multiply(importedFieldPoint.Location, 1d));
+                        // dividing by the unit's conversion factor gives internal units.
+                        var pt = CurrentCoordinateSystem.GetTransformedPoint(Point.Multiply(importedFieldPoint.Location, 1d / conversionFactor));
                         ElementTransformUtils.MoveElement(Document, sourceFieldPoint.PointInstance.Id, pt.AsXYZ() - sourceFieldPoint.InitialCoordinates);
 
                         positionChanged = true;
@@ -2109,15 +2108,15 @@ namespace FieldPoints.PointManager.Revit
                     {
                         PropDefs.BIMPro.m_point_name_new
                                 .GetProperty(fieldPointInstance)
-                                ?.WriteValue(importedFieldPoint.Name, markCustomized: false);
+                                ?.WriteValue(importedFieldPoint.Name, false);
 
                         PropDefs.BIMPro.m_point_description_new
                                 .GetProperty(fieldPointInstance)
-                                ?.WriteValue(importedFieldPoint.ImportedDescription, markCustomized: false);
+                                ?.WriteValue(importedFieldPoint.ImportedDescription, false);
 
                         PropDefs.BIMPro.m_point_status_new
                                 .GetProperty(fieldPointInstance)
-                                ?.WriteValue(importedFieldPoint.ImportedStatus.GetDescription(), markCustomized: false);
+                                ?.WriteValue(importedFieldPoint.ImportedStatus.GetDescription(), false);
                     }
                 },
                 "Create Field Point");

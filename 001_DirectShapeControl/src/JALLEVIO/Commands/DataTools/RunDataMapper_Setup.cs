@@ -1,6 +1,7 @@
 using Autodesk.Revit.Attributes;
 using BradeLia.Revit.Ribbon;
 using BradeLia.UI.Extensions;
+using BP.Commands.DataTools;
 
 namespace JALLEVIO.Commands.DataTools
 {

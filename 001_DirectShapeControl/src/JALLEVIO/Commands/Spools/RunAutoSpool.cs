@@ -41,7 +41,6 @@ using System.Linq;
 using System.Windows.Controls;
 using ViewFrames_Revit.Views;
 using DirectShapeHangerUpdater = DirectShapeControl.Utils.Updaters.DirectShapeHangerUpdater;
-using FabProSheetSettings = ViewFrames.Data.Sheets.FabProSheetSettings;
 using Line = Autodesk.Revit.DB.Line;
 using Plane = Autodesk.Revit.DB.Plane;
 using SpoolSheetSettings = ViewFrames_Revit.Sheets.SpoolSheetSettings;
@@ -168,7 +167,7 @@ namespace JALLEVIO.Commands.Spools
                                     }
 
                                     EvteRex.DataModels.Colors.ColorViewModelExtensions.convertSettingToSelection(ColorSelections, _colorSpoolsSettings.XMLSettings.Settings);
-                                    Color_Controller_Revit colorController = new Color_Controller_Revit(ActiveUIDoc, ColorCommand.AutoSpool, ColorSelections, spoolAssemblies.Select(p => p.AssemblyId.New()).ToList());
+                                    Color_Controller_Revit colorController = new Color_Controller_Revit(ActiveUIDoc, ColorCommand.AutoSpool, ColorSelections, spoolAssemblies.Select(p => ElementIdUtils.New(p.AssemblyId)).ToList());
                                     colorController.ApplyColor();
                                     _colorSpoolsSettings.SerializeToXML();
                                 }
@@ -605,7 +604,7 @@ namespace JALLEVIO.Commands.Spools
             // within max of that plane joins the set. For example, with max 3 and distances 10, 9
             // and 6, the first two share a set and 6 starts a new one, since it lies 4 from the
             // plane at 10.
-            List<Tuple<object, XYZ>> orderedYZ = unsorted.OrderByDescending(p => p.Item2.DistanceTo(plane.ProjectOnto(p.Item2))).Select(p => new Tuple<object, XYZ>(p.Item1, p.Item2)).ToList();
+            List<Tuple<object, XYZ>> orderedYZ = unsorted.OrderByDescending(p => p.Item2.DistanceTo(p.Item2.ProjectOnto(plane))).Select(p => new Tuple<object, XYZ>(p.Item1, p.Item2)).ToList();
 
             List<BIMProElement_Revit> set = null;
             Plane thisPlane = null;
@@ -620,7 +619,7 @@ namespace JALLEVIO.Commands.Spools
                     thisPlane = BradeLia.Revit.VectorMath.PlaneExtensions.CreateByNormalAndOrigin_Safe(plane.Normal, xyz.Item2); ;
                 }
 
-                XYZ proj = thisPlane.ProjectOnto(xyz.Item2);
+                XYZ proj = xyz.Item2.ProjectOnto(thisPlane);
 
                 if (xyz.Item2.DistanceTo(proj) <= max)
                 {

@@ -11,7 +11,6 @@ using ObroLix.HELPERS.Views;
 using ObroLix.DrawingAndProductivity.UI;
 using ObroLix.BRADELIA.WPF;
 using SelectAllLike_Revit;
-using ObroLix.DrawingAndProductivity.Commands_I;
 
 namespace ObroLix.DrawingAndProductivity.DataModel
 {

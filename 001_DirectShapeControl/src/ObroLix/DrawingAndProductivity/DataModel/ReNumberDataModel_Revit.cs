@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using ObroLix.HangerSets.DataModel;
 using ObroLix.Hangers.DataModel;
 using static BradeLia.Data.KeyDefs.BIMPro;
 using BradeLia.Maths.Vectors;

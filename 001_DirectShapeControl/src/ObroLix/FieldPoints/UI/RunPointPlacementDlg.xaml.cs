@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ObroLix.FieldPoints.Views;
 using ObroLix.BRADELIA.WPF.Controls;
 using FieldPoints;
 using BradeLia.Net.Extensions.Primitives;

@@ -42,7 +42,7 @@ namespace ObroLix.HELPERS.Creation
 			{
 				{ typeof(ElementId),	(og => BIMProElement_Revit.Create(doc.GetElement(og as ElementId), this),	ig => (ig as ElementId)?.ToString()) },
 				{ typeof(Element),		(og => BIMProElement_Revit.Create(og as Element, this),						ig => (ig as Element)?.Id?.ToString()) },
-				{ typeof(int),			(og => BIMProElement_Revit.Create(doc.GetElement(((int)og).New()), this),	ig => ((int)ig).ToString()) },
+				{ typeof(int),			(og => BIMProElement_Revit.Create(doc.GetElement(ElementIdUtils.New((int)og)), this),	ig => ((int)ig).ToString()) },
 				{ typeof(string),		(og => BIMProElement_Revit.Create(doc.GetElement((string)og), this),		ig => (string)ig) }
 			};
 		}

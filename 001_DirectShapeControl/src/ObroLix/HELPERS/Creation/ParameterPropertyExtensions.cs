@@ -119,7 +119,7 @@ namespace ObroLix.HELPERS.Creation
         }
 
         [Obsolete("Use ElementDataPool so that we can move all these methods to ItemProperty_Parameter")]
-        public static void GetParameterValue(Parameter parameter, out object value, out string displayValue)
+        public static void GetParameterValue(this Parameter parameter, out object value, out string displayValue)
         {
             if (parameter is null)
             {

@@ -10,10 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static BradeLia.Data.KeyDefs.Groupings;
-using static BradeLia.Fab.Authentication;
-using ModelPlane = Autodesk.Revit.DB.ModelPlane;
 using ReferencePlane = Autodesk.Revit.DB.ReferencePlane;
-using Schedule = Autodesk.Revit.DB.Schedule;
 using View = Autodesk.Revit.DB.View;
 using BradeLia.Revit.Utilities;
 using BradeLia.Revit;
@@ -70,7 +67,7 @@ namespace ObroLix.HELPERS.Creation
 		}
 
 		internal List<ItemProperty> GetProperties(int elementIdInt)
-            => GetProperties(elementIdInt.New());
+            => GetProperties(ElementIdUtils.New(elementIdInt));
 
         internal List<ItemProperty> GetProperties(ElementId elementId)
             => GetProperties(Doc.GetElement(elementId));
@@ -176,7 +173,7 @@ namespace ObroLix.HELPERS.Creation
 		private IEnumerable<ItemProperty_Parameter> getInstanceParameters(Element element, int elementTypeId)
 		{
 			return element.Parameters.OfType<Parameter>()
-									 .Select(x => ItemProperty_Parameter.Create(element, x, instanceProperty: true));
+									 .Select(x => ItemProperty_Parameter.Create(element, x, isInstanceParameter: true));
 		}
 		#endregion
 
@@ -264,7 +261,7 @@ namespace ObroLix.HELPERS.Creation
 						}
 						else
 						{
-							var classProperties = getClassProperties(classInstance, typeName);
+							var classProperties = getClassProperties(classInstance, typeName, PropertySource.ClassProperty);
 							// Nothing is cached when a class yields no properties, so it is tried
 							// again on the next element.
 							if (classProperties != null && classProperties.Any())

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.ElectricalAnalysis;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 
@@ -31,7 +30,6 @@ using static BradeLia.Data.KeyDefs.BIMPro;
 using static BradeLia.Data.KeyDefs.BuiltInRevit;
 using static BradeLia.Data.KeyDefs.Quaretix.VicDescriptionBom;
 using static BradeLia.Revit.ElementDistillation.ElementIdentification;
-using static BradeLia.Revit.ElementDistillation.Extensions;
 using static BradeLia.Revit.Extensions.ElementIdExtensions;
 using static BradeLia.Revit.Utilities.ElementIdUtils;
 
@@ -45,7 +43,6 @@ namespace ObroLix.HELPERS.Extensions
 
     using Revit_Core.Data;
 
-    using static BradeLia.Revit.ElementDistillation.Extensions;
 
     using Connectors = BradeLia.Revit.ElementDistillation.Connectors;
 

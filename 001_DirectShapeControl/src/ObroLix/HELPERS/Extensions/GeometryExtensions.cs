@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using Dimensions.Common.Constants;
 using BradeLia.Revit.VectorMath;
 using ObroLix.BRADELIA.Geometry;

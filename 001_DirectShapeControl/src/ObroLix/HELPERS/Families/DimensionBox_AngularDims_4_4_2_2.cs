@@ -5,7 +5,6 @@ using BradeLia.Revit.VectorMath;
 using System.Collections.Generic;
 using System.Linq;
 using ObroLix.HELPERS.Creation;
-using Document_ = ObroLix.HELPERS.Creation.Document_;
 using Dimensions_Revit;
 using Autodesk.Revit.DB.Structure;
 using BradeLia.Maths.Units;

@@ -9,12 +9,10 @@ using Autodesk.Revit.DB.Mechanical;
 using ObroLix.HELPERS.Creation;
 using Dimensions_Revit;
 using ObroLix.HELPERS.Extensions;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using uDims = BradeLia.Maths.Units.UserDimensions;
 using uLength = BradeLia.Maths.Units.Length;
 
 namespace ObroLix.HELPERS.Families

@@ -9,7 +9,6 @@ using BradeLia.Revit.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static BIM_Resources_5_2.Src.BIM_Constants;
 using BIM = BradeLia;
 
 namespace ObroLix.HELPERS.Views

@@ -155,7 +155,7 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 		{
 			return;
 		}
-		BIMProElementPool _elementPool = new BIMProElementPool(document, null);
+		BIMProElementPool _elementPool = new BIMProElementPool(document, (List<Element>)null);
 		foreach (PCFSpool _item in _stagedSpools)
 		{
 			PcfFile pcfFile = PcfFile.Create(new SpoolAssembly(_item.GetAssembly().GetMemberIds().Select((ElementId p) => _elementPool[p])

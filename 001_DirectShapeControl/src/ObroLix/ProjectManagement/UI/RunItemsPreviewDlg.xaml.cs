@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS.UI.Views;
-using ObroLix.ProjectManagement.DataModel;
 using BradeLia.Controllers;
 
 namespace ObroLix.ProjectManagement.UI

@@ -222,7 +222,7 @@ namespace ObroLix.Spools.Views
                 var linearDimensionStyleType = dimensionTypes.FirstOrDefault(x => x.StyleType.AsBradeliaDimensionStyleType() == BradeliaDimensionStyleType.Linear);
                 var linearDimensionType = new BIMPro_DimensionType_4_4_2_2(linearDimensionStyleType.Name, doc);
 
-                var pool = new BIMProElementPool(doc, null);
+                var pool = new BIMProElementPool(doc, (List<Element>)null);
                 var dimensionDirectory = new DimensionBuild_Director_4_4_2_2(spoolAssembly.SpoolElements,
                     settings.Beta_DimensionSettings.DimensionRules, doc, pool, true, true);
 

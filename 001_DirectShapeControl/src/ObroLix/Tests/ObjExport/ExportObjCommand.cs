@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ObroLix.Common;
 using BradeLia;
 using BradeLia.Logging;
-using BradeLia.Revit.Alerts;
-using BradeLia.Revit.Selection;
 using BradeLia.Revit.Utilities;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;

@@ -21,7 +21,7 @@ namespace Tags.UI.ViewModel
     /// <summary>
     /// Wraps a QuickTagRule for editing; most setters write through to the model and revalidate.
     /// </summary>
-    public class QuickTagRule_ViewModel : ViewModel<QuickTagRule>, IViewModel, IBIMProSettingsRuleExpandable, ICloneable<IBIMProSettingsRuleBase>, IEditable
+    public class QuickTagRule_ViewModel : IViewModel, ViewModel<QuickTagRule>, IBIMProSettingsRuleExpandable, ICloneable<IBIMProSettingsRuleBase>, IEditable
     {
         public QuickTagRule Model { get; set; }
         public IQuickTagFormData FormData { get; set; }
@@ -129,7 +129,7 @@ namespace Tags.UI.ViewModel
             // Computed from the current search on each read; the setter only raises a change
             // notice and stores nothing in the model.
             get => InteractionModel.GetParametersBySearch(this.SALRule.Settings);
-            set => SetNotify(value, null, nameof(ParametersToWatchForChanges));
+            set => SetNotify(value, propertyName: nameof(ParametersToWatchForChanges));
         }
 
         public PropertyView ParameterToWatchForChanges

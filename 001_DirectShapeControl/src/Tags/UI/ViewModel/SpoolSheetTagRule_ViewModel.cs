@@ -7,7 +7,7 @@ using Tags.Model;
 
 namespace Tags.UI.ViewModel
 {
-    public class SpoolSheetTagRule_ViewModel : ViewModel<SpoolSheetTagRule>, IViewModel
+    public class SpoolSheetTagRule_ViewModel : IViewModel, ViewModel<SpoolSheetTagRule>
     {
         public SpoolSheetTagRule Model { get; set; }
 

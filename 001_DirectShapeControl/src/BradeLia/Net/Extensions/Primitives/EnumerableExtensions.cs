@@ -5,29 +5,10 @@ using System.Linq;
 namespace BradeLia.Net.Extensions.Primitives
 {
     /// <summary>
-    /// Null-safe checks and in-place operations on collections.
+    /// In-place operations on lists.
     /// </summary>
     public static class EnumerableExtensions
     {
-        /// <summary>
-        /// True when the collection is null or has no items.
-        /// </summary>
-        public static bool IsNullOrEmpty<T>(this IEnumerable<T> collection)
-        {
-            return collection == null || !collection.Any();
-        }
-
-        /// <summary>
-        /// Runs <paramref name="action"/> on each item, in order.
-        /// </summary>
-        public static void ForEach<T>(this IEnumerable<T> collection, Action<T> action)
-        {
-            foreach (var item in collection)
-            {
-                action(item);
-            }
-        }
-
         /// <summary>
         /// Adds to <paramref name="list"/>, in place, the items of <paramref name="other"/> it does not hold yet.
         /// </summary>

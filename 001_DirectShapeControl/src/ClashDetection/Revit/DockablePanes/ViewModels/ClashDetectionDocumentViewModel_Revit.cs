@@ -185,7 +185,7 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
         {
             if (ViewsController == null) { return; }
 
-            externalEventHandler.Raise(Document, () => { ViewsController.ResetGhost(resetGhostedElements: false, reselectGhostedElements: true); });
+            externalEventHandler.Raise(Document, () => { ViewsController.ResetGhost(false, true); });
 
             if (ActiveClashTest != null)
             {
@@ -489,7 +489,7 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
         {
             if (ViewsController == null) { return; }
 
-            externalEventHandler.Raise(Document, () => ViewsController.ResetAll(resetGhostedElements: true, reselectGhostedElements: true));
+            externalEventHandler.Raise(Document, () => ViewsController.ResetAll(true, true));
 
             // Cleared here, right after queuing, so no later reset tries to undo colours on
             // elements that ResetAll already restored.

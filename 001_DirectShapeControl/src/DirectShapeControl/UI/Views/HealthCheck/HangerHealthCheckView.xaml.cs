@@ -255,7 +255,9 @@ namespace DirectShapeControl.UI.Views.HealthCheck
 
                 if (sender is DataGrid dataGrid)
                 {
-                    dataGrid.UpdateSelectedRows_LeftMousePreviewMouseDown(e);
+                    // The grid is a CydeVio MultiEditDataGrid, so its own helper is used;
+                    // BradeLia.UI.Extensions has one of the same name.
+                    MultiEdit_DataGridExtensions.UpdateSelectedRows_LeftMousePreviewMouseDown(dataGrid, e);
 
                 }
             }

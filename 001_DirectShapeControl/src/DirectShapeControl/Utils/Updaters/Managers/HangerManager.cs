@@ -146,7 +146,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers
         /// </summary>
         protected static bool isHangerParameterChanged(Element element, UpdaterData data)
         {
-            var parameter = BIMPro.directShapeProperties.RetrieveProperty(element);
+            var parameter = BradeLia.Revit.PropertyData.PropDefs.BIMPro.directShapeProperties.RetrieveProperty(element);
             return parameter != null && Element.GetChangeTypeParameter(parameter.Id) is var typeParameter && data.IsChangeTriggered(element.Id, typeParameter); ;
         }
 

@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
 using System.Xml.Serialization;
-using static ObroLix.HELPERS.PerBuildCache;
 
 namespace ObroLix.Hangers.OldSettings._3_7_2
 {

@@ -221,6 +221,25 @@ namespace BradeLia.Net.Extensions.System_Classes
         public static List<T> AsList<T>(this IEnumerable<T> enumerable) => enumerable as List<T> ?? enumerable.ToList();
 
         /// <summary>
+        /// True when the collection is null or has no items.
+        /// </summary>
+        public static bool IsNullOrEmpty<T>(this IEnumerable<T> collection)
+        {
+            return collection == null || !collection.Any();
+        }
+
+        /// <summary>
+        /// Runs <paramref name="action"/> on each item, in order.
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> collection, Action<T> action)
+        {
+            foreach (var item in collection)
+            {
+                action(item);
+            }
+        }
+
+        /// <summary>
         /// The items that are not null.
         /// </summary>
         internal static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> items) where T : class => items.Where(x => x != null);

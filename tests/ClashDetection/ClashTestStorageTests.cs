@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using BradeLia.Maths.Units;
+using ClashDetection.Revit.DockablePanes.Models;
+using ClashDetection.Revit.ExtensibleStorage;
+using ClashDetection.UI.Models;
+using ClashDetection.UI.Utils;
+using DirectShapeControl.ExtensibleStorage;
+using Xunit;
+
+namespace BIMPro.Tests.ClashDetection
+{
+    // The clash tests set up in a model are kept in the model itself and read back when it opens:
+    // name, the categories of both sides, the severity limits and the clashes last found.
+    public class ClashTestStorageTests
+    {
+        [Fact]
+        public void ClashTestsSavedInTheModelAreReadBackWithTheirRules()
+        {
+            var doc = new Document("Clashes.rvt");
+            var test = new ClashTestStorageDataModel
+            {
+                Name = "Pipes vs Hangers",
+                ElementsSource = ClashElementsSource.ActiveView,
+                ClashRulesDataModel = new ClashToleranceDataModel
+                {
+                    CriticalSeverity = new Length(0.5 / 12.0),
+                    MinorSeverity = new Length(1.5),
+                },
+                SourceCategories = { new ClashCategoryModel(3, "Pipes", ClashCategoryType.Assembly, new[] { BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_PipeFitting }) },
+                TargetCategories = { new ClashCategoryModel(7, "Hangers", ClashCategoryType.DirectShapeHanger, new[] { BuiltInCategory.OST_GenericModel }) },
+            };
+            test.Clashes.Add(new ClashModel
+            {
+                ItemDetails = new ClashElementModel { UniqueId = "pipe-1", Name = "Pipe" },
+                ClashInformation = new ClashElementModel { UniqueId = "hanger-9", Name = "Clevis" },
+                Distance = new Length(0.25),
+                Severity = ClashSeverity.Warning,
+                Notes = "move hanger",
+            });
+
+            ClashTestExtensibleStorage.UpdateClashTests(doc, new List<ClashTestStorageDataModel> { test });
+            var read = ClashTestExtensibleStorage.GetClashTests(doc);
+
+            var back = Assert.Single(read);
+            Assert.Equal(test.Guid, back.Guid);
+            Assert.Equal("Pipes vs Hangers", back.Name);
+            Assert.Equal(ClashElementsSource.ActiveView, back.ElementsSource);
+            Assert.Equal(0.5 / 12.0, back.ClashRulesDataModel.CriticalSeverity.Value, 9);
+            Assert.Equal(1.5, back.ClashRulesDataModel.MinorSeverity.Value, 9);
+            Assert.Equal(new[] { BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_PipeFitting }, Assert.Single(back.SourceCategories).RevitCategories);
+            Assert.Equal(ClashCategoryType.DirectShapeHanger, Assert.Single(back.TargetCategories).CategoryType);
+
+            var clash = Assert.Single(back.Clashes);
+            Assert.Equal("hanger-9", clash.ClashInformation.UniqueId);
+            Assert.Equal(0.25, clash.Distance.Value, 9);
+            Assert.Equal(ClashSeverity.Warning, clash.Severity);
+        }
+
+        [Fact]
+        public void AModelWithoutOrWithUnreadableClashTestsOpensWithNone()
+        {
+            var doc = new Document("Clashes.rvt");
+            Assert.Empty(ClashTestExtensibleStorage.GetClashTests(doc));
+
+            ExtensibleStorageDataRetriever.SetValue(doc, DirectShapeControl.Static.Constants.ClashTest.FIELD, "{not json", SpecTypeId.String.Text);
+            Assert.Empty(ClashTestExtensibleStorage.GetClashTests(doc));
+
+            // Saving nothing leaves what is stored alone.
+            ClashTestExtensibleStorage.UpdateClashTests(doc, new List<ClashTestStorageDataModel> { new ClashTestStorageDataModel { Name = "A" } });
+            ClashTestExtensibleStorage.UpdateClashTests(doc, null);
+            Assert.Equal("A", Assert.Single(ClashTestExtensibleStorage.GetClashTests(doc)).Name);
+        }
+    }
+}

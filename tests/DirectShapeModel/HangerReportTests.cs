@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using System.Linq;
+using DirectShapeManagement.Models;
+using DirectShapeManagement.Models.MonoSettings;
+using DirectShapeManagement.Serializers.Settings;
+using DirectShapeManagement.Utils;
+using DirectShapeManagement.ViewModels;
+using HangerWorksPro_Revit.Settings;
+using Xunit;
+
+namespace BIMPro.Tests.DirectShapeModel
+{
+    // Report rows: equal hangers are counted as one row, and CSV rows keep the header's columns.
+    public class HangerReportTests
+    {
+        // Hangers of the same type and description are one row of the manager, whatever their
+        // names, areas or counts.
+        [Fact]
+        public void HeadersOfTheSameTypeAndDescriptionAreEqual()
+        {
+            var first = new ReportHeader("H-1", 1, "Clevis", "", "2\" Pipe", "North");
+            var second = new ReportHeader("H-2", 3, "Clevis", "", "2\" Pipe", "South");
+            var other = new ReportHeader("H-1", 1, "Clevis", "", "3\" Pipe", "North");
+
+            Assert.Equal(first, second);
+            Assert.Equal(first.GetHashCode(), second.GetHashCode());
+            Assert.NotEqual(first, other);
+        }
+
+        private static MonoHangerReportDlg_ViewModel SingleRodReport(string name, int rods, int wireComponents)
+        {
+            return new MonoHangerReportDlg_ViewModel
+            {
+                HeaderViewModel = new HangerReportHeader_ViewModel(new ReportHeader(name, 1, "Clevis", "", "2\" Pipe", ""), true),
+                BodyViewModel = new MonoHangerReportBody_ViewModel
+                {
+                    BillOfMaterial_Rods = Enumerable.Range(1, rods).Select(i => new BillOfMaterial_RodsSettings { RodSize = "3/8\"", TotalRodLength = $"{i}'" }).ToList(),
+                    BillOfMaterial_WireComponent = new BillOfMaterialItem<BillOfMaterial_WireComponentSettings>(
+                        Enumerable.Range(1, wireComponents).Select(i => new BillOfMaterial_WireComponentSettings { Quantity = 1, WireComponent = $"Clip {i}" }).ToList()),
+                    Hanger = new List<BillOfMaterial_HangerMonoSettings> { new BillOfMaterial_HangerMonoSettings { HangerType = "Clevis", HangerSize = "2\"" } },
+                    Construction = new List<Construction_MonoSettings>()
+                }
+            };
+        }
+
+        // Single rod reports go to one CSV file; every row has the header's columns, however many
+        // rods or wire parts its own hanger has.
+        [Fact]
+        public void CsvRowsOfSingleRodReportsLineUpWithTheirSharedHeader()
+        {
+            var reports = new List<IHangerReportDlg_ViewModel> { SingleRodReport("H-1", 2, 2), SingleRodReport("H-2", 1, 0) };
+
+            var group = HangerReportSerializingSettings.GetSerializingSettings(reports).Single();
+
+            Assert.Equal(2, group.Value.Count);
+            int columns = group.Key.GetHeader().Split(',').Length;
+            Assert.All(group.Value, report => Assert.Equal(columns, report.ToCSV(group.Key).Split(',').Length));
+        }
+
+        // In an export row the fields of one item keep their names; several items are numbered.
+        [Fact]
+        public void ExportFieldsOfSeveralItemsAreNumbered()
+        {
+            var one = new List<BillOfMaterial_RodsSettings> { new BillOfMaterial_RodsSettings { RodSize = "3/8\"" } };
+            var two = new List<BillOfMaterial_RodsSettings> { new BillOfMaterial_RodsSettings { RodSize = "3/8\"" }, new BillOfMaterial_RodsSettings { RodSize = "1/2\"" } };
+
+            Assert.Equal(new[] { "Rod Size", "Total Rod Length", "Rod Extension" }, one.GetListOfValues().Select(item => item.Key));
+            var numbered = two.GetListOfValues().ToList();
+            Assert.Equal(new[] { "Rod Size 1", "Total Rod Length 1", "Rod Extension 1", "Rod Size 2", "Total Rod Length 2", "Rod Extension 2" }, numbered.Select(item => item.Key));
+            Assert.Equal("1/2\"", numbered[3].Value);
+        }
+
+        // A report with fewer items than the widest one still fills every column, with empty
+        // fields, so the CSV rows line up with the header.
+        [Fact]
+        public void CsvSectionFillsEverySlotEvenWhenTheReportHasFewerItems()
+        {
+            Assert.Equal("a,b,", CSVExportUtils.FormValues(3, new List<string> { "a", "b" }, value => value ?? string.Empty));
+            Assert.Equal(",", CSVExportUtils.FormValues(2, new List<string>(), value => value ?? string.Empty));
+            Assert.Equal(string.Empty, CSVExportUtils.FormValues(0, new List<string> { "a" }, value => value));
+        }
+    }
+}
