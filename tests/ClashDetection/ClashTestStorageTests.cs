@@ -24,7 +24,7 @@ namespace BIMPro.Tests.ClashDetection
                 ElementsSource = ClashElementsSource.ActiveView,
                 ClashRulesDataModel = new ClashToleranceDataModel
                 {
-                    CriticalSeverity = new Length(0.5 / 12.0),
+                    CriticalSeverity = new Length(0.125),
                     MinorSeverity = new Length(1.5),
                 },
                 SourceCategories = { new ClashCategoryModel(3, "Pipes", ClashCategoryType.Assembly, new[] { BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_PipeFitting }) },
@@ -46,7 +46,7 @@ namespace BIMPro.Tests.ClashDetection
             Assert.Equal(test.Guid, back.Guid);
             Assert.Equal("Pipes vs Hangers", back.Name);
             Assert.Equal(ClashElementsSource.ActiveView, back.ElementsSource);
-            Assert.Equal(0.5 / 12.0, back.ClashRulesDataModel.CriticalSeverity.Value, 9);
+            Assert.Equal(0.125, back.ClashRulesDataModel.CriticalSeverity.Value, 9);
             Assert.Equal(1.5, back.ClashRulesDataModel.MinorSeverity.Value, 9);
             Assert.Equal(new[] { BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_PipeFitting }, Assert.Single(back.SourceCategories).RevitCategories);
             Assert.Equal(ClashCategoryType.DirectShapeHanger, Assert.Single(back.TargetCategories).CategoryType);

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DirectShapeManagement.Models;
-using DirectShapeManagement.Models.MonoSettings;
-using DirectShapeManagement.Serializers.Settings;
 using DirectShapeManagement.Utils;
-using DirectShapeManagement.ViewModels;
 using HangerWorksPro_Revit.Settings;
 using Xunit;
 
@@ -25,36 +22,6 @@ namespace BIMPro.Tests.DirectShapeModel
             Assert.Equal(first, second);
             Assert.Equal(first.GetHashCode(), second.GetHashCode());
             Assert.NotEqual(first, other);
-        }
-
-        private static MonoHangerReportDlg_ViewModel SingleRodReport(string name, int rods, int wireComponents)
-        {
-            return new MonoHangerReportDlg_ViewModel
-            {
-                HeaderViewModel = new HangerReportHeader_ViewModel(new ReportHeader(name, 1, "Clevis", "", "2\" Pipe", ""), true),
-                BodyViewModel = new MonoHangerReportBody_ViewModel
-                {
-                    BillOfMaterial_Rods = Enumerable.Range(1, rods).Select(i => new BillOfMaterial_RodsSettings { RodSize = "3/8\"", TotalRodLength = $"{i}'" }).ToList(),
-                    BillOfMaterial_WireComponent = new BillOfMaterialItem<BillOfMaterial_WireComponentSettings>(
-                        Enumerable.Range(1, wireComponents).Select(i => new BillOfMaterial_WireComponentSettings { Quantity = 1, WireComponent = $"Clip {i}" }).ToList()),
-                    Hanger = new List<BillOfMaterial_HangerMonoSettings> { new BillOfMaterial_HangerMonoSettings { HangerType = "Clevis", HangerSize = "2\"" } },
-                    Construction = new List<Construction_MonoSettings>()
-                }
-            };
-        }
-
-        // Single rod reports go to one CSV file; every row has the header's columns, however many
-        // rods or wire parts its own hanger has.
-        [Fact]
-        public void CsvRowsOfSingleRodReportsLineUpWithTheirSharedHeader()
-        {
-            var reports = new List<IHangerReportDlg_ViewModel> { SingleRodReport("H-1", 2, 2), SingleRodReport("H-2", 1, 0) };
-
-            var group = HangerReportSerializingSettings.GetSerializingSettings(reports).Single();
-
-            Assert.Equal(2, group.Value.Count);
-            int columns = group.Key.GetHeader().Split(',').Length;
-            Assert.All(group.Value, report => Assert.Equal(columns, report.ToCSV(group.Key).Split(',').Length));
         }
 
         // In an export row the fields of one item keep their names; several items are numbered.

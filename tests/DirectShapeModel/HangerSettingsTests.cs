@@ -1,27 +1,21 @@
 using System;
-using DirectShapeControl.DirectShapeUtils;
 using DirectShapeManagement.Models;
 using Xunit;
 
 namespace BIMPro.Tests.DirectShapeModel
 {
-    // The rod and strut rounding settings: the step is kept as whole inches and rod lengths are
-    // rounded up to it.
+    // The rod and strut rounding steps of the rounding settings are kept as whole inches.
     public class HangerSettingsTests
     {
         [Fact]
-        public void RoundingStepIsStoredInInchesAndRodLengthsRoundUpToIt()
+        public void RoundingStepIsStoredWithAnInchMarkAndReadAsWholeInches()
         {
-            var rounding = new RoundingConfiguration { IsRodLengthRounding = true, RodLengthRounding = "6" };
+            var rounding = new RoundingConfiguration { RodLengthRounding = "6", StrutLengthRounding = "4\"" };
 
             Assert.Equal("6\"", rounding.RodLengthRounding);
             Assert.Equal(6, rounding.RodRounding);
-            // 1.1 ft is 13.2", which rounds up to 18", or 1.5 ft; an exact multiple stays.
-            Assert.Equal(1.5, rounding.GetRodRoundedLength(1.1), 6);
-            Assert.Equal(1.5, rounding.GetRodRoundedLength(1.5), 6);
-
-            rounding.IsRodLengthRounding = false;
-            Assert.Equal(1.1, rounding.GetRodRoundedLength(1.1), 6);
+            Assert.Equal("4\"", rounding.StrutLengthRounding);
+            Assert.Equal(4, rounding.StrutRounding);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BradeLia.Common.Enumerations;
+using BradeLia.Data;
 using SelectAllLike.Model;
 using Xunit;
 using Old = SelectAllLike.OldSettings._4_4_2_2;

@@ -169,6 +169,59 @@ namespace Elements
 
         #region Static helpers
 
+        private static readonly HashSet<string> FabricationCategoryNames = new HashSet<string>
+        {
+            "OST_FabricationContainment",
+            "OST_FabricationDuctwork",
+            "OST_FabricationHangers",
+            "OST_FabricationPipework"
+        };
+
+        /// <summary>
+        /// The Vic parameters ElementIdentification collects: the BOM description, Vic_Version, the
+        /// plumbing code and the working pressure rating.
+        /// </summary>
+        private static readonly string[] QuaretixParamKeys =
+        {
+            KeyDefs.Quaretix.VicDescriptionBom.GUID.ToString(),
+            "Vic_Version",
+            "fdd52cc7-b368-4e20-a982-efa3d89f7c4d",
+            "078a2655-8c23-4c00-82fa-60299de3a350"
+        };
+
+        /// <summary>
+        /// Where an element comes from. A fabrication category gives FabricationPart; a family whose
+        /// SysQue copyright or a Vic parameter holds a value is a SysQue or Quaretix family; a family
+        /// named with the eE_ prefix is an eVolve family; any other family is a custom family, and no
+        /// family name gives None. customParams holds the values ElementIdentification collects.
+        /// </summary>
+        public static RevitElementType GetRevitElementType(string familyName, string typeName, string categoryName, Dictionary<string, string> customParams)
+        {
+            bool hasValue(string key) => customParams != null && customParams.TryGetValue(key, out string value) && !string.IsNullOrWhiteSpace(value);
+
+            if (categoryName != null && FabricationCategoryNames.Contains(categoryName))
+            {
+                return RevitElementType.FabricationPart;
+            }
+
+            if (hasValue(KeyDefs.SysQue.SysCopyright.GUID.ToString()))
+            {
+                return RevitElementType.SysQueFamily;
+            }
+
+            if (QuaretixParamKeys.Any(hasValue))
+            {
+                return RevitElementType.QuaretixFamily;
+            }
+
+            if (string.IsNullOrEmpty(familyName))
+            {
+                return RevitElementType.None;
+            }
+
+            return familyName.StartsWith("eE_", StringComparison.Ordinal) ? RevitElementType.EvolveFamily : RevitElementType.CustomFamily;
+        }
+
         /// <summary>
         /// A category listed in CategoryHelpers.MepTypeToCategoriesMap decides the MEP type; an
         /// element outside those categories is a Hanger when its form type is a hanger, else None.

@@ -50,7 +50,7 @@ namespace Spooling_Revit
                     // Members are removed from the source in their own transaction before the new
                     // spool is built, so the picked elements are free to join the new assembly.
                     TransactionUtils.WrapInTransaction(document, (Action)(() => sourceAssembly.RemoveMemberIds((ICollection<ElementId>)selectedElementIds)), "Remove divided elements from assembly");
-                    CreateSpoolSettings xmlSettings = new SettingsXML<CreateSpoolSettings>(command.SettingsFolderPath, (string)null, (CreateSpoolSettings)null, true).XMLSettings;
+                    CreateSpoolSettings xmlSettings = new SettingsXML<CreateSpoolSettings>(command.SettingsFolderPath, (string)null, (string)null, true).XMLSettings;
                     AssemblyInstance newSpool = SpoolCreator.runCreateSpool(((UIApplication)app).ActiveUIDocument, elements, xmlSettings, true);
                     // By this point the source has already lost the picked members, and that
                     // committed transaction is not reverted here.

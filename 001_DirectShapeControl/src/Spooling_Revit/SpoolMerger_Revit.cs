@@ -54,7 +54,7 @@ namespace Spooling_Revit
                         primaryAssembly.AddMemberIds(assemblyMembers);
 
                         SpoolHelpers_Revit.SetSpoolParameters(document, primaryAssembly, null, totalWeight);
-                        SpoolHelpers_Revit.UpdatePackageParameters(document, primaryAssembly, assemblyMembers);
+                        SpoolHelpers_Revit.UpdatePackageParameters(document, primaryAssembly, assemblyMembers.Select(id => document.GetElement(id)));
                     }, "Merge Spools"); //needs to be the Revit transaction name. 
                 }
                 //Color the merged spool.

@@ -15,6 +15,14 @@ namespace BradeLia.Maths
         {
             return value % 2 == 0;
         }
+
+        /// <summary>
+        /// The angle of <paramref name="degrees"/> degrees, in radians: 180 gives π.
+        /// </summary>
+        internal static double Radians(this int degrees)
+        {
+            return ((double)degrees).ToRadians();
+        }
         #endregion
 
         #region Double Extensions

@@ -35,6 +35,16 @@ namespace BradeLia.ViewModels
 			collection.CollectionChanged += collectionChangedEventHandler;
 			return collection;
 		}
+		/// <summary>
+		/// The same for the rules of a settings list: an empty collection that reports its changes to the handler.
+		/// </summary>
+		protected UI.Extensions.BIMProSettingsCollection<T> InitializeSettingsCollection<T>(NotifyCollectionChangedEventHandler collectionChangedEventHandler)
+			where T : class, UI.Extensions.IBIMProSettingsRuleBase
+		{
+			var collection = new UI.Extensions.BIMProSettingsCollection<T>();
+			collection.CollectionChanged += collectionChangedEventHandler;
+			return collection;
+		}
 
 
 		protected Dictionary<string, object> fields = new Dictionary<string, object>();
@@ -43,6 +53,7 @@ namespace BradeLia.ViewModels
 		/// default is stored, so later reads return the stored value. A failed cast is logged and
 		/// yields default(T).
 		/// </summary>
+		[OverloadResolutionPriority(1)]
 		protected T Get<T>([CallerMemberName] string propertyName = "", [CanBeNull] Func<T> initializer = null, [CanBeNull] T defaultValue = default(T))
 		{
 			try
@@ -63,6 +74,35 @@ namespace BradeLia.ViewModels
 			}
 			return default(T);
 		}
+		/// <summary>
+		/// Get(false), Get("H-"): the property's value, or the given default until it is set.
+		/// </summary>
+		protected T Get<T>([CanBeNull] T defaultValue, [CallerMemberName] string propertyName = "")
+		{
+			return Get(propertyName, null, defaultValue);
+		}
+		private readonly HashSet<string> initializing = new HashSet<string>();
+		/// <summary>
+		/// Get(() => new List&lt;string&gt;()): initialValue runs on the first read only, as in the
+		/// initializer above. Get(() => Prop) or Get(() => Prop, true) in Prop's own getter only names
+		/// the property: the lambda's read of Prop, nested in that first read, gives defaultValue
+		/// instead of recursing, so defaultValue is stored.
+		/// </summary>
+		protected T Get<T>([NotNull] Func<T> initialValue, [CanBeNull] T defaultValue = default(T), [CallerMemberName] string propertyName = "")
+		{
+			if (!initializing.Add(propertyName))
+			{
+				return defaultValue;
+			}
+			try
+			{
+				return Get(propertyName, initialValue, defaultValue);
+			}
+			finally
+			{
+				initializing.Remove(propertyName);
+			}
+		}
 		protected void SetNotify(object value, string alsoNotify, [CallerMemberName] string propertyName = "")
 		{
 			set(value, false, new List<string> { alsoNotify }, propertyName);
@@ -74,6 +114,7 @@ namespace BradeLia.ViewModels
 		{
 			set(value, false, alsoNotify.ToList(), propertyName);
 		}
+		[OverloadResolutionPriority(1)]
 		protected void SetNotify(object value, List<string> alsoNotify = null, [CallerMemberName] string propertyName = "")
 		{
 			set(value, false, alsoNotify, propertyName);

@@ -1,4 +1,4 @@
-using ObroLix.BRADELIA.WPF.Controls;
+using BradeLia.UI.Controls;
 using BradeLia.Maths.Units;
 using BradeLia.UI.Extensions;
 using System;

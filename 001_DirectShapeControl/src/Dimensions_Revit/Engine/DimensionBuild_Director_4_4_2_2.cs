@@ -755,7 +755,7 @@ namespace Dimensions_Revit.Engine
                         var _startElement = _hits.First();
                         // Hits are ordered by distance from the connector furthest from the first
                         // hit, so the list follows the run from one end.
-                        var _startConnector = ObroLix.HELPERS.ElementUtils.GetFurthestConnector(_startElement.CenterXYZ, _hits.Select(p => p.Element));
+                        var _startConnector = ElementUtils_4_4_2_2.GetFurthestConnector(_startElement.CenterXYZ, _hits.Select(p => p.Element));
                         _hits = _hits.OrderBy(p => p.CenterXYZ.DistanceTo(_startConnector.Origin)).ToList();
                     }
 
@@ -878,7 +878,7 @@ namespace Dimensions_Revit.Engine
             foreach (var _straight in _straights)
             {
                 List<BIMProElement_Revit> set = new List<BIMProElement_Revit>();
-                foreach (var connector in BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(_straight.Element, true))
+                foreach (var connector in ElementUtils_4_4_2_2.GetConnectorsSortedById(_straight.Element, true))
                 {
                     foreach (Connector _otherConnector in connector.AllRefs)
                     {
@@ -922,7 +922,7 @@ namespace Dimensions_Revit.Engine
 
             foreach (var _tap in _allTaps)
             {
-                foreach (var connector in BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(_tap.Element, true))
+                foreach (var connector in ElementUtils_4_4_2_2.GetConnectorsSortedById(_tap.Element, true))
                 {
                     foreach (Connector _otherConnector in connector.AllRefs)
                     {
@@ -951,7 +951,7 @@ namespace Dimensions_Revit.Engine
             foreach (var _stranded in _disconnectedTaps)
             {
                 // Distances are measured from the stranded part's primary connector.
-                var _connector = BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(_stranded.Element, true).FirstOrDefault(p => p.GetMEPConnectorInfo().IsPrimary);
+                var _connector = ElementUtils_4_4_2_2.GetConnectorsSortedById(_stranded.Element, true).FirstOrDefault(p => p.GetMEPConnectorInfo().IsPrimary);
                 List<double> _distanceSet = new List<double>();
                 foreach (var _straightPiece in _straightElements)
                 {

@@ -124,7 +124,7 @@ namespace Dimensions_Revit.Families
         {
             string HardcodedFamilyFile = "FabPro_Box.rfa";
             string HardcodedFamilyName = "FabPro_Box"; 
-            FamilySymbol retVal = doc.GetFamilySymbol(HardcodedFamilyFile, HardcodedFamilyName);
+            FamilySymbol retVal = FamilyUtils.GetFamilySymbol(doc, HardcodedFamilyFile, HardcodedFamilyName);
             // A family symbol must be active before instances of it can be placed.
             if (retVal != null && !retVal.IsActive) retVal.Activate();
             return retVal;

@@ -17,7 +17,7 @@ namespace FieldPoints.UI
     /// <summary>
     /// Interaction logic for PointImportDlg.xaml
     /// </summary>
-    public partial class PointImportDlg : ValteZoWindow, IDisposable
+    public partial class PointImportDlg : BIMProWindow, IDisposable
     {
         /// <summary>
         /// Coordinate systems held for this dialog; the constructor never fills this list, and the

@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace FieldPoints.UI
 {
-    public partial class PointRenumberDlg : ValteZoWindow, IDisposable
+    public partial class PointRenumberDlg : BIMProWindow, IDisposable
     {
         private PointReportingViewModel _viewModel;
         public PointRenumberDlg(PointReportingViewModel viewModel)

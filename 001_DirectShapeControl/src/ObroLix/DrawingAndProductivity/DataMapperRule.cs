@@ -40,7 +40,7 @@ namespace ObroLix.DrawingAndProductivity
                 // Changing the map type changes which components are offered, so both component
                 // choices are reset to None, which also clears Target through the TargetComponent
                 // setter.
-                SetNotify(value, nameof(ComponentItemsSource), nameof(ComponentHeight));
+                SetNotify(value, new[] { nameof(ComponentItemsSource), nameof(ComponentHeight) });
                 SourceComponent = DataComponent.None;
                 TargetComponent = DataComponent.None;
             }
@@ -58,7 +58,7 @@ namespace ObroLix.DrawingAndProductivity
                 SourceItems.Clear();
                 itemsToSelect.ForEach(x => AvailableSourceItems.Add(x));
 
-                SetNotify(value, nameof(ExampleSourceValue), nameof(DelimiterToolTip), nameof(DistinctValuesToolTip), nameof(DelimiterVisibility));
+                SetNotify(value, new[] { nameof(ExampleSourceValue), nameof(DelimiterToolTip), nameof(DistinctValuesToolTip), nameof(DelimiterVisibility) });
 
                 //Ensure that the delimitor does not get the original value from the previous selection when becoming invisible
                 if (!OperatorsApplyAcrossElements)
@@ -108,7 +108,7 @@ namespace ObroLix.DrawingAndProductivity
             if (e.PropertyName == nameof(PropertyOrTextView.DisplayValue))
                 NotifyPropertyChanged(nameof(ExampleSourceValue));
         }
-        public DataMapperOperator Operator { get => Get(DataMapperOperator.Concat); set => SetNotify(value, nameof(ExampleSourceValue), nameof(DelimiterVisibility), nameof(DelimiterToolTip), nameof(DistinctValuesToolTip)); }
+        public DataMapperOperator Operator { get => Get(DataMapperOperator.Concat); set => SetNotify(value, new[] { nameof(ExampleSourceValue), nameof(DelimiterVisibility), nameof(DelimiterToolTip), nameof(DistinctValuesToolTip) }); }
         public bool UsesMathmaticalOperator => Operator == DataMapperOperator.Multiply || Operator == DataMapperOperator.Sum;
         public string Delimiter { get => Get(string.Empty); set => SetNotify(value); }
         public bool UseDistinctValues { get => Get(false); set => SetNotify(value); }
@@ -279,8 +279,8 @@ namespace ObroLix.DrawingAndProductivity
             {
                 switch (MapType)
                 {
-                    case DataMapperMapTypes.Assemblies: return 30;
-                    case DataMapperMapTypes.Hanger: return 30;
+                    case var _ when MapType == DataMapperMapTypes.Assemblies: return 30;
+                    case var _ when MapType == DataMapperMapTypes.Hanger: return 30;
                     default: return 0d;
                 }
             }

@@ -70,6 +70,7 @@ namespace ObroLix.DrawingAndProductivity
         ///   <c>true</c> if [color surfaces]; otherwise, <c>false</c>.
         /// </value>
         public bool ColorSurfaces { get; set; }
+        public bool Halftone { get; set; }
         /// <summary>
         /// Gets or sets the surface transparency percent.
         /// </summary>

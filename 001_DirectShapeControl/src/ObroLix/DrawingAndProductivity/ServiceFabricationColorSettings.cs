@@ -164,6 +164,7 @@ namespace ObroLix.DrawingAndProductivity
         public int B { get { return 255; } set { } }
         public bool ColorLines { get { return true; } set { } }
         public bool ColorSurfaces { get { return true; } set { } }
+        public bool Halftone { get { return false; } set { } }
         public int SurfaceTransparencyPercent { get { return 0; } set { } }
     }
     /// <summary>
@@ -176,6 +177,7 @@ namespace ObroLix.DrawingAndProductivity
         public int B { get { return 0; } set { } }
         public bool ColorLines { get { return true; } set { } }
         public bool ColorSurfaces { get { return true; } set { } }
+        public bool Halftone { get { return false; } set { } }
         public int SurfaceTransparencyPercent { get { return 0; } set { } }
     }
     #endregion

@@ -48,6 +48,7 @@ namespace ObroLix.DrawingAndProductivity
         /// Color surfaces of element.
         /// </summary>
         public bool ColorSurfaces { get; set; }
+        public bool Halftone { get; set; }
 
         /// <summary>
         /// Surface transparency between 0-100;

@@ -53,6 +53,11 @@ namespace ObroLix.HELPERS
         internal XYZ CenterXYZ { get; private set; }
 
         /// <summary>
+        /// True for a fabrication part that carries insulation.
+        /// </summary>
+        internal bool HasInsulation => (Element as FabricationPart)?.HasInsulation ?? false;
+
+        /// <summary>
         /// Null whenever the string-id constructor is used on its own; only the Element constructor
         /// assigns it.
         /// </summary>

@@ -195,8 +195,8 @@ namespace ObroLix.HELPERS
             }
 
             var tracker = new ResultTracker(
-                title: callingMethod.CamelCaseToTitleCase(),
-                trackObject: automationRulesToProcess,
+                eventName: callingMethod.CamelCaseToTitleCase(),
+                resultList: automationRulesToProcess,
                 description: $"Number of elements processed: {itemsToProcess.Count()}");
 
             wrapInTransaction(() =>

@@ -13,6 +13,7 @@ using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.PropertyData;
 using BradeLia.Revit.PropertyData.PropertyDefinitions;
 using BradeLia.Revit.Utilities; using BradeLia.Revit.VectorMath;
+using ViewUtils = ViewFrames_Revit.Views.ViewUtils;
 namespace ObroLix.HELPERS
 {
     /// <summary>
@@ -123,7 +124,7 @@ namespace ObroLix.HELPERS
                     var shape = fabpart.ConnectorManager.Lookup(0).Shape;
                     if (shape == ConnectorProfileType.Round)
                     {
-                        width = fabpart.GetDiameter() / 2;
+                        width = FabPartUtils.GetDiameter(fabpart) / 2;
                     }
                 }
 
@@ -139,7 +140,7 @@ namespace ObroLix.HELPERS
         /// </summary>
         private void setPlacementPositions(View view, BoundingBoxXYZ bBox)
         {
-            Plane p = view.ViewDirection.CreateByNormalAndOrigin_Safe(view.Origin);
+            Plane p = PlaneExtensions.CreateByNormalAndOrigin_Safe(view.ViewDirection, view.Origin);
 
             // These are extents along the model axes, so a rotated element's box is larger than
             // the element itself.
@@ -237,7 +238,7 @@ namespace ObroLix.HELPERS
             }
             else
             {
-                p = XYZ.BasisZ.CreateByNormalAndOrigin_Safe(alignmentLine.GetEndPoint(0));
+                p = PlaneExtensions.CreateByNormalAndOrigin_Safe(XYZ.BasisZ, alignmentLine.GetEndPoint(0));
             }
 
             XYZ center = null;
@@ -390,7 +391,7 @@ namespace ObroLix.HELPERS
         private (XYZ center, XYZ pointTL, XYZ pointT, XYZ pointTR, XYZ pointL, XYZ pointR, XYZ pointBL, XYZ pointB,
                 XYZ pointBR) get2DViewPlacementPositions(View view, Line alignmentLine, double length, double width)
         {
-            Plane p = view.ViewDirection.CreateByNormalAndOrigin_Safe(view.Origin);
+            Plane p = PlaneExtensions.CreateByNormalAndOrigin_Safe(view.ViewDirection, view.Origin);
 
             XYZ pointTL = XYZ.Zero; XYZ pointT = XYZ.Zero; XYZ pointTR = XYZ.Zero;
             XYZ pointL = XYZ.Zero; XYZ pointR = XYZ.Zero; XYZ pointBL = XYZ.Zero;

@@ -384,7 +384,7 @@ namespace ObroLix.HELPERS
 					// Faces with vertical normals, or with no face at the connector, are skipped.
 					// The remaining normals are flattened to the XY plane, so the test works on
 					// plan direction only.
-					PlanarFace pf = GeometryUtils.GetFaceByCoord(bimProElement.Geometry.OfType<Solid>(), conn.Origin);
+					PlanarFace pf = GeometryUtils_4_4_2_2.GetFaceByCoord(bimProElement.Geometry.OfType<Solid>(), conn.Origin);
 
 					if (pf == null || pf.FaceNormal.IsAlmostEqualTo(XYZ.BasisZ, doc.Application.AngleTolerance)
 						|| pf.FaceNormal.IsAlmostEqualTo(-XYZ.BasisZ, doc.Application.AngleTolerance))
@@ -394,7 +394,7 @@ namespace ObroLix.HELPERS
 					{
 						if (conn.Id != other.Id)
 						{
-							PlanarFace pf_other = GeometryUtils.GetFaceByCoord(bimProElement.Geometry.OfType<Solid>(), other.Origin);
+							PlanarFace pf_other = GeometryUtils_4_4_2_2.GetFaceByCoord(bimProElement.Geometry.OfType<Solid>(), other.Origin);
 
 							if (pf_other == null ||
 								pf_other.FaceNormal.IsAlmostEqualTo(XYZ.BasisZ, doc.Application.AngleTolerance)
@@ -416,7 +416,7 @@ namespace ObroLix.HELPERS
 				XYZ pfConnOpposite = null;
 				foreach (Connector conn in connsUnheaded)
 				{
-					PlanarFace pf = GeometryUtils.GetFaceByCoord(bimProElement.Geometry.OfType<Solid>(), conn.Origin);
+					PlanarFace pf = GeometryUtils_4_4_2_2.GetFaceByCoord(bimProElement.Geometry.OfType<Solid>(), conn.Origin);
 
 					if (pf == null || pf.FaceNormal.IsAlmostEqualTo(XYZ.BasisZ, doc.Application.AngleTolerance)
 						|| pf.FaceNormal.IsAlmostEqualTo(-XYZ.BasisZ, doc.Application.AngleTolerance))
@@ -428,7 +428,7 @@ namespace ObroLix.HELPERS
 					{
 						if (conn.Id != other.Id)
 						{
-							PlanarFace pf_other = GeometryUtils.GetFaceByCoord(bimProElement.Geometry.OfType<Solid>(), other.Origin);
+							PlanarFace pf_other = GeometryUtils_4_4_2_2.GetFaceByCoord(bimProElement.Geometry.OfType<Solid>(), other.Origin);
 
 							if (pf_other == null ||
 								pf_other.FaceNormal.IsAlmostEqualTo(XYZ.BasisZ, doc.Application.AngleTolerance)
@@ -464,8 +464,8 @@ namespace ObroLix.HELPERS
 		{
 			if (_elbow.FormType != FormType.Elbow) return XYZ.Zero;
 
-			XYZ vector1 = _elbow.DimensionableReferences.OfType<DimensionableReference>().FirstOrDefault().Coord - _elbow.ConnectorDatas.OfType<ConnectorData>().FirstOrDefault().CoordinateXYZ;
-			XYZ vector2 = _elbow.DimensionableReferences.OfType<DimensionableReference>().FirstOrDefault().Coord - _elbow.ConnectorDatas.OfType<ConnectorData>().LastOrDefault().CoordinateXYZ;
+			XYZ vector1 = _elbow.DimensionableReferences.OfType<DimensionableReference_4_4_2_2>().FirstOrDefault().Coord - _elbow.ConnectorDatas.OfType<ConnectorData>().FirstOrDefault().CoordinateXYZ;
+			XYZ vector2 = _elbow.DimensionableReferences.OfType<DimensionableReference_4_4_2_2>().FirstOrDefault().Coord - _elbow.ConnectorDatas.OfType<ConnectorData>().LastOrDefault().CoordinateXYZ;
 			return (vector1 + vector2).Normalize();
 		}
 

@@ -208,7 +208,7 @@ namespace ObroLix.HELPERS {
                 if (connectorManager != null) {
                     // Only End connectors are kept, and only the ones not yet connected; the key
                     // is owner id plus connector id, which is unique across elements.
-                    List<Connector> unConnectedConnectors_connectorMgr = connectorManager.GetConnectorsSortedById().Where(p => p.ConnectorType == ConnectorType.End)
+                    List<Connector> unConnectedConnectors_connectorMgr = connectorManager.GetConnectorsSortedById(true).Where(p => p.ConnectorType == ConnectorType.End)
                          .ToList();
                     foreach (Connector unConnectedConnector in unConnectedConnectors_connectorMgr) {
                         if (!unConnectedConnector.IsConnected) {

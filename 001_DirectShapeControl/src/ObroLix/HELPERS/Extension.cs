@@ -5,6 +5,7 @@ namespace ObroLix.HELPERS
     using System;
     using System.Linq;
     using ViewFrames_Revit.Views;
+    using ViewUtils = ViewFrames_Revit.Views.ViewUtils;
     using BradeLia.Common.Enumerations;
     using BradeLia.Common;
     using Autodesk.Revit.UI;

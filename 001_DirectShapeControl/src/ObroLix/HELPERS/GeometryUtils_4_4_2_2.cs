@@ -34,7 +34,7 @@ namespace ObroLix.HELPERS
             }
             return GetElementsBBox(elements);
         }
-        public static XYZ GetBBoxCenter(BoundingBoxXYZ bBox)
+        public static XYZ GetBBoxCenter(this BoundingBoxXYZ bBox)
         {
             try
             {
@@ -89,7 +89,7 @@ namespace ObroLix.HELPERS
             }
             return _getMultiDirectionCenter();
         }
-        public static BoundingBoxXYZ GetElementsBBox(Document doc, IEnumerable<ElementId> elementIds)
+        public static BoundingBoxXYZ GetElementsBBox(this Document doc, IEnumerable<ElementId> elementIds)
         {
             return GetElementsBBox(Selections.GetElements(doc, elementIds, false));
         }
@@ -166,7 +166,7 @@ namespace ObroLix.HELPERS
                 Max = new XYZ(source.Max.X + 0.5 * enlargeDistance, source.Max.Y + 0.5 * enlargeDistance, source.Max.Z + 0.5 * enlargeDistance)
             };
         }
-        public static BoundingBoxXYZ MergeBBoxes(IEnumerable<BoundingBoxXYZ> bBoxes)
+        public static BoundingBoxXYZ MergeBBoxes(this IEnumerable<BoundingBoxXYZ> bBoxes)
         {
             // Sentinels of +-1e7 assume every coordinate lies inside that range. With no non-null
             // boxes, the result is inverted, with Min at 1e7 and Max at -1e7.
@@ -972,7 +972,7 @@ namespace ObroLix.HELPERS
             return lines;
         }
 
-        public static Edge GetClosestParallelEdge(MEPCurve mepCurve, XYZ coord, XYZ direction)
+        public static Edge GetClosestParallelEdge(this MEPCurve mepCurve, XYZ coord, XYZ direction)
         {
             List<Edge> edges = GetEdges(mepCurve).ToList();
             List<Edge> parallelEdges = new List<Edge>();
@@ -1020,7 +1020,7 @@ namespace ObroLix.HELPERS
             return closestEdge;
         }
 
-        public static Autodesk.Revit.DB.Point GetClosestPoint(FabricationPart part, XYZ coord)
+        public static Autodesk.Revit.DB.Point GetClosestPoint(this FabricationPart part, XYZ coord)
         {
             Autodesk.Revit.DB.Point closestPoint = null;
             foreach (Autodesk.Revit.DB.Point point in GetPoints(part))
@@ -1393,6 +1393,21 @@ namespace ObroLix.HELPERS
             }
             return planarFace2;
         }
+        public static PlanarFace GetClosestFaceByCoord(Element element, XYZ coordinate)
+        {
+            return GetSolids(element).GetClosestFaceByCoord(coordinate);
+        }
+        /// <summary>
+        /// The planar face whose plane lies nearest to the coordinate, or null when the solids
+        /// have no planar face.
+        /// </summary>
+        public static PlanarFace GetClosestFaceByCoord(this IEnumerable<Solid> geometry, XYZ coordinate)
+        {
+            return geometry.Where(p => p != null)
+                           .SelectMany(p => p.Faces.OfType<PlanarFace>())
+                           .OrderBy(p => Math.Abs(p.FaceNormal.DotProduct(coordinate - p.Origin)))
+                           .FirstOrDefault();
+        }
         public static List<PlanarFace> GetFacesByCoords(Element element, List<XYZ> coordinates)
         {
             List<PlanarFace> list = new List<PlanarFace>();
@@ -1536,7 +1551,7 @@ namespace ObroLix.HELPERS
             return line;
         }
         [Obsolete("It is a temporary fix for duplicate hanger cuts on Hanger Reporting")]
-        public static Line GetLineByEndCoord_Temporary(IEnumerable<Line> geometry, XYZ coordinate, bool requireExactMatch)
+        public static Line GetLineByEndCoord_Temporary(this IEnumerable<Line> geometry, XYZ coordinate, bool requireExactMatch = false)
         {
             Line line = null;
             foreach (Line item in geometry)
@@ -1626,7 +1641,7 @@ namespace ObroLix.HELPERS
                    where go is Autodesk.Revit.DB.Point
                    select go as Autodesk.Revit.DB.Point;
         }
-        public static IEnumerable<Solid> GetSolids(Element element)
+        public static IEnumerable<Solid> GetSolids(this Element element)
         {
             try
             {

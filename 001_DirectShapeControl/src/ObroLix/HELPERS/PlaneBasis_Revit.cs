@@ -27,9 +27,9 @@ namespace ObroLix.HELPERS
         {
             VectorBasis = vectorBasis;
             // All three planes pass through the same origin.
-            _planes.Add(vectorBasis.Z.AsXYZ().CreateByNormalAndOrigin_Safe(origin, false));
-            _planes.Add(vectorBasis.X.AsXYZ().CreateByNormalAndOrigin_Safe(origin, false));
-            _planes.Add(vectorBasis.Y.AsXYZ().CreateByNormalAndOrigin_Safe(origin, false));
+            _planes.Add(PlaneExtensions.CreateByNormalAndOrigin_Safe(vectorBasis.Z.AsXYZ(), origin, false));
+            _planes.Add(PlaneExtensions.CreateByNormalAndOrigin_Safe(vectorBasis.X.AsXYZ(), origin, false));
+            _planes.Add(PlaneExtensions.CreateByNormalAndOrigin_Safe(vectorBasis.Y.AsXYZ(), origin, false));
         }
     }
 }

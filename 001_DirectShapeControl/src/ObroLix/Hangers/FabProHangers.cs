@@ -13,7 +13,7 @@ namespace ObroLix.Hangers
     /// Values live in the view-model store. Each getter supplies the default used until a value is
     /// set.
     /// </summary>
-    public class AttachmentRule : IViewModel, IHangerAttachmentRule
+    public class AttachmentRule : IViewModel, IHangerAttachmentRule, IBIMProSettingsRule
     {
         #region Constructors
 

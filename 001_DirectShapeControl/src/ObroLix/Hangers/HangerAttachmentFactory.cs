@@ -79,7 +79,7 @@ namespace ObroLix.Hangers
         private Length getRoundedRodExtensionLength()
         {
             var lengthToRoundTo = RodLength_HangerElement;
-            return ((lengthToRoundTo + Rule.RodExtensionLength).RoundTo_Ceiling(Rule.RodLengthRounding) - lengthToRoundTo);
+            return ((lengthToRoundTo + Rule.RodExtensionLength).RoundTo_Ceiling<Length, LengthUnits>(Rule.RodLengthRounding) - lengthToRoundTo);
         }
     }
 

@@ -344,7 +344,7 @@ namespace ObroLix.Hangers
 			// Get 3D view of model
 			var _view3D = ViewUtils.GetHangerView(doc);
 
-			var face = GeometryUtils.GetClosestFaceByCoord(host, connector.Origin);
+			var face = GeometryUtils_4_4_2_2.GetClosestFaceByCoord(host, connector.Origin);
 
 			var refIntersector = new ReferenceIntersector(
 				new ElementMulticategoryFilter(StructuralCategories),
@@ -721,12 +721,12 @@ namespace ObroLix.Hangers
 		/// </summary>
 		/// <param name="element"></param>
 		/// <returns></returns>
-		public static Connector GetPrimaryConnector(Element element)
+		public static Connector GetPrimaryConnector(this Element element)
 		{
 			return GetPrimaryConnector(element.GetConnectorsSortedById());
 		}
 
-		public static Connector GetPrimaryConnector(List<Connector> connectors)
+		public static Connector GetPrimaryConnector(this List<Connector> connectors)
 		{
 			var _result = connectors.FirstOrDefault(p => p.GetMEPConnectorInfo()?.IsPrimary ?? false);
 
@@ -745,13 +745,13 @@ namespace ObroLix.Hangers
 		/// </summary>
 		/// <param name="element"></param>
 		/// <returns></returns>
-		public static Connector GetSecondaryConnector(Element element)
+		public static Connector GetSecondaryConnector(this Element element)
 		{
 			return GetSecondaryConnector(element.GetConnectorsSortedById());
 		}
 
 
-		public static Connector GetSecondaryConnector(List<Connector> connectors)
+		public static Connector GetSecondaryConnector(this List<Connector> connectors)
 		{
 			var _result = connectors.FirstOrDefault(p => p.GetMEPConnectorInfo()?.IsSecondary ?? false);
 
@@ -2114,7 +2114,7 @@ namespace ObroLix.Hangers
 			// 0 + 0.04 = 2.24 ft, rounded up to 2.25 ft adds 0.01 ft to the width.
 			var hDimRounded = new Length(offsetRight + offsetLeft + offsetWidth + offsetStrut + dimRodMin, LengthUnits.DecimalFeet);
 			var hDimRv = roundBearerLength
-							? hDimRounded.RoundTo_Ceiling(bearerLengthRounding)
+							? hDimRounded.RoundTo_Ceiling<Length, LengthUnits>(bearerLengthRounding)
 							: hDimRounded
 				;
 

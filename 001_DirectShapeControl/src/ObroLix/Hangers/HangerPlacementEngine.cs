@@ -238,7 +238,7 @@ namespace ObroLix.Hangers
 
                     // Set parameters.
 
-                    var param = fabricationPartHanger.get_Parameter(KeyDefs.ValteZo.FpHangerName.GUID);
+                    var param = fabricationPartHanger.get_Parameter(KeyDefs.BIMPro.FpHangerName.GUID);
 
                     // Hangers without the name parameter, or with it read-only, keep their current
                     // name.

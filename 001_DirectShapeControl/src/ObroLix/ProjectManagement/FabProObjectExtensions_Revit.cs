@@ -158,7 +158,7 @@ namespace ObroLix.ProjectManagement
 	        return GetServiceName(bimproElement, out _, out _);
         }
 
-        internal static void GetNewExistingObjects(IEnumerable<FabProObject> _objects, out List<FabProObject> _newObjects, out List<FabProObject> _existingObjects)
+        internal static void GetNewExistingObjects(this IEnumerable<FabProObject> _objects, out List<FabProObject> _newObjects, out List<FabProObject> _existingObjects)
         {
             _newObjects = new List<FabProObject>();
             _existingObjects = new List<FabProObject>();

@@ -21,7 +21,7 @@ namespace ObroLix.ProjectManagement
     class FabProObjectFactory : Creation.IFabProObjectFactory
     {
         public FabProObjectFactory(Document doc, Creation.FabProObjectSettings settings)
-            : this(new HELPERS.Creation.BIMProElementPool(doc, null), settings)
+            : this(new HELPERS.Creation.BIMProElementPool(doc, (List<Element>)null), settings)
         {
 
         }
@@ -149,12 +149,12 @@ namespace ObroLix.ProjectManagement
                     FormType formType = Elements.FormTypes.GetFormType(
                         string.Empty,
                         connectors.Count,
-                        revitId: missingItem.Id.GetValue_Integer(),
-                        cid: CID,
-                        revitSource: revitSource,
-                        revitCategoryName: RevitElementType.FabricationPart.ToString(),
-                        revitDomainType: ((Autodesk.Revit.DB.PartType)(-1)).ToString(),
-                        revitSystemClassification: "Default"
+                        missingItem.Id.GetValue_Integer(),
+                        CID,
+                        revitSource,
+                        RevitElementType.FabricationPart.ToString(),
+                        ((Autodesk.Revit.DB.PartType)(-1)).ToString(),
+                        "Default"
                     );
 
                     // The name match ignores case and takes the first entry, so duplicate "Length"
@@ -164,14 +164,14 @@ namespace ObroLix.ProjectManagement
                     if (lengthDimension != null)
                     {
                         // Each dimension is divided by 12, so a stored 24 becomes 2.0.
-                        length = lengthDimension.Value / 12.0;
+                        length = Convert.ToDouble(lengthDimension.Value) / 12.0;
                     }
 
                     var diameterDimension = dimensions.FirstOrDefault(p => p.Name.ToLower() == "diameter");
                     var diameter = 0.0;
                     if (diameterDimension != null)
                     {
-                        diameter = diameterDimension.Value / 12.0;
+                        diameter = Convert.ToDouble(diameterDimension.Value) / 12.0;
                     }
 
                     // A positive diameter alone defines the size. Width, height and depth are only
@@ -188,7 +188,7 @@ namespace ObroLix.ProjectManagement
                         double width = 0.0;
                         if (widthDimension != null)
                         {
-                            width = widthDimension.Value / 12.0;
+                            width = Convert.ToDouble(widthDimension.Value) / 12.0;
                         }
                         if (width > 0)
                         {
@@ -199,7 +199,7 @@ namespace ObroLix.ProjectManagement
                         double height = 0.0;
                         if (heightDimension != null)
                         {
-                            height = heightDimension.Value / 12.0;
+                            height = Convert.ToDouble(heightDimension.Value) / 12.0;
                         }
                         if (height > 0)
                         {
@@ -210,7 +210,7 @@ namespace ObroLix.ProjectManagement
                         double depth = 0.0;
                         if (depthDimension != null)
                         {
-                            depth = depthDimension.Value / 12.0;
+                            depth = Convert.ToDouble(depthDimension.Value) / 12.0;
                         }
                         if (depth > 0)
                         {

@@ -62,7 +62,7 @@ namespace ObroLix.ProjectManagement
         public new List<DimensionModel_Revit> DimensionModels
         {
             get => base.DimensionModels.OfType<DimensionModel_Revit>().ToList();
-            set => base.DimensionModels = value.OfType<DimensionModel>().ToList();
+            set => base.DimensionModels = value.OfType<global::Elements.DimensionModel>().ToList();
         }
         public FabProObject_Revit()
         {
@@ -335,7 +335,7 @@ namespace ObroLix.ProjectManagement
                     : null;
             }
             // Parts that are not in an assembly get an empty spool name rather than null.
-            if (fabricationHanger.AssemblyInstanceId != ElementId.InvalidElementId)
+            if (fabricationHanger.AssemblyInstanceId != Autodesk.Revit.DB.ElementId.InvalidElementId)
             {
                 var element = doc.GetElement(fabricationHanger.AssemblyInstanceId) as AssemblyInstance;
                 _hanger.SpoolName = element.AssemblyTypeName;
@@ -381,7 +381,7 @@ namespace ObroLix.ProjectManagement
             _hanger.FabricationDimensionDataDisplay = dimensionDataDisplay;
             _hanger.FabricationDimensionData = dimensionData;
             var attachmentsDataDisplay = string.Empty;
-            var sortedConnectorsById = Connectors.GetConnectorsSortedById(fabricationHanger);
+            var sortedConnectorsById = BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(fabricationHanger);
             foreach (var connector in sortedConnectorsById)
             {
                 // Attachments are looked up by the key "elementId-connectorId". Connectors are

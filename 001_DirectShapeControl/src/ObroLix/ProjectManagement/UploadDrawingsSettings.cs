@@ -110,7 +110,7 @@ namespace ObroLix.ProjectManagement
             UploadDrawingsSettings uploadDrawingsSettings = null;
             var modelExportSettingsFilePathName =
                 DocUtils.GetModelOrUserSettingsPathName(SettingsType.UploadDrawingsSettings, modelName);
-            var userExportSettingsFilePathName = DocUtils.GetModelOrUserSettingsPathName(SettingsType.UploadDrawingsSettings);
+            var userExportSettingsFilePathName = DocUtils.GetModelOrUserSettingsPathName(SettingsType.UploadDrawingsSettings, string.Empty);
             if ((!File.Exists(modelExportSettingsFilePathName)) && (!File.Exists(userExportSettingsFilePathName)))
             {
                 uploadDrawingsSettings = new UploadDrawingsSettings();

@@ -23,8 +23,8 @@ namespace ObroLix.Spools
             
             // The constructor writes to shared application state, so creating a set also resets
             // these two conversion flags for the running add-in.
-            Application.FabPro1.ConvertedValuesInAutoSpoolDialog = false;
-            Application.FabPro1.ConvertedValuesInAutoSpoolProcess = true;
+            HELPERS.Application.FabPro1.ConvertedValuesInAutoSpoolDialog = false;
+            HELPERS.Application.FabPro1.ConvertedValuesInAutoSpoolProcess = true;
             CreateSheets = false;
             CutPipeMin = 3;
             IfSpoolMaxReached = SplitPipeSelect.ExcludePipe;

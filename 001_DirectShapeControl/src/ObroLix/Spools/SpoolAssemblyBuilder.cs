@@ -420,7 +420,7 @@ namespace ObroLix.Spools
             // The plane normal to the straight run supplies two perpendicular axes for height and
             // width, so the extents are measured in a frame aligned with the longest straight
             // member, not with the world axes.
-            var lengthPlane = _lengthLine.Direction.CreateByNormalAndOrigin_Safe(_lengthLine.Origin);
+            var lengthPlane = PlaneExtensions.CreateByNormalAndOrigin_Safe(_lengthLine.Direction, _lengthLine.Origin);
 
             Line heightLine = Line.CreateUnbound(_lengthLine.Origin.Subtract(lengthPlane.XVec.Multiply(10000)), lengthPlane.XVec);
             Line widthLine = Line.CreateUnbound(_lengthLine.Origin.Subtract(lengthPlane.YVec.Multiply(10000)), lengthPlane.YVec);
@@ -531,7 +531,7 @@ namespace ObroLix.Spools
                 return new List<ModelCurve>();
             }
 
-            var lengthPlane = _lengthLine.Direction.CreateByNormalAndOrigin_Safe(_lengthLine.Origin);
+            var lengthPlane = PlaneExtensions.CreateByNormalAndOrigin_Safe(_lengthLine.Direction, _lengthLine.Origin);
 
             var computedOrigin = _bimproElements.OfType<ITraversable_Revit>().Select(p => p.Element).GetElementsBBox().GetBBoxCenter();
 

@@ -4,10 +4,18 @@ using System.Text.RegularExpressions;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
 
 using BradeLia.Common.Constants;
+using BradeLia.Data;
+using BradeLia.Revit.PropertyData;
 
 using ObroLix.HELPERS;
+using ObroLix.HELPERS.Creation;
+
+using Revit_Core.Extensions;
+
+using ZalraVel.Data;
 
 namespace ObroLix.Spools
 {
@@ -180,6 +188,297 @@ namespace ObroLix.Spools
         {
             var match = spoolNameRegex.Match(name ?? string.Empty);
             return match.Success ? match.Groups["suffix"].Value.Length : 0;
+        }
+
+        /// <summary>
+        /// The prefix followed by the number after the highest one the spools already carry with
+        /// that prefix, as wide as that number: after "SP-009" comes "SP-010"; with none, "SP-1".
+        /// The name needs no suffix from the user.
+        /// </summary>
+        internal static string CreateSpoolNameByPrefix(string prefix, List<AssemblyInstance> assemblies, CreateSpoolSettings settings, out bool addSuffix)
+        {
+            addSuffix = false;
+            prefix = prefix ?? string.Empty;
+
+            var numbers = (assemblies ?? new List<AssemblyInstance>())
+                .Select(a => Spooling.SpoolHelpers.SpoolNameRegex.Match(a.AssemblyTypeName ?? string.Empty))
+                .Where(m => m.Success && m.Groups["prefix"].Value == prefix && m.Groups["suffix"].Value.Length > 0)
+                .Select(m => (text: m.Groups["suffix"].Value, value: long.TryParse(m.Groups["suffix"].Value, out long n) ? n : 0))
+                .ToList();
+
+            if (numbers.Count == 0)
+                return prefix + "1";
+
+            var highest = numbers.OrderBy(n => n.value).Last();
+            return prefix + (highest.value + 1).ToString().PadLeft(highest.text.Length, '0');
+        }
+
+        /// <summary>
+        /// The prefix (or the settings' prefix) and the service abbreviation of the elements,
+        /// numbered as by prefix. When the elements carry more than one abbreviation the name asks
+        /// for a suffix.
+        /// </summary>
+        internal static string CreateSpoolNameByServiceAbbreviation(IEnumerable<Element> elements, List<AssemblyInstance> assemblies, CreateSpoolSettings settings, out bool addSuffix, string prefix = null)
+        {
+            return CreateSpoolNameByServiceAbbreviation(asBIMProElements(elements, null), assemblies, settings, out addSuffix, prefix);
+        }
+
+        internal static string CreateSpoolNameByServiceAbbreviation(IEnumerable<Elements.BIMProElement> elements, List<AssemblyInstance> assemblies, CreateSpoolSettings settings, out bool addSuffix, string prefix = null)
+        {
+            var bimProElements = elements?.ToList() ?? new List<Elements.BIMProElement>();
+            var abbreviation = GetSpoolServiceAbbreviation(bimProElements);
+            var name = CreateSpoolNameByPrefix((prefix ?? settings?.Prefix ?? string.Empty) + abbreviation, assemblies, settings, out _);
+            addSuffix = serviceAbbreviations(bimProElements).Count > 1;
+            return name;
+        }
+
+        /// <summary>
+        /// Continues the naming of the spools that share a fabrication service with the elements:
+        /// their most used prefix, numbered as by prefix. With no such spool the prefix (or the
+        /// settings' prefix) is used and the name asks for a suffix.
+        /// </summary>
+        internal static string CreateSpoolNameByCustomConventionMatching(IEnumerable<Element> elements, List<AssemblyInstance> assemblies, CreateSpoolSettings settings, out bool addSuffix, string prefix = null)
+        {
+            return CreateSpoolNameByCustomConventionMatching(elements?.Cast<object>(), null, null, assemblies, settings, out addSuffix, prefix);
+        }
+
+        internal static string CreateSpoolNameByCustomConventionMatching(IEnumerable<object> elements, BIMProElementPool elementPool, Document doc, List<AssemblyInstance> assemblies, CreateSpoolSettings settings, out bool addSuffix, string prefix = null)
+        {
+            var revitElements = (elements ?? Enumerable.Empty<object>())
+                .Select(x => x as Element ?? (x as BIMProElement_Revit)?.Element)
+                .Where(x => x != null)
+                .ToList();
+            var services = new HashSet<string>(revitElements.OfType<FabricationPart>().Select(p => p.ServiceName).Where(s => !string.IsNullOrEmpty(s)));
+
+            var matchingPrefix = (assemblies ?? new List<AssemblyInstance>())
+                .Where(a => GetAssemblyServices(a).Any(services.Contains))
+                .Select(a => Spooling.SpoolHelpers.SpoolNameRegex.Match(a.AssemblyTypeName ?? string.Empty))
+                .Where(m => m.Success && m.Groups["suffix"].Value.Length > 0)
+                .GroupBy(m => m.Groups["prefix"].Value)
+                .OrderByDescending(g => g.Count())
+                .Select(g => g.Key)
+                .FirstOrDefault();
+
+            addSuffix = matchingPrefix == null;
+            return CreateSpoolNameByPrefix(matchingPrefix ?? prefix ?? settings?.Prefix ?? string.Empty, assemblies, settings, out _);
+        }
+
+        /// <summary>
+        /// The service abbreviation most of the elements carry; empty when none has one.
+        /// </summary>
+        internal static string GetSpoolServiceAbbreviation(List<Elements.BIMProElement> elements)
+        {
+            return (elements ?? new List<Elements.BIMProElement>())
+                .Where(x => x != null)
+                .Select(x => x.GetServiceAbbreviation())
+                .Where(x => !string.IsNullOrEmpty(x))
+                .GroupBy(x => x)
+                .OrderByDescending(g => g.Count())
+                .Select(g => g.Key)
+                .FirstOrDefault() ?? string.Empty;
+        }
+
+        private static List<string> serviceAbbreviations(IEnumerable<Elements.BIMProElement> elements) =>
+            elements.Where(x => x != null).Select(x => x.GetServiceAbbreviation()).Where(x => !string.IsNullOrEmpty(x)).Distinct().ToList();
+
+        private static List<Elements.BIMProElement> asBIMProElements(IEnumerable<Element> elements, BIMProElementPool elementPool)
+        {
+            var list = (elements ?? Enumerable.Empty<Element>()).Where(e => e != null).ToList();
+            if (list.Count == 0)
+                return new List<Elements.BIMProElement>();
+
+            elementPool = elementPool ?? new BIMProElementPool(list.First().Document, (List<Element>)null);
+            return list.Select(e => elementPool[e.Id]).OfType<Elements.BIMProElement>().ToList();
+        }
+
+        #endregion
+
+        #region Spool parameters
+
+        /// <summary>
+        /// Writes the spool's name into its members' spool-name parameters and its weight (the
+        /// given total, else the sum of its members' weights) into the assembly.
+        /// </summary>
+        internal static void SetSpoolParameters(Document doc, AssemblyInstance assembly, List<Element> elements = null, double? totalWeight = null)
+        {
+            if (assembly == null)
+                return;
+
+            var members = (elements ?? assembly.GetMemberIds().Select(id => doc.GetElement(id)).ToList())
+                .Where(e => e != null && e.Category != null)
+                .ToList();
+            var name = assembly.AssemblyTypeName;
+
+            assembly.SetAssemblyMemberSpoolNameParameters(name, members.ToList());
+            assembly.SetAssemblyFabPartSpoolNames(name, members.OfType<FabricationPart>().ToList());
+
+            PropDefs.BIMPro.m_weight.GetProperty(assembly)?.WriteValue(totalWeight ?? getWeight(members), false);
+        }
+
+        internal static void SetSpoolParameters(Document doc, SpoolAssembly spoolAssembly)
+        {
+            SetSpoolParameters(doc, spoolAssembly?.Assembly, spoolAssembly?.SpoolElements?.Select(x => x.Element).ToList());
+        }
+
+        /// <summary>
+        /// Registers the assembly as a spool: places a spool id family at the centre of the
+        /// members (the given ones, else the assembly's) and adds it to the assembly.
+        /// </summary>
+        internal static void AddSpoolIdFamily(AssemblyInstance assembly, IEnumerable<Element> members)
+        {
+            if (assembly == null || assembly.GetInsertedElements().Any(e => e.Symbol.FamilyName == BIMProFamilies.FabProSpoolId))
+                return;
+
+            var doc = assembly.Document;
+            var symbol = HELPERS.Families.FamilyUtils.GetFamilySymbol(doc, BIMProFamilies.FabProSpoolId + ".rfa", BIMProFamilies.FabProSpoolId);
+            if (symbol == null)
+                return;
+            if (!symbol.IsActive)
+                symbol.Activate();
+
+            var boxes = (members ?? assembly.GetMemberIds().Select(id => doc.GetElement(id)))
+                .Where(e => e != null)
+                .Select(e => e.get_BoundingBox(null))
+                .Where(b => b != null)
+                .ToList();
+            var location = boxes.Any()
+                ? (boxes.Select(b => b.Min).Aggregate((a, b) => a + b) + boxes.Select(b => b.Max).Aggregate((a, b) => a + b)) / (2.0 * boxes.Count)
+                : XYZ.Zero;
+
+            var spoolId = doc.Create.NewFamilyInstance(location, symbol, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+            assembly.AddMemberIds(new List<ElementId> { spoolId.Id });
+        }
+
+        /// <summary>
+        /// Writes the parameters again from the spool's current elements.
+        /// </summary>
+        internal static void ResetSpoolParameters(SpoolAssembly spoolAssembly)
+        {
+            var assembly = spoolAssembly?.Assembly;
+            if (assembly == null)
+                return;
+
+            SetSpoolParameters(assembly.Document, assembly, spoolAssembly.SpoolElements?.Select(x => x.Element).ToList());
+        }
+
+        /// <summary>
+        /// Copies the assembly's package id and name into its members.
+        /// </summary>
+        internal static void UpdatePackageParameters(Document doc, AssemblyInstance assembly, IEnumerable<Element> members)
+        {
+            if (assembly == null || members == null)
+                return;
+
+            foreach (var key in new[] { KeyDefs.BIMPro.FpElementPackageId, KeyDefs.BIMPro.FpElementPackageName })
+            {
+                var value = assembly.get_Parameter(key.GUID)?.AsString();
+                if (value == null)
+                    continue;
+
+                foreach (var member in members.Where(m => m != null))
+                {
+                    var parameter = member.get_Parameter(key.GUID);
+                    if (parameter != null && !parameter.IsReadOnly)
+                        parameter.Set(value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The sum of the elements' weight parameters; elements without one count as 0.
+        /// </summary>
+        internal static double GetSpoolWeight(IEnumerable<BIMProElement_Revit> elements)
+        {
+            return getWeight((elements ?? Enumerable.Empty<BIMProElement_Revit>()).Select(x => x?.Element).Where(x => x != null));
+        }
+
+        /// <summary>
+        /// The sum of the lengths of the spool's members.
+        /// </summary>
+        internal static double GetSpoolLength(AssemblyInstance assembly)
+        {
+            if (assembly == null)
+                return 0;
+
+            return assembly.GetMemberIds().Select(id => assembly.Document.GetElement(id)).Where(e => e != null).Sum(e => ElementUtils.GetLength(e));
+        }
+
+        private static double getWeight(IEnumerable<Element> elements)
+        {
+            double total = 0;
+            foreach (var element in elements)
+            {
+                if (PropDefs.BIMPro.m_weight.GetProperty(element)?.Value is double weight)
+                    total += weight;
+            }
+            return total;
+        }
+
+        #endregion
+
+        #region Spool membership
+
+        /// <summary>
+        /// True when any of the elements is a member of one of the spools.
+        /// </summary>
+        internal static bool IsInSpool(List<ElementId> elementIds, Dictionary<ElementId, List<ElementId>> spoolMemberIds)
+        {
+            return elementIds != null && spoolMemberIds != null && spoolMemberIds.Values.Any(members => members.Any(elementIds.Contains));
+        }
+
+        /// <summary>
+        /// The first spool one of the elements belongs to; null when none does.
+        /// </summary>
+        internal static AssemblyInstance grabSpool(Document doc, List<ElementId> elementIds)
+        {
+            return (elementIds ?? new List<ElementId>())
+                .Select(id => doc.GetElement(id))
+                .Where(e => e != null)
+                .Select(e => doc.GetElement(e.AssemblyInstanceId) as AssemblyInstance)
+                .FirstOrDefault(a => a != null);
+        }
+
+        /// <summary>
+        /// The selected spools; with none selected the user picks them.
+        /// </summary>
+        internal static List<AssemblyInstance> SelectSpools(UIDocument uiDoc)
+        {
+            var selected = GetSelectedAssemblies(uiDoc);
+            if (selected.Any())
+                return selected;
+
+            return uiDoc.Selection.PickObjects(ObjectType.Element, new AssemblyInstanceElementFilter(), "Select spools")
+                .Select(r => uiDoc.Document.GetElement(r) as AssemblyInstance)
+                .Where(a => a != null)
+                .ToList();
+        }
+
+        #endregion
+
+        #region Views
+
+        /// <summary>
+        /// A 3D orthographic assembly view of the spool. With applyViewTemplate the template's
+        /// parameters are copied into the view; otherwise a given template is attached to it.
+        /// </summary>
+        internal static View3D CreateMockAssemblyView3D(SpoolAssembly spoolAssembly, bool hasContinuationTexts, ElementId templateViewId, bool applyViewTemplate)
+        {
+            var document = spoolAssembly.Assembly.Document;
+            var view3D = AssemblyViewUtils.Create3DOrthographic(document, spoolAssembly.Assembly.Id);
+
+            if (templateViewId == null || templateViewId == ElementId.InvalidElementId)
+                return view3D;
+
+            if (applyViewTemplate)
+            {
+                if (document.GetElement(templateViewId) is View template)
+                    view3D.ApplyViewTemplateParameters(template);
+            }
+            else
+            {
+                view3D.ViewTemplateId = templateViewId;
+            }
+            return view3D;
         }
 
         #endregion

@@ -23,6 +23,7 @@ using System.Linq;
 using ViewFrames_Revit;
 using ViewFrames_Revit.Sheets;
 using ViewFrames_Revit.Views;
+using ViewUtils = ViewFrames_Revit.Views.ViewUtils;
 
 namespace ObroLix.Spools
 {
@@ -150,7 +151,7 @@ namespace ObroLix.Spools
         {
             foreach (SpoolAssembly spool in this.Spools)
             {
-                var p = spool.Assembly.get_Parameter(KeyDefs.ValteZo.FpSpoolMap.GUID);
+                var p = spool.Assembly.get_Parameter(KeyDefs.BIMPro.FpSpoolMap.GUID);
                 p?.Set(this.Settings.Name);
             }
         }
@@ -169,7 +170,7 @@ namespace ObroLix.Spools
                     // already had.
                     if (CategoryHelpers.InvalidCatsForCalcs.Contains((BuiltInCategory)element.Element.Category.Id.GetValue_Integer()))
                         continue;
-                    var p = element.Element.get_Parameter(KeyDefs.ValteZo.FpSpoolMap.GUID);
+                    var p = element.Element.get_Parameter(KeyDefs.BIMPro.FpSpoolMap.GUID);
                     p?.Set(this.Settings.Name);
                 }
             }
@@ -471,7 +472,7 @@ namespace ObroLix.Spools
             var _notSpoolMapAssembliesFilterName = "Not_" + Settings.Name;
 
             var filter = new FilteredElementCollector(doc).OfClass(typeof(ParameterFilterElement)).Cast<ParameterFilterElement>().FirstOrDefault((pfe) => pfe.Name == _notSpoolMapAssembliesFilterName);
-            var spoolMapParameter = sharedParameters.FirstOrDefault(p => p.Name == KeyDefs.ValteZo.FpSpoolMap.ParameterName);
+            var spoolMapParameter = sharedParameters.FirstOrDefault(p => p.Name == KeyDefs.BIMPro.FpSpoolMap.ParameterName);
             if (filter == null)
             {
                 var categoryIds = CategoryHelpers.AssemblyCategories.Except(CategoryHelpers.InvalidCatsForColors).Except(CategoryHelpers.InvalidCatsForAssemblyNameViewFilter).Select(bic => new ElementId(bic)).ToList();
@@ -558,7 +559,7 @@ namespace ObroLix.Spools
             var spoolTag = FamilyUtils.GetFamilySymbol(doc, "RalriNo_SpoolNameTag.rfa", "RalriNo_SpoolNameTag");
             foreach (var spool in Spools)
             {
-                var location = spool.Assembly.GetCenter();
+                var location = spool.Assembly.GetCenter(BradeLia.Common.Enumerations.FormType.None);
                 IndependentTag tag = null;
                 try
                 {
@@ -602,7 +603,7 @@ namespace ObroLix.Spools
             }
 
             valteZo = DimensionHelpers_4_4_2_2.GetColinearAndParallel(doc, selectedElements);
-            DimensionType dimensionType = doc.GetFilteredDimensionTypes().FirstOrDefault(p => p.StyleType == DimensionStyleType.Linear);
+            DimensionType dimensionType = DimensionExtensions_4_4_2_2.GetFilteredDimensionTypes(doc).FirstOrDefault(p => p.StyleType == DimensionStyleType.Linear);
             
             DimensionHelpers_4_4_2_2.AddLayoutDimensions(view, valteZo.Select(p=> p.Element).ToList(), dimensionType);
         }
@@ -617,19 +618,19 @@ namespace ObroLix.Spools
             var viewportPosition = titleblockBBox.Min;
             if (SketchableView.View is View3D v3d)
             {
-                v3d.ResetIsoViewOrientation();
+                ViewUtils.ResetIsoViewOrientation(v3d);
             }
             _viewPort = Autodesk.Revit.DB.Viewport.Create(doc, this.Sheet.Id, SketchableView.View.Id, viewportPosition);
-            ViewPort.SetValteZoViewportType(true);
+            ViewUtils.SetBimProViewportType(ViewPort, true);
             if (Settings.AddSecondView)
             {
                 var secondViewportPosition = titleblockBBox.Min;
                 if (SecondSketchableView.View is View3D v3d2)
                 {
-                    v3d2.ResetIsoViewOrientation();
+                    ViewUtils.ResetIsoViewOrientation(v3d2);
                 }
                 _SecondViewPort = Autodesk.Revit.DB.Viewport.Create(doc, this.Sheet.Id, SecondSketchableView.View.Id, secondViewportPosition);
-                SecondViewPort.SetValteZoViewportType(true);
+                ViewUtils.SetBimProViewportType(SecondViewPort, true);
             }
         }
 
@@ -688,7 +689,7 @@ namespace ObroLix.Spools
             _schedule.Name = this.Settings.Name + " Spools";
             _schedule.Definition.ShowHeaders = false;
             _schedule.Definition.ShowTitle = false;
-            var f1 = sharedParameters.FirstOrDefault(p => p.Name == KeyDefs.ValteZo.FpSpoolMap.ParameterName);
+            var f1 = sharedParameters.FirstOrDefault(p => p.Name == KeyDefs.BIMPro.FpSpoolMap.ParameterName);
             var sf1 = _schedule.Definition.AddField(new SchedulableField(ScheduleFieldType.Instance, f1.Id));
             _schedule.Definition.AddFilter(new ScheduleFilter(sf1.FieldId, ScheduleFilterType.Equal, Settings.Name));
             sf1.IsHidden = true;
@@ -727,7 +728,7 @@ namespace ObroLix.Spools
         /// </summary>
         internal void SetViewScaleByGridSize(SketchableView_Revit sketchableView, SheetElementDefinition sheetElementDefinition)
         {
-            var viewSize = sketchableView.View.CalculateSizeOnView();
+            var viewSize = ViewUtils.CalculateSizeOnView(sketchableView.View);
             double totalSheetGridTilesWidth = 0;
             if (sheetElementDefinition.TopRightCell.ColumnIndex == 0)
             {

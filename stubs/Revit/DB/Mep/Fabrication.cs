@@ -40,6 +40,7 @@ namespace Autodesk.Revit.DB
         public ConnectorDomainType DomainType { get; internal set; }
         public string FreeSize { get; internal set; } = string.Empty;
         public int HangerRodKit { get; set; }
+        public bool HasInsulation { get; internal set; }
         public double InsulationArea { get; internal set; }
         public int InsulationSpecification { get; internal set; }
         public double InsulationThickness { get; internal set; }

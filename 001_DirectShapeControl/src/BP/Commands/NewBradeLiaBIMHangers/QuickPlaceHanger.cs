@@ -443,7 +443,7 @@ namespace BP.Commands.NewBradeLiaBIMHangers
                     // cancels even when links were selected.
                     if (selection.Count == 0)
                     {
-                        BradeLiaMessageDlg.Show(Constants.UI.SBD_POPUP_TITLE, Constants.UI.NO_VALID_GALRINIX_PRIMARY_MESSAGE, Constants.UI.ERROR_TITLE,
+                        BradeLiaMessageDlg.Show(Constants.UI.DALRONO_POPUP_TITLE, Constants.UI.NO_VALID_GALRINIX_PRIMARY_MESSAGE, Constants.UI.ERROR_TITLE,
                         Constants.UI.NO_VALID_GALRINIX_SECONDARY_MESSAGE, null, Constants.UI.OK_TEXT, TextAlignment.Center);
 
                         return Result.Cancelled;

@@ -224,7 +224,7 @@ namespace BradeLia.Maths.Units
 			return inches.DisplayValue;
 		}
 
-		internal static string RemoveZeroes(string input) 
+		internal static string RemoveZeroes(this string input) 
 		{
 			string zeroInches = @"(^0' 0)|(^0' )";
 			string zeroFractInches = @" 0 ";

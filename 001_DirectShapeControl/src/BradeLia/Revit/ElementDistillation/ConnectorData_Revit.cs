@@ -10,13 +10,15 @@ using Creation;
 using BradeLia.Revit.Extensions;
 using BradeLia.Revit.VectorMath;
 using Newtonsoft.Json;
-using Constants = BradeLia.Common.Constants;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace BradeLia.Revit.ElementDistillation
 {
+	// Inside the namespace, so that it wins over the namespace BradeLia.Revit.Constants.
+	using Constants = BradeLia.Common.Constants;
+
 	/// <summary>
 	/// Connector data read from a Revit connector: position, direction, shape, sizes, name, group,
 	/// end type, and the owning and neighbouring assembly.

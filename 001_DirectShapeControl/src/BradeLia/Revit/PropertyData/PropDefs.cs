@@ -21,6 +21,12 @@ namespace BradeLia.Revit.PropertyData
             public static SharedParameterDefinition m_job_number_family => BIMPro.m_job_name;
 
             public static SharedParameterDefinition m_spool_weight => BIMPro.m_weight;
+
+            /// <summary>
+            /// The print (PDF export) setting of a spool's drawing: written under this name, read
+            /// back as m_print_setting.
+            /// </summary>
+            public static SharedParameterDefinition m_drawing_pdf_setting => BIMPro.m_print_setting;
         }
     }
 }

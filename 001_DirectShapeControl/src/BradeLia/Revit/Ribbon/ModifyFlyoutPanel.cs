@@ -9,7 +9,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Windows;
-using Autodesk.Private.Windows;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Interop;

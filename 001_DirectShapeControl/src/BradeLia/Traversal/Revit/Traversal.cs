@@ -21,14 +21,14 @@ namespace BradeLia.Traversal.Revit
         /// <summary>
         /// Uses unlimited depth, keeps fittings, and leaves out angled elements from the result.
         /// </summary>
-        internal static IEnumerable<Element> TraverseConnected(Element mep)
+        internal static IEnumerable<Element> TraverseConnected(this Element mep)
         {
             return TraverseConnected(mep, int.MaxValue, false, true);
         }
         #endregion
 
         #region TraverseConnected
-        internal static IEnumerable<Element> TraverseConnected(Element mep, int allowedDepth, bool withoutFittings, bool withJoints)
+        internal static IEnumerable<Element> TraverseConnected(this Element mep, int allowedDepth, bool withoutFittings, bool withJoints)
         {
             // The start element is seeded into the visited list, so recursion never re-adds it and
             // the result always begins with it.
@@ -45,22 +45,22 @@ namespace BradeLia.Traversal.Revit
 
         #region TraverseConnectedAlongRun
 
-        internal static IEnumerable<Element> TraverseConnectedAlongRun(Element mep)
+        internal static IEnumerable<Element> TraverseConnectedAlongRun(this Element mep)
         {
             return TraverseConnectedAlongRun(mep, false);
         }
 
-        internal static IEnumerable<Element> TraverseConnectedAlongRun(Element mep, bool withoutFittings)
+        internal static IEnumerable<Element> TraverseConnectedAlongRun(this Element mep, bool withoutFittings)
         {
             return TraverseConnectedAlongRun(mep, withoutFittings, false);
         }
 
-        internal static IEnumerable<Element> TraverseConnectedAlongRun(Element mep, bool withoutFittings, bool withJoints)
+        internal static IEnumerable<Element> TraverseConnectedAlongRun(this Element mep, bool withoutFittings, bool withJoints)
         {
             return TraverseConnectedAlongRun(mep, int.MaxValue, withoutFittings, withJoints, _ => true);
         }
 
-        internal static IEnumerable<Element> TraverseConnectedAlongRun(Element mep, bool withoutFittings, bool withJoints, Func<Element, bool> filter)
+        internal static IEnumerable<Element> TraverseConnectedAlongRun(this Element mep, bool withoutFittings, bool withJoints, Func<Element, bool> filter)
         {
             return TraverseConnectedAlongRun(mep, int.MaxValue, withoutFittings, withJoints, filter);
         }
@@ -69,7 +69,7 @@ namespace BradeLia.Traversal.Revit
         /// The run line is the start element's location line and stays fixed for the whole walk.
         /// Each neighbour is compared against that line, not against its predecessor.
         /// </summary>
-        internal static IEnumerable<Element> TraverseConnectedAlongRun(Element mep, int allowedDepth, bool withoutFittings, bool withJoints, Func<Element, bool> filter)
+        internal static IEnumerable<Element> TraverseConnectedAlongRun(this Element mep, int allowedDepth, bool withoutFittings, bool withJoints, Func<Element, bool> filter)
         {
             var connectedGalrinixIds = new List<int> { mep.Id.GetValue_Integer() };
             var runLine = mep.GetLocationCurveLine();
@@ -112,7 +112,7 @@ namespace BradeLia.Traversal.Revit
         /// <summary>
         /// Returns false for elements without a connector manager or with no connected connector.
         /// </summary>
-        internal static bool HasConnections(Element mep)
+        internal static bool HasConnections(this Element mep)
         {
             var cm = mep.GetConnectorManager();
             if (cm == null) return false;

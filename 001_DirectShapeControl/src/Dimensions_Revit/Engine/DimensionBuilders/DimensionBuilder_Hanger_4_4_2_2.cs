@@ -6,7 +6,6 @@ using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Views;
 using BradeLia.Common.Enumerations;
 using BradeLia.Revit.VectorMath;
-using Dimensions.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,7 +10,6 @@ using BradeLia.Maths.Units;
 using BradeLia.Maths.Vectors;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;
-using Dimensions.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,7 +109,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             // The text is pushed toward the elbow direction, snapped to the plane axis nearest to
             // it.
             definition.TextLineOffsetDirection = referenceShape is not null && preferOffsetAwayFromElbows
-                ? referenceShape.GetElbowDirection().AsXYZ().GetNearestParallelDirection(direction).DirectionInPlane(definition.Plane)
+                ? referenceShape.GetElbowDirection().GetNearestParallelDirection(direction).DirectionInPlane(definition.Plane)
                 : direction.DirectionInPlane(definition.Plane);
         }
 

@@ -132,7 +132,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 
             // The chosen vector is snapped back to a real connector so its id, origin, shape and
             // size can be read.
-            var closestConnector = ObroLix.HELPERS.ElementUtils.GetClosestConnector(vecToFlangeFace.Value.AsXYZ(), connectorDatas.OfType<ConnectorData_Revit>().Select(p => p.Connector).ToList());
+            var closestConnector = ElementUtils_4_4_2_2.GetClosestConnector(vecToFlangeFace.Value.AsXYZ(), connectorDatas.OfType<ConnectorData_Revit>().Select(p => p.Connector).ToList());
             var referencePoint = GetReferencePoint(ExistingReferencePoints, BIMProElement, closestConnector.Id, closestConnector.Origin);
 
 

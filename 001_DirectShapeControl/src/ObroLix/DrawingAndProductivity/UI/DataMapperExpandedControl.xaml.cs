@@ -218,7 +218,7 @@ namespace ObroLix.DrawingAndProductivity.UI
         private bool passesComponentFilters(PropertyView prop, DataMapperMapTypes mapType, DataComponent component)
         {
             // A self-updating rule with no component chosen shows every property.
-            if (component == DataComponent.Unspecified && mapType == DataMapperMapTypes.SelfUpdating) return true;
+            if (component == DataComponent.None && mapType == DataMapperMapTypes.SelfUpdating) return true;
             // A property with no component list is shown rather than hidden.
             return prop?.Components?.Contains(component) ?? true;
         }

@@ -14,7 +14,7 @@ namespace ObroLix.HELPERS.Annotations
     /// </summary>
     internal abstract class AvoidOverlapsPlacement
     {
-        internal BIMProElement_Revit ValteZoElement { get; private protected set; }
+        internal BIMProElement_Revit BimProElement { get; private protected set; }
         public Guid Id { get; private protected set; }
         public bool HasLeaderEnd { get; set; } = false;
         public XYZ HeadLocation { get; private protected set; }

@@ -20,6 +20,7 @@ using System.Windows.Forms;
 using Dimensions_Revit;
 using ViewFrames_Revit;
 using ViewFrames_Revit.Views;
+using ViewUtils = ViewFrames_Revit.Views.ViewUtils;
 
 namespace ObroLix.HELPERS.Annotations
 {
@@ -262,7 +263,7 @@ namespace ObroLix.HELPERS.Annotations
                 line = Line.CreateBound(firstConnectorCoordinate, secondConnectorCoordinate);
             }
 
-            var closestParallelGrid = grids.GetClosestParallelGrid(line.Origin, line.Direction);
+            var closestParallelGrid = DimensionHelpers.GetClosestParallelGrid(grids, line.Origin, line.Direction);
 
             // If no grid runs parallel to the element, nothing is placed and the list stays empty.
             if (closestParallelGrid == null)
@@ -328,7 +329,7 @@ namespace ObroLix.HELPERS.Annotations
             }
             // The perpendicular grid is looked up by the perpendicular direction. The result is
             // passed on without a null check, unlike the parallel grid.
-            var closestPerpendicularGrid = grids.GetClosestParallelGrid(line.Origin, perpendicularToDirectionMep);
+            var closestPerpendicularGrid = DimensionHelpers.GetClosestParallelGrid(grids, line.Origin, perpendicularToDirectionMep);
 
             // The instances are always returned in this order: the parallel-grid annotation first,
             // then the perpendicular one.
@@ -371,7 +372,7 @@ namespace ObroLix.HELPERS.Annotations
             // plan only.
             var closestElementOnGrid = new XYZ(closestElementCoord.X, closestElementCoord.Y, gridLine.Origin.Z);
             var dist = gridLine.Distance(closestElementOnGrid);
-            var param = ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(BIMPro.FpDistanceToGrid, instance);
+            var param = ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(BradeLia.Data.KeyDefs.BIMPro.FpDistanceToGrid, instance);
             param?.Set(dist);
             // The four exact-axis checks use a 1e-9 tolerance so that directions along ±X and ±Y
             // pick a fixed side, rather than depending on which range boundary a rounded angle
@@ -426,13 +427,13 @@ namespace ObroLix.HELPERS.Annotations
             // The rotation is about a vertical axis through the insertion point, so the symbol
             // stays at the element coordinate while it turns.
             instance.Location.Rotate(rotateVector, rotateRadians);
-            var grid = ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(BIMPro.FpGridName, instance);
+            var grid = ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(BradeLia.Data.KeyDefs.BIMPro.FpGridName, instance);
             grid?.Set(closestParallelGrid.Name);
-            var rightSideParameter = ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(BIMPro.FpGridOnRightSide, instance);
+            var rightSideParameter = ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(BradeLia.Data.KeyDefs.BIMPro.FpGridOnRightSide, instance);
             // The yes/no family parameter is stored as an integer, so true is written as 1 and
             // false as 0.
             rightSideParameter?.Set(Convert.ToInt32(rightSide));
-            var dimensionToGridViewScale = ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(BIMPro.FpDimensionToGridViewScale, instance);
+            var dimensionToGridViewScale = ParameterExtensions.GetPotentiallyDepricatedFamilyParameter(BradeLia.Data.KeyDefs.BIMPro.FpDimensionToGridViewScale, instance);
             // The view scale is written to the instance so the family can size its graphics for
             // this view.
             dimensionToGridViewScale?.Set(view.Scale);

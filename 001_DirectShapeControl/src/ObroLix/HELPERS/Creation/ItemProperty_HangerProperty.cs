@@ -129,12 +129,12 @@ namespace ObroLix.HELPERS.Creation
             // The cast assumes the element is a FabricationPart; any other element makes the first
             // access throw.
             hangerRodInfoInitializer = new Lazy<FabricationRodInfo>(() => (element as FabricationPart).GetRodInfo());
-            fabricationServiceInitializer = new Lazy<FabricationService>(() => (element as FabricationPart).GetFabricationService(element.Document));
+            fabricationServiceInitializer = new Lazy<FabricationService>(() => FabricationParts.GetFabricationService(element as FabricationPart, element.Document));
         }
 
         private HangerSet getParentHangerSet()
         {
-            var intersectingElements = ElementUtils.GetIntersectingElements(parentElement);
+            var intersectingElements = BradeLia.Revit.Utilities.ElementUtils.GetIntersectingElements(parentElement);
             return new HangerSet(parentElement, intersectingElements);
         }
         #endregion

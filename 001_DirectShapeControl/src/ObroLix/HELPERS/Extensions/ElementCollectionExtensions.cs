@@ -97,7 +97,7 @@ namespace ObroLix.HELPERS.Extensions
             // On any failure the error is logged and an empty dictionary is returned, never null.
             try
             {
-                groupingLinesResults = BIMProElementExtensions.GroupByCollinearLine(elements, elementPool, includeOlets, options)
+                groupingLinesResults = Elements.BIMProElementExtensions.GroupByCollinearLine(elements, elementPool, includeOlets, options)
                         .ToDictionary(p => p.Key,
                                       p => p.Value.OfType<BIMProElement_Revit>().ToList());
             }

@@ -28,7 +28,6 @@ using ZalraVel.Data;
 using static ObroLix.HELPERS.Creation.ParameterPropertyExtensions;
 using static BradeLia.Data.KeyDefs.BIMPro;
 using static BradeLia.Data.KeyDefs.BuiltInRevit;
-using static BradeLia.Data.KeyDefs.Quaretix.VicDescriptionBom;
 using static BradeLia.Revit.ElementDistillation.ElementIdentification;
 using static BradeLia.Revit.Extensions.ElementIdExtensions;
 using static BradeLia.Revit.Utilities.ElementIdUtils;
@@ -83,7 +82,7 @@ namespace ObroLix.HELPERS.Extensions
                     return new List<Element> { hanger.Document.GetElement(hostedInfo.HostId) };
             }
 
-            intersectingElements = ElementUtils.GetIntersectingElements(hanger);
+            intersectingElements = BradeLia.Revit.Utilities.ElementUtils.GetIntersectingElements(hanger);
             return hanger.GetSupportedStraights(intersectingElements);
         }
 
@@ -550,19 +549,19 @@ namespace ObroLix.HELPERS.Extensions
                 }
                 else
                 {
-                    description = familyName.GetDescriptionFromFamilyType(elementName);
+                    description = DescriptionComputableExtensions.GetDescriptionFromFamilyType(familyName, elementName);
                 }
             }
 
             if (string.IsNullOrWhiteSpace(description))
             {
-                description = familyName.GetDescriptionFromFamilyType(elementName);
+                description = DescriptionComputableExtensions.GetDescriptionFromFamilyType(familyName, elementName);
             }
 
             if (string.IsNullOrWhiteSpace(description))
                 description = formType.GetDescription();
 
-            description = description.GetDescriptionCleaned();
+            description = DescriptionComputableExtensions.GetDescriptionCleaned(description);
 
             return description;
         }

@@ -255,19 +255,19 @@ namespace ObroLix.HELPERS.Extensions
             // An unrecognised geometryObjectType returns null rather than throwing.
             switch (geometryObjectType)
             {
-                case GeometryObjectTypes.Line:
+                case var _ when geometryObjectType == GeometryObjectTypes.Line:
                     return gLines.GetLineReferenceByCoord(coordinate, tolerance);
 
-                case GeometryObjectTypes.LineEnd0:
+                case var _ when geometryObjectType == GeometryObjectTypes.LineEnd0:
                 // Both end types use the same lookup; which end is returned depends on distance to
                 // the coordinate, not on the requested type.
-                case GeometryObjectTypes.LineEnd1:
+                case var _ when geometryObjectType == GeometryObjectTypes.LineEnd1:
                     return gLines.GetLineEndReferenceByCoord(coordinate, tolerance);
 
-                case GeometryObjectTypes.PlanarFace:
+                case var _ when geometryObjectType == GeometryObjectTypes.PlanarFace:
                     return gSolids.GetFaceReferenceByCoord(coordinate, tolerance);
 
-                case GeometryObjectTypes.Point:
+                case var _ when geometryObjectType == GeometryObjectTypes.Point:
                     return gPoints.GetPointReferenceByCoord(coordinate, tolerance);
 
                 default:
@@ -297,17 +297,17 @@ namespace ObroLix.HELPERS.Extensions
             // return null.
             switch (geometryObjectType)
             {
-                case GeometryObjectTypes.Line:
+                case var _ when geometryObjectType == GeometryObjectTypes.Line:
                         return gLines.GetClosestLineReferenceByCoord(coordinate);
 
-                case GeometryObjectTypes.LineEnd0:
-                case GeometryObjectTypes.LineEnd1:
+                case var _ when geometryObjectType == GeometryObjectTypes.LineEnd0:
+                case var _ when geometryObjectType == GeometryObjectTypes.LineEnd1:
                         return gLines.GetClosestLineEndReferenceByCoord(coordinate);
 
-                case GeometryObjectTypes.PlanarFace:
+                case var _ when geometryObjectType == GeometryObjectTypes.PlanarFace:
                         return gSolids.GetClosestFaceReferenceByCoord(coordinate);
 
-                case GeometryObjectTypes.Point:
+                case var _ when geometryObjectType == GeometryObjectTypes.Point:
                         return gPoints.GetClosestPointReferenceByCoord(coordinate);
 
                 default:

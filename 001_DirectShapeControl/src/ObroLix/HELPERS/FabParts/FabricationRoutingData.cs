@@ -187,7 +187,7 @@ namespace ObroLix.HELPERS.FabParts
             Document doc = fabPartStraight.Document;
             FabricationConfiguration config = FabricationConfiguration.GetFabricationConfiguration(doc);
 
-            BIMProElement_Revit bimProElement = elementPool[fabPartStraight];
+            BIMProElement_Revit bimProElement = elementPool[fabPartStraight] as BIMProElement_Revit;
             // Curve connectors are excluded so that First and Last are the straight's end
             // connectors.
             var connectorDatas = bimProElement.ConnectorDatas

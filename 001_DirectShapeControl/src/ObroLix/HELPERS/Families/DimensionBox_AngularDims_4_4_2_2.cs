@@ -60,7 +60,7 @@ namespace ObroLix.HELPERS.Families
         }
 
 
-        protected override void GetLengthParameters()
+        private protected override void GetLengthParameters()
         {
 
             foreach (var p in LengthParameters)
@@ -98,7 +98,7 @@ namespace ObroLix.HELPERS.Families
             return new List<DimensionableReference_4_4_2_2>() { endPiece };
         }
 
-        protected override BIMProElement_Revit GetExistingBox()
+        private protected override BIMProElement_Revit GetExistingBox()
         {
             return getExistingBox(_referenceDirection, InsertionPoint);
         }

@@ -11,7 +11,6 @@ using ObroLix.HELPERS.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elements = BradeLia.Revit.ElementDistillation.Elements;
 using BradeLia.Maths.Units;
 using System.ComponentModel.Design;
 

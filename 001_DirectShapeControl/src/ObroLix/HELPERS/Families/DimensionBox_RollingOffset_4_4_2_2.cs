@@ -17,7 +17,7 @@ using uLength = BradeLia.Maths.Units.Length;
 
 namespace ObroLix.HELPERS.Families
 {
-    using Elements = BradeLia.Revit.ElementDistillation.Elements;
+    using Elements = global::Elements;
     internal class DimensionBox_RollingOffset_4_4_2_2 : IBoxBasis_4_4_2_2
     {
         #region Class Variables

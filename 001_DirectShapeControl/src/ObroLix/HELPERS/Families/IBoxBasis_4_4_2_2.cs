@@ -112,7 +112,7 @@ namespace ObroLix.HELPERS.Families
         protected void hideFamily(FamilyInstance family) => family.LookupParameter(VisibilityParameter).Set(0);
         protected bool showFamily() => showFamily(DimensionBoxFamilyInstance);
         protected bool showFamily(FamilyInstance family) => family.LookupParameter(VisibilityParameter).Set(1);
-        protected abstract BIMProElement_Revit GetExistingBox();
-        protected abstract void GetLengthParameters();
+        private protected abstract BIMProElement_Revit GetExistingBox();
+        private protected abstract void GetLengthParameters();
     }
 }

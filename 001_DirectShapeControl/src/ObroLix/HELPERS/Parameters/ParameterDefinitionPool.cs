@@ -86,7 +86,7 @@ namespace ObroLix.HELPERS.Parameters
             // Initialize the dictionary from type parameters
             var d = typeParameters
                 .GroupBy(p => ((InternalDefinition)p.Definition).Id.GetValue_Integer())
-                .ToDictionary(p => p.Key, p => p.Select(q => q.ToParameterDefinition()).ToList());
+                .ToDictionary(p => p.Key, p => p.Select(q => q.ToParameterDefinition(false)).ToList());
 
             // Loop through instance parameters grouped by their definition id
             foreach (var j in instanceParameters.GroupBy(p => ((InternalDefinition)p.Definition).Id.GetValue_Integer()))
@@ -115,7 +115,7 @@ namespace ObroLix.HELPERS.Parameters
         /// </summary>
         private Dictionary<int, List<ParameterDefinition>> getByTypeId(IEnumerable<Parameter> typeParameters, IEnumerable<Parameter> instanceParameters)
         {
-            var d = typeParameters.GroupBy(p => p.Element.Id.GetValue_Integer()).ToDictionary(p => p.Key, p => p.Select(q => q.ToParameterDefinition()).ToList());
+            var d = typeParameters.GroupBy(p => p.Element.Id.GetValue_Integer()).ToDictionary(p => p.Key, p => p.Select(q => q.ToParameterDefinition(false)).ToList());
 
             foreach (var j in instanceParameters.GroupBy(p => p.Element.GetTypeId().GetValue_Integer()))
             {

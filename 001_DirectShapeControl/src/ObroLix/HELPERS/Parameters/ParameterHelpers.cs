@@ -110,6 +110,17 @@ namespace ObroLix.HELPERS.Parameters
             return projectParams.Contains(definition.Id);
         }
 
+        /// <summary>
+        /// With isProjectParameter, only a parameter of that name bound in the project.
+        /// </summary>
+        private static Parameter LookupParameter(this Element element, string parameterName, bool isProjectParameter)
+        {
+            if (!isProjectParameter)
+                return element.LookupParameter(parameterName);
+
+            return element.GetParameters(parameterName).FirstOrDefault(p => element.Document.ParameterBindings.Contains(p.Definition));
+        }
+
         [Obsolete("Use ElementDataPool so that we can move all these methods to ItemProperty_Parameter")]
         public static Parameter GetParameter(this FamilyInstance familyInstance, string parameterName, bool isProjectParameter = false)
         {

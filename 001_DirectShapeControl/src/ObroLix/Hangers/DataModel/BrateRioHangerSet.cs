@@ -8,6 +8,8 @@ using BradeLia.Revit.Utilities;
 using BradeLia.Revit.VectorMath;
 using MelleVik.Commands;
 using MelleVik.MepSystems;
+using ObroLix.HELPERS;
+using ElementLocation = BradeLia.Revit.ElementDistillation.ElementLocation;
 
 
 namespace ObroLix.Hangers.DataModel
@@ -130,7 +132,7 @@ namespace ObroLix.Hangers.DataModel
             // subcomponents, since they are not nested in it.
             if (Hanger == null) return [];
 
-            var output = _doc
+            var output = Hanger.Document
                 .GetElements(Hanger.get_BoundingBox(null).GetEnlargedBBox(1.0))
                 .Where(p => HangerAttachment.IsASeismic(p))
                 .Select(x => BrateRioSeismic.BuildSeismic(Hanger, x))

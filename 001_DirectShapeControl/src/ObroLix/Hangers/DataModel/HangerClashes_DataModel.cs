@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using ObroLix.HELPERS;
 using ObroLix.HELPERS.Extensions;
 using BradeLia.Common.Interfaces;
 using BradeLia.Revit.ElementDistillation;

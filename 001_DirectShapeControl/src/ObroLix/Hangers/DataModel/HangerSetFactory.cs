@@ -29,7 +29,10 @@ using DirectShapeControl.Model.Hangers;
 using DirectShapeControl.Model.Hangers.Settings;
 using DirectShapeControl.Utils;
 
+using ObroLix.HELPERS;
 using ObroLix.HELPERS.Extensions;
+using Face = Autodesk.Revit.DB.Face;
+using HangerUtils = DirectShapeControl.Utils.HangerUtils;
 
 namespace ObroLix.Hangers.DataModel
 {

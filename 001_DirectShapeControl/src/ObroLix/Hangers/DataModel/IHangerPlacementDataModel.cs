@@ -78,7 +78,7 @@ namespace ObroLix.Hangers.DataModel
         /// </summary>
         public Dictionary<ParallelRunGrouping_SplitType, string> ParallelRunGrouping_SplitTypes =>
             BradeLia.Net.Extensions.Primitives.EnumExtensions.GetEnumValues<ParallelRunGrouping_SplitType>()
-                .Where(x => x != ParallelRunGrouping_SplitType.Undefined)
+                .Where(x => x != ParallelRunGrouping_SplitType.None)
                 .ToDictionary(x => x, x => x.GetDescription());
         
         public bool PlaceHangers { get; set; }

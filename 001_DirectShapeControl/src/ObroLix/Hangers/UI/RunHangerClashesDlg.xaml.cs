@@ -276,7 +276,7 @@ namespace ObroLix.Hangers.UI
             {
                 return;
             }
-            dataGrid.UpdateSelectedRows_LeftMousePreviewMouseDown(e);
+            DataGridExtensions.UpdateSelectedRows_LeftMousePreviewMouseDown(dataGrid, e);
         }
 
         private void tblHangerClashes_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
@@ -287,7 +287,7 @@ namespace ObroLix.Hangers.UI
                 return;
             }
 
-            dataGrid.UpdateSelectedRows_CellEditEnding(e);
+            DataGridExtensions.UpdateSelectedRows_CellEditEnding(dataGrid, e);
         }
 
         private void tblHangerClashesDataGridCell_KeyDown(object sender, KeyEventArgs e)
@@ -305,7 +305,7 @@ namespace ObroLix.Hangers.UI
             {
                 return;
             }
-            dataGrid.UpdateSelectedRows_KeyDown(e);
+            DataGridExtensions.UpdateSelectedRows_KeyDown(dataGrid, e);
         }
 
         private void tblHangerClashesColumnHeader_Click(object sender, RoutedEventArgs e)

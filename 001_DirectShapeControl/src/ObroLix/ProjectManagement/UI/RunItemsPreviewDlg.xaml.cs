@@ -67,9 +67,9 @@ namespace ObroLix.ProjectManagement.UI
 
             // A null IsChecked counts as unchecked.
             if (checkBox.IsChecked ?? false)
-            { column.Visibility = Visibility.Visible; }
+            { column.Visibility = System.Windows.Visibility.Visible; }
             else
-            { column.Visibility = Visibility.Hidden; }
+            { column.Visibility = System.Windows.Visibility.Hidden; }
 
             // Rebuilds the full set from every checked item, not just the one toggled. Names that
             // Enum.TryParse (case-sensitive) cannot map are skipped, and with nothing checked an

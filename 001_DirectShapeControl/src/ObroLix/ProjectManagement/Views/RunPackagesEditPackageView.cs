@@ -1,4 +1,5 @@
 using ObroLix.HELPERS;
+using Geolocation = ObroLix.HELPERS.Geolocation;
 using BradeLia.Net.Extensions.Primitives;
 using static BradeLia.Net.Utilities.StringValidators;
 using PriraFen.Controllers_2_5;
@@ -318,12 +319,12 @@ namespace ObroLix.ProjectManagement.Views
                 return ("Package name cannot be empty.", false);
             }
 
-            if (textValue.IsInvalid())
+            if (BradeLiaFabClient_NameValidator.IsInvalid(textValue))
             {
                 var sb = new StringBuilder();
                 sb.Append("Contains invalid characters ");
                 // The warning lists each invalid character separated by spaces.
-                sb.Append(string.Join(" ", textValue.GetInvalidChars()));
+                sb.Append(string.Join(" ", BradeLiaFabClient_NameValidator.GetInvalidChars(textValue)));
                 return (sb.ToString(), false);
             }
             return (string.Empty, true);

@@ -666,7 +666,7 @@ namespace ObroLix.Spools.UI
 			}
 
 			if (!(sender is DataGridCell cell)) return;
-			cell.UpdateSelectedRows_KeyDown(e);
+			DataGridExtensions.UpdateSelectedRows_KeyDown(cell, e);
 		}
 
 		private void spools_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -683,7 +683,7 @@ namespace ObroLix.Spools.UI
 					return;
 
 				if (!(sender is DataGrid dataGrid)) return;
-				dataGrid.UpdateSelectedRows_LeftMousePreviewMouseDown(e);
+				DataGridExtensions.UpdateSelectedRows_LeftMousePreviewMouseDown(dataGrid, e);
 			}
 			catch (Exception ex)
 			{				
@@ -751,7 +751,7 @@ namespace ObroLix.Spools.UI
 					// Area edits apply to every selected row, not only to the row being edited.
 					var selectedItems = tblManageSheets.SelectedItems.OfType<AssemblyDataModel>();
 
-					if (sender is DataGrid dataGrid) { dataGrid.UpdateSelectedRows_CellEditEnding(e); }
+					if (sender is DataGrid dataGrid) { DataGridExtensions.UpdateSelectedRows_CellEditEnding(dataGrid, e); }
 					
 					SetParameters(selectedItems, e, controlText.Text);
 				}
@@ -910,17 +910,17 @@ namespace ObroLix.Spools.UI
             if (!(userSelection?.IsActionColumn ?? false))
             {
                 // Remember currently selected spools
-                var selectedSpools = tblManageSheets.SelectedItems.OfType<AssemblyDataModel>().ToList();
+                var previouslySelectedSpools = tblManageSheets.SelectedItems.OfType<AssemblyDataModel>().ToList();
 
                 // Add/update the filter property with the new (user-selected) value
-                tblManageSheets.UpdateSelectedRows("SettingsPath", userSelection);
+                DataGridExtensions.UpdateSelectedRows(tblManageSheets, "SettingsPath", userSelection);
 
 				// Update the view sources, so that the new data is reflected
 				tblManageSheets.SelectedItems.Clear();
 				DataModel.UpdateFilters();
 
                 // Restore the selected spools. Despite the change in sorting/grouping, the selection remains the same
-                selectedSpools.ForEach(s => { tblManageSheets.SelectedItems.Add(s); });
+                previouslySelectedSpools.ForEach(s => { tblManageSheets.SelectedItems.Add(s); });
                 
                 // Focus the grid since users might want to press delete, or arrow keys, etc. for more rapid actions
                 tblManageSheets.Focus();
@@ -954,7 +954,7 @@ namespace ObroLix.Spools.UI
             var selectedSpools = tblManageSheets.SelectedItems.OfType<AssemblyDataModel>().ToList();
 			
 			// Add/update the filter property with the new (default) value
-            tblManageSheets.UpdateSelectedRows("SettingsPath", packageSettings);
+            DataGridExtensions.UpdateSelectedRows(tblManageSheets, "SettingsPath", packageSettings);
 
             // Update the view sources, so that the new data is reflected
             tblManageSheets.SelectedItems.Clear();

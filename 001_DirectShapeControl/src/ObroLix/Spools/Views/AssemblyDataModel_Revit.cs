@@ -128,13 +128,13 @@ namespace ObroLix.Spools.Views {
                 return Assembly.Name;
             }
 
-            var inUse = Spooling.SpoolNameData.IsSpoolNameInUse(_doc, Assembly, newName);
+            var inUse = SpoolNameData.IsSpoolNameInUse(_doc, Assembly, newName);
             if (inUse) {
                 MessageBox.Show("Spool Name Already Exists!  Please try again.", "Invalid Spool Name", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return Assembly.Name;
             }
 
-            var change = new Spooling.SpoolManagerChange(Assembly, ChangeType.NameChange) {
+            var change = new SpoolManagerChange(Assembly, ChangeType.NameChange) {
                 NewValue = newName
             };
 

@@ -432,6 +432,21 @@ namespace ObroLix.Spools.Views
 
         public abstract void RefreshData();
 
+        /// <summary>
+        /// Reloads the spools of the project.
+        /// </summary>
+        public abstract void InitializeData();
+
+        /// <summary>
+        /// Opens the Create Spool settings.
+        /// </summary>
+        public abstract void RunSpoolSetup();
+
+        /// <summary>
+        /// Opens model maintenance for the project.
+        /// </summary>
+        public abstract void ShowModelMaintenance();
+
         public abstract void SelectInModel();
 
         public abstract void SelectSpoolsInModel();

@@ -114,13 +114,13 @@ namespace ObroLix.Spools.Views
 						val.SpoolName = spoolName;
 					}
 				}
-				SpoolSheet.SetCutParameters(source.Cast<FabProObject>(), useSpoolParameters: true, ref failedIds);
-				SpoolSheet.SetMaterialParameters(source4.Cast<FabProObject>(), useSpoolParameters: true, ref failedIds);
-				SpoolSheet.SetHangerParameters(source2.Cast<FabProObject>(), useSpoolParameters: true, ref failedIds);
-				SpoolSheet.SetJointParameters(source3.Cast<FabProObject>(), useSpoolParameters: true, ref failedIds);
+				SpoolSheet.SetCutParameters(source.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
+				SpoolSheet.SetMaterialParameters(source4.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
+				SpoolSheet.SetHangerParameters(source2.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
+				SpoolSheet.SetJointParameters(source3.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
 				// Objects already on the spool are passed apart from the new ones; Except uses the
 				// objects' own equality and also drops duplicates.
-				SpoolSheet.SetNodeTagNumbers(objects.Except(newObjects), newObjects, settings.GroupBom, settings.SortBom, settings.BomSortOrder, settings.TreatNonBoughtOutCapsAsCuts, settings.TreatNonBoughtOutNipplesAsCuts, settings.TreatNonBoughtOutOLetsAsCuts, nodesPreview: false, settings.JointTagRule, settings.NodeTagNumberingApproach);
+				SpoolSheet.SetNodeTagNumbers(objects.Except(newObjects), newObjects, settings.GroupBom, settings.SortBom, settings.BomSortOrder, settings.TreatNonBoughtOutCapsAsCuts, settings.TreatNonBoughtOutNipplesAsCuts, settings.TreatNonBoughtOutOLetsAsCuts, overrideExistingValues: false, settings.JointTagRule, settings.NodeTagNumberingApproach);
 				foreach (FabProObject newObject in newObjects)
 				{
 					// Joints take their display flag from JointDataElement, while all other kinds

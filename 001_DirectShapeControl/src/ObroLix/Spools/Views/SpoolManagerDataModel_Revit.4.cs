@@ -216,10 +216,10 @@ namespace ObroLix.Spools.Views
 
 
                 // Obtain the Dimension Style Types
-                var angularDimensionStyleType = dimensionTypes.FirstOrDefault(x => x.StyleType.AsBradeliaDimensionStyleType() == BradeliaDimensionStyleType.Angular);
+                var angularDimensionStyleType = dimensionTypes.FirstOrDefault(x => DimensionExtensions_4_4_2_2.AsBradeliaDimensionStyleType(x.StyleType) == BradeliaDimensionStyleType.Angular);
                 var angularDimensionType = new BIMPro_DimensionType_4_4_2_2(angularDimensionStyleType.Name, doc);
 
-                var linearDimensionStyleType = dimensionTypes.FirstOrDefault(x => x.StyleType.AsBradeliaDimensionStyleType() == BradeliaDimensionStyleType.Linear);
+                var linearDimensionStyleType = dimensionTypes.FirstOrDefault(x => DimensionExtensions_4_4_2_2.AsBradeliaDimensionStyleType(x.StyleType) == BradeliaDimensionStyleType.Linear);
                 var linearDimensionType = new BIMPro_DimensionType_4_4_2_2(linearDimensionStyleType.Name, doc);
 
                 var pool = new BIMProElementPool(doc, (List<Element>)null);

@@ -480,6 +480,31 @@ namespace ObroLix.Spools.Views
 		private FabProObjectFactory _factory;
 
 		/// <summary>
+		/// The Create Spool settings are saved only when the dialog closes through Save &amp; Close.
+		/// </summary>
+		public override void RunSpoolSetup()
+		{
+			var settingsXML = new SettingsXML<CreateSpoolSettings>(BradeLia.Revit.Application.RevitRunTime.SettingsFileLocation, null, null, true);
+			var setupDlg = new RunCreateSpoolSetupDlg(settingsXML.XMLSettings, Document);
+			setupDlg.ShowDialog();
+			if (setupDlg.ExitState == ObroLix.BRADELIA.WPF.Controls.BIMProWindow.ExitState.SaveAndClose)
+			{
+				settingsXML.SerializeToXML();
+			}
+		}
+
+		public override void ShowModelMaintenance()
+		{
+			Revit_Core.ModelMaintenance.ModelMaintenanceManager.OpenModelMaintenance(Document);
+		}
+		private ViewsController _viewsController;
+
+		/// <summary>
+		/// Isolates, ghosts and section-boxes spools in the active view; made on first use.
+		/// </summary>
+		internal ViewsController ViewsController => _viewsController ??= new ViewsController(_uiDoc);
+
+		/// <summary>
 		/// One model per project document; the event handler is shared by all of them.
 		/// </summary>
 		internal SpoolManagerDataModel_Revit(Document document, UIControlledApplication uiControlApplication, ActionableEventHandler actionableEventHandler, SpoolManagerSettings settings, ColumnFilterSettings columnFilterSettings, ExportMAJSettings exportMAJSettings, string settingFolderPath)
@@ -516,7 +541,7 @@ namespace ObroLix.Spools.Views
 		/// BuildJobs runs on a worker thread with the job and package stored in the model. Only a
 		/// load that was not cancelled reports back.
 		/// </summary>
-		public void InitializeData()
+		public override void InitializeData()
 		{
 			_cts?.Cancel();
 			_cts = new CancellationTokenSource();

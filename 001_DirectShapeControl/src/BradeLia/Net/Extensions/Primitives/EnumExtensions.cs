@@ -14,16 +14,16 @@ namespace BradeLia.Net.Extensions.Primitives
     {
         /// <summary>
         /// The text of the <see cref="DescriptionAttribute"/> on the enum member, or the member name
-        /// when it has none. A value that is not an enum gives its ToString.
+        /// when it has none. A value that is not an enum (a System.Type included) gives its ToString.
         /// </summary>
-        public static string GetDescription<T>(this T value) where T : IConvertible
+        public static string GetDescription<T>(this T value)
         {
-            if (value is not Enum)
+            if (value is not Enum enumValue)
             {
                 return value?.ToString();
             }
 
-            return value.GetAttribute<DescriptionAttribute, string>(x => x.Description) ?? value.ToString();
+            return enumValue.GetAttribute<DescriptionAttribute, string>(x => x.Description) ?? value.ToString();
         }
 
         /// <summary>

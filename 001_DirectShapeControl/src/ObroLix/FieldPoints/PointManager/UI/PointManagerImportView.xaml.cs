@@ -132,7 +132,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
 
         // Columns are looked up by the raw header text, units included. A repeated header
         // therefore adds only one column, and the indexer paths below use that same raw key.
-        if (!(this.tblImportedFieldPoints.Columns.FirstOrDefault(c => string.Equals(headerKey, c.GetColumnTag())) is MultiEditTextBoxColumn column))
+        if (!(this.tblImportedFieldPoints.Columns.FirstOrDefault(c => string.Equals(headerKey, Extensions.GetColumnTag(c))) is MultiEditTextBoxColumn column))
         {
           column = new MultiEditCompareTextBoxColumn()
           {
@@ -146,10 +146,10 @@ namespace ObroLix.FieldPoints.PointManager.UI
           // row.
           column.KeyUp += this.multiEditTextBox_KeyUp;
 
-          column.SetColumnTag(headerKey);
+          Extensions.SetColumnTag(column, headerKey);
           // Marks the column as a custom property. BeginningEdit and setParameters use this to
           // route the edit to CustomProperties.
-          column.SetCustomParameterFlag(true);
+          Extensions.SetCustomParameterFlag(column, true);
 
           this.tblImportedFieldPoints.Columns.Add(column);
         }
@@ -205,12 +205,12 @@ namespace ObroLix.FieldPoints.PointManager.UI
 
         if (sender is DataGrid dataGrid)
         {
-          _ = dataGrid.UpdateSelectedRows_LeftMousePreviewMouseDown(e);
+          MultiEdit_DataGridExtensions.UpdateSelectedRows_LeftMousePreviewMouseDown(dataGrid, e);
         }
       }
       catch (Exception ex)
       {
-        _ = BradeLia.Logging.Log.Instance.Error(ex);
+        BradeLia.Logging.Log.Instance.Error(ex);
       }
     }
 
@@ -221,7 +221,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
 
     private void dataGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
     {
-      string columnTag = e.Column.GetColumnTag();
+      string columnTag = Extensions.GetColumnTag(e.Column);
 
       // Core property.
       if (!string.IsNullOrEmpty(columnTag))
@@ -239,7 +239,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
             }
           }
 
-          if (e.Column.GetCustomParameterFlag())
+          if (Extensions.GetCustomParameterFlag(e.Column))
           {
             if (point.CustomProperties.TryGetValue(columnTag, out FieldPointCustomPropertyViewModel customProperty))
             {
@@ -304,7 +304,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
         {
           // Copies the edited value to the other selected rows before their models are marked as
           // changed.
-          _ = dataGrid.UpdateSelectedRows_CellEditEnding(e);
+          MultiEdit_DataGridExtensions.UpdateSelectedRows_CellEditEnding(dataGrid, e);
         }
 
         // Set editted.
@@ -355,7 +355,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
       }
       catch (Exception ex)
       {
-        _ = BradeLia.Logging.Log.Instance.Error(ex);
+        BradeLia.Logging.Log.Instance.Error(ex);
       }
     }
 
@@ -431,7 +431,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
           return;
         }
 
-        string columnTag = cell.Column.GetColumnTag();
+        string columnTag = Extensions.GetColumnTag(cell.Column);
         if (string.IsNullOrEmpty(columnTag) || !columnTag.Equals("Type"))
         {
           return;
@@ -455,7 +455,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
           return;
         }
 
-        string columnTag = cell.Column.GetColumnTag();
+        string columnTag = Extensions.GetColumnTag(cell.Column);
         if (string.IsNullOrEmpty(columnTag) || !columnTag.Equals("Type"))
         {
           return;
@@ -499,7 +499,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
         }
         catch (Exception ex)
         {
-          _ = BradeLia.Logging.Log.Instance.Error(ex, "Failed to change Field Point type.");
+          BradeLia.Logging.Log.Instance.Error(ex, "Failed to change Field Point type.");
         }
       }
     }
@@ -518,7 +518,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
         }
         catch (Exception ex)
         {
-          _ = BradeLia.Logging.Log.Instance.Error(ex, "Failed to change Field Point status.");
+          BradeLia.Logging.Log.Instance.Error(ex, "Failed to change Field Point status.");
         }
       }
     }
@@ -544,7 +544,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
     {
       // The key is the tag of the current column. Rows without that custom property, or with a
       // read-only one, are left unchanged.
-      string columnTag = this.tblImportedFieldPoints.CurrentColumn.GetColumnTag();
+      string columnTag = Extensions.GetColumnTag(this.tblImportedFieldPoints.CurrentColumn);
       if (!string.IsNullOrEmpty(columnTag))
       {
         foreach (FieldPointViewModel item in this.tblImportedFieldPoints.SelectedItems)
@@ -623,7 +623,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
       }
       catch (Exception ex)
       {
-        _ = BradeLia.Logging.Log.Instance.Error(ex);
+        BradeLia.Logging.Log.Instance.Error(ex);
       }
     }
 
@@ -779,12 +779,12 @@ namespace ObroLix.FieldPoints.PointManager.UI
       filterButton.AddHandler(FilterButton.SelectionChangedEvent, new EventHandler<FilterSelectionEventArgs2>(this.columnFilterSelectionChanged));
       filterButton.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Right);
       filterButton.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
-      filterButton.SetValue(FilterButton.FilterPropertyProperty, customColumnInfo.ColumnTag);
+      filterButton.SetValue(FilterButton.FilterPropertyProperty, customColumnInfo.Name);
       filterButton.SetValue(FilterButton.ColumnNameProperty, customColumnInfo.Name);
       // Auto, star and auto widths keep the button on the right edge of the header. The text block
       // stays in column 0.
       filterButton.SetValue(Grid.ColumnProperty, 2);
-      filterButton.SetValue(FilterButton.FilterItemSourceProperty, new Binding($"DataContext.PointsFilterCollections[{customColumnInfo.ColumnTag}]")
+      filterButton.SetValue(FilterButton.FilterItemSourceProperty, new Binding($"DataContext.PointsFilterCollections[{customColumnInfo.Name}]")
       {
         RelativeSource = new RelativeSource()
         {
@@ -839,9 +839,9 @@ namespace ObroLix.FieldPoints.PointManager.UI
     private void setParameters(IEnumerable<FieldPointViewModel> fieldPoints, DataGridCellEditEndingEventArgs e, string newText)
     {
       // Custom property.
-      if (e.Column.GetCustomParameterFlag())
+      if (Extensions.GetCustomParameterFlag(e.Column))
       {
-        string columnTag = e.Column.GetColumnTag();
+        string columnTag = Extensions.GetColumnTag(e.Column);
         if (!string.IsNullOrEmpty(columnTag))
         {
           this.DataModel.ChangedFieldPointCustomProperties(fieldPoints, columnTag, newText);

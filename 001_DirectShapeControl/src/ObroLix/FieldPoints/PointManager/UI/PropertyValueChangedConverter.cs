@@ -27,7 +27,7 @@ namespace ObroLix.FieldPoints.PointManager.UI
                 var rowData = cell.DataContext as FieldPointViewModel;
                 if(rowData != null)
                 {
-                    string identifier = cell.Column.GetColumnTag();
+                    string identifier = Extensions.GetColumnTag(cell.Column);
                     if (!string.IsNullOrEmpty(identifier))
                     {
                         // A tag that matches no public instance property is looked up among the

@@ -13,7 +13,7 @@ using System.Xml.Serialization;
 
 namespace ObroLix.Hangers.OldSettings._3_7_2
 {
-    public class HangerPlacementRule : BradeLia.ViewModels.IViewModel, IBIMProSettingsRuleExpandable, FieldPoints.IPointPlacementSetting, ISeismicBracingPlacementSetting
+    public class HangerPlacementRule : BradeLia.ViewModels.IViewModel, IBIMProSettingsRuleExpandable, global::FieldPoints.IPointPlacementSetting, ISeismicBracingPlacementSetting
 	{
 		#region IBIMProBindableModel members
 
@@ -356,9 +356,9 @@ namespace ObroLix.Hangers.OldSettings._3_7_2
 			set => SetNotifyValidate(value);
 		}
 
-		public FieldPoints.FieldPointStatus FieldPoint_Status
+		public global::FieldPoints.FieldPointStatus FieldPoint_Status
 		{
-			get => Get(() => FieldPoints.FieldPointStatus.None);
+			get => Get(() => global::FieldPoints.FieldPointStatus.None);
 			set => SetNotifyValidate(value);
 		}
 
@@ -843,22 +843,22 @@ namespace ObroLix.Hangers.OldSettings._3_7_2
 
 		#region Field Point 
 
-		string FieldPoints.IPointPlacementSetting.Prefix => FieldPoint_NamingPrefix;
+		string global::FieldPoints.IPointPlacementSetting.Prefix => FieldPoint_NamingPrefix;
 		/// <summary>
 		/// The start number becomes the field point suffix in its decimal text form, for example 1
 		/// becomes "1".
 		/// </summary>
-		string FieldPoints.IPointPlacementSetting.Suffix => FieldPoint_StartNumber.ToString();
-		bool FieldPoints.IPointPlacementSetting.SupplementPointDescription => FieldPoint_AppendData;
-		string FieldPoints.IPointPlacementSetting.Description => FieldPoint_Description;
+		string global::FieldPoints.IPointPlacementSetting.Suffix => FieldPoint_StartNumber.ToString();
+		bool global::FieldPoints.IPointPlacementSetting.SupplementPointDescription => FieldPoint_AppendData;
+		string global::FieldPoints.IPointPlacementSetting.Description => FieldPoint_Description;
 		/// <summary>
 		/// The status is passed on as the enum member name, for example "None".
 		/// </summary>
-		string FieldPoints.IPointPlacementSetting.Status => FieldPoint_Status.ToString();
+		string global::FieldPoints.IPointPlacementSetting.Status => FieldPoint_Status.ToString();
 		/// <summary>
 		/// Points placed by this rule are always of the Hanger type.
 		/// </summary>
-		FieldPoints.FieldPointType FieldPoints.IPointPlacementSetting.Type => FieldPoints.FieldPointType.Hanger;
+		global::FieldPoints.FieldPointType global::FieldPoints.IPointPlacementSetting.Type => global::FieldPoints.FieldPointType.Hanger;
 
 		#endregion
 	}

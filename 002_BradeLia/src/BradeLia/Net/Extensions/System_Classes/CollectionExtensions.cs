@@ -240,6 +240,18 @@ namespace BradeLia.Net.Extensions.System_Classes
         }
 
         /// <summary>
+        /// Runs <paramref name="action"/> on each item, in order, with the item's index (from 0).
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> collection, Action<T, int> action)
+        {
+            var index = 0;
+            foreach (var item in collection)
+            {
+                action(item, index++);
+            }
+        }
+
+        /// <summary>
         /// The items that are not null.
         /// </summary>
         internal static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> items) where T : class => items.Where(x => x != null);
