@@ -63,7 +63,7 @@ namespace BIMPro.Tests.ClashDetection
             var doc = new Document("Clashes.rvt");
             Assert.Empty(ClashTestExtensibleStorage.GetClashTests(doc));
 
-            ExtensibleStorageDataRetriever.SetValue(doc, DirectShapeControl.Static.Constants.ClashTest.FIELD, "{not json", SpecTypeId.String.Text);
+            ExtensibleStorageDataRetriever.SetValue(doc, global::DirectShapeControl.Static.Constants.ClashTest.FIELD, "{not json", SpecTypeId.String.Text);
             Assert.Empty(ClashTestExtensibleStorage.GetClashTests(doc));
 
             // Saving nothing leaves what is stored alone.

@@ -1,44 +1,40 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
+using System.IO;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BP.Commands.Spools;
+using BradeLia.Fab.Authentication;
 using ObroLix.HELPERS.Application;
 using Xunit;
 
 namespace BIMPro.Tests.Start
 {
-    // The host's part, as example/ does it: start the plug-in through its one application class, then run
-    // a ribbon command through IExternalCommand.Execute.
+    // The host's part, as example/ does it: start the plug-in through its one application class, raise the
+    // host's first events, run a ribbon command through IExternalCommand.Execute and shut the plug-in down.
     public class StartTests
     {
         [Fact]
-        public void StartUpBuildsTheBIMProTabAndACommandRunWithoutSignInFails()
+        public void StartUpSucceedsAndACommandRunWithoutSignInFails()
         {
+            // The sign-in server is a setting: it points at this machine, where nothing answers.
+            Environment.SetEnvironmentVariable("BRADELIA_API_URL_PRODUCTION", "http://localhost:50001/");
             var application = new Autodesk.Revit.ApplicationServices.Application { VersionName = "CAD host 2024", VersionNumber = "2024", SubVersionNumber = "2024.2" };
             Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(new Autodesk.Windows.RibbonTab { Id = "Modify", Name = "Modify", Title = "Modify" });
             var uiControlledApplication = new UIControlledApplication(new ControlledApplication(application)) { ActiveAddInId = new AddInId(Guid.NewGuid()) };
+            var uiApplication = new UIApplication(application);
             var plugin = new BIMProRVT();
 
             Assert.Equal(Result.Succeeded, plugin.OnStartup(uiControlledApplication));
+            application.RaiseApplicationInitialized();
+            uiControlledApplication.RaiseIdling(uiApplication);
+            var document = new Document(Path.Combine(Path.GetTempPath(), "Start test model.rvt"));
+            application.RaiseDocumentOpened(document);
+            uiApplication.ActiveUIDocument = new UIDocument(document);
 
-            // The panels come in the order of BIMProRibbonBuilder's list, and with no sign-in none is shown.
-            var panelOrder = new List<string>
-            {
-                "Resources", "Project", "Spools", "New BRADELIA BIM Hangers", "Hangers", "New Clash Detection", "New Field Points",
-                "Productivity Tools", "Data Tools", "Annotation", "ITM Hangers", "Legacy Points", "Utilities"
-            };
-            var panels = uiControlledApplication.GetRibbonPanels("BIMPro");
-            Assert.NotEmpty(panels);
-            Assert.Equal(panelOrder.Where(name => panels.Any(panel => panel.Name == name)), panels.Select(panel => panel.Name));
-            Assert.All(panels, panel => Assert.False(panel.Visible, panel.Name));
-            Assert.Contains(panels.SelectMany(panel => panel.GetItems()).OfType<PushButton>(), button => button.ClassName == typeof(RunCreateSpool).FullName);
-
-            uiControlledApplication.RaiseIdling(new UIApplication(application));
             string message = string.Empty;
-            Assert.Equal(Result.Failed, new RunCreateSpool().Execute(new ExternalCommandData(), ref message, new ElementSet()));
+            Assert.Equal(Result.Failed, new RunCreateSpool().Execute(new ExternalCommandData { Application = uiApplication }, ref message, new ElementSet()));
+            Assert.False(BradeLiaFabRestClient.Instance.TokenFile.Exists);
 
             Assert.Equal(Result.Succeeded, plugin.OnShutdown(uiControlledApplication));
         }

@@ -126,6 +126,28 @@ namespace Elements
                 (FormType == FormType.Nipple && treatNonBoughtOutNipplesAsCuts));
         }
 
+        /// <summary>
+        /// Whether a quick tag rule's annotation group takes this element. Cuts and materials follow
+        /// the FabPro object rules (a duct is never a cut; a material is not a cut); material joints
+        /// are couplings, which count as both; cut materials are the materials the settings make
+        /// cuts, so every cut but straights.
+        /// </summary>
+        public bool IsInAnnotationGroup(AnnotationGroup annotationGroup, bool treatNonBoughtOutOLetsAsCuts, bool treatNonBoughtOutNipplesAsCuts, bool treatNonBoughtOutCapsAsCuts)
+        {
+            bool isCut = MepType != MepType.Duct && IsFabProCut(treatNonBoughtOutCapsAsCuts, treatNonBoughtOutNipplesAsCuts, treatNonBoughtOutOLetsAsCuts);
+            switch (annotationGroup)
+            {
+                case AnnotationGroup.Cuts: return isCut;
+                case AnnotationGroup.Joints: return IsJoint;
+                case AnnotationGroup.JointsAsMaterials: return IsCoupling;
+                case AnnotationGroup.Materials: return IsFabProMaterial && !isCut;
+                case AnnotationGroup.MaterialsAsCuts: return IsFabProMaterial && isCut && !IsStraight;
+                case AnnotationGroup.OLetsOrTaps: return IsOLetOrTap;
+                case AnnotationGroup.Hangers: return IsHanger;
+                default: return false;
+            }
+        }
+
         #endregion
 
         #region Item data tests

@@ -97,6 +97,14 @@ namespace BradeLia.Maths
             return value - min + tolerance > 0 && max - value + tolerance > 0;
         }
 
+        /// <summary>
+        /// A value is valid when it is neither NaN nor infinite, as for vectors.
+        /// </summary>
+        internal static bool IsValid(this double value)
+        {
+            return !double.IsNaN(value) && !double.IsInfinity(value);
+        }
+
         internal static bool ContainsWithTolerance(this IEnumerable<double> collection, double number, double tolerance = 1e-06)
         {
             try

@@ -29,7 +29,7 @@ namespace DirectShapeModel.Clamps {
         /// </summary>
         public bool TryGetForPipeDiameter(Autodesk.Revit.DB.Element mep, out IPipeClampDimensions accommodatingTypeSize) {
             mep.ThrowIfNull(nameof(mep));
-            var mepWidth = MepUtils.GetOuterMepSize(mep, silent: true).Width;
+            var mepWidth = MepUtils.GetOuterMepSize(mep, includeInsulation: false).Width;
 
             return TryGetForPipeDiameter(mepWidth, out accommodatingTypeSize);
         }

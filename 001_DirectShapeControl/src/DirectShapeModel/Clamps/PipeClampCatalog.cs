@@ -29,7 +29,7 @@ namespace DirectShapeModel.Clamps {
         /// </summary>
         public virtual bool TryGetForPipeDiameter(Autodesk.Revit.DB.Element mep, out T accommodatingTypeSize) {
             mep.ThrowIfNull(nameof(mep));
-            return TryGetForPipeDiameter(MepUtils.GetOuterMepSize(mep, silent: true).Width, out accommodatingTypeSize);
+            return TryGetForPipeDiameter(MepUtils.GetOuterMepSize(mep, includeInsulation: false).Width, out accommodatingTypeSize);
         }
         
         /// <summary>

@@ -3,7 +3,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using DirectShapeControl.Model;
 using DirectShapeControl.UI.Bars;
-using DirectShapeControl.Ribbon;
+using RibbonController = DirectShapeControl.Ribbon.RibbonController;
 using ObroLix.HELPERS;
 using BradeLia.Logging;
 using BradeLia.Maths;

@@ -24,6 +24,15 @@ namespace HangerWorksPro.AnchorPlacement
     }
 
     /// <summary>
+    /// How anchored supports are set out. The anchor setup dialog lets a rule's offset be edited
+    /// only when anchoring by the central mark.
+    /// </summary>
+    public enum AnchoringType
+    {
+        ByCentralMark
+    }
+
+    /// <summary>
     /// Anchor slot index; values are explicit, with None as zero for an unset slot.
     /// </summary>
     internal enum AnchorIndex

@@ -15,6 +15,14 @@ namespace MelleVik.Commands
       Longitudinal,
       [Description("Splayed")]
       Splayed,
+      [Description("Cross")]
+      Cross,
+      [Description("Straight")]
+      Straight,
+      [Description("Straight Aligned")]
+      StraightAligned,
+      [Description("Rectangle")]
+      Rectangle,
    }
 
    public enum BraceType
@@ -25,5 +33,9 @@ namespace MelleVik.Commands
       Cable,
       [Description("Rigid")]
       Rigid,
+      [Description("BRATERIO Brace")]
+      BraterioBrace,
+      [Description("Gripple")]
+      Gripple,
    }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Numerics;
 using Autodesk.Revit.DB;
 using ObroLix.Annotation.DataModel;
 using ObroLix.Hangers;
@@ -51,7 +52,7 @@ namespace ObroLix.Annotation
                     .FirstOrDefault().VectorCoordinate.AsXYZ();
                 var uniqueOuterPoints = HangerHelpers.GetOuterPoints(
                     new List<Element>() { straight.Element }, centerPoint, 
-                    BradeLia.Common.Enumerations.OuterPointsCalcOption.Height, useHost: true);
+                    BradeLia.Common.Enumerations.OuterPointsCalcOption.Height, includeInsulation: true);
                 if (uniqueOuterPoints != null && uniqueOuterPoints.Count > 0)
                 {
                     // Moves the marker to the highest outer point. If none are found, the

@@ -36,7 +36,7 @@ namespace ObroLix.FieldPoints
         {
             FieldPoint point = importedPoint ?? modelPoint;
             Name = point.Name;
-            PointType = (importedPoint != null && importedPoint.PointType != global::FieldPoints.FieldPointType.None ? importedPoint : point).PointType.GetDescription();
+            PointType = (importedPoint != null && importedPoint.PointType != global::FieldPoints.FieldPointType.None ? importedPoint : modelPoint ?? point).PointType.GetDescription();
             PointStatus = importedPoint != null && !string.IsNullOrEmpty(importedPoint.Status) ? importedPoint.Status : modelPoint?.Status ?? string.Empty;
 
             if (modelPoint == null)

@@ -63,6 +63,12 @@ namespace ObroLix.HELPERS
         /// </summary>
         public Element Element { get; private set; }
 
+        /// <summary>
+        /// The objects that look after this element, such as an AssemblyProvider while it stands
+        /// in a spool.
+        /// </summary>
+        internal List<object> Managers { get; } = new List<object>();
+
         IEnumerable<ConnectorData> Common.Interfaces.IAngularAnnotation_Object.ConnectorDatas => ConnectorDatas_Revit;
 
         public IEnumerable<ConnectorData_Revit> ConnectorDatas_Revit => ConnectorDatas.OfType<ConnectorData_Revit>();

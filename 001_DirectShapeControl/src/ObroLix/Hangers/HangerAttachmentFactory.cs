@@ -209,7 +209,7 @@ namespace ObroLix.Hangers
             List<double> rodsOrderByConnectorId = getRodLengthsOrderedByConnectorId(hanger);
 
             return Connectors.GetConnectorsSortedById(hanger, true, false).OrderBy(p => p.Origin.Z).Skip(1).OrderBy(x => x.Id)
-                .ToList().Select((x, i) => new AttachmentDefintion(rule, x, rodsOrderByConnectorId[i].AsLength(LengthUnits.DecimalFeet, ignoreUnits: LengthUnits.None))).ToList();
+                .ToList().Select((x, i) => new AttachmentDefintion(rule, x, rodsOrderByConnectorId[i].AsLength(LengthUnits.DecimalFeet, displayUnits: LengthUnits.None))).ToList();
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace ObroLix.Hangers
                 {
                     // A key with no matching property on the element is skipped. Values are not
                     // applied to symbols.
-                    elementData.GetProperty(propertyKeyDef.Key)?.SetModelValue(returnValue, autoApplyToSymbols: false);
+                    elementData.GetProperty(propertyKeyDef.Key)?.SetModelValue(returnValue);
                     elementData.GetProperty(propertyKeyDef.Key);
                 }
             }

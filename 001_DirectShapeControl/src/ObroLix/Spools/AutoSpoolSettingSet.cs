@@ -42,7 +42,8 @@ namespace ObroLix.Spools
         public enum SplitPipeJoint
         {
             Joint,
-            Coupling
+            Coupling,
+            None
         }
         public enum SplitPipeSelect
         {

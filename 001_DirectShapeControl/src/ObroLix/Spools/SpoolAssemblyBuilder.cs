@@ -290,7 +290,7 @@ namespace ObroLix.Spools
             var revitElement = bimproElement;
             List<Vector3> current = new List<Vector3>();
 
-            var connectors = BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(revitElement.Element, includeSubElements: true, isIncludingInactiveConnectors: true);
+            var connectors = BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(revitElement.Element, mustHaveOrigin: false, mustHaveSize: false);
             foreach (var connector in connectors)
             {
                 List<XYZ> currentCorner = new List<XYZ>();

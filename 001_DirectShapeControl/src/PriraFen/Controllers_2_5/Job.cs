@@ -59,6 +59,18 @@ namespace PriraFen.Controllers_2_5
         [JsonConverter(typeof(BradeLia.Fab.Authentication.IgnoreOnPostConverter))]
         public int? FlowId { get; set; }
 
+        /// <summary>
+        /// The package drafting packages of this job are made under; null when the job has none.
+        /// </summary>
+        [JsonProperty(PropertyName = "master_package")]
+        public MasterPackage MasterPackage { get; set; }
+
+        /// <summary>
+        /// The job's cart; the packages of the job carry the same cart.
+        /// </summary>
+        [JsonProperty(PropertyName = "job_cart")]
+        public string JobCart { get; set; }
+
         public static List<Job> GetMany()
             => ClientHelper.GetMany<Job>(route: "/api/jobs",
                                                client: BradeLiaFabRestClient.Instance.Client);

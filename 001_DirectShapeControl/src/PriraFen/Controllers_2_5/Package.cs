@@ -268,6 +268,19 @@ namespace PriraFen.Controllers_2_5
                                              client: BradeLiaFabRestClient.Instance.Client);
 
         /// <summary>
+        /// Fetches the archived packages of a single job: the GetMany query filtered on the
+        /// archived flag, so they can be appended to the active ones without repeats.
+        /// </summary>
+        public static List<Package> GetManyArchived(int jobId)
+            => ClientHelper.GetMany<Package>(route: "/api/packages",
+                                             parameters: new Dictionary<string, string>()
+                                                {
+                                                    { "job_ids", jobId.ToString() },
+                                                    { "archived", "1" },
+                                                },
+                                             client: BradeLiaFabRestClient.Instance.Client);
+
+        /// <summary>
         /// Uses the Package/GetOne route to return a single package without having to call the job endpoint
         /// </summary>
         /// <param name="packageId">ID returned from the Package Properties</param>
@@ -303,6 +316,23 @@ namespace PriraFen.Controllers_2_5
                                             null,
                                             new Dictionary<string, string>() { { "ids", package.Id.ToString() } },
                                             BradeLiaFabRestClient.Instance.Client);
+
+        /// <summary>
+        /// The cart of the package's job, as the job has it.
+        /// </summary>
+        [JsonProperty(PropertyName = "job_cart")]
+        public string JobCart { get; set; }
+
+        /// <summary>
+        /// Gives the package the cart of its job when the two differ.
+        /// </summary>
+        public void EnsureCartInfoMatchesJobCart(Job job)
+        {
+            if (JobCart != job.JobCart)
+            {
+                JobCart = job.JobCart;
+            }
+        }
 
         public override String ToString()
         {

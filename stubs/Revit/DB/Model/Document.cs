@@ -101,7 +101,7 @@ namespace Autodesk.Revit.DB
 
         public Creation.Document Create { get; }
 
-        public ApplicationServices.Application Application { get; internal set; }
+        public ApplicationServices.Application Application { get; internal set; } = new ApplicationServices.Application();
 
         public View ActiveView { get; internal set; }
 

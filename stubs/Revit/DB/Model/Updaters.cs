@@ -116,6 +116,9 @@ namespace Autodesk.Revit.DB
 
         public static bool IsUpdaterRegistered(UpdaterId id) => _updaters.ContainsKey(id);
 
+        /// <summary>Every updater registered so far, for the host program to read back.</summary>
+        public static IReadOnlyCollection<IUpdater> Registered => _updaters.Values;
+
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change) => _triggers.Add(new Trigger(id, null, filter, change));
 
         public static void AddTrigger(UpdaterId id, Document document, ElementFilter filter, ChangeType change) =>

@@ -204,7 +204,7 @@ namespace BP.Commands.Spools
             {
                 _sheetSettings_Form = new RunCreateDiySpoolSheetDlg(ActiveUIDoc, null);
                 _sheetSettings_Form.ShowDialog();
-                if (_sheetSettings_Form.ExitState == PickSheetSetting.Cancelled)
+                if (_sheetSettings_Form.ExitState == ObroLix.BRADELIA.WPF.Controls.BIMProWindow.ExitState.None)
                 {
                     return Result.Succeeded;
                 }
@@ -581,7 +581,7 @@ namespace BP.Commands.Spools
                         {
                             if (spoolsWithSettings.Count > 0)
                             {
-                                if (_sheetSettings_Form.ExitState != PickSheetSetting.Cancelled)
+                                if (_sheetSettings_Form.ExitState != ObroLix.BRADELIA.WPF.Controls.BIMProWindow.ExitState.None)
                                 {
                                     // Disable spool creation warning message
                                     // Supressing spool warnings to avoid failure when sheets are getting created

@@ -270,7 +270,7 @@ namespace BP.Commands.Spools
                 deleted_count = spoolAssembliesToDeleteIds.Count;
                 // The inserted helper elements must be collected and deleted before Disassemble.
                 // After disassembly the spools no longer exist to find them from.
-                var elementIds = SpoolHelpers_Revit.GetInsertedElements(spoolAssembliesToDeleteIds, true)
+                var elementIds = spoolAssembliesToDeleteIds.SelectMany(spool => spool.GetInsertedElements())
                     .Select(el => el.Id)
                     .ToList();
 
@@ -379,7 +379,7 @@ namespace BP.Commands.Spools
                     }
                 }
 
-                SpoolSheet.ClearElementParameters(Selections.GetBIMProElements(ElementPool, elementsToProcess),
+                SpoolSheet.ClearElementParameters(Selections.GetBIMProElements(ElementPool, elementsToProcess, false),
                     true);
                 elementsToProcess.OfType<FabricationPart>().ToList().SetAssemblyFabPartSpoolNames(string.Empty);
                 elementsToProcess.SetAssemblyMemberSpoolNameParameters(string.Empty);

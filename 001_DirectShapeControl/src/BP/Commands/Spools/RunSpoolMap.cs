@@ -148,7 +148,7 @@ namespace BP.Commands.Spools
                     {
                         // Assemblies with no service among the chosen service names are skipped,
                         // so spoolAssemblies can hold fewer assemblies than were selected.
-                        if (!assembly.GetAssemblyServices().Any(assemblyService => _dlg.Settings.ServiceNames.Contains(assemblyService)))
+                        if (!SpoolHelpers_Revit.GetAssemblyServices(assembly).Any(assemblyService => _dlg.Settings.ServiceNames.Contains(assemblyService)))
                         {
                             continue;
                         }

@@ -21,9 +21,12 @@ namespace BradeLia.Maths.Units
 		public const double DefaultValue = double.NaN;
 
 		/// <summary>
-		/// What a measurement without a value shows.
+		/// What a measurement without a value shows; each measurement may set its own. It is for display
+		/// only and is not stored with the measurement.
 		/// </summary>
-		public const string DefaultDisplayValue = "";
+		[System.Xml.Serialization.XmlIgnore]
+		[Newtonsoft.Json.JsonIgnore]
+		public string DefaultDisplayValue { get; set; } = "";
 
 		/// <summary>
 		/// The value in the internal units.

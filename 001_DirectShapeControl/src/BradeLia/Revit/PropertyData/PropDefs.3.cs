@@ -191,6 +191,15 @@ namespace BradeLia.Revit.PropertyData
                 BuiltInParameter: -1140200,
                 Source: ParameterSource.Instance);
 
+            /// <summary>
+            /// The sheet metal thickness of a duct. The host's id for it is not known here, so it
+            /// stands as INVALID and reads no parameter (Gauge then reports null for ducts).
+            /// </summary>
+            public static BuiltInParameterDefinition SheetMetalThickness { get; } = (BuiltInParameterDefinition)(
+                Name: "Sheet Metal Thickness",
+                BuiltInParameter: (int)Autodesk.Revit.DB.BuiltInParameter.INVALID,
+                Source: ParameterSource.Instance);
+
             public static BuiltInParameterDefinition SystemAbbreviation { get; } = (BuiltInParameterDefinition)
                 (Name: "System Abbreviation",
                 BuiltInParameter: -1150468,

@@ -132,6 +132,14 @@ public static partial class PropDefs
         }
 
         /// <summary>
+        /// Keys for properties of a pipe's segment.
+        /// </summary>
+        internal static class PipeSegment
+        {
+            public static ClassDef_PipeSegment Material { get; } = new("Material");
+        }
+
+        /// <summary>
         /// Keys for system-type properties. The Id-suffixed names refer to element ids, not to the
         /// pattern or material objects themselves.
         /// </summary>

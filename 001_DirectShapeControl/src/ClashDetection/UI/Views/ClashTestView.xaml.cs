@@ -378,7 +378,7 @@ namespace ClashDetection.UI.Views
 
             // Applies the new Reviewed value to every selected row, then refreshes the filters so
             // a Reviewed filter takes the change into account.
-            this.tblClashes.UpdateSelectedRows("Reviewed", chkBox.IsChecked.GetValueOrDefault());
+            MultiEdit_DataGridExtensions.UpdateSelectedRows(this.tblClashes, "Reviewed", chkBox.IsChecked.GetValueOrDefault());
 
             DataModel.UpdateFilters(true);
         }

@@ -1899,7 +1899,7 @@ namespace FieldPoints.PointManager.Revit
                         if (proElement != null)
                         {
                             proElement.FormType = x.InstanceType == FieldPointInstanceType.Family ?
-                                BradeLia.Common.Enumerations.FormType.T : BradeLia.Common.Enumerations.FormType.C;
+                                BradeLia.Common.Enumerations.FormType.Point : BradeLia.Common.Enumerations.FormType.Hanger;
                         }
 
                         XYZ locationPt = CurrentCoordinateSystem.GetTransformedPoint(Point.Multiply(x.Location, 1d / conversionFactor)).AsXYZ();

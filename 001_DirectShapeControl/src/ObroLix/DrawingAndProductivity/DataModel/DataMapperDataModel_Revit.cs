@@ -37,7 +37,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
 		{
 			get
 			{
-				return this.Get(() => InitializeCollection(new NotifyCollectionChangedEventHandler(SourceItems_CollectionChanged)));
+				return this.Get(() => InitializeCollection<PropertyOrTextView>(new NotifyCollectionChangedEventHandler(SourceItems_CollectionChanged)));
 			}
 			set
 			{
@@ -54,7 +54,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
 		{
 			get
 			{
-				return this.Get(() => InitializeCollection(new NotifyCollectionChangedEventHandler(TargetItems_CollectionChanged)));
+				return this.Get(() => InitializeCollection<PropertyView>(new NotifyCollectionChangedEventHandler(TargetItems_CollectionChanged)));
 			}
 			set
 			{

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Fabrication;
 using ObroLix.HELPERS;
 using BradeLia.Common.Enumerations;
+using BradeLia.Revit.ElementDistillation;
 using BradeLia.XMLSettings;
 using System;
 using System.Collections.Generic;
@@ -20,7 +21,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
 		#region Sources
 		public override ObservableCollection<FabPartView> FabParts
 		{
-			get { return this.Get(() => InitializeCollection(new NotifyCollectionChangedEventHandler(FabParts_CollectionChanged))); }
+			get { return this.Get(() => InitializeCollection<FabPartView>(new NotifyCollectionChangedEventHandler(FabParts_CollectionChanged))); }
 			set { this.SetNotify(value); }
 		}
 
@@ -31,7 +32,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
 
 		public override ObservableCollection<FamilyView> Families
 		{
-			get { return this.Get(() => InitializeCollection(new NotifyCollectionChangedEventHandler(Families_CollectionChanged))); }
+			get { return this.Get(() => InitializeCollection<FamilyView>(new NotifyCollectionChangedEventHandler(Families_CollectionChanged))); }
 			set { this.SetNotify(value); }
 		}
 

@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using BradeLia.Controllers_CAD;
+using BIMProMajItem = Revit_Core.Controllers.ValteZoMajItem;
 
 namespace ObroLix.DrawingAndProductivity.UI
 {

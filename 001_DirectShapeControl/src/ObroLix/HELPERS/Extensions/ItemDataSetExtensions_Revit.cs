@@ -16,8 +16,8 @@ namespace ObroLix.HELPERS.Extensions
         /// </summary>
         public static KeyDefinition_BuiltInRevitParam GetKeyDefinition(this BuiltInParameter builtInParameter)
         {
-            // The cast relies on a conversion operator defined on KeyDefinition_BuiltInRevitParam.
-            return (KeyDefinition_BuiltInRevitParam)builtInParameter;
+            // The cast relies on the conversion operator from int defined on KeyDefinition_BuiltInRevitParam.
+            return (KeyDefinition_BuiltInRevitParam)(int)builtInParameter;
         }
 
         internal static ItemProperty GetProperty(this ItemDataSet item, BuiltInParameter builtInParam)

@@ -1,6 +1,7 @@
 using ObroLix.Spools;
 using BradeLia.Common.Enumerations;
 using BradeLia.Common.Interfaces;
+using BradeLia.Maths;
 using BradeLia.Net.Extensions.Primitives;
 using BradeLia.Revit.ElementDistillation;
 using BradeLia.Revit.VectorMath;

@@ -50,6 +50,18 @@ namespace ObroLix.HELPERS.UI
         }
     }
 
+    /// <summary>
+    /// How the selection mode ended, as read back from ExitCode: 0 while it runs, 1 Cancel, 2 Select
+    /// (Finish, or the single pick when Multiple is off), 3 Aborted (Escape).
+    /// </summary>
+    internal enum eSelectionResult
+    {
+        None = 0,
+        Cancel = 1,
+        Select = 2,
+        Aborted = 3
+    }
+
     public class MultiSelectionRevitOptionBar_DataModel : IViewModel
     {
         UIDocument UIDoc;
@@ -151,7 +163,7 @@ namespace ObroLix.HELPERS.UI
                         }
                         else
                         {
-                            RevitViewController.HighlightPrimaryElement(new List<ElementId>() { refObj.ElementId });
+                            RevitViewController.HighlightOnlyPrimaryElement(new List<ElementId>() { refObj.ElementId });
                             SelectedElementsId.Add(refObj.ElementId);
                             MultiplyCbIsEnabled = !SelectedElementsId.Any();
 
@@ -169,8 +181,9 @@ namespace ObroLix.HELPERS.UI
             {
 
                 // Escape, whether from the keyboard or from ExitFromSelectionMode, lands here. An
-                // ExitCode already set by Finish or Cancel is overwritten with Aborted.
-                ExitCode = (int)eSelectionResult.Aborted;
+                // ExitCode already set by Finish or Cancel is kept; only a plain Escape is Aborted.
+                if (ExitCode == 0)
+                    ExitCode = (int)eSelectionResult.Aborted;
             }
             catch (Exception)
             {

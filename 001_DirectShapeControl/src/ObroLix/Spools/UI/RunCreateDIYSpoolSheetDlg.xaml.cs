@@ -38,6 +38,7 @@ using Document = Autodesk.Revit.DB.Document;
 using View = Autodesk.Revit.DB.View;
 using ComboBox = System.Windows.Controls.ComboBox;
 using TextBox = System.Windows.Controls.TextBox;
+using Visibility = System.Windows.Visibility;
 using BIMProKeys = BradeLia.Data.KeyDefs.BIMPro;
 using System.Runtime.CompilerServices;
 using BradeLia.Fab.Authentication;
@@ -165,7 +166,7 @@ namespace ObroLix.Spools.UI
         private void initializeBetaDimensionRules(SpoolSheetSettings settings)
         {
             DimensionDataModel = settings.AlreadyConvertedToBetaDimensionSettings ?
-                new DimensionDataModel_Revit_4_4_2_2(_doc, settings) :
+                new DimensionDataModel_Revit_4_4_2_2(_doc, settings.Beta_DimensionSettings) :
                 settings.ConvertToDataModel(_doc);
             DimensionDataModel.Rules = new ObservableCollection<IDimensionRule_4_4_2_2>(DimensionDataModel.Rules
                 .Where(x => x.BradeLiaDimension != BradeLiaDimensions.GridToGrid && x.BradeLiaDimension != BradeLiaDimensions.Layout));
@@ -534,7 +535,7 @@ namespace ObroLix.Spools.UI
 
                 if (tblkFamSymbol != null)
                 {
-                    List<string> parameterNames = tblkFamSymbol.GetParameterNames(SpoolSheetSettings.TitleblockCategoryParameters);
+                    List<string> parameterNames = FamilySymbolMap.GetParameterNames(tblkFamSymbol, SpoolSheetSettings.TitleblockCategoryParameters);
                     // "<None>" is always the first choice and appears only once.
                     if (!parameterNames.Contains("<None>"))
                     {

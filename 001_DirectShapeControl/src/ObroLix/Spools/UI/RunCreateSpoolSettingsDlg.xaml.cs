@@ -388,7 +388,7 @@ public partial class RunCreateSpoolSetupDlg
                 // list.
                 TaskDialog.Show(
                     "Error",
-                    $"Spool name cannot contain any of the following characters\n\\ : {string.Join(" ", Revit_StringValidator.ProhibittedRevitChars)}");
+                    $"Spool name cannot contain any of the following characters\n\\ : {string.Join(" ", ProhibittedRevitChars)}");
 
                 return;
             }

@@ -114,10 +114,10 @@ namespace ObroLix.Spools.Views
         public abstract string SetSpoolName(string newName);
     }
 
-    class AssemblyDataModelNumericComparer : IComparer<AssemblyDataModel>, System.Collections.IComparer
+    class NumericComparer : IComparer<ILiteralNumerical>, System.Collections.IComparer
     {
         private readonly ListSortDirection _direction;
-        internal AssemblyDataModelNumericComparer(ListSortDirection direction = ListSortDirection.Descending)
+        internal NumericComparer(ListSortDirection direction = ListSortDirection.Descending)
         {
             this._direction = direction;
         }
@@ -126,7 +126,7 @@ namespace ObroLix.Spools.Views
         /// Compares the numeric spool name parts one by one, so [2, 10] sorts after [2, 9] and not
         /// as text. When the shared prefix is equal, the shorter array comes first.
         /// </summary>
-        public int Compare(AssemblyDataModel x, AssemblyDataModel y)
+        public int Compare(ILiteralNumerical x, ILiteralNumerical y)
         {
             var xNums = x.NumericalSpoolName;
             var yNums = y.NumericalSpoolName;
@@ -160,26 +160,26 @@ namespace ObroLix.Spools.Views
         /// </summary>
         public int Compare(object x, object y)
         {
-            var xmodel = x as AssemblyDataModel;
-            var ymodel = y as AssemblyDataModel;
+            var xmodel = x as ILiteralNumerical;
+            var ymodel = y as ILiteralNumerical;
             if (xmodel == null || ymodel == null)
             {
-                throw new NotSupportedException("AssemblyDataModelNumericComparer support only AssemblyDataModel types.");
+                throw new NotSupportedException("NumericComparer support only ILiteralNumerical types.");
             }
 
             return Compare(xmodel, ymodel);
         }
     }
 
-    public class AssemblyDataModelLiteralComparer : IComparer<AssemblyDataModel>, System.Collections.IComparer
+    public class LiteralComparer : IComparer<ILiteralNumerical>, System.Collections.IComparer
     {
         private readonly ListSortDirection _direction;
-        internal AssemblyDataModelLiteralComparer(ListSortDirection direction = ListSortDirection.Descending)
+        internal LiteralComparer(ListSortDirection direction = ListSortDirection.Descending)
         {
             this._direction = direction;
         }
 
-        public int Compare(AssemblyDataModel x, AssemblyDataModel y)
+        public int Compare(ILiteralNumerical x, ILiteralNumerical y)
         {
             // Ordinary string CompareTo, which depends on the current culture. A null
             // LiteralSpoolName on x throws.
@@ -189,11 +189,11 @@ namespace ObroLix.Spools.Views
 
         public int Compare(object x, object y)
         {
-            var xmodel = x as AssemblyDataModel;
-            var ymodel = y as AssemblyDataModel;
+            var xmodel = x as ILiteralNumerical;
+            var ymodel = y as ILiteralNumerical;
             if (xmodel == null || ymodel == null)
             {
-                throw new NotSupportedException("AssemblyDataModelLiteralComparer support only AssemblyDataModel types.");
+                throw new NotSupportedException("LiteralComparer support only ILiteralNumerical types.");
             }
 
             return Compare(xmodel, ymodel);

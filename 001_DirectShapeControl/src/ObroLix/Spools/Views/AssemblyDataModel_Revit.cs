@@ -29,6 +29,11 @@ namespace ObroLix.Spools.Views {
         public IList<ElementId> MemberIds { get; private set; }
 
         public Parameter SettingsPathParameter { get; private set; }   
+
+        /// <summary>
+        /// The spool's members as BIMPro elements, read from the model on each call (no geometry).
+        /// </summary>
+        internal List<BIMProElement_Revit> AssemblyBIMProElements => Selections.GetBIMProElements(new BIMProElementPool(_doc), _doc, MemberIds, false);
         
         public AssemblyDataModel_Revit() { }
 

@@ -259,7 +259,7 @@ namespace ObroLix.Spools.Views
             var parameter = GetSpoolParameter(PropDefs.BIMPro.m_drawing_pdf_setting);
             if (parameter is null)
             {
-                if (System.Windows.Forms.MessageBox.Show($"The SpoolParameter {PropDefs.BIMPro.m_drawing_pdf_setting.Definition.Name} is required to assign a print setting. Would you like to add it to your project?", $"Add {PropDefs.BIMPro.m_drawing_pdf_setting.Definition.Name}", System.Windows.Forms.MessageBoxButtons.OKCancel) == System.Windows.Forms.DialogResult.OK)
+                if (System.Windows.Forms.MessageBox.Show($"The SpoolParameter {PropDefs.BIMPro.m_drawing_pdf_setting.PropertyName} is required to assign a print setting. Would you like to add it to your project?", $"Add {PropDefs.BIMPro.m_drawing_pdf_setting.PropertyName}", System.Windows.Forms.MessageBoxButtons.OKCancel) == System.Windows.Forms.DialogResult.OK)
                 {
                     AddSpoolParameter(PropDefs.BIMPro.m_drawing_pdf_setting);
                 }

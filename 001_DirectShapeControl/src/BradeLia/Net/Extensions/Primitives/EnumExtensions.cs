@@ -151,5 +151,14 @@ namespace BradeLia.Net.Extensions.Primitives
         {
             return enumTypes.SelectMany(x => x.GetValidEnumValues()).Select(x => x.GetDescription()).ToList();
         }
+
+        /// <summary>
+        /// The named values of a flags enum that are set in <paramref name="value"/>; the zero value
+        /// (None) is never among them, so None gives an empty list.
+        /// </summary>
+        public static IEnumerable<Enum> GetFlags(this Enum value)
+        {
+            return GetEnumValues(value.GetType()).Where(x => Convert.ToInt64(x) != 0 && value.HasFlag(x)).ToList();
+        }
     }
 }

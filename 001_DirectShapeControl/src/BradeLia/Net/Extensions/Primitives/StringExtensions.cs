@@ -137,6 +137,14 @@ namespace BradeLia.Net.Extensions.Primitives
         }
 
         /// <summary>
+        /// The text with every occurrence of the given characters taken out.
+        /// </summary>
+        public static string Remove(this string value, char[] chars)
+        {
+            return new string(value.Where(c => !chars.Contains(c)).ToArray());
+        }
+
+        /// <summary>
         /// True when the text holds nothing but white space.
         /// </summary>
         public static bool IsOnlySpaces(this string value)

@@ -28,7 +28,11 @@ namespace BIMPro.Tests.Commands
         [Fact]
         public void NoCommandOverridesTheSignInRequirement()
         {
-            var commandTypes = typeof(IBIMProCommand).Assembly.GetTypes()
+            // Without the Windows desktop runtime some of the plug-in's types cannot load; the commands can.
+            Type[] types;
+            try { types = typeof(IBIMProCommand).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            var commandTypes = types
                 .Where(t => t.IsSubclassOf(typeof(IBIMProCommand)) && !t.IsAbstract)
                 .ToList();
             Assert.NotEmpty(commandTypes);
