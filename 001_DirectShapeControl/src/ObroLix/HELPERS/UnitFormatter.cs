@@ -31,7 +31,7 @@ namespace ObroLix.HELPERS
 
         public bool IsMetric()
         {
-            return _doc.DisplayUnitSystem == DisplayUnit.IMPERIAL;
+            return _doc.DisplayUnitSystem == DisplayUnit.METRIC;
         }
 
         public string Display(double value, UnitType unitType)
