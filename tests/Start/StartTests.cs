@@ -8,6 +8,10 @@ using BradeLia.Fab.Authentication;
 using ObroLix.HELPERS.Application;
 using Xunit;
 
+// The host runs an add-in's code on one thread, and the plug-in keeps static state (the command stack, the ribbon):
+// the tests run one at a time, as the host would run them.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BIMPro.Tests.Start
 {
     // The host's part, as example/ does it: start the plug-in through its one application class, raise the

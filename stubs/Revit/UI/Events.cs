@@ -7,8 +7,6 @@ namespace Autodesk.Revit.UI.Events
 {
     public class DialogBoxShowingEventArgs : EventArgs
     {
-        private int? _overriddenResult;
-
         public DialogBoxShowingEventArgs(string dialogId)
         {
             DialogId = dialogId;
@@ -16,8 +14,9 @@ namespace Autodesk.Revit.UI.Events
 
         public string DialogId { get; }
 
-        /// <summary>Answers the dialog with that result instead of showing it.</summary>
-        public void OverrideResult(int resultCode) => _overriddenResult = resultCode;
+        public void OverrideResult(int resultCode)
+        {
+        }
     }
 
     public class TaskDialogShowingEventArgs : DialogBoxShowingEventArgs

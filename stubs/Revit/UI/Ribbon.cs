@@ -114,12 +114,6 @@ namespace Autodesk.Revit.UI
             get => WindowsItem.IsVisible;
             set => WindowsItem.IsVisible = value;
         }
-
-        public bool Enabled
-        {
-            get => WindowsItem.IsEnabled;
-            set => WindowsItem.IsEnabled = value;
-        }
     }
 
     public class RibbonButton : RibbonItem

@@ -112,10 +112,10 @@ namespace Autodesk.Revit.DB.Events
             _failuresAccessor = failuresAccessor;
         }
 
-        internal FailureProcessingResult ProcessingResult { get; private set; } = FailureProcessingResult.Continue;
-
         public FailuresAccessor GetFailuresAccessor() => _failuresAccessor;
 
-        public void SetProcessingResult(FailureProcessingResult result) => ProcessingResult = result;
+        public void SetProcessingResult(FailureProcessingResult result)
+        {
+        }
     }
 }

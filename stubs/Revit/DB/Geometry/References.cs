@@ -92,31 +92,23 @@ namespace Autodesk.Revit.DB
     {
         public ReferenceIntersector(View3D view3d)
         {
-            View = view3d;
         }
 
         public ReferenceIntersector(ElementFilter filter, FindReferenceTarget targetType, View3D view3d)
             : this(view3d)
         {
-            Filter = filter;
-            TargetType = targetType;
         }
 
         public ReferenceIntersector(ElementId targetElementId, FindReferenceTarget targetType, View3D view3d)
             : this(view3d)
         {
-            TargetElementIds = new List<ElementId> { targetElementId };
-            TargetType = targetType;
         }
-
-        internal View3D View { get; }
-        internal ElementFilter Filter { get; }
-        internal FindReferenceTarget TargetType { get; } = FindReferenceTarget.All;
-        internal ICollection<ElementId> TargetElementIds { get; private set; } = new List<ElementId>();
 
         public bool FindReferencesInRevitLinks { get; set; }
 
-        public void SetTargetElementIds(ICollection<ElementId> elementIds) => TargetElementIds = elementIds;
+        public void SetTargetElementIds(ICollection<ElementId> elementIds)
+        {
+        }
 
         public ReferenceWithContext FindNearest(XYZ origin, XYZ direction) => null;
 

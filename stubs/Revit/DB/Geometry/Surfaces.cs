@@ -124,8 +124,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<EdgeArray> _items = new List<EdgeArray>();
 
-        internal void Append(EdgeArray loop) => _items.Add(loop);
-
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -136,8 +134,6 @@ namespace Autodesk.Revit.DB
         public int Size => _items.Count;
 
         public bool IsEmpty => _items.Count == 0;
-
-        internal void Append(Face face) => _items.Add(face);
 
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }

@@ -12,14 +12,12 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<ElementId> memberIds = new List<ElementId>();
 
-        internal ElementId NamingCategoryId { get; set; } = ElementId.InvalidElementId;
-
         public string AssemblyTypeName { get; set; } = string.Empty;
 
         /// <summary>Adds an assembly of the elements to the document.</summary>
         public static AssemblyInstance Create(Document document, ICollection<ElementId> assemblyMemberIds, ElementId namingCategoryId)
         {
-            var assembly = document.AddElement(new AssemblyInstance { NamingCategoryId = namingCategoryId });
+            var assembly = document.AddElement(new AssemblyInstance());
             assembly.AddMemberIds(assemblyMemberIds);
             return assembly;
         }
@@ -83,6 +81,6 @@ namespace Autodesk.Revit.DB
             CreateSingleCategorySchedule(document, assemblyInstanceId, scheduleCategoryId, ElementId.InvalidElementId, false);
 
         public static ViewSchedule CreateSingleCategorySchedule(Document document, ElementId assemblyInstanceId, ElementId scheduleCategoryId, ElementId viewTemplateId, bool isAssigned) =>
-            ViewSchedule.Add(document, new ViewSchedule { AssociatedAssemblyInstanceId = assemblyInstanceId, CategoryId = scheduleCategoryId, ViewTemplateId = isAssigned ? viewTemplateId : ElementId.InvalidElementId });
+            ViewSchedule.Add(document, new ViewSchedule { AssociatedAssemblyInstanceId = assemblyInstanceId, ViewTemplateId = isAssigned ? viewTemplateId : ElementId.InvalidElementId });
     }
 }

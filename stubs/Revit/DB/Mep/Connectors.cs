@@ -131,13 +131,5 @@ namespace Autodesk.Revit.DB
         }
 
         public Connector Lookup(int index) => Connectors.Cast<Connector>().FirstOrDefault(c => c.Id == index);
-
-        /// <summary>Adds a connector with the next id (the host makes connectors with its elements).</summary>
-        internal Connector AddConnector(XYZ origin)
-        {
-            var connector = new Connector(this, Connectors.Size) { Origin = origin };
-            Connectors.Insert(connector);
-            return connector;
-        }
     }
 }

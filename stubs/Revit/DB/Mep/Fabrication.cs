@@ -355,11 +355,11 @@ namespace Autodesk.Revit.DB
         internal List<XYZ> RodEndPositions { get; } = new List<XYZ>();
         internal List<double> RodLengths { get; } = new List<double>();
 
-        internal bool IsAttachedToStructure { get; private set; }
-
         public bool CanRodsBeHosted { get; set; }
 
-        public void AttachToStructure() => IsAttachedToStructure = true;
+        public void AttachToStructure()
+        {
+        }
 
         public int RodCount => RodLengths.Count;
 
@@ -390,10 +390,7 @@ namespace Autodesk.Revit.DB.Fabrication
     {
         public FabricationSaveJobOptions(bool includeDynamicHoles)
         {
-            IncludeDynamicHoles = includeDynamicHoles;
         }
-
-        internal bool IncludeDynamicHoles { get; }
     }
 
     public static class FabricationUtils

@@ -46,8 +46,6 @@ namespace Autodesk.Revit.DB
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap(Enumerable.Empty<Category>());
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.GetCategory(new ElementId(categoryId));
-
-        public static Category GetCategory(Document document, ElementId categoryId) => document.GetCategory(categoryId);
     }
 
     public class GraphicsStyle : Element
@@ -138,8 +136,6 @@ namespace Autodesk.Revit.DB
         public object Current => _categories[_index];
 
         public bool MoveNext() => ++_index < _categories.Count;
-
-        public void Reset() => _index = -1;
     }
 
     /// <summary>The settings of a document.</summary>

@@ -34,24 +34,16 @@ namespace Autodesk.Revit.DB
         private static readonly Dictionary<FailureDefinitionId, FailureDefinition> _definitions = new Dictionary<FailureDefinitionId, FailureDefinition>();
         private readonly List<FailureResolutionType> _resolutionTypes = new List<FailureResolutionType>();
 
-        private FailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
+        private FailureDefinition(FailureSeverity severity)
         {
-            Id = id;
             Severity = severity;
-            MessageString = messageString;
         }
-
-        internal FailureDefinitionId Id { get; }
 
         internal FailureSeverity Severity { get; }
 
-        internal string MessageString { get; }
-
-        internal FailureResolutionType DefaultResolutionType { get; private set; } = FailureResolutionType.Invalid;
-
         public static FailureDefinition CreateFailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
         {
-            var definition = new FailureDefinition(id, severity, messageString);
+            var definition = new FailureDefinition(severity);
             _definitions[id] = definition;
             return definition;
         }
@@ -61,7 +53,9 @@ namespace Autodesk.Revit.DB
 
         public void AddResolutionType(FailureResolutionType type, string caption, Type resolutionClass) => _resolutionTypes.Add(type);
 
-        public void SetDefaultResolutionType(FailureResolutionType type) => DefaultResolutionType = type;
+        public void SetDefaultResolutionType(FailureResolutionType type)
+        {
+        }
 
         public void Dispose()
         {
@@ -103,13 +97,13 @@ namespace Autodesk.Revit.DB
 
         internal FailureMessage Message { get; }
 
-        internal FailureResolutionType CurrentResolutionType { get; private set; } = FailureResolutionType.Invalid;
-
         public FailureDefinitionId GetFailureDefinitionId() => Message.Id;
 
         public FailureSeverity GetSeverity() => FailureDefinition.SeverityOf(Message.Id);
 
-        public void SetCurrentResolutionType(FailureResolutionType type) => CurrentResolutionType = type;
+        public void SetCurrentResolutionType(FailureResolutionType type)
+        {
+        }
     }
 
     /// <summary>The failures posted on a document; deleting or resolving one removes it.</summary>
@@ -121,8 +115,6 @@ namespace Autodesk.Revit.DB
         {
             _document = document;
         }
-
-        public Document GetDocument() => _document;
 
         public IList<FailureMessageAccessor> GetFailureMessages() => _document.PostedFailures.Select(m => new FailureMessageAccessor(m)).ToList();
 

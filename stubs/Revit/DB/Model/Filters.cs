@@ -88,10 +88,6 @@ namespace Autodesk.Revit.DB
 
         public ElementCategoryFilter(BuiltInCategory category) : this(new ElementId(category), false) { }
 
-        public ElementCategoryFilter(BuiltInCategory category, bool inverted) : this(new ElementId(category), inverted) { }
-
-        public ElementCategoryFilter(ElementId categoryId) : this(categoryId, false) { }
-
         public ElementCategoryFilter(ElementId categoryId, bool inverted) : base(inverted)
         {
             _categoryId = categoryId;
@@ -108,8 +104,6 @@ namespace Autodesk.Revit.DB
 
         public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted)
             : this(categories.Select(c => new ElementId(c)).ToList(), inverted) { }
-
-        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) : this(categoryIds, false) { }
 
         public ElementMulticategoryFilter(ICollection<ElementId> categoryIds, bool inverted) : base(inverted)
         {
@@ -135,8 +129,6 @@ namespace Autodesk.Revit.DB
 
     public class ElementIsElementTypeFilter : ElementFilter
     {
-        public ElementIsElementTypeFilter() : this(false) { }
-
         public ElementIsElementTypeFilter(bool inverted) : base(inverted) { }
 
         private protected override bool Matches(Element element) => element is ElementType;
@@ -182,8 +174,6 @@ namespace Autodesk.Revit.DB
     public class ElementParameterFilter : ElementFilter
     {
         private readonly List<FilterRule> _rules;
-
-        public ElementParameterFilter(FilterRule rule) : this(new List<FilterRule> { rule }, false) { }
 
         public ElementParameterFilter(IList<FilterRule> rules) : this(rules, false) { }
 
@@ -280,8 +270,6 @@ namespace Autodesk.Revit.DB
 
     public class ParameterFilterElement : Element
     {
-        private List<ElementId> _categoryIds = new List<ElementId>();
-
         internal ElementFilter ElementFilter { get; set; }
 
         public bool SetElementFilter(ElementFilter elementFilter)
@@ -292,12 +280,10 @@ namespace Autodesk.Revit.DB
 
         public void ClearRules() => ElementFilter = null;
 
-        public ICollection<ElementId> GetCategories() => _categoryIds.ToList();
-
         public static ParameterFilterElement Create(Document document, string name, ICollection<ElementId> categories) =>
             Create(document, name, categories, null);
 
         public static ParameterFilterElement Create(Document document, string name, ICollection<ElementId> categories, ElementFilter elementFilter) =>
-            document.AddElement(new ParameterFilterElement { Name = name, _categoryIds = categories.ToList(), ElementFilter = elementFilter });
+            document.AddElement(new ParameterFilterElement { Name = name, ElementFilter = elementFilter });
     }
 }

@@ -133,17 +133,11 @@ namespace Autodesk.Revit.DB
             {
                 UpdaterId = updaterId;
                 Document = document;
-                Filter = filter;
-                Change = change;
             }
 
             internal UpdaterId UpdaterId { get; }
 
             internal Document Document { get; }
-
-            internal ElementFilter Filter { get; }
-
-            internal ChangeType Change { get; }
         }
     }
 }

@@ -79,13 +79,9 @@ namespace Autodesk.Revit.DB
 
         public LeaderEndCondition LeaderEndCondition { get; set; }
 
-        internal bool HasLeader { get; set; }
-
-        internal TagOrientation TagOrientation { get; set; }
-
         public static IndependentTag Create(Document document, ElementId tagTypeId, ElementId ownerDBViewId, Reference referenceToTag, bool addLeader, TagOrientation tagOrientation, XYZ pnt)
         {
-            var tag = new IndependentTag { OwnerViewId = ownerDBViewId, HasLeader = addLeader, TagOrientation = tagOrientation, TagHeadPosition = pnt };
+            var tag = new IndependentTag { OwnerViewId = ownerDBViewId, TagHeadPosition = pnt };
             tag.taggedReferences.Add(referenceToTag);
             document.AddElement(tag);
             tag.ChangeTypeId(tagTypeId);
@@ -102,12 +98,10 @@ namespace Autodesk.Revit.DB
         public void SetLeaderEnd(Reference referenceTagged, XYZ pnt) => leaderEnds[referenceTagged] = pnt;
     }
 
-    /// <summary>A text note: keeps its position, text, directions, size and leaders.</summary>
+    /// <summary>A text note: keeps its position, directions, size and leaders.</summary>
     public class TextNote : Element
     {
         internal List<Leader> Leaders { get; } = new List<Leader>();
-
-        internal string Text { get; set; } = string.Empty;
 
         public XYZ Coord { get; set; } = XYZ.Zero;
 
@@ -123,14 +117,14 @@ namespace Autodesk.Revit.DB
 
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, ElementId typeId)
         {
-            var note = document.AddElement(new TextNote { OwnerViewId = viewId, Coord = position, Text = text });
+            var note = document.AddElement(new TextNote { OwnerViewId = viewId, Coord = position });
             note.ChangeTypeId(typeId);
             return note;
         }
 
         public Leader AddLeader(TextNoteLeaderTypes leaderType)
         {
-            var leader = new Leader { Anchor = Coord, End = Coord };
+            var leader = new Leader { End = Coord };
             Leaders.Add(leader);
             return leader;
         }
@@ -138,8 +132,6 @@ namespace Autodesk.Revit.DB
 
     public class Leader
     {
-        internal XYZ Anchor { get; set; }
-
         public XYZ End { get; set; }
     }
 
@@ -161,11 +153,9 @@ namespace Autodesk.Revit.DB
 
     public class ImageInstance : Element
     {
-        internal ImagePlacementOptions PlacementOptions { get; set; }
-
         public static ImageInstance Create(Document document, View view, ElementId typeId, ImagePlacementOptions options)
         {
-            var image = document.AddElement(new ImageInstance { OwnerViewId = view.Id, PlacementOptions = options });
+            var image = document.AddElement(new ImageInstance { OwnerViewId = view.Id });
             image.Category = document.GetCategory(new ElementId(BuiltInCategory.OST_RasterImages));
             image.ChangeTypeId(typeId);
             return image;
@@ -177,15 +167,9 @@ namespace Autodesk.Revit.DB
         public ImageTypeOptions(string path, bool useRelativePath, ImageTypeSource sourceType)
         {
             Path = path;
-            UseRelativePath = useRelativePath;
-            SourceType = sourceType;
         }
 
         internal string Path { get; }
-
-        internal bool UseRelativePath { get; }
-
-        internal ImageTypeSource SourceType { get; }
     }
 
     public class ImagePlacementOptions

@@ -44,18 +44,10 @@ namespace Autodesk.Revit.DB
 
         public ViewSheetSetting ViewSheetSetting { get; } = new ViewSheetSetting();
 
-        internal bool IsApplied { get; private set; }
+        public bool Apply() => true;
 
-        internal int SubmittedPrints { get; private set; }
-
-        public bool Apply() => IsApplied = true;
-
-        /// <summary>Counts the print; nothing is sent to a printer.</summary>
-        public bool SubmitPrint()
-        {
-            SubmittedPrints++;
-            return true;
-        }
+        /// <summary>Nothing is sent to a printer.</summary>
+        public bool SubmitPrint() => true;
     }
 
     /// <summary>The current view/sheet set and the sets saved under a name.</summary>

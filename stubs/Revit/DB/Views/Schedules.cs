@@ -30,12 +30,10 @@ namespace Autodesk.Revit.DB
 
         public ElementId TitleTextTypeId { get; set; } = ElementId.InvalidElementId;
 
-        internal ElementId CategoryId { get; set; } = ElementId.InvalidElementId;
-
         public TableData GetTableData() => tableData;
 
         public static ViewSchedule CreateSchedule(Document document, ElementId categoryId) =>
-            Add(document, new ViewSchedule { CategoryId = categoryId });
+            Add(document, new ViewSchedule());
 
         /// <summary>Adds the schedule to the document under the schedules category.</summary>
         internal static ViewSchedule Add(Document document, ViewSchedule schedule)
@@ -93,11 +91,8 @@ namespace Autodesk.Revit.DB
     {
         public SchedulableField(ScheduleFieldType fieldType, ElementId parameterId)
         {
-            FieldType = fieldType;
             ParameterId = parameterId;
         }
-
-        internal ScheduleFieldType FieldType { get; }
 
         public ElementId ParameterId { get; }
 
@@ -146,48 +141,37 @@ namespace Autodesk.Revit.DB
         public override int GetHashCode() => Value;
     }
 
-    /// <summary>A filter on a schedule field: the field, the kind of test and its value.</summary>
+    /// <summary>A filter on a schedule field (nothing reads it back).</summary>
     public class ScheduleFilter
     {
         public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType)
         {
-            FieldId = fieldId;
-            FilterType = filterType;
         }
 
-        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, int value) : this(fieldId, filterType) => Value = value;
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, int value) : this(fieldId, filterType) { }
 
-        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, double value) : this(fieldId, filterType) => Value = value;
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, double value) : this(fieldId, filterType) { }
 
-        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, string value) : this(fieldId, filterType) => Value = value;
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, string value) : this(fieldId, filterType) { }
 
-        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, ElementId value) : this(fieldId, filterType) => Value = value;
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, ElementId value) : this(fieldId, filterType) { }
 
-        internal ScheduleFieldId FieldId { get; }
+        public void SetValue(int value) { }
 
-        internal ScheduleFilterType FilterType { get; }
+        public void SetValue(double value) { }
 
-        internal object Value { get; private set; }
+        public void SetValue(string value) { }
 
-        public void SetValue(int value) => Value = value;
+        public void SetValue(ElementId value) { }
 
-        public void SetValue(double value) => Value = value;
-
-        public void SetValue(string value) => Value = value;
-
-        public void SetValue(ElementId value) => Value = value;
-
-        public void SetNullValue() => Value = null;
+        public void SetNullValue() { }
     }
 
     public class ScheduleSortGroupField
     {
         public ScheduleSortGroupField(ScheduleFieldId fieldId)
         {
-            FieldId = fieldId;
         }
-
-        internal ScheduleFieldId FieldId { get; }
 
         public ScheduleSortOrder SortOrder { get; set; }
 
@@ -214,19 +198,18 @@ namespace Autodesk.Revit.DB
         public TableSectionData GetSectionData(SectionType sectionType) => sections[(int)sectionType];
     }
 
-    /// <summary>A section of a table: keeps the row heights and cell styles set on it.</summary>
+    /// <summary>A section of a table: keeps the cell styles set on it.</summary>
     public class TableSectionData
     {
-        private readonly Dictionary<int, double> rowHeights = new Dictionary<int, double>();
         private readonly Dictionary<(int Row, int Column), TableCellStyle> cellStyles = new Dictionary<(int, int), TableCellStyle>();
 
         public int FirstRowNumber => 0;
 
         public int FirstColumnNumber => 0;
 
-        internal double GetRowHeight(int row) => rowHeights.TryGetValue(row, out var height) ? height : 0.0;
-
-        public void SetRowHeight(int row, double height) => rowHeights[row] = height;
+        public void SetRowHeight(int row, double height)
+        {
+        }
 
         public TableCellStyle GetTableCellStyle(int row, int column) =>
             cellStyles.TryGetValue((row, column), out var style) ? style : new TableCellStyle();

@@ -26,7 +26,6 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<ElementId, bool> hiddenCategories = new Dictionary<ElementId, bool>();
         private readonly Dictionary<WorksetId, WorksetVisibility> worksetVisibility = new Dictionary<WorksetId, WorksetVisibility>();
 
-        internal ICollection<ElementId> TemporarilyIsolatedIds { get; private set; } = new List<ElementId>();
 
         public ViewType ViewType { get; internal set; }
 
@@ -116,7 +115,6 @@ namespace Autodesk.Revit.DB
 
         public void IsolateElementsTemporary(ICollection<ElementId> elementIds)
         {
-            TemporarilyIsolatedIds = elementIds.ToList();
             TemporaryViewModes.Activate(TemporaryViewMode.TemporaryHideIsolate);
         }
 
@@ -238,19 +236,16 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>The level and offset of each plane of a plan's view range.</summary>
+    /// <summary>A plan's view range (nothing reads its planes back).</summary>
     public class PlanViewRange
     {
-        private readonly Dictionary<PlanViewPlane, ElementId> levelIds = new Dictionary<PlanViewPlane, ElementId>();
-        private readonly Dictionary<PlanViewPlane, double> offsets = new Dictionary<PlanViewPlane, double>();
+        public void SetLevelId(PlanViewPlane plane, ElementId levelId)
+        {
+        }
 
-        internal ElementId GetLevelId(PlanViewPlane plane) => levelIds.TryGetValue(plane, out var id) ? id : ElementId.InvalidElementId;
-
-        internal double GetOffset(PlanViewPlane plane) => offsets.TryGetValue(plane, out var offset) ? offset : 0.0;
-
-        public void SetLevelId(PlanViewPlane plane, ElementId levelId) => levelIds[plane] = levelId;
-
-        public void SetOffset(PlanViewPlane plane, double offset) => offsets[plane] = offset;
+        public void SetOffset(PlanViewPlane plane, double offset)
+        {
+        }
     }
 
     public class ViewSection : View
@@ -270,18 +265,16 @@ namespace Autodesk.Revit.DB
         public ViewFamily ViewFamily { get; internal set; }
     }
 
-    /// <summary>A view placed on a sheet: keeps the sheet, the view and its box center.</summary>
+    /// <summary>A view placed on a sheet: keeps the view and its box center.</summary>
     public class Viewport : Element
     {
-        internal ElementId SheetId { get; set; } = ElementId.InvalidElementId;
-
         public ElementId ViewId { get; internal set; } = ElementId.InvalidElementId;
 
         public static bool CanAddViewToSheet(Document document, ElementId viewSheetId, ElementId viewId) =>
             !document.Elements.OfType<Viewport>().Any(v => v.ViewId == viewId);
 
         public static Viewport Create(Document document, ElementId viewSheetId, ElementId viewId, XYZ point) =>
-            document.AddElement(new Viewport { SheetId = viewSheetId, ViewId = viewId, Location = new LocationPoint { Point = point } });
+            document.AddElement(new Viewport { ViewId = viewId, Location = new LocationPoint { Point = point } });
 
         /// <summary>The box around the viewport's center; the view's extent is not drawn here.</summary>
         public Outline GetBoxOutline() => new Outline(BoxCenter, BoxCenter);
@@ -298,41 +291,23 @@ namespace Autodesk.Revit.DB
     /// <summary>The graphic overrides of an element, category or filter in a view.</summary>
     public class OverrideGraphicSettings
     {
-        internal bool Halftone { get; private set; }
-        internal Color ProjectionLineColor { get; private set; }
-        internal int ProjectionLineWeight { get; private set; } = -1;
-        internal Color CutLineColor { get; private set; }
-        internal int Transparency { get; private set; }
-        internal ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
-        internal Color SurfaceForegroundPatternColor { get; private set; }
-        internal bool IsSurfaceForegroundPatternVisible { get; private set; } = true;
-        internal ElementId SurfaceBackgroundPatternId { get; private set; } = ElementId.InvalidElementId;
-        internal Color SurfaceBackgroundPatternColor { get; private set; }
-        internal bool IsSurfaceBackgroundPatternVisible { get; private set; } = true;
-        internal ElementId CutForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
-        internal Color CutForegroundPatternColor { get; private set; }
-        internal bool IsCutForegroundPatternVisible { get; private set; } = true;
-        internal ElementId CutBackgroundPatternId { get; private set; } = ElementId.InvalidElementId;
-        internal Color CutBackgroundPatternColor { get; private set; }
-        internal bool IsCutBackgroundPatternVisible { get; private set; } = true;
-
-        public OverrideGraphicSettings SetHalftone(bool halftone) { Halftone = halftone; return this; }
-        public OverrideGraphicSettings SetProjectionLineColor(Color color) { ProjectionLineColor = color; return this; }
-        public OverrideGraphicSettings SetProjectionLineWeight(int lineWeight) { ProjectionLineWeight = lineWeight; return this; }
-        public OverrideGraphicSettings SetCutLineColor(Color color) { CutLineColor = color; return this; }
-        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { Transparency = transparency; return this; }
-        public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId fillPatternId) { SurfaceForegroundPatternId = fillPatternId; return this; }
-        public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color color) { SurfaceForegroundPatternColor = color; return this; }
-        public OverrideGraphicSettings SetSurfaceForegroundPatternVisible(bool visible) { IsSurfaceForegroundPatternVisible = visible; return this; }
-        public OverrideGraphicSettings SetSurfaceBackgroundPatternId(ElementId fillPatternId) { SurfaceBackgroundPatternId = fillPatternId; return this; }
-        public OverrideGraphicSettings SetSurfaceBackgroundPatternColor(Color color) { SurfaceBackgroundPatternColor = color; return this; }
-        public OverrideGraphicSettings SetSurfaceBackgroundPatternVisible(bool visible) { IsSurfaceBackgroundPatternVisible = visible; return this; }
-        public OverrideGraphicSettings SetCutForegroundPatternId(ElementId fillPatternId) { CutForegroundPatternId = fillPatternId; return this; }
-        public OverrideGraphicSettings SetCutForegroundPatternColor(Color color) { CutForegroundPatternColor = color; return this; }
-        public OverrideGraphicSettings SetCutForegroundPatternVisible(bool visible) { IsCutForegroundPatternVisible = visible; return this; }
-        public OverrideGraphicSettings SetCutBackgroundPatternId(ElementId fillPatternId) { CutBackgroundPatternId = fillPatternId; return this; }
-        public OverrideGraphicSettings SetCutBackgroundPatternColor(Color color) { CutBackgroundPatternColor = color; return this; }
-        public OverrideGraphicSettings SetCutBackgroundPatternVisible(bool visible) { IsCutBackgroundPatternVisible = visible; return this; }
+        public OverrideGraphicSettings SetHalftone(bool halftone) { return this; }
+        public OverrideGraphicSettings SetProjectionLineColor(Color color) { return this; }
+        public OverrideGraphicSettings SetProjectionLineWeight(int lineWeight) { return this; }
+        public OverrideGraphicSettings SetCutLineColor(Color color) { return this; }
+        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { return this; }
+        public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId fillPatternId) { return this; }
+        public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color color) { return this; }
+        public OverrideGraphicSettings SetSurfaceForegroundPatternVisible(bool visible) { return this; }
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternId(ElementId fillPatternId) { return this; }
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternColor(Color color) { return this; }
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternVisible(bool visible) { return this; }
+        public OverrideGraphicSettings SetCutForegroundPatternId(ElementId fillPatternId) { return this; }
+        public OverrideGraphicSettings SetCutForegroundPatternColor(Color color) { return this; }
+        public OverrideGraphicSettings SetCutForegroundPatternVisible(bool visible) { return this; }
+        public OverrideGraphicSettings SetCutBackgroundPatternId(ElementId fillPatternId) { return this; }
+        public OverrideGraphicSettings SetCutBackgroundPatternColor(Color color) { return this; }
+        public OverrideGraphicSettings SetCutBackgroundPatternVisible(bool visible) { return this; }
     }
 
     public static class ThinLinesOptions
