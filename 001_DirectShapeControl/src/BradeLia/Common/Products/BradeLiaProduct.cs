@@ -55,6 +55,12 @@ namespace BradeLia.Common.Products
         public static void SetAsCurrentApplicationProduct(this BradeLiaProduct product) => ApplicationProduct = product;
 
         /// <summary>
+        /// Final fallback for CommandProduct when neither a command product nor an application
+        /// product is set.
+        /// </summary>
+        public static BradeLiaProduct Unknown { get; } = new BradeLiaProduct("BIM", "Unknown", "BIM_Resources");
+
+        /// <summary>
         /// Filled in by the main entry points for each of the addins
         /// </summary>
         public static BradeLiaProduct ApplicationProduct { get; private set; } = Unknown;
@@ -160,11 +166,5 @@ namespace BradeLia.Common.Products
                 InstallSubPath = @"\FabPro\BIM_QA\",
                 SettingsPath = @"\FabPro\BIM_QA\"
             };
-
-        /// <summary>
-        /// Final fallback for CommandProduct when neither a command product nor an application
-        /// product is set.
-        /// </summary>
-        public static BradeLiaProduct Unknown { get; } = new BradeLiaProduct("BIM", "Unknown", "BIM_Resources");
     }
 }
