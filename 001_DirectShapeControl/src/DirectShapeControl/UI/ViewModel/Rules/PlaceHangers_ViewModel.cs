@@ -4,6 +4,7 @@ using System.Windows.Input;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Hangers.Rods;
 using DirectShapeControl.Model.Rules;
+using DirectShapeControl.UI.ViewModel.Dialogs;
 using BradeLia.ViewModels;
 using EvteRex.Commands;
 using Rules;
@@ -26,6 +27,7 @@ namespace DirectShapeControl.UI.ViewModel.Rules
         public ICommand ApplyCommand { get; }
         public ICommand CancelCommand { get; }
         public ICommand OpenRulesSettingsCommand { get; }
+        public ICommand OpenAttachmentCommand { get; }
 
         public PlaceHangers_Settings Model { get; }
 
@@ -63,7 +65,24 @@ namespace DirectShapeControl.UI.ViewModel.Rules
 
         public TierStrutAttachmentSettingsViewModel TierStrutAttachmentSettings { get; }
 
-        public RodAttachmentSettings RodAttachmentSettings { get; set; } = new RodAttachmentSettings(RodAttachment.NEAREST_STRUCTURE, DirectShapeControl.Static.Constants.INVALID_GUID);
+        private RodAttachmentSettings rodAttachmentSettings = new RodAttachmentSettings(RodAttachment.NEAREST_STRUCTURE, DirectShapeControl.Static.Constants.INVALID_GUID);
+
+        /// <summary>
+        /// Chosen through the rod attachment dialog (OpenAttachmentCommand), as the hanger panel's
+        /// MainViewModel does.
+        /// </summary>
+        public RodAttachmentSettings RodAttachmentSettings
+        {
+            get => rodAttachmentSettings;
+            set
+            {
+                rodAttachmentSettings = value;
+                NotifyPropertyChanged(nameof(RodAttachmentSettings));
+                NotifyPropertyChanged(nameof(AttachmentName));
+            }
+        }
+
+        public string AttachmentName => RodAttachmentSettingsController.GetInstance().GetNameByAttachedTo(RodAttachmentSettings?.AttachedToUniqueId ?? DirectShapeControl.Static.Constants.INVALID_GUID);
 
         /// <summary>
         /// The rules found for the selection with the current run mode and assignment.
@@ -85,6 +104,7 @@ namespace DirectShapeControl.UI.ViewModel.Rules
             ApplyCommand = new Command(obj => Applied?.Invoke(this, EventArgs.Empty));
             CancelCommand = new Command(obj => Canceled?.Invoke(this, EventArgs.Empty));
             OpenRulesSettingsCommand = new Command(obj => OpenRulesSettingsHandler?.Invoke(this, EventArgs.Empty));
+            OpenAttachmentCommand = new Command(obj => RodAttachmentSettingsController.GetInstance().OpenAttachmentSettings(settings => RodAttachmentSettings = settings, RodAttachmentSettings));
         }
     }
 }

@@ -7,11 +7,12 @@ namespace DirectShapeControl.UI.Views.Settings
     /// Dialog that picks what a hanger rod attaches to; RodAttachmentSettingsController sets its
     /// data context and shows it.
     /// </summary>
-    public class HangerRodAttachmentDlg : BIMProWindow
+    public partial class HangerRodAttachmentDlg : BIMProWindow
     {
         public HangerRodAttachmentDlg()
         {
             this.MergeBradeLiaResourceDictionary();
+            InitializeComponent();
         }
     }
 }
