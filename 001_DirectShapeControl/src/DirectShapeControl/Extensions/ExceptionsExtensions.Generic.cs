@@ -24,7 +24,8 @@ namespace DirectShapeControl.Extensions
     }
 
     /// <summary>
-    /// Like RunSafe, but the exception is thrown on after it is logged and onFailure has run.
+    /// Like RunSafe: the exception is logged, onFailure runs, and the caller's code after the call
+    /// still runs.
     /// </summary>
     public static void RunUnsafe<TException>(this Action action, string message = null, Action onFailure = null)
       where TException : Exception
@@ -37,7 +38,6 @@ namespace DirectShapeControl.Extensions
       {
         Log.Instance.Error(exception, message);
         onFailure?.Invoke();
-        throw;
       }
     }
   }

@@ -17,8 +17,11 @@ using DirectShapeControl.ExtensibleStorage.Cache;
 using DirectShapeControl.Compatibility;
 using DirectShapeControl.Geometry.Anchors.GraphicStyles;
 using DirectShapeControl.Utils.Cache;
+using DirectShapeControl.Utils.Cache.Managers;
+using DirectShapeControl.Extensions;
 using DirectShapeParameters;
 using ObroLix.HELPERS.Updaters;
+using BradeLia.Revit.Application;
 
 namespace DirectShapeControl.Init
 {
@@ -115,6 +118,7 @@ namespace DirectShapeControl.Init
 			ExtensibleStorageCache.Instance(e.Document).ClearCache();
             CompatibilityManagerCache.Instance(e.Document).ClearCache();
             HangerSelectionCache.Instance(e.Document).ClearCache();
+            HangerReferenceCache.Instance(e.Document).ClearCache();
 
             UpdaterRegistry.RemoveDocumentTriggers(hangerUpdater.GetUpdaterId(), e.Document);
             UpdaterRegistry.RemoveDocumentTriggers(attachmentUpdater.GetUpdaterId(), e.Document);
@@ -169,6 +173,28 @@ namespace DirectShapeControl.Init
             {
                 HangerManagerDockablePaneUtils.UpdateManagerState(modifiedElements);
             }
+
+            UpdateGalrinixDataCache(doc, e);
+        }
+
+        private static void UpdateGalrinixDataCache(Document document, DocumentChangedEventArgs e)
+        {
+            // Exceptions are caught and logged by RunSafe so a cache failure never breaks the
+            // DocumentChanged event for the user's edit.
+            ExceptionsExtensions.RunSafe(() =>
+            {
+                var cacheProvider = new HangerReferenceCacheManager(document);
+                cacheProvider.UpdateCache(e);
+            }, "DSHI: Failed to update HangerReferenceCache on document changed");
+        }
+
+        private static void FillGalrinixDataCache(Document document)
+        {
+            ExceptionsExtensions.RunSafe(() =>
+            {
+                var cacheProvider = new HangerReferenceCacheManager(document);
+                cacheProvider.FillCache();
+            }, "DSHI: Error filling HangerReferenceCache");
         }
 
         static void ControlledApplication_DocumentOpened(object sender, Autodesk.Revit.DB.Events.RevitAPIPostDocEventArgs e)
@@ -195,6 +221,13 @@ namespace DirectShapeControl.Init
             addTriggers(e.Document);
             HangerManagerDockablePaneUtils.OnDocumentOpened();
             HangerHealthCheckDockablePaneUtils.UpdateHealthChecker();
+
+            // The full reference cache is built only for authenticated sessions; otherwise it
+            // stays empty until changes update it.
+            if (RevitRunTime.IsAuthenticated)
+            {
+                FillGalrinixDataCache(e.Document);
+            }
         }
 
         internal static void addTriggers(Document document)

@@ -187,9 +187,8 @@ namespace DirectShapeControl.DirectDockablePane.Events
                 {
                     newValueModel = dockablePaneViewModel.HangerSettingsViewModel.AllProperties;
 
-                    // RunUnsafe steps are presumably allowed to propagate, so a failure here ends
-                    // the outer RunSafe and marks the hanger failed. ProcessOverrides below uses
-                    // RunSafe, so its failure is only logged.
+                    // A failure of a RunUnsafe step is logged and the steps after it still run,
+                    // as with ProcessOverrides below under RunSafe.
                     ExceptionsExtensions.RunUnsafe(() =>
                         newValueModel.ProcessVariesParameters(oldValueModel),
                         $"SDHP event: Process Varies Parameters was failed for the hanger {directShape?.Id.GetValue_Integer()}.");

@@ -318,7 +318,7 @@ namespace ObroLix.Hangers.UI
         private void chkBoxReviewed_Clicked(object sender, RoutedEventArgs e)
         {
             // The checkbox binding updates on PropertyChanged and ToggleButton flips IsChecked
-            // before raising Click. IsReviewed is therefore already set when the filters are
+            // before raising Click. Reviewed is therefore already set when the filters are
             // re-evaluated.
             DataModel.UpdateFilters();
         }

@@ -54,9 +54,11 @@ namespace DirectShapeControl.Utils.HangerRunUpdate.Updaters
             List<int> hangersRunUpdated,
             Dictionary<int, Autodesk.Revit.DB.XYZ> oldHangersPositions)
         {
-            // Recalculate is the default when hangers are not moved or when creation mode is on.
+            // Recalculate is the default when hangers are not moved, when creation mode is on, or
+            // when the check or prompt throws.
             PlacementMode placementMode = PlacementMode.Recalculate;
-            // A failure of the check or prompt is logged and thrown on to the caller.
+            // Code after this call still runs after a failure, which is why the Recalculate
+            // default above is needed.
             ExceptionsExtensions.RunUnsafe(() =>
             {
                 if (!HangerRunUpdateManager.IsInCreationMode &&

@@ -86,6 +86,17 @@ namespace ObroLix.BRADELIA.WPF.Controls
             rules.ForEach(x => x.IsSelected = select);
         }
 
+        /// <summary>
+        /// With no item layout given, a rule shows in the card it gives; the card's data context is
+        /// the rule.
+        /// </summary>
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            if (ItemTemplate == null && item is IBIMProSettingsRule rule && element is ListBoxItem container)
+                container.Content = rule.GetCollapsedCard();
+        }
+
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);

@@ -506,8 +506,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
             {
                 DirectShapeHangerTypeUtils.ProcessRevitTypeChange(hanger);
 
-                // RunUnsafe is used here, so a failure in split assignment propagates instead of
-                // being logged.
+                // A failure in split assignment is logged, and the hanger is still updated below.
                 ExceptionsExtensions.RunUnsafe(() => HangerAlignUtils.UpdateSplittedAssignment(documentInfo.MepDocument, hanger.ExtractHangerTransform().Origin, hangerProps, documentInfo.GetRevitLinkTransform())
                 , $"Updater HMM: updated splitted assignment was failed for hanger {hanger?.Id.GetValue_Integer().ToString() ?? "null"}.");
             }
