@@ -40,8 +40,14 @@ namespace EvteRex.UI.Colors
 
         private void color_btn_Click(object sender, RoutedEventArgs e) => Events.ColorSelection(sender, e);
         private void transparency_btn_Click(object sender, RoutedEventArgs e) => Events.TransparencyValue(sender, e);
+        /// <summary>
+        /// Applies the colours as OK does, but keeps the dialog open.
+        /// </summary>
         private void applyColorsToView_btn_Click(object sender, RoutedEventArgs e)
-        { }
+        {
+            ColorController.ColorSelections = ViewModel.ColorSelections.Select(x => x.ColorSelection).Where(x => x.IsSelected).ToList();
+            ColorController.ApplyColor();
+        }
         private void okay_btn_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;

@@ -30,7 +30,7 @@ namespace ObroLix.DrawingAndProductivity.UI
             View = new ServiceColorSettingsView(settings);
 
             this.InitializeComponent();
-            // The grid binds ServiceColorSettings on View through this DataContext.
+            // The grid binds SettingViews on View through this DataContext.
             this.DataContext = View;
         }
 

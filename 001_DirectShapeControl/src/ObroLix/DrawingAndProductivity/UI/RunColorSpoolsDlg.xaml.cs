@@ -28,7 +28,7 @@ namespace ObroLix.DrawingAndProductivity.UI
             View = new SpoolColorSettingsView(settings);
 
             this.InitializeComponent();
-            // The grid binds SpoolColorSettings on View through this DataContext.
+            // The grid binds SettingViews on View through this DataContext.
             this.DataContext = View;
         }
 

@@ -89,22 +89,7 @@ namespace ObroLix.Spools.UI
 
             if (_settingsView != null)
             {
-                var _searches = new SettingsXML<SelectAllLikeSettings>(RevitRunTime.SettingsFileLocation, null, null, true).XMLSettings?.Searches ?? new List<Search>();
-                // The quick tag controller works on Settings.QuickTagRules, so rule edits go into
-                // the same settings object that is saved.
-                _quickTagController = new QuickTag_RevitController(uiDoc, Settings.QuickTagRules, _searches);
-
-                _settingsView.CutTagRule = new SpoolSheetTagRule_ViewModel(Settings.CutTagRule, _quickTagController.QuickTag_FormData.ModelTags);
-                _settingsView.MaterialTagRule = new SpoolSheetTagRule_ViewModel(Settings.MaterialTagRule, _quickTagController.QuickTag_FormData.ModelTags);
-                _settingsView.JointTagRule = new SpoolSheetTagRule_ViewModel(Settings.JointTagRule, _quickTagController.QuickTag_FormData.ModelTags);
-                _settingsView.SizeTagRule = new SpoolSheetTagRule_ViewModel(Settings.SizeTagRule, _quickTagController.QuickTag_FormData.ModelTags);
-                // Text note type names are de-duplicated and sorted. Only the continuation rule
-                // offers them.
-                var textNotes = new FilteredElementCollector(uiDoc.Document).OfClass(typeof(TextNoteType)).Cast<TextNoteType>()
-                    .Select(x => x.Name).Distinct().OrderBy(x => x).ToList();
-                _settingsView.ContinuationTagRule = new SpoolSheetTagRule_ViewModel(Settings.ContinuationTagRule, _quickTagController.QuickTag_FormData.ModelTags, textNotes);
-
-                _settingsView.QuickTagViewModel = new QuickTag_ViewModel(Settings.QuickTagRules, _quickTagController);
+                setTagViewModels();
             }
 
             DataContext = _settingsView;
@@ -132,6 +117,29 @@ namespace ObroLix.Spools.UI
             refreshCustomTitleblockParameterNames();
 
             Log.Instance.Debug("RunCreateDIYSpoolSheetDlg end");
+        }
+
+        /// <summary>
+        /// The tag rules of Settings, and its quick tag rules, as the tag tab edits them.
+        /// </summary>
+        private void setTagViewModels()
+        {
+            var _searches = new SettingsXML<SelectAllLikeSettings>(RevitRunTime.SettingsFileLocation, null, null, true).XMLSettings?.Searches ?? new List<Search>();
+            // The quick tag controller works on Settings.QuickTagRules, so rule edits go into
+            // the same settings object that is saved.
+            _quickTagController = new QuickTag_RevitController(_uiDoc, Settings.QuickTagRules, _searches);
+
+            _settingsView.CutTagRule = new SpoolSheetTagRule_ViewModel(Settings.CutTagRule, _quickTagController.QuickTag_FormData.ModelTags);
+            _settingsView.MaterialTagRule = new SpoolSheetTagRule_ViewModel(Settings.MaterialTagRule, _quickTagController.QuickTag_FormData.ModelTags);
+            _settingsView.JointTagRule = new SpoolSheetTagRule_ViewModel(Settings.JointTagRule, _quickTagController.QuickTag_FormData.ModelTags);
+            _settingsView.SizeTagRule = new SpoolSheetTagRule_ViewModel(Settings.SizeTagRule, _quickTagController.QuickTag_FormData.ModelTags);
+            // Text note type names are de-duplicated and sorted. Only the continuation rule
+            // offers them.
+            var textNotes = new FilteredElementCollector(_uiDoc.Document).OfClass(typeof(TextNoteType)).Cast<TextNoteType>()
+                .Select(x => x.Name).Distinct().OrderBy(x => x).ToList();
+            _settingsView.ContinuationTagRule = new SpoolSheetTagRule_ViewModel(Settings.ContinuationTagRule, _quickTagController.QuickTag_FormData.ModelTags, textNotes);
+
+            _settingsView.QuickTagViewModel = new QuickTag_ViewModel(Settings.QuickTagRules, _quickTagController);
         }
 
         private void getDefaultSettingsFromAppData()
@@ -322,8 +330,8 @@ namespace ObroLix.Spools.UI
         }
 
         /// <summary>
-        /// Loads the chosen file into a new settings view model. SettingsPath is not changed, and
-        /// any error is swallowed.
+        /// Loads the chosen file into a new settings view model, which the dialog then shows.
+        /// SettingsPath is not changed, and any error is swallowed.
         /// </summary>
         private void btnOpen_Click(object sender, RoutedEventArgs e)
         {
@@ -339,8 +347,12 @@ namespace ObroLix.Spools.UI
 
                 var settings = SpoolSheetSettings.GetFromModelOrUser(_doc, dialog.FileName);
 
+                initializeBetaDimensionRules(settings);
                 _settingsView = new SpoolSheetSettingsView_4_4_2_2(settings, _doc);
-                this.NotifyPropertyChanged(nameof(_settingsView));
+                Settings = settings;
+                setTagViewModels();
+                DataContext = _settingsView;
+                this.NotifyPropertyChanged(nameof(DimensionDataModel));
             }
             catch
             {

@@ -390,6 +390,8 @@ namespace ObroLix.Spools.Views
             }
         }
 
+        protected override void updateVisibilityGraphicsOnSelection() => updateVisibilityGraphics();
+
         private bool AreElementsVisibleInView(View view, ICollection<ElementId> elementIds)
         {
             try

@@ -301,6 +301,14 @@ namespace ObroLix.Spools.Views
         public SpoolSheetTagRule_ViewModel ContinuationTagRule { get; set; }
         public QuickTag_ViewModel QuickTagViewModel { get; set; }
 
+        /// <summary>
+        /// The tag tab's parameter selector: the BIMPro parameters a spool sheet fills, each
+        /// listed under its own name.
+        /// </summary>
+        public Dictionary<string, string> BuiltInTagValues { get; } = SpoolSheetSettings.BimProParameters.Distinct().ToDictionary(p => p);
+
+        public string BuiltInTagValue { get; set; }
+
         #endregion
 
         #region Schedules
