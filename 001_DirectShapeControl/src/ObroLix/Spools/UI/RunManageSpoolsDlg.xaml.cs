@@ -59,6 +59,13 @@ namespace ObroLix.Spools.UI
 			{
 				_formLoading = false;
 				Subscribe(DataModel);
+				// In the pane, the window that closes is the one that hosts it.
+				var window = Window.GetWindow(this);
+				if (window != null)
+				{
+					window.Closing -= window_Closing;
+					window.Closing += window_Closing;
+				}
 			}
             catch (Exception ex)
 			{

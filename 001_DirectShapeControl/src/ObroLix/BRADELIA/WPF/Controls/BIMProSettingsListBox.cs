@@ -1,14 +1,18 @@
+using BradeLia.Common.Interfaces;
 using BradeLia.UI.Extensions;
 using System.Collections;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 namespace ObroLix.BRADELIA.WPF.Controls
 {
     /// <summary>
-    /// The list of settings rules in the settings windows. Delete removes the selected rules,
+    /// The list of settings rules in the settings windows. Add asks the list's operator for a new
+    /// rule, a double click edits the selected one, and Delete removes the selected rules,
     /// once PreviewDeletion has not been handled; a rule becoming selected or unselected is
     /// reported through SelectedRulesChanged.
     /// </summary>
@@ -74,7 +78,30 @@ namespace ObroLix.BRADELIA.WPF.Controls
         public BIMProSettingsListBox()
         {
             SelectionMode = SelectionMode.Extended;
+
+            // The rules, under an Add button that asks the list's operator for a new rule; with no
+            // operator, as in BIMProSettingsWindow, which has its own, the button is hidden.
+            var add = new FrameworkElementFactory(typeof(Button));
+            add.SetValue(ContentControl.ContentProperty, "Add");
+            add.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Left);
+            add.SetValue(DockPanel.DockProperty, Dock.Bottom);
+            add.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((s, e) => SettingsOperator?.AddSettingsItem()));
+            add.AddHandler(LoadedEvent, new RoutedEventHandler((s, e) =>
+                ((UIElement)s).Visibility = SettingsOperator == null ? Visibility.Collapsed : Visibility.Visible));
+            var rules = new FrameworkElementFactory(typeof(ScrollViewer));
+            rules.AppendChild(new FrameworkElementFactory(typeof(ItemsPresenter)));
+            var panel = new FrameworkElementFactory(typeof(DockPanel));
+            panel.AppendChild(add);
+            panel.AppendChild(rules);
+            Template = new ControlTemplate(typeof(BIMProSettingsListBox)) { VisualTree = panel };
         }
+
+        /// <summary>
+        /// Adds the list's new rules: its data context when that is an operator, else the window or
+        /// control that holds the list.
+        /// </summary>
+        public IBIMProSettingsListBoxOperator SettingsOperator =>
+            DataContext as IBIMProSettingsListBoxOperator ?? this.FindSettingsOperatorParent();
 
         /// <summary>
         /// Checks every listed rule, or unchecks them all when all are checked already.
@@ -88,13 +115,33 @@ namespace ObroLix.BRADELIA.WPF.Controls
 
         /// <summary>
         /// With no item layout given, a rule shows in the card it gives; the card's data context is
-        /// the rule.
+        /// the rule. A rule that expands shows its expanded card while it is being edited.
         /// </summary>
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
             base.PrepareContainerForItemOverride(element, item);
-            if (ItemTemplate == null && item is IBIMProSettingsRule rule && element is ListBoxItem container)
+            if (ItemTemplate != null || !(element is ListBoxItem container))
+                return;
+
+            if (item is IBIMProSettingsRule rule)
                 container.Content = rule.GetCollapsedCard();
+            else if (item is IBIMProSettingsRuleExpandable expandable)
+            {
+                void showCard() => container.Content = expandable.IsBeingEdited ? expandable.GetExpandedCard() : expandable.GetCollapsedCard();
+                showCard();
+                if (expandable is INotifyPropertyChanged notifying)
+                    notifying.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(IEditable.IsBeingEdited)) showCard(); };
+            }
+        }
+
+        /// <summary>
+        /// A double click edits the selected rule; it stays in edit until it is unselected.
+        /// </summary>
+        protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (SelectedItem is IEditable rule)
+                rule.IsBeingEdited = true;
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
@@ -104,6 +151,8 @@ namespace ObroLix.BRADELIA.WPF.Controls
             {
                 if (rule is ISelectable selectable)
                     selectable.IsSelected = SelectedItems.Contains(rule);
+                if (rule is IEditable editable && !SelectedItems.Contains(rule))
+                    editable.IsBeingEdited = false;
                 RaiseEvent(new SelectedRulesChangedEventArgs(SelectedRulesChangedEvent, rule));
             }
         }
