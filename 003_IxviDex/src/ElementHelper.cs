@@ -17,10 +17,26 @@ namespace IxviDex
         {
             
             //get all the types in the assembly
-            Type[] types = Assembly.GetExecutingAssembly().GetTypes();
+            Type[] types = Assembly.GetExecutingAssembly().GetLoadableTypes();
 
             //get the type with the same name as the elementTypeName and return it
             return types.FirstOrDefault(type => type.Name == elementTypeName);
+        }
+
+        /// <summary>
+        /// The assembly's types that load: where the Windows desktop runtime is missing, the types built
+        /// on it (the WPF views) do not, and GetTypes throws for them.
+        /// </summary>
+        internal static Type[] GetLoadableTypes(this Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(type => type != null).ToArray();
+            }
         }
     }
 }

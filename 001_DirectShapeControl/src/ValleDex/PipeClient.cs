@@ -51,8 +51,10 @@ namespace ValleDex
             xmlSerializer.Serialize(client, obj);
 
             // Blocks until the server has read everything, so a later write or Close does not
-            // overtake it.
-            client.WaitForPipeDrain();
+            // overtake it. Unix has no drain wait (it throws there), nor needs one: closing its
+            // socket drops nothing written.
+            if (OperatingSystem.IsWindows())
+                client.WaitForPipeDrain();
         }
 
         public void Serialize(params object[] objects)

@@ -38,14 +38,16 @@ namespace CalviRex
 
         /// <summary>
         /// Writes <paramref name="obj"/> as XML of its own type (a reply need not be a
-        /// <typeparamref name="T"/>) and waits until the client has read it.
+        /// <typeparamref name="T"/>) and waits until the client has read it (on Windows: Unix has no drain
+        /// wait, nor needs one, since closing its socket drops nothing written).
         /// </summary>
         public void Serialize(object obj)
         {
             if (obj == null)
                 throw new ArgumentNullException(nameof(obj));
             serializerFor(obj.GetType()).Serialize(this.server, obj);
-            this.server.WaitForPipeDrain();
+            if (OperatingSystem.IsWindows())
+                this.server.WaitForPipeDrain();
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace CalviRex
             var instanceType = ElementHelper.GetElementType(initialMessage.DataType);
             var genericService = typeof(MessageService<>).MakeGenericType(instanceType);
 
-            var serviceType = Assembly.GetExecutingAssembly().GetTypes()
+            var serviceType = Assembly.GetExecutingAssembly().GetLoadableTypes()
                 .FirstOrDefault(type => genericService.IsAssignableFrom(type));
 
             if (serviceType == null)
