@@ -1,10 +1,15 @@
+using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using DirectShapeManagement.ViewModels;
 using BradeLia.Logging;
 using BradeLia.ViewModels;
+using CydeVio;
+using CydeVio.UserControls;
+using ObroLix.Spools.Views;
 
 namespace DirectShapeManagement.Views
 {
@@ -25,6 +30,8 @@ namespace DirectShapeManagement.Views
             DataModel = dataModel;
             DataContext = dataModel;
             InitializeComponent();
+            // Auto Rename raises this (with no null check) once it has renamed.
+            dataModel.OnSelectAllTriggered += DataModel_OnSelectAllTriggered;
 
             stopwatch?.Stop();
             Log.Instance.Info($"Hanger manager pane created in {stopwatch?.ElapsedMilliseconds ?? 0} ms");
@@ -53,5 +60,64 @@ namespace DirectShapeManagement.Views
         private void ExportCsv_Click(object sender, RoutedEventArgs e) => DataModel.ExportCSV(SelectedRows);
 
         private void ExportPdf_Click(object sender, RoutedEventArgs e) => DataModel.ExportPDF(SelectedRows);
+
+        /// <summary>
+        /// The hangers were all (re)selected: the pane's count and select-all state follow.
+        /// </summary>
+        private void DataModel_OnSelectAllTriggered(object sender, EventArgs e) => DataModel.NotifyBindings();
+
+        private void SelectInModel_Click(object sender, RoutedEventArgs e) => DataModel.SelectInModel();
+
+        /// <summary>
+        /// Each toggle's binding has set its flag before the click: pressed in applies it to the
+        /// ticked hangers, released undoes it.
+        /// </summary>
+        private void Isolate_Click(object sender, RoutedEventArgs e)
+        {
+            if ((sender as ToggleButton)?.IsChecked == true) DataModel.IsolateSelection();
+            else DataModel.IsolateReset();
+        }
+
+        private void Ghost_Click(object sender, RoutedEventArgs e)
+        {
+            if ((sender as ToggleButton)?.IsChecked == true) DataModel.GhostSelection();
+            else DataModel.GhostReset();
+        }
+
+        private void ScopeBox_Click(object sender, RoutedEventArgs e)
+        {
+            if ((sender as ToggleButton)?.IsChecked == true) DataModel.ScopeBoxSelection();
+            else DataModel.ScopeBoxReset();
+        }
+
+        /// <summary>
+        /// Gives the ticked hangers the chosen package. Without a loaded job the model loads it and
+        /// answers false, and the click is to be repeated.
+        /// </summary>
+        private void SetPackage_Click(object sender, RoutedEventArgs e)
+        {
+            if (packagesComboBox.SelectedItem is CheckBoxPackageViewModel package && DataModel.ValidateJobForPackageSelection())
+            {
+                DataModel.SetPackageData(package.PackageId);
+            }
+        }
+
+        private void NewPackage_Click(object sender, RoutedEventArgs e)
+        {
+            if (DataModel.ValidateJobForPackageSelection())
+            {
+                DataModel.CreatePackage();
+            }
+        }
+
+        private void SetArea_Click(object sender, RoutedEventArgs e) => DataModel.SetArea(areaTextBox.Text);
+
+        private void ColumnFilter_SelectionChanged(object sender, FilterSelectionEventArgs2 e)
+        {
+            if (sender is FilterButton filterButton)
+            {
+                DataModel.ApplyFilter(filterButton.FilterProperty, filterButton.ColumnName, e.SelectedItems.OfType<FilterListItem>());
+            }
+        }
     }
 }

@@ -1045,8 +1045,8 @@ namespace DirectShapeRevitManagement.ViewModels
         this.ReselectHangers((IEnumerable<HangerParameter_ViewModel>) parameterViewModelList);
         SelectedProcessedHangers.Clear();
         UpdateHangerView();
-        // This throws if nothing subscribes to OnSelectAllTriggered; the exception is caught below
-        // and reported as a failed rename.
+        // The pane (HangerManagerDlgDockable) subscribes to OnSelectAllTriggered; with no
+        // subscriber this would throw, and the catch below would report a failed rename.
         this.OnSelectAllTriggered((object) this, new EventArgs());
       }
       catch (Exception ex)
