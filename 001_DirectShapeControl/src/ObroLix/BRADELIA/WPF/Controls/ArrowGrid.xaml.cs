@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Numerics;
 using System.Windows;
 using System.Windows.Controls;
@@ -66,6 +68,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
 			// VectorDirection is updated before the event is raised, so handlers already read the
 			// new vector.
 			arrowGrid.OnSelectedDirectionChanged();
+			arrowGrid.showSelectedDirection();
 
 			arrowGrid.raiseSelectedDirectionChangedEvent((Direction)dependencyPropertyChangedEventArgs.OldValue, (Direction)dependencyPropertyChangedEventArgs.NewValue);
 		}
@@ -133,6 +136,32 @@ namespace ObroLix.BRADELIA.WPF.Controls
 		public ArrowGrid()
 		{
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// An arrow's Tag names the direction it points to with PointsInwards off; pointing inwards
+		/// gives the reverse, four steps on in the clockwise order LeftToRight (1) to
+		/// BottomLeftToTopRight (8).
+		/// </summary>
+		private Direction arrowDirection(FrameworkElement arrow)
+		{
+			var direction = (Direction)Enum.Parse(typeof(Direction), (string)arrow.Tag);
+			return PointsInwards ? (Direction)(((int)direction + 3) % 8 + 1) : direction;
+		}
+
+		private void arrow_Click(object sender, RoutedEventArgs e)
+		{
+			if (e.OriginalSource is RadioButton arrow)
+				SelectedDirection = arrowDirection(arrow);
+		}
+
+		/// <summary>
+		/// Checks the arrow of the selected direction; None checks none.
+		/// </summary>
+		private void showSelectedDirection()
+		{
+			foreach (var arrow in arrowsPanel.Children.OfType<RadioButton>())
+				arrow.IsChecked = arrowDirection(arrow) == SelectedDirection;
 		}
 		
 		public Thickness		BorderThickness			{	get => (Thickness)GetValue(BorderThicknessProperty);		set => SetValue(BorderThicknessProperty, value);		}
