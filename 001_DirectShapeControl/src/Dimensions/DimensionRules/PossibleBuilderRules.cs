@@ -18,7 +18,7 @@ namespace Dimensions.DimensionRules
     /// name without the suffix, so renaming the class does not change the serialized tag.
     /// </summary>
     [XmlType("DimensionRule_Offsets")]
-    public class DimensionRule_Offsets_4_4_2_2 : IDimensionRule_4_4_2_2, IDimensionOptions_Linear
+    public class DimensionRule_Offsets_4_4_2_2 : IDimensionRule_4_4_2_2, IDimensionOptions_Linear, IBIMProSettingsRule
     {
         public override BradeLiaDimensions BradeLiaDimension => BradeLiaDimensions.Offsets;
 
@@ -379,7 +379,7 @@ namespace Dimensions.DimensionRules
     /// Angle rule with angular styling and only a collapsed card.
     /// </summary>
     [XmlType("DimensionRule_Angles")]
-    public class DimensionRule_Angles_4_4_2_2 : IDimensionRule_4_4_2_2, IDimensionOptions_Angular
+    public class DimensionRule_Angles_4_4_2_2 : IDimensionRule_4_4_2_2, IDimensionOptions_Angular, IBIMProSettingsRule
     {
         public override BradeLiaDimensions BradeLiaDimension => BradeLiaDimensions.Angles;
         internal override BradeliaDimensionStyleType BradeliaDimensionStyleType => BradeliaDimensionStyleType.Angular;
@@ -402,7 +402,7 @@ namespace Dimensions.DimensionRules
     /// Rotation rule; same shape as the angle rule, with its own dimension kind.
     /// </summary>
     [XmlType("DimensionRule_Rotations")]
-    public class DimensionRule_Rotations_4_4_2_2 : IDimensionRule_4_4_2_2, IDimensionOptions_Angular
+    public class DimensionRule_Rotations_4_4_2_2 : IDimensionRule_4_4_2_2, IDimensionOptions_Angular, IBIMProSettingsRule
     {
         public override BradeLiaDimensions BradeLiaDimension => BradeLiaDimensions.Rotations;
         internal override BradeliaDimensionStyleType BradeliaDimensionStyleType => BradeliaDimensionStyleType.Angular;
@@ -425,7 +425,7 @@ namespace Dimensions.DimensionRules
     /// Grid-to-grid rule; it checks its own validity and has no preview picture.
     /// </summary>
     [XmlType("DimensionRule_GridToGrid")]
-    public class DimensionRule_GridToGrid_4_4_2_2 : IDimensionRule_4_4_2_2
+    public class DimensionRule_GridToGrid_4_4_2_2 : IDimensionRule_4_4_2_2, IBIMProSettingsRule
     {
         #region DimensionStyle
         [AttributeDefaultValue(Common.Enumerations.DimensionStyleOptions.None)]
@@ -487,7 +487,7 @@ namespace Dimensions.DimensionRules
     /// Layout rule; a reference point must be chosen before the dimension type is checked.
     /// </summary>
     [XmlType("DimensionRule_Layout")]
-    public class DimensionRule_Layout_4_4_2_2 : IDimensionRule_4_4_2_2
+    public class DimensionRule_Layout_4_4_2_2 : IDimensionRule_4_4_2_2, IBIMProSettingsRule
     {
         #region MeasureFrom
         [AttributeDefaultValue(MeasurementReferenceOptions.None)]

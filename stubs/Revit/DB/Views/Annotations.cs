@@ -74,6 +74,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Reference> taggedReferences = new List<Reference>();
         private readonly Dictionary<Reference, XYZ> leaderEnds = new Dictionary<Reference, XYZ>();
+        private readonly Dictionary<Reference, XYZ> leaderElbows = new Dictionary<Reference, XYZ>();
 
         public XYZ TagHeadPosition { get; set; } = XYZ.Zero;
 
@@ -96,6 +97,10 @@ namespace Autodesk.Revit.DB
             taggedReferences.Select(r => Document.GetElement(r.ElementId)).Where(e => e != null).ToList();
 
         public void SetLeaderEnd(Reference referenceTagged, XYZ pnt) => leaderEnds[referenceTagged] = pnt;
+
+        public void SetLeaderElbow(Reference referenceTagged, XYZ pnt) => leaderElbows[referenceTagged] = pnt;
+
+        public XYZ GetLeaderElbow(Reference referenceTagged) => leaderElbows[referenceTagged];
     }
 
     /// <summary>A text note: keeps its position, directions, size and leaders.</summary>

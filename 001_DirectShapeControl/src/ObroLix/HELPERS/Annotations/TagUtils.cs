@@ -74,7 +74,7 @@ namespace ObroLix.HELPERS.Annotations
                 try
                 {
                     var positions = new ElementPositionManager(element, view);
-                    var tag = createTag(view, element, tagSymbol, addLeader, addLeaderGap, positions.GetPosition(annotationPositionType));
+                    var tag = createTag(view, element, tagSymbol, addLeader, addLeaderElbow, addLeaderGap, positions.GetPosition(annotationPositionType), positions.GetPosition(AnnotationPositionType.Center));
                     if (tag != null)
                         tags.Add(tag);
                 }
@@ -147,7 +147,7 @@ namespace ObroLix.HELPERS.Annotations
                     if (cell == null)
                         continue;
 
-                    var tag = createTag(view, element.Element, tagSymbol, rule?.AddLeader ?? true, rule?.AddLeaderGap ?? false, cell.GetCenterCoordinate());
+                    var tag = createTag(view, element.Element, tagSymbol, rule?.AddLeader ?? true, rule?.AddLeaderElbow ?? false, rule?.AddLeaderGap ?? false, cell.GetCenterCoordinate(), point);
                     if (tag == null)
                         continue;
 
@@ -162,7 +162,11 @@ namespace ObroLix.HELPERS.Annotations
             return tags;
         }
 
-        private static IndependentTag createTag(View view, Element element, FamilySymbol tagSymbol, bool addLeader, bool addLeaderGap, XYZ headPosition)
+        /// <summary>
+        /// The elbow is level with the head, halfway across the view from the head to the
+        /// element's point, so the leader ends in a flat shoulder at the tag.
+        /// </summary>
+        private static IndependentTag createTag(View view, Element element, FamilySymbol tagSymbol, bool addLeader, bool addLeaderElbow, bool addLeaderGap, XYZ headPosition, XYZ elementPoint)
         {
             if (headPosition == null)
                 return null;
@@ -172,6 +176,11 @@ namespace ObroLix.HELPERS.Annotations
             if (tag != null && addLeader && addLeaderGap)
             {
                 tag.LeaderEndCondition = LeaderEndCondition.Free;
+            }
+            if (tag != null && addLeader && addLeaderElbow)
+            {
+                var across = headPosition.Subtract(elementPoint).DotProduct(view.RightDirection) / 2.0;
+                tag.SetLeaderElbow(reference, headPosition.Subtract(view.RightDirection.Multiply(across)));
             }
             return tag;
         }

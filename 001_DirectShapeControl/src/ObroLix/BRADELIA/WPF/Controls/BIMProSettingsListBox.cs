@@ -115,11 +115,14 @@ namespace ObroLix.BRADELIA.WPF.Controls
 
         /// <summary>
         /// With no item layout given, a rule shows in the card it gives; the card's data context is
-        /// the rule. A rule that expands shows its expanded card while it is being edited.
+        /// the rule. A rule that expands shows its expanded card while it is being edited. A rule
+        /// saved as selected shows selected.
         /// </summary>
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
             base.PrepareContainerForItemOverride(element, item);
+            if (item is ISelectable { IsSelected: true })
+                Selector.SetIsSelected(element, true);
             if (ItemTemplate != null || !(element is ListBoxItem container))
                 return;
 
