@@ -72,6 +72,26 @@ namespace BIMPro.Tests.FieldPoints
         }
 
         [Fact]
+        public void TheStartNumberGivenInThePlacementDialogIsWhereNamesStart()
+        {
+            var doc = newModel(out FamilySymbol symbol);
+            var plan = doc.AddElement(new ViewPlan { LevelId = doc.AddElement(new Level()).Id });
+            var gridA = doc.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(0, 5, 0), new XYZ(20, 5, 0)) });
+            var gridB = doc.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(8, 0, 0), new XYZ(8, 20, 0)) });
+            var settings = new PointPlacementSettings();
+            settings.AddAnyMissingSettings();
+
+            // The dialog edits the setting of the chosen type; the command then takes that setting.
+            var shown = new PointPlacementSettingsView(settings).Settings.Single(s => s.PointTypeDisplay == "Control");
+            shown.Prefix = "CP-";
+            shown.Suffix = "20";
+            var setting = settings.Settings.Single(p => p.Type == FieldPointType.Control);
+
+            var id = Assert.Single(FieldPointHelpers.PlaceControlPoints(plan, new[] { gridA, gridB }.ToList(), setting, symbol));
+            Assert.Equal("CP-20", text(doc.GetElement(id), KeyDefs.BIMPro.FpPointName));
+        }
+
+        [Fact]
         public void AReportedPointIsMovedIntoTheCoordinateSystemThenScaledAndRounded()
         {
             var doc = newModel(out FamilySymbol symbol);

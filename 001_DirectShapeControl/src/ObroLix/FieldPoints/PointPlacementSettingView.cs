@@ -21,6 +21,15 @@ namespace ObroLix.FieldPoints
             set => _setting.Prefix = value;
         }
 
+        /// <summary>
+        /// The number the placed points' names count up from.
+        /// </summary>
+        public string Suffix
+        {
+            get => _setting.Suffix;
+            set => _setting.Suffix = value;
+        }
+
         public string Description
         {
             get => _setting.Description;

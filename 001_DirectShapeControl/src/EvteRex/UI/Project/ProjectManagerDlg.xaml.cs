@@ -41,6 +41,10 @@ namespace EvteRex.UI.Project
 
         private void okay_Click(object sender, RoutedEventArgs e)
         {
+            // The command assigns the chosen job, so OK needs one.
+            if (this.ProjectManagerViewModel.SelectedProject == null)
+                return;
+
             // Setting DialogResult to true is what tells a ShowDialog caller the choice was
             // confirmed; cancel leaves it unset.
             this.DialogResult = true;

@@ -69,11 +69,12 @@ namespace ObroLix.FieldPoints.UI
             InitializeComponent();
 
             cmbPointType.ItemsSource = pointTypeList;
+            // The status list is set before the data context, so the combo shows the setting's
+            // saved status.
+            cmbStatus.ItemsSource = statusList;
             // Setting SelectedIndex here raises PointType_SelectionChanged, so _settingsView and
             // _config must already be assigned above.
             cmbPointType.SelectedIndex = 0;
-            cmbStatus.ItemsSource = statusList;
-            cmbStatus.SelectedIndex = 0;
         }
 
         /// <summary>

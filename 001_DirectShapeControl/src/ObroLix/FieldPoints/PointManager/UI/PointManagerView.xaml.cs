@@ -3,6 +3,7 @@ using FieldPoints.PointManager;
 using ObroLix.FieldPoints.PointManager.ViewModels;
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Logging;
+using BradeLia.UI.Extensions;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;
@@ -83,13 +84,60 @@ namespace ObroLix.FieldPoints.PointManager.UI
             DataModel.SelectionChanged();
         }
 
+        /// <summary>
+        /// Hands a finished cell edit to the view model's change for its column: a name to its
+        /// own point, any other value to every selected point (coordinates only to points that are
+        /// not nested). It runs before the cell's binding writes back, so the value is read from
+        /// the editing element.
+        /// </summary>
+        private void tblFieldPoints_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+        {
+            if (e.EditAction == DataGridEditAction.Cancel || !(e.Row.Item is FieldPointViewModel point))
+            {
+                return;
+            }
+
+            var points = tblFieldPoints.SelectedItems.OfType<FieldPointViewModel>().ToList();
+            string text = (e.EditingElement as TextBox)?.Text;
+            object picked = e.EditingElement.GetChildOfType<ComboBox>()?.SelectedItem;
+
+            if (e.Column == nameColumn) DataModel.ChangeFieldPointName(point, text);
+            else if (e.Column == descriptionColumn) DataModel.ChangedFieldPointDescriptions(points, text);
+            else if (e.Column == typeColumn && picked is string type) DataModel.ChangedFieldPointTypes(points, point.Category, point.IsNewVersion, type);
+            else if (e.Column == statusColumn && picked is FieldPointStatus status) DataModel.ChangedFieldPointStatuses(points, status);
+            else if (e.Column == layerColumn) DataModel.ChangeFieldPointLayers(points, text);
+            else if (e.Column == customParameter1Column) DataModel.ChangeFieldPointCustomParams1(points, text);
+            else if (e.Column == customParameter2Column) DataModel.ChangeFieldPointCustomParams2(points, text);
+            else if (e.Column == customParameter3Column) DataModel.ChangeFieldPointCustomParams3(points, text);
+            else if (e.Column == xColumn || e.Column == yColumn || e.Column == zColumn)
+            {
+                int coordinateType = e.Column == xColumn ? 0 : e.Column == yColumn ? 1 : 2;
+                foreach (FieldPointViewModel movedPoint in points.Where(p => !p.Nested))
+                {
+                    new[] { movedPoint.X, movedPoint.Y, movedPoint.Z }[coordinateType].DisplayValue = text;
+                }
+
+                DataModel.ChangedFieldPointCoordinates(points, coordinateType, text);
+            }
+        }
+
         private void btnUpdate_Click(object sender, RoutedEventArgs e) => DataModel.UpdateFieldPoints();
 
         private void btnDelete_Click(object sender, RoutedEventArgs e) => DataModel.DeleteFieldPoints();
 
         private void btnSelectInModel_Click(object sender, RoutedEventArgs e) => DataModel.SelectPointsInModel();
 
-        private void btnRenumber_Click(object sender, RoutedEventArgs e) => DataModel.RenumberFieldPoints();
+        /// <summary>
+        /// The renumber dialog holds the choices the renumbering reads, so the points are
+        /// renumbered only after it is applied.
+        /// </summary>
+        private void btnRenumber_Click(object sender, RoutedEventArgs e)
+        {
+            if (DataModel.ShowRenumberFieldPointsDialog(out _))
+            {
+                DataModel.RenumberFieldPoints();
+            }
+        }
 
         private void btnImport_Click(object sender, RoutedEventArgs e) => DataModel.ImportFieldPoints();
 
