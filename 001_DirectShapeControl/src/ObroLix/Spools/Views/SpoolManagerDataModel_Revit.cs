@@ -362,6 +362,33 @@ namespace ObroLix.Spools.Views
             return settings;
         }
 
+        /// <summary>
+        /// The upload options of the upload settings; each change is saved with the model's
+        /// settings, which the upload reads first.
+        /// </summary>
+        public bool UploadFamilyInstanceSubComponents
+        {
+            get => uploadSettings.UploadFamilyInstanceSubComponents;
+            set { uploadSettings.UploadFamilyInstanceSubComponents = value; saveUploadSettings(); }
+        }
+
+        public bool UploadFabricationAncillaries
+        {
+            get => uploadSettings.UploadFabricationAncillaries;
+            set { uploadSettings.UploadFabricationAncillaries = value; saveUploadSettings(); }
+        }
+
+        public bool UploadHangerCuts
+        {
+            get => uploadSettings.UploadHangerCuts;
+            set { uploadSettings.UploadHangerCuts = value; saveUploadSettings(); }
+        }
+
+        private UploadDrawingsSettings uploadSettings => _settings ??= getSettings();
+
+        private void saveUploadSettings() =>
+            _settings.SerializeToXml(DocUtils.GetModelOrUserSettingsPathName(SettingsType.UploadDrawingsSettings, _uiDoc.Document.PathName));
+
         private void updateVisibilityGraphics()
         {
             // Nothing is reapplied unless some view mode is on and at least one spool is selected.
