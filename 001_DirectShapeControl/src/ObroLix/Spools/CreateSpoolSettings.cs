@@ -64,12 +64,11 @@ namespace ObroLix.Spools
             _spoolDraggableSettings ??= new SpoolNamingDraggableSettings_ViewModel(SpoolNamingSettings.SpoolSettings);
 
         /// <summary>
-        /// Drops the user defined tokens.
+        /// Drops the user defined tokens, in the list the token editor shows.
         /// </summary>
         public void ResetSpoolSettings()
         {
-            SpoolNamingSettings = newSpoolNamingSettings();
-            _spoolDraggableSettings = null;
+            SpoolNamingSettings.SpoolSettings.Clear();
         }
 
         private static SpoolNamingConfiguration<DraggableSetting> newSpoolNamingSettings() =>

@@ -12,8 +12,8 @@ namespace Tags.UI
     public partial class QuickTagListCtrl : UserControl, BradeLia.UI.Extensions.IBIMProSettingsListBoxOperator
     {
         /// <summary>
-        /// Cached on first read; later changes to DataContext are not picked up once a view model
-        /// has been found.
+        /// Read from DataContext on every use, so Add goes into the rules shown, also after an
+        /// import replaces the view model.
         /// </summary>
         private QuickTag_ViewModel viewModel;
 
@@ -21,8 +21,7 @@ namespace Tags.UI
         {
             get
             {
-                if (viewModel == null)
-                    viewModel = this.DataContext as QuickTag_ViewModel;
+                viewModel = this.DataContext as QuickTag_ViewModel;
 
                 return viewModel;
             }

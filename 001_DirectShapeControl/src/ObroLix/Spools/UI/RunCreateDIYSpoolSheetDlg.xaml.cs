@@ -63,11 +63,13 @@ namespace ObroLix.Spools.UI
         internal QuickTag_RevitController _quickTagController { get; private set; }
 
         public BIMProWindow.ExitState ExitState { get; private set; }
-        public bool ShowCancel { get; set; } = true;
-        public bool ShowOkay { get; set; } = true;
-        public bool ShowSaveAs { get; set; } = true;
-        public bool ShowSaveAndClose { get; set; } = true;
-        public bool ShowSaveAsClose { get; set; }
+        // The footer buttons follow these; callers set them after the window is built.
+        private bool _showCancel = true, _showOkay = true, _showSaveAs = true, _showSaveAndClose = true, _showSaveAsClose;
+        public bool ShowCancel { get => _showCancel; set { _showCancel = value; NotifyPropertyChanged(); } }
+        public bool ShowOkay { get => _showOkay; set { _showOkay = value; NotifyPropertyChanged(); } }
+        public bool ShowSaveAs { get => _showSaveAs; set { _showSaveAs = value; NotifyPropertyChanged(); } }
+        public bool ShowSaveAndClose { get => _showSaveAndClose; set { _showSaveAndClose = value; NotifyPropertyChanged(); } }
+        public bool ShowSaveAsClose { get => _showSaveAsClose; set { _showSaveAsClose = value; NotifyPropertyChanged(); } }
         private bool updatedPlacementToCustom { get; set; }
 
         internal RunCreateDiySpoolSheetDlg(UIDocument uiDoc, string settingsPath = null)

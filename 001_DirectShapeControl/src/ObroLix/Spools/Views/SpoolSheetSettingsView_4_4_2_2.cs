@@ -10,7 +10,9 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Tags.UI.ViewModel;
+using ViewFrames.Schedules;
 using ViewFrames.Sheets;
+using ViewFrames.UI.ViewModels;
 using ViewFrames_Revit.Sheets;
 using ViewFrames_Revit.Views;
 
@@ -54,6 +56,9 @@ namespace ObroLix.Spools.Views
                 settings.PlanViewSettings.Select(p => new ViewCreationPlanSettingView(doc, p, ViewPlanTemplateNames)));
 
             setParameterMapViews();
+
+            ConduitSchedule = new ConduitSchedule_VM(settings.ConduitScheduleSettings);
+            OtherTab = new OtherTab_VM(settings.OtherTabSettings, new OtherTabModelData_Revit(doc));
         }
 
         internal SpoolSheetSettings GetSettings() => _settings;
@@ -314,6 +319,12 @@ namespace ObroLix.Spools.Views
         #region Schedules
 
         public List<string> ScheduleViewTemplates { get; }
+
+        /// <summary>
+        /// The Electrical and Other schedule tabs, over the settings' conduit bend and other schedules.
+        /// </summary>
+        public ConduitSchedule_VM ConduitSchedule { get; }
+        public OtherTab_VM OtherTab { get; }
 
         /// <summary>
         /// Sheet positions by their descriptions, as the location lists offer them.

@@ -1,3 +1,4 @@
+using BradeLia.Net.Extensions.Primitives;
 using BradeLia.ViewModels;
 using System.Collections.Generic;
 using ViewFrames.Schedules;
@@ -35,6 +36,11 @@ namespace ViewFrames.UI.ViewModels
             get => Definition.ViewTemplateName;
             set => NotifyPropertyChanged(() => Definition.ViewTemplateName = value, nameof(ViewTemplateName));
         }
+
+        /// <summary>
+        /// The positions a row offers, as the conduit bend rows offer them.
+        /// </summary>
+        public Dictionary<SheetPositionType, string> SheetPositions { get; } = EnumExtensions.GetDescriptionMap<SheetPositionType>(x => x != SheetPositionType.Overall && x != SheetPositionType.Custom);
 
         public SheetPositionType Position
         {
