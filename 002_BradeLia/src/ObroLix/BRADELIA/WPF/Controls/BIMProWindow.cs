@@ -83,6 +83,9 @@ namespace ObroLix.BRADELIA.WPF.Controls
 			this.Background = new BrushConverter().ConvertFrom(Theme.BackgroundPrimary) as Brush;
 			this.Foreground = new BrushConverter().ConvertFrom(Theme.ForegroundPrimary) as Brush;
 
+			AddBradeliaResourceDictionary();
+			SetContentToBIMProWindow();
+
 			// This subscription keeps a reference to the window. It is removed in Window_Closing
 			// along with the other handlers.
 			this.ContentPropertyDescriptor?.AddValueChanged(this, OnWindowContentChanged);
