@@ -28,6 +28,8 @@ namespace ObroLix.DrawingAndProductivity.UI
             // A null or whitespace title falls back to "Selection Order".
             Title = string.IsNullOrWhiteSpace(title) ? "Selection Order" : title;  
             HasIsolate = hasIsolate;
+            // Set last: Title and HasIsolate do not notify, so the bindings read them once set.
+            DataContext = this;
         }
         private void Finish_Click(object sender, RoutedEventArgs e)
         {
