@@ -7,11 +7,12 @@ namespace DirectShapeControl.UI.Views.Settings
     /// Window of the advanced trapeze hanger settings; TrapezeSettingsController sets its data
     /// context and opens and closes it.
     /// </summary>
-    public class TrapezeHangerSettingsWindow : BIMProWindow
+    public partial class TrapezeHangerSettingsWindow : BIMProWindow
     {
         public TrapezeHangerSettingsWindow()
         {
             this.MergeBradeLiaResourceDictionary();
+            InitializeComponent();
         }
     }
 }
