@@ -1,9 +1,13 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using BradeLia.Maths.Units;
+using BradeLia.Revit.FabricationServices;
+using CydeVio.UserControls.MultiSearchComboBoxItems;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using DirectShapeControl.Model.Rules;
+using DirectShapeControl.UI.ViewModel.Rules;
 using DirectShapeControl.Utils;
 using Newtonsoft.Json;
 using Rules;
@@ -80,6 +84,39 @@ namespace BIMPro.Tests.DirectShapeControl
 
             Assert.Equal("Clevis", rule.Conditions[HangerRuleAssignment.SINGLE].Single().HangerType);
             Assert.Empty(rule.Conditions[HangerRuleAssignment.MUlTIPLE]);
+        }
+
+        // A rule set up in the rules window holds the category, services and part materials that
+        // placement matches a fabrication part by; another category drops the services.
+        [Fact]
+        public void RuleSetUpInTheRulesWindowHoldsItsCategoryServicesAndPartMaterials()
+        {
+            var pipework = new FabCategory(1, "MEP Fabrication Pipework");
+            var pipes = new FabCategory(2, "Pipes");
+            var water = new FabService(5, "Water", "W");
+            var steel = new PartMaterial(10, "Steel");
+            var fabSettings = new FabSettings(
+                new[] { new FabCategoryServicePartMaterials(pipework, new[] { new FabServicePartMaterials(water, new[] { steel, new PartMaterial(11, "Copper") }) }) },
+                new[] { new FabConditionCategories(ConditionsTypes.Services, new[] { pipework }), new FabConditionCategories(ConditionsTypes.Parameters, new[] { pipes }) },
+                new FabCategoryParametersValues[0], new FabCategory[0], new FabCategory[0], new FabCategory[0]);
+            var rules = new PlacementRulesCollection_ViewModel(fabSettings, new List<InchesPerFeetSlope>());
+            rules.AddRuleCommand.Execute(null);
+            var rule = rules.PlacementRules.Single();
+
+            rule.Category = pipework;
+            rule.Services = new ObservableCollection<MultiSearchComboBoxItem>(rule.PossibleServices);
+            var serviceRule = rule.ServiceRules.Single();
+            serviceRule.PartMaterials = new ObservableCollection<MultiSearchComboBoxItem>(serviceRule.PossiblePartMaterials.Where(pm => pm.Name == "Steel"));
+
+            var model = rules.Model.Single();
+            Assert.Equal(ConditionsTypes.Services, rule.ConditionsTypes);
+            Assert.Equal(pipework, model.Category);
+            Assert.Equal(new[] { water }, model.Services);
+            Assert.Equal(new[] { steel }, model.Rules.Single().PartMaterials);
+
+            rule.Category = pipes;
+            Assert.Equal(ConditionsTypes.Parameters, rule.ConditionsTypes);
+            Assert.Empty(model.Services);
         }
 
         // A new rule set takes the first free number after its name.

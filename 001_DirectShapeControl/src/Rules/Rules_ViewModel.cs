@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using EvteRex.Commands;
 using BradeLia.Revit.FabricationServices;
 using BradeLia.ViewModels;
+using CydeVio.UserControls.MultiSearchComboBoxItems;
 using Rules.Model;
 
 namespace Rules
@@ -31,7 +33,42 @@ namespace Rules
                 NotifyPropertyChanged(nameof(Name));
             }
         }
-        public FabCategory Category => Rules.Category;
+        /// <summary>
+        /// A new category clears the services, which belong to the old one.
+        /// </summary>
+        public FabCategory Category
+        {
+            get => Rules.Category;
+            set
+            {
+                Rules.Category = value;
+                Rules.Services = new List<FabService>();
+                NotifyPropertyChanged(nameof(Category));
+                NotifyPropertyChanged(nameof(ConditionsTypes));
+                NotifyPropertyChanged(nameof(IsDuctRule));
+                NotifyPropertyChanged(nameof(PossibleServices));
+                NotifyPropertyChanged(nameof(Services));
+                NotifyPropertyChanged(nameof(ServiceRules));
+                NotifyPropertyChanged(nameof(ParametersRules));
+            }
+        }
+        /// <summary>
+        /// Fabrication categories are matched by services, the others by parameters.
+        /// </summary>
+        public ConditionsTypes ConditionsTypes => FabSettings.ConditionsCategories.FirstOrDefault(cc => cc.PossibleCategories.Contains(Category))?.Condition ?? ConditionsTypes.Services;
+        public List<MultiSearchComboBoxItem> PossibleServices => FabSettings.GetPossibleServices(Category).Select(s => new MultiSearchComboBoxItem(s.Id, s.Name, s.Abbreviation)).ToList();
+        public ObservableCollection<MultiSearchComboBoxItem> Services
+        {
+            get => new ObservableCollection<MultiSearchComboBoxItem>(Rules.Services.Select(s => new MultiSearchComboBoxItem(s.Id, s.Name, s.Abbreviation)));
+            set
+            {
+                var ids = value.Select(v => v.Id).ToList();
+                Rules.Services = FabSettings.GetPossibleServices(Category).Where(s => ids.Contains(s.Id)).ToList();
+                NotifyPropertyChanged(nameof(Services));
+                // The part materials offered follow the services.
+                NotifyPropertyChanged(nameof(ServiceRules));
+            }
+        }
         public FabSettings FabSettings => Parent.FabSettings;
         public bool IsSelected
         {
