@@ -117,7 +117,13 @@ namespace ObroLix.FieldPoints.PointManager.UI
                     new[] { movedPoint.X, movedPoint.Y, movedPoint.Z }[coordinateType].DisplayValue = text;
                 }
 
-                DataModel.ChangedFieldPointCoordinates(points, coordinateType, text);
+                // The move refreshes the points view, which the grid's open row edit does not
+                // allow, so it runs once the row edit is committed.
+                Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    tblFieldPoints.CommitEdit(DataGridEditingUnit.Row, true);
+                    DataModel.ChangedFieldPointCoordinates(points, coordinateType, text);
+                }));
             }
         }
 
