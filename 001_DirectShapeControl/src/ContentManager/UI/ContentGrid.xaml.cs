@@ -2,6 +2,7 @@ using ContentManager.UI.ViewModels;
 using BradeLia.UI.Extensions;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -66,6 +67,22 @@ namespace ContentManager.UI
             // refresh the view.
             ViewModel.ContentView.Filter = new Predicate<object>(filterContent);
             ViewModel.GroupByCategory = true;
+        }
+
+        /// <summary>
+        /// Shows the selected content's property overrides; each content's override is made once
+        /// and kept in the grid data's ContentOverrides.
+        /// </summary>
+        private void dataGrid_Content_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var item = dataGrid_Content.SelectedItem as ContentItem_VM;
+            var contentOverride = ViewModel.ContentGridData.ContentOverrides.FirstOrDefault(x => x.ContentItem == item);
+            if (item != null && contentOverride == null)
+            {
+                contentOverride = new ContentOverride_VM(item, (FormData.IContentOverrideData)ViewModel.ContentGridData);
+                ViewModel.ContentGridData.ContentOverrides.Add(contentOverride);
+            }
+            contentOverrideControl.DataContext = contentOverride;
         }
 
         private void TxtBox_Search_TextChanged(object sender, TextChangedEventArgs e)
