@@ -119,6 +119,26 @@ namespace BIMPro.Tests.DirectShapeControl
             Assert.Empty(model.Services);
         }
 
+        // A duct rule's card shows its conditions and parameter groups before a duct shape tab is
+        // clicked: the rule starts on a shape that its conditions are kept for.
+        [Fact]
+        public void DuctRuleShowsItsConditionsBeforeAShapeIsChosen()
+        {
+            var ductwork = new FabCategory(3, "MEP Fabrication Ductwork");
+            var fabSettings = new FabSettings(new FabCategoryServicePartMaterials[0],
+                new[] { new FabConditionCategories(ConditionsTypes.Services, new[] { ductwork }) },
+                new FabCategoryParametersValues[0], new[] { ductwork }, new FabCategory[0], new FabCategory[0]);
+            var rules = new PlacementRulesCollection_ViewModel(fabSettings, new List<InchesPerFeetSlope>());
+            rules.AddRuleCommand.Execute(null);
+            var rule = rules.PlacementRules.Single();
+
+            rule.Category = ductwork;
+
+            Assert.True(rule.IsDuctRule);
+            Assert.Empty(rule.ServiceRules.Single().Conditions);
+            Assert.Single(rule.ParametersRules);
+        }
+
         // A new rule set takes the first free number after its name.
         [Fact]
         public void NewRuleSetNameSkipsNamesAlreadyTaken()

@@ -189,7 +189,7 @@ namespace DirectShapeControl.UI.ViewModel
                 }
                 else
                 {
-                    NotifyPropertyChanged(nameof(RodLeftDiameter));
+                    NotifyPropertyChanged(nameof(RodRightDiameter));
                 }
 
                 if (HasCenterRod && !rodDiameters.Select(rd => rd.Value).Contains(RodCenterDiameter))
@@ -198,7 +198,7 @@ namespace DirectShapeControl.UI.ViewModel
                 }
                 else
                 {
-                    NotifyPropertyChanged(nameof(RodLeftDiameter));
+                    NotifyPropertyChanged(nameof(RodCenterDiameter));
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace DirectShapeControl.UI.ViewModel.Rules
         private HangerRuleAssignment currentHangerType;
         public override DuctShapeType DuctShapeType
         {
-            get => Get<DuctShapeType>();
+            get => Get(defaultValue: DuctShapeType.SQUARE);
             set
             {
                 SetNotify(value);
