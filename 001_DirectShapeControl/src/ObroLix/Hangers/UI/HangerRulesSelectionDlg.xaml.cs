@@ -23,6 +23,8 @@ namespace ObroLix.Hangers.UI
             ValidRules = hangerRules;
             // The window's DataContext is itself, so XAML binds to ValidRules.
             HangerRulesSelectionWindow.DataContext = this;
+            // The first rule starts selected, the rule Place Hangers takes unless another is picked.
+            listBox_Settings.SelectedIndex = 0;
         }
 
         private void btn_Cancel_Click(object sender, RoutedEventArgs e)
@@ -37,7 +39,8 @@ namespace ObroLix.Hangers.UI
         {
             HangerDataModel.PlaceHangers = true;
 
-            // SelectedRule stays null when nothing is selected, even though PlaceHangers is true.
+            // SelectedRule stays null only if the user clears the selection, even though
+            // PlaceHangers is true.
             SelectedRule = listBox_Settings.SelectedItems.OfType<HangerPlacementRule>().FirstOrDefault();
 
             // Rules are saved before closing, so edits made in this session are kept.

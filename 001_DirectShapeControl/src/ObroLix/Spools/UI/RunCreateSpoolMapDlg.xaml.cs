@@ -178,8 +178,8 @@ namespace ObroLix.Spools.UI
         /// </summary>
         private void cmbDefaultViewType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            cbDefaultViewLayoutDimensions.IsEnabled = false;
-            cbDefaultGridToGrid.IsEnabled = false;
+            cbDefaultViewLayoutDimensions.IsEnabled = cbDefaultGridToGrid.IsEnabled =
+                cmbDefaultViewType.SelectedValue as string == SpoolMapViewTypeOption.Plan.GetDescription<SpoolMapViewTypeOption>();
             var _viewTemplatesList = getViewTemplatesList();
             cmbDefaultViewTemplate.ItemsSource = _viewTemplatesList.Keys;
             cmbDefaultViewTemplate.SelectedIndex = 0;
@@ -187,8 +187,8 @@ namespace ObroLix.Spools.UI
 
         private void cmbSecondViewType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            cbSecondViewLayoutDimensions.IsEnabled = false;
-            cbSecondGridToGrid.IsEnabled = false;
+            cbSecondViewLayoutDimensions.IsEnabled = cbSecondGridToGrid.IsEnabled =
+                cmbSecondViewType.SelectedValue as string == SpoolMapViewTypeOption.Plan.GetDescription<SpoolMapViewTypeOption>();
             var _viewTemplatesList = getViewTemplatesList();
             cmbSecondViewTemplate.ItemsSource = _viewTemplatesList.Keys;
             cmbSecondViewTemplate.SelectedIndex = 0;
