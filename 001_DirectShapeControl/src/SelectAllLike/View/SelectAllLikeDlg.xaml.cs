@@ -234,6 +234,7 @@ namespace SelectAllLike.View
                     }
                 }
             }
+            this.DialogResult = true;
             this.Close();
         }
 
