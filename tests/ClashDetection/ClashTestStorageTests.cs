@@ -5,6 +5,7 @@ using ClashDetection.Revit.DockablePanes.Models;
 using ClashDetection.Revit.ExtensibleStorage;
 using ClashDetection.UI.Models;
 using ClashDetection.UI.Utils;
+using ClashDetection.UI.ViewModels;
 using DirectShapeControl.ExtensibleStorage;
 using Xunit;
 
@@ -70,6 +71,14 @@ namespace BIMPro.Tests.ClashDetection
             ClashTestExtensibleStorage.UpdateClashTests(doc, new List<ClashTestStorageDataModel> { new ClashTestStorageDataModel { Name = "A" } });
             ClashTestExtensibleStorage.UpdateClashTests(doc, null);
             Assert.Equal("A", Assert.Single(ClashTestExtensibleStorage.GetClashTests(doc)).Name);
+        }
+
+        // A saved test keeps its categories by id, so the edit dialog of a later session finds them:
+        // the id of a category is the same in every session.
+        [Fact]
+        public void ACategoryHasTheSameIdInEverySession()
+        {
+            Assert.Equal(77121004, new ClashElementCategoryViewModel("Pipes", ClashCategoryGroup.BrateRioMep).Id);
         }
     }
 }

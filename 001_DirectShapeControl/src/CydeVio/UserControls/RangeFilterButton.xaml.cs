@@ -311,8 +311,8 @@ namespace CydeVio.UserControls
 
         /// <summary>
         /// The text boxes are told apart by x:Name, so these nameof checks must match the XAML
-        /// names. Their Text binding is OneWay, so this handler compares the Measurement values,
-        /// not the typed text.
+        /// names. Each box edits its Measurement, and this handler compares the Measurement
+        /// values, not the typed text.
         /// </summary>
         private void MeasurementTextBox_LostFocus(object sender, RoutedEventArgs e)
         {

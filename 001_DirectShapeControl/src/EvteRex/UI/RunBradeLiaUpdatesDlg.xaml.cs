@@ -17,8 +17,8 @@ namespace EvteRex.UI
         }
 
         /// <summary>
-        /// Returns true to the caller, which reads the chosen reminder interval from the
-        /// selectedDays combo box.
+        /// Returns true to the caller, which saves the reminder interval chosen in the
+        /// selectedDays combo box (SelectedDays).
         /// </summary>
         public void confirmSuppressionTime_Click(object sender, RoutedEventArgs e)
         {

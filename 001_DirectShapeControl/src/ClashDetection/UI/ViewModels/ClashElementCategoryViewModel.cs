@@ -1,6 +1,7 @@
 using ClashDetection.UI.Utils;
 using BradeLia.ViewModels;
 using System;
+using System.Linq;
 
 namespace ClashDetection.UI.ViewModels
 {
@@ -57,7 +58,9 @@ namespace ClashDetection.UI.ViewModels
             if (!cachedHashCode.HasValue)
             {
                 int hash = 17;
-                hash = (hash * 23) + (Name?.GetHashCode() ?? 0);
+                // Not string.GetHashCode, which differs from one session to the next: the hash is
+                // the Id that saved tests and exported rules keep.
+                hash = (hash * 23) + (Name?.Aggregate(0, (h, c) => h * 31 + c) ?? 0);
 
                 cachedHashCode = hash;
             }
