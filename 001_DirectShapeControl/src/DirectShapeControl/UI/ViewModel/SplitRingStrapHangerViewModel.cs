@@ -138,7 +138,7 @@ namespace DirectShapeControl.UI.ViewModel
                 // the first anchor valid for this diameter.
                 RightRodAnchorsList = HangerViewModelUtils.GetAnchorsList(value);
                 HangerToHangerAttachmentList = HangerViewModelUtils.GetHangerToHangerAttachments();
-                CouplersList = HangerViewModelUtils.GetCouplerProductsNames(Model.SecondRod.Diameter);
+                RightRodCouplersList = HangerViewModelUtils.GetCouplerProductsNames(Model.SecondRod.Diameter);
 
                 NotifyPropertyChanged(nameof(RightRodDiameterUnit));
                 NotifyPropertyChanged(nameof(IsRightRodDiameterVaries));
@@ -448,6 +448,7 @@ namespace DirectShapeControl.UI.ViewModel
             NotifyPropertyChanged(nameof(RightRodSideBeamClamp));
             NotifyPropertyChanged(nameof(IsRightRodCenterBeamClampOverriden));
             NotifyPropertyChanged(nameof(RightRodCenterBeamClamp));
+            NotifyPropertyChanged(nameof(RightRodHangerToHangerAttachment));
         }
     }
 }

@@ -216,6 +216,7 @@ namespace DirectShapeControl.UI.ViewModel
                     // A new diameter rebuilds the anchor list and may change the anchor and
                     // hardware, so the attachment mode is re-read.
                     NotifyPropertyChanged(nameof(IsLeftHangerToHangerAttachment));
+                    NotifyPropertyChanged(nameof(LeftRodToRodCouplersList));
                     NotifyPropertyChanged(nameof(RodLeftDiameter));
                 }
             }
@@ -240,6 +241,7 @@ namespace DirectShapeControl.UI.ViewModel
 
                     AnchorsRightList = HangerViewModelUtils.GetAnchorsList(value);
                     NotifyPropertyChanged(nameof(IsRightHangerToHangerAttachment));
+                    NotifyPropertyChanged(nameof(RightRodToRodCouplersList));
                     NotifyPropertyChanged(nameof(RodRightDiameter));
                 }
             }
@@ -255,6 +257,7 @@ namespace DirectShapeControl.UI.ViewModel
                     if (Model.CenterRod != null) Model.CenterRod.Diameter = value.Value;
                     AnchorsCenterList = HangerViewModelUtils.GetAnchorsList(value);
                     NotifyPropertyChanged(nameof(IsCenterHangerToHangerAttachment));
+                    NotifyPropertyChanged(nameof(CenterRodToRodCouplersList));
                     NotifyPropertyChanged(nameof(RodCenterDiameter));
                 }
             }
@@ -1305,6 +1308,10 @@ namespace DirectShapeControl.UI.ViewModel
                 var currentAnchor = AnchorLeft;
                 AnchorsLeftList = HangerViewModelUtils.GetAnchorsList(Model.LeftRod.Diameter);
                 Model.LeftRod.Anchor = currentAnchor;
+                // The coupler list follows the rod's diameter; the coupler is kept the same way.
+                var currentCoupler = Model.LeftRod.CouplingRodToRodAttachment;
+                NotifyPropertyChanged(nameof(LeftRodToRodCouplersList));
+                Model.LeftRod.CouplingRodToRodAttachment = currentCoupler;
             }
 
             // VARIES is appended so that a clamp that differs between the merged hangers still has
@@ -1332,6 +1339,8 @@ namespace DirectShapeControl.UI.ViewModel
             NotifyPropertyChanged(nameof(LeftRodBeamAttachmentSideMode));
             NotifyPropertyChanged(nameof(IsLeftTopConnectionVisible));
             NotifyPropertyChanged(nameof(IsLeftRodToRodAttachment));
+            NotifyPropertyChanged(nameof(LeftRodToRodCouplerName));
+            NotifyPropertyChanged(nameof(IsLeftHangerToHangerAttachment));
             NotifyPropertyChanged(nameof(IsLeftAnchorAttachment));
             NotifyPropertyChanged(nameof(IsLeftRodDiameterOverridden));
             NotifyPropertyChanged(nameof(IsLeftRodDiameterVaries));
@@ -1351,6 +1360,10 @@ namespace DirectShapeControl.UI.ViewModel
                 var currentAnchor = AnchorRight;
                 AnchorsRightList = HangerViewModelUtils.GetAnchorsList(Model.RightRod.Diameter);
                 Model.RightRod.Anchor = currentAnchor;
+                // The coupler list follows the rod's diameter; the coupler is kept the same way.
+                var currentCoupler = Model.RightRod.CouplingRodToRodAttachment;
+                NotifyPropertyChanged(nameof(RightRodToRodCouplersList));
+                Model.RightRod.CouplingRodToRodAttachment = currentCoupler;
             }
 
             // VARIES is appended so that a clamp that differs between the merged hangers still has
@@ -1378,6 +1391,8 @@ namespace DirectShapeControl.UI.ViewModel
             NotifyPropertyChanged(nameof(RightRodBeamAttachmentSideMode));
             NotifyPropertyChanged(nameof(IsRightTopConnectionVisible));
             NotifyPropertyChanged(nameof(IsRightRodToRodAttachment));
+            NotifyPropertyChanged(nameof(RightRodToRodCouplerName));
+            NotifyPropertyChanged(nameof(IsRightHangerToHangerAttachment));
             NotifyPropertyChanged(nameof(IsRightAnchorAttachment));
             NotifyPropertyChanged(nameof(IsRightRodDiameterOverridden));
             NotifyPropertyChanged(nameof(IsRightRodDiameterVaries));
@@ -1397,6 +1412,10 @@ namespace DirectShapeControl.UI.ViewModel
                 var currentAnchor = AnchorCenter;
                 AnchorsCenterList = HangerViewModelUtils.GetAnchorsList(Model.CenterRod.Diameter);
                 Model.CenterRod.Anchor = currentAnchor;
+                // The coupler list follows the rod's diameter; the coupler is kept the same way.
+                var currentCoupler = Model.CenterRod.CouplingRodToRodAttachment;
+                NotifyPropertyChanged(nameof(CenterRodToRodCouplersList));
+                Model.CenterRod.CouplingRodToRodAttachment = currentCoupler;
 
                 // The center clamp lists are rebuilt only when a center rod exists; otherwise the
                 // previous collections stay in place.
@@ -1424,6 +1443,8 @@ namespace DirectShapeControl.UI.ViewModel
             NotifyPropertyChanged(nameof(CenterRodBeamAttachmentSideMode));
             NotifyPropertyChanged(nameof(IsCenterTopConnectionVisible));
             NotifyPropertyChanged(nameof(IsCenterRodToRodAttachment));
+            NotifyPropertyChanged(nameof(CenterRodToRodCouplerName));
+            NotifyPropertyChanged(nameof(IsCenterHangerToHangerAttachment));
             NotifyPropertyChanged(nameof(IsCenterAnchorAttachment));
             NotifyPropertyChanged(nameof(IsCenterRodDiameterOverridden));
             NotifyPropertyChanged(nameof(IsCenterRodDiameterVaries));
