@@ -1,6 +1,7 @@
 using ObroLix.DrawingAndProductivity.DataModel;
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.UI.Extensions;
+using System;
 using System.Windows;
 
 namespace ObroLix.DrawingAndProductivity.UI
@@ -23,6 +24,17 @@ namespace ObroLix.DrawingAndProductivity.UI
             this.MergeBradeLiaResourceDictionary();
 
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Shows the fields of the chosen source (all, while none is chosen) whose names hold the
+        /// search text.
+        /// </summary>
+        private void Filter_Changed(object sender, RoutedEventArgs e)
+        {
+            itemsControl_FilterFields.Items.Filter = item => item is FilterFieldWithSource field
+                && (cb_Tag.SelectedItem == null || field.Source == (string)cb_Tag.SelectedItem)
+                && field.Name.IndexOf(tb_SearchFields.Text, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         private void btn_DeselectAll_Click(object sender, RoutedEventArgs e)
