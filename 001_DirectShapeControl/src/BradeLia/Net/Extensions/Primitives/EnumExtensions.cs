@@ -14,10 +14,16 @@ namespace BradeLia.Net.Extensions.Primitives
     {
         /// <summary>
         /// The text of the <see cref="DescriptionAttribute"/> on the enum member, or the member name
-        /// when it has none. A value that is not an enum (a System.Type included) gives its ToString.
+        /// when it has none. An enum type gives the description of its default value (the cable hanger
+        /// type enums name their hanger type there); any other value gives its ToString.
         /// </summary>
         public static string GetDescription<T>(this T value)
         {
+            if (value is Type { IsEnum: true } enumType)
+            {
+                return ((Enum)Activator.CreateInstance(enumType)).GetDescription();
+            }
+
             if (value is not Enum enumValue)
             {
                 return value?.ToString();
