@@ -85,6 +85,16 @@ namespace ContentManager.UI
             contentOverrideControl.DataContext = contentOverride;
         }
 
+        /// <summary>
+        /// The grid keeps a row in edit when focus leaves it, and the view's Refresh and grouping
+        /// throw while a row is in edit, so the row is committed as focus leaves the grid.
+        /// </summary>
+        private void dataGrid_Content_IsKeyboardFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (!dataGrid_Content.IsKeyboardFocusWithin)
+                dataGrid_Content.CommitEdit(DataGridEditingUnit.Row, true);
+        }
+
         private void TxtBox_Search_TextChanged(object sender, TextChangedEventArgs e)
         {
             ViewModel.ContentView.Refresh();
