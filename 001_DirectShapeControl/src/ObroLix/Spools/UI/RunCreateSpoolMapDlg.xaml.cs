@@ -160,7 +160,7 @@ namespace ObroLix.Spools.UI
             cmbDefaultViewVisibility.SelectedIndex = 0;
             cmbSecondViewVisibility.SelectedIndex = 0;
 
-            // Binding uses the loaded settings, while the combo boxes above start at index 0.
+            // Binding then moves the controls above from index 0 to the loaded settings.
             DataContext = Settings;
 
             //grid to grid and layout dimensions are only enabled for plan view types
@@ -308,9 +308,8 @@ namespace ObroLix.Spools.UI
             Settings.DefaultView.AddSpoolTags = cbDefaultAddSpoolTags.IsChecked.Value;
             Settings.DefaultView.ColorCodeView = cbDefaultColorCodeView.IsChecked.Value;
             Settings.DefaultView.ApplyViewTemplate = cbApplyDefaultViewTemplate.IsChecked.Value;
-            // ToString needs a selection. The view type handler resets the index to 0, which is
-            // "<None>".
-            Settings.DefaultView.ViewTemplateName = cmbDefaultViewTemplate.SelectedValue.ToString();
+            // A saved template this model lacks leaves no selection; null is stored as "<None>".
+            Settings.DefaultView.ViewTemplateName = cmbDefaultViewTemplate.SelectedValue?.ToString();
             Settings.DefaultView.SpoolMapVisibilityOption =
                 _visibilityOptions[(string) cmbDefaultViewVisibility.SelectedValue];
             Settings.DefaultView.LayoutDimensions = cbDefaultViewLayoutDimensions.IsChecked.Value;
@@ -320,7 +319,7 @@ namespace ObroLix.Spools.UI
             Settings.SecondView.AddSpoolTags = cbAddSpoolTagsSecondView.IsChecked.Value;
             Settings.SecondView.ColorCodeView = cbColorCodeSecondView.IsChecked.Value;
             Settings.SecondView.ApplyViewTemplate = cbApplySecondViewTemplate.IsChecked.Value;
-            Settings.SecondView.ViewTemplateName = cmbSecondViewTemplate.SelectedValue.ToString();
+            Settings.SecondView.ViewTemplateName = cmbSecondViewTemplate.SelectedValue?.ToString();
             Settings.SecondView.LayoutDimensions = cbSecondViewLayoutDimensions.IsChecked.Value;
             Settings.SecondView.SpoolMapVisibilityOption =
                 _visibilityOptions[(string) cmbSecondViewVisibility.SelectedValue];
