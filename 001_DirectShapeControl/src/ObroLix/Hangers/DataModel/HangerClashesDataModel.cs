@@ -388,6 +388,7 @@ namespace ObroLix.Hangers.DataModel
             _hangerClashesView.Refresh();
 
             NotifyPropertyChanged( nameof(IsClashesViewEmpty) );
+            NotifyPropertyChanged( nameof(IsDataGridEmptyAfterFiterApplied) );
         }
 
         /// <summary>

@@ -425,6 +425,7 @@ namespace DirectShapeControl.UI.ViewModel.HealthCheck
 
             _hangersView.Refresh();
             NotifyPropertyChanged(nameof(IsHangersViewEmpty));
+            NotifyPropertyChanged(nameof(IsDataGridEmptyAfterFiterApplied));
         }
 
         private FilterListItem GetStringFilterItem(string propertyValue)
