@@ -58,15 +58,19 @@ namespace ClashDetection.UI.ViewModels
             if (!cachedHashCode.HasValue)
             {
                 int hash = 17;
-                // Not string.GetHashCode, which differs from one session to the next: the hash is
-                // the Id that saved tests and exported rules keep.
-                hash = (hash * 23) + (Name?.Aggregate(0, (h, c) => h * 31 + c) ?? 0);
+                hash = (hash * 23) + NameHash(Name);
 
                 cachedHashCode = hash;
             }
 
             return cachedHashCode.Value;
         }
+
+        /// <summary>
+        /// The name's part of the hash; zero for a null name. Not string.GetHashCode, which differs
+        /// from one session to the next: the hash is the Id that saved tests and exported rules keep.
+        /// </summary>
+        protected static int NameHash(string name) => name?.Aggregate(0, (h, c) => h * 31 + c) ?? 0;
 
         public override bool Equals(object obj) => Equals(obj as ClashElementCategoryViewModel);
 

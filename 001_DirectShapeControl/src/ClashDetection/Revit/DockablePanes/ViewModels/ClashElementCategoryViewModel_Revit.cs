@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using ClashDetection.UI.Utils;
 using ClashDetection.UI.ViewModels;
 using System.Collections.Generic;
-using System.Linq;
 
 
 namespace ClashDetection.Revit.DockablePanes.ViewModels
@@ -42,7 +41,7 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
                 // [A, B] and [B, A] hash differently.
                 int hash = 17;
                 // A null Name contributes zero instead of throwing.
-                hash = (hash * 23) + (Name?.Aggregate(0, (h, c) => h * 31 + c)).GetValueOrDefault();
+                hash = (hash * 23) + NameHash(Name);
                 foreach (var category in RevitCategories)
                 {
                     hash = (hash * 23) + (int)category;
