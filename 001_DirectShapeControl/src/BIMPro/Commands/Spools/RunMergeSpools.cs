@@ -86,9 +86,8 @@ namespace BIMPro.Commands.Spools
             // is dropped.
             var selectedAssemblies = BradeLia.Revit.Utilities.ElementSelections.GetElements(Doc, UIApp.ActiveUIDocument.Selection.GetElementIds(), false).OfType<AssemblyInstance>().ToList();
             var selection = UIApp.ActiveUIDocument.Selection;
-            // The panel is disabled here and turned back on only in the dialog branch, and only
-            // when the data model has left selection mode. The interactive branch never turns it
-            // back on in this method.
+            // The panel is disabled here. The interactive branch turns it back on when picking
+            // ends; the dialog branch only when the data model has left selection mode.
             ComponentManager.Ribbon.IsPanelEnabled = false;
 
             // With fewer than two spools preselected, the user picks the primary and secondary
@@ -98,7 +97,8 @@ namespace BIMPro.Commands.Spools
                 if (!ToggleSelectiveMerge(selection))
                 {
                     result = Result.Cancelled;
-                }                
+                }
+                ComponentManager.Ribbon.IsPanelEnabled = true;
             }
             else
             {
@@ -172,16 +172,18 @@ namespace BIMPro.Commands.Spools
         }
 
         /// <summary>
-        /// The view controller is static, so it is created from the first command's ActiveUIDoc and
-        /// then reused by every later instance.
+        /// The view controller is static; it is created from the command's ActiveUIDoc and reused
+        /// while that document stays active.
         /// </summary>
         private static BradeLia.Revit.Controllers.ViewController viewController;
+        private static Document viewControllerDoc;
         private BradeLia.Revit.Controllers.ViewController ViewController
         {
             get
             {
-                if (viewController == null)
+                if (viewController == null || viewControllerDoc == null || !viewControllerDoc.IsValidObject || !viewControllerDoc.Equals(ActiveUIDoc.Document))
                 {
+                    viewControllerDoc = ActiveUIDoc.Document;
                     viewController = new BradeLia.Revit.Controllers.ViewController(
                         ActiveUIDoc,
                         (IColorSetting)null,
