@@ -58,8 +58,9 @@ namespace BIMPro.Dev.Commands.Tools.ItemPropertyComparison
         {
             // Looks up a FabProObject property with the same name as the element property, so the
             // comparison only works where the two names match.
+            if (defaultProperty == null) return null;
             System.Reflection.PropertyInfo propertyInfo = typeof(FabProObject).GetProperty(defaultProperty.PropertyName);
-            object value = propertyInfo.GetValue(fabProObject);
+            object value = propertyInfo?.GetValue(fabProObject);
 
             // A null value gives null, which shows as empty beside Default.
             return value?.ToString();
