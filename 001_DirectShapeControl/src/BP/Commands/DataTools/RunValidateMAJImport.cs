@@ -127,6 +127,7 @@ namespace BP.Commands.DataTools
                 // If the document has no 3D view family type, viewFamilyType is null and this
                 // throws. The caller's transaction then rolls back.
                 output = View3D.CreateIsometric(doc, viewFamilyType.Id);
+                output.Name = "FabPro_MissingItems-3D";
             }
 
             // ACTIONS TO TAKE PLACE REGARDLESS OF IF IT WAS CREATED, OR PULLED FROM DOCUMENT
@@ -518,8 +519,8 @@ namespace BP.Commands.DataTools
             List<BIMProMajItem> foundItems = null;
 
             // Placing markers, setting up the view and writing custom data happen in one
-            // transaction. Any exception rolls all of them back, and nothing is reported to the
-            // user beyond the log.
+            // transaction. Any exception rolls all of them back and is passed on to the caller
+            // after being logged.
             using (Transaction ts = new Transaction(doc, "Validate MAJ Import"))
             {
                 ts.Start();
@@ -541,6 +542,7 @@ namespace BP.Commands.DataTools
                 {
                     ts.RollBack();
                     Log.Instance.Error(ex);
+                    throw;
                 }
             }
 
@@ -551,8 +553,8 @@ namespace BP.Commands.DataTools
                 uiDoc.SetActiveView_Safe(view);
             }
 
-            // The dialog also opens when the transaction rolled back, as long as matching had
-            // already produced missing items.
+            // The dialog opens only after the transaction committed, when matching produced
+            // missing items.
             if (missingItems != null && missingItems.Count > 0)
             {
                 var wpfEMSBrowser = new RunValidateMAJImportDlg(uiDoc, missingItems);
