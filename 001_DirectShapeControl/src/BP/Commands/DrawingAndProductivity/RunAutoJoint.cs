@@ -134,6 +134,12 @@ namespace BP.Commands.DrawingAndProductivity
 
             tempElements = tempElements.Where(p => !_unsupportedFailureElts.Contains(p.Id)).ToList();
 
+            if (tempElements.Count == 0)
+            {
+                TaskDialog.Show("Error", @"No Elements available - select elements or navigate to a view with valid elements and try again.");
+                return Result.Succeeded;
+            }
+
             List<FabricationPart> fabParts;
             List<MEPCurve> genericStraights;
 
@@ -429,13 +435,14 @@ namespace BP.Commands.DrawingAndProductivity
                 FabricationService service = fabricationConfiguration.GetService(group.Key);
 
                 // Get the number of Parts (Row Count) for the service
-                int serviceRowCount = service.PaletteCount;
+                int serviceRowCount = service?.PaletteCount ?? 0;
 
                 // Check for invalid/missing properties on the service button
                 if (service == null || serviceRowCount == 0)
                 {
-                    Log.Instance.Error($"Service Has No Buttons: {service.Name}");
-                    missingButtonServiceNames.Add(service.Name);
+                    string serviceName = service?.Name ?? group.Key.ToString();
+                    Log.Instance.Error($"Service Has No Buttons: {serviceName}");
+                    missingButtonServiceNames.Add(serviceName);
                     continue;
                 }
 
