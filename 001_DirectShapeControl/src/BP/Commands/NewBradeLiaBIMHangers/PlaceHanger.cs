@@ -76,7 +76,10 @@ namespace BP.Commands.NewBradeLiaBIMHangers
             // Succeeded, so cancelling is not reported as an error.
             SelectPlacementRulesResult selectPlacementRulesResult = res.FirstOrDefault();
             if (selectPlacementRulesResult.Result != Result.Succeeded)
+            {
+                HangerRunUpdateManager.EnableUpdateMode();
                 return selectPlacementRulesResult.Result == Result.Cancelled ? Result.Succeeded : selectPlacementRulesResult.Result;
+            }
 
             // All per-group transactions are assimilated into one undo step. On an exception the
             // whole group is rolled back, so no partial placement survives.
