@@ -223,7 +223,7 @@ namespace BP.Commands.NewBradeLiaBIMHangers
                         TransactionUtils.WrapInTransaction(runPlaceHangers.ActiveUIDoc.Document, () =>
                         {
                             // <Start> QuickPlaceHanger
-                            List<HangerWorksPro_Revit.HangerPlacement.IPlacedHanger> placedHangers = HangerWorksPro_Revit.HangerPlacement.HangerPlacer_DirectShapeHanger.PlaceHanger(runPlaceHangers.ActiveUIDoc.Document, pickedPoint, selectedHanger, validGalrinix.ToList());
+                            List<HangerWorksPro_Revit.HangerPlacement.IPlacedHanger> placedHangers = HangerWorksPro_Revit.HangerPlacement.HangerPlacer_DirectShapeHanger.PlaceHanger(runPlaceHangers.ActiveUIDoc.Document, pickedPoint, selectedHanger, group.Galrinix.ToList());
                             // <End> QuickPlaceHanger
 
                             AssignParameters(placedHangers);

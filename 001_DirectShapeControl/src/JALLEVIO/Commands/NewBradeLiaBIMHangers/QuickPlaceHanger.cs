@@ -227,7 +227,7 @@ namespace JALLEVIO.Commands.NewBradeLiaBIMHangers
                                 this.runPlaceHangers.ActiveUIDoc.Document,
                                 this.pickedPoint,
                                 selectedHanger,
-                                validGalrinix.ToList());
+                                conditionGroup.Galrinix.ToList());
 
                             // After placing the hanger assign the parameters
                             this.AssignParameters(placedHangers);
