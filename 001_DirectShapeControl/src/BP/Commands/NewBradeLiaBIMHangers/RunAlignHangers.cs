@@ -41,15 +41,20 @@ namespace BP.Commands.NewBradeLiaBIMHangers
 
         /// <summary>
         /// The hanger updater is off during alignment, so alignment edits do not set it off. If the
-        /// alignment throws, the updater is not turned back on here.
+        /// alignment throws, the updater is still turned back on here.
         /// </summary>
         private protected override Result RunMethod()
         {
             DirectShapeHangerUpdater.DisableUpdater();
 
-            HangerAlignUtils.RunAlignSingleHangers(ActiveUIDoc);
-
-            DirectShapeHangerUpdater.EnableUpdater();
+            try
+            {
+                HangerAlignUtils.RunAlignSingleHangers(ActiveUIDoc);
+            }
+            finally
+            {
+                DirectShapeHangerUpdater.EnableUpdater();
+            }
 
             return Result.Succeeded;
         }

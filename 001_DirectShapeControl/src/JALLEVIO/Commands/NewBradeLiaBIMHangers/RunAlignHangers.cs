@@ -43,10 +43,15 @@ namespace JALLEVIO.Commands.NewBradeLiaBIMHangers
             // turn updater off
             DirectShapeHangerUpdater.DisableUpdater();
 
-            HangerAlignUtils.RunAlignSingleHangers(this.ActiveUIDoc);
-
-            // turn updater back on
-            DirectShapeHangerUpdater.EnableUpdater();
+            try
+            {
+                HangerAlignUtils.RunAlignSingleHangers(this.ActiveUIDoc);
+            }
+            finally
+            {
+                // turn updater back on
+                DirectShapeHangerUpdater.EnableUpdater();
+            }
             return Result.Succeeded;
         }
     }
