@@ -433,13 +433,12 @@ Cloud",
 
                         if (revitItem != null)
                         {
-                            // A null UniqueId falls back to the ElementId string, but an empty
-                            // UniqueId does not, and the string is passed to GetElement as a
-                            // unique id either way.
+                            // A null UniqueId falls back to the numeric ElementId, but an empty
+                            // UniqueId does not.
                             string uOrElementId = revitItem.UniqueId ?? revitItem.ElementId;
                             if (!string.IsNullOrEmpty(uOrElementId))
                             {
-                                Element revitElement = Doc.GetElement(uOrElementId);
+                                Element revitElement = revitItem.UniqueId != null ? Doc.GetElement(uOrElementId) : Doc.GetElement(ElementIdUtils.New(Int32.Parse(uOrElementId)));
                                 if (revitElement != null)
                                 {
 
