@@ -125,7 +125,7 @@ namespace BP.Commands.ProjectManagement
 
                 // If the constructor or ShowDialog threw before the dialog was created,
                 // UploadDataDialog is still null at this point.
-                if (!(UploadDataDialog.DialogResult ?? false))
+                if (!(UploadDataDialog?.DialogResult ?? false))
                 {
                     return new List<PreSpoolingData>();
                 }
