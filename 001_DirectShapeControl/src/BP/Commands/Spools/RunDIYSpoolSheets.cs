@@ -27,11 +27,17 @@ namespace BP.Commands.Spools
         internal override BradeLia.Revit.Ribbon.BradeLiaButton Button { get; }
         private protected override Result RunMethod()
         {
-            // The updater is switched off for the whole batch and switched back on afterwards; if
-            // CreateSpoolSheets throws, the reset line is skipped and the flag stays true.
+            // The updater is switched off for the whole batch and switched back on afterwards; the
+            // reset runs in a finally block, so the flag is cleared even if CreateSpoolSheets throws.
             BIMProUpdater.IsDisabled = true;
-            CreateSpoolSheets(ActiveUIDoc, this);
-            BIMProUpdater.IsDisabled = false;
+            try
+            {
+                CreateSpoolSheets(ActiveUIDoc, this);
+            }
+            finally
+            {
+                BIMProUpdater.IsDisabled = false;
+            }
             return Result.Succeeded;
         }
 
