@@ -174,7 +174,7 @@ namespace BP.Commands.Spools
                         {
                             // Returning here disposes the transaction without a commit, and the
                             // group is likewise never assimilated.
-                            if (!spoolMap.IsValid()) { return; }
+                            if (!spoolMap.IsValid()) { progressForm.Close(); return; }
 
 
                             spoolMap.SetAssemblyParameters();
@@ -230,11 +230,12 @@ namespace BP.Commands.Spools
                         }
                         catch (Exception ex)
                         {
-                            // On failure the rollback only undoes this transaction; the code goes
-                            // on to the post-process and reaches the group's Assimilate.
+                            // On failure this transaction is rolled back and the return leaves the
+                            // group unassimilated, so it is discarded as well.
                             t.RollBack();
                             Log.Instance.Error(ex);
                             progressForm.Close();
+                            return;
                         }
                     }
                     // A view is made active before the annotation work only when one of its
