@@ -415,15 +415,15 @@ namespace BradeLia.Controllers
         }
 
         /// <summary>
-        /// In these patterns "*" repeats the previous letter, so "flange*adapter" matches
-        /// "flangadapter" but not "flange adapter". The patterns are case-sensitive except the weld
+        /// In these patterns "\W*" allows any separators between two words, so "lap\W*joint"
+        /// matches "lap joint" and "lapjoint". The patterns are case-sensitive except the weld
         /// one.
         /// </summary>
-        private static string _flangeAdapterPattern = "(flange*adapter)";
+        private static string _flangeAdapterPattern = "(flange\\W*adapter)";
         private protected static Regex _flangeAdapterRegex = new Regex(_flangeAdapterPattern);
         private static string _barbedPattern = "(barbed)";
         private protected static Regex _barbedRegex = new Regex(_barbedPattern);
-        private static string _boltupPattern = "(flange|flg|lug|gasket|lap*joint|lapped|bolt|wafer|screw|stub*end|backing*ring|slip*on)";
+        private static string _boltupPattern = "(flange|flg|lug|gasket|lap\\W*joint|lapped|bolt|wafer|screw|stub\\W*end|backing\\W*ring|slip\\W*on)";
         private protected static Regex _boltupRegex = new Regex(_boltupPattern);
         private static string _brazePattern = "(braze)";
         private protected static Regex _brazeRegex = new Regex(_brazePattern);
