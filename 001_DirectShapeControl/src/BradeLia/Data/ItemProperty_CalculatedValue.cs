@@ -33,19 +33,20 @@ namespace BradeLia.Data
 
         protected internal override object Clone()
         {
-            // Only the current _value is copied, not the function, so a clone made before the
-            // first read keeps a null value for good.
+            // The current _value and the function are both copied, so a clone made before the
+            // first read can still run the function.
             return new ItemProperty_CalculatedValue(PropertyName, _value)
             {
+                readModelValue = readModelValue,
                 _key = _key
             };
         }
 
         protected internal override bool IsString => _value is string;
         /// <summary>
-        /// Throws NullReferenceException while _value is null.
+        /// False while _value is null.
         /// </summary>
-        protected internal override bool IsNumber => _value.GetType().IsNumeric();
+        protected internal override bool IsNumber => _value != null && _value.GetType().IsNumeric();
         protected internal override string Source => PropertySource.GetDescription();
         public override bool IsInstance => false;
         protected internal override KeyDefinition GetKeyDefinition() => new KeyDefinition_CalculatedValueProperty(PropertyName);
