@@ -49,8 +49,7 @@ namespace BradeLia.Data
         public ParameterDefinition() {}
 
         /// <summary>
-        /// UnitsType and ParameterType are not copied, so a clone can compare unequal to its source
-        /// whenever ParameterType is set.
+        /// UnitsType and ParameterType are copied along with the identifiers and owner type.
         /// </summary>
         public ParameterDefinition Clone()
         {
@@ -62,7 +61,9 @@ namespace BradeLia.Data
                 ParameterName = this.ParameterName,
                 BuiltInParameterName = this.BuiltInParameterName,
                 SharedParameterGuid = this.SharedParameterGuid,
-                OwnerType = this.OwnerType
+                OwnerType = this.OwnerType,
+                ParameterType = this.ParameterType,
+                UnitsType = this.UnitsType
             };
         }
 
