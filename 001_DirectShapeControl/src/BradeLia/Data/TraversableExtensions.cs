@@ -102,14 +102,16 @@ namespace BradeLia.Data
             List<(GroupingLine line, List<T> elements)> elementsByConnectivity = new List<(GroupingLine line, List<T> elements)>();
             foreach (var group in linesWithCollinearElements)
             {
-                HashSet<string> splittingElements = group.elements
+                List<T> sortedElements = group.elements
                     .SortInDirection(group.line.Direction, x => x.ConnectorDatas.FirstOrDefault()?.AsVector3() ?? Vector3.Zero)
+                    .ToList();
+                HashSet<string> splittingElements = sortedElements
                     .Select((element, index) => (element, index))
                     .Where(x =>
                     {
                         if (x.index < group.elements.Count - 1)
                         {
-                            var nextElement = group.elements[x.index + 1];
+                            var nextElement = sortedElements[x.index + 1];
                             if (nextElement != null && !x.element.IsConnectedTo(nextElement))
                             {
                                 // A quarter inch is wider than the default tolerance, so small
@@ -120,7 +122,7 @@ namespace BradeLia.Data
                         return false;
                     }).Select(x => x.element.Id).ToHashSet();
 
-                var linesGroupedByConnectivity = group.elements.SplitBy(x => splittingElements.Contains(x.Id), false).Select(x => (group.line, x));
+                var linesGroupedByConnectivity = sortedElements.SplitBy(x => splittingElements.Contains(x.Id), false).Select(x => (group.line, x));
                 elementsByConnectivity.AddRange(linesGroupedByConnectivity);
             }
             return elementsByConnectivity;
