@@ -24,7 +24,7 @@ namespace BradeLia.Geometry
             var _sizeOrderedConnectorDatas = new List<ConnectorData>();
 
             // Order X
-            char[] delimSep = partSize != null && partSize.ToLower().Contains('x') ? new char[] { 'x' } :
+            char[] delimSep = partSize != null && partSize.ToLower().Contains('x') ? new char[] { 'x', 'X' } :
                               partSize != null && partSize.Contains('-') ? new char[] { '-' } :
                               null;
             if (delimSep != null && delimSep.Any())
@@ -53,7 +53,7 @@ namespace BradeLia.Geometry
                         Length _sizeLength = new Length(lastConnectorSize.Replace("ø", string.Empty).Replace("Ø", string.Empty), LengthUnits.FractionalInches) { Units = LengthUnits.DecimalFeet };
                         foreach (var otherConnectorData in otherConnectorDatas)
                         {
-                            if (otherConnectorData.Sizes.Count > 0)
+                            if (otherConnectorData != null && otherConnectorData.Sizes.Count > 0)
                             {
                                 if (System.Math.Abs(otherConnectorData.Sizes[0] - _sizeLength[LengthUnits.DecimalFeet]) <= 0.000000001)
                                 {
