@@ -18,8 +18,8 @@ namespace BradeLia.Geometry.Grid
 			new System.Collections.Generic.List<float>() { vector3.X, vector3.Y, vector3.Z }, grid3D) { }
 
 		/// <summary>
-		/// Cells use floor, so -0.1 with size 1 gives -1. GetAddress below uses ceiling, so a
-		/// voxel's Address can differ from GetAddress for the same point.
+		/// Cells use floor, so -0.1 with size 1 gives -1. GetAddress below also uses floor, so a
+		/// voxel's Address matches GetAddress for the same point.
 		/// </summary>
 		public Voxel3D(IEnumerable<double> coordinate, Grid3D grid3D) : this(
 			coordinate.Select(p => System.Convert.ToInt32(System.Math.Floor(p / grid3D.VoxelSize))),
@@ -52,13 +52,13 @@ namespace BradeLia.Geometry.Grid
 		}
 		public static string GetAddress(IEnumerable<float> coordinate, float voxelSize)
 		{
-			// Ceiling is used here. For example, 2.5 with size 1 gives 3 while the constructors
-			// give 2, and a whole-number 2.0 gives 2 in both.
-			return GetAddress(coordinate.Select(p => Convert.ToInt32(Math.Ceiling(p / voxelSize))));
+			// Floor is used here, as in the constructors. For example, 2.5 with size 1 gives 2
+			// in both, and a whole-number 2.0 gives 2 in both.
+			return GetAddress(coordinate.Select(p => Convert.ToInt32(Math.Floor(p / voxelSize))));
 		}
 		public static string GetAddress(IEnumerable<double> coordinate, double voxelSize)
 		{
-			return GetAddress(coordinate.Select(p => Convert.ToInt32(Math.Ceiling(p / voxelSize))));
+			return GetAddress(coordinate.Select(p => Convert.ToInt32(Math.Floor(p / voxelSize))));
 		}
 		public static string GetAddress(IEnumerable<int> intCollection)
 		{
