@@ -30,7 +30,7 @@ namespace BradeLia.Geometry
         }
         public float Height
         {
-            get { return (LeftTop.Y - RightBottom.Y) * 2f; }
+            get { return LeftTop.Y - RightBottom.Y; }
         }
         public float HeightWithTolerance
         {
@@ -38,7 +38,7 @@ namespace BradeLia.Geometry
         }
         public float Width
         {
-            get { return (RightBottom.X - LeftTop.X) * 2f; }
+            get { return RightBottom.X - LeftTop.X; }
         }
         public float WidthWithTolerance
         {
@@ -106,8 +106,8 @@ namespace BradeLia.Geometry
         }
 
         /// <summary>
-        /// Both axes must match, and on each axis one of first's two edges must fall within
-        /// second's span, tested with the larger of the two tolerances.
+        /// Both axes must match, and on each axis an edge of one rectangle must fall within
+        /// the other's span, tested with the larger of the two tolerances.
         /// </summary>
         static bool areOverlapping(OverlapGroupingRectangle first, OverlapGroupingRectangle second)
         {
@@ -115,10 +115,12 @@ namespace BradeLia.Geometry
             var maxH = new List<float>() { first.HorizontalTolerance, second.HorizontalTolerance }.Max();
 
             var A = ScalarMath.IsBetween_Inclusive(first.Left, second.Left, second.Right, maxH) ||
-                ScalarMath.IsBetween_Inclusive(first.Right, second.Left, second.Right, maxH);
+                ScalarMath.IsBetween_Inclusive(first.Right, second.Left, second.Right, maxH) ||
+                ScalarMath.IsBetween_Inclusive(second.Left, first.Left, first.Right, maxH);
 
             var B = ScalarMath.IsBetween_Inclusive(first.Top, second.Bottom, second.Top, maxV) ||
-                    ScalarMath.IsBetween_Inclusive(first.Bottom, second.Bottom, second.Top, maxV);
+                    ScalarMath.IsBetween_Inclusive(first.Bottom, second.Bottom, second.Top, maxV) ||
+                    ScalarMath.IsBetween_Inclusive(second.Bottom, first.Bottom, first.Top, maxV);
 
             return A && B;
         }
