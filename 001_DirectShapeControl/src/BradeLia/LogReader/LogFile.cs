@@ -46,11 +46,10 @@ namespace BradeLia.LogReader
         public void AppendLines(string[] textLines)
         {
             var newLines = readLines(textLines);
-            // Only the last item of the new batch is dropped, even though the first one is the
-            // item compared.
+            // The first item of the new batch is dropped when it repeats the last stored item.
             if (newLines.FirstOrDefault()?.Equals(Lines.LastOrDefault()) == true)
             {
-                newLines.RemoveAt(newLines.Count - 1);
+                newLines.RemoveAt(0);
             }
             Lines.AddRange(newLines);
             _lastReadLines = newLines.AsReadOnly();
@@ -149,11 +148,11 @@ namespace BradeLia.LogReader
                     commandBuffer = new List<LogLine>() { logLine };
                 }
 
-                // The end entry is added to the buffer a second time here, so it appears twice in
-                // the command's LogLines.
+                // The end entry is added to the buffer only if it is not already there, so it
+                // appears once in the command's LogLines.
                 if (!string.IsNullOrWhiteSpace(commandName) && logLine.Description.StartsWith(commandName) && logLine.Description.EndsWith(" end"))
                 {
-                    commandBuffer.Add(logLine);
+                    if (!ReferenceEquals(commandBuffer.LastOrDefault(), logLine)) { commandBuffer.Add(logLine); }
                     var logCommand = LogCommand.Create(commandName, commandBuffer);
                     if (logCommand != null)
                     {
