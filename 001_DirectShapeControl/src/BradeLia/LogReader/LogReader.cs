@@ -27,6 +27,8 @@ namespace BradeLia.LogReader
 
         internal LogFile LogFile { get; private set; }
 
+        private int _linesRead;
+
         #region Constructor
 
         private LogReader() { }
@@ -42,14 +44,15 @@ namespace BradeLia.LogReader
             if (LogFile == null)
             {
                 LogFile = new LogFile(filePathName);
+                _linesRead = LogFile.Lines.LastOrDefault() == null ? 0 : LogFile.Lines.LastOrDefault().LineNo;
             }
             else
             {
                 var allLines = fileInfo.SafeReadAllLines();
-                // Uses the LineNo of the last entry as the count of lines to skip. That number is
-                // relative to the last batch read, not the whole file.
-                var skip = LogFile.Lines.LastOrDefault() == null ? 0 : LogFile.Lines.LastOrDefault().LineNo;
+                // Skips the total count of lines already read by earlier calls.
+                var skip = _linesRead;
                 var textLines = allLines.Skip(skip).ToArray();
+                _linesRead += textLines.Length;
                 LogFile.AppendLines(textLines);
             }
             var lastReadLines = LogFile.GetLastReadLines();

@@ -16,6 +16,7 @@ namespace BradeLia.RevitJournaling
 
         //Properties
         internal JournalFile JournalFile { get; private set; }
+        private int _linesRead;
 
         //Constructor
         private JournalReader()
@@ -30,14 +31,17 @@ namespace BradeLia.RevitJournaling
             if (!journalFile.Exists) return;
 
             if (JournalFile == null)
+            {
                 JournalFile = new JournalFile(filePathName);
+                _linesRead = JournalFile.Lines.LastOrDefault() == null ? 0 : JournalFile.Lines.LastOrDefault().LineNo;
+            }
             else
             {
                 var lines = journalFile.SafeReadAllLines();
-                // The last stored LineNo marks how many file lines the previous read already
-                // covered, so only the lines after it are parsed.
-                var lastReadLineCount = JournalFile.Lines.LastOrDefault() == null ? 0 : JournalFile.Lines.LastOrDefault().LineNo;
-                var newLines = lines.Skip(lastReadLineCount).ToArray();
+                // Skips the total count of lines already read by earlier calls, so only the
+                // lines after them are parsed.
+                var newLines = lines.Skip(_linesRead).ToArray();
+                _linesRead += newLines.Length;
                 JournalFile.AppendLines(newLines);
             }
 
