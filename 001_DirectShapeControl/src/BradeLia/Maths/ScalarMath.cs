@@ -94,7 +94,7 @@ namespace BradeLia.Maths
 
         internal static bool IsBetween_Exclusive(this double value, double min, double max, double tolerance = 1e-06)
         {
-            return value - min + tolerance > 0 && max - value + tolerance > 0;
+            return value - min > tolerance && max - value > tolerance;
         }
 
         /// <summary>
