@@ -143,9 +143,12 @@ namespace BradeLia.Maths.Units
                     && double.TryParse(splitstring[0], out numerator) 
                     && double.TryParse(splitstring[1], out denominator))
                 { 
-                    // Only the fraction is used; a whole-number part in front, as in "1 1/2", is
-                    // not added.
+                    // A whole-number part in front, as in "1 1/2", is added with the same sign.
                     value = numerator / denominator;
+                    if (double.TryParse(match.Groups[_patternValue].Value, out var whole))
+                    {
+                        value = whole < 0 ? whole - value : whole + value;
+                    }
                 }
             }
             else if (!(double.TryParse(match.Groups[_patternValue].Value, out value)))
