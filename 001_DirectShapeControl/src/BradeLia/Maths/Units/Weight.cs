@@ -31,9 +31,9 @@ namespace BradeLia.Maths.Units
 			setByDisplayValue(displayValue);
 		}
 
-		public Weight(string displayValue, BRADELIA_WeightUnits defaultUnits) : this(displayValue) 
+		public Weight(string displayValue, BRADELIA_WeightUnits defaultUnits) : base(defaultUnits) 
 		{
-			Units = defaultUnits;
+			setByDisplayValue(displayValue);
 		}
 		#endregion
 
@@ -105,7 +105,7 @@ namespace BradeLia.Maths.Units
 				return;
 			}
 
-			if (m.Groups[_patternUnits].Success) 
+			if (m.Groups[_patternUnits].Success && m.Groups[_patternUnits].Length > 0) 
 			{	//Determine units...
 
 
