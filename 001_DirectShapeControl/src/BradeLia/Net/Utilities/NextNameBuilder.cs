@@ -94,12 +94,12 @@ namespace BradeLia.Net.Utilities
             else
             {
                 // When every name is blank, nothing can be learned from them. Numbering then
-                // starts at 1, with a space as the default delimiter and a width of 1.
+                // starts at 1, with a space as the default delimiter after a base name, and a width of 1.
                 if (names.All(x => string.IsNullOrWhiteSpace(x)))
                 {
 
                     baseName = BaseName ?? "";
-                    delimiter = Delimiter ?? " ";
+                    delimiter = Delimiter ?? (string.IsNullOrEmpty(baseName) ? "" : " ");
                     var trailingDigitsLength = TrailingDigitLength < 0 ? 1 : TrailingDigitLength;
                     trailingDigitsFormat = new string('0', trailingDigitsLength);
 
@@ -120,7 +120,9 @@ namespace BradeLia.Net.Utilities
             // GetFirstFreeIndex is given the Delimiter property, not the computed delimiter. When
             // the delimiter was worked out, the property is null here, so the prefix is just the
             // base name.
-            var nextIteration = useSkippedNumbers ? GetFirstFreeIndex(names, baseName, Delimiter) : currentIteration;
+            var usedNames = names.Concat(NamesGenerated).ToList();
+            var firstIndex = !AlwaysAppendTrailingNumber && usedNames.Any(n => string.Equals(n, baseName, StringComparison.OrdinalIgnoreCase)) ? 2 : 1;
+            var nextIteration = useSkippedNumbers ? GetFirstFreeIndex(usedNames, baseName, Delimiter, firstIndex) : currentIteration;
 
             return getReturnName(nextIteration);
         }
