@@ -2,6 +2,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System;
+using System.Globalization;
 using System.Linq;
 
 namespace BradeLia.OpenXML.Spreadsheets
@@ -88,7 +89,7 @@ namespace BradeLia.OpenXML.Spreadsheets
 
             // Number cells and untyped cells end up here, and whole values still come back as
             // double.
-            if (value is null && double.TryParse(cell.InnerText, out var intValue))
+            if (value is null && double.TryParse(cell.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var intValue))
             {
                 value = intValue;
             }
@@ -101,7 +102,7 @@ namespace BradeLia.OpenXML.Spreadsheets
                 }
                 else
                 {
-                    value = cell.CellValue.InnerText;
+                    value = cell.CellValue?.InnerText;
                 }
             }
 
