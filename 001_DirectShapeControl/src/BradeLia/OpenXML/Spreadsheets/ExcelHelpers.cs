@@ -133,8 +133,8 @@ namespace BradeLia.OpenXML.Spreadsheets
                         key = Guid.NewGuid().ToString();
                     }
 
-                    // A repeated header makes Columns.Add throw, and the catch then returns the
-                    // table as built so far.
+                    // A repeated header makes Columns.Add throw, and the exception is passed on
+                    // to the caller.
                     tableToAddData.Columns.Add(new DataColumn(key));
                     columnsContainer.Add(key, c);
                 }
@@ -155,6 +155,7 @@ namespace BradeLia.OpenXML.Spreadsheets
             }
             catch (Exception)
             {
+                throw;
             }
 
             return tableToAddData;
