@@ -6,7 +6,7 @@ using System.Linq;
 namespace BradeLia.OpenXML.Spreadsheets
 {
     /// <summary>
-    /// Loads every worksheet part in the order the package lists them.
+    /// Loads every worksheet part in the order the workbook lists its sheets.
     /// </summary>
     internal class ExcelWorkbook
     {
@@ -32,8 +32,14 @@ namespace BradeLia.OpenXML.Spreadsheets
 
             // sheetIndex pairs each worksheet part with the Sheet entry at the same position,
             // which is where ExcelWorksheet gets its name.
-            foreach (WorksheetPart worksheetPart in _workbookPart.WorksheetParts)
+            foreach (Sheet sheet in _workbook.Sheets.Elements<Sheet>())
             {
+                if (_workbookPart.GetPartById(sheet.Id.Value) is not WorksheetPart worksheetPart)
+                {
+                    sheetIndex++;
+                    continue;
+                }
+
                 var excelWorksheet = new ExcelWorksheet(_workbookPart, worksheetPart, sheetIndex);
 
                 var name = excelWorksheet.Name;
