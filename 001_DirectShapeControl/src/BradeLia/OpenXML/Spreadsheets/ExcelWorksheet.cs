@@ -53,9 +53,20 @@ namespace BradeLia.OpenXML.Spreadsheets
             this._sheetIndex = sheetIndex;
             
             // Bounds come from the stored dimension reference. For example, "A1:D20" gives columns
-            // 1 to 4 and rows 1 to 20. A single-cell reference leaves the end indexes at 0, so no
-            // rows are loaded.
-            ExcelHelpers.SplitRangeAddress(_sheetDimension.Reference.InnerText, out string startCellAddress, out string endCellAddress);
+            // 1 to 4 and rows 1 to 20. A single-cell reference uses that cell as both start and end.
+            // Without a dimension element, the bounds are taken from the stored cell references.
+            string dimensionReference = _sheetDimension?.Reference?.InnerText;
+            if (dimensionReference is null)
+            {
+                var cellAddresses = _sheetData?.Descendants<Cell>().Select(p => p.CellReference?.Value).Where(p => !string.IsNullOrEmpty(p)).ToList() ?? new List<string>();
+                dimensionReference = cellAddresses.Count == 0 ? "A1"
+                    : $"{ExcelHelpers.GetColumnName(cellAddresses.Min(p => ExcelHelpers.GetColumnIndex(p)))}{cellAddresses.Min(p => ExcelHelpers.GetRowIndex(p))}:{ExcelHelpers.GetColumnName(cellAddresses.Max(p => ExcelHelpers.GetColumnIndex(p)))}{cellAddresses.Max(p => ExcelHelpers.GetRowIndex(p))}";
+            }
+            ExcelHelpers.SplitRangeAddress(dimensionReference, out string startCellAddress, out string endCellAddress);
+            if (string.IsNullOrEmpty(endCellAddress))
+            {
+                endCellAddress = startCellAddress;
+            }
 
             this.StartColumnIndex = ExcelHelpers.GetColumnIndex(startCellAddress);
             this.StartRowIndex = ExcelHelpers.GetRowIndex(startCellAddress);
