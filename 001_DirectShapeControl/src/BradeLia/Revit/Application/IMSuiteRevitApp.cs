@@ -440,9 +440,9 @@ $"Model: {(modelInfo?.FileSize_MB ?? 0)}\n" +
                 }
 
                 // This takes the first "digits.digits" match. For example, "2024.2.0" gives
-                // 2024.2. double.Parse uses the current culture, so a culture with a comma decimal
-                // separator can throw here and be caught in OnStartup.
-                RevitSubVersionNumber = double.Parse(version.Value);
+                // 2024.2. double.Parse uses the invariant culture, so the dot is always read as
+                // the decimal separator.
+                RevitSubVersionNumber = double.Parse(version.Value, System.Globalization.CultureInfo.InvariantCulture);
                 Log.Instance.Info("Revit SubVersion Set: " + version.Value);
             }
         }
