@@ -95,9 +95,9 @@ namespace BradeLia.Revit.Controllers
 
             if (_overlays.TryGetValue(key, out overlayId))
             {
-                if (overlayId != ElementId.InvalidElementId)
+                if (overlayId != ElementId.InvalidElementId && _hostDocument.GetElement(overlayId) != null)
                 {
-                    // Delete runs even if the shape was already removed outside this controller.
+                    // Delete runs only if the shape still exists in the host document.
                     _hostDocument.Delete(overlayId);
                 }
                 _overlays.Remove(key);
@@ -110,7 +110,7 @@ namespace BradeLia.Revit.Controllers
             foreach (var kvp in _overlays.ToList())
             {
                 var overlayId = kvp.Value;
-                if (overlayId != ElementId.InvalidElementId)
+                if (overlayId != ElementId.InvalidElementId && _hostDocument.GetElement(overlayId) != null)
                 {
                     _hostDocument.Delete(overlayId);
                 }
