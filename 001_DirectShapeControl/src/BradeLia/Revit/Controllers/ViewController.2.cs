@@ -647,13 +647,15 @@ namespace BradeLia.Revit.Controllers
                 return;
             }
 
-            // The single & still evaluates both sides; the dialog shows only when the list is
-            // empty and runningHeadless is true, and an empty list with runningHeadless false
-            // falls through to isolate nothing.
-            if (elements.Count == 0 & runningHeadless)
+            // An empty list isolates nothing; the dialog shows only when runningHeadless is
+            // false.
+            if (elements.Count == 0)
             {
-                TaskDialog.Show("No Items Found",
-                    $"Nothing is selected to isolate.");
+                if (!runningHeadless)
+                {
+                    TaskDialog.Show("No Items Found",
+                        $"Nothing is selected to isolate.");
+                }
                 return;
             }
 
@@ -673,12 +675,11 @@ namespace BradeLia.Revit.Controllers
 
             wrapInTransaction(() =>
             {
-                // Calling ResetIsolate here is inside an open transaction, so its own
-                // wrapInTransaction returns early and the mode is not deactivated by it; the new
-                // isolation is applied directly afterwards.
+                // The active mode is deactivated directly inside this transaction, since a nested
+                // wrapInTransaction would return early; the new isolation is applied afterwards.
                 if (OriginalView?.TemporaryViewModes?.IsModeActive(TemporaryViewMode.TemporaryHideIsolate) == true)
                 {
-                    ResetIsolate();
+                    OriginalView.TemporaryViewModes.DeactivateMode(TemporaryViewMode.TemporaryHideIsolate);
                 }
 
                 OriginalView?.IsolateElementsTemporary(elementsToIsolate);
@@ -740,9 +741,9 @@ namespace BradeLia.Revit.Controllers
                 var doc = UiDoc?.Document;
 
                 // This guard returns when the document is already modifiable, so any wrapped
-                // action started while another transaction is open does nothing; ResetAll relies
-                // on this, because its nested ResetGhost, ResetSectionBox and ResetIsolate calls
-                // each hit this guard inside the outer transaction and skip their work.
+                // action started while another transaction is open does nothing; ResetAll
+                // therefore calls ResetGhost, ResetSectionBox and ResetIsolate one after another,
+                // each in its own transaction.
                 if (doc == null
                     || !doc.IsValidObject || doc.IsModifiable)
                 { return; }
@@ -781,12 +782,9 @@ namespace BradeLia.Revit.Controllers
 
         public void ResetAll()
         {
-            wrapInTransaction(() =>
-            {
-                ResetGhost();
-                ResetSectionBox();
-                ResetIsolate();
-            }, "Reset Graphics");
+            ResetGhost();
+            ResetSectionBox();
+            ResetIsolate();
         }
 
         public void GoBackToInitialView()
