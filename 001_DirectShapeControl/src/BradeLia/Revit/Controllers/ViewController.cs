@@ -565,11 +565,11 @@ namespace BradeLia.Revit.Controllers
                 Log.Instance.Error("List cannot be null", new StackTrace());
                 return;
             }
-            // The dialog is shown only when the list is empty and runningHeadless is true. An
-            // empty list with runningHeadless false goes on to isolate nothing.
-            if (elements.Count == 0 & runningHeadless)
+            // An empty list returns here. The dialog is shown only when runningHeadless is
+            // false.
+            if (elements.Count == 0)
             {
-                TaskDialog.Show("No Items Found", "Nothing is selected to isolate.");
+                if (!runningHeadless) TaskDialog.Show("No Items Found", "Nothing is selected to isolate.");
                 return;
             }
 
