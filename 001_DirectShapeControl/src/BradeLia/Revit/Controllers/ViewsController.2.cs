@@ -644,9 +644,8 @@ namespace BradeLia.Revit.Controllers
                     {
                         foreach (var elementId in viewElementIds)
                         {
-                            // New views record UnselectedOGS as the original for every element
-                            // instead of reading each element's current override.
-                            elementIds.Add(elementId, UnselectedOGS);
+                            // New views record each element's current override as its original.
+                            elementIds.Add(elementId, newView.GetElementOverrides(elementId));
                         }
                     }
 
@@ -748,9 +747,8 @@ namespace BradeLia.Revit.Controllers
                 .OfClass(typeof(RevitLinkInstance))
                 .Cast<RevitLinkInstance>()
                 .ToList();
-            // ViewElementIds is read once here because the property runs a new collector on every
-            // access; in single-view mode the same id set is applied to every view in the loop.
-            var viewElementIds = ViewElementIds;
+            // Element ids are collected per view inside the loop, so each view ghosts its own
+            // elements.
             
             foreach (var view in views)
             {
@@ -760,6 +758,7 @@ namespace BradeLia.Revit.Controllers
                 }
                 
                 var viewGraphics = _originalGraphicsByView[view.Id];
+                var viewElementIds = new FilteredElementCollector(document, view.Id).WhereElementIsNotElementType().ToElementIds();
                 
                 // Store original states for all elements other than the anchored elements and their components
                 foreach (var id in viewElementIds)
