@@ -811,7 +811,10 @@ namespace BradeLia.Revit.Controllers
         {
             if (view.ViewTemplateId == ElementId.InvalidElementId)
                 return false;
-            var nonControlledIds = view.GetNonControlledTemplateParameterIds();
+            var template = view.Document.GetElement(view.ViewTemplateId) as View;
+            if (template == null)
+                return false;
+            var nonControlledIds = template.GetNonControlledTemplateParameterIds();
             // The override permission is tied to this fixed built-in parameter id. If the id is
             // missing from the non-controlled list, the template controls it and overrides count
             // as blocked.

@@ -1255,9 +1255,10 @@ namespace BradeLia.Revit.Controllers
             // Only clear the overall tracking when resetting all elements
             if (elementInfosToReset == null)
             {
-                // Removing every view entry means later calls rebuild tracking from scratch.
-                // ResetSectionBox uses separate dictionaries, so it is not affected.
-                _originalGraphicsByView.Clear();
+                // Removing each target view's entry means later calls rebuild tracking there from
+                // scratch. ResetSectionBox uses separate dictionaries, so it is not affected.
+                foreach (var view in views)
+                    _originalGraphicsByView.Remove(view.Id);
             }
 
             if (elementInfosToReset != null)

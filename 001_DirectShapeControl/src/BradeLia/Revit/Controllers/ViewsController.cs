@@ -299,7 +299,7 @@ namespace BradeLia.Revit.Controllers
             {
                 ResetColorChangesForViews(new[] { targetView }, null, false);
             }, "Reset Ghost For View");
-            IsGhosted = false;
+            IsGhosted = _originalGraphicsByView.Values.Any(g => g.Count > 0);
         }
 
         #region Reset Methods
@@ -315,7 +315,7 @@ namespace BradeLia.Revit.Controllers
             {
                 ResetColorChangesForViews(GetTargetViews(), elementIds, resetSelection);
             }, "Reset Color Changes");
-            IsHighlighted = false;
+            IsHighlighted = _originalGraphicsByView.Values.Any(g => g.Count > 0);
         }
 
         public void ResetColorChanges(IEnumerable<(Element Element, RevitLinkInstance LinkInstance)> elementInfos, bool resetSelection = false)
@@ -324,7 +324,7 @@ namespace BradeLia.Revit.Controllers
             {
                 ResetColorChangesForLinkedViews(GetTargetViews(), elementInfos, resetSelection);
             }, "Reset Color Changes");
-            IsHighlighted = false;
+            IsHighlighted = _originalGraphicsByView.Values.Any(g => g.Count > 0);
         }
 
         public void ResetColorChanges(View targetView, IEnumerable<ElementId> elementIds)
@@ -338,7 +338,7 @@ namespace BradeLia.Revit.Controllers
             {
                 ResetColorChangesForViews(new[] { targetView }, elementIds);
             }, "Reset Color Changes For View");
-            IsHighlighted = false;
+            IsHighlighted = _originalGraphicsByView.Values.Any(g => g.Count > 0);
         }
 
         #endregion
@@ -1096,7 +1096,7 @@ namespace BradeLia.Revit.Controllers
                 var elementGraphics = _originalGraphicsByView[view.Id];
 
                 // ghost out all elements including cutter/void elements
-                foreach (var id in ViewElementIds)
+                foreach (var id in _shouldWorkForModel ? ViewElementIds : new FilteredElementCollector(UiDoc.Document, view.Id).WhereElementIsNotElementType().ToElementIds())
                 {
                     // Primary and secondary host elements, their sub-components and assembly
                     // members are skipped here so they are not ghosted and then recoloured in a
@@ -1597,10 +1597,13 @@ namespace BradeLia.Revit.Controllers
                 }
             }
 
-            // A full reset also forgets every tracked view, so the next ghost or highlight
-            // captures originals fresh.
+            // A full reset also forgets every target view, so the next ghost or highlight
+            // captures originals fresh there.
             if (elementInfosToReset == null)
-                _originalGraphicsByView.Clear();
+            {
+                foreach (var view in views)
+                    _originalGraphicsByView.Remove(view.Id);
+            }
 
             if (elementInfosToReset != null)
             {
@@ -2182,7 +2185,13 @@ namespace BradeLia.Revit.Controllers
                 return false;
             }
 
-            var nonControlledParameterIds = view.GetNonControlledTemplateParameterIds();
+            var template = view.Document.GetElement(view.ViewTemplateId) as View;
+            if (template == null)
+            {
+                return false;
+            }
+
+            var nonControlledParameterIds = template.GetNonControlledTemplateParameterIds();
             var graphicOverridesParameterId = new ElementId(BuiltInParameter.VIS_GRAPHICS_MODEL);
             // VIS_GRAPHICS_MODEL is missing from the non-controlled list exactly when the template
             // controls model graphics overrides.
