@@ -165,7 +165,7 @@ namespace BradeLia.Revit.ElementDistillation
 			foreach (Connector connRef in connector.AllRefs)
 			{
 				ConnectedElement = connRef.Owner;
-				if (!DisallowedTraversalCategoryIds.Contains(ConnectedElement.Category.Id.GetValue_Integer()) && ConnectedElement is Element && ConnectedElement.AssemblyInstanceId != ElementId.InvalidElementId)
+				if (ConnectedElement.Category is not null && !DisallowedTraversalCategoryIds.Contains(ConnectedElement.Category.Id.GetValue_Integer()) && ConnectedElement is Element && ConnectedElement.AssemblyInstanceId != ElementId.InvalidElementId)
 				{
 					ConnectedAssembly = document.GetElement(ConnectedElement.AssemblyInstanceId) as AssemblyInstance;
 				}
