@@ -113,10 +113,9 @@ namespace BradeLia.Revit.ElementDistillation
         [Obsolete("Replace with normal method after 2026")]
         internal static string GetPotentiallyDepricatedFamilyParameterName(this KeyDefinition keyDef)
         {
-            // The cast result is used without a null check, so a key that is not a
-            // shared-parameter key fails here.
+            // A key that is not a shared-parameter key yields null.
             var x = keyDef as KeyDefinition_SharedParam_BIMPro;
-            return x.ParameterName;
+            return x?.ParameterName;
         }
 
         /// <summary>
