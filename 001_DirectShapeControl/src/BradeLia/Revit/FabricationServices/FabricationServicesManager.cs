@@ -172,9 +172,9 @@ namespace BradeLia.Revit.FabricationServices
 
     private static IEnumerable<FabricationServiceButton> getButtons(FabricationService service, string palette)
     {
-      // If no palette has this name, FirstOrDefault yields key 0, so the first palette's buttons
-      // are returned instead of an empty list.
-      return getButtons(service, getAllPalettes(service).FirstOrDefault(p => p.Value.Equals(palette)).Key);
+      // If no palette has this name, an empty list is returned.
+      int? key = getAllPalettes(service).Where(p => p.Value.Equals(palette)).Select(p => (int?)p.Key).FirstOrDefault();
+      return key.HasValue ? getButtons(service, key.Value) : Enumerable.Empty<FabricationServiceButton>();
     }
 
     private static IEnumerable<FabricationServiceButton> getButtons(FabricationService service, int palette)
