@@ -231,7 +231,7 @@ namespace BradeLia.Revit.FabricationServices
         {
             builtInParameter = unchecked((BuiltInParameter)(-1));
             long id = parameterModel.Id;
-            if (Enum.IsDefined(typeof(BuiltInParameter), id))
+            if (id >= int.MinValue && id <= int.MaxValue && Enum.IsDefined(typeof(BuiltInParameter), (int)id))
             {
                 builtInParameter = (BuiltInParameter)id;
                 return true;
