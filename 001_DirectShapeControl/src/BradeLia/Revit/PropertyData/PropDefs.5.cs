@@ -114,7 +114,7 @@ namespace BradeLia.Revit.PropertyData
             /// alongside it.
             /// </summary>
             public static FabProObjectProperties_Revit.PropertyDefinitions.FabProObject_PropDefintion<Common.Enumerations.MepType> MepType { get; } = (FabProObjectProperties_Revit.PropertyDefinitions.FabProObject_PropDefintion<Common.Enumerations.MepType>)"MepType";
-            public static FabProObjectProperties_Revit.PropertyDefinitions.FabProObject_PropDefintion<string> MepTypeString { get; } = (FabProObjectProperties_Revit.PropertyDefinitions.FabProObject_PropDefintion<string>)"FormType_String";
+            public static FabProObjectProperties_Revit.PropertyDefinitions.FabProObject_PropDefintion<string> MepTypeString { get; } = (FabProObjectProperties_Revit.PropertyDefinitions.FabProObject_PropDefintion<string>)"MepType_String";
             public static FabProObjectProperties_Revit.PropertyDefinitions.FabProObject_PropDefintion<string> Notes { get; } = (FabProObjectProperties_Revit.PropertyDefinitions.FabProObject_PropDefintion<string>)"Notes";
             /// <summary>
             /// Same enum-plus-text pairing as FormType: the enum under "ObjectType" and its text
