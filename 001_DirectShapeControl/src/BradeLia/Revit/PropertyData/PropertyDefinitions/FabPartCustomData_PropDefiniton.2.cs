@@ -66,6 +66,9 @@ namespace BradeLia.Revit.PropertyData.PropertyDefinitions
         /// </summary>
         public override void WriteValue(Element source, FabricationPart prop, object value)
         {
+            if (prop is null)
+                return;
+
             var fabDataType = this.getFabCustomDataType(prop);
 
             if (fabDataType is null)
