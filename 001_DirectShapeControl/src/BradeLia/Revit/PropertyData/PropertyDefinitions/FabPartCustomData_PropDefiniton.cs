@@ -75,6 +75,9 @@ namespace BradeLia.Revit.PropertyData.PropertyDefinitions
         /// </summary>
         public override void WriteValue(Element source, FabricationPart prop, object value)
         {
+            if (prop == null)
+                return;
+
             var customDataType = getFabCustomDataType(prop);
             if (customDataType == null)
             {
