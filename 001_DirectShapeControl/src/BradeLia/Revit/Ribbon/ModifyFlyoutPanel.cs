@@ -32,6 +32,7 @@ namespace BradeLia.Revit.Ribbon
         /// </summary>
         private RibbonTab ModifyTab => ComponentManager.Ribbon.Tabs.FirstOrDefault(x => x.Id == "Modify");
         private const string BIMTabName = "BIMPro";
+        private bool _isNotFamilyEditor = true;
 
         //use fabpro_shr to display item number button, revision dialog
         private string CustomPanelId =>(BradeLiaProducts.ApplicationProduct.Name == BIMTabName) ? "fabpro_shr" : "ID_BRATERIO_CUSTOMPANEL";
@@ -58,8 +59,7 @@ namespace BradeLia.Revit.Ribbon
                         break;
                 }
             }
-            // This runs even when no panel was added, and it reads ModifyTab.Panels without a null
-            // check on the tab.
+            // This runs even when no panel was added; without a Modify tab it does nothing.
             TrySetVisibilityChangedHandler();
         }
     
@@ -68,6 +68,7 @@ namespace BradeLia.Revit.Ribbon
             // A null document counts as not being the family editor, so tabs and panels stay
             // visible when no document is open.
             bool isNotFamilyEditor = (doc == null || !doc.IsFamilyDocument);
+            _isNotFamilyEditor = isNotFamilyEditor;
 
             if (BradeLiaProducts.ApplicationProduct == BradeLiaProducts.BIMPro ||
                 BradeLiaProducts.ApplicationProduct == BradeLiaProducts.HangerWorks_Legacy)
@@ -125,7 +126,7 @@ namespace BradeLia.Revit.Ribbon
         {
             // Matched by substring against CustomPanelId, so the first panel whose source Id
             // contains it gets the handler.
-            var customPanel = ModifyTab.Panels.FirstOrDefault(panel => panel.Source.Id?.Contains(CustomPanelId) ?? false);
+            var customPanel = ModifyTab?.Panels.FirstOrDefault(panel => panel.Source.Id?.Contains(CustomPanelId) ?? false);
             if (customPanel != null)
             {
                 customPanel.IsVisibleChanged += ModifyFlyoutPanel_IsVisibleChanged;
@@ -134,7 +135,7 @@ namespace BradeLia.Revit.Ribbon
 
         /// <summary>
         /// Whenever the host changes the panel's visibility, this puts it back to the default
-        /// value, which overrides the family-editor hiding for that panel.
+        /// value, while keeping the panel hidden in the family editor.
         /// </summary>
         private void ModifyFlyoutPanel_IsVisibleChanged(object sender, EventArgs e)
         {
@@ -143,7 +144,7 @@ namespace BradeLia.Revit.Ribbon
             if ((sender as RibbonPanel) is RibbonPanel panel && panel.Source.Id != null &&
                 panel.Source.Id.Contains(CustomPanelId))
             {
-                panel.IsVisible = RibbonBuilder.VisibilityDefault();
+                panel.IsVisible = RibbonBuilder.VisibilityDefault() & _isNotFamilyEditor;
             }
         }
 
