@@ -66,7 +66,7 @@ namespace BradeLia.Revit.Ribbon {
 		}
 
 		public static void UpdateTheme() {
-			bool isDark = Autodesk.Revit.UI.UIThemeManager.CurrentTheme == UITheme.Light;
+			bool isDark = Autodesk.Revit.UI.UIThemeManager.CurrentTheme == UITheme.Dark;
 			Buttons.ForEach(button => {
 				button.UpdateTheme(isDark);
 			});
