@@ -231,12 +231,11 @@ namespace BradeLia.Revit.Ribbon
 			{
 				PulldownButton pulldownButton = pulldownButtons[i];
 
-				// This matches the definition's ButtonName to the pulldown's Name, whereas the
-				// earlier loop matches on ButtonId. The pulldown's name comes from ButtonId, so
-				// the two names must be the same for a split definition.
+				// This matches the definition's ButtonId to the pulldown's Name, as the earlier
+				// loop does, because the pulldown's name comes from ButtonId.
 				PushButtonDefinition pushButtonDefinition
 					= pushButtonDefinitions.FirstOrDefault(
-						def => def.ButtonName == pulldownButton.Name);
+						def => def.ButtonId == pulldownButton.Name);
 
 				UpdateRibbonButton(pulldownButton.AddPushButton(
 						new PushButtonData(pulldownButton.Name, pulldownButton.Name,
@@ -401,8 +400,8 @@ namespace BradeLia.Revit.Ribbon
 				pushButton = splitButton.AddPushButton(_btnData);
 			}
 
-			// The first registration makes the split visible while any child is visible. The
-			// assignment two lines below replaces it with the button's own predicate.
+			// The first registration makes the split visible while any child is visible. Later
+			// registrations update only the access and keep that predicate.
 			if (!ribbonItems.ContainsKey(splitButton))
 			{
 				ribbonItems.Add(splitButton, (access,
@@ -410,7 +409,7 @@ namespace BradeLia.Revit.Ribbon
 			}
 
 			ribbonItems[pushButton] = (access, visibilityPredicate ?? _visibilityDefault);
-			ribbonItems[splitButton] = (access, visibilityPredicate ?? _visibilityDefault);
+			ribbonItems[splitButton] = (access, ribbonItems[splitButton].visibilityPredicate);
 
 			return pushButton;
 		}
