@@ -39,7 +39,7 @@ namespace BradeLia.Revit.SharedParameters
 		/// initialization.
 		/// </summary>
 		public static BradeLia_SharedParamDefinition m_anchor_1_connection_type { get; } = (PropDefs.BIMPro.m_anchor_1_connection_type, BradeLiaSharedParamGroup.Hangers, BradeLia_SharedParamDefinitions.ConstructionGroup, true);
-		public static BradeLia_SharedParamDefinition m_anchor_1_description { get; } = (PropDefs.BIMPro.m_anchor_1_connection_type, BradeLiaSharedParamGroup.Hangers, BradeLia_SharedParamDefinitions.ConstructionGroup, true);
+		public static BradeLia_SharedParamDefinition m_anchor_1_description { get; } = (PropDefs.BIMPro.m_anchor_1_description, BradeLiaSharedParamGroup.Hangers, BradeLia_SharedParamDefinitions.ConstructionGroup, true);
 		public static BradeLia_SharedParamDefinition m_anchor_1_offset { get; } = (PropDefs.BIMPro.m_anchor_1_offset, BradeLiaSharedParamGroup.Hangers, BradeLia_SharedParamDefinitions.ConstructionGroup, true);
 		public static BradeLia_SharedParamDefinition m_anchor_1_rule_id { get; } = (PropDefs.BIMPro.m_anchor_1_rule_id, BradeLiaSharedParamGroup.Hangers, BradeLia_SharedParamDefinitions.DataGroup, true);
 		public static BradeLia_SharedParamDefinition m_anchor_1_rule_name { get; } = (PropDefs.BIMPro.m_anchor_1_rule_name, BradeLiaSharedParamGroup.FamilyOnly, BradeLia_SharedParamDefinitions.ConstructionGroup, true);
