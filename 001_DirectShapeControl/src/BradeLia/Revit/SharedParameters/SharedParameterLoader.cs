@@ -140,7 +140,7 @@ namespace BradeLia.Revit.SharedParameters
         /// </summary>
         internal void ClearCache()
         {
-            ParametersByDocument.Clear();
+            ParametersByDocument?.Clear();
         }
 
         private ElementBinding getCategoryElementBinding(Document doc, ISharedParameterDefinition paramDefinition, 
