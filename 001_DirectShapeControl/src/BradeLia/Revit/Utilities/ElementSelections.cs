@@ -97,6 +97,7 @@ namespace BradeLia.Revit.Utilities
             if (type == null)
             {
                 result = new FilteredElementCollector(doc)
+                    .WherePasses(new LogicalOrFilter(new ElementIsElementTypeFilter(false), new ElementIsElementTypeFilter(true)))
                     .OrderBy(p => p.Name)
                     .ToList();
             }
@@ -118,6 +119,7 @@ namespace BradeLia.Revit.Utilities
             if (category == BuiltInCategory.INVALID)
             {
                 result = new FilteredElementCollector(doc)
+                    .WherePasses(new LogicalOrFilter(new ElementIsElementTypeFilter(false), new ElementIsElementTypeFilter(true)))
                     .OrderBy(p => p.Name)
                     .ToList<Element>();
             }
