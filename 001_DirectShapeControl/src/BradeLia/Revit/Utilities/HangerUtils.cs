@@ -231,7 +231,7 @@ namespace BradeLia.Revit.Utilities
                 var diameterFeet = 0d;
                 var geo = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetGeometryObjects(hanger);
                 var line =
-                    geo.OfType<Line>().FirstOrDefault(p => Math.Abs(p.Direction.Z) - 1.0 <= 0.000000001);
+                    geo.OfType<Line>().FirstOrDefault(p => Math.Abs(Math.Abs(p.Direction.Z) - 1.0) <= 0.000000001);
                 if (line is null) return new Length();
                 var pointsAll = new List<XYZ>();
                 var allMeshes = geo.OfType<Mesh>().ToList();
