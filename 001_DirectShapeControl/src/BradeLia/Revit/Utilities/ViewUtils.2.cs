@@ -74,8 +74,7 @@ namespace BradeLia.Revit.Utilities
             //solution for multi category assemblies
             bool multiCategory = categories.Count > 1;
             BuiltInCategory singleCategory = multiCategory ? BuiltInCategory.INVALID : categories.FirstOrDefault();
-            // Collected once before the loops. Views deleted below stay in this list but are
-            // matched only once per template and assembly pair.
+            // Collected once before the loops. Views deleted below are taken out of this list.
             List<View> existingViews = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Schedules).OfType<View>().Where(x => x.IsAssemblyView && assemblyIds.Contains(x.AssociatedAssemblyInstanceId)).ToList();
             List<ViewSchedule> newViews = new List<ViewSchedule>();
 
@@ -87,7 +86,10 @@ namespace BradeLia.Revit.Utilities
                     // and rebuilt. A transaction must already be open.
                     View existingView = existingViews.FirstOrDefault(x => x.AssociatedAssemblyInstanceId == assembly && x.Name == template.Name);
                     if (existingView != null)
+                    {
                         doc.Delete(existingView.Id);
+                        existingViews.Remove(existingView);
+                    }
 
                     ViewSchedule viewSchedule = multiCategory ?
                     AssemblyViewUtils.CreatePartList(doc, assembly, template.Id, assignTemplate) :

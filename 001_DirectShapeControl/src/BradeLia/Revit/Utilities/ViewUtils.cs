@@ -86,6 +86,7 @@ namespace BradeLia.Revit.Utilities
                         // An existing schedule with the same assembly and template name is deleted
                         // first, so the view can take the template name again.
                         doc.Delete(assemblyView.Id);
+                        currentSchedules.Remove(assemblyView);
                     }
 
                     ViewSchedule view = isMultiCategory
@@ -183,9 +184,9 @@ namespace BradeLia.Revit.Utilities
             view = View3D.CreateIsometric(doc, viewType.Id);
             view.Name = FPHangerViewName;
 
-            // Makes every view workset visible in the new view.
+            // Makes every user workset visible in the new view.
             IEnumerable<Workset> revitLinkWorksets = new FilteredWorksetCollector(doc)
-                .OfKind(WorksetKind.ViewWorkset);
+                .OfKind(WorksetKind.UserWorkset);
 
             foreach (Workset rvtLinkWorkset in revitLinkWorksets)
             {
