@@ -23,9 +23,9 @@ namespace BradeLia.Revit.VectorMath
 
             XYZ inPlane = line.Direction.DirectionInPlane_DoublePrecision(plane);
             if (inPlane.IsAlmostEqualTo(XYZ.Zero)) return null;
-            // A bound result keeps the original length but runs along the projected direction from
-            // the original origin.
-            return line.IsBound ? Line.CreateBound(line.Origin, inPlane * line.Length) : Line.CreateUnbound(line.Origin, inPlane);
+            // A bound result starts at the original origin and ends there plus the projected
+            // direction scaled by the original length.
+            return line.IsBound ? Line.CreateBound(line.Origin, line.Origin + inPlane * line.Length) : Line.CreateUnbound(line.Origin, inPlane);
         }
 
         internal static LineSegment ToLineSegment(this Line line)
