@@ -22,9 +22,8 @@ namespace BradeLia.Revit.VectorMath
             // A line perpendicular to the plane has no direction within it, so null is returned.
             if (directionInPlane.IsAlmostEqualTo(XYZ.Zero)) return null;
             if (!line.IsBound) return Line.CreateUnbound(line.Origin, directionInPlane);
-            // The second point is the in-plane direction scaled by the length and is not offset by
-            // the origin.
-            return (Line.CreateBound(line.Origin, directionInPlane * line.Length));
+            // The second point is the origin offset by the in-plane direction scaled by the length.
+            return (Line.CreateBound(line.Origin, line.Origin + directionInPlane * line.Length));
         }
 
 
