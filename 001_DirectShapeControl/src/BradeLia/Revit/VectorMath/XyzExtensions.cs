@@ -128,19 +128,19 @@ namespace BradeLia.Revit.VectorMath
 		internal static System.Collections.Generic.List<XYZ> SortPointsByDistanceTo(this XYZ xyz, System.Collections.Generic.IEnumerable<XYZ> others)
 		{
 			if (xyz == null || others == null || others.Count() <= 1)
-				return others.ToList();
+				return others?.ToList();
 			return xyz.AsVector3().SortPointsByDistanceTo(others.Select(x=>x.AsVector3())).Select(x => x.AsXYZ()).ToList();
 		}
 		internal static System.Collections.Generic.List<XYZ> SortPointsByDistanceTo(this XYZ xyz, Line line, System.Collections.Generic.IEnumerable<XYZ> others)
 		{
 			if (xyz == null || line == null || others == null || others.Count() <= 1)
-				return others.ToList();
+				return others?.ToList();
 			return xyz.AsVector3().SortPointsByDistanceTo(line.Direction.AsVector3(), others.Select(x => x.AsVector3())).Select(x => x.AsXYZ()).ToList();
 		}
 		internal static System.Collections.Generic.List<XYZ> SortPointsByDistanceTo(this XYZ xyz, XYZ direction, System.Collections.Generic.IEnumerable<XYZ> others)
 		{
 			if (xyz == null || direction == null || others == null || others.Count() <= 1)
-				return others.ToList();
+				return others?.ToList();
 			return xyz.AsVector3().SortPointsByDistanceTo(direction.AsVector3(), others.Select(x => x.AsVector3())).Select(x => x.AsXYZ()).ToList() ;
 		}
 
