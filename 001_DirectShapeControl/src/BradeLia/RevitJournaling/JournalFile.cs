@@ -45,7 +45,7 @@ namespace BradeLia.RevitJournaling
             // If the new batch's first line equals the current last line, one line is removed from
             // the batch so that the stored boundary line is not doubled.
             if(lines.Count > 0 && lines.FirstOrDefault().Equals(Lines.LastOrDefault()))
-                lines.RemoveAt(lines.Count-1);
+                lines.RemoveAt(0);
 
             Lines.AddRange(lines);
             // Only this batch is exposed as the last read, and the full list keeps growing.
