@@ -216,11 +216,10 @@ namespace BradeLia.Traversal
 				while (!node.Equals(start))
 				{
 					path.Add(node);
-					// An unreachable vertex stops the walk here, but start is still added, so the
-					// result is [start, v] and not an empty path.
+					// An unreachable vertex has no path from start, so the result is an empty path.
 					if (!_previous.ContainsKey(node))
 					{
-						break;
+						return new List<T0>();
 					}
 					node = _previous[node];
 				}
