@@ -35,16 +35,20 @@ namespace BradeLia.Traversal
 			// this algo is ment to be used with multiselect and we need to start from an element that is not conveying a spool to : 
 			// gather the spool elements in the first step of the traversal.
 			// if the whole set is "spool only" (there could be spool id conflicts), we must start anyway using the first available element.
-			ITraversable first = elementsAtEnds.FirstOrDefault(p => p.AssemblyInstanceId != _invalidElementId);
+			ITraversable first = endWithConnectors.FirstOrDefault(p => p.AssemblyInstanceId == _invalidElementId);
 			if (first == null)
 			{
-				first = elementsAtEnds.FirstOrDefault();
+				first = endWithConnectors.FirstOrDefault();
+			}
+			if (first == null)
+			{
+				return new List<ITraversable>();
 			}
 
 			// The start is removed from the end set so the search cannot stop on itself at the
 			// first step. If every element belongs to a spool, the first element is used, and an
-			// empty list makes first null here.
-			return getElementSetByEnds(elementsAtEnds.Select(elt => elt.Id).Except(new List<string> { first.Id }), new List<ITraversable>(), first, null, maxDepth, stopAtSpool, allowedSpoolId, ref allUnconnectedConnectors);
+			// empty list returns an empty result above.
+			return getElementSetByEnds(endWithConnectors.Select(elt => elt.Id).Except(new List<string> { first.Id }), new List<ITraversable>(), first, null, maxDepth, stopAtSpool, allowedSpoolId, ref allUnconnectedConnectors);
 		}
 		/// <summary>
 		/// Depth-first search from currentElement toward any id in elementsAtEndIds. It returns the
@@ -561,7 +565,7 @@ namespace BradeLia.Traversal
 			}
 			//we want to identify groups from the selected elements
 			//first, traverse the selected elements to get the spool groups.
-			Graph<ITraversable> _selectionGraph = Traversal.CreateITraversableGraph(elementPool, _selectedITraversables, _viewUnconnectedConnectors, selectedSpoolId);
+			Graph<ITraversable> _selectionGraph = Traversal.CreateITraversableGraph(elementPool, _selectedITraversables, new List<ConnectorData>(_viewUnconnectedConnectors), selectedSpoolId);
 			//now split
 			var _selectionMiniSpools = Traversal.SplitITraversableGraphByConnectivity(elementPool, _selectionGraph, _viewUnconnectedConnectors, selectedSpoolId);
 			List<Graph<ITraversable>> _spoolSplitGroupsFromActiveView = new List<Graph<ITraversable>>();
@@ -575,7 +579,7 @@ namespace BradeLia.Traversal
 			else if (_selectionMiniSpools.Count > 1)
 			{
 				//id groups from the active view elements
-				Graph<ITraversable> _activeViewGraph = Traversal.CreateITraversableGraph(elementPool, _viewITraversables, _viewUnconnectedConnectors, selectedSpoolId);
+				Graph<ITraversable> _activeViewGraph = Traversal.CreateITraversableGraph(elementPool, _viewITraversables, new List<ConnectorData>(_viewUnconnectedConnectors), selectedSpoolId);
 				//now split
 				var _activeViewMiniSpools = Traversal.SplitITraversableGraphByConnectivity(elementPool, _activeViewGraph, _viewUnconnectedConnectors, selectedSpoolId);
 
@@ -778,7 +782,8 @@ namespace BradeLia.Traversal
 		/// <summary>
 		/// This splits the graph into connected groups. Isolated elements become single-element
 		/// groups. Each other group is gathered by a depth-first search started from a
-		/// not-yet-gathered end, meaning an element with exactly one neighbour.
+		/// not-yet-gathered end, meaning an element with exactly one neighbour, or from any
+		/// not-yet-gathered element when the group has no end, as in a closed loop.
 		/// </summary>
 		public static List<Graph<ITraversable>> SplitITraversableGraphByConnectivity(ObjectPool<ITraversable> elementPool, Graph<ITraversable> _fullGraph, List<ConnectorData> allUnconnectedConnectors, string allowedSpoolId = null)
 		{
@@ -795,7 +800,7 @@ namespace BradeLia.Traversal
 			var _ends = _fullGraph.AdjacencyList.Keys.Select(p => p).Where(p => _fullGraph.AdjacencyList[p].Count == 1);
 			do
 			{
-				ITraversable firstNotGathered = _ends.LastOrDefault(p => !_sets.Any(q => q.Contains(p)));
+				ITraversable firstNotGathered = _ends.LastOrDefault(p => !_sets.Any(q => q.Contains(p))) ?? _fullGraph.AdjacencyList.Keys.FirstOrDefault(p => !_sets.Any(q => q.Contains(p)));
 
 				if (firstNotGathered == null)
 					break;
@@ -819,8 +824,8 @@ namespace BradeLia.Traversal
 			foreach (HashSet<ITraversable> _hashset in _sets)
 			{
 				// Each group is rebuilt as its own graph with the same spool filter, and bridging
-				// consumes more of the shared unconnected pool.
-				Graph<ITraversable> _potentialGraph = CreateITraversableGraph(elementPool, _hashset, allUnconnectedConnectors, allowedSpoolId);
+				// works on its own copy of the unconnected pool.
+				Graph<ITraversable> _potentialGraph = CreateITraversableGraph(elementPool, _hashset, new List<ConnectorData>(allUnconnectedConnectors), allowedSpoolId);
 				_results.Add(_potentialGraph);
 			}
 			return _results;
