@@ -225,6 +225,7 @@ namespace BradeLia.UI.Controls
                     if (e.Property == MaxValueProperty) mmTextBox.Measurement.MaxValue = (double)e.NewValue;
                     if (e.Property == MinExpectedValueProperty) mmTextBox.Measurement.MinExpectedValue = (double)e.NewValue;
                     if (e.Property == MaxExpectedValueProperty) mmTextBox.Measurement.MaxExpectedValue = (double)e.NewValue;
+                    if (e.Property == IsVariesProperty) mmTextBox.SyncTextFromMeasurement();
                 }
 
                 UpdateTextBoxFormatting(mmTextBox.Measurement, mmTextBox);
