@@ -53,7 +53,8 @@ namespace BradeLia.UI.Extensions
         public object ConvertBack(object value, Type targetType, object parameter,
                                   System.Globalization.CultureInfo culture)
         {
-            return (Enum) value;
+            Type enumType = Nullable.GetUnderlyingType(targetType) ?? targetType;
+            return enumType.IsEnum ? Enum.ToObject(enumType, value) : value;
         }
     }
 
