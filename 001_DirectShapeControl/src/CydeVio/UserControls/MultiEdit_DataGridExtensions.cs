@@ -668,10 +668,10 @@ namespace CydeVio.UserControls
                     {
                         dataGrid.CommitEdit();
 
-                        // SelectedItems is not kept in grid order, so these are only the first and
-                        // last items selected, not the top and bottom rows.
-                        int minSelectedRow = dataGrid.Items.IndexOf(dataGrid.SelectedItems[0]);
-                        int maxSelectedRow = dataGrid.Items.IndexOf(dataGrid.SelectedItems[dataGrid.SelectedItems.Count - 1]);
+                        // SelectedItems is not kept in grid order, so the lowest and highest item
+                        // indexes of the selection give the top and bottom rows.
+                        int minSelectedRow = dataGrid.SelectedItems.Cast<object>().Min(x => dataGrid.Items.IndexOf(x));
+                        int maxSelectedRow = dataGrid.SelectedItems.Cast<object>().Max(x => dataGrid.Items.IndexOf(x));
 
                         //This is a little funky
                         //  Members of the currently selected items are stored in SelectedItems
@@ -686,8 +686,8 @@ namespace CydeVio.UserControls
                         int selectedColumnIndex = dataGrid.CurrentColumn.DisplayIndex;
                         int rowIndex = row.GetIndex();
                         // Tab is clamped at the first and last columns rather than wrapping. The
-                        // column is looked up by DisplayIndex but fetched from Columns by
-                        // position, so the two differ if columns are reordered.
+                        // column is looked up and fetched by DisplayIndex, so reordered columns
+                        // are followed.
                         int newBoundColumnIndex = e.Key == Key.Tab
                             ? Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift)
                                 ? Math.Max(selectedColumnIndex - 1, 0)              //move left
@@ -701,7 +701,7 @@ namespace CydeVio.UserControls
                                 : rowIndex + 1 > maxSelectedRow ? minSelectedRow : rowIndex + 1
                             : rowIndex;
 
-                        DataGridCellInfo dataGridCellInfo = new DataGridCellInfo(dataGrid.Items[newBoundRowIndex], dataGrid.Columns[newBoundColumnIndex]);
+                        DataGridCellInfo dataGridCellInfo = new DataGridCellInfo(dataGrid.Items[newBoundRowIndex], dataGrid.Columns.First(x => x.DisplayIndex == newBoundColumnIndex));
                         e.Handled = true;
                         dataGrid.CurrentCell = dataGridCellInfo;
                     }

@@ -289,9 +289,9 @@ namespace BradeLia.UI.Extensions
                         var selectedColumn = dataGrid.CurrentColumn.DisplayIndex;
 
                         //Get selected rows
-                        var rowMin = dataGrid.Items.IndexOf(dataGrid.SelectedItems[0]);
-                        // The first and last entries of SelectedItems bound the wrap range.
-                        var rowMax = dataGrid.Items.IndexOf(dataGrid.SelectedItems[dataGrid.SelectedItems.Count-1]);
+                        var rowMin = dataGrid.SelectedItems.Cast<object>().Min(x => dataGrid.Items.IndexOf(x));
+                        // The lowest and highest item indexes of the selection bound the wrap range.
+                        var rowMax = dataGrid.SelectedItems.Cast<object>().Max(x => dataGrid.Items.IndexOf(x));
 
                         //Get Current Row
                         var rowSel = sender.FindParent<DataGridRow>().GetIndex();
@@ -305,7 +305,7 @@ namespace BradeLia.UI.Extensions
                         var nextRow = e.Key == Key.Return ? (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? (rowSel - 1) < rowMin ? rowMax : (rowSel - 1) : (rowSel + 1) > rowMax ? rowMin : (rowSel + 1)) : rowSel;
 
                         // Build the next cell
-                        var cell = new DataGridCellInfo(dataGrid.Items[nextRow], dataGrid.Columns[nextColumn]);
+                        var cell = new DataGridCellInfo(dataGrid.Items[nextRow], dataGrid.Columns.First(x => x.DisplayIndex == nextColumn));
                         // Handled stops the grid's own navigation from moving a second time or
                         // dropping the selection.
                         e.Handled = true;
@@ -470,7 +470,7 @@ namespace BradeLia.UI.Extensions
                     }
 
                     //Setup the single row output
-                    var values = new string[row.ItemArray.Length - empties];
+                    var values = new string[counter.Count(x => x != -1)];
 
                     //Write the data
                     index = 0;
@@ -479,7 +479,7 @@ namespace BradeLia.UI.Extensions
                         if (i != -1)
                         {
                             // DBNull writes as an empty field.
-                            values[index] = row.ItemArray[i].ToString();
+                            values[index] = i < row.ItemArray.Length ? row.ItemArray[i].ToString() : string.Empty;
                             index++;
                         }
                     }
@@ -500,6 +500,7 @@ namespace BradeLia.UI.Extensions
                     List<string> currentLineValues = new List<string>();
                     foreach (var col in displayOrderedColumns)
                     {
+                        if (excludeInvisibleColumns && col.Visibility != Visibility.Visible) continue;
                         //TextBlock
                         if (col.GetCellContent(row) is TextBlock txb)
                         {
