@@ -106,6 +106,7 @@ namespace BradeLia.UI.Extensions
             if (child == null) return null;
             UIElement parent = null;
             var parentObject = VisualTreeHelper.GetParent(child);
+            if (parentObject == null) return null;
             int _MaxIterations = 0;
             do
             {
@@ -114,7 +115,7 @@ namespace BradeLia.UI.Extensions
                 //keep getting the parent of child until it meets the criteria for a parent we are looking for
 
                 var frameworkElem = parentObject as FrameworkElement;
-                if (frameworkElem.Name == parentName)
+                if (frameworkElem != null && frameworkElem.Name == parentName)
                 {
                     var constantParent = frameworkElem as UIElement;
                     if (constantParent != null)
