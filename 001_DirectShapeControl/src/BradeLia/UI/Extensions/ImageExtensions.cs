@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -32,13 +33,13 @@ namespace BradeLia.UI.Extensions
         }
 
         /// <summary>
-        /// The stream is disposed as soon as the Bitmap is built, yet GDI+ may read from its source
-        /// stream later, so callers should copy the result before relying on it.
+        /// The stream is left open for the lifetime of the Bitmap, since GDI+ may read from its source
+        /// stream later.
         /// </summary>
         public static Bitmap AsBitmap(this byte[] bytes)
         {
             Bitmap bmp = null;
-            using (var stream = new MemoryStream(bytes))
+            var stream = new MemoryStream(bytes);
             {
                 bmp = new Bitmap(stream);
             }
@@ -48,6 +49,8 @@ namespace BradeLia.UI.Extensions
 
         public static Bitmap AsBitmap(this System.Windows.Media.Imaging.BitmapSource bitmapSource)
         {
+            if (bitmapSource.Format != System.Windows.Media.PixelFormats.Pbgra32)
+                bitmapSource = new FormatConvertedBitmap(bitmapSource, System.Windows.Media.PixelFormats.Pbgra32, null, 0);
             int width = bitmapSource.PixelWidth;
             int height = bitmapSource.PixelHeight;
             // Bytes per pixel rounds up, so for 32 bpp and width 100 the stride is 100 * 4 = 400.
@@ -55,8 +58,21 @@ namespace BradeLia.UI.Extensions
             IntPtr ptr = Marshal.AllocHGlobal(height * stride);
             bitmapSource.CopyPixels(new Int32Rect(0, 0, width, height), ptr, height * stride, stride);
             // The pixel format is fixed to 32bpp premultiplied ARGB whatever the source format is.
-            // The unmanaged buffer stays with the Bitmap and is not freed here.
-            var bitmap = new Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, ptr);
+            // The pixels are copied into a Bitmap that owns its memory, so the unmanaged buffer is freed here.
+            var bitmap = new Bitmap(width, height, PixelFormat.Format32bppPArgb);
+            try
+            {
+                using (var source = new Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, ptr))
+                using (var g = Graphics.FromImage(bitmap))
+                {
+                    g.CompositingMode = CompositingMode.SourceCopy;
+                    g.DrawImageUnscaled(source, 0, 0);
+                }
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
             return bitmap;
         }
         public static byte[] AsBytes(this Bitmap bitmap)

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -45,11 +46,10 @@ namespace BradeLia.UI.Extensions
     /// <returns>BitMap</returns>
     public static System.Drawing.Bitmap AsBitmap(this byte[] bytes)
     {
-      // The Bitmap is created from a stream that is disposed on return; GDI+ generally needs that
-      // stream kept open for the bitmap's lifetime.
+      // The stream is left open for the bitmap's lifetime, since GDI+ may read from it later.
       System.Drawing.Bitmap bitMap = null;
 
-      using var memoryStream = new MemoryStream(bytes);
+      var memoryStream = new MemoryStream(bytes);
 
       bitMap = new System.Drawing.Bitmap(memoryStream);
 
@@ -63,17 +63,30 @@ namespace BradeLia.UI.Extensions
     /// <returns>Bitmap</returns>
     public static System.Drawing.Bitmap AsBitmap(this BitmapSource bitmapSource)
     {
+      if (bitmapSource.Format != System.Windows.Media.PixelFormats.Pbgra32)
+        bitmapSource = new FormatConvertedBitmap(bitmapSource, System.Windows.Media.PixelFormats.Pbgra32, null, 0);
       var width = bitmapSource.PixelWidth;
       var height = bitmapSource.PixelHeight;
       // Bytes per pixel rounds up to whole bytes, e.g. 32 bpp gives (32+7)/8 = 4, so a 100-pixel
       // row has a stride of 400.
       var stride = width * ((bitmapSource.Format.BitsPerPixel + 7) / 8);
-      // This unmanaged buffer is not freed here; the returned Bitmap reads pixels straight from
-      // it.
+      // The pixels are copied into a Bitmap that owns its memory, so this buffer is freed here.
       IntPtr ptr = Marshal.AllocHGlobal(height * stride);
       bitmapSource.CopyPixels(new System.Windows.Int32Rect(0, 0, width, height), ptr, height * stride, stride);
       // The pixel format is always 32bpp premultiplied ARGB, whatever the source format is.
-      return new System.Drawing.Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, ptr);
+      var bitMap = new System.Drawing.Bitmap(width, height, PixelFormat.Format32bppPArgb);
+      try
+      {
+        using var source = new System.Drawing.Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, ptr);
+        using var graphics = Graphics.FromImage(bitMap);
+        graphics.CompositingMode = CompositingMode.SourceCopy;
+        graphics.DrawImageUnscaled(source, 0, 0);
+      }
+      finally
+      {
+        Marshal.FreeHGlobal(ptr);
+      }
+      return bitMap;
     }
 
     /// <summary>
