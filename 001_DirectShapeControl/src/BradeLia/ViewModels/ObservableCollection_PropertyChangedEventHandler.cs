@@ -68,21 +68,29 @@ namespace BradeLia.ViewModels
 		private void collectionChangedEvent(object sender, NotifyCollectionChangedEventArgs e, Action<PropertyChangedEventArgs> actionToPerform)
 		{
 			// Handlers are moved off removed items and onto added ones, so property changes are
-			// heard only from current members. The foreach cast throws if an item does not
-			// implement INotifyPropertyChanged.
+			// heard only from current members. Items that do not implement
+			// INotifyPropertyChanged are skipped.
 			if (e.OldItems != null)
 			{
-				foreach (INotifyPropertyChanged item in e.OldItems)
+				foreach (var oldItem in e.OldItems)
 				{
-					item.PropertyChanged -= PropertyChangedEventHandler;
+					var item = oldItem as INotifyPropertyChanged;
+					if (item != null)
+					{
+						item.PropertyChanged -= PropertyChangedEventHandler;
+					}
 				}
 			}
 
 			if (e.NewItems != null)
 			{
-				foreach (INotifyPropertyChanged item in e.NewItems)
+				foreach (var newItem in e.NewItems)
 				{
-					item.PropertyChanged += PropertyChangedEventHandler;
+					var item = newItem as INotifyPropertyChanged;
+					if (item != null)
+					{
+						item.PropertyChanged += PropertyChangedEventHandler;
+					}
 				}
 			}
 

@@ -121,14 +121,14 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
         }
 
         /// <summary>
-        /// Items in NewItems and OldItems are cast to INotifyPropertyChanged. An item of another
-        /// type makes the cast throw.
+        /// Only items in NewItems and OldItems that implement INotifyPropertyChanged are
+        /// subscribed or unsubscribed; items of another type are skipped.
         /// </summary>
         private static void CollectionChangedCollection_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e, MultiEditComboBoxColumn mecbc)
         {
             if (e.NewItems != null)
             {
-                foreach (INotifyPropertyChanged item in e.NewItems)
+                foreach (INotifyPropertyChanged item in e.NewItems.OfType<INotifyPropertyChanged>())
                 {
                     item.PropertyChanged += GetPropertyChangedEventHandler(mecbc);
                 }
@@ -136,7 +136,7 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
 
             if (e.OldItems != null)
             {
-                foreach (INotifyPropertyChanged item in e.OldItems)
+                foreach (INotifyPropertyChanged item in e.OldItems.OfType<INotifyPropertyChanged>())
                 {
                     item.PropertyChanged -= GetPropertyChangedEventHandler(mecbc);
                 }
