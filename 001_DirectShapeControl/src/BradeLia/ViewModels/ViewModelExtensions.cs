@@ -31,7 +31,7 @@ namespace BradeLia.ViewModels
 		}
 		public static void Notify(this INotifyPropertyChanged viewModel, PropertyChangedEventHandler propertyChanged, string propertyName)
 		{
-			propertyChanged(viewModel, new PropertyChangedEventArgs(propertyName));
+			propertyChanged?.Invoke(viewModel, new PropertyChangedEventArgs(propertyName));
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace BradeLia.ViewModels
 				{
 					foreach (var name in alsoNotify)
 					{
-						propertyChanged(viewModel, new PropertyChangedEventArgs(name));
+						propertyChanged?.Invoke(viewModel, new PropertyChangedEventArgs(name));
 					}
 				}
 				action?.Invoke();
