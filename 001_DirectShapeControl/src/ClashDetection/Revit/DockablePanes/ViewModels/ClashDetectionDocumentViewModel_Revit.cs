@@ -359,7 +359,7 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
 
             if (modified.Count == 0 && deleted.Count == 0) { return; }
 
-            if (e.GetDocument() == null) { return; };
+            if (e.GetDocument() == null || !e.GetDocument().Equals(Document)) { return; };
 
             if (modified.Count > 0 || deleted.Count > 0)
             {
