@@ -73,7 +73,8 @@ namespace ContentManager.UI.ViewModels
                                                                      .Select(x => x.Model).ToList();
 
             // Hands the updated settings back to the XML wrapper for saving.
-            XmlSettings.XMLSettings = Settings;
+            if (XmlSettings != null)
+                XmlSettings.XMLSettings = Settings;
         }
 
         void getParameterSets()
