@@ -31,10 +31,9 @@ namespace ContentManager.UI.ViewModels
             Settings = settings ?? new ParameterSet();
             this.defaultPropertyOverrides = defaultPropertyOverrides;
 
-            // This uses the argument itself and not Settings, so a null settings throws here
-            // despite the fallback above.
+            // This uses Settings, so a null settings falls back to the empty set above.
             PropertyOverrides = new BradeLia.ViewModels.ViewModelCollection<ConstructedProperty_VM, ConstructedProperty>(
-                                    settings.PropertyOverrides,
+                                    Settings.PropertyOverrides,
                                     propertyOverride =>
                                     new ConstructedProperty_VM(propertyOverride,
                                                                defaultPropertyOverrides,
