@@ -20,7 +20,7 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             // GetElement can return something that is not an ElementType, which leaves type null
             // here.
             var type = source as ElementType ?? source.Document.GetElement(source.GetTypeId()) as ElementType;
-            return type.FamilyName;
+            return type != null ? type.FamilyName : null;
         }
     }
 }
