@@ -28,12 +28,12 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
                 // name.
                 if (System.String.IsNullOrEmpty(res))
                 {
-                    res = type.FamilyName;
+                    res = type?.FamilyName ?? System.String.Empty;
                 }
                 return res;
             }
             // Other elements get family and type name, e.g. "Pipe Types: Standard".
-            res = type.FamilyName + ": " + type.Name;
+            res = type == null ? res : type.FamilyName + ": " + type.Name;
             
             return res;
         }
