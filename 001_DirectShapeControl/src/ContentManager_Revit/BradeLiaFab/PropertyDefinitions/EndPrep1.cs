@@ -25,6 +25,10 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             // With no non-curve connectors this yields null, and the reads below depend on one
             // being present.
             var connector = connectors.FirstOrDefault();
+            if (connector == null)
+            {
+                return returnValue;
+            }
             if (source is FabricationPart part)
             {
                 var fabricConfig = FabricationConfiguration.GetFabricationConfiguration(source.Document);
