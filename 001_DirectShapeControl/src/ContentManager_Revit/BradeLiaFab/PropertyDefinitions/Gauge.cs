@@ -29,7 +29,7 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             else
             {
                 //Retrieve element parameter
-                switch ((BuiltInCategory)(source.Category?.Id.GetValue_Integer()))
+                switch ((BuiltInCategory?)(source.Category?.Id.GetValue_Integer()))
                 {
                     case BuiltInCategory.OST_DuctCurves:
                         res = BradeLia.Revit.PropertyData.PropDefs.BuiltInRevit.SheetMetalThickness.GetProperty(source)?.Value as double?;
