@@ -56,7 +56,7 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             // Other categories, and pipes with no material found, use the "Material" parameter.
             if (System.String.IsNullOrWhiteSpace(res))
             {
-                res = source.LookupParameter("Material").AsString();
+                res = source.LookupParameter("Material")?.AsString();
             }
             return res;
         }
