@@ -27,8 +27,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
 			else
 			{
 				var cat = source.Category;
-				// An element with no category casts null, which is not caught here.
-				switch( ( BuiltInCategory ) cat?.Id.GetValue_Integer() )
+				// An element with no category falls to the element name.
+				switch( ( BuiltInCategory ) ( cat?.Id.GetValue_Integer() ?? ( int ) BuiltInCategory.INVALID ) )
 				{
 					case BuiltInCategory.OST_DuctCurves:
 					case BuiltInCategory.OST_PipeCurves:
