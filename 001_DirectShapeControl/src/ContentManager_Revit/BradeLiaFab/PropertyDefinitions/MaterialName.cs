@@ -35,7 +35,7 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
                 return res;
             }
             //Retrieve element parameter
-            switch ((BuiltInCategory)(source.Category?.Id.GetValue_Integer()))
+            switch ((BuiltInCategory)(source.Category?.Id.GetValue_Integer() ?? (int)BuiltInCategory.INVALID))
             {
                 case BuiltInCategory.OST_PipeCurves:
                     // The pipe segment material is tried first, then the built-in pipe material

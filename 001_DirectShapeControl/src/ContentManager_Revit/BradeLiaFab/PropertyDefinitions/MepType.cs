@@ -39,9 +39,8 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
         {
             MepType rtnValue = MepType.None;
 
-            // A null category makes the cast throw rather than fall through to None, so callers
-            // need elements that have a category.
-            switch ((BuiltInCategory)source.Category?.Id.GetValue_Integer())
+            // A null category falls through to None, like any unlisted category.
+            switch ((BuiltInCategory)(source.Category?.Id.GetValue_Integer() ?? (int)BuiltInCategory.INVALID))
             {
                 case BuiltInCategory.OST_CableTray:
                 case BuiltInCategory.OST_CableTrayFitting:

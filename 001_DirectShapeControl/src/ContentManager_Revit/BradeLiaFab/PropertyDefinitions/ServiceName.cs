@@ -28,7 +28,7 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             else
             {
                 //Retrieve element parameter
-                switch ((BuiltInCategory)source.Category?.Id.GetValue_Integer())
+                switch ((BuiltInCategory)(source.Category?.Id.GetValue_Integer() ?? (int)BuiltInCategory.INVALID))
                 {
                     case BuiltInCategory.OST_PipeCurves:
                     case BuiltInCategory.OST_DuctCurves:
@@ -52,7 +52,7 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
                 // the "System Type" parameter.
                 if (System.String.IsNullOrWhiteSpace(res))
                 {
-                    res = source.LookupParameter("System Type").AsString();
+                    res = source.LookupParameter("System Type")?.AsString();
                 }
             }
             return res;
