@@ -107,8 +107,8 @@ namespace CydeVio.Dialogs
                 var scaleFactor = WPFUtils.GetScaleFactor(this);
 
                 // Example: a working area right of 1920, Width 350 and an offset of 100 at scale
-                // 1.25 give Left = (1920 - 350 - 100) / 1.25 = 1176.
-                Left = (screen.WorkingArea.Right - Width - LeftOffsetFromEdge) / scaleFactor;
+                // 1.25 give Left = 1920 / 1.25 - 350 - 100 = 1086.
+                Left = screen.WorkingArea.Right / scaleFactor - Width - LeftOffsetFromEdge;
                 Top = ((screen.WorkingArea.Top + TopOffsetFromEdge) / scaleFactor);
             }
         }
