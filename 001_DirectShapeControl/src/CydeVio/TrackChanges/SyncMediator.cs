@@ -135,10 +135,12 @@ namespace CydeVio.TrackChanges
             this.Sync_SourceTable = (TrackedTable)sourceTable;
             // Synced is rebuilt from the current target so results from the old source are
             // discarded.
-            this.SyncedTable = new TrackedTable((TrackedTable)Sync_TargetTable.Copy(), ((string)Sync_TargetTable.Tracked_PrimaryKeyColumn.ColumnName), tableName: syncedTableName, status: TrackedStatus.Unmodified);
+            if (TableIsValid(Sync_TargetTable))
+                this.SyncedTable = new TrackedTable((TrackedTable)Sync_TargetTable.Copy(), ((string)Sync_TargetTable.Tracked_PrimaryKeyColumn.ColumnName), tableName: syncedTableName, status: TrackedStatus.Unmodified);
 
             Tables.Add(Sync_SourceTable);
-            Tables.Add(SyncedTable);
+            if (SyncedTable != null)
+                Tables.Add(SyncedTable);
 
             buildRelationShips();
 
