@@ -55,6 +55,7 @@ namespace CydeVio.TrackChanges
         public void RebuildData(TrackedTable table)
         {
             this.Columns.Clear();
+            this.ItemsSource = null;
             this.ItemsSource = table.DefaultView;
         }
 
@@ -74,9 +75,12 @@ namespace CydeVio.TrackChanges
                     // doubles as the key of the table column.
                     var currentColumn = e.Column.SortMemberPath;
 
-                    foreach (var currentTrackedItem in BoundTrackedTable.Tracked_GetSelectedTrackedItemsByColumn(currentColumn))
+                    if (newValue == null || newValue.GetType() != typeof(object))
                     {
-                        currentTrackedItem.Value = newValue;
+                        foreach (var currentTrackedItem in BoundTrackedTable.Tracked_GetSelectedTrackedItemsByColumn(currentColumn))
+                        {
+                            currentTrackedItem.Value = newValue;
+                        }
                     }
                 }
             }
@@ -89,7 +93,7 @@ namespace CydeVio.TrackChanges
         private object getValue(UIElement uiElement)
         {
             // A bare object is returned when the control type is not handled or no date is picked,
-            // and that object is then written into every selected item.
+            // and the caller then copies nothing to the selected items.
             object val = new object();
 
             if (uiElement is ComboBox cb)
@@ -138,10 +142,11 @@ namespace CydeVio.TrackChanges
                 var currentTable = ((this.ItemsSource as DataView).Table) as TrackedTable;
                 
                 // Each cell holds a TrackedItem, so the check looks at its Value and text form.
-                // All returns true for a table with no rows, so every visible column of an empty
-                // table becomes a check box column.
+                // A table with no rows does not make every visible column a check box column.
+                var columnValues = currentTable.AsEnumerable().Select(x => x.Field<TrackedItem>(colName)).ToList();
                 var containsOnlyNullOrBool = 
-                    currentTable.AsEnumerable().Select(x => x.Field<TrackedItem>(colName)).All(x => x.Value == DBNull.Value || x.ToString() == "True" || x.ToString() == "False");
+                    columnValues.All(x => x.Value == DBNull.Value || x.ToString() == "True" || x.ToString() == "False")
+                    && columnValues.Count > 0;
 
                 // A column counts as boolean before combo box info is checked, so a registered
                 // combo column holding only nulls and booleans still gets a check box.
@@ -359,7 +364,7 @@ namespace CydeVio.TrackChanges
         public bool AllowAcceptReject
         {
             get { return (bool)GetValue(AllowAcceptRejectProperty); }
-            // The same rule applies here: the context menu is rebuilt only through this setter or
+            // The context menu is rebuilt through this setter, the property-changed callback or
             // OnInitialized.
             set
             {
@@ -372,7 +377,8 @@ namespace CydeVio.TrackChanges
 
         public static readonly DependencyProperty AllowAcceptRejectProperty =
             DependencyProperty.Register(nameof(AllowAcceptReject), typeof(bool),
-                typeof(TrackedGrid), new PropertyMetadata(true));
+                typeof(TrackedGrid), new PropertyMetadata(true,
+                    (d, e) => ((TrackedGrid)d).OnAllowAcceptRejectChanged((bool)e.OldValue, (bool)e.NewValue)));
 
         public virtual void OnAllowAcceptRejectChanged(bool oldShowChangesInToolTipValue, bool newShowChangesInToolTipValue)
         {

@@ -47,9 +47,8 @@ namespace CydeVio.TrackChanges
 
                     // A column becomes a checkbox only when every row holds a TrackedItem whose
                     // value is DBNull, "True" or "False". One null cell or one other value makes
-                    // it a text or combo column. With zero rows All returns true, so an empty
-                    // table shows every column as checkboxes.
-                    var isCheckboxColumn = BoundTrackedTable.AsEnumerable().Select(x => x.Field<TrackedItem>(colName))
+                    // it a text or combo column. A table with zero rows makes no checkbox column.
+                    var isCheckboxColumn = BoundTrackedTable.Rows.Count > 0 && BoundTrackedTable.AsEnumerable().Select(x => x.Field<TrackedItem>(colName))
                         .All(
                             x => x != null && (
                                      x.Value == DBNull.Value

@@ -177,11 +177,11 @@ namespace ObroLix.BRADELIA.WPF.Controls
             }
             else
             {
-                // A column counts as boolean only if every row is DBNull, "True" or "False". An
-                // empty table or an all-null column therefore also becomes a checkbox column.
+                // A column counts as boolean only if the table has rows and every row is DBNull,
+                // "True" or "False", so an all-null column also becomes a checkbox column.
                 // Because this check runs before the combo-box lookup, a boolean-looking column
                 // never gets a combo box, even when ComboBoxColumnInfos has an entry for it.
-                bool dataColumnIsFalseTrue = table.AsEnumerable().All(x => x[colName] == DBNull.Value ||
+                bool dataColumnIsFalseTrue = table.Rows.Count > 0 && table.AsEnumerable().All(x => x[colName] == DBNull.Value ||
                                                                            x[colName]?.ToString() == "True" ||
                                                                            x[colName]?.ToString() == "False");
 
