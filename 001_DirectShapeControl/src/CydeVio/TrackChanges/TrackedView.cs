@@ -94,10 +94,13 @@ namespace CydeVio.TrackChanges
             checkBoxFactory.SetBinding(
                 CheckBox.IsCheckedProperty,
                 new Binding($"{colName}.Value") { Mode = BindingMode.TwoWay });
-            // Checked and Unchecked also fire when the binding loads a value. With
-            // UpdateAllSelected on, that can write the same value to every selected row.
-            checkBoxFactory.AddHandler(CheckBox.CheckedEvent, new RoutedEventHandler((sender, e) => checkbox_Checked(sender, e, colName)));
-            checkBoxFactory.AddHandler(CheckBox.UncheckedEvent, new RoutedEventHandler((sender, e) => checkbox_UnChecked(sender, e, colName)));
+            // Click fires only when the user toggles the box, not when the binding loads a value,
+            // so only a real toggle is copied to the other selected rows.
+            checkBoxFactory.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) =>
+            {
+                if (((CheckBox)sender).IsChecked == true) checkbox_Checked(sender, e, colName);
+                else checkbox_UnChecked(sender, e, colName);
+            }));
 
             // Border
             var borderFactory = buildBorderFactory(colName);

@@ -209,11 +209,13 @@ namespace ObroLix.BRADELIA.WPF.Controls
             // unselected row selects the row rather than editing the cell.
             checkboxFactory.SetBinding(IsHitTestVisibleProperty, buildIsRowSelectedBinding());
             checkboxFactory.SetBinding(CheckBox.IsCheckedProperty, new Binding(colName) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-            // Checked and Unchecked also fire when a binding updates IsChecked. So when a row's
-            // checkbox is refreshed from data while other rows are selected, the value can be
-            // pushed to every selected row.
-            checkboxFactory.AddHandler(CheckBox.CheckedEvent, new RoutedEventHandler((sender, e) => checkbox_Checked(sender, e, colName)));
-            checkboxFactory.AddHandler(CheckBox.UncheckedEvent, new RoutedEventHandler((sender, e) => checkbox_UnChecked(sender, e, colName)));
+            // Click fires only when the user toggles the box, not when a binding updates IsChecked,
+            // so only a real toggle is pushed to the other selected rows.
+            checkboxFactory.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) =>
+            {
+                if (((CheckBox)sender).IsChecked == true) checkbox_Checked(sender, e, colName);
+                else checkbox_UnChecked(sender, e, colName);
+            }));
 
             var borderFactory = buildBorderFactory();
             borderFactory.AppendChild(checkboxFactory);
