@@ -94,7 +94,7 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
         {
             if (!(sender is MultiEditComboBoxColumn column)) return;
 
-            foreach (var item in column.ItemsSource)
+            foreach (var item in column.ItemsSource ?? Enumerable.Empty<object>())
             {
                 if (!(item is INotifyPropertyChanged notify))
                     break;
@@ -104,12 +104,14 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
             column.CellTemplate = column.BuildCellTypeTemplate();
         }
 
+        private PropertyChangedEventHandler _itemPropertyChangedHandler;
+
         private static PropertyChangedEventHandler GetPropertyChangedEventHandler(MultiEditComboBoxColumn column)
         {
-            return (sender2, e2) =>
+            return column._itemPropertyChangedHandler ?? (column._itemPropertyChangedHandler = (sender2, e2) =>
             {
                 ItemPropertyChanged(sender2, e2, column);
-            };
+            });
         }
 
         private static System.Collections.Specialized.NotifyCollectionChangedEventHandler GetCollectionChangedEventHandler(MultiEditComboBoxColumn column)
@@ -162,6 +164,7 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
             if (!(sender is MultiEditComboBoxColumn mecbc)) return;
 
             mecbc.CellTemplate = mecbc.BuildCellTypeTemplate();
+            mecbc.setSortMemeberPath();
         }
 
         #endregion
@@ -263,11 +266,6 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
 
             if (ColumnBinding != null)
             {
-                BindingOperations.SetBinding(cb, Selector.SelectedValueProperty, ColumnBinding);
-            }
-
-            if (ColumnBinding != null)
-            {
                 // For a TwoWay binding to a property with no public setter, this returns before
                 // the drop-down handlers are attached. Closing that drop-down then never updates
                 // the selected rows.
@@ -277,8 +275,8 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
                     if ((ColumnBinding as Binding).Mode == BindingMode.TwoWay
                         && propertyInfo?.GetSetMethod() == null)
                         return cb;
-                    BindingOperations.SetBinding(cb, Selector.SelectedValueProperty, ColumnBinding);
                 }
+                BindingOperations.SetBinding(cb, Selector.SelectedValueProperty, ColumnBinding);
             }
 
             cb.DropDownOpened += (sender, e) =>
