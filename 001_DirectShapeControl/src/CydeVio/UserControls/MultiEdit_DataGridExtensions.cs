@@ -376,6 +376,7 @@ namespace CydeVio.UserControls
                     convertedValue = null;
                     return true;
                 }
+                targetType = Nullable.GetUnderlyingType(targetType);
             }
 
             var TryParse = targetType.GetMethod("TryParse", new[] { typeof(string), targetType.MakeByRefType() });
@@ -457,11 +458,11 @@ namespace CydeVio.UserControls
                 // Conversion order: the caller's converter, then the binding's ConvertBack, then a
                 // string, an enum or an assignable value as it is. If all of these give null,
                 // TryParse on the text is tried next. A value that still cannot be converted is
-                // written as null to every row.
+                // not written to any row.
                 object convertedValue = converter != null ? converter(newValue) :
                         binding.Converter != null ? binding.Converter.ConvertBack(newValue, property.PropertyType,
                             binding.ConverterParameter, binding.ConverterCulture)
-                        : property.PropertyType == typeof(string) ? newValue.ToString() :
+                        : property.PropertyType == typeof(string) ? newValue?.ToString() :
                         property.PropertyType.IsEnum ? newValue :
                         (property.PropertyType.IsAssignableFrom(newValue?.GetType()))
                             ? newValue
@@ -469,12 +470,13 @@ namespace CydeVio.UserControls
 
                 if (convertedValue == null && newValue != null)
                 {
-                    newValue.ToString().TryParse(property.PropertyType, out convertedValue);
+                    if (!newValue.ToString().TryParse(property.PropertyType, out convertedValue))
+                        return;
                 }
 
                 if (convertedValue == null)
                 {
-                    var clonedRowValue = newValue.GetType().GetProperty(property.Name)?.GetValue(newValue);
+                    var clonedRowValue = newValue?.GetType().GetProperty(property.Name)?.GetValue(newValue);
                 }
 
                 foreach (var selectedItem in dataGrid.SelectedItems)
