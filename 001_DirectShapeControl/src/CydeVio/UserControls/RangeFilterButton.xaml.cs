@@ -237,6 +237,8 @@ namespace CydeVio.UserControls
         public RangeFilterButton()
         {
             this.MergeBradeLiaResourceDictionary();
+            SetCurrentValue(MeasurementStartProperty, new Length(0.0, LengthUnits.FractionalFootInches));
+            SetCurrentValue(MeasurementEndProperty, new Length(100.0, LengthUnits.FractionalFootInches));
             InitializeComponent();
         }
 
@@ -322,8 +324,8 @@ namespace CydeVio.UserControls
                 {
                     if (string.IsNullOrWhiteSpace(measurementTextBox.Text))
                     {
-                        // Only the shown text is replaced; MeasurementStart.Value is left as it
-                        // was.
+                        // The shown text and MeasurementStart.Value are both reset to the minimum.
+                        MeasurementStart.Value = MeasurementMinimum.Value;
                         measurementTextBox.Text = MeasurementMinimum.DisplayValue;
                     }
                     else if (MeasurementStart.Value >= MeasurementEnd.Value)
@@ -337,6 +339,7 @@ namespace CydeVio.UserControls
                 {
                     if (string.IsNullOrWhiteSpace(measurementTextBox.Text))
                     {
+                        MeasurementEnd.Value = MeasurementMaximum.Value;
                         measurementTextBox.Text = MeasurementMaximum.DisplayValue;
                     }
                     else if (MeasurementEnd.Value <= MeasurementStart.Value)
