@@ -268,11 +268,11 @@ namespace CydeVio.UserControls
             }
 
 
-            // Minimum 0, Step 5, Start 80 and End 60 give Start 55. If End sits at Minimum, Start
-            // lands below it, and the re-entered call clamps it back to Minimum.
+            // Minimum 0, Step 5, Start 80 and End 60 give Start 55. Start never goes below
+            // Minimum, so if End sits at or below Minimum, Start stays at Minimum.
             if (Start > End)
             {
-                Start = End - Step;
+                Start = Math.Max(Minimum, End - Step);
             }
 
             if (End < Start)
@@ -360,7 +360,7 @@ namespace CydeVio.UserControls
             Canvas.SetTop(TrackBackground, 0);
 
             TrackActive.Width = TrackThickness;
-            TrackActive.Height = Math.Max(0, endY - startY);
+            TrackActive.Height = Math.Max(0, startY - endY);
             Canvas.SetLeft(TrackActive, trackX - (TrackThickness / 2));
             Canvas.SetTop(TrackActive, endY);
         }
