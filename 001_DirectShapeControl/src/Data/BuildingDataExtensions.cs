@@ -28,8 +28,8 @@ namespace Data
                 manufacturer = _parseManufacturer( out _temp, _familyName, elementData);
                 material = _parseMaterial( ref _temp, elementData);
                 // End preps are taken before the specification so that the trailing token is
-                // removed first; the spec regex needs a whitespace after its match, so a spec
-                // sitting at the very end would not be found.
+                // removed first; the spec is matched with a space appended, so a spec left
+                // sitting at the very end is still found.
                 endPreps = _parseEndPreps( ref _temp);
                 materialSpecification = _parseSpecification(ref _temp, elementData);
                 partNumberAndName = _temp;
@@ -386,8 +386,8 @@ namespace Data
                 _alternativeManufacturer = elementData.ItemProperties.FirstOrDefault(p => p.PropertyName == "Name")?.DisplayValue;
             }
             // Only the first space-separated word of the fallback is kept. If both lookups return
-            // null, this line throws, and the caller blanks every output.
-            if (_alternativeManufacturer.Split(' ').Count() > 1)
+            // null, the fallback stays null and is treated as blank below.
+            if (_alternativeManufacturer != null && _alternativeManufacturer.Split(' ').Count() > 1)
             {
                 _alternativeManufacturer = _alternativeManufacturer.Split(' ')[0];
             }
@@ -474,7 +474,7 @@ namespace Data
             // A "Material Schedule" instance value takes priority, but the spec text is still
             // removed from the remainder.
             string _materialSpecification = elementData.ItemProperties.FirstOrDefault(p => p.IsRevitInstanceParameter && p.PropertyName == "Material Schedule")?.DisplayValue;     // 'Material Schedule'
-            var _materialSpecMatch = _sysQueFamilyNameSpecificationRegex.Match(temp);       // Get Schedule - 'Schedule 40'
+            var _materialSpecMatch = _sysQueFamilyNameSpecificationRegex.Match(temp + " ");       // Get Schedule - 'Schedule 40'
             string _specification = _materialSpecMatch.Success ? _materialSpecMatch.Groups["spec"].Value : string.Empty;
 
             if (!string.IsNullOrWhiteSpace(_specification))
