@@ -98,10 +98,10 @@ namespace Dimensions
         }
 
         /// <summary>
-        /// Returns false when other is not a DimensionableReference, because the typed overload
-        /// then receives null and throws, and the cast yields null rather than true.
+        /// Returns false when other is not a DimensionableReference; otherwise defers to the
+        /// typed overload.
         /// </summary>
-        public bool IsEquivalentTo(IDimensionableReference other) => this?.IsEquivalentTo(other as DimensionableReference) == true;
+        public bool IsEquivalentTo(IDimensionableReference other) => other is DimensionableReference reference && IsEquivalentTo(reference);
 
         public bool IsEquivalentTo(DimensionableReference other)
         {
