@@ -60,7 +60,7 @@ namespace Dimensions.Engine.DimensionBuilders
         {
             // Null when no element is straight; DefinePlane in a 3D view reads its centre and
             // basis, so it relies on the straight being found.
-            DimensionedStraight = _elementsToDimension.OfType<BIMProElement>().FirstOrDefault(x => x.IsStraight);
+            DimensionedStraight = _elementsToDimension?.OfType<BIMProElement>().FirstOrDefault(x => x.IsStraight);
         }
 
 
