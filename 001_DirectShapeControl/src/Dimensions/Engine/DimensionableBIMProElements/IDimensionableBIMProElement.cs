@@ -56,9 +56,11 @@ namespace Dimensions.Engine.DimensionableBIMProElements
         private protected List<ConnectorData> getSortedConnectorDatas(Creation.ObjectPool<ITraversable> elementPool)
         {
             // Every owner UniqueId must exist in the pool, or the indexer lookup fails.
-            var sortedConnectorElements = SortedConnectors.Select(p => p.Owner.UniqueId).Select(p => elementPool[p]).ToList();
+            var sortedConnectorElements = SortedConnectors.Select(p => p.Owner.UniqueId).Distinct().Select(p => elementPool[p]).ToList();
             var _sortedConnectorFullIds = new HashSet<string>(SortedConnectors.Select(p => p.Owner.Id + "-" + p.Id));
-            return sortedConnectorElements.SelectMany(p => p.ConnectorDatas).Where(p => _sortedConnectorFullIds.Contains(p.Owner.Id + "-" + p.Id)).ToList();
+            var pooledConnectors = sortedConnectorElements.SelectMany(p => p.ConnectorDatas).Where(p => _sortedConnectorFullIds.Contains(p.Owner.Id + "-" + p.Id))
+                .GroupBy(p => p.Owner.Id + "-" + p.Id).ToDictionary(g => g.Key, g => g.First());
+            return SortedConnectors.Select(p => p.Owner.Id + "-" + p.Id).Where(pooledConnectors.ContainsKey).Select(k => pooledConnectors[k]).ToList();
         }
 
         private protected static void parseShapeFromConnectorShape(IDimensionableReference dimensionableReference, ConnectorData connectorData)
