@@ -287,7 +287,7 @@ namespace Dimensions.Engine
                 .Select(x => x.straights)
                 .ToList();
 
-            if (_rule.IncludeSuperSet)
+            if (_rule != null && _rule.IncludeSuperSet)
             {
 
                 // Runs that share the same grouping line but were split apart are also combined
@@ -340,7 +340,7 @@ namespace Dimensions.Engine
                 // Iterate through the straight element's available connectors
                 foreach (ConnectorData _connector in _straight.ConnectorDatas)
                 {
-                    BIMProElement _thisOLets = _oLetElements.FirstOrDefault(p => p.IsOLet);
+                    BIMProElement _thisOLets = _oLetElements.FirstOrDefault(p => p.IsOLet && isConnectedToStraight(p, _connector, _straight));
 
                     if (_thisOLets == null) { continue; }
 
@@ -375,7 +375,7 @@ namespace Dimensions.Engine
                 // Iterate through the tap element's available connectors
                 foreach (ConnectorData _connector in _tapElements.ConnectorDatas)
                 {
-                    BIMProElement _notionalStraight = _straitElements.FirstOrDefault();
+                    BIMProElement _notionalStraight = _straitElements.FirstOrDefault(p => isConnectedToStraight(p, _connector, _tapElements));
                     if (_notionalStraight == null) { continue; }
 
                     if (isConnectedToStraight(_notionalStraight, _connector, _tapElements))

@@ -843,7 +843,7 @@ namespace Dimensions_Revit.Engine
             straightRunSets = _firstPartSets.Select(x => x.Item2).ToList();
 
 
-            if (_rule.IncludeSuperSet)
+            if (_rule != null && _rule.IncludeSuperSet)
             {
                 // Runs that share the same grouping key are also combined into one super set, but
                 // only when there is more than one of them.
