@@ -11,13 +11,15 @@ namespace Dimensions.UI
     {
         internal static Type GetCollapsedCard(this IDimensionOptions dataModel)
         {
-            // Matches the exact runtime type only. A concrete rule class gets null unless its own
-            // type is a key.
+            // Matches the first key type that the runtime type derives from or implements.
             var dataModelType = dataModel.GetType();
 
-            if (dimentionOptionCollapseCardMap.TryGetValue(dataModelType, out var cardType))
+            foreach (var entry in dimentionOptionCollapseCardMap)
             {
-                return cardType;
+                if (entry.Key.IsAssignableFrom(dataModelType))
+                {
+                    return entry.Value;
+                }
             }
 
             return null;
