@@ -282,11 +282,13 @@ namespace Dimensions_Revit
             var curve1 = Line.CreateBound(this.LeftReference.Coord, this.RightReference.Coord);
             var curve2 = Line.CreateBound(other.LeftReference.Coord, other.RightReference.Coord);
             var result = curve1.Intersect((Curve)curve2);
-            // Disjoint segments return true here, and among overlapping results only Subset or
-            // Superset can return true, and only when both ends of one segment lie within 1E-09 of
-            // the other. Any other non-disjoint result falls through to false.
+            // Disjoint segments return false here. Overlap returns true, and Subset or Superset
+            // return true only when both ends of one segment lie within 1E-09 of the other. Any
+            // other non-disjoint result falls through to false.
             if (result != SetComparisonResult.Disjoint)
             {
+                if (result == SetComparisonResult.Overlap)
+                    return true;
                 if (result == SetComparisonResult.Subset || result == SetComparisonResult.Superset)
                 {
                     if (curve2.Distance(curve1.GetEndPoint(0)) < 1E-09 && curve2.Distance(curve1.GetEndPoint(1)) < 1E-09 || curve1.Distance(curve2.GetEndPoint(0)) < 1E-09 && curve1.Distance(curve2.GetEndPoint(1)) < 1E-09)
@@ -294,7 +296,7 @@ namespace Dimensions_Revit
                 }
             }
             else
-                return true;
+                return false;
             return false;
         }
 
