@@ -106,7 +106,7 @@ namespace Dimensions_Revit
       /// </summary>
       public static DimensionDataModel_Revit ConvertToDataModel(this Dimensions.BRADELIA_DimensionBuilderOptions options, Document doc, string path = null)
       {
-         var _settingsXml = new SettingsXML<Dimensions.DimensionSettings>(string.IsNullOrEmpty(path) || !System.IO.File.Exists(path) ? Environment.ExpandEnvironmentVariables("%Temp") : path, null, null, true);
+         var _settingsXml = new SettingsXML<Dimensions.DimensionSettings>(string.IsNullOrEmpty(path) || !System.IO.File.Exists(path) ? Environment.ExpandEnvironmentVariables("%Temp%") : path, null, null, true);
          var dataModel = new DimensionDataModel_Revit(doc, _settingsXml.XMLSettings);
          var rules = dataModel.Rules.Select((Dimensions_Revit.UI.IDimensionRule_ViewModel p) => { return p.DimensionRule; });
          foreach(var rule in rules)
