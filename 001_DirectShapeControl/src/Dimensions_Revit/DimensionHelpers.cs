@@ -409,8 +409,8 @@ namespace Dimensions_Revit
                 }
             }
 
-            // Duplicates are deleted from the document, yet the returned list is the full
-            // pre-filter list, so it can hold dimensions whose elements were just deleted.
+            // Duplicates are deleted from the document, and only the kept dimensions are
+            // returned.
             foreach (var _dim in _dimensions)
             {
                 if (!_resultDims.Any(p => p.Id.Equals(_dim.Id)))
@@ -419,7 +419,7 @@ namespace Dimensions_Revit
                 }
             }
 
-            return _dimensions;
+            return _resultDims;
         }
 
         public static List<BIMProElement_Revit> GetColinearAndParallel(Document doc, List<BIMProElement_Revit> elements)
