@@ -78,10 +78,7 @@ namespace Dimensions_Revit
 
                     // A null baseline result skips the below-text step, but the created dimension
                     // is still added to the results.
-                    if (!_isBaseLine.HasValue)
-                        continue;
-
-                    if (_dimRule.AddBelowText)
+                    if (_isBaseLine.HasValue && _dimRule.AddBelowText)
                         newDim.AddBelowText(dimDefinition, refArray, _isBaseLine.Value);
                 }
                 catch (Exception e)

@@ -58,8 +58,7 @@ namespace Dimensions_Revit
                     bool? isBaseline = revitDimension.IsBaseline(baselineElementId);
                     // When the baseline state cannot be found, the below text is skipped. The
                     // dimension that was already made is still added to the result.
-                    if (isBaseline == null) continue;
-                    if (_options.AddBelowText)
+                    if (isBaseline != null && _options.AddBelowText)
                     {
                         revitDimension.AddBelowText(definition, isBaseline.Value);
                     }
@@ -368,8 +367,8 @@ namespace Dimensions_Revit
                 }
             }
 
-            // Dimensions that were not kept are deleted from the document. The returned list still
-            // holds them, including the deleted ones.
+            // Dimensions that were not kept are deleted from the document. The returned list holds
+            // only the kept dimensions.
             foreach (Dimension _dim in dimensions)
             {
                 if (unconstrainedDimensions.Any(p => p.Id.Equals(_dim.Id)) == false)
@@ -377,7 +376,7 @@ namespace Dimensions_Revit
                     _dim.Document.Delete(_dim.Id);
                 }
             }
-            return dimensions;
+            return unconstrainedDimensions;
         }
 
         public static List<BIMProElement_Revit> GetColinearAndParallel(Document doc, List<BIMProElement_Revit> elements)
