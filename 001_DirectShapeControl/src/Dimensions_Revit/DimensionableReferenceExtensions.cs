@@ -56,7 +56,7 @@ namespace Dimensions_Revit
                     GeometryUtils_4_4_2_2.GetLines(reference.ReferencePoint).ToList();
                 // Picks the first line through the reference point whose direction differs from
                 // the element line, so the chosen line does not run along the element itself.
-                if (referenceLines.FirstOrDefault(p => !p.Direction.IsAlmostEqualTo(elementLine.Direction)) is { } refLine)
+                if (elementLine != null && referenceLines.FirstOrDefault(p => !p.Direction.IsAlmostEqualTo(elementLine.Direction)) is { } refLine)
                 {
                     geometryObjectType = GeometryObjectTypes.Line;
                     geometryDirection = refLine.Direction;
