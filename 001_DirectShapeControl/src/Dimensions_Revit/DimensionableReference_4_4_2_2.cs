@@ -178,9 +178,9 @@ namespace Dimensions_Revit
             bool _result = first.Item1.IsEquivalentTo(second.Item1) && first.Item2.IsEquivalentTo(second.Item2);
             if (_result == false)
             {
-                // After the straight match fails, a single crossed match is enough, so one shared
-                // end marks the pairs as equivalent.
-                _result = first.Item1.IsEquivalentTo(second.Item2) || first.Item2.IsEquivalentTo(second.Item1);
+                // After the straight match fails, both crossed ends must match for the pairs to be
+                // equivalent.
+                _result = first.Item1.IsEquivalentTo(second.Item2) && first.Item2.IsEquivalentTo(second.Item1);
             }
             return _result;
         }
@@ -231,11 +231,15 @@ namespace Dimensions_Revit
             if (_referencePointSymbol != null)
             {
                 // The symbol must be active before instances are created from it. If the family is
-                // not loaded the symbol is null and creation still proceeds with it.
+                // not loaded the symbol is null and no points are created.
                 if (!_referencePointSymbol.IsActive)
                 {
                     _referencePointSymbol.Activate();
                 }
+            }
+            else
+            {
+                return;
             }
 
             //then get any assembly Id with Member Ids so I can ensure that the new instance gets added to the assembly to avoid a SubElements dialog.
