@@ -896,10 +896,10 @@ private List<DimensionDefinition_Revit> convertToDatumDimensions(
 
     var nonConvertableDimensions = _dimensionDefinitions.Except(convertibleDimensions).ToList();
 
-    // Only the convertible dimensions are carried over here, and only when at least one
-    // non-convertible dimension exists. The chained dimensions are added below.
+    // Only the non-convertible dimensions are carried over here. The chained dimensions are
+    // added below.
     if (nonConvertableDimensions != null && nonConvertableDimensions.Count > 0)
-        _returnedDimensions.AddRange(_dimensionDefinitions.Except(nonConvertableDimensions));
+        _returnedDimensions.AddRange(nonConvertableDimensions);
 
     void createDimensionFromNeighbors(DimensionableReference_Revit hangerRef, IEnumerable<DimensionableReference_Revit> refs, XYZ direction)
     {
