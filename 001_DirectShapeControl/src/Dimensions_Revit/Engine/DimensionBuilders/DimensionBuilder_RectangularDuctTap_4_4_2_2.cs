@@ -26,8 +26,8 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             : base(elementsToDimension, rule, sketchableView, doc, elementPool)
         {
            var errMsg = "List of elements passed to Tap Dimension Builder must contain exactly one tap and one straight.";  
-            // A wrong element mix is only logged and construction goes on. With no tap or no
-            // straight, the lines below dereference null.
+            // A wrong element mix is logged. With no tap or no straight, construction stops
+            // with an ArgumentException.
             if(!(_elementsToDimension.Count(x=>x.IsStraight) == 1 && _elementsToDimension.Count(x=>x.IsTap || x.IsAngledTap) == 1))
             {
                 Log.Instance.Error($"Invalid Elements: {errMsg}");
@@ -35,6 +35,10 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
             Straight = _elementsToDimension.FirstOrDefault(x => x.IsStraight);
             Tap = _elementsToDimension.FirstOrDefault(x => x.IsTap || x.IsAngledTap);
+            if (Straight == null || Tap == null)
+            {
+                throw new ArgumentException(errMsg, nameof(elementsToDimension));
+            }
 
            // Connectors are ordered by distance to the straight's center, so the tap's inner
            // connector is the one seated on the straight and the outer connector is the open end.

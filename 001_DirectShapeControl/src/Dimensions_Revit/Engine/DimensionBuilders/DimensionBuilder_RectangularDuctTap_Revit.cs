@@ -67,8 +67,8 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         public DimensionBuilder_RectangularDuctTap_Revit(IEnumerable<BIMProElement_Revit> elementsToDimension, Dimensions.IDimensionRule rule, SketchableView sketchableView, BIMProElementPool elementPool) : base(elementsToDimension, rule, sketchableView, elementPool)
         {
             string exceptionMessage = "List of elements passed to Tap Dimension Builder must contain exactly one tap and one straight.";
-            // A wrong element count is only logged here. Construction still continues with the
-            // first straight and first tap found, so Tap or Straight can still be null below.
+            // A wrong element count is logged here. With no tap or no straight, construction
+            // stops with an ArgumentException.
             if (_elementsToDimension.Count(x => x.IsStraight) != 1 || _elementsToDimension.Count(x => x.IsTap
             || x.IsAngledTap) != 1)
             {
@@ -77,6 +77,10 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
             Straight = _elementsToDimension.OfType<BIMProElement_Revit>().FirstOrDefault(x => x.IsStraight);
             Tap = _elementsToDimension.OfType<BIMProElement_Revit>().FirstOrDefault(x => x.IsTap || x.IsAngledTap);
+            if (Straight == null || Tap == null)
+            {
+                throw new ArgumentException(exceptionMessage, nameof(elementsToDimension));
+            }
 
             // -- Connectors
             var _sortedTapConnectors = Tap.ConnectorDatas_Revit.OrderBy(x => x.CoordinateXYZ.DistanceTo(Straight.CenterXYZ));
