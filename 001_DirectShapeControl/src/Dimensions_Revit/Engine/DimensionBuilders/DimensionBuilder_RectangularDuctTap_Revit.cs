@@ -115,7 +115,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
         protected override List<Dimensions.DimensionDefinition> buildEmptyDimensionDefinitions()
         {
-            return getEmptyDimensionDefinitions().OfType<Dimensions.DimensionDefinition>().ToList();
+            return getEmptyDimensionDefinitions().OfType<tapDimensionBuildCase>().Where(x => x.condition()).OfType<Dimensions.DimensionDefinition>().ToList();
         }
 
         protected List<DimensionDefinition_Revit> getEmptyDimensionDefinitions()
