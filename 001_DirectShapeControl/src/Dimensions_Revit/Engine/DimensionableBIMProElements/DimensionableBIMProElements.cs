@@ -225,9 +225,11 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             var list = new List<IDimensionableReference>();
 
             // A primary connector is preferred and the first sorted connector is the fallback.
-            // With no connectors this is null and the next line throws.
+            // With no connectors this is null and an empty list is returned.
             var _closestConnector = SortedConnectors.FirstOrDefault(x => x?.IsPrimary == true) ??
                                     SortedConnectors.FirstOrDefault();
+            if (_closestConnector == null)
+                return list;
 
             //Retrieve or add the reference point to match the hanger connectorData
             var _refPoint = this.GetReferencePoint(ExistingReferencePoints, BIMProElement, _closestConnector.Id, _closestConnector.VectorCoordinate.AsXYZ());
@@ -449,8 +451,10 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             var list = new List<IDimensionableReference>();
 
             // Only Revit-backed connectors carry the native connector that is needed for AllRefs.
-            // If no primary connector is found this is null and reading its Origin throws.
+            // If no primary connector is found this is null and an empty list is returned.
             var _tapEndRevitConnector = SortedConnectors.OfType<ConnectorData_Revit>().FirstOrDefault(p => p?.IsPrimary == true)?.Connector; 
+            if (_tapEndRevitConnector == null)
+                return list;
 
             var _center = _tapEndRevitConnector.Origin;
             // When the tap is joined to a pipe or duct, the dimension point moves onto the host
