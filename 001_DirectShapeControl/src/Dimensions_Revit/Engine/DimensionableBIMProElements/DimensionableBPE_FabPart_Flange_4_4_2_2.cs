@@ -100,7 +100,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 
                 // If the first and last connectors have the same farthest distance (within 1e-9),
                 // the geometry cannot tell the sides apart, and no point is chosen here.
-                if (Math.Abs(_connIdToMaxDist.First().Value - _connIdToMaxDist.Last().Value) > 1e-09)
+                if (_connIdToMaxDist.Count > 0 && Math.Abs(_connIdToMaxDist.First().Value - _connIdToMaxDist.Last().Value) > 1e-09)
                 {
                     // Picks the connector with the largest farthest-vertex distance.
                     var _closestConnId = _connIdToMaxDist
