@@ -27,10 +27,10 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                 case FormType.AngledTap:
                 case FormType.Tap:
                 {
-                    // This uses the first primary connector. It throws if there is none, or if a
-                    // connector has no MEP connector info.
-                    connector = SortedConnectors.FirstOrDefault(p => p.GetMEPConnectorInfo().IsPrimary);
-                    var line = GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap, connector.Origin, false);
+                    // This uses the first primary connector. If there is none, the path below is
+                    // used instead.
+                    connector = SortedConnectors.FirstOrDefault(p => p.GetMEPConnectorInfo()?.IsPrimary == true);
+                    var line = connector == null ? null : GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap, connector.Origin, false);
                     if (line != null)
                     {
                         dimensionableReference = new DimensionableReference_4_4_2_2

@@ -58,9 +58,9 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                 case FormType.Tap:
                     {
                         // Taps and angled taps use the primary connector. If there is none,
-                        // connection is null and the next line throws.
+                        // the path below is used instead.
                         connection = SortedConnectors.OfType<ConnectorData>().FirstOrDefault(p => p?.IsPrimary ?? false);
-                        var line = GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap, connection.VectorCoordinate.AsXYZ(), false);
+                        var line = connection == null ? null : GeometryUtils_4_4_2_2.GetLineByEndCoord(Tap, connection.VectorCoordinate.AsXYZ(), false);
                         if (line != null)
                         {
                             drefRevit = new DimensionableReference_Revit(BIMProElement)
