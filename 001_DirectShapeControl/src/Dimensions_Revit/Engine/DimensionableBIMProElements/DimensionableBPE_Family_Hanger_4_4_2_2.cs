@@ -24,6 +24,8 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             // Prefers the primary connector and falls back to the first sorted one; with no
             // connectors refPointConn is null.
             Connector refPointConn = SortedConnectors.FirstOrDefault(connector => connector?.GetMEPConnectorInfo()?.IsPrimary == true) ?? SortedConnectors.FirstOrDefault();
+            if (refPointConn == null)
+                return retVal;
             
             // Keyed by connector id, so repeated runs reuse the marker in ExistingReferencePoints
             // rather than adding another.
