@@ -24,8 +24,10 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
         public override List<DimensionableReference_4_4_2_2> GetDimensionReferences()
         {
             List<DimensionableReference_4_4_2_2> retVal = new List<DimensionableReference_4_4_2_2>();
-            // No fallback when no primary connector exists; refPointConn is then null.
+            // No fallback when no primary connector exists; no reference is then produced.
             var refPointConn = SortedConnectors.FirstOrDefault(p => p.GetMEPConnectorInfo()?.IsPrimary ?? false);
+            if (refPointConn == null)
+                return retVal;
             var refPointLoc = refPointConn.Origin;
 
             //Parent connector "Ref" is the owner of the ref connector, making sure it is a pipe...
