@@ -317,9 +317,12 @@ namespace DirectShapeControl.Compatibility
 
         private bool shouldBeVersionUpdated(string version)
         {
-            // When no updater starts at this version, IndexOf returns -1, so the loop starts at
-            // index -1.
+            // When no updater starts at this version, there is no upgrade path to check.
             var currentNonImportantUpdater = _compatibilityUpdaters.FirstOrDefault(cu => cu.FromVersion.Equals(version));
+            if (currentNonImportantUpdater == null)
+            {
+                return false;
+            }
             for (int i = _compatibilityUpdaters.IndexOf(currentNonImportantUpdater); i < _compatibilityUpdaters.Count; i++)
             {
                 if (_compatibilityUpdaters[i].IsImportant)
