@@ -189,9 +189,9 @@ namespace DirectShapeControl.Compatibility
             var transactionStatus = TransactionUtils.WrapInTransaction(_document, () =>
             {
                 result = updateSilent(hangers);
-                // The cache is marked up to date inside the transaction, even when some hangers
-                // failed and were counted as errors.
-                CompatibilityManagerCache.Instance(_document).IsUpToDate = true;
+                // The cache is reset inside the transaction, so the next check scans all hangers
+                // again, since some may have failed or not been given.
+                CompatibilityManagerCache.Instance(_document).IsUpToDate = null;
             }, Constants.Transactions.UPDATE_TRANSACTION);
 
             if (transactionStatus == TransactionStatus.RolledBack ||
@@ -273,7 +273,7 @@ namespace DirectShapeControl.Compatibility
                         }
                     }
                 };
-                ExceptionsExtensions.RunSafe(a, $"Compatibility Manger: update was failed for hanger {hanger?.Id.GetValue_Integer().ToString() ?? "null"}.", () => { result.Error++; });
+                ExceptionsExtensions.RunSafe(a, $"Compatibility Manger: update was failed for hanger {((hanger?.IsValidObject ?? false) ? hanger.Id.GetValue_Integer().ToString() : "null")}.", () => { result.Error++; });
             }
             HangerSettingsCache.Instance(_document)?.ApplyCache();
             return result;

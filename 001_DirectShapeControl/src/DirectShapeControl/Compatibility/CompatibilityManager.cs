@@ -203,7 +203,7 @@ namespace DirectShapeControl.Compatibility
             var status = _document.WrapInTransaction(() =>
             {
                 fixHangersInfo = updateSilent(hangers);
-                CompatibilityManagerCache.Instance(_document).IsUpToDate = true;
+                CompatibilityManagerCache.Instance(_document).IsUpToDate = null;
             }, Constants.Transactions.UPDATE_TRANSACTION);
             if (status == TransactionStatus.Error || status == TransactionStatus.RolledBack)
             {
@@ -297,7 +297,7 @@ namespace DirectShapeControl.Compatibility
                             fixHangersInfo.Success++;
                         }
                     }
-                }, $"Compatibility Manger: update was failed for hanger {hanger?.Id.GetValue_Integer().ToString() ?? "null"}.", () =>
+                }, $"Compatibility Manger: update was failed for hanger {((hanger?.IsValidObject ?? false) ? hanger.Id.GetValue_Integer().ToString() : "null")}.", () =>
                     {
                         fixHangersInfo.Error++;
                     });
