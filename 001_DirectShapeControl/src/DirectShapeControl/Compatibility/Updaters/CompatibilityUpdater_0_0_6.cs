@@ -80,9 +80,9 @@ namespace DirectShapeControl.Compatibility.Updaters
                 if (newParameter != null)
                     idsOfParametersToDelete.Add(newParameter.Id);
 
-                // The copy depends on oldParameter.HasValue, not on whether the new parameter has
-                // a value, so an old parameter that is empty is never restored.
-                if (oldParameter != null && newParameter != null && oldParameter.HasValue)
+                // The copy depends on newParameter.HasValue, so an old parameter that is empty is
+                // still restored from the new one.
+                if (oldParameter != null && newParameter != null && newParameter.HasValue)
                     oldParameter.Set(newParameter.AsString());
             }
 
@@ -94,7 +94,7 @@ namespace DirectShapeControl.Compatibility.Updaters
                 if (newParameter != null)
                     idsOfParametersToDelete.Add(newParameter.Id);
 
-                if (oldParameter != null && newParameter != null && oldParameter.HasValue)
+                if (oldParameter != null && newParameter != null && newParameter.HasValue)
                     oldParameter.Set(newParameter.AsInteger());
             }
 
