@@ -63,9 +63,9 @@ namespace DirectShapeControl.Compatibility.Updaters
         /// </summary>
         public void Rollback(DirectShape hanger, HangerSettings hangerSettings)
         {
-            if (!hangerSettings.Version.Equals(ToVersion))
+            if (hangerSettings.Version.Equals(ToVersion))
             {
-                hangerSettings.Version = ToVersion;
+                hangerSettings.Version = FromVersion;
                 List<ElementId> idsToDelete = new List<ElementId>();
                 foreach (var pair in parametersToUpdate)
                 {
