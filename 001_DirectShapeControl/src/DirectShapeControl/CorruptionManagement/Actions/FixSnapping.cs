@@ -93,6 +93,15 @@ namespace DirectShapeControl.CorruptionManagement.Actions
                         // that picked the element.
                         var isChreckedKeyPressed = KeyboardUtils.IsCtrlPressed;
                         var pickedElement = ResolvePickedElement(uiDocument, mepReference, out var pickedElementLinkInstance);
+                        // Picks from another document start a new selection, since all ids are
+                        // resolved in one document.
+                        if (!pickedElement.Document.Equals(selectionDocument))
+                        {
+                            viewController.ResetColorChanges(mepElements, linkInstance);
+                            mepElements.Clear();
+                            selectionDocument = pickedElement.Document;
+                            linkInstance = pickedElementLinkInstance;
+                        }
                         // A pick in a linked model switches both the link and the document used to
                         // resolve ids in the result.
                         if (pickedElementLinkInstance != null)
