@@ -43,7 +43,15 @@ namespace DirectShapeControl.ExtensibleStorage
                 {
                     // Changes to the entity stay only in memory until SetEntity writes them back
                     // to the element.
-                    retrievedEntity.Set(placementRules, value, forgeTypeId);
+                    if (placementRules.ValueType == typeof(double) || placementRules.ValueType == typeof(float)
+                        || placementRules.ValueType == typeof(XYZ) || placementRules.ValueType == typeof(UV))
+                    {
+                        retrievedEntity.Set(placementRules, value, forgeTypeId);
+                    }
+                    else
+                    {
+                        retrievedEntity.Set(placementRules, value);
+                    }
                     dataStorage.SetEntity(retrievedEntity);
                 },
                 transaction);

@@ -42,7 +42,7 @@ namespace DirectShapeRevitManagement.ExtensibleStorage
 				{
 					// The entity is a copy; the change reaches the model only once it is set back
 					// on the DataStorage below.
-					retrievedEntity.Set(placementRules, value, SpecTypeId.String.Text);
+					retrievedEntity.Set(placementRules, value);
 
 					dataStorage.SetEntity(retrievedEntity);
 				}, Transactions.UPDATE_HANGERS_NAMING_STORAGE_TRANSACTION);

@@ -40,7 +40,7 @@ namespace DirectShapeRevitManagement.ExtensibleStorage
 				() =>
 				{
 					// Set alters only the local entity; SetEntity below is what stores it.
-					retrievedEntity.Set(placementRules, value, SpecTypeId.String.Text);
+					retrievedEntity.Set(placementRules, value);
 
 					dataStorage.SetEntity(retrievedEntity);
 				}, Transactions.UPDATE_ROUNDING_STORAGE_TRANSACTION);
