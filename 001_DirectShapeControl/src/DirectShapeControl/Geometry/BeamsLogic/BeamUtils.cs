@@ -141,7 +141,7 @@ namespace DirectShapeControl.Geometry.BeamsLogic
             double dotProduct = toPoint.DotProduct(rightVector);
 
             // Если скалярное произведение положительное, точка справа
-            return dotProduct > 0;
+            return dotProduct < 0;
         }
 
         /// <summary>
