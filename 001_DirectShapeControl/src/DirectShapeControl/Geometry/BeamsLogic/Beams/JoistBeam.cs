@@ -149,7 +149,12 @@ internal class JoistBeam : BeamKSeriesType, IBeam
         }
 
         // length1 is the length of the first curve in the first list. If verticalCurves is empty,
-        // the inner FirstOrDefault() returns null and reading Length throws.
+        // no geometry is returned.
+        if (verticalCurves.Count == 0)
+        {
+            return default;
+        }
+
         length1 = verticalCurves.FirstOrDefault().FirstOrDefault().Length;
         var horizontalLinesX = GetHorizontalLines(verticalCurves);
 
@@ -157,10 +162,18 @@ internal class JoistBeam : BeamKSeriesType, IBeam
 
         var upperLineLists = new List<Line>();
 
-        // solidsY must hold at least one solid here, otherwise First() throws. With a single
-        // solid, First() and Last() are the same, so its top curves are added twice.
+        // solidsY must hold at least one solid here, otherwise no geometry is returned. With a
+        // single solid, its top curves are added once.
+        if (solidsY.Count == 0)
+        {
+            return default;
+        }
+
         upperLineLists.AddRange(GetTopCurves(SolidUtils.CreateTransformed(solidsY.First(), transform)));
-        upperLineLists.AddRange(GetTopCurves(SolidUtils.CreateTransformed(solidsY.Last(), transform)));
+        if (solidsY.Count > 1)
+        {
+            upperLineLists.AddRange(GetTopCurves(SolidUtils.CreateTransformed(solidsY.Last(), transform)));
+        }
 
         return (upperLineLists, horizontalLinesX, length1, bottomWidth1, bottomWidth2);
     }
