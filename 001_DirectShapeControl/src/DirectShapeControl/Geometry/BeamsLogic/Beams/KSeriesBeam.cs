@@ -106,9 +106,8 @@ namespace DirectShapeControl.Geometry.BeamsLogic.Beams
                 DetailLevel = ViewDetailLevel.Fine
             };
             GeometryElement geometryElement = familyInstance.get_Geometry(options);
-            // Bails out only when there is more than one object and the first is not a
-            // GeometryInstance.
-            if (geometryElement.Count() != 1 && !(geometryElement.FirstOrDefault() is GeometryInstance))
+            // Bails out unless there is exactly one object and it is a GeometryInstance.
+            if (geometryElement.Count() != 1 || !(geometryElement.FirstOrDefault() is GeometryInstance))
             {
                 return null;
             }
