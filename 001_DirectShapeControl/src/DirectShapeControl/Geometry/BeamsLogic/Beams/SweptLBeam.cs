@@ -76,7 +76,7 @@ namespace DirectShapeControl.Geometry.BeamsLogic.Beams
             var profile = beam.GetSweptProfile().GetSweptProfile();
             var lines = profile.Curves.OfType<Line>().ToList();
             var arcs = profile.Curves.OfType<Arc>().ToList();
-            if (lines.Count != 6 && arcs.Count != 3) return null;
+            if (lines.Count != 6 || arcs.Count != 3) return null;
             // Non-vertical lines are sorted by length. The longest becomes the offsetting line and
             // the second longest the left edge, so at least two such lines must exist or the
             // indexing below throws.
