@@ -19,23 +19,23 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
         {
             bool topOfBeam = false;
 
-            (XYZ intersection, bool isNoIntersection) = TopClampUtils.FindIntersection(profileLine,
+            (XYZ intersection, bool hasIntersection) = TopClampUtils.FindIntersection(profileLine,
                 inputData.PipeLine, inputData.Position, false);
-            if (isNoIntersection)
+            if (hasIntersection)
             {
                 topOfBeam = true;
             }
             else
             {
-                (intersection, isNoIntersection) = TopClampUtils.FindIntersection(profileLine,
+                (intersection, hasIntersection) = TopClampUtils.FindIntersection(profileLine,
                                 inputData.PipeLine, inputData.Position, true);
-                if (isNoIntersection)
+                if (hasIntersection)
                 {
                     topOfBeam = false;
                 }
             }
 
-            if (isNoIntersection)
+            if (!hasIntersection)
             {
                 return new ClampCalculationResult();
             }
