@@ -67,8 +67,11 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
                     .Take(2) // Take first 2 only (after sorting)
                     .ToList();
 
+            if (closestPoints.Count < 2)
+                return new ClampCalculationResult();
+
             var firstPoint = closestPoints[0];
-            // A single projected point has no second entry and this index throws.
+            // At least two projected points are present here.
             var secondPoint = closestPoints[1];
             bool useMiddlePoint = inputData.DockablePanelFlag && inputData.SideTopClampAttachment == SideTopClampAttachment.Center;
             var boltLine = Line.CreateBound(firstPoint, secondPoint);
@@ -169,10 +172,11 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
                     return;
                 }
 
-                // This pass keeps every result without checking its flag, so zero points can
-                // remain beside real ones.
+                // This pass keeps every result without checking its flag, but drops zero points
+                // as no hit.
                 projectedPoints = lines
                     .Select(line => TopClampUtils.FindIntersection(line, inputData.PipeLine, inputData.Position, true).Item1)
+                    .Where(p => !p.IsAlmostEqualTo(XYZ.Zero))
                     .ToList();
                 if (!projectedPoints.All(p => p.IsAlmostEqualTo(XYZ.Zero)))
                 {
