@@ -29,12 +29,12 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
             (XYZ Point, bool WasIntersectionFound) tupleFirstLine = TopClampUtils.FindIntersection(firstLine, inputData.PipeLine, inputData.Position);
             (XYZ Point, bool WasIntersectionFound) tupleSecondLine = TopClampUtils.FindIntersection(secondLine, inputData.PipeLine, inputData.Position);
 
-            // A hit on either line is enough here. The point always comes from the first line's
-            // result, so intersection and secondIntersection start equal.
+            // A hit on either line is enough here. Each line keeps its own point; when only one
+            // line was hit, the preference below picks that line's point.
             if (tupleFirstLine.WasIntersectionFound || tupleSecondLine.WasIntersectionFound)
             {
                 intersection = tupleFirstLine.Point;
-                secondIntersection = tupleFirstLine.Point;
+                secondIntersection = tupleSecondLine.Point;
                 isDownSideUsed = true;
             }
             else
@@ -46,7 +46,7 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
                 if (tupleFirstLine.WasIntersectionFound && tupleSecondLine.WasIntersectionFound)
                 {
                     intersection = tupleFirstLine.Point;
-                    secondIntersection = tupleFirstLine.Point;
+                    secondIntersection = tupleSecondLine.Point;
                     isDownSideUsed = false;
                 }
                 else
