@@ -140,7 +140,7 @@ namespace DirectShapeControl.Geometry.Clamp.HangerClampBuilders
                 nutHex.CreateGeometry(transform, nutHexPoint, rodDiameter),
                 nutHex.CreateGeometry(transform, nutHexPoint2, rodSize),
                 nutHex.CreateGeometry(transform, nutHexPoint3, rodSize),
-                GeometryUtils.CreateCylinder(nutHexPoint3, XYZ.BasisZ, nutHexPoint3.DistanceTo(point7 + new XYZ(c,0,0)),
+                GeometryUtils.CreateCylinder(nutHexPoint3, XYZ.BasisZ, point7.Z - nutHexPoint3.Z,
                     rodSize / 2, transform)
             };
 

@@ -152,9 +152,9 @@ namespace DirectShapeControl.Geometry.Clamp.HangerClampBuilders
             geometries.Add(hangerNutBuilder.CreateGeometry(transform, nutPos, S));
             geometries.Add(hangerNutBuilder.CreateGeometry(transform, nutPos2, S));
 
-            // The screw cylinder starts at nutPos3 and runs to a point worked out from pos6 and
+            // The screw cylinder starts at nutPos3 and runs up to a height worked out from pos6 and
             // the pos5-pos6 span.
-            geometries.Add(GeometryUtils.CreateCylinder(nutPos3, XYZ.BasisZ, nutPos3.DistanceTo(pos6 + new XYZ(Bt2, 0, pos5.DistanceTo(pos6))), S / 2, transform));
+            geometries.Add(GeometryUtils.CreateCylinder(nutPos3, XYZ.BasisZ, (pos6.Z + pos5.DistanceTo(pos6)) - nutPos3.Z, S / 2, transform));
             if (!isStrapHanger)
             {
                 // The rod nut is placed s further along X and its top is lined up with the screw
