@@ -293,7 +293,7 @@ namespace DirectShapeControl.Geometry.Clamps.PipeClamps
             double fullDepth = clampDepth;
             // Each side ledge runs out so the whole strap spans the given length; length must
             // exceed 2 * pipeRadius + 2 * thickness or the ledge turns back over the leg.
-            double midLedge = length / 2 - pipeRadius;
+            double midLedge = length / 2 - pipeRadius - thickness;
 
             // Arcs
             Plane bracketPlane = Plane.CreateByOriginAndBasis(new XYZ(0, -fullDepth / 2, 0), basis, XYZ.BasisZ);
