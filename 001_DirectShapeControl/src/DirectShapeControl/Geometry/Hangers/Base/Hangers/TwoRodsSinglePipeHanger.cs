@@ -21,8 +21,8 @@ namespace DirectShapeControl.Geometry.Hangers.Base.Hangers
         public Length RightRodDiameter => HangerDimensions?.RightRodDiameter;
 
         /// <summary>
-        /// These members hide the base ones with new, so code holding a MonoRodHanger reference
-        /// sees the base settings and dimensions instead.
+        /// These members hide the base ones with new; the settings setter also assigns the base
+        /// settings, which code holding a MonoRodHanger reference sees.
         /// </summary>
         protected new TwoRodsSinglePipeHangerSettings _properties { get; set; }
 
@@ -34,6 +34,7 @@ namespace DirectShapeControl.Geometry.Hangers.Base.Hangers
                 // Dimensions are recomputed whenever settings are assigned, so they always follow
                 // the latest settings.
                 _properties = value;
+                base._properties = value;
                 UpdateDimensions();
             }
         }
