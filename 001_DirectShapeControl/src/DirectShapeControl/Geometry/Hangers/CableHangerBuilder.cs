@@ -67,21 +67,16 @@ namespace DirectShapeControl.Geometry.Hangers
                 wire.Length = attachPosInRvtCoord != null ? attachPosInRvtCoord.Z + deckHeight - wirePointInRvtCoords.Z : 1;
                 var hangerPointOffset = wire.WireSecondaryAnchorDimensions?.GetHangerPointOffset() ?? XYZ.Zero;
 
-                // Every wire's total length is set on each pass using the current wire's
-                // locking-device distance and loop diameter, so after the loop all wires hold the
-                // value from the last wire.
-                foreach (var wireItem in Properties.TrapezeWireModels)
-                {
-                    wireItem.TotalLength = Hanger.GetHangerBodyLength() + wire.GetLockingDeviceToAttachmentDist() + WireGeometryUtils.GetWireLoopLength(WireLoop.CreateDefaultWireJoinLoop(wire.Diameter));
-                }
+                // Each wire's total length is set from its own locking-device distance and loop
+                // diameter.
+                wire.TotalLength = Hanger.GetHangerBodyLength() + wire.GetLockingDeviceToAttachmentDist() + WireGeometryUtils.GetWireLoopLength(WireLoop.CreateDefaultWireJoinLoop(wire.Diameter));
                 
                 var wirePointAtAttachment = new XYZ(wirePointInRvtCoords.X, wirePointInRvtCoords.Y, wirePointInRvtCoords.Z + wire.Length);
                 // The secondary anchor offset shifts the top point to where the wire really ends;
                 // with no anchor dimensions it is zero.
                 var wirePointTruePositionVrs = wirePointAtAttachment + hangerPointOffset;
-                // A second transform is applied to a point already in Revit coordinates, so
-                // wire.Point holds the result of both transforms.
-                var wirePointTruePositionFullRvt = transform.OfPoint(wirePointTruePositionVrs);
+                // The point is already in Revit coordinates, so wire.Point holds it as is.
+                var wirePointTruePositionFullRvt = wirePointTruePositionVrs;
                 
                 wire.Point = wirePointTruePositionFullRvt.AsVector3(9);
                 // Field points are kept keyed by wire index, so this must run after wire.Point is

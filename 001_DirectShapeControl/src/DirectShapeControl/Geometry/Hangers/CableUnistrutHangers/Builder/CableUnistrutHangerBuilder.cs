@@ -287,7 +287,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableUnistrutHangers.Builder
 
                 XYZ attachPoint = new XYZ(wirePoint.X, wirePoint.Y, wirePoint.Z + wire.Length);
 
-                System.Numerics.Vector3 freeAnchorPoint = transform.OfPoint(attachPoint + freeAnchorPointOffset).AsVector3();
+                System.Numerics.Vector3 freeAnchorPoint = (attachPoint + freeAnchorPointOffset).AsVector3();
                 wire.Point = freeAnchorPoint;
                 RefreshFieldPointsAttachment(wirePoint, wire, index, transform);
             });
