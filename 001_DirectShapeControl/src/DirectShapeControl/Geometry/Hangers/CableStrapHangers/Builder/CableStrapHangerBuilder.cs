@@ -78,7 +78,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableStrapHangers.Builder
             Properties.Wire.Length = attachmentPoint is not null ? attachmentPoint.Z + offset - wireToughLockPointZ : 1;
 
             var wireRodSecondaryAnchorOffset = Wire.WireSecondaryAnchorDimensions?.GetHangerPointOffset() ?? XYZ.Zero;
-            var wireEnd = new XYZ(verticalPartOfWireEnd.X, verticalPartOfWireEnd.Y, wireToughLockPointZ + Properties.Wire.Length);
+            var wireEnd = new XYZ(verticalPartOfWireEnd.X, verticalPartOfWireEnd.Y, wireToughLockPointZ - verticalPartOfWireEndInHangerSpace.Z + verticalPartOfWireEnd.Z + Properties.Wire.Length);
 
             var joinLoop = WireLoop.CreateDefaultWireJoinLoop(Properties.Wire.Diameter);
 

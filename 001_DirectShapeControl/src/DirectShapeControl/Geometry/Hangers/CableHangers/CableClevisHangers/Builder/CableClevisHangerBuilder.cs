@@ -111,7 +111,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableHangers.CableClevisHangers.Bu
             // element is a floor; with no attach point the length falls back to 1.
             Properties.LeftWire.Length = (attachmentPt != null) ? attachmentPt.Z + elemOffset - leftWireTopPointZ : 1;
 
-            var leftWireTopPoint = new XYZ(wireBasePt.X, wireBasePt.Y, leftWireTopPointZ + Properties.LeftWire.Length);
+            var leftWireTopPoint = new XYZ(wireBasePt.X, wireBasePt.Y, _hanger.GetWireCenter(rodCenterGeometryBasePt).Z + Properties.LeftWire.Length);
             // A secondary anchor can move the top point; without one it stays put.
             leftWireTopPoint += Properties.LeftWire.WireSecondaryAnchorDimensions?.GetHangerPointOffset() ?? new XYZ(0, 0, 0);
             foreach (TrapezeWireModel trapezeWireModel in Properties.TrapezeWireModels)
