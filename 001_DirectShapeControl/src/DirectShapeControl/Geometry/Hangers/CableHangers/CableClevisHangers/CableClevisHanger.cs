@@ -19,6 +19,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableHangers.CableClevisHangers
         public abstract ClevisHangerTypes Type { get; }
 
         private ClevisHangerDimensions _clevisDimensions;
+        private double? _clevisDimensionsSize;
 
         public double MaterialThickness => ClevisDimensions.MaterialThickness.Value;
 
@@ -36,11 +37,21 @@ namespace DirectShapeControl.Geometry.Hangers.CableHangers.CableClevisHangers
         private double TopExtension => ClevisDimensions.TopExtension.Value;
 
         /// <summary>
-        /// Dimensions are looked up once by Properties.MepSize and cached, so Properties must be
-        /// set before any dimension is read, and later MepSize changes on the same instance are not
-        /// picked up.
+        /// Dimensions are looked up by Properties.MepSize and cached for that size, so Properties must be
+        /// set before any dimension is read; a different MepSize triggers a new lookup.
         /// </summary>
-        private ClevisHangerDimensions ClevisDimensions => _clevisDimensions ?? (_clevisDimensions = ClevisHangerDimensions.GetDimensionsBySize(Properties.MepSize));
+        private ClevisHangerDimensions ClevisDimensions
+        {
+            get
+            {
+                if (_clevisDimensions == null || _clevisDimensionsSize != Properties.MepSize)
+                {
+                    _clevisDimensions = ClevisHangerDimensions.GetDimensionsBySize(Properties.MepSize);
+                    _clevisDimensionsSize = Properties.MepSize;
+                }
+                return _clevisDimensions;
+            }
+        }
 
         /// <summary>
         /// Gets the point the cable wire starts from for the given center.
