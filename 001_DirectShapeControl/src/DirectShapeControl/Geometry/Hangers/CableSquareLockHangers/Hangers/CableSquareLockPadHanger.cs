@@ -49,10 +49,11 @@ namespace DirectShapeControl.Geometry.Hangers.CableSquareLockHangers.Hangers
 					rectC.Transform (transform);
 				}
 
-				// Pads extrude upward along world Z by the same pad height, filling the gap left
+				// Pads extrude upward along the local Z by the same pad height, filling the gap left
 				// by the shift.
+				var extrusionDir = (transform != null && !transform.IsIdentity) ? transform.OfVector (XYZ.BasisZ).Normalize() : XYZ.BasisZ;
 				geometries.Add (GeometryCreationUtilities
-					.CreateExtrusionGeometry (new List <CurveLoop>() { rectC }, XYZ.BasisZ, height));
+					.CreateExtrusionGeometry (new List <CurveLoop>() { rectC }, extrusionDir, height));
 			});
 
 			return geometries;
