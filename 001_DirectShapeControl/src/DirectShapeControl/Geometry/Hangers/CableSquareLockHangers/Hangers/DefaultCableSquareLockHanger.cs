@@ -137,10 +137,13 @@ namespace DirectShapeControl.Geometry.Hangers.CableSquareLockHangers.Hangers
 
                 // Moves the wire off the lock centre by half the body width, toward the side
                 // chosen by the inversion.
-                wireCenter -= GetHalfBodyShift(isInverted);
+                if (HangerDimension != null)
+                {
+                    wireCenter -= GetHalfBodyShift(isInverted);
+                }
 
                 // The lock is placed one saddle height below the shifted wire centre.
-                XYZ lockPoint = wireCenter - (XYZ.BasisZ.Multiply(SaddleHeight));
+                XYZ lockPoint = HangerDimension != null ? wireCenter - (XYZ.BasisZ.Multiply(SaddleHeight)) : wireCenter;
                 var topHardwarePoint = wire.GetWireTopHardwarePoint(wireCenter.AsPoint(9));
                 var endPoint = topHardwarePoint.AsXYZ();
 
