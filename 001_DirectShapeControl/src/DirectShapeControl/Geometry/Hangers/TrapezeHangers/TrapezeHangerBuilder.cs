@@ -186,7 +186,7 @@ namespace DirectShapeControl.Geometry.Hangers.TrapezeHangers
             else
             {
                 DirectHangerPlacementRuleModel rule = hanger.Properties.Rule;
-                IEnumerable<RuleGroup> groups = TraverseGroupingUtils.GroupByRules(galrinix, rule, hanger.Properties.IncludeInsulation.Value, HangerAlignUtils.GetRevitLinkTransform(this.Settings, Document).Inverse.OfPoint(origin));
+                IEnumerable<RuleGroup> groups = TraverseGroupingUtils.GroupByRules(galrinix, rule, hanger.Properties.IncludeInsulation ?? false, HangerAlignUtils.GetRevitLinkTransform(this.Settings, Document).Inverse.OfPoint(origin));
 
                 // If clicked point is outside the MEP geometry area, a suitable group cannot be found.
                 // In order to give user a chance to correct Hanger position a second attempt to find a group near mep is done
@@ -203,7 +203,7 @@ namespace DirectShapeControl.Geometry.Hangers.TrapezeHangers
                         }).Where(c => c != null)
                     );
 
-                    groups = TraverseGroupingUtils.GroupByRules(galrinix, rule, hanger.Properties.IncludeInsulation.Value, geometricPointFromGalrinix);
+                    groups = TraverseGroupingUtils.GroupByRules(galrinix, rule, hanger.Properties.IncludeInsulation ?? false, geometricPointFromGalrinix);
                 }
 
                 // The group holding the most MEP elements wins. On a tie, the first such group is
@@ -218,7 +218,7 @@ namespace DirectShapeControl.Geometry.Hangers.TrapezeHangers
 
             base.RefreshSnappingProperties(origin, galrinixForGroup, clearOutOfScope);
 
-            Settings.InsulationSpecification = galrinix.GetGalrinixInsulationSpecification(Settings.IncludeInsulation.Value);
+            Settings.InsulationSpecification = galrinix.GetGalrinixInsulationSpecification(Settings.IncludeInsulation ?? false);
 
             if (newGroup != null)
             {
@@ -312,7 +312,7 @@ namespace DirectShapeControl.Geometry.Hangers.TrapezeHangers
                     {
                         // Rods that still fit grow or shrink by the change in tier count, so they
                         // keep reaching the same outermost tier.
-                        rodModel.TierCover += tierCountDiff;
+                        rodModel.TierCover = Math.Max(1, rodModel.TierCover + tierCountDiff);
                     }
                 }
 

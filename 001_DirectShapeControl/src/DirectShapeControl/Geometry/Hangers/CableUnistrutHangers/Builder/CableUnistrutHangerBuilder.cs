@@ -112,7 +112,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableUnistrutHangers.Builder
             else
             {
                 DirectHangerPlacementRuleModel rule = Properties.Rule ?? HangerAlignUtils.DefaultRule.Clone();
-                IEnumerable<RuleGroup> groups = TraverseGroupingUtils.GroupByRules(galrinix, rule, Properties.IncludeInsulation.Value,
+                IEnumerable<RuleGroup> groups = TraverseGroupingUtils.GroupByRules(galrinix, rule, Properties.IncludeInsulation ?? false,
                     HangerAlignUtils.GetRevitLinkTransform(Settings, Document).Inverse.OfPoint(origin));
 
                 // If nothing is found around the origin, the run is grouped again around the
@@ -124,7 +124,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableUnistrutHangers.Builder
                         Line locationLine = ElementLocation.GetLocationCurveLine(mep);
                         return locationLine != null ? GeometryUtils.GetCenter(locationLine) : null;
                     }).Where(c => c != null));
-                    groups = TraverseGroupingUtils.GroupByRules(galrinix, rule, Properties.IncludeInsulation.Value, galrinixCenter);
+                    groups = TraverseGroupingUtils.GroupByRules(galrinix, rule, Properties.IncludeInsulation ?? false, galrinixCenter);
                 }
 
                 // The group holding the most MEP elements wins, and on a tie the first such group
@@ -211,7 +211,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableUnistrutHangers.Builder
                 {
                     // Wires that still fit grow or shrink their cover by the change in tier count,
                     // so a wire covering 2 of 3 tiers covers 3 after one tier is added.
-                    trapezeWireModel.TierCover += tierDifference;
+                    trapezeWireModel.TierCover = Math.Max(1, trapezeWireModel.TierCover + tierDifference);
                 }
             }
             // With one tier, that tier spans every wire, starting at wire 0.
@@ -275,15 +275,11 @@ namespace DirectShapeControl.Geometry.Hangers.CableUnistrutHangers.Builder
 
                 XYZ freeAnchorPointOffset = wire.WireSecondaryAnchorDimensions?.GetHangerPointOffset() ?? XYZ.Zero;
 
-                // Every wire's total length is rewritten from the current wire's values on each
-                // pass, so the last wire processed sets the result.
-                foreach (TrapezeWireModel trapezeWire in Properties.TrapezeWireModels)
-                {
-                    trapezeWire.TotalLength =
-                        _hanger.GetHangerBodyLength() +
-                        wire.GetLockingDeviceToAttachmentDist() +
-                        WireGeometryUtils.GetWireLoopLength(WireLoop.CreateDefaultWireJoinLoop(wire.Diameter));
-                }
+                // Each wire's total length is computed from its own values.
+                wire.TotalLength =
+                    _hanger.GetHangerBodyLength() +
+                    wire.GetLockingDeviceToAttachmentDist() +
+                    WireGeometryUtils.GetWireLoopLength(WireLoop.CreateDefaultWireJoinLoop(wire.Diameter));
 
                 XYZ attachPoint = new XYZ(wirePoint.X, wirePoint.Y, wirePoint.Z + wire.Length);
 
