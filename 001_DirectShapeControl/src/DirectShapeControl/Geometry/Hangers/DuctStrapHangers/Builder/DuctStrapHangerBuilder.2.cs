@@ -248,9 +248,9 @@ namespace DirectShapeControl.Geometry.Hangers.DuctStrapHangers.Builder
                 {
                     var hangerClampBuilder = BeamAttachmentBuilderManager.GetInstance().GetHangerClampGeometryByName(upperAttachmentSettings.SideHangerClamp) as IHangerClampBuilder;
                     if (isFirstPart)
-                        settings.TopExtension = hangerClampBuilder.GetWidthShift();
+                        settings.TopExtension = hangerClampBuilder != null ? hangerClampBuilder.GetWidthShift() : 0;
                     else
-                        settings.RightTopExtension = hangerClampBuilder.GetWidthShift();
+                        settings.RightTopExtension = hangerClampBuilder != null ? hangerClampBuilder.GetWidthShift() : 0;
 
                     var connectionPointVector = upperAttachmentInfo.Value + floorOffsetFromTopToTopNut;
                     var mepOriginVector = hangerPoint.Z;

@@ -241,8 +241,8 @@ namespace DirectShapeControl.Geometry.Hangers.DuctStrapHangers.Builder
                 if (upperAttachmentHeight != null && upperAttachmentSettings.RodTopHardware == RodTopHardware.Clamp)
                 {
                     var clampBuilder = BeamAttachmentBuilderManager.GetInstance().GetHangerClampGeometryByName(upperAttachmentSettings.SideHangerClamp) as IHangerClampBuilder;
-                    if (isFirstPart) { settings.TopExtension = clampBuilder.GetWidthShift(); }
-                    else { settings.RightTopExtension = clampBuilder.GetWidthShift(); }
+                    if (isFirstPart) { settings.TopExtension = clampBuilder?.GetWidthShift() ?? 0; }
+                    else { settings.RightTopExtension = clampBuilder?.GetWidthShift() ?? 0; }
                     // On a clamp the top extension becomes the clamp width shift, and the depth
                     // reaches the clamp point rather than the beam.
                     return (double)upperAttachmentHeight + floorOffset - hangerPoint.Z;
