@@ -50,9 +50,8 @@ namespace DirectShapeControl.Geometry.Hangers
                 }
             }
 
-            // IncludeInsulation is cast directly here, so it must not be null at this point, even
-            // though alignment treats null as false.
-            Settings.InsulationSpecification = MepUtils.GetMepInsulationSpecification(snappedMep, (bool)Settings.IncludeInsulation);
+            // IncludeInsulation treats null as false here, as alignment does.
+            Settings.InsulationSpecification = MepUtils.GetMepInsulationSpecification(snappedMep, Settings.IncludeInsulation ?? false);
         }
 
         protected override XYZ GetGeometryCenterByCenter(XYZ center) => center;

@@ -90,7 +90,7 @@ namespace DirectShapeControl.Geometry.Hangers
                 // The MEP size is refreshed before UpdateDimensions so that the recomputed hanger
                 // dimensions use the snapped element's outer width, including insulation when that
                 // option is set.
-                settings.MepSize = snappedMep.GetOuterMepSize(settings.IncludeInsulation.Value).Width;
+                settings.MepSize = snappedMep.GetOuterMepSize(settings.IncludeInsulation ?? false).Width;
                 monoRodHanger.UpdateDimensions();
             }
 

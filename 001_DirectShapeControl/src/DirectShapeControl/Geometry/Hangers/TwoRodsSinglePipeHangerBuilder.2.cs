@@ -70,7 +70,7 @@ namespace DirectShapeControl.Geometry.Hangers
             {
                 // The hanger is sized to the outside width of the snapped MEP, including
                 // insulation if the setting asks for it, before the dimensions are refreshed.
-                snappedSettings.MepSize = Galrinix.Revit.MepUtils.GetOuterMepSize(snappedMep, snappedSettings.IncludeInsulation.Value, true).Width;
+                snappedSettings.MepSize = Galrinix.Revit.MepUtils.GetOuterMepSize(snappedMep, snappedSettings.IncludeInsulation ?? false, true).Width;
                 twoRodsHanger.UpdateDimensions();
             }
 

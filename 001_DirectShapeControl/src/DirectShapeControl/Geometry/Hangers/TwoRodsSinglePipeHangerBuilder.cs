@@ -89,7 +89,7 @@ namespace DirectShapeControl.Geometry.Hangers
 			// both read the hanger dimensions.
 			if (snappedMep != null)
 			{
-				baseSettings.MepSize = snappedMep.GetOuterMepSize(baseSettings.IncludeInsulation.Value).Width;
+				baseSettings.MepSize = snappedMep.GetOuterMepSize(baseSettings.IncludeInsulation ?? false).Width;
 				twoRodsHanger.UpdateDimensions();
 			}
 

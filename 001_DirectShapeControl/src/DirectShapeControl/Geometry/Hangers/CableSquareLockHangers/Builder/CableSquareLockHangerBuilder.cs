@@ -70,7 +70,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableSquareLockHangers.Builder
 			var revitLinkTransform = HangerAlignUtils.GetRevitLinkTransform (Settings, Document);
             // Sizes are taken lazily and enumerated twice, in GetMaxWidth and in the Max below; an
             // empty galrinix list makes Max throw.
-            var mepSizes = galrinix.Select (mep => MepUtils.GetOuterMepSize(mep, Properties.IncludeInsulation.Value, true));
+            var mepSizes = galrinix.Select (mep => MepUtils.GetOuterMepSize(mep, Properties.IncludeInsulation ?? false, true));
 			var maxWidth = GetMaxWidth (origin, revitLinkTransform, galrinix, mepSizes);
 			var maxHeight = mepSizes.Max (s => s.Height);
 

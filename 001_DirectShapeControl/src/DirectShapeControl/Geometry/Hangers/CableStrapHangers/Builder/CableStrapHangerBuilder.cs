@@ -58,7 +58,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableStrapHangers.Builder
 
             if (snappedMep is not null)
             {
-                Properties.MepSize = snappedMep.GetOuterMepSize(Properties.IncludeInsulation.Value).Width;
+                Properties.MepSize = snappedMep.GetOuterMepSize(Properties.IncludeInsulation ?? false).Width;
             }
         }
 

@@ -42,7 +42,7 @@ namespace DirectShapeControl.Geometry.Hangers.DuctStrapHangers.Builder
             {
                 // The outer size includes insulation only when the setting asks for it, so the
                 // strap wraps whatever is actually outermost.
-                var sizeData = Galrinix.Revit.MepUtils.GetOuterMepSize(snappedMep, settings.IncludeInsulation.Value, true);
+                var sizeData = Galrinix.Revit.MepUtils.GetOuterMepSize(snappedMep, settings.IncludeInsulation ?? false, true);
                 settings.Width = GetMepWidth(origin, revitLinkTransform, snappedMep, sizeData);
                 settings.MepHeight = sizeData.Height;
             }

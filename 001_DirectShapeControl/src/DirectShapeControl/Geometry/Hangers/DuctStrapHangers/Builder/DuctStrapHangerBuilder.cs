@@ -45,7 +45,7 @@ namespace DirectShapeControl.Geometry.Hangers.DuctStrapHangers.Builder
             {
                 // Width and height come from the outer size, so the strap wraps insulation when
                 // IncludeInsulation is set.
-                var singleMepSize = MepUtils.GetOuterMepSize(snappedMep, settings.IncludeInsulation.Value, true);
+                var singleMepSize = MepUtils.GetOuterMepSize(snappedMep, settings.IncludeInsulation ?? false, true);
                 settings.Width = GetMepWidth(origin, revitLinkTransform, snappedMep, singleMepSize);
                 settings.MepHeight = singleMepSize.Height;
             }

@@ -96,7 +96,7 @@ namespace DirectShapeControl.Geometry.Hangers.RoundStrapHangers.Builder
             {
                 // MepSize takes the outer width, including insulation when IncludeInsulation is
                 // set, so the strap wraps the insulated size.
-                var mepSize = MepUtils.GetOuterMepSize(snappedMep, properties.IncludeInsulation.Value, true);
+                var mepSize = MepUtils.GetOuterMepSize(snappedMep, properties.IncludeInsulation ?? false, true);
                 properties.MepSize = mepSize.Width;
             }
         }

@@ -89,7 +89,7 @@ namespace DirectShapeControl.Geometry.Hangers.RoundStrapHangers.Builder
                 : null;
             if (snappedMep != null)
             {
-                MepSize mepSize = MepUtils.GetOuterMepSize(snappedMep, roundStrapSettings.IncludeInsulation.Value, true);
+                MepSize mepSize = MepUtils.GetOuterMepSize(snappedMep, roundStrapSettings.IncludeInsulation ?? false, true);
                 // MepSize takes the outer width, with insulation included when IncludeInsulation
                 // is set.
                 roundStrapSettings.MepSize = mepSize.Width;

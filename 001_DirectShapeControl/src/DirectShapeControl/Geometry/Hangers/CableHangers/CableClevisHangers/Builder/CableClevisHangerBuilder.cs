@@ -83,7 +83,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableHangers.CableClevisHangers.Bu
             snappedMep = galrinix.Any() ? HangerAlignUtils.GetNearestByLocationCurve(galrinix, origin, HangerAlignUtils.GetRevitLinkTransform(Settings, Document), !Settings.IsDistributed) : null;
             if(snappedMep != null)
             {
-                Properties.MepSize = snappedMep.GetOuterMepSize(Properties.IncludeInsulation.Value, true).Width;
+                Properties.MepSize = snappedMep.GetOuterMepSize(Properties.IncludeInsulation ?? false, true).Width;
             }
         }
 
