@@ -264,7 +264,13 @@ namespace DirectShapeControl.Geometry.Hangers
                 default:
                     // Any other hardware value is treated as a primary anchor and looked up by
                     // hardware, diameter and anchor description.
-                    var result = new List<GeometryObject>(PrimaryAnchorBuilderManager.GetInstance().GetBuilder(settings.Rod.RodTopHardware, settings.Rod.Diameter, settings.Rod.Anchor).CreateGeometry(rodTopTransform, rodTopCenter, Document));
+                    var primaryAnchorBuilder = PrimaryAnchorBuilderManager.GetInstance().GetBuilder(settings.Rod.RodTopHardware, settings.Rod.Diameter, settings.Rod.Anchor);
+                    if (primaryAnchorBuilder == null)
+                    {
+                        return Enumerable.Empty<GeometryObject>();
+                    }
+
+                    var result = new List<GeometryObject>(primaryAnchorBuilder.CreateGeometry(rodTopTransform, rodTopCenter, Document));
                     var primaryAnchorDimensionsBase = PrimaryAnchorManager.GetInstance().GetAnchorByDescription(settings.Rod.Anchor, settings.Rod.Length).DimensionBase;
                     // A primary anchor that needs a secondary part and has a male connector also
                     // gets a coupler sized from its first connection size, or zero when it lists
