@@ -14,4 +14,12 @@ namespace Autodesk.Revit.Exceptions
         {
         }
     }
+
+    /// <summary>What the host throws for arguments it can't use, such as a line whose ends meet.</summary>
+    public class ArgumentException : System.ArgumentException
+    {
+        public ArgumentException(string message) : base(message)
+        {
+        }
+    }
 }

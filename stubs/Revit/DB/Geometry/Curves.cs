@@ -218,7 +218,7 @@ namespace Autodesk.Revit.DB
             double length = vector.GetLength();
             if (length < XYZ.Tolerance)
             {
-                throw new ArgumentException("The end points are too close to each other.");
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The end points are too close to each other.");
             }
             var line = new Line(endpoint1, vector.Divide(length));
             line.MakeBound(0, length);

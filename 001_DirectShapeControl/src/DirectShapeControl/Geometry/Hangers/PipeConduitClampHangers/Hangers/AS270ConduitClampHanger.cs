@@ -51,7 +51,7 @@ namespace DirectShapeControl.Geometry.Hangers.PipeConduitClampHangers.Hangers {
             for(var i = 3; i < points.Count - 4; i++) {
                 try {
                     result.Add(Line.CreateBound(points[i], points[i+1]));
-                } catch(InvalidOperationException) {
+                } catch(Exception e) when (e is InvalidOperationException || e is Autodesk.Revit.Exceptions.ArgumentException) {
                     points[i + 1] = points[i];
                 }
             }
@@ -205,12 +205,12 @@ namespace DirectShapeControl.Geometry.Hangers.PipeConduitClampHangers.Hangers {
 
         XYZ GetOuterHeaderBotLeftPoint(XYZ profileCenter) {
             var as270Dimensions = _AS270HangerDimensions;
-            // This Z does not include profileCenter.Z, unlike the parallel branch of
+            // This Z includes profileCenter.Z, like the parallel branch of
             // ComputeInnerBottomHeaderPoint.
             return new(
                 profileCenter.X - 0.5 * as270Dimensions.TopExtension.Value,
                 profileCenter.Y,
-                as270Dimensions.RodTakeOut.Value + as270Dimensions.RodExtensionBelow.Value - as270Dimensions.HeaderHeight.Value
+                profileCenter.Z + as270Dimensions.RodTakeOut.Value + as270Dimensions.RodExtensionBelow.Value - as270Dimensions.HeaderHeight.Value
             );
         }
 
