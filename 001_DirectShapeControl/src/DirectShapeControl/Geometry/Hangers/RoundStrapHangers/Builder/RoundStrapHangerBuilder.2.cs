@@ -200,6 +200,7 @@ namespace DirectShapeControl.Geometry.Hangers.RoundStrapHangers.Builder
         {
             var globalSettings = new GlobalHangerSettingStoringUtils(false).GetSettings();
             var beamSettings = globalSettings.AutomatedBeamDetectionSettings;
+            settings.UpperAttachmentSettings.RodTopHardware = RodTopHardware.None;
             // Only the first MEP id is used; with no id, or an element that has no location line,
             // there is no clamp height.
             var MepId = settings.MepIds.FirstOrDefault();

@@ -184,6 +184,7 @@ namespace DirectShapeControl.Geometry.Hangers.RoundStrapHangers.Builder
         {
             var globalSettings = new GlobalHangerSettingStoringUtils(false).GetSettings();
             var beamSettings = globalSettings.AutomatedBeamDetectionSettings;
+            settings.UpperAttachmentSettings.RodTopHardware = RodTopHardware.None;
             Element mep = null;
             string mepId = settings.MepIds.FirstOrDefault();
             if (!string.IsNullOrEmpty(mepId))
