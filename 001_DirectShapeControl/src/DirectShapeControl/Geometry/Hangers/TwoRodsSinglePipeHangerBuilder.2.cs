@@ -299,9 +299,8 @@ namespace DirectShapeControl.Geometry.Hangers
 
             if ((!beamSettings.AlwaysBeamClamp || beamSettings.ChangesByDockablePanelValue) && heavyWeldOffset > 0)
             {
-                // Heavy clamp is tried before weld; if the rod allows neither, the offset and beam
-                // data stay as they were, but the center attachment flags and the return value are
-                // still set below.
+                // Heavy clamp is tried before weld; if the rod allows neither, nothing is set and
+                // 0 is returned.
                 if (rodModel.TrySetCenterHardware(RodTopHardware.Heavy))
                 {
                     var heavyClampBuilder = BeamAttachmentBuilderManager.GetInstance().GetHangerClampGeometryByName("Heavy Beam Clamp") as HangerHeavyClampBuilder;
@@ -324,6 +323,10 @@ namespace DirectShapeControl.Geometry.Hangers
                     // recorded so the result matches the heavy clamp case.
                     rodModel.ClampZOffset = (new Length("1\"", LengthUnits.FractionalFootInches))[LengthUnits.DecimalFeet];
                     rodModel.BeamType = BeamsLogicManager.GetInstance().GetBeamType(doc, attachElement, pipeLine);
+                }
+                else
+                {
+                    return 0.0;
                 }
 
                 rodModel.CloseClampAttachment = SideTopClampAttachment.Center;

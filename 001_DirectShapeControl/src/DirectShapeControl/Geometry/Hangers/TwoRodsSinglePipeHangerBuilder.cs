@@ -377,6 +377,10 @@ namespace DirectShapeControl.Geometry.Hangers
 
 				rodModel.BeamType = GetInstance().GetBeamType(doc, attachElement, pipeLine);
 			}
+			else
+			{
+				return 0;
+			}
 
 			rodModel.CloseClampAttachment = SideTopClampAttachment.Center;
 			rodModel.ClampTopOfBeam = false;

@@ -222,11 +222,15 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
 
                 settings.Rod.BeamType = BeamsLogicManager.GetInstance().GetBeamType(doc, attachElement, pipeLine);
             }
+            else
+            {
+                return default;
+            }
             settings.Rod.CloseClampAttachment = SideTopClampAttachment.Center;
             settings.Rod.ClampTopOfBeam = false;
 
-            // Both branches set ClampZOffset before this point. If neither hardware is accepted,
-            // the offset already stored on the rod is subtracted.
+            // Both branches set ClampZOffset before this point; if neither hardware is accepted,
+            // nothing is returned above.
             return attachPoint.Z - settings.Rod.ClampZOffset;
 
         }

@@ -190,9 +190,8 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
                 // Prioritize Clamps over Weld if the distance is > 0. Else fall to Weld
                 if (diff > 0)
                 {
-                    // The heavy clamp is tried before the weld. If neither can be set, the code
-                    // still marks a center attachment and returns using the ClampZOffset already
-                    // stored.
+                    // The heavy clamp is tried before the weld. If neither can be set, no weld
+                    // or heavy clamp is set and null is returned.
                     if (settings.Rod.TrySetCenterHardware(RodTopHardware.Heavy))
                     {
                         if (BeamAttachmentBuilderManager.GetInstance().GetHangerClampGeometryByName("Heavy Beam Clamp") is HangerHeavyClampBuilder builder)
@@ -213,6 +212,10 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
                         // One inch expressed in decimal feet, the unit the offsets are stored in.
                         settings.Rod.ClampZOffset = new Length("1\"", LengthUnits.FractionalFootInches)[LengthUnits.DecimalFeet];
                         settings.Rod.BeamType = DirectShapeControl.Geometry.BeamsLogic.BeamsManagement.BeamsLogicManager.GetInstance().GetBeamType(doc, attachElement, pipeLine);
+                    }
+                    else
+                    {
+                        return null;
                     }
 
                     settings.Rod.CloseClampAttachment = SideTopClampAttachment.Center;
