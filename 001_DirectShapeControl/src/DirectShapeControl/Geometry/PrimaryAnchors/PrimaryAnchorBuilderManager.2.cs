@@ -51,6 +51,7 @@ namespace DirectShapeControl.Geometry.PrimaryAnchors
             var builder = _anchorBuilders[rodTopHardware];
             // The builder is shared, so these setters overwrite what any earlier caller set; use
             // the result before asking again.
+            builder.SetDimension(null);
             builder.SetRodDiameter(rodDiameter);
             builder.SetAnchorDescription(anchorDescription);
             return builder;
@@ -58,8 +59,7 @@ namespace DirectShapeControl.Geometry.PrimaryAnchors
 
         public BraterioBuilder GetBuilder(RodTopHardware rodTopHardware, PrimaryAnchorDimensionsBase primaryAnchorDimensions)
         {
-            // A dimension set here outlasts later calls to the other overload, because only this
-            // one touches it and it wins in the lookup.
+            // A dimension set here wins in the lookup until the other overload clears it.
             var builder = _anchorBuilders[rodTopHardware];
             builder.SetDimension(primaryAnchorDimensions);
             return builder;
