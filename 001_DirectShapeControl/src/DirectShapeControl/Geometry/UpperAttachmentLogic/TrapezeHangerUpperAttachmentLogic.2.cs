@@ -431,7 +431,8 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
 
             // The strut lengthens when the clamp lies beyond the rod in the outward strut
             // direction, and shortens otherwise.
-            additionalDistance = IsSameDirection(rodModel, lastRod, firstRod, rodXYZ, clampPosition) ? additionalDistance : -additionalDistance;
+            additionalDistance = (rods.Count == 3 && index == 1 ? IsSameDirection(rodModel, firstRod, rods[1].ProjectOntoXYPlane(), rodXYZ, clampPosition) :
+                                                                 IsSameDirection(rodModel, lastRod, firstRod, rodXYZ, clampPosition)) ? additionalDistance : -additionalDistance;
 
             // && binds tighter than ||, so the tolerance check applies only when automated
             // detection is on. The other two conditions force the weld path in every mode.
@@ -553,11 +554,15 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
                                                                 int index,
                                                                 DirectShape directShapeHanger)
         {
-            // On failure nothing is written, so RodTopHardware keeps its earlier value. That
-            // earlier value could already be Coupling from a previous run and would short-circuit
-            // the caller.
+            // On failure only a Coupling value left from a previous run is cleared, so that it
+            // cannot short-circuit the caller. Any other RodTopHardware value is kept.
             if (!GetRodToRodAttachment(directShapeHanger, attachInfoPosition, rodModel))
             {
+                if (rodModel.RodTopHardware == RodTopHardware.Coupling)
+                {
+                    rodModel.RodTopHardware = PrimaryAnchorManager.GetHardwareType(rodModel.Anchor);
+                }
+
                 return clampAttachInfo;
             }
 

@@ -270,7 +270,8 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
 
             // A clamp point on the far side from the trapeze direction shortens the strut instead
             // of lengthening it.
-            minTolerance = IsSameDirection(rodModel, rod1ST, rod2ST, rod, clampAttachPoint) ? minTolerance : -minTolerance;
+            minTolerance = (rods.Count == 3 && index == 1 ? IsSameDirection(rodModel, rod2ST, GeometryUtils.ProjectOntoXYPlane(rods[1]), rod, clampAttachPoint)
+                                                           : IsSameDirection(rodModel, rod1ST, rod2ST, rod, clampAttachPoint)) ? minTolerance : -minTolerance;
             // The clamp is dropped when it is too far under automatic detection, when it would
             // make the strut negative, or when it lies off the rod line.
             if (automatedBeamDetectionSettings.AutomatedDectection && automatedBeamDetectionSettings.AutomatedDetectionToleranceSetting <= clampAttachPoint.DistanceTo(rod) ||
