@@ -308,6 +308,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
         private void SetWeldInfo(ClampCalculationResult clampAttachInfo, XYZ attachInfoPosition, TrapezeRodModel rodModel, List<XYZ> rods, int index, Element attachElement, Element pipe, Document doc)
         { 
             clampAttachInfo.AdjustedDistance = 1.0 / 12;
+            clampAttachInfo.IsValid = true;
             clampAttachInfo.ClampAttachmentPoint = attachInfoPosition ?? XYZ.Zero;
             clampAttachInfo.AdditionalStrut = 0;
             clampAttachInfo.BeamType = BeamsLogicManager.GetInstance().GetBeamType(doc, attachElement, ElementLocation.GetLocationCurveLine(pipe));
@@ -324,7 +325,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
             var rodToRodResult = GetRodToRodInfo (clampAttachInfo, attachInfoPosition, rodModel, rods, index, directShapeHanger);
             // A coupler takes priority: when rod-to-rod coupling applies, the hanger-to-hanger
             // bolt or strut nut is not computed.
-            if (rodModel.RodTopHardware == RodTopHardware.Coupling)
+            if (rodToRodResult.IsValid)
             {
                 return rodToRodResult;
             }
@@ -342,6 +343,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
                 return clampAttachInfo;
             }
             clampAttachInfo.AdjustedDistance = 0;
+            clampAttachInfo.IsValid = true;
             clampAttachInfo.ClampAttachmentPoint = attachInfoPosition;
             clampAttachInfo.AdditionalStrut = 0;
             clampAttachInfo.BeamType = BeamTypes.None;
@@ -434,6 +436,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
             // The point sits on the lower hanger's strut, so the distance is negative by the
             // attachment height.
             clampAttachInfo.AdjustedDistance = -offsets.ZAttachemntPointOffset;
+            clampAttachInfo.IsValid = true;
             clampAttachInfo.ClampAttachmentPoint = attachInfoPosition;
             clampAttachInfo.AdditionalStrut = 0;
             clampAttachInfo.BeamType = BeamTypes.None;
