@@ -151,7 +151,7 @@ namespace DirectShapeControl.Geometry.Utils
                 resultLine = geometries
                     .ToDictionary(
                         line => line,
-                        line => line.CreateTransformed(geometryInstance.Transform.Multiply(revitLinkTransform))
+                        line => line.CreateTransformed(revitLinkTransform.Multiply(geometryInstance.Transform))
                             .Distance(point))
                     .OrderBy(d => d.Value)
                     .FirstOrDefault()
@@ -614,12 +614,12 @@ namespace DirectShapeControl.Geometry.Utils
 
             curveLoop.Transform(transform);
 
-            // The profile is transformed but the extrusion direction is world Z, not
-            // transform.OfVector, so a rotated transform gives a slanted or invalid solid. The
-            // same holds for the hex and rectangular nuts.
+            // The profile and the extrusion direction both go through the transform, so the
+            // extrusion stays normal to the profile. The same holds for the hex and rectangular
+            // nuts.
             return GeometryCreationUtilities.CreateExtrusionGeometry(
                     new[] { curveLoop },
-                    XYZ.BasisZ,
+                    transform.OfVector(XYZ.BasisZ),
                     height);
         }
 
@@ -634,7 +634,7 @@ namespace DirectShapeControl.Geometry.Utils
 
             return GeometryCreationUtilities.CreateExtrusionGeometry(
                     new[] { curveLoop },
-                    XYZ.BasisZ,
+                    transform.OfVector(XYZ.BasisZ),
                     height);
         }
 
@@ -682,7 +682,7 @@ namespace DirectShapeControl.Geometry.Utils
 
             return GeometryCreationUtilities.CreateExtrusionGeometry(
                     new[] { curveLoop },
-                    XYZ.BasisZ,
+                    transform.OfVector(XYZ.BasisZ),
                     height);
         }
         
