@@ -305,10 +305,12 @@ namespace DirectShapeControl.Geometry.Utils
             point = hangerTransform.OfPoint(point);
 
             var сlampBuilder = BeamAttachmentBuilderManager.GetInstance().GetHangerClampGeometryByName(attSetting.SideHangerClamp) as IHangerClampBuilder;
+            if (сlampBuilder == null) return;
 
             Element beamOrColl = null;
             var beamId = newSettings.MepIds.FirstOrDefault();
             if (!string.IsNullOrEmpty(beamId)) beamOrColl = doc.GetElement(beamId);
+            if (beamOrColl == null) return;
 
             double widthTolerance = сlampBuilder.GetWidthShift();
             var intersectedElement = GeometryUtils.GetСlosestIntersectedFamilyInstanceByCylinder(
@@ -348,12 +350,14 @@ namespace DirectShapeControl.Geometry.Utils
         private static void ChangeRoundStrapHangerPositionBySidePanel(Document doc, DirectShape hanger, Transform hangerTransform, RoundStrapHangerSettings settings, List<PointData> pointsData)
         {
             var сlampBuilder = BeamAttachmentBuilderManager.GetInstance().GetHangerClampGeometryByName(settings.UpperAttachmentSettings.SideHangerClamp) as IHangerClampBuilder;
+            if (сlampBuilder == null) return;
 
             var point = pointsData.FirstOrDefault().Point.AsXYZ();
 
             Element beamOrColl = null;
             var beamId = settings.MepIds.FirstOrDefault();
             if (!string.IsNullOrEmpty(beamId)) beamOrColl = doc.GetElement(beamId);
+            if (beamOrColl == null) return;
 
             // The search point is snapped onto the beam's location line before the cylinder
             // search.
