@@ -14,6 +14,7 @@ using System.ComponentModel.Composition;
 namespace DirectShapeControl.Geometry.WeldedBeamAttachments.WeldedBeamAttachmentBuilders
 {
     [Export(typeof(IClampBuilder))]
+    [Export(typeof(IWeldedBeamAttachmentBuilder))]
     internal class DefaultWeldedBeamAttachmentBuilder : DefaultWeldedBeamAttachment, IWeldedBeamAttachmentBuilder, IClampBuilder
     {
         #region Public Members
