@@ -94,13 +94,13 @@ namespace DirectShapeControl.Geometry.WireAttachments.WireAttachmentsBuilders
 			DClipDimensions dimensions = this.ConvertDimensions(wire.WireSecondaryAnchorDimensions);
 
 			double wireRadius = wire.Radius;
-			double clearanceHoleRadius = dimensions.W.Value * 0.5;
+			double clearanceHoleRadius = (DirectShapeConstants.SecondaryAnchorConstants.SmallClipToFullClipLengthRatio * dimensions.L).Value * 0.5;
 			double materialThickness = dimensions.MaterialThickness;
 
 			switch (connectorType)
 			{
 			case BoltConnectorType.Male:
-				// Offsets by the wire radius plus half the clip width along -Y, and by the same Z
+				// Offsets by the wire radius plus half the scaled clip length along -Y, and by the same Z
 				// lift as CreateGeometry, so a bolt lands on the clip hole.
 				return Transform.CreateTranslation(new XYZ(0, -(wireRadius + clearanceHoleRadius), -materialThickness * 1.5 + wireRadius));
 			case BoltConnectorType.Female:
