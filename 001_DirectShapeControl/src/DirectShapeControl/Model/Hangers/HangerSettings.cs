@@ -290,6 +290,7 @@ namespace DirectShapeControl.Model.Hangers
             Conditions = settings.Conditions?.Select(c => c.Clone()).ToList() ?? new List<HangerSettingsConditions>();
             Condition = settings.Condition.Clone();
             HardwareQuantity = settings.HardwareQuantity;
+            CouplingJamNutQuantity = settings.CouplingJamNutQuantity;
             InsulationSpecification = settings.InsulationSpecification.Clone();
             SystemAbbreviation = settings.SystemAbbreviation;
             LinkedModel = settings.LinkedModel;
