@@ -64,7 +64,7 @@ namespace DirectShapeControl.Model.Hangers
         public MonoHangerSettings(string version, double mepSize, RodModel rod, string level, bool? includeInsulation, RodAttachmentSettings rodAttachmentSettings, List<string> mepIds, bool snappingRequireUpdate, SpacingAndOffsets spacingAndOffsets, List<HangerSettingsConditions> conditions, int hardwareQuantity, int couplingJamNutQuantity, Galrinix.InsulationSpecification insulationSpecification, string systemAbbreviation, string linkedModel, HangerFittingRotation rotation, bool? isInsulationInsertOverriden, InsulationInsertsTypes insulationInsert, double elevationFromStructure, double elevationFloor, bool? isHangerTypeOverriden, string overridenHangerType) : base(version, level, includeInsulation, rodAttachmentSettings, mepIds, snappingRequireUpdate, spacingAndOffsets, conditions, hardwareQuantity, couplingJamNutQuantity, insulationSpecification, systemAbbreviation, linkedModel, rotation)
         {
             MepSize = mepSize;
-            Rod = rod;
+            Rod = rod ?? new RodModel();
             IsInsulationInsertOverriden = isInsulationInsertOverriden;
             InsulationInsert = insulationInsert;
             ElevationFromStructure = elevationFromStructure;

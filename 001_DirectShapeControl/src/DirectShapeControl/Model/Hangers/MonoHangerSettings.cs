@@ -166,9 +166,8 @@ namespace DirectShapeControl.Model.Hangers
                   insulationSpecification, systemAbbreviation, linkedModel, rotation)
         {
             this.MepSize = mepSize;
-            // Rod is assigned exactly as passed, so the default null rod replaces the
-            // initializer's new RodModel.
-            this.Rod = rod;
+            // Rod is assigned as passed; a null rod keeps a new RodModel instead.
+            this.Rod = rod ?? new RodModel();
             this.IsInsulationInsertOverriden = isInsulationInsertOverriden;
             this.InsulationInsert = insulationInsert;
             this.ElevationFromStructure = elevationFromStructure;
