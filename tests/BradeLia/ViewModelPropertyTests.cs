@@ -32,5 +32,15 @@ namespace BIMPro.Tests.BradeLia
             Assert.Equal(new[] { DataComponent.Assembly }, view.Components);
             Assert.Equal(PropertySource.None, view.PropertySource);
         }
+
+        [Fact]
+        public void ACopyOfACalculatedValueMadeBeforeTheFirstReadStillCalculatesIt()
+        {
+            var weight = new ItemProperty_CalculatedValue("Weight", () => (object)12.5);
+
+            var copy = (ItemProperty)weight.Clone();
+
+            Assert.Equal(12.5, copy.Value);
+        }
     }
 }
