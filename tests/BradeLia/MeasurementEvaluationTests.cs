@@ -44,5 +44,14 @@ namespace BIMPro.Tests.BradeLia
             Assert.Equal("1' 7 5/8\"", length.DisplayValue);
             Assert.False(new Length("seven feet").StringParseSuccess);
         }
+
+        [Fact]
+        public void AWeightWithoutUnitsIsReadInTheGivenDefaultUnits()
+        {
+            var weight = new Weight("5", BRADELIA_WeightUnits.PoundsMass);
+
+            Assert.Equal(BRADELIA_WeightUnits.PoundsMass, weight.Units);
+            Assert.Equal(5, weight.Value, 9);
+        }
     }
 }
