@@ -20,5 +20,14 @@ namespace BIMPro.Tests.BradeLia
             Assert.Equal("New Rule", new List<string>().GetNextAvailableName("New Rule", " "));
             Assert.Equal("New Rule 2", new List<string> { "New Rule" }.GetNextAvailableName("New Rule", " "));
         }
+
+        [Fact]
+        public void FillingGapsNeverHandsOutTheSameNameTwice()
+        {
+            var builder = new NextNameBuilder(new List<string> { "Wall_01", "Wall_03" }) { BaseName = "Wall", Delimiter = "_" };
+
+            Assert.Equal("Wall_02", builder.GetNextAvailableName(true));
+            Assert.Equal("Wall_04", builder.GetNextAvailableName(true));
+        }
     }
 }
