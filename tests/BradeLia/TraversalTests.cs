@@ -64,5 +64,20 @@ namespace BIMPro.Tests.BradeLia
             Assert.Single(groups);
             Assert.Equal(4, groups[0].AdjacencyList.Count);
         }
+
+        [Fact]
+        public void APathAcrossAnUnjoinedButTouchingGapKeepsThePartBeyondIt()
+        {
+            // A and B touch at x = 1 but are not joined; B and C are joined.
+            var a = Pipe("A", 0); var b = Pipe("B", 1); var c = Pipe("C", 2);
+            Join(b.end, c.start);
+            var unconnected = new List<ConnectorData> { a.start, a.end, b.start, c.end };
+            var selected = new List<ITraversable> { a.part, c.part };
+            var view = new List<ITraversable> { a.part, b.part, c.part };
+
+            var path = TraversalOps.GetActiveViewElementsByShortestPathTraversal(null, selected, view, unconnected, null);
+
+            Assert.Equal(new[] { "A", "B", "C" }, path.Select(p => p.Id).OrderBy(id => id));
+        }
     }
 }
