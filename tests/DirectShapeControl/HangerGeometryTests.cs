@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using DirectShapeControl.Geometry.BeamsLogic.TypesLogic;
 using DirectShapeControl.Geometry.Utils;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
@@ -59,6 +60,26 @@ namespace BIMPro.Tests.DirectShapeControl
 
             Assert.True(facingNorth.IsAlmostEqualTo(new XYZ(8, 5, 0)));
             Assert.True(facingSouth.IsAlmostEqualTo(new XYZ(12, 5, 0)));
+        }
+
+        // A pipe running along X under a C beam whose flange edge runs along Y at X = 2.
+        private class CBeam : BeamCType
+        {
+            public ClampCalculationResult Calculate(ClampCalculationInputData input) =>
+                GetClampCalculationInfo(Line.CreateBound(new XYZ(2, -3, 2), new XYZ(2, 3, 2)),
+                    Line.CreateBound(new XYZ(2, -3, 0), new XYZ(2, 3, 0)), 0.5, input);
+        }
+
+        [Fact]
+        public void PipeCrossingACBeamGetsAClampWhereItCrosses()
+        {
+            var pipe = Line.CreateBound(new XYZ(-5, 0, 1), new XYZ(5, 0, 1));
+            var input = new ClampCalculationInputData(null, new XYZ(0, 0, 1), null, true, Transform.Identity, false, pipe);
+
+            var result = new CBeam().Calculate(input);
+
+            Assert.True(result.IsValid);
+            Assert.True(result.ClampAttachmentPoint.IsAlmostEqualTo(new XYZ(2, 0, 2)));
         }
     }
 }
