@@ -81,5 +81,27 @@ namespace BIMPro.Tests.DirectShapeControl
             Assert.True(result.IsValid);
             Assert.True(result.ClampAttachmentPoint.IsAlmostEqualTo(new XYZ(2, 0, 2)));
         }
+
+        // T beam flange edges run along Y at X = 2 and X = 3; the pipe ends between them, so
+        // only the first edge is crossed within the pipe.
+        private class TBeam : BeamTType
+        {
+            public ClampCalculationResult Calculate(ClampCalculationInputData input) =>
+                GetClampCalculationInfo(Line.CreateBound(new XYZ(2, -3, 2), new XYZ(2, 3, 2)),
+                    Line.CreateBound(new XYZ(3, -3, 2), new XYZ(3, 3, 2)), 0.5,
+                    Line.CreateBound(new XYZ(2.5, -3, 2), new XYZ(2.5, 3, 2)), input);
+        }
+
+        [Fact]
+        public void PipeEndingUnderATBeamGetsAClampFacingAcrossTheBeam()
+        {
+            var pipe = Line.CreateBound(new XYZ(-5, 0, 1), new XYZ(2.5, 0, 1));
+            var input = new ClampCalculationInputData(null, new XYZ(0, 0, 1), null, true, Transform.Identity, false, pipe);
+
+            var result = new TBeam().Calculate(input);
+
+            Assert.True(result.ClampAttachmentPoint.IsAlmostEqualTo(new XYZ(2, 0, 2)));
+            Assert.Equal(1, System.Math.Abs(System.Math.Cos(result.ClampAngle)), 6);
+        }
     }
 }
