@@ -103,5 +103,14 @@ namespace BIMPro.Tests.DirectShapeControl
             Assert.True(result.ClampAttachmentPoint.IsAlmostEqualTo(new XYZ(2, 0, 2)));
             Assert.Equal(1, System.Math.Abs(System.Math.Cos(result.ClampAngle)), 6);
         }
+
+        [Fact]
+        public void APointNorthOfAnEastwardBeamIsLeftOfItsCentreline()
+        {
+            var beam = Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0));
+
+            Assert.True(global::DirectShapeControl.Geometry.BeamsLogic.BeamUtils.IsPointLeftOfBeamCenterline(beam, new XYZ(5, 1, 0)));
+            Assert.False(global::DirectShapeControl.Geometry.BeamsLogic.BeamUtils.IsPointLeftOfBeamCenterline(beam, new XYZ(5, -1, 0)));
+        }
     }
 }
