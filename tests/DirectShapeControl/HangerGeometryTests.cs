@@ -112,5 +112,16 @@ namespace BIMPro.Tests.DirectShapeControl
             Assert.True(global::DirectShapeControl.Geometry.BeamsLogic.BeamUtils.IsPointLeftOfBeamCenterline(beam, new XYZ(5, 1, 0)));
             Assert.False(global::DirectShapeControl.Geometry.BeamsLogic.BeamUtils.IsPointLeftOfBeamCenterline(beam, new XYZ(5, -1, 0)));
         }
+
+        // A nut on a horizontal rod is turned with its transform and keeps its full height.
+        [Fact]
+        public void TurnedHexNutIsExtrudedAlongItsOwnAxis()
+        {
+            var turned = Transform.CreateRotation(XYZ.BasisX, System.Math.PI / 2);
+
+            var nut = (Solid)GeometryUtils.CreateHexNut(turned, XYZ.Zero, 1.0, 0.5);
+
+            Assert.Equal(3 * System.Math.Sqrt(3) / 2 * 0.5, nut.Volume, 6);
+        }
     }
 }
