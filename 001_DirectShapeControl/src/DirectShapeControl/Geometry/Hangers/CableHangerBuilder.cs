@@ -76,9 +76,7 @@ namespace DirectShapeControl.Geometry.Hangers
                 // with no anchor dimensions it is zero.
                 var wirePointTruePositionVrs = wirePointAtAttachment + hangerPointOffset;
                 // The point is already in Revit coordinates, so wire.Point holds it as is.
-                var wirePointTruePositionFullRvt = wirePointTruePositionVrs;
-                
-                wire.Point = wirePointTruePositionFullRvt.AsVector3(9);
+                wire.Point = wirePointTruePositionVrs.AsVector3(9);
                 // Field points are kept keyed by wire index, so this must run after wire.Point is
                 // set.
                 RefreshFieldPointsAttachment(wire, index);
