@@ -173,17 +173,15 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
                 }
 
                 // This pass keeps every result without checking its flag, but drops zero points
-                // as no hit.
+                // as no hit, so the list is left empty when no point is non-zero.
                 projectedPoints = lines
                     .Select(line => TopClampUtils.FindIntersection(line, inputData.PipeLine, inputData.Position, true).Item1)
                     .Where(p => !p.IsAlmostEqualTo(XYZ.Zero))
                     .ToList();
-                if (!projectedPoints.All(p => p.IsAlmostEqualTo(XYZ.Zero)))
+                if (projectedPoints.Count > 0)
                 {
                     alongFlag = false;
-                    return;
                 }
-                projectedPoints.Clear();
             }
         }
 
