@@ -135,15 +135,16 @@ namespace DirectShapeControl.Geometry.Hangers.CableSquareLockHangers.Hangers
                 var wireCenter = wires.ElementAtOrDefault(index);
                 var isInverted = IsInverted(geometryCenter, wireCenter);
 
-                // Moves the wire off the lock centre by half the body width, toward the side
-                // chosen by the inversion.
+                XYZ lockPoint = wireCenter;
                 if (HangerDimension != null)
                 {
+                    // Moves the wire off the lock centre by half the body width, toward the side
+                    // chosen by the inversion.
                     wireCenter -= GetHalfBodyShift(isInverted);
-                }
 
-                // The lock is placed one saddle height below the shifted wire centre.
-                XYZ lockPoint = HangerDimension != null ? wireCenter - (XYZ.BasisZ.Multiply(SaddleHeight)) : wireCenter;
+                    // The lock is placed one saddle height below the shifted wire centre.
+                    lockPoint = wireCenter - (XYZ.BasisZ.Multiply(SaddleHeight));
+                }
                 var topHardwarePoint = wire.GetWireTopHardwarePoint(wireCenter.AsPoint(9));
                 var endPoint = topHardwarePoint.AsXYZ();
 
