@@ -43,15 +43,17 @@ namespace DirectShapeControl.Geometry.Hangers.CableSquareLockHangers.Hangers
 					Line.CreateBound (bottom, rectStart)
 				});
 
-				// Profiles are built in local coordinates, and the transform is applied only when
-				// it is present and not the identity.
-				if (transform != null && !transform.IsIdentity) {
-					rectC.Transform (transform);
-				}
-
 				// Pads extrude upward along the local Z by the same pad height, filling the gap left
 				// by the shift.
-				var extrusionDir = (transform != null && !transform.IsIdentity) ? transform.OfVector (XYZ.BasisZ).Normalize() : XYZ.BasisZ;
+				var extrusionDir = XYZ.BasisZ;
+
+				// Profiles are built in local coordinates, and the transform is applied, to the
+				// profile and the extrusion direction, only when it is present and not the identity.
+				if (transform != null && !transform.IsIdentity) {
+					rectC.Transform (transform);
+					extrusionDir = transform.OfVector (XYZ.BasisZ).Normalize();
+				}
+
 				geometries.Add (GeometryCreationUtilities
 					.CreateExtrusionGeometry (new List <CurveLoop>() { rectC }, extrusionDir, height));
 			});
