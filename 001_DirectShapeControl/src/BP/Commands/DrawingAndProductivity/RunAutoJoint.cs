@@ -107,12 +107,6 @@ namespace BP.Commands.DrawingAndProductivity
                 // With nothing selected, every element in the active view is gathered, and
                 // getValidElts then filters these down to eligible straights.
                 tempElements = new FilteredElementCollector(ActiveUIDoc.Document, ActiveUIDoc.ActiveView.Id).ToElements().ToList();
-
-                if (tempElements.Count == 0)
-                {
-                    TaskDialog.Show("Error", @"No Elements available - select elements or navigate to a view with valid elements and try again.");
-                    return Result.Succeeded;
-                }
             }
 
             // Elements already flagged by Revit with the fabrication invalid-connection optimize
@@ -134,6 +128,7 @@ namespace BP.Commands.DrawingAndProductivity
 
             tempElements = tempElements.Where(p => !_unsupportedFailureElts.Contains(p.Id)).ToList();
 
+            // This one check covers an empty view as well as a list emptied by the filter above.
             if (tempElements.Count == 0)
             {
                 TaskDialog.Show("Error", @"No Elements available - select elements or navigate to a view with valid elements and try again.");
