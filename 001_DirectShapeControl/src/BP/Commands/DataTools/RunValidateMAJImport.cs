@@ -114,7 +114,7 @@ namespace BP.Commands.DataTools
                 .OfClass(typeof(View3D))
                 .Cast<View3D>()
                 .ToList()
-                .FirstOrDefault(p => p.Name == "FabPro_MissingItems-3D");
+                .FirstOrDefault(p => p.Name == BIMProMajItem.ViewName);
 
             // IF NOT FOUND - CREATE A NEW MAJ VIEW
             if (output == null)
@@ -127,7 +127,7 @@ namespace BP.Commands.DataTools
                 // If the document has no 3D view family type, viewFamilyType is null and this
                 // throws. The caller's transaction then rolls back.
                 output = View3D.CreateIsometric(doc, viewFamilyType.Id);
-                output.Name = "FabPro_MissingItems-3D";
+                output.Name = BIMProMajItem.ViewName;
             }
 
             // ACTIONS TO TAKE PLACE REGARDLESS OF IF IT WAS CREATED, OR PULLED FROM DOCUMENT
