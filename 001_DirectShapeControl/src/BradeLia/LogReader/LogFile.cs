@@ -148,11 +148,10 @@ namespace BradeLia.LogReader
                     commandBuffer = new List<LogLine>() { logLine };
                 }
 
-                // The end entry is added to the buffer only if it is not already there, so it
-                // appears once in the command's LogLines.
+                // The end entry is already in the buffer from the append above (an entry ending in
+                // " end" cannot be a start entry), so it appears once in the command's LogLines.
                 if (!string.IsNullOrWhiteSpace(commandName) && logLine.Description.StartsWith(commandName) && logLine.Description.EndsWith(" end"))
                 {
-                    if (!ReferenceEquals(commandBuffer.LastOrDefault(), logLine)) { commandBuffer.Add(logLine); }
                     var logCommand = LogCommand.Create(commandName, commandBuffer);
                     if (logCommand != null)
                     {
