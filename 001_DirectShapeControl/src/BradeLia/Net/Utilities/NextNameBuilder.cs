@@ -120,9 +120,13 @@ namespace BradeLia.Net.Utilities
             // GetFirstFreeIndex is given the Delimiter property, not the computed delimiter. When
             // the delimiter was worked out, the property is null here, so the prefix is just the
             // base name.
-            var usedNames = names.Concat(NamesGenerated).ToList();
-            var firstIndex = !AlwaysAppendTrailingNumber && usedNames.Any(n => string.Equals(n, baseName, StringComparison.OrdinalIgnoreCase)) ? 2 : 1;
-            var nextIteration = useSkippedNumbers ? GetFirstFreeIndex(usedNames, baseName, Delimiter, firstIndex) : currentIteration;
+            var nextIteration = currentIteration;
+            if (useSkippedNumbers)
+            {
+                var usedNames = names.Concat(NamesGenerated).ToList();
+                var firstIndex = !AlwaysAppendTrailingNumber && usedNames.Any(n => string.Equals(n, baseName, StringComparison.OrdinalIgnoreCase)) ? 2 : 1;
+                nextIteration = GetFirstFreeIndex(usedNames, baseName, Delimiter, firstIndex);
+            }
 
             return getReturnName(nextIteration);
         }
