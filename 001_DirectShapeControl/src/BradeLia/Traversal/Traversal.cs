@@ -565,7 +565,7 @@ namespace BradeLia.Traversal
 			}
 			//we want to identify groups from the selected elements
 			//first, traverse the selected elements to get the spool groups.
-			Graph<ITraversable> _selectionGraph = Traversal.CreateITraversableGraph(elementPool, _selectedITraversables, new List<ConnectorData>(_viewUnconnectedConnectors), selectedSpoolId);
+			Graph<ITraversable> _selectionGraph = Traversal.CreateITraversableGraph(elementPool, _selectedITraversables, _viewUnconnectedConnectors, selectedSpoolId);
 			//now split
 			var _selectionMiniSpools = Traversal.SplitITraversableGraphByConnectivity(elementPool, _selectionGraph, _viewUnconnectedConnectors, selectedSpoolId);
 			List<Graph<ITraversable>> _spoolSplitGroupsFromActiveView = new List<Graph<ITraversable>>();
@@ -579,7 +579,7 @@ namespace BradeLia.Traversal
 			else if (_selectionMiniSpools.Count > 1)
 			{
 				//id groups from the active view elements
-				Graph<ITraversable> _activeViewGraph = Traversal.CreateITraversableGraph(elementPool, _viewITraversables, new List<ConnectorData>(_viewUnconnectedConnectors), selectedSpoolId);
+				Graph<ITraversable> _activeViewGraph = Traversal.CreateITraversableGraph(elementPool, _viewITraversables, _viewUnconnectedConnectors, selectedSpoolId);
 				//now split
 				var _activeViewMiniSpools = Traversal.SplitITraversableGraphByConnectivity(elementPool, _activeViewGraph, _viewUnconnectedConnectors, selectedSpoolId);
 
@@ -684,10 +684,12 @@ namespace BradeLia.Traversal
 		/// <summary>
 		/// This builds an undirected graph over the elements that pass the spool filter. A null
 		/// allowedSpoolId keeps all elements. "-1" keeps only non-spool elements. Any other id
-		/// keeps non-spool elements plus that spool's elements.
+		/// keeps non-spool elements plus that spool's elements. Bridging works on its own copy of
+		/// allUnconnectedConnectors, so the caller's list is left unchanged.
 		/// </summary>
 		public static Graph<ITraversable> CreateITraversableGraph(ObjectPool<ITraversable> elementPool, IEnumerable<ITraversable> bimproElements, List<ConnectorData> allUnconnectedConnectors, string allowedSpoolId = null)
 		{
+			allUnconnectedConnectors = allUnconnectedConnectors?.ToList();
 
 			List<ITraversable> filteredBIMProList = bimproElements.ToList();
 
@@ -825,7 +827,7 @@ namespace BradeLia.Traversal
 			{
 				// Each group is rebuilt as its own graph with the same spool filter, and bridging
 				// works on its own copy of the unconnected pool.
-				Graph<ITraversable> _potentialGraph = CreateITraversableGraph(elementPool, _hashset, new List<ConnectorData>(allUnconnectedConnectors), allowedSpoolId);
+				Graph<ITraversable> _potentialGraph = CreateITraversableGraph(elementPool, _hashset, allUnconnectedConnectors, allowedSpoolId);
 				_results.Add(_potentialGraph);
 			}
 			return _results;
