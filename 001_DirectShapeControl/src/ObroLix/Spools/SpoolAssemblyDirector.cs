@@ -51,7 +51,7 @@ namespace ObroLix.Spools
                 .ToList();
 
             _fullBIMProElementGraph = Traversal.CreateITraversableGraph(Factory.ElementPool, _bimproElements,
-                connectorDatas.ToList(),
+                connectorDatas,
                 ElementId.InvalidElementId.ToString());
 
             // Each connected run is spooled separately, so no spool spans two runs.

@@ -144,7 +144,7 @@ namespace ObroLix.HELPERS.Extensions
             // open ends that border the graph.
             var _connectorsForTraversal = _itemsForTraversal.SelectMany(p => p.ConnectorDatas).Where(p => p != null && string.IsNullOrWhiteSpace(p.ConnectedConnectorOwnerId)).ToList();
 
-            var _graph = Traversal.CreateITraversableGraph(_traversablePool, _itemsForTraversal, _connectorsForTraversal.ToList());
+            var _graph = Traversal.CreateITraversableGraph(_traversablePool, _itemsForTraversal, _connectorsForTraversal);
             var _subGraphs = Traversal.SplitITraversableGraphByConnectivity(_traversablePool, _graph, _connectorsForTraversal);
 
             foreach (var _subGraph in _subGraphs)
