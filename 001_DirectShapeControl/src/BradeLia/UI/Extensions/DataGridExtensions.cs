@@ -449,7 +449,6 @@ namespace BradeLia.UI.Extensions
                     var row = (rowView as DataRowView).Row;
 
                     int index = 0;
-                    int empties = 0;
                     // Get the order of the columns
                     foreach (DataGridColumn dataGridColumn in grid.Columns)
                     {
@@ -460,7 +459,6 @@ namespace BradeLia.UI.Extensions
                             // [2,0,-1], so the line is C then A.
                             counter[dataGridColumn.DisplayIndex] = -1;
                             index++;
-                            empties++;
                         }
                         else
                         {
