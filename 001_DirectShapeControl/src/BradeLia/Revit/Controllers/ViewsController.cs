@@ -144,6 +144,11 @@ namespace BradeLia.Revit.Controllers
         /// relies on the first entry staying in place.
         /// </summary>
         Dictionary<ElementId, Dictionary<ElementId, OverrideGraphicSettings>> _originalGraphicsByView = new Dictionary<ElementId, Dictionary<ElementId, OverrideGraphicSettings>>();
+        /// <summary>
+        /// True while any view still holds an original recorded here, that is while some override
+        /// this class set has not been reset.
+        /// </summary>
+        private bool HasRecordedOriginals => _originalGraphicsByView.Values.Any(g => g.Count > 0);
         Dictionary<ElementId, BoundingBoxXYZ> _originalSectionBoxesByView = new Dictionary<ElementId, BoundingBoxXYZ>();
         Dictionary<ElementId, bool> _originalSectionBoxIsActiveByView = new Dictionary<ElementId, bool>();
         /// <summary>
@@ -299,7 +304,7 @@ namespace BradeLia.Revit.Controllers
             {
                 ResetColorChangesForViews(new[] { targetView }, null, false);
             }, "Reset Ghost For View");
-            IsGhosted = _originalGraphicsByView.Values.Any(g => g.Count > 0);
+            IsGhosted = HasRecordedOriginals;
         }
 
         #region Reset Methods
@@ -315,7 +320,7 @@ namespace BradeLia.Revit.Controllers
             {
                 ResetColorChangesForViews(GetTargetViews(), elementIds, resetSelection);
             }, "Reset Color Changes");
-            IsHighlighted = _originalGraphicsByView.Values.Any(g => g.Count > 0);
+            IsHighlighted = HasRecordedOriginals;
         }
 
         public void ResetColorChanges(IEnumerable<(Element Element, RevitLinkInstance LinkInstance)> elementInfos, bool resetSelection = false)
@@ -324,7 +329,7 @@ namespace BradeLia.Revit.Controllers
             {
                 ResetColorChangesForLinkedViews(GetTargetViews(), elementInfos, resetSelection);
             }, "Reset Color Changes");
-            IsHighlighted = _originalGraphicsByView.Values.Any(g => g.Count > 0);
+            IsHighlighted = HasRecordedOriginals;
         }
 
         public void ResetColorChanges(View targetView, IEnumerable<ElementId> elementIds)
@@ -338,7 +343,7 @@ namespace BradeLia.Revit.Controllers
             {
                 ResetColorChangesForViews(new[] { targetView }, elementIds);
             }, "Reset Color Changes For View");
-            IsHighlighted = _originalGraphicsByView.Values.Any(g => g.Count > 0);
+            IsHighlighted = HasRecordedOriginals;
         }
 
         #endregion
