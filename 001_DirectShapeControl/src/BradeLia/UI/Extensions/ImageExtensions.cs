@@ -38,13 +38,8 @@ namespace BradeLia.UI.Extensions
         /// </summary>
         public static Bitmap AsBitmap(this byte[] bytes)
         {
-            Bitmap bmp = null;
             var stream = new MemoryStream(bytes);
-            {
-                bmp = new Bitmap(stream);
-            }
-
-            return bmp;
+            return new Bitmap(stream);
         }
 
         public static Bitmap AsBitmap(this System.Windows.Media.Imaging.BitmapSource bitmapSource)
