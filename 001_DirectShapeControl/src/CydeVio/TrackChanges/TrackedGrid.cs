@@ -143,10 +143,8 @@ namespace CydeVio.TrackChanges
                 
                 // Each cell holds a TrackedItem, so the check looks at its Value and text form.
                 // A table with no rows does not make every visible column a check box column.
-                var columnValues = currentTable.AsEnumerable().Select(x => x.Field<TrackedItem>(colName)).ToList();
-                var containsOnlyNullOrBool = 
-                    columnValues.All(x => x.Value == DBNull.Value || x.ToString() == "True" || x.ToString() == "False")
-                    && columnValues.Count > 0;
+                var containsOnlyNullOrBool = currentTable.Rows.Count > 0 &&
+                    currentTable.AsEnumerable().Select(x => x.Field<TrackedItem>(colName)).All(x => x.Value == DBNull.Value || x.ToString() == "True" || x.ToString() == "False");
 
                 // A column counts as boolean before combo box info is checked, so a registered
                 // combo column holding only nulls and booleans still gets a check box.
