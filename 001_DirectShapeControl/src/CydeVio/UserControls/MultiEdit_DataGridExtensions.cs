@@ -672,8 +672,9 @@ namespace CydeVio.UserControls
 
                         // SelectedItems is not kept in grid order, so the lowest and highest item
                         // indexes of the selection give the top and bottom rows.
-                        int minSelectedRow = dataGrid.SelectedItems.Cast<object>().Min(x => dataGrid.Items.IndexOf(x));
-                        int maxSelectedRow = dataGrid.SelectedItems.Cast<object>().Max(x => dataGrid.Items.IndexOf(x));
+                        var selectedRowIndexes = dataGrid.SelectedItems.Cast<object>().Select(x => dataGrid.Items.IndexOf(x)).ToList();
+                        int minSelectedRow = selectedRowIndexes.Min();
+                        int maxSelectedRow = selectedRowIndexes.Max();
 
                         //This is a little funky
                         //  Members of the currently selected items are stored in SelectedItems
