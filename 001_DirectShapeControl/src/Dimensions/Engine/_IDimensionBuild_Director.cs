@@ -342,12 +342,7 @@ namespace Dimensions.Engine
                 {
                     BIMProElement _thisOLets = _oLetElements.FirstOrDefault(p => p.IsOLet && isConnectedToStraight(p, _connector, _straight));
 
-                    if (_thisOLets == null) { continue; }
-
-                    if (isConnectedToStraight(_thisOLets, _connector, _straight))
-                    {
-                        if (_thisOLets != null) { _strSet.Add(_thisOLets); break; }
-                    }
+                    if (_thisOLets != null) { _strSet.Add(_thisOLets); break; }
                 }
 
                 if (_strSet.Count > 0)
@@ -378,12 +373,9 @@ namespace Dimensions.Engine
                     BIMProElement _notionalStraight = _straitElements.FirstOrDefault(p => isConnectedToStraight(p, _connector, _tapElements));
                     if (_notionalStraight == null) { continue; }
 
-                    if (isConnectedToStraight(_notionalStraight, _connector, _tapElements))
-                    {
-                        // Sets here hold the tap first and the straight second.
-                        _tapSets.Add(new List<BIMProElement>() { _tapElements, _notionalStraight });
-                        break;
-                    }
+                    // Sets here hold the tap first and the straight second.
+                    _tapSets.Add(new List<BIMProElement>() { _tapElements, _notionalStraight });
+                    break;
                 }
             }
 
