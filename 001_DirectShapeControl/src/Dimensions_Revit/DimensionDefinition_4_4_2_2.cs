@@ -282,21 +282,16 @@ namespace Dimensions_Revit
             var curve1 = Line.CreateBound(this.LeftReference.Coord, this.RightReference.Coord);
             var curve2 = Line.CreateBound(other.LeftReference.Coord, other.RightReference.Coord);
             var result = curve1.Intersect((Curve)curve2);
-            // Disjoint segments return false here. Overlap returns true, and Subset or Superset
-            // return true only when both ends of one segment lie within 1E-09 of the other. Any
-            // other non-disjoint result falls through to false.
-            if (result != SetComparisonResult.Disjoint)
+            // Overlap returns true, and Subset or Superset return true only when both ends of one
+            // segment lie within 1E-09 of the other. Disjoint segments and any other result give
+            // false.
+            if (result == SetComparisonResult.Overlap)
+                return true;
+            if (result == SetComparisonResult.Subset || result == SetComparisonResult.Superset)
             {
-                if (result == SetComparisonResult.Overlap)
+                if (curve2.Distance(curve1.GetEndPoint(0)) < 1E-09 && curve2.Distance(curve1.GetEndPoint(1)) < 1E-09 || curve1.Distance(curve2.GetEndPoint(0)) < 1E-09 && curve1.Distance(curve2.GetEndPoint(1)) < 1E-09)
                     return true;
-                if (result == SetComparisonResult.Subset || result == SetComparisonResult.Superset)
-                {
-                    if (curve2.Distance(curve1.GetEndPoint(0)) < 1E-09 && curve2.Distance(curve1.GetEndPoint(1)) < 1E-09 || curve1.Distance(curve2.GetEndPoint(0)) < 1E-09 && curve1.Distance(curve2.GetEndPoint(1)) < 1E-09)
-                        return true;
-                }
             }
-            else
-                return false;
             return false;
         }
 
