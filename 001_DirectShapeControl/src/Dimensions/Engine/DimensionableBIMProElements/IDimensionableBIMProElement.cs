@@ -57,8 +57,7 @@ namespace Dimensions.Engine.DimensionableBIMProElements
         {
             // Every owner UniqueId must exist in the pool, or the indexer lookup fails.
             var sortedConnectorElements = SortedConnectors.Select(p => p.Owner.UniqueId).Distinct().Select(p => elementPool[p]).ToList();
-            var _sortedConnectorFullIds = new HashSet<string>(SortedConnectors.Select(p => p.Owner.Id + "-" + p.Id));
-            var pooledConnectors = sortedConnectorElements.SelectMany(p => p.ConnectorDatas).Where(p => _sortedConnectorFullIds.Contains(p.Owner.Id + "-" + p.Id))
+            var pooledConnectors = sortedConnectorElements.SelectMany(p => p.ConnectorDatas)
                 .GroupBy(p => p.Owner.Id + "-" + p.Id).ToDictionary(g => g.Key, g => g.First());
             return SortedConnectors.Select(p => p.Owner.Id + "-" + p.Id).Where(pooledConnectors.ContainsKey).Select(k => pooledConnectors[k]).ToList();
         }
