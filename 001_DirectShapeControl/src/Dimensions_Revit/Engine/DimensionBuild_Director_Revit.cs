@@ -898,8 +898,7 @@ private List<DimensionDefinition_Revit> convertToDatumDimensions(
 
     // Only the non-convertible dimensions are carried over here. The chained dimensions are
     // added below.
-    if (nonConvertableDimensions != null && nonConvertableDimensions.Count > 0)
-        _returnedDimensions.AddRange(nonConvertableDimensions);
+    _returnedDimensions.AddRange(nonConvertableDimensions);
 
     void createDimensionFromNeighbors(DimensionableReference_Revit hangerRef, IEnumerable<DimensionableReference_Revit> refs, XYZ direction)
     {
