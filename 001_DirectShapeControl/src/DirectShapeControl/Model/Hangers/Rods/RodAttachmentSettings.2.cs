@@ -48,9 +48,8 @@ namespace DirectShapeControl.Model.Hangers.Rods
             // so instances equal under the comparer also hash equal here.
             int hashCode = -366189655;
             hashCode = hashCode * -1521134295 + Type.GetHashCode();
-            // AttachedToUniqueId is not checked for null here, so hashing an instance whose id is
-            // null throws; the default constructor leaves it null.
-            hashCode = hashCode * -1521134295 + AttachedToUniqueId.GetHashCode();
+            // A null AttachedToUniqueId, as the default constructor leaves it, hashes as zero.
+            hashCode = hashCode * -1521134295 + (AttachedToUniqueId?.GetHashCode() ?? 0);
             return hashCode;
         }
 
@@ -84,8 +83,8 @@ namespace DirectShapeControl.Model.Hangers.Rods
                 return 0;
 
             var typeHash = obj.Type.GetHashCode();
-            // Throws when AttachedToUniqueId is null, even though Equals copes with a null id.
-            var attachedHash = obj.AttachedToUniqueId.GetHashCode();
+            // A null AttachedToUniqueId hashes as zero, matching Equals, which copes with a null id.
+            var attachedHash = obj.AttachedToUniqueId?.GetHashCode() ?? 0;
             return typeHash ^ attachedHash;
         }
     }
