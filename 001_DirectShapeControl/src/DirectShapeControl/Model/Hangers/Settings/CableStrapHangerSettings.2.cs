@@ -207,8 +207,8 @@ namespace DirectShapeControl.Model.Hangers.Settings
                 return false;
             }
 
-            // Both settings must have at least one wire model, because Wire is null without one.
-            if (!string.Equals(Wire.WireSize, hangerToCompare.Wire.WireSize))
+            // Settings without a wire model have a null Wire, which compares as a null size.
+            if (!string.Equals(Wire?.WireSize, hangerToCompare.Wire?.WireSize))
             {
                 return false;
             }

@@ -152,7 +152,7 @@ namespace DirectShapeControl.Model.Hangers.Settings
             if (hangerSettingsToCompare is not CableStrapHangerSettings csSettings)
                 return false;
             if (!ScalarMath.IsAlmostEqualTo(MepSize, csSettings.MepSize, Static.Constants.Geometry.E)) return false;
-            if (!string.Equals(Wire.WireSize, csSettings.Wire.WireSize)) return false;
+            if (!string.Equals(Wire?.WireSize, csSettings.Wire?.WireSize)) return false;
             return true;
         }
 
