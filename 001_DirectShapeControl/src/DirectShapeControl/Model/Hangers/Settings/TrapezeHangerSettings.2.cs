@@ -535,11 +535,11 @@ namespace DirectShapeControl.Model.Hangers.Settings
         }
         private void ProcessGroupingRulesVariesParameters(TrapezeHangerSettings oldTrapezeHangerSettings) { 
             var offset = Rule?.MaxVerticalOffset;
-            // When the new rule has a MaxVerticalOffset, the old rule is taken over. The new
+            // When the new rule has a MaxVerticalOffset, the old rule, when present, is taken over. The new
             // offset is then written back unless it holds the varies value, so an explicit offset
             // is kept and a varying one is inherited.
             if(offset != null) {
-                Rule = oldTrapezeHangerSettings.Rule.Clone();
+                Rule = oldTrapezeHangerSettings.Rule?.Clone() ?? Rule;
                 if(offset.Value != Constants.VARIES_VALUE) {
                     Rule.MaxVerticalOffset = offset;
                 }
