@@ -321,6 +321,7 @@ namespace DirectShapeControl.Model.Hangers.Settings
                     FieldPoints = FieldPoints?.Select(p => p.Clone())?.ToList(),
                     IsExtraHanger = IsExtraHanger,
                     IsMultiTrade = IsMultiTrade,
+                    Type = Type,
                     InsulationInserts = InsulationInserts?.Select(p => p.Clone())?.ToList(),
                 };
             return trapezeHangerSettings;

@@ -560,6 +560,7 @@ namespace DirectShapeControl.Model.Hangers.Settings
                 FieldPoints = FieldPoints?.Select(p => p.Clone()).ToList(),
                 IsExtraHanger = IsExtraHanger,
                 IsMultiTrade = IsMultiTrade,
+                Type = Type,
                 InsulationInserts = InsulationInserts?.Select(p => p.Clone()).ToList(),
                 ElbowEvaluation = ElbowEvaluation,
                 IsRadius = IsRadius,
@@ -835,9 +836,10 @@ namespace DirectShapeControl.Model.Hangers.Settings
         private void ProcessGroupingRulesVariesParameters(TrapezeHangerSettings oldTrapezeHangerSettings)
         {
             // The rule is only taken from the old settings when the current rule has a max
-            // vertical offset. A null Rule or a null offset leaves Rule unchanged.
+            // vertical offset and the old settings have a rule. A null Rule, a null offset or a
+            // missing old rule leaves Rule unchanged.
             var maxHeight = Rule?.MaxVerticalOffset;
-            if (maxHeight != null)
+            if (maxHeight != null && oldTrapezeHangerSettings.Rule != null)
             {
                 Rule = oldTrapezeHangerSettings.Rule.Clone();
 
