@@ -81,9 +81,9 @@ namespace DirectShapeControl.Model.Hangers
                     VariesParameterUtils.IsStringVaries(prop, SecondRod, Constants.DIFFERENT_VALUES) ||
                     VariesParameterUtils.IsBoolVaries(prop, SecondRod))
                 {
-                    // When the old settings are not of this type, null is passed to GetValue as
-                    // the target object.
-                    prop.SetValue(SecondRod, prop.GetValue(typeHangerSettings?.SecondRod));
+                    // When the old settings are not of this type or have no second rod, null is
+                    // set, which gives the property type's default.
+                    prop.SetValue(SecondRod, typeHangerSettings?.SecondRod != null ? prop.GetValue(typeHangerSettings.SecondRod) : null);
                 }
             }
 
