@@ -45,9 +45,8 @@ namespace DirectShapeControl.Model.Hangers
             }
 
             var baseEquals = base.HasCorrectCondition(condition);
-            // Throws when HangerWasher is null. The JSON setting of NullValueHandling.Ignore keeps
-            // the "Square Washer" default when the stored value is null.
-            var washerEquals = HangerWasher.Equals(condition.HangerWasher);
+            // A null HangerWasher compares as unequal to a named washer instead of throwing.
+            var washerEquals = string.Equals(HangerWasher, condition.HangerWasher);
             var firstVal = washerEquals || IsHangerWasherOverriden == true;
 
             return baseEquals && firstVal;
@@ -59,9 +58,12 @@ namespace DirectShapeControl.Model.Hangers
             {
                 HangerWasher = condition.HangerWasher;
             }
-            // The insulation insert is always taken from the condition here, even when
-            // IsInsulationInsertOverriden is set.
-            InsulationInsert = condition.InsulationInsert;
+            // The insulation insert is taken from the condition only when
+            // IsInsulationInsertOverriden is an explicit false.
+            if (IsInsulationInsertOverriden == false)
+            {
+                InsulationInsert = condition.InsulationInsert;
+            }
         }
 
         public override HangerSettings GenerateNewSettingsByCondition(HangerSettingsConditions condition)

@@ -65,7 +65,7 @@ namespace DirectShapeControl.Model.Hangers
             if (condition is null) return true;
 
             if (base.HasCorrectCondition(condition))
-                if (!HangerWasher.Equals(condition.HangerWasher))
+                if (!string.Equals(HangerWasher, condition.HangerWasher))
                     return IsHangerWasherOverriden == true;
                 else return true;
 
@@ -84,9 +84,9 @@ namespace DirectShapeControl.Model.Hangers
             // Only an explicit false takes the condition's washer. A null flag keeps the current
             // one.
             if (IsHangerWasherOverriden == false) HangerWasher = condition.HangerWasher;
-            // Runs after the base call and always takes the condition's insert, whatever
-            // IsHangerWasherOverriden or IsInsulationInsertOverriden hold.
-            InsulationInsert = condition.InsulationInsert;
+            // Runs after the base call and takes the condition's insert only when
+            // IsInsulationInsertOverriden is an explicit false.
+            if (IsInsulationInsertOverriden == false) InsulationInsert = condition.InsulationInsert;
         }
 
         /// <summary>
