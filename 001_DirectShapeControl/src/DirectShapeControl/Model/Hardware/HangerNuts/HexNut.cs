@@ -4,6 +4,7 @@ using BradeLia.Maths.Units;
 
 namespace DirectShapeControl.Model.Hardware.HangerNuts
 {
+    [Export(typeof(HangerNut))]
     class HexNut : HangerNut
     {
         /// <summary>
