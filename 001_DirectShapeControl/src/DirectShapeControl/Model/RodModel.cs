@@ -210,6 +210,7 @@ namespace DirectShapeControl.Model
             BeamType = rodModel.BeamType;
             BeamProfileLength = rodModel.BeamProfileLength;
             UpperAttachmentWidth = rodModel.UpperAttachmentWidth;
+            ClampAngle = rodModel.ClampAngle;
             // Point is rebuilt from its components so the copy keeps its own vector.
             Point = new Vector3( rodModel.Point.X, rodModel.Point.Y, rodModel.Point.Z );
         }
