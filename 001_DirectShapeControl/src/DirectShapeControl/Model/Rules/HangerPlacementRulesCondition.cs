@@ -160,6 +160,12 @@ namespace DirectShapeControl.Model.Rules
       copiedCondition.InsulationInsert = InsulationInsert;
       copiedCondition.TopHardwareDescription = TopHardwareDescription;
       copiedCondition.SecondaryAnchorType = SecondaryAnchorType;
+      copiedCondition.WireRod = WireRod;
+      copiedCondition.RodAbbreviation = RodAbbreviation;
+      copiedCondition.RodTopHardware = RodTopHardware;
+      copiedCondition.SideBeamClamp = SideBeamClamp;
+      copiedCondition.CenterBeamClamp = CenterBeamClamp;
+      copiedCondition.InsulationInserts = _insulationInserts?.Select(i => i.Clone()).ToList();
       return copiedCondition;
     }
     private void InitializeInsulationInsert()
