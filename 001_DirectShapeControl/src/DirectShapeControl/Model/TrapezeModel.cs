@@ -51,20 +51,20 @@ namespace DirectShapeControl.Model
 
         /// <summary>
         /// The JSON default is -1, but the CLR default of an unset property is 0. An object
-        /// restored from JSON without this key therefore reads 0, not -1.
+        /// restored from JSON without this key is populated with -1 on reading.
         /// </summary>
         [DefaultValue(-1)]
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore,
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate,
                       NullValueHandling = NullValueHandling.Ignore)]
         public double LeftOffset { get; set; }
 
         [DefaultValue(-1)]
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore,
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate,
                       NullValueHandling = NullValueHandling.Ignore)]
         public double RightOffset { get; set; }
 
         [DefaultValue(2d)]
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore,
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate,
                       NullValueHandling = NullValueHandling.Ignore)]
         public virtual double TrapezeWidth { get; set; }
 
@@ -110,12 +110,12 @@ namespace DirectShapeControl.Model
         public virtual bool? IsInverted { get; set; }
 
         [DefaultValue("Square Washer")]
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore,
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate,
             NullValueHandling = NullValueHandling.Ignore)]
         public string HangerWasher { get; set; }
 
         [DefaultValue("Hex Nut")]
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore,
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate,
             NullValueHandling = NullValueHandling.Ignore)]
         public string HangerNut { get; set; }
 

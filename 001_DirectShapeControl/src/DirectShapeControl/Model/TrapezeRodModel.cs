@@ -33,7 +33,7 @@ namespace DirectShapeControl.Model
         /// </summary>
         /// <value>The strut.</value>
         [System.ComponentModel.DefaultValue(0.166667)]
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore, NullValueHandling = NullValueHandling.Ignore)]
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate, NullValueHandling = NullValueHandling.Ignore)]
         public virtual double Strut { get; set; }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace DirectShapeControl.Model
         /// </summary>
         /// <value><c>true</c> if this instance is attached; otherwise, <c>false</c>.</value>
         [System.ComponentModel.DefaultValue(true)]
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore, NullValueHandling = NullValueHandling.Ignore)]
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate, NullValueHandling = NullValueHandling.Ignore)]
         public virtual bool? IsAttached { get; set; }
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace DirectShapeControl.Model.Hangers.Settings
         public override List<TrapezeModel> Trapezes { get; set; }        
         [DefaultValue(0.05)]
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore,
-            DefaultValueHandling = DefaultValueHandling.Ignore)]
+            DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate)]
         public override double Strut { get; set; }
         [DefaultValue(null)]
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore,

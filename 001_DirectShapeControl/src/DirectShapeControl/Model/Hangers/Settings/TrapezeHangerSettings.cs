@@ -138,7 +138,7 @@ namespace DirectShapeControl.Model.Hangers.Settings
         /// Strut attached to the outside rods
         /// </summary>
         [DefaultValue(0.05)]
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore, NullValueHandling = NullValueHandling.Ignore)]
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate, NullValueHandling = NullValueHandling.Ignore)]
         public override double Strut { get; set; }
 
         /// <summary>
