@@ -128,9 +128,9 @@ namespace DirectShapeControl.Model
                 action(tiers[i]);
             }
 
-            // Starts at TierStart + TierCover - 1 and stops before the last tier. For example,
+            // Starts at TierStart + TierCover - 1, but not before TierStart, and stops before the last tier. For example,
             // with 6 tiers, TierStart 1 and TierCover 3, this visits tiers 3 and 4 after tier 0.
-            for (int j = TierCover + TierStart - 1; j < tiers.Count - 1; j++)
+            for (int j = Math.Max(TierStart, TierCover + TierStart - 1); j < tiers.Count - 1; j++)
             {
                 action(tiers[j]);
             }
