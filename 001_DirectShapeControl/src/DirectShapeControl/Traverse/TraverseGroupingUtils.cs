@@ -94,9 +94,12 @@ namespace DirectShapeControl.Traverse
                         prevElements.Add(connector.Owner.Id.GetValue_Integer());
                         nextElement = getNextConnectedElement(owner, startElement, prevElements);
 
-                        // This reports a descent even when nextElement is null, so the caller
-                        // stops at the first unvisited neighbour and tries no other connector.
-                        return true;
+                        // A descent is reported only when it reaches an element with hangers;
+                        // otherwise other neighbours and connectors are still tried.
+                        if (nextElement != null)
+                        {
+                            return true;
+                        }
                     }
                 }
             }
