@@ -69,7 +69,7 @@ namespace DirectShapeControl.UI.ViewModel
                 // stay consistent. Only the last gap in a row with more than one gap moves Rod1
                 // backwards; every other gap moves Rod2 forwards. For example, widening a gap from
                 // 5 to 7 shifts Rod2 by +2.
-                if (!IsDistanceVaries)
+                if (!IsDistanceVaries && previousDistance != Constants.VARIES_VALUE)
                 {
                     if (IsLast && !IsFirst)
                     {

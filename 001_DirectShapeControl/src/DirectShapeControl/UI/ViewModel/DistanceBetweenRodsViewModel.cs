@@ -79,8 +79,8 @@ namespace DirectShapeControl.UI.ViewModel
                 var oldValue = distance;
                 // NaN input becomes 0.
                 distance = double.IsNaN(value.Value) ? 0 : value.Value;
-                // When the new distance is VARIES_VALUE, no rod is moved.
-                if (!IsDistanceVaries)
+                // When the new or the old distance is VARIES_VALUE, no rod is moved.
+                if (!IsDistanceVaries && oldValue != Constants.VARIES_VALUE)
                 {
                     // In the last gap, the first rod moves back by the change; in any other gap,
                     // the second rod moves forward. A change from 6 to 8 turns Rod2.Shift 10 into
