@@ -202,7 +202,7 @@ namespace DirectShapeControl.UI.ViewModel.GlobalSettings
                 new Tuple<Length, Length>(fromNewValue, toSize));
             // Every sibling recomputes its choices. Only this row skips rebuilding its end list,
             // since the caller handles that.
-            Neighbors.ForEach(n => n.UpdatePossibleSizes(!n.Equals(this)));
+            Neighbors?.ForEach(n => n.UpdatePossibleSizes(!n.Equals(this)));
         }
 
         private void UpdateConditionPossibleSizes()
