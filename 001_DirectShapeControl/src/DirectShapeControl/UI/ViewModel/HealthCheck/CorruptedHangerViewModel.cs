@@ -24,7 +24,7 @@ namespace DirectShapeControl.UI.ViewModel.HealthCheck
         /// Returns the actual name of the hanger without the instance numbers
         /// </summary>
         /// <example>For a 'B2.1.00' hanger, the Literal Name would be 'B'</example>
-        public string LiteralName => Regex.Replace(Name ?? string.Empty, @"\d+", string.Empty);
+        public string LiteralName => Regex.Replace(Name ?? string.Empty, @"\d+(?:\.\d+)*", string.Empty);
         /// <summary>
         /// Returns the instance numbers of the hanger without the literal string
         /// </summary>
