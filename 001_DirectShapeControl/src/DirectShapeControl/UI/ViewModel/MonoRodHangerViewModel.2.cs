@@ -658,7 +658,7 @@ namespace DirectShapeControl.UI.ViewModel
             {
                 RodAttachmentSettingsController.GetInstance().OpenAttachmentSettings((settings) => 
                 {
-                    Model.RodAttachmentSettings = settings;
+                    RodAttachmentSettings = settings;
                 }, Model.RodAttachmentSettings);
             });
         }
