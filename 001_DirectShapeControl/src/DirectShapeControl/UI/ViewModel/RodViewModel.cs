@@ -140,9 +140,9 @@ namespace DirectShapeControl.UI.ViewModel
                 OnPropertyChanged(nameof(OffsetBotLength));
                 OnPropertyChanged(nameof(IsOffsetBotVaries));
                 // Moving the bottom offset changes the length by the same amount, which keeps the
-                // top of the rod fixed. This is skipped when the length is "varies", because that
-                // sentinel must not be altered.
-                if (!IsLengthVaries)
+                // top of the rod fixed. This is skipped when the length or the old offset is
+                // "varies", because a sentinel must not be altered or used in arithmetic.
+                if (!IsLengthVaries && temp != Static.Constants.VARIES_VALUE)
                 {
                     Length = Length + (OffsetBot - temp);
                     OnPropertyChanged(nameof(LengthLength));
