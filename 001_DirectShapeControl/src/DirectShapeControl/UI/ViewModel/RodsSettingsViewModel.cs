@@ -40,6 +40,10 @@ namespace DirectShapeControl.UI.ViewModel
             get => hasCenterRod;
             set
             {
+                if (hasCenterRod == value)
+                {
+                    return;
+                }
                 var oldValue = hasCenterRod;
                 hasCenterRod = value;
                 // The rod list is rebuilt before listeners are told, so handlers see the new rods.
