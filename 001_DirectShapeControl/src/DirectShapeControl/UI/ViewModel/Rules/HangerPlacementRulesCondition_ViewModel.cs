@@ -523,10 +523,9 @@ namespace DirectShapeControl.UI.ViewModel.Rules
         {
             var possibleRootSizes = HangerViewModelUtils.GetDiameterDefaultItemsByHangerType(HangerType);
             Length currentRodSize = HangerPlacementRulesCondition.RodSize;
-            // This check uses Contains, that is exact equality, not the tolerance used in
-            // PossibleRodSizes.
+            // This check uses the same 0.001 decimal feet tolerance as PossibleRodSizes.
             if (currentRodSize == null ||
-                !possibleRootSizes.Select(item => item.Value as Length).Contains(currentRodSize))
+                !possibleRootSizes.Select(item => item.Value as Length).Any(x => ScalarMath.IsAlmostEqualTo(x[LengthUnits.DecimalFeet], currentRodSize[LengthUnits.DecimalFeet], 0.001)))
             {
                 RodSize = possibleRootSizes.FirstOrDefault();
             }
