@@ -436,7 +436,9 @@ namespace DirectShapeControl.UI.ViewModel
         public void UpdateChannelDepth(ChannelSize newTierSize)
         {
             var prevTotalChannelsHeight = GetTotalChannelHeight();
-            TierSize = newTierSize;
+            // The base setter is used so the depth event is raised only once, further down.
+            base.TierSize = newTierSize;
+            OnPropertyChanged(nameof(TierSize));
 
             // The bottom is kept under the channels: if they get taller, the bottom drops by the
             // height difference.
@@ -469,6 +471,8 @@ namespace DirectShapeControl.UI.ViewModel
                 BotElevation = BotElevation + (prevTotalChannelsHeight - currentTotalChannelHeight);
             }
 
+            // Listeners get the height change of the type here; a size change below raises its own.
+            ChannelDepthChanged?.Invoke(this, prevTotalChannelsHeight);
             var prevChannelDepth = ChannelSizeDisplay;
             AvailableChannelSizes = HangerViewModelUtils.GetAvailableChannelDepthsList(newTierType);
             OnPropertyChanged(nameof(AvailableChannelSizes));
@@ -486,7 +490,6 @@ namespace DirectShapeControl.UI.ViewModel
 
             // Raised last so listeners see the type, size and elevations already updated.
             TierTypeChanged?.Invoke(this, oldTierType);
-            ChannelDepthChanged?.Invoke(this, prevTotalChannelsHeight);
         }
     }
 }
