@@ -103,9 +103,9 @@ namespace DirectShapeControl.UI.ViewModel
                 Tiers.Insert(index, newTier);
 
                 // Renumbers from the top down to the tier just after the inserted one, counting
-                // down from Tiers.Count. Index + 1 can equal Count when appending, which would
-                // throw.
-                for (int i = 0; i <= index + 1; i++)
+                // down from Tiers.Count. Index + 1 can equal Count when appending, so the loop
+                // also stops at Count.
+                for (int i = 0; i <= index + 1 && i < Tiers.Count; i++)
                 {
                     Tiers[i].TierName = string.Format(Constants.UI.Properties.TIER_NUMBER, Tiers.Count - i);
                     Tiers[i].IsFirst = i == 0;
