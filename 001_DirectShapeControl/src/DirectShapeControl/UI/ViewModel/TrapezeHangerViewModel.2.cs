@@ -1188,7 +1188,7 @@ namespace DirectShapeControl.UI.ViewModel
             // Hands the merged rods and tiers to the advanced settings controller so it reflects
             // the current selection; tiers are passed sorted by tier name in descending order, the
             // same order used when the dialog is opened.
-            TrapezeSettingsController.GetInstance().UpdateData(Model.Rods, Model.Trapezes.OrderByDescending(t => t.TierName).ToList(), IsAutoFloorModeOff, Rule.MaxVerticalOffset[LengthUnits.DecimalFeet]);
+            TrapezeSettingsController.GetInstance().UpdateData(Model.Rods, Model.Trapezes.OrderByDescending(t => t.TierName).ToList(), IsAutoFloorModeOff, MaxVerticalOffset[LengthUnits.DecimalFeet]);
         }
 
         public void RefreshRodsSettings()
@@ -1376,7 +1376,7 @@ namespace DirectShapeControl.UI.ViewModel
                 // the current model, not from data left by an earlier selection. Tiers are sorted
                 // by name in descending order to match the order used after a multi-selection
                 // update.
-                settingsController.UpdateData(Model.Rods, Model.Trapezes.OrderByDescending(t => t.TierName).ToList(), IsAutoFloorModeOff, Rule.MaxVerticalOffset[LengthUnits.DecimalFeet]);
+                settingsController.UpdateData(Model.Rods, Model.Trapezes.OrderByDescending(t => t.TierName).ToList(), IsAutoFloorModeOff, MaxVerticalOffset[LengthUnits.DecimalFeet]);
                 // The save callback replaces the rods and tiers wholesale, so every rod-derived
                 // list and flag is rebuilt afterwards. The close callback re-enables the command,
                 // and the final argument is passed through to the controller unchanged.
