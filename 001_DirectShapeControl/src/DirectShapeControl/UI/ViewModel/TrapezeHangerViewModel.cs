@@ -1268,13 +1268,13 @@ namespace DirectShapeControl.UI.ViewModel
             NotifyPropertyChanged(nameof(IsElbowEvaluationEnabled));
             NotifyPropertyChanged(nameof(IsPositionEvaluated));
 
-            // Rule must be non-null here, since its MaxVerticalOffset is read. Tiers are handed
+            // Without a Rule, the default MaxVerticalOffset is sent. Tiers are handed
             // over sorted by name, descending, and the offset is converted to decimal feet.
             TrapezeSettingsController.GetInstance().UpdateData(
                 Model.Rods,
                 Model.Trapezes.OrderByDescending(t => t.TierName).ToList(),
                 IsAutoFloorModeOff,
-                Rule.MaxVerticalOffset[LengthUnits.DecimalFeet]);
+                MaxVerticalOffset[LengthUnits.DecimalFeet]);
         }
 
         /// <summary>
@@ -1469,12 +1469,12 @@ namespace DirectShapeControl.UI.ViewModel
             {
                 var controller = TrapezeSettingsController.GetInstance();
                 // The controller receives the same data, in the same descending tier order, as
-                // UpdateBySettings sends. Rule must be non-null.
+                // UpdateBySettings sends. Without a Rule, the default offset is sent.
                 controller.UpdateData(
                     Model.Rods,
                     Model.Trapezes.OrderByDescending(t => t.TierName).ToList(),
                     IsAutoFloorModeOff,
-                    Rule.MaxVerticalOffset[LengthUnits.DecimalFeet]);
+                    MaxVerticalOffset[LengthUnits.DecimalFeet]);
 
                 // On save, rods and tiers are replaced and refreshed first. MaxVerticalOffset is
                 // set next, and is dropped if there is no Rule. The save event is raised last, so
