@@ -101,9 +101,9 @@ namespace DirectShapeControl.UI.ViewModel.Utils
             string warningMessage = string.Empty;
             string fullDetails = string.Empty;
 
-            // Warning text is built only when no secondary anchor fits. Otherwise both strings
-            // stay empty.
-            if (secondaryAnchors == null || !secondaryAnchors.Any())
+            // Warning text is built only when an anchor is given and no secondary anchor fits.
+            // Otherwise both strings stay empty.
+            if (anchor != null && (secondaryAnchors == null || !secondaryAnchors.Any()))
             {
                 warningMessage = CreateWarningMessage(wireSize, anchor.Description);
                 fullDetails = CreateWarningDetails(wireSize, anchor);
