@@ -127,7 +127,8 @@ namespace DirectShapeControl.Utils.Cache
 
                 // Linked hanger ids are read only for elements stored as RevitLink.
                 if (data.ElementType == HangerReferenceElementType.RevitLink &&
-                    _referenceLinkedData.TryGetValue(elementId, out LinkedAlignedModel linkedData))
+                    _referenceLinkedData.TryGetValue(elementId, out LinkedAlignedModel linkedData) &&
+                    linkedData != null)
                 {
                     foreach (var item in linkedData.AlignedModels.Values)
                     {
