@@ -537,7 +537,7 @@ namespace DirectShapeControl.Utils.Controllers
 
                 if (!selectedHangersIds.Intersect(newIds).Any())
                 {
-                    selectedGalrinix.Remove(hanger);
+                    selectedGalrinix.RemoveAll(p => p.Id.GetValue_Integer() == hanger.Id.GetValue_Integer());
                 }
             }
             else
@@ -545,7 +545,7 @@ namespace DirectShapeControl.Utils.Controllers
                 selectedHangersIds.Add(pickedElement.Id);
                 revitViewController.HighlightPrimaryElement(new List<Element>() { pickedElement }, new List<Element>(), SelectionDocument.LinkInstance);
                 
-                if (!selectedGalrinix.Contains(hanger))
+                if (!selectedGalrinix.Any(p => p.Id.GetValue_Integer() == hanger.Id.GetValue_Integer()))
                     selectedGalrinix.Add(hanger);
             }
             ClearLimitations();

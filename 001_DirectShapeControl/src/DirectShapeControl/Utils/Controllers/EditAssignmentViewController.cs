@@ -503,14 +503,14 @@ namespace DirectShapeControl.Utils.Controllers
         // The MEP is removed only when none of its aligned hangers remain selected.
         if (!selectedHangersIds.Intersect(selectedHangerIds).Any())
         {
-          selectedGalrinix.Remove(mep);
+          selectedGalrinix.RemoveAll(p => p.Id.GetValue_Integer() == mep.Id.GetValue_Integer());
         }
       }
       else
       {
         selectedHangersIds.Add(pickedElement.Id);
         revitViewController.HighlightPrimaryElement(new List<Element> { pickedElement }, new List<Element>(), SelectionDocument.LinkInstance);
-        if (!selectedGalrinix.Contains(mep))
+        if (!selectedGalrinix.Any(p => p.Id.GetValue_Integer() == mep.Id.GetValue_Integer()))
         {
           selectedGalrinix.Add(mep);
         }
