@@ -383,6 +383,7 @@ namespace DirectShapeControl.Utils.Controllers
             IsLinkedMode = editAssignmentOptionBar.IsLinked;
             editAssignmentOptionBar = new EditAssignmentOptionBar(isFinal, customStepText, false, true, IsLinkedMode, true);
             ResetOptionBar(editAssignmentOptionBar, resetColors);
+            continue;
           }
 
           // CLEAR and SWITCH both empty the selection. CLEAR goes back to the first mode, and
