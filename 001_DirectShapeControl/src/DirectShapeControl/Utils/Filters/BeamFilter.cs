@@ -36,6 +36,8 @@ internal class BeamFilter : ISelectionFilter
         {
             // The linked element is then run through the same beam and vertical checks.
             elem = inst.GetLinkDocument().GetElement(reference.LinkedElementId);
+            if (elem is null)
+                return false;
         }
         return AllowElement(elem);
     }
