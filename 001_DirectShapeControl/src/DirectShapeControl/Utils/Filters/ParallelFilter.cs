@@ -45,7 +45,7 @@ internal class ParallelFilter : ISelectionFilter
         if (rli is not null)
         {
             // A bare link instance, with no element inside the link, is rejected.
-            if (reference.LinkedElementId != null)
+            if (reference.LinkedElementId != null && reference.LinkedElementId != ElementId.InvalidElementId)
             {
                 var linkedElem = rli.GetLinkDocument().GetElement(reference.LinkedElementId);
 
