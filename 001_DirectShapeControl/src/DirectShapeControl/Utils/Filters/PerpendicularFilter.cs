@@ -34,25 +34,31 @@ internal class PerpendicularFilter : ISelectionFilter
             return false;
 
         var inst = elem as RevitLinkInstance;
+        Transform linkTransform = null;
         if (inst is not null)
         {
             elem = inst.GetLinkDocument().GetElement(reference.LinkedElementId);
+            linkTransform = inst.GetTotalTransform();
         }
+        if (elem is null) return false;
+        // A linked element's geometry is in the link's coordinates, so the picked point is taken there too.
+        if (linkTransform is not null) position = linkTransform.Inverse.OfPoint(position);
         // A bent fabrication part has no single direction, so it is accepted only when the picked
         // point lands on one of its referenced control points.
         if (elem.IsStraight() == false && elem is FabricationPart fb) return isFocusOnControlPoint(fb, position);
-        if (elem is null) return false;
-        return isPerpendicular(elem);
+        return isPerpendicular(elem, linkTransform);
 
     }
-    private bool isPerpendicular(Element elem)
+    private bool isPerpendicular(Element elem, Transform linkTransform)
     {
 
         var elemLine = elem.GetLocationCurveLine();
         if (elemLine == null) return false;
 
-        // Accepts an angle within 1e-6 radians of 90 degrees.
-        return ScalarMath.IsAlmostEqualTo(baseDirection.AngleTo(elemLine.Direction.Normalize().ProjectOntoXYPlane()), Math.PI / 2, 1e-06);
+        // A linked element's direction is taken into host coordinates first. Accepts an angle
+        // within 1e-6 radians of 90 degrees.
+        var direction = linkTransform is null ? elemLine.Direction : linkTransform.OfVector(elemLine.Direction);
+        return ScalarMath.IsAlmostEqualTo(baseDirection.AngleTo(direction.Normalize().ProjectOntoXYPlane()), Math.PI / 2, 1e-06);
     }
 
     private bool isFocusOnControlPoint(FabricationPart fb, XYZ point)
