@@ -267,9 +267,9 @@ namespace DirectShapeControl.Utils
             referenceHangers = referenceHangers.OrderBy(e => pipeLine.Project(e.ExtractHangerTransform().Origin).Parameter).ToList();
             hangersForAligment = hangersForAligment.OrderBy(e => pipeLine.Project(e.ExtractHangerTransform().Origin).Parameter).ToList();
 
-            // Throws if the pipe has no hangers, because index 0 is read without a count check;
-            // the cloned settings are not used further in this method.
-            var blueprint = hangersForAligment[0].GetHangerProperties().Clone();
+            // Null when the pipe has no hangers; the cloned settings are not used further in
+            // this method.
+            var blueprint = hangersForAligment.FirstOrDefault()?.GetHangerProperties().Clone();
             // The target spacing is the straight-line distance between the first two reference
             // hangers after sorting. For example, reference origins 3 ft apart give a step of 3
             // ft, whatever spacing the later reference hangers have.
@@ -567,7 +567,7 @@ namespace DirectShapeControl.Utils
             //Located by curve
             else if (mep is FlexDuct)
             {
-                line = (mep.Location as LocationCurve).Curve;
+                line = (mep.Location as LocationCurve).Curve.CreateTransformed(revitLinkTransform);
                 var projection = line.Project(hangerPosition);
                 point = projection.XYZPoint;
                 var param = projection.Parameter;
@@ -769,9 +769,9 @@ namespace DirectShapeControl.Utils
                         if (connectors.Count == 2)
                         {
                             // For elbows the chord between the two end connectors stands in for
-                            // the centerline. Connector origins are not put through the link
+                            // the centerline. Connector origins are put through the link
                             // transform here.
-                            line = Line.CreateBound(connectors[0].Origin, connectors[1].Origin);
+                            line = Line.CreateBound(revitLinkTransform.OfPoint(connectors[0].Origin), revitLinkTransform.OfPoint(connectors[1].Origin));
                         }
                     }
                     else

@@ -258,9 +258,8 @@ namespace DirectShapeControl.Utils
             // and the step offsets run in run order.
             referenceHangers = referenceHangers.OrderBy(e => pipeLine.Project(e.ExtractHangerTransform().Origin).Parameter).ToList();
             hangersForAligment = hangersForAligment.OrderBy(e => pipeLine.Project(e.ExtractHangerTransform().Origin).Parameter).ToList();
-            // Indexing the first element throws when the pipe has no hangers; the caller's catch
-            // then rolls the whole group back.
-            var lastHangerSettings = hangersForAligment[0].GetHangerProperties().Clone();
+            // Null when the pipe has no hangers; nothing is then aligned or moved.
+            var lastHangerSettings = hangersForAligment.FirstOrDefault()?.GetHangerProperties().Clone();
             // The step is the straight distance between the first two reference hangers after
             // sorting. For example, origins 1.5 m apart give a step of 1.5 m.
             var step = referenceHangers[0]
@@ -582,7 +581,7 @@ namespace DirectShapeControl.Utils
             }
             else if (mep is FlexDuct)
             {
-                ductCurve = (mep.Location as LocationCurve).Curve;
+                ductCurve = (mep.Location as LocationCurve).Curve.CreateTransformed(revitLinkTransform);
                 var projectionResult = ductCurve.Project(hangerPosition);
                 pointOnCurve = projectionResult.XYZPoint;
                 var param = projectionResult.Parameter;
@@ -966,7 +965,7 @@ namespace DirectShapeControl.Utils
                         {
                             // An elbow without a location curve is measured against the straight
                             // chord between its two end connectors.
-                            mepCurve = Line.CreateBound(connectors[0].Origin, connectors[1].Origin);
+                            mepCurve = Line.CreateBound(revitLinkTransform.OfPoint(connectors[0].Origin), revitLinkTransform.OfPoint(connectors[1].Origin));
                         }
                     }
                     else
