@@ -1151,9 +1151,9 @@ namespace DirectShapeControl.Utils
             var pointData2Proj = pointData2_.ProjectOntoXYPlane();
 
             var len = pointDataProj.DistanceTo(beamOriginProj);
-            // The middle-rod distance uses the unprojected middle point, unlike the ends, so its Z
-            // is part of the distance.
-            var lenMid = pointDataProjMid.IsAlmostEqualTo(XYZ.Zero) ? double.MaxValue : pointData_mid.DistanceTo(beamOriginProj);
+            // The middle-rod distance uses the projected middle point, like the ends, so its Z
+            // is not part of the distance.
+            var lenMid = pointDataProjMid.IsAlmostEqualTo(XYZ.Zero) ? double.MaxValue : pointDataProjMid.DistanceTo(beamOriginProj);
             var len2 = pointData2Proj.DistanceTo(beamOriginProj);
             // XYZ.Zero marks "no middle rod", so a middle rod exactly at the origin would be
             // ignored.
@@ -1237,7 +1237,7 @@ namespace DirectShapeControl.Utils
                     if (pointsData.Count != 3 || !HasRodShift(1, shift2))
                         return selectedRod;
                 }
-                if (pointsData.Count == 3 && HasRodShift(1, shift2) && distancePoint2Proj < distance3PointProj)
+                if (pointsData.Count == 3 && HasRodShift(1, shift2) && (distancePoint2Proj < distance3PointProj || !HasRodShift(pointsData.Count - 1, shift3)))
                     selectedRod = 1;
                 else
                     selectedRod = pointsData.Count - 1;

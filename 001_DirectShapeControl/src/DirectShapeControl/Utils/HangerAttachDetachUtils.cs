@@ -1340,7 +1340,7 @@ namespace DirectShapeControl.Utils
                 if (!isLastRodValid && !isMiddleRodValid)
                     return result;
 
-                result = isMiddleRodValid && middleRodDist < lastRodDist ? 1 : lastIndex;
+                result = isMiddleRodValid && (middleRodDist < lastRodDist || !isLastRodValid) ? 1 : lastIndex;
             }
             else if (!isLastRodValid)
             {
