@@ -1261,7 +1261,7 @@ namespace DirectShapeControl.Utils
             var lastRod = lasttRodPoint.ProjectOntoXYPlane();
 
             var dist1 = firstRod.DistanceTo(beam);
-            var dist2 = middleRod.IsAlmostEqualTo(XYZ.Zero) ? double.MaxValue : middleRodPoint.DistanceTo(beam);
+            var dist2 = middleRod.IsAlmostEqualTo(XYZ.Zero) ? double.MaxValue : middleRod.DistanceTo(beam);
             var dist3 = lastRod.DistanceTo(beam);
 
             // A middle point equal to XYZ.Zero is read as no middle rod, so three-rod data whose
