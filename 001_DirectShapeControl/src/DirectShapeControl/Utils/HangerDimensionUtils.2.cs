@@ -102,9 +102,9 @@ namespace DirectShapeControl.Utils
                     var dimRefs = GetDimensionInfo(hangers, points, selController.SelectedPoint);
                     GetGeometryRefsFromElements(doc, multiSelectionViewController.SelectedPointsReferences, dimRefs);
                     
-                    // A dimension needs at least two references. With fewer, the transaction
-                    // closes without creating one.
-                    if (dimRefs.Size < 2)
+                    // A dimension needs at least two references and one hanger rod point. With
+                    // fewer, the transaction closes without creating one.
+                    if (dimRefs.Size < 2 || points.Count == 0)
                     {
                         return;
                     }
@@ -112,11 +112,11 @@ namespace DirectShapeControl.Utils
                     var dimensionType = GetDefaultLinearDimensionType(doc);
                     if (dimensionType == null) return;
                     
-                    // Uses points[0] and points[1], which exist only if at least two hangers
-                    // supplied a reference. References from picked elements alone add no points.
+                    // Uses points[0] and points[1]; with a single rod point, the line runs along
+                    // the run. References from picked elements alone add no points.
                     doc.Create.NewDimension(
                         view,
-                        GetDimensionLine(points[0], points[1], selController.SelectedPoint),
+                        GetDimensionLine(points[0], points.Count > 1 ? points[1] : points[0] + hangerInfo.GetRevitLinkTransform().OfVector(line.Direction), selController.SelectedPoint),
                         dimRefs,
                         dimensionType);
                     
