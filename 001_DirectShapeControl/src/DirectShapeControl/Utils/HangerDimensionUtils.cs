@@ -106,9 +106,9 @@ namespace DirectShapeControl.Utils
                             var linearArray = GetDimensionInfo(hangers, points, singleSelectionViewController.SelectedPoint);
                             // Picked references come after the hanger rod references in the array.
                             GetGeometryRefsFromElements(doc, multiSelectionViewController.SelectedPointsReferences, linearArray);
-                            // A dimension needs at least two references. With fewer, the
-                            // transaction commits with nothing created.
-                            if (linearArray.Size < 2)
+                            // A dimension needs at least two references, and its line a rod point.
+                            // With fewer, the transaction commits with nothing created.
+                            if (linearArray.Size < 2 || points.Count == 0)
                             {
                                 return;
                             }
@@ -120,7 +120,9 @@ namespace DirectShapeControl.Utils
                                 return;
                             }
 
-                            var result1 = doc.Create.NewDimension(activeView, GetDimensionLine(points[0], points[1], singleSelectionViewController.SelectedPoint), linearArray, dimType);
+                            // With a single rod point, the line runs along the run.
+                            var secondPoint = points.Count > 1 ? points[1] : points[0] + hangerInfo.GetRevitLinkTransform().OfVector(line.Direction);
+                            var result1 = doc.Create.NewDimension(activeView, GetDimensionLine(points[0], secondPoint, singleSelectionViewController.SelectedPoint), linearArray, dimType);
                         },
                         "Dimension Hangers");
                     transGroup.Assimilate();
