@@ -222,6 +222,11 @@ namespace DirectShapeControl.Utils
         internal static void AddDirectAlignmentStatus(DirectShape hanger, string aligned, HangerDocumentInfo documentInfo)
         {
             var element = Galrinix.Revit.MepUtils.GetMep(documentInfo.MepDocument, aligned);
+            if (element is null)
+            {
+                return;
+            }
+
             var alignedProperties = element.GetAlignedProperties(documentInfo);
             if (!alignedProperties.AlignedDirectShapesUniqueId.Contains(hanger.UniqueId))
             {
@@ -256,6 +261,11 @@ namespace DirectShapeControl.Utils
         internal static void RemoveDirectAlignmentStatus(DirectShape hanger, string aligned, HangerDocumentInfo documentInfo)
         {
             var element = Galrinix.Revit.MepUtils.GetMep(documentInfo.MepDocument, aligned);
+            if (element is null)
+            {
+                return;
+            }
+
             var alignedProperties = element.GetAlignedProperties(documentInfo);
             if (alignedProperties.AlignedDirectShapesUniqueId.Contains(hanger.UniqueId))
             {

@@ -246,6 +246,11 @@ namespace DirectShapeControl.Utils
         internal static void AddDirectAlignmentStatus(DirectShape hanger, string aligned, HangerDocumentInfo documentInfo)
         {
             var element = MepUtils.GetMep(documentInfo.MepDocument, aligned);
+            if (element is null)
+            {
+                return;
+            }
+
             var properties = element.GetAlignedProperties(documentInfo);
 
             if (!properties.AlignedDirectShapesUniqueId.Contains(hanger.UniqueId))
