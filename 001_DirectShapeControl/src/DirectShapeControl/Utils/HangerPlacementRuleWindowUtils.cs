@@ -50,7 +50,7 @@ namespace DirectShapeControl.Utils
             var pipeSlopes = documentsWithFabrication
                 .SelectMany(doc =>
                 {
-                    PipeSettings pipeSettings = PipeSettings.GetPipeSettings(document);
+                    PipeSettings pipeSettings = PipeSettings.GetPipeSettings(doc);
                     return pipeSettings.GetPipeSlopes();
                 })
                 .Distinct(new BradeLia.Net.Utilities.DoubleComparer())
@@ -211,8 +211,6 @@ namespace DirectShapeControl.Utils
             bool shouldRemoveImports = true;
             var rulesToImport = importViewModel.RulesList.Where(rl => rl.IsSelected).ToList();
 
-            DuplicateRulePrompt_ViewModel duplicate_ViewModel = new DuplicateRulePrompt_ViewModel();
-
             // Names already in the collection. It grows as rules are added, so later rules in the
             // same batch are checked against earlier ones too.
             List<string> existenceRules = viewModel.PlacementRules.Select(pr => pr.Name).ToList();
@@ -230,6 +228,7 @@ namespace DirectShapeControl.Utils
                     // in the import list.
                     ruleProcessed = false;
 
+                    DuplicateRulePrompt_ViewModel duplicate_ViewModel = new DuplicateRulePrompt_ViewModel();
                     duplicate_ViewModel.Message = string.Format(DirectShapeControl.Static.Constants.UI.DUPLICATE_RULE_MESSAGE, duplicate.Name);
 
                     DuplicateRulePromptWindow prompt = new DuplicateRulePromptWindow();
