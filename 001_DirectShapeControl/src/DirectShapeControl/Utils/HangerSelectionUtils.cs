@@ -65,9 +65,9 @@ namespace DirectShapeControl.Utils
                 .Select(groupedHanger => groupedHanger.Id)
                 .ToList();
 
-            // The previous cached group is merged in, so clicking hangers of another group while
-            // the old one is still selected adds to it.
-            allGroupedHangers.AddRange(selectedHangersIds);
+            // The current cached group is merged in; it was already cleared above when the
+            // selection is new.
+            allGroupedHangers.AddRange(selectedHangersCache.HangersIds);
             selectedHangersCache.HangersIds = allGroupedHangers.Distinct().ToList();
 
             // The selection cannot be changed directly inside the selection-changed flow, so an
