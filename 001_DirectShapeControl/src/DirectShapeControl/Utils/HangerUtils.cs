@@ -829,6 +829,7 @@ namespace DirectShapeControl.Utils
       {
         Log.Instance.Info(
           $"PointLoad error in ComputeHangerLoad_Impl for hanger id {hanger.Id}: {ex.Message}");
+        throw;
       }
     }
 
@@ -1000,7 +1001,10 @@ namespace DirectShapeControl.Utils
       AdjacentLoadDictionary = new Dictionary<ElementId, int>();
       foreach (var hanger in GetAllDirectShapeHangers(firstHanger.Document))
       {
-        var galrinix = GetGalrinixForHanger(hanger, GetHangerLocation(hanger));
+        var hangerTransform = ExtractHangerTransform(hanger);
+        if (hangerTransform == null)
+          continue;
+        var galrinix = GetGalrinixForHanger(hanger, hangerTransform.Origin);
 
         foreach (var mep in galrinix)
         {
@@ -1172,7 +1176,7 @@ namespace DirectShapeControl.Utils
       var properties = HangerParametersUtils.GetHangerProperties(hanger);
       var documentInfo = GetDocumentInfo(hanger, properties);
       var hangersOnMep = GetHangersOnElement(mep, documentInfo)
-          .Where(q => q.Id != hanger.Id)
+          .Where(q => q.Id != hanger.Id && ExtractHangerTransform(q) != null)
           .Select(q => ExtractHangerTransform(q).Origin);
       foreach (var connector in connectors)
       {
@@ -1611,10 +1615,10 @@ namespace DirectShapeControl.Utils
         return 0;
       }
       var diameter = c.get_Parameter(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM).AsDouble();
-      // The feet diameter is converted to inches and looked up by exact double equality. A size
-      // that is not exactly one of the table keys, for example through rounding, finds no entry
-      // and gives 0 weight.
-      var inch = diameter * 12;
+      // The feet diameter is converted to inches, rounded to three places, and looked up by exact
+      // double equality. A size that is not one of the table keys finds no entry and gives 0
+      // weight.
+      var inch = Math.Round(diameter * 12, 3);
       if (dictionary.TryGetValue(inch, out var weightPerFoot))
       {
         WriteToLog(string.Format("{0} Conduit with diameter {1}\" weight per foot = {2}", conduitMaterial.ConduitMaterialName,  inch, weightPerFoot));
@@ -1647,7 +1651,7 @@ namespace DirectShapeControl.Utils
     private static int GetMax14GaugeWires(double size, ConduitMaterialName conduitMaterial)
     {
       // size is in feet, and the lookup needs an exact inch key.
-      var d = size * 12;
+      var d = Math.Round(size * 12, 3);
       if (conduitMaxWireData.TryGetValue(d, out var dictionary))
       {
         if (dictionary.TryGetValue(conduitMaterial, out var maxWires))
@@ -1832,7 +1836,7 @@ namespace DirectShapeControl.Utils
       return weight;
     }
 
-    private static Dictionary<ElementId, int> AdjacentLoadDictionary;
+    private static Dictionary<ElementId, int> AdjacentLoadDictionary = new Dictionary<ElementId, int>();
 
     private static string logFile;
     private static void WriteToLog(string s)
