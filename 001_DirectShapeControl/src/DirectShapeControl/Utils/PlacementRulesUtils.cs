@@ -535,7 +535,7 @@ namespace DirectShapeControl.Utils
                 {
                     var paramElement =
                         element.Document.GetElement(new ElementId(ruleParameter.Parameter.Id)) as ParameterElement;
-                    parameter = element.get_Parameter(paramElement.GetDefinition());
+                    parameter = paramElement == null ? null : element.get_Parameter(paramElement.GetDefinition());
                 }
             }
 
