@@ -1821,7 +1821,7 @@ namespace DirectShapeControl.Utils
           {
             var ductWeightPerSqFts = adjacentElements.Select(q => GetDuctWeightPerSqFt(q));
             var ductWeightPerSqFt = ductWeightPerSqFts.OrderBy(q => q).Last();
-            weight = solids.Sum(q => q.SurfaceArea * ductWeightPerSqFt);
+            weight = UnitUtils.ConvertToInternalUnits(solids.Sum(q => q.SurfaceArea * ductWeightPerSqFt), UnitTypeId.PoundsMass);
             WriteToLog(string.Format("Weight of {0} computed from solid geometry surface area = {1}", ElementInfo(fi), Math.Round(UnitUtils.ConvertFromInternalUnits(weight, UnitTypeId.PoundsMass), 1)));
           }
         }

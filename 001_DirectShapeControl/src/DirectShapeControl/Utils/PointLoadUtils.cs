@@ -654,6 +654,16 @@ namespace DirectShapeControl.Utils
 
             return left.SetEquals(right);
         }
+
+        private static bool CoversCategorySet(HashSet<int> built, HashSet<int> required)
+        {
+            if (built == null || required == null || required.Count == 0)
+            {
+                return false;
+            }
+
+            return built.Count == 0 || built.IsSupersetOf(required);
+        }
         /// <summary>
         /// Computes and stores hanger load for hanger.
         /// </summary>
@@ -952,7 +962,14 @@ namespace DirectShapeControl.Utils
             
             if (transform == null)
             {
-                hanger.Document.Regenerate();
+                try
+                {
+                    hanger.Document.Regenerate();
+                }
+                catch
+                {
+                }
+
                 transform = HangerUtils.ExtractHangerTransform(hanger);
             }
 
@@ -1254,11 +1271,12 @@ namespace DirectShapeControl.Utils
 
                 var relevantMepCategoryIds = GetRelevantMepCategoryIds(new[] { hanger });
 
-                // Span tables are rebuilt when missing or when this hanger's mep categories differ
-                // from those they were built for. Otherwise the tables from a previous run are
+                // Span tables are rebuilt when missing or when this hanger's mep categories are not
+                // covered by those they were built for. Otherwise the tables from a previous run are
                 // reused.
                 if (HangerSpanDictionary == null || HangerIdsByMepElement == null ||
-                    !AreSameCategorySet(CurrentRelevantMepCategoryIds, relevantMepCategoryIds))
+                    (!AreSameCategorySet(CurrentRelevantMepCategoryIds, relevantMepCategoryIds) &&
+                     !CoversCategorySet(CurrentRelevantMepCategoryIds, relevantMepCategoryIds)))
                 {
                     BuildHangerSpanData(HangerUtils.GetAllDirectShapeHangers(hanger.Document), relevantMepCategoryIds);
                 }
@@ -2048,9 +2066,9 @@ namespace DirectShapeControl.Utils
             var conduitMaterial = pointLoadSettings.ConduitMaterials
                 .FirstOrDefault(q => q.ConduitTypeName == conduitTypeName);
             var diameterParam = conduit.get_Parameter(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM);
-            // Feet from the API times 12 gives inches, the keys of the conduit tables. An exact
-            // double match is required, so a size not in a table finds no weight.
-            var diameterInches = diameterParam?.AsDouble() * 12;
+            // Feet from the API times 12 gives inches, the keys of the conduit tables, rounded to
+            // three places; a size not in a table finds no weight.
+            var diameterInches = diameterParam == null ? (double?)null : Math.Round(diameterParam.AsDouble() * 12, 3);
             Dictionary<double, double> conduitMaterialSizes = null;
             double conduitWeightPerFoot = 0.0;
 
@@ -2771,7 +2789,8 @@ namespace DirectShapeControl.Utils
                      !int.TryParse(e.LookupParameter("Gauge")?.AsString(), out gauge))
             {
                 TaskDialog.Show("Error", "Cannot compute duct weight because there is no Gauge parameter");
-                throw new System.NotImplementedException("Cannot compute duct weight because there is no Gauge parameter");
+                Log.Instance.Info($"PointLoad error GetDuctWeightPerSqFt returned 0 for {e.Id}");
+                return 0;
             }
 
             var material = e.LookupParameter("Material")?.AsString();
@@ -2821,7 +2840,7 @@ namespace DirectShapeControl.Utils
             {
                 var diameterParam = c.get_Parameter(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM);
                 // Match lookup keys (inches of nominal size), not feet from the API.
-                var conduitDiameter = diameterParam.AsDouble() * 12;
+                var conduitDiameter = Math.Round(diameterParam.AsDouble() * 12, 3);
 
                 if (conduitMaterialSizes.TryGetValue(conduitDiameter, out var conduitWeightPerFoot))
                 {
@@ -2851,7 +2870,7 @@ namespace DirectShapeControl.Utils
         {
             // The size in feet becomes nominal inches for the wire table. A size not in the table
             // gives 0 wires.
-            var nominal = size * 12;
+            var nominal = Math.Round(size * 12, 3);
 
             if (conduitMaxWireData.TryGetValue(nominal, out var conduitData) &&
                 conduitData.TryGetValue(conduitMaterial, out var wireCount))
@@ -2993,7 +3012,7 @@ namespace DirectShapeControl.Utils
         }
 
         /// <summary>
-        /// Order: m_weight, then SQ_Weight (not for family instances), then a computed weight by
+        /// Order: m_weight, then SQ_Weight (not for family instances; pipes use it per length), then a computed weight by
         /// element type. Fittings are weighed from their geometry and their neighbours only when
         /// adjacentElements is supplied; otherwise they weigh 0.
         /// </summary>
@@ -3007,7 +3026,7 @@ namespace DirectShapeControl.Utils
                 return mep.LookupParameter(M_WEIGHT).AsDouble();
             }
 
-            if (!(mep is FamilyInstance))
+            if (!(mep is FamilyInstance) && !(mep is Pipe))
             {
                 var sqWeightParameter = mep.LookupParameter(SQ_WEIGHT);
 
@@ -3053,7 +3072,8 @@ namespace DirectShapeControl.Utils
                     else if (TryGetAdjacentDuctWeightDetails(fi, adjacentElements,
                         out var ductNeighborDensity, out var ductNeighborSurface))
                     {
-                        weight = ductNeighborSurface * ductNeighborDensity;
+                        weight = UnitUtils.ConvertToInternalUnits(ductNeighborSurface * ductNeighborDensity,
+                            UnitTypeId.PoundsMass);
                     }
                 }
             }
