@@ -275,14 +275,13 @@ namespace DirectShapeControl.Utils.Rules
             var settingsCondition = new HangerSettingsConditions();
 
             // One fabrication part among the elements makes the whole group fabrication; the rule
-            // is then found from the first element.
+            // is then found from the first fabrication part.
             settingsCondition.ConditionType = conditionGalrinix.Any(mep => mep is FabricationPart) ? SettingsConditionType.Fabrication : SettingsConditionType.System;
 
             if (settingsCondition.ConditionType == SettingsConditionType.Fabrication)
             {
-                // The first element is cast, and a non-fabrication first element gives null here
-                // even when a later one is fabrication.
-                var rule = PlacementRulesUtils.GetRuleByFabMep(placementRule, conditionGalrinix.FirstOrDefault() as FabricationPart);
+                // The first fabrication part is used, skipping any non-fabrication elements before it.
+                var rule = PlacementRulesUtils.GetRuleByFabMep(placementRule, conditionGalrinix.OfType<FabricationPart>().FirstOrDefault());
 
                 settingsCondition.FabricationCondition = new HangerSettingsFabricationCondition()
                 {
