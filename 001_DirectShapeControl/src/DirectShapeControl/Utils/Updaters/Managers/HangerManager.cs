@@ -314,10 +314,10 @@ namespace DirectShapeControl.Utils.Updaters.Managers
         /// </summary>
         protected bool tryUpdateSpacingAndOffsets(DirectShape hanger, Element mep, IEnumerable<int> modifiedIds, List<int> hangersRunUpdated)
         {
-            // Hangers that are deleted, or that were modified in this same change, are skipped
-            // unless a forced update is active.
+            // Hangers that are deleted are always skipped. Hangers that were modified in this same
+            // change are skipped unless a forced update is active.
             if (!hanger.IsValidObject || modifiedIds.Contains(hanger.Id.GetValue_Integer()))
-                if (!ToForceRunUpdate)
+                if (!hanger.IsValidObject || !ToForceRunUpdate)
                     return true;
 
             HangerSettings hangerSettings = hanger.GetHangerProperties();
