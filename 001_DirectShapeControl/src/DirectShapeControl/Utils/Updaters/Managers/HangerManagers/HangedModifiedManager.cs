@@ -159,8 +159,9 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
                             var integerMepIds = galrinix.Select(e => e.Id.GetValue_Integer()).ToList();
                             foreach (Element mep1 in galrinix)
                             {
-                                UpdateHangersByMep(mep1, integerMepIds,
-                                    new HangerDocumentInfo(linkInstance.Document, linkDocument, linkInstance));
+                                ExceptionsExtensions.RunSafe(() => UpdateHangersByMep(mep1, integerMepIds,
+                                    new HangerDocumentInfo(linkInstance.Document, linkDocument, linkInstance)),
+                                    $"Updater HMM: Update hangers on the linked element {mep1?.Id.GetValue_Integer().ToString() ?? "null"} was failed.");
                             }
                         }
                     }
@@ -660,8 +661,8 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
         }
 
         /// <summary>
-        /// A hanger that was itself modified is not used to recurse. The Where clause dereferences
-        /// mep before the later null check, so GetMep must not return null here.
+        /// A hanger that was itself modified is not used to recurse. The Where clause skips
+        /// elements that GetMep could not find.
         /// </summary>
         private void updateHanger(DirectShape hanger, IEnumerable<int> modifiedIds, List<int> hangersRunUpdated)
         {
@@ -675,7 +676,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
 
             foreach (Element mepToUpdate in hangerProps.MepIds
                 .Select(pId => MepUtils.GetMep(documentInfo.MepDocument, pId))
-                .Where(mep => !lastGalrinixUpdated.Contains(mep.Id.GetValue_Integer()))
+                .Where(mep => mep != null && !lastGalrinixUpdated.Contains(mep.Id.GetValue_Integer()))
                 .ToList())
             {
                 if (mepToUpdate != null && !lastGalrinixUpdated.Contains(mepToUpdate.Id.GetValue_Integer()))
