@@ -49,10 +49,9 @@ namespace DirectShapeControl.Utils.Updaters.Managers
                         // others.
                         DirectShapeControl.Extensions.ExceptionsExtensions.RunSafe(() => TryAssignParameters(shape), $"Updater HPM: update of parameters was failed for hanger {shape?.Id.GetValue_Integer()}.");
                     }
-                    return;
                 }
 
-                foreach (Element element in elements)
+                foreach (Element element in elements.Where(e => !(e is DirectShape)))
                 {
                     DirectShapeControl.Extensions.ExceptionsExtensions.RunSafe(() =>
                     {
