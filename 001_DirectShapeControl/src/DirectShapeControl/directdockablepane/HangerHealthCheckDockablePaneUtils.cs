@@ -107,6 +107,10 @@ namespace DirectShapeControl.DirectDockablePane
 
             List<ElementId> selectedIds = new List<ElementId>();
             UIDocument uidoc = BradeLia.Revit.Application.RevitRunTime.UiApp.ActiveUIDocument;
+            if (uidoc == null)
+            {
+                return;
+            }
 
             // Any other scan mode leaves the list empty, which the overload below treats as "clear
             // and stop".
@@ -119,8 +123,7 @@ namespace DirectShapeControl.DirectDockablePane
                         .ToList();
                     break;
                 case ScanMode.ActiveView:
-                    // Limited to elements visible in the active view; this throws if there is no
-                    // active document, which the overload's catch never sees.
+                    // Limited to elements visible in the active view.
                     selectedIds = new FilteredElementCollector(uidoc.Document, uidoc.ActiveView.Id)
                         .WhereElementIsNotElementType()
                         .ToElementIds()
