@@ -34,6 +34,7 @@ namespace DirectShapeManagement.Models
             this.RodOverallSpan = header.RodOverallSpan;
             this.Description = header.Description;
             this.Area = header.Area;
+            this.PackageName = header.PackageName;
         }
 
         /// <summary>

@@ -26,9 +26,6 @@ namespace DirectShapeManagement.Models
             Area = area;
         }
 
-        /// <summary>
-        /// Copies every field except PackageName, which keeps its default.
-        /// </summary>
         public ReportHeader(ReportHeader header)
         {
             Name = header.Name;
@@ -37,6 +34,7 @@ namespace DirectShapeManagement.Models
             RodOverallSpan = header.RodOverallSpan;
             Description = header.Description;
             Area = header.Area;
+            PackageName = header.PackageName;
         }
 
         /// <summary>
