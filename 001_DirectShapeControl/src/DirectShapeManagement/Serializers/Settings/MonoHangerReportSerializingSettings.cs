@@ -74,9 +74,9 @@ namespace DirectShapeManagement.Serializers.Settings
 			string output = "";
 			for (int i = 1; i <= estimatedHeadersNum; i++)
 			{
-				// Join puts the number only between names, so the last name in each group gets no
-				// number.
-				string headersToAdd = string.Join($" {i},", headers);
+				// Join puts the number between names, and the last name in each group gets its
+				// number appended.
+				string headersToAdd = string.Join($" {i},", headers) + $" {i}";
 				output = string.IsNullOrEmpty(output) ? headersToAdd : string.Join(",", output, headersToAdd);
 			}
 

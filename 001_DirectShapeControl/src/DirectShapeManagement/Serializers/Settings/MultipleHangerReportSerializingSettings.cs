@@ -64,16 +64,15 @@ namespace DirectShapeManagement.Serializers.Settings
         }
 
         /// <summary>
-        /// The index is carried in the separator, so every name but the last gets " i" appended.
-        /// For 2 and {"Quantity","Description"} this gives "Quantity 1,Description,Quantity
-        /// 2,Description". A count of zero or less returns "".
+        /// Every name gets " i" appended. For 2 and {"Quantity","Description"} this gives
+        /// "Quantity 1,Description 1,Quantity 2,Description 2". A count of zero or less returns "".
         /// </summary>
         private string FormHeaders(int estimatedHeadersNum, params string[] headers)
         {
             string columns = "";
             for (int i = 1; i <= estimatedHeadersNum; i++)
             {
-                string headerRow = string.Join(string.Format(" {0},", i), headers);
+                string headerRow = string.Join(string.Format(" {0},", i), headers) + string.Format(" {0}", i);
                 columns = string.IsNullOrEmpty(columns) ? headerRow : string.Join(",", new string[] { columns, headerRow });
             }
 

@@ -51,8 +51,7 @@ namespace DirectShapeManagement.Serializers.Settings.StrapHangerSettings
 
         /// <summary>
         /// Repeats the header group once per index from 1 to the count. With headers {"A","B"} and
-        /// a count of 2 the result is "A 1,B,A 2,B", because the number is inserted only between
-        /// items. A count of zero or less gives "".
+        /// a count of 2 the result is "A 1,B 1,A 2,B 2". A count of zero or less gives "".
         /// </summary>
         private string FormHeaders(int estimatedHeadersNum, params string[] headers)
         {
@@ -60,7 +59,7 @@ namespace DirectShapeManagement.Serializers.Settings.StrapHangerSettings
 
             for (int i = 1; i <= estimatedHeadersNum; i++)
             {
-                string newHead = String.Join(" " + i + ",", headers);
+                string newHead = String.Join(" " + i + ",", headers) + " " + i;
                 result = String.IsNullOrEmpty(result) ? newHead : String.Join(",", result, newHead);
             }
 

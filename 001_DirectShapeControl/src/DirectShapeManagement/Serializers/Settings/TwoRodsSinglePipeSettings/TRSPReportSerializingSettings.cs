@@ -80,16 +80,15 @@ namespace DirectShapeManagement.Serializers.Settings.TwoRodsSinglePipeSettings
         }
 
         /// <summary>
-        /// Only the separator carries the index, so the last name of each block has none. For 2
-        /// with the rod headers this gives "Rod Size 1,Total Rod Length 1,Rod Extension,Rod Size
-        /// 2,Total Rod Length 2,Rod Extension".
+        /// Every name of each block carries the index. For 2 with the rod headers this gives "Rod
+        /// Size 1,Total Rod Length 1,Rod Extension 1,Rod Size 2,Total Rod Length 2,Rod Extension 2".
         /// </summary>
         private string FormHeaders(int estimatedHeadersNum, params string[] headers)
         {
             string columns = "";
             for (int i = 1; i <= estimatedHeadersNum; i++)
             {
-                string headerRow = string.Join(string.Format(" {0},", i), headers);
+                string headerRow = string.Join(string.Format(" {0},", i), headers) + string.Format(" {0}", i);
                 columns = string.IsNullOrEmpty(columns) ? headerRow : string.Join(",", new string[] { columns, headerRow });
             }
 
