@@ -179,9 +179,8 @@ namespace DirectShapeManagement.ViewModels
         /// <inheritdoc/>
         public override void UpdateVisibilityGraphics(IEnumerable<object> hangers = null)
         {
-            // A null argument throws here, because OfType is called on it before the typed
-            // overload can treat null as the whole list.
-            UpdateVisibilityGraphics(hangers.OfType<T>());
+            // A null argument is passed on as null, so the typed overload treats it as the whole list.
+            UpdateVisibilityGraphics(hangers?.OfType<T>());
         }
 
         /// <summary>
