@@ -134,9 +134,8 @@ namespace DirectShapeManagement.ViewModels
         }
 
         /// <summary>
-        /// Every group but the beam clamps returns false when this side is null, even when the
-        /// other side is null too, so two default-built bodies with unset jam nuts never compare
-        /// equal.
+        /// Jam nuts, rod coupling, insulation and beam clamps treat two nulls as equal; every other
+        /// group returns false when this side is null, even when the other side is null too.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -148,8 +147,9 @@ namespace DirectShapeManagement.ViewModels
             else
                 return (BillOfMaterial_Rods?.SequenceEqual(otherModel.BillOfMaterial_Rods) ?? false) &&
                (BillOfMaterial_Hardware?.SequenceEqual(otherModel.BillOfMaterial_Hardware) ?? false) &&
-               (BillOfMaterial_JamNuts?.SequenceEqual(otherModel.BillOfMaterial_JamNuts) ?? false) &&
-               (BillOfMaterial_RodCoupling?.SequenceEqual(otherModel.BillOfMaterial_RodCoupling) ?? false) &&
+               (BillOfMaterial_JamNuts?.SequenceEqual(otherModel.BillOfMaterial_JamNuts) ?? otherModel.BillOfMaterial_JamNuts == null) &&
+               (BillOfMaterial_RodCoupling?.SequenceEqual(otherModel.BillOfMaterial_RodCoupling) ?? otherModel.BillOfMaterial_RodCoupling == null) &&
+               BillOfMaterial_Insulation.NullOfSequenceEqual(otherModel.BillOfMaterial_Insulation) &&
                (BillOfMaterial_UpperAttachment?.SequenceEqual(otherModel.BillOfMaterial_UpperAttachment) ?? false) &&
                (BillOfMaterial_WireLockingDevice?.SequenceEqual(otherModel.BillOfMaterial_WireLockingDevice) ?? false) &&
                (BillOfMaterial_WireComponent?.SequenceEqual(otherModel.BillOfMaterial_WireComponent) ?? false) &&
@@ -157,8 +157,8 @@ namespace DirectShapeManagement.ViewModels
         }
 
         /// <summary>
-        /// Insulation is compared in neither Equals nor GetHashCode, so two bodies that differ only
-        /// in insulation compare equal and hash alike.
+        /// Insulation is not included in GetHashCode, so two bodies that differ only in insulation
+        /// hash alike.
         /// </summary>
         public override int GetHashCode()
         {
