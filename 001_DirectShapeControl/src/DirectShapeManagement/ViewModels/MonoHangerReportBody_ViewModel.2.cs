@@ -64,9 +64,12 @@ namespace DirectShapeManagement.ViewModels
         public MonoHangerReportBody_ViewModel(MonoHangerReportBody_ViewModel viewModel)
             : base(viewModel)
         {
-            Wires = new List<BillOfMaterial_WiresMonoSettings>(viewModel.Wires);
-            Hanger = new List<BillOfMaterial_HangerMonoSettings>(viewModel.Hanger);
-            Construction = new List<Construction_MonoSettings>(viewModel.Construction);
+            Wires = viewModel.Wires?.ToList();
+            Hanger = viewModel.Hanger?.ToList();
+            WireLockingDevice = viewModel.WireLockingDevice?.ToList();
+            WireComponent = viewModel.WireComponent?.ToList();
+            BillOfMaterial_BeamClamps = viewModel.BillOfMaterial_BeamClamps?.ToList();
+            Construction = viewModel.Construction?.ToList();
         }
 
 
@@ -91,14 +94,14 @@ namespace DirectShapeManagement.ViewModels
             // side is null too.
             if (obj is not MonoHangerReportBody_ViewModel viewModel) return false;
 
-            if ((BillOfMaterial_Rods?.SequenceEqual(viewModel.BillOfMaterial_Rods) ?? false)
-                && (Wires?.SequenceEqual(viewModel.Wires) ?? false)
-                && (Hanger?.SequenceEqual(viewModel.Hanger) ?? false)
-                && (BillOfMaterial_Hardware?.SequenceEqual(viewModel.BillOfMaterial_Hardware) ?? false)
-                && (BillOfMaterial_UpperAttachment?.SequenceEqual(viewModel.BillOfMaterial_UpperAttachment) ?? false)
-                && (BillOfMaterial_WireLockingDevice?.SequenceEqual(viewModel.BillOfMaterial_WireLockingDevice) ?? false)
-                && (BillOfMaterial_WireComponent?.SequenceEqual(viewModel.BillOfMaterial_WireComponent) ?? false)
-                && (Construction?.SequenceEqual(viewModel.Construction) ?? false))
+            if ((viewModel.BillOfMaterial_Rods != null && (BillOfMaterial_Rods?.SequenceEqual(viewModel.BillOfMaterial_Rods) ?? false))
+                && (viewModel.Wires != null && (Wires?.SequenceEqual(viewModel.Wires) ?? false))
+                && (viewModel.Hanger != null && (Hanger?.SequenceEqual(viewModel.Hanger) ?? false))
+                && (viewModel.BillOfMaterial_Hardware != null && (BillOfMaterial_Hardware?.SequenceEqual(viewModel.BillOfMaterial_Hardware) ?? false))
+                && (viewModel.BillOfMaterial_UpperAttachment != null && (BillOfMaterial_UpperAttachment?.SequenceEqual(viewModel.BillOfMaterial_UpperAttachment) ?? false))
+                && (viewModel.BillOfMaterial_WireLockingDevice != null && (BillOfMaterial_WireLockingDevice?.SequenceEqual(viewModel.BillOfMaterial_WireLockingDevice) ?? false))
+                && (viewModel.BillOfMaterial_WireComponent != null && (BillOfMaterial_WireComponent?.SequenceEqual(viewModel.BillOfMaterial_WireComponent) ?? false))
+                && (viewModel.Construction != null && (Construction?.SequenceEqual(viewModel.Construction) ?? false)))
             {
                 return true;
             }

@@ -51,9 +51,11 @@ namespace DirectShapeManagement.ViewModels
         /// </summary>
         public MonoHangerReportBody_ViewModel(MonoHangerReportBody_ViewModel viewModel) : base(viewModel)
         {
-            Wires = new List<BillOfMaterial_WiresMonoSettings>(viewModel.Wires);
-            Hanger = new List<BillOfMaterial_HangerMonoSettings>(viewModel.Hanger);
-            Construction = new List<Construction_MonoSettings>(viewModel.Construction);
+            Wires = viewModel.Wires?.ToList();
+            Hanger = viewModel.Hanger?.ToList();
+            WireLockingDevice = viewModel.WireLockingDevice?.ToList();
+            WireComponent = viewModel.WireComponent?.ToList();
+            Construction = viewModel.Construction?.ToList();
         }
 
         public ImageSource ImageSource
@@ -81,11 +83,10 @@ namespace DirectShapeManagement.ViewModels
             if (!(obj is MonoHangerReportBody_ViewModel other))
                 return false;
 
-            // A null Wires or Hanger on this side gives false, even when the other side is null
-            // too.
+            // A null Wires or Hanger on either side gives false, even when both sides are null.
             return base.Equals(obj)
-                && Wires?.SequenceEqual(other.Wires) == true
-                && Hanger?.SequenceEqual(other.Hanger) == true;
+                && other.Wires != null && Wires?.SequenceEqual(other.Wires) == true
+                && other.Hanger != null && Hanger?.SequenceEqual(other.Hanger) == true;
         }
 
         /// <summary>
