@@ -31,7 +31,8 @@ namespace DirectShapeManagement.ViewModels
         public bool IsWired => !Wires.IsNullOrEmpty();
 
         /// <summary>
-        /// Key for the rendered hanger image. It stays empty unless the string constructor sets it.
+        /// Key for the rendered hanger image. It stays empty unless the string or copy constructor
+        /// sets it.
         /// </summary>
         private string HangerType = string.Empty;
 
@@ -51,6 +52,7 @@ namespace DirectShapeManagement.ViewModels
         /// </summary>
         public MonoHangerReportBody_ViewModel(MonoHangerReportBody_ViewModel viewModel) : base(viewModel)
         {
+            HangerType = viewModel.HangerType;
             Wires = viewModel.Wires?.ToList();
             Hanger = viewModel.Hanger?.ToList();
             WireLockingDevice = viewModel.WireLockingDevice?.ToList();

@@ -139,6 +139,7 @@ namespace DirectShapeManagement.ViewModels
 			BillOfMaterial_Channels = new List<BillOfMaterial_ChannelsSettings>(viewModel.BillOfMaterial_Channels);
 			BillOfMaterial_Clamps = new List<BillOfMaterial_ClampSettings>(viewModel.BillOfMaterial_Clamps);
             IsTrapezeHangerVisible = viewModel.IsTrapezeHangerVisible;
+			HangerType = viewModel.HangerType;
 			// Set after the flag is copied, and the setter forces the flag to true anyway.
 			TrapezeHangerSettingsViewModel = viewModel.TrapezeHangerSettingsViewModel;
         }
