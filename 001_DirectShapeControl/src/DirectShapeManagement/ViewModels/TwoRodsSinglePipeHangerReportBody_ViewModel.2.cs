@@ -138,9 +138,9 @@ namespace DirectShapeManagement.ViewModels
             // the nullable sum falls back to 0.
             int hash = 5;
 
-            // Enumerates the list directly, so a null list throws here rather than hashing to a
+            // Enumerates the list directly; a null list is treated as empty and hashes to a
             // fixed value.
-            foreach (var o in objects)
+            foreach (var o in objects ?? Enumerable.Empty<object>())
             {
                 hash ^= (unchecked(hash) * 23 + o?.GetHashCode()).GetValueOrDefault();
             }
