@@ -34,5 +34,15 @@ namespace DirectShapeManagement.ViewModels
         /// <param name="settings">Settings</param>
         /// <returns></returns>
         public abstract string ToCSV(IHangerReportSerializingSettings settings);
+
+        /// <summary>
+        /// Quotes a CSV field that holds a comma, a quote or a line break, doubling its quotes.
+        /// </summary>
+        protected static string CsvField(object value)
+        {
+            var text = value?.ToString() ?? string.Empty;
+            if (text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0) return text;
+            return "\"" + text.Replace("\"", "\"\"") + "\"";
+        }
     }
 }

@@ -26,7 +26,7 @@ namespace DirectShapeManagement.ViewModels
                 return string.Empty;
 
             var header = HeaderViewModel.FirstHeader;
-            var headerString = string.Join(",", header.Name, header.Quantity, header.Type, header.RodOverallSpan, header.Description, header.Area);
+            var headerString = string.Join(",", CsvField(header.Name), header.Quantity, header.Type, header.RodOverallSpan, CsvField(header.Description), header.Area);
 
             var body = ReportBodyViewModel;
 

@@ -27,8 +27,9 @@ namespace DirectShapeManagement.ViewModels
                 return string.Empty;
 
             var header = HeaderViewModel.FirstHeader;
-            // Header fields are joined raw, so a comma inside a value shifts every later column.
-            var headerString = string.Join(",", header.Name, header.Quantity, header.Type, header.RodOverallSpan, header.Description, header.Area);
+            // The name and description are quoted, so a comma inside them does not shift the
+            // later columns.
+            var headerString = string.Join(",", CsvField(header.Name), header.Quantity, header.Type, header.RodOverallSpan, CsvField(header.Description), header.Area);
 
             var body = ReportBodyViewModel;
 

@@ -35,8 +35,8 @@ namespace DirectShapeManagement.ViewModels
             
             var headerModel = this.HeaderViewModel.FirstHeader;
             // Six header fields, in this order, open the row.
-            var headerValues = string.Join(",", headerModel.Name, headerModel.Quantity, headerModel.Type, 
-                headerModel.RodOverallSpan, headerModel.Description, headerModel.Area);
+            var headerValues = string.Join(",", CsvField(headerModel.Name), headerModel.Quantity, headerModel.Type, 
+                headerModel.RodOverallSpan, CsvField(headerModel.Description), headerModel.Area);
             
             var reportBodyClone = this.ReportBodyViewModel;
             // A null item still produces its fields as empty strings. For example, a null rod

@@ -35,8 +35,8 @@ namespace DirectShapeManagement.ViewModels.HangerManagerBody
 			HangerReportHeader_ViewModel header = HeaderViewModel;
 			ReportHeader firstHeader = header.FirstHeader;
 			// Six base values, in the same order as the base header names.
-			string headersSummary = string.Join(",", firstHeader.Name, firstHeader.Quantity,
-				firstHeader.Type, firstHeader.RodOverallSpan, firstHeader.Description, firstHeader.Area);
+			string headersSummary = string.Join(",", CsvField(firstHeader.Name), firstHeader.Quantity,
+				firstHeader.Type, firstHeader.RodOverallSpan, CsvField(firstHeader.Description), firstHeader.Area);
 
 			StrapHangerReportBody_ViewModel reportBody = ReportBodyViewModel;
 
