@@ -166,7 +166,7 @@ namespace DirectShapeManagement.Views
         }
         
         /// <summary>
-        /// The dragged setting is captured once per drag and kept until Drop clears it, so every
+        /// The dragged setting is captured once per drag and kept until the drag ends, so every
         /// item passed over moves that same setting.
         /// </summary>
         private void DragOver(ListBoxItem item, ListBoxItem otherItem)
@@ -198,6 +198,7 @@ namespace DirectShapeManagement.Views
             // DoDragDrop blocks until the drag ends; the ListBoxItem itself is the payload read
             // back by the drag handlers.
             DragDrop.DoDragDrop(listBox, item, DragDropEffects.All);
+            _dragItem = null;
         }
 
         private void Popup_Initialized(object sender, EventArgs e)
@@ -246,6 +247,10 @@ namespace DirectShapeManagement.Views
         {
             var item = sender as ListBoxItem;
             var otherItem = e.Data.GetData(typeof(ListBoxItem)) as ListBoxItem;
+            if (otherItem == null)
+            {
+                return;
+            }
             DragOver(item, otherItem);
         }
 
