@@ -25,6 +25,12 @@ namespace DirectShapeManagement.Views
             if (dependencyPropertyDescriptor != null)
             {
                 dependencyPropertyDescriptor.AddValueChanged(this, OnWindowContentChanged);
+                Loaded += (s, e) =>
+                {
+                    dependencyPropertyDescriptor.RemoveValueChanged(this, OnWindowContentChanged);
+                    dependencyPropertyDescriptor.AddValueChanged(this, OnWindowContentChanged);
+                };
+                Unloaded += (s, e) => dependencyPropertyDescriptor.RemoveValueChanged(this, OnWindowContentChanged);
             }
 
             InitializeComponent();

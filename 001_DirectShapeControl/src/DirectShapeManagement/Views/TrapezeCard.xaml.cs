@@ -18,6 +18,12 @@ namespace DirectShapeManagement.Views
             if (descriptor != null)
             {
                 descriptor.AddValueChanged(this, OnWindowContentChanged);
+                Loaded += (s, e) =>
+                {
+                    descriptor.RemoveValueChanged(this, OnWindowContentChanged);
+                    descriptor.AddValueChanged(this, OnWindowContentChanged);
+                };
+                Unloaded += (s, e) => descriptor.RemoveValueChanged(this, OnWindowContentChanged);
             }
             // The descriptor is attached before InitializeComponent, so any change made while the
             // XAML loads is also seen.

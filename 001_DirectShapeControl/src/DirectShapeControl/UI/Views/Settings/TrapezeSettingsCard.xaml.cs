@@ -52,6 +52,12 @@ namespace DirectShapeControl.UI.Views.Settings
             // come back null, which is why the call is null-conditional.
             var dpd = DependencyPropertyDescriptor.FromProperty(ContentControl.ContentProperty, typeof(Window));
             dpd?.AddValueChanged(this, OnWindowContentChanged);
+            Loaded += (s, e) =>
+            {
+                dpd?.RemoveValueChanged(this, OnWindowContentChanged);
+                dpd?.AddValueChanged(this, OnWindowContentChanged);
+            };
+            Unloaded += (s, e) => dpd?.RemoveValueChanged(this, OnWindowContentChanged);
             InitializeComponent();
         }
 
