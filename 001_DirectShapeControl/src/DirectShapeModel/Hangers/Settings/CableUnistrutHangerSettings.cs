@@ -141,6 +141,7 @@ namespace DirectShapeModel.Hangers.Settings
             )
         {
             Strut = strut;
+            TotalWireLength = totalWireLength;
             CableUnistrutHangerTierType = cableHangerType;
             TrapezeWireModels = wires;
             Trapezes = trapezes;
@@ -154,6 +155,7 @@ namespace DirectShapeModel.Hangers.Settings
         public CableUnistrutHangerSettings(CableUnistrutHangerSettings settings) : base(settings)
         {
             Strut = settings.Strut;
+            TotalWireLength = settings.TotalWireLength;
             CableUnistrutHangerTierType = settings.CableUnistrutHangerTierType;
             TrapezeWireModels = settings.TrapezeWireModels.Select(twm => twm.Clone() as TrapezeWireModel).ToList();
             Trapezes = settings.Trapezes;
@@ -195,7 +197,7 @@ namespace DirectShapeModel.Hangers.Settings
             // The rule is always taken from the old settings.
             Rule = oldSettings.Rule;
 
-            if (CableMultiTierHangerTypes.DEFAULT.GetDescription() == "<direct_varies>")
+            if (CableUnistrutHangerTierType.GetDescription() == "<direct_varies>")
             {
                 MepGroupSettings = oldSettings.MepGroupSettings;
                 // The list is cleared and refilled, so the existing Clamps instance is kept rather
