@@ -43,10 +43,10 @@ namespace DirectShapeModel.Hangers.Settings
         public override HangerTypes HangerShape => HangerTypes.FULL_STRAP;
 
         /// <summary>
-        /// Covers both top extensions, the two sides at the left Depth, and the bottom width;
-        /// defaults give 0.25 + 0.25 + 2 * 1 + 1 = 3.5.
+        /// Covers both top extensions, the left side at Depth, the right side at RightDepth, and the
+        /// bottom width; defaults give 0.25 + 0.25 + 1 + 1 + 1 = 3.5.
         /// </summary>
-        public double TotalStrapLength => TopExtension + RightTopExtension + 2 * Depth + Width;
+        public double TotalStrapLength => TopExtension + RightTopExtension + Depth + RightDepth + Width;
 
         public FullStrapHangerSettings()
         {

@@ -44,14 +44,14 @@ namespace DirectShapeModel.Hangers.Settings
         #endregion
 
         /// <summary>
-        /// Depth is counted for both sides, and RightDepth is not used. With width 1, depth 1 and
-        /// extensions of 0.25 each: 0.25 + 0.25 + 2 + 1 = 3.5.
+        /// Depth is the left side and RightDepth the right side. With width 1, both depths 1 and
+        /// extensions of 0.25 each: 0.25 + 0.25 + 1 + 1 + 1 = 3.5.
         /// </summary>
         public double TotalStrapLength
         {
             get
             {
-                return TopExtension + RightTopExtension + (2 * Depth) + Width;
+                return TopExtension + RightTopExtension + Depth + RightDepth + Width;
             }
         }
 
