@@ -71,8 +71,7 @@ namespace DirectShapeModel
         }
 
         /// <summary>
-        /// This copies field by field for Clone. IsAlong and ClampAngle are not among the copied
-        /// members, so the copy gets false and 0.03 for them.
+        /// This copies field by field for Clone, including IsAlong and ClampAngle.
         /// </summary>
         public StrapUpperAttachmentSettings(StrapUpperAttachmentSettings settings)
         {
@@ -84,6 +83,8 @@ namespace DirectShapeModel
             BeamType = settings.BeamType;
             BeamProfileLength = settings.BeamProfileLength;
             UpperAttachmentWidth = settings.UpperAttachmentWidth;
+            IsAlong = settings.IsAlong;
+            ClampAngle = settings.ClampAngle;
         }
 
         /// <summary>
