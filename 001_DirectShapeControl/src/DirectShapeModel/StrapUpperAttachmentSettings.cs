@@ -74,11 +74,12 @@ namespace DirectShapeModel
             this.ClampZOffset = settings.ClampZOffset;
             RodTopHardware = settings.RodTopHardware;
             SideBeamAttachment = settings.SideBeamAttachment;
-            RodTopHardware = settings.RodTopHardware;
+            ClampAngle = settings.ClampAngle;
             CloseClampAttachment = settings.CloseClampAttachment;
             BeamType = settings.BeamType;
             BeamProfileLength = settings.BeamProfileLength;
             UpperAttachmentWidth = settings.UpperAttachmentWidth;
+            IsAlong = settings.IsAlong;
         }
 
         #endregion
