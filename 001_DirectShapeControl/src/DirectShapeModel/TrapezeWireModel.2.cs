@@ -97,7 +97,7 @@ namespace DirectShapeModel
         }
 
         /// <summary>
-        /// OffsetBot is not among the copied members, so a clone has it at 0.
+        /// OffsetBot is copied with the tier values, shift and strut, so a clone keeps it.
         /// </summary>
         public TrapezeWireModel(TrapezeWireModel trapezeWireModel) : base(trapezeWireModel)
         {
@@ -105,6 +105,7 @@ namespace DirectShapeModel
             TierCover = trapezeWireModel.TierCover;
             Shift = trapezeWireModel.Shift;
             Strut = trapezeWireModel.Strut;
+            OffsetBot = trapezeWireModel.OffsetBot;
         }
 
         /// <summary>

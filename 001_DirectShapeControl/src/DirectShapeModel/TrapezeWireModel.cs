@@ -85,7 +85,7 @@ namespace DirectShapeModel
         }
 
         /// <summary>
-        /// Copies tier values, shift and strut on top of what the base copy constructor copies.
+        /// Copies tier values, shift, strut and bottom offset on top of what the base copy constructor copies.
         /// </summary>
         public TrapezeWireModel(TrapezeWireModel trapezeWireModel)
             : base(trapezeWireModel)
@@ -94,6 +94,7 @@ namespace DirectShapeModel
             TierCover = trapezeWireModel.TierCover;
             Shift = trapezeWireModel.Shift;
             Strut = trapezeWireModel.Strut;
+            OffsetBot = trapezeWireModel.OffsetBot;
         }
 
         /// <summary>
