@@ -193,8 +193,8 @@ namespace DirectShapeParameters
 
         /// <summary>
         /// The insulation of an MEP element as "thickness name", or an empty string when it has
-        /// none: a fabrication part's own insulation, or for a pipe the first pipe insulation of
-        /// the document.
+        /// none: a fabrication part's own insulation, or for a pipe the first pipe insulation
+        /// hosted on it.
         /// </summary>
         protected static string GetInsulation(Element element, LengthUnits lengthUnits)
         {
@@ -205,7 +205,7 @@ namespace DirectShapeParameters
 
             if (element is Pipe)
             {
-                var insulation = new FilteredElementCollector(element.Document).OfClass(typeof(PipeInsulation)).Cast<PipeInsulation>().FirstOrDefault();
+                var insulation = new FilteredElementCollector(element.Document).OfClass(typeof(PipeInsulation)).Cast<PipeInsulation>().FirstOrDefault(i => i.HostElementId == element.Id);
                 return insulation == null ? string.Empty : $"{LengthUtils.ConvertTo(insulation.Thickness, lengthUnits)} {insulation.Name}";
             }
 

@@ -213,11 +213,11 @@ namespace DirectShapeParameters
                     return hangerList;
 
                 var thickness = checkStability.GetInsulationThickness();
-                // The insulation bottom is the pipe bottom elevation plus the system's insulation
-                // thickness. With ElevationFloor 10.0 and a thickness of 0.125, the displayed
-                // value is built from 10.125 in fractional feet and inches.
-                var bottomOfInsulationElevation = new Length(monoHangerSettings.ElevationFloor + thickness, LengthUnits.FractionalFootInches).DisplayValue;
-                var bottomOfPipeElevation = new Length(monoHangerSettings.ElevationFloor, LengthUnits.FractionalFootInches).DisplayValue;
+                // The pipe bottom is the floor elevation plus the system's insulation thickness.
+                // With ElevationFloor 10.0 and a thickness of 0.125, the displayed value is built
+                // from 10.125 in fractional feet and inches.
+                var bottomOfInsulationElevation = new Length(monoHangerSettings.ElevationFloor, LengthUnits.FractionalFootInches).DisplayValue;
+                var bottomOfPipeElevation = new Length(monoHangerSettings.ElevationFloor + thickness, LengthUnits.FractionalFootInches).DisplayValue;
 
                 hangerMonoSetting.BottomOfInsulationElevation = bottomOfInsulationElevation;
                 hangerMonoSetting.BottomOfPipeElevation = bottomOfPipeElevation;
@@ -284,10 +284,10 @@ namespace DirectShapeParameters
 
             else if (element is Pipe)
             {
-                // For pipes the thickness and name come from the first PipeInsulation element the
-                // collector returns in the document. If the document has none, an empty string is
+                // For pipes the thickness and name come from the first PipeInsulation element
+                // hosted on the pipe itself. If the pipe has none, an empty string is
                 // returned.
-                var firstInsulationElement = new FilteredElementCollector(document).OfClass(typeof(PipeInsulation))?.Cast<PipeInsulation>()?.FirstOrDefault();
+                var firstInsulationElement = InsulationLiningBase.GetInsulationIds(document, element.Id).Select(id => document.GetElement(id)).OfType<PipeInsulation>().FirstOrDefault();
                 if (firstInsulationElement == null) return "";
 
                 var thickness = GetDisplayValueInFractionalInches(firstInsulationElement.Thickness);
