@@ -276,11 +276,11 @@ namespace DirectShapeParameters
 				}
 				
                 double insulationThickness = mepSystem.GetInsulationThickness();
-                // The insulation bottom is the floor elevation plus the insulation thickness. For
+                // The pipe bottom is the floor elevation plus the insulation thickness. For
                 // example, 10.0 ft plus 0.125 ft gives 10.125 ft, shown in fractional feet and
                 // inches.
-                string insulationElevation = new Length(monoSettings.ElevationFloor + insulationThickness, LengthUnits.FractionalFootInches).DisplayValue;
-                string pipeElevation = new Length(monoSettings.ElevationFloor, LengthUnits.FractionalFootInches).DisplayValue;
+                string insulationElevation = new Length(monoSettings.ElevationFloor, LengthUnits.FractionalFootInches).DisplayValue;
+                string pipeElevation = new Length(monoSettings.ElevationFloor + insulationThickness, LengthUnits.FractionalFootInches).DisplayValue;
 
                 getFirstItem.BottomOfInsulationElevation = insulationElevation;
                 getFirstItem.BottomOfPipeElevation = pipeElevation;
