@@ -226,9 +226,9 @@ namespace DirectShapeParameters
 
         public bool IsPopulated()
         {
-            return RodQuantity == 0 ||
-                   Size == null ||
-                   Id == null;
+            return RodQuantity != 0 &&
+                   Size != null &&
+                   Id != null;
         }
 
         public override bool Equals(Hanger_ViewModel obj, bool includeName)
@@ -515,7 +515,8 @@ namespace DirectShapeParameters
                 return fab.InsulationThickness.ConvertToFractionalFootInches() + " " + fab.Name;
             if (element is Pipe)
             {
-                var insulations = new FilteredElementCollector(doc).OfClass(typeof(PipeInsulation)).Cast<PipeInsulation>();
+                var insulations = InsulationLiningBase.GetInsulationIds(doc, element.Id)
+                    .Select(id => doc.GetElement(id)).OfType<PipeInsulation>();
                 var pipeInsulation = insulations?.FirstOrDefault();
                 if (pipeInsulation != null)
                     return pipeInsulation.Thickness.ConvertToFractionalFootInches() + " " + pipeInsulation.Name;
