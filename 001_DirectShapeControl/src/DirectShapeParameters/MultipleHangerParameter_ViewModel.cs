@@ -262,7 +262,7 @@ namespace DirectShapeParameters
         /// <returns></returns>
         public bool IsPopulated()
         {
-            return RodQuantity == 0 || Size == null || Id == null;
+            return RodQuantity != 0 && Size != null && Id != null;
         }
 
         /// <summary>
