@@ -22,7 +22,7 @@ namespace DirectShapeParameters.ParametersAssigners
 
         /// <summary>
         /// A positive hanger size from settings wins; otherwise the size comes from the first MEP
-        /// element's diameter, or failing that its length.
+        /// element's diameter, or failing that its size text.
         /// </summary>
         public static string GetHangerSize(this HangerSettings settings, Document document)
         {
@@ -40,8 +40,14 @@ namespace DirectShapeParameters.ParametersAssigners
             var mep = settings.MepIds.Select(id => document.GetElement(id)).FirstOrDefault();
 
             string value = string.Empty;
-            var sizeParameter = mep.GetSizeParameter()?.AsString();
-            if (!string.IsNullOrEmpty(sizeParameter))
+            var parameter = mep.GetSizeParameter();
+            var sizeParameter = parameter?.AsString();
+            if (parameter != null && parameter.StorageType == StorageType.Double)
+            {
+                var sizeInDecimalInches = new Length(parameter.AsDouble(), LengthUnits.DecimalFeet)[LengthUnits.DecimalInches];
+                value = new Length(sizeInDecimalInches, LengthUnits.FractionalInches).DisplayValue;
+            }
+            else if (!string.IsNullOrEmpty(sizeParameter))
             {
                 value = new Length(sizeParameter, LengthUnits.FractionalInches).DisplayValue;
             }
@@ -52,7 +58,7 @@ namespace DirectShapeParameters.ParametersAssigners
         private static Parameter GetSizeParameter(this Element mep)
         {
             var sizeParameter = mep?.get_Parameter(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM);
-            return sizeParameter ?? mep?.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH);
+            return sizeParameter ?? mep?.get_Parameter(BuiltInParameter.RBS_CALCULATED_SIZE);
         }
     }
 }
