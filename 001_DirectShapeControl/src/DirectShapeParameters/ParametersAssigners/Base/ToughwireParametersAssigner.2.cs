@@ -46,9 +46,7 @@ namespace DirectShapeParameters.ParametersAssigners.Base
             // Takes the first rod point only; with no points pointData is null and the point name
             // and description are written as null.
             var pointData = HangerParametersUtils.GetRodsPointData(directShape).FirstOrDefault();
-            // Reads LeftWire directly, unlike the null-conditional reads below, so a null left
-            // wire fails here before any parameter is set.
-            var rodLength = RoundingUtils.GetRodRoundedLength(roundingSettings, settings.LeftWire.TotalLength);
+            var rodLength = leftToughwireModel != null ? RoundingUtils.GetRodRoundedLength(roundingSettings, leftToughwireModel.TotalLength) : 0;
 
             // Each fetched parameter is used without a null check, so an element lacking one of
             // these parameters fails partway through.

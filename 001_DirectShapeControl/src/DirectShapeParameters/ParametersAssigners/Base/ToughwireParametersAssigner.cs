@@ -49,7 +49,7 @@ namespace DirectShapeParameters.ParametersAssigners.Base
 
             // The stored length is rounded with the document's rod rounding configuration, not the
             // raw total length of the wire.
-            double lengthLeftWire = RoundingUtils.GetRodRoundedLength(roundingConfiguration, settings.LeftWire.TotalLength);
+            double lengthLeftWire = leftWireModel != null ? RoundingUtils.GetRodRoundedLength(roundingConfiguration, leftWireModel.TotalLength) : 0;
             hangerQuantityParameter.Set(quantity);
 
             // A missing wire or anchor yields an empty string, so the anchor fields are written as
