@@ -188,14 +188,14 @@ namespace DirectShapeParameters.ParametersAssigners
         /// <param name="element">Element - The Element.</param>
         private static double GetOffsetFromLevel(Element element)
         {
-            // Fabrication parts report their bottom elevation directly, so no half-width
+            // Fabrication parts report their bottom elevation directly, so no half-height
             // correction is applied to them.
             if (element is FabricationPart fabricationPart)
                 return fabricationPart.BottomOfPartElevation;
 
-            // Other elements use the outer size: half its width is taken off the center offset,
-            // e.g. offset 10 ft and width 1 ft give a bottom at 9.5 ft.
-            double rectDiameter = element.GetOuterMepSize(true).Width * 0.5;
+            // Other elements use the outer size: half its height is taken off the center offset,
+            // e.g. offset 10 ft and height 1 ft give a bottom at 9.5 ft.
+            double rectDiameter = element.GetOuterMepSize(true).Height * 0.5;
 
             Parameter offsetParam = element.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM);
 

@@ -168,17 +168,17 @@ namespace DirectShapeParameters.ParametersAssigners
         private static double GetOffsetFromLevel(Element element)
         {
             // Fabrication parts report their bottom elevation directly. Other elements use the
-            // centerline offset minus half the outer width.
+            // centerline offset minus half the outer height.
             if (element is FabricationPart fabricationPart)
             {
                 return fabricationPart.BottomOfPartElevation;
             }
             var size = MepUtils.GetOuterMepSize(element);
 
-            var radius = size.Width / 2.0;
+            var radius = size.Height / 2.0;
 
             // The offset falls back from RBS_OFFSET_PARAM to INSTANCE_FREE_HOST_OFFSET_PARAM, then
-            // to 0. For example, an offset of 10.0 with a width of 0.5 gives 9.75.
+            // to 0. For example, an offset of 10.0 with a height of 0.5 gives 9.75.
             var offset = element.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM)?.AsDouble()
                          ?? element.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM)?.AsDouble()
                          ?? 0;
