@@ -21,7 +21,7 @@ namespace DirectShapeParameters.ParametersAssigners
         public override Type SettingsType { get; set; } = typeof(SplitRingStrapHangerSettings);
 
         /// <summary>
-        /// Order matters: the shared two-rod step writes the raw MepSize to Hanger_Size, and
+        /// Order matters: the shared two-rod step writes MepSize to Hanger_Size, and
         /// SetSplitRingStrapHangerParameters then writes the size again through AssignHangerSize,
         /// so that later value is the one kept.
         /// </summary>

@@ -174,7 +174,7 @@ namespace DirectShapeParameters.TagsAssigners
                 hardwareParameter?.Set(hangerHardwareValue);
                 hangerTypeParameter?.Set(settings.HangerVisualName);
                 hardwareQuantityParameter?.Set(settings.HardwareQuantity);
-                hangerSize?.Set(settings.MepSize);
+                hangerSize?.Set(new Length(settings.MepSize).Format(LengthUnits.FractionalInches));
                 rodQuantityParameter?.Set(rodsCount);
                 rodSizeProperty?.SetLength(settings.Rod.Diameter);
             }).RunSafe(
@@ -221,9 +221,8 @@ namespace DirectShapeParameters.TagsAssigners
         }
 
         /// <summary>
-        /// Sets the one-rod data of a mono hanger and then its hardware. hangerDimensions is
-        /// dereferenced for the length extension, so unlike the caller's size lookup it must not be
-        /// null here.
+        /// Sets the one-rod data of a mono hanger and then its hardware. hangerDimensions may be
+        /// null, as in the caller's size lookup; the length extension is then left as is.
         /// </summary>
         public static void SetRodParameters(
             DirectShape directShape,
@@ -259,7 +258,10 @@ namespace DirectShapeParameters.TagsAssigners
             var anchor = PrimaryAnchorManager.GetInstance().GetAnchorByDescription(settings.Rod.Anchor) ?? PrimaryAnchorManager.GetInstance().GetAnchorByCatalogNumber(settings.Rod.Anchor);
             newAnchorNameParameter?.Set(anchor?.NameCatalog);
             rodLengthParameter?.SetLength(rodLength);
-            rodLengthExt?.SetLength(hangerDimensions.HangerRodLengthExtension);
+            if (hangerDimensions != null)
+            {
+                rodLengthExt?.SetLength(hangerDimensions.HangerRodLengthExtension);
+            }
             pointNameParameter?.Set(pointData?.Name);
             pointDescriptionParameter?.Set(pointData?.Description);
 

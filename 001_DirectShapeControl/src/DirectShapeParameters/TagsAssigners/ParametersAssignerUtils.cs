@@ -182,7 +182,7 @@ namespace DirectShapeParameters.TagsAssigners
                     hardwareParameter?.Set(hangerHardwareValue);
                     hangerTypeParameter?.Set(settings.HangerVisualName);
                     hardwareQuantityParameter?.Set(settings.HardwareQuantity);
-                    hangerSize?.Set(settings.MepSize);
+                    hangerSize?.Set(new BradeLia.Maths.Units.Length(settings.MepSize).Format(BradeLia.Maths.Units.LengthUnits.FractionalInches));
                     rodQuantityParameter?.Set(rodsCount);
                     rodSizeProperty?.SetLength(settings.Rod.Diameter);
                 },
