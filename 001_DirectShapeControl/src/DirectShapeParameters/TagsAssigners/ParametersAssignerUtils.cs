@@ -231,7 +231,7 @@ namespace DirectShapeParameters.TagsAssigners
 
         /// <summary>
         /// Writes the rod parameters of a single rod hanger, then its hardware. hangerDimensions is
-        /// dereferenced for the length extension, so it must not be null here.
+        /// used for the length extension, which is skipped when it is null.
         /// </summary>
         public static void SetRodParameters(DirectShape directShape, MonoRodHangerDimensions hangerDimensions, MonoHangerSettings settings, GlobalHangerSettings globalSettings)
         {
@@ -272,9 +272,12 @@ namespace DirectShapeParameters.TagsAssigners
             var anchorRodLengthExtensionOffset = GetAnchorRodLengthExtensionOffset(rodModel);
             // A zero offset keeps the dimension's extension unchanged. Otherwise the offset is
             // added in decimal feet, for example 0.5 ft + 0.25 ft = 0.75 ft.
-            var anchorRodCalcLengthExtension = anchorRodLengthExtensionOffset == 0 ? hangerDimensions.HangerRodLengthExtension : new BradeLia.Maths.Units.Length(hangerDimensions.HangerRodLengthExtension.Value + anchorRodLengthExtensionOffset, BradeLia.Maths.Units.LengthUnits.DecimalFeet);
+            if (hangerDimensions != null)
+            {
+                var anchorRodCalcLengthExtension = anchorRodLengthExtensionOffset == 0 ? hangerDimensions.HangerRodLengthExtension : new BradeLia.Maths.Units.Length(hangerDimensions.HangerRodLengthExtension.Value + anchorRodLengthExtensionOffset, BradeLia.Maths.Units.LengthUnits.DecimalFeet);
 
-            hangerRodLengthExtensionParameter?.SetLength(anchorRodCalcLengthExtension);
+                hangerRodLengthExtensionParameter?.SetLength(anchorRodCalcLengthExtension);
+            }
 
             pointNameParameter?.Set(point?.Name);
             pointDescriptionParameter?.Set(point?.Description);
