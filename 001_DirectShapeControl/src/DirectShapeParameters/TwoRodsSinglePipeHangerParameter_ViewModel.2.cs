@@ -216,11 +216,10 @@ internal class TwoRodsSinglePipeHangerParameter_ViewModel : HangerParameter_View
 
         if (element is Pipe)
         {
-            // Takes the first PipeInsulation found anywhere in the document, not necessarily the
-            // one that belongs to this pipe.
+            // Takes the first PipeInsulation in the document whose host is this pipe.
             var pipeInsulation = new FilteredElementCollector(document).OfClass(typeof(PipeInsulation))
                 .Cast<PipeInsulation>()
-                .FirstOrDefault();
+                .FirstOrDefault(i => i.HostElementId == element.Id);
 
             if (pipeInsulation == null)
             {
