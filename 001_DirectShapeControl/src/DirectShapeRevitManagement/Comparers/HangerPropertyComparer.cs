@@ -36,9 +36,9 @@ namespace DirectShapeRevitManagement.Comparers
 
             int result;
 
-            // The branch is chosen from x alone: when x's text parses as a length, y is parsed as
-            // a length too, so "10'" sorts below "2'-6"" by value rather than by characters.
-            if (valueX is string strX && Length.IsLength(strX))
+            // The branch is chosen from both values: when both texts parse as lengths, they are
+            // compared by value, so "10'" sorts below "2'-6"" by value rather than by characters.
+            if (valueX is string strX && Length.IsLength(strX) && valueY is string textY && Length.IsLength(textY))
             {
                 var strY = valueY as string;
                 Length lengthX = new Length(strX);
