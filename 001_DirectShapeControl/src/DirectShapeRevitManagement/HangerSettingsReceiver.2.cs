@@ -19,7 +19,7 @@ namespace DirectShapeRevitManagement
         {
             if (namingSettings == null)
             {
-                var settings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All };
+                var settings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None };
                 namingSettings = JsonConvert.DeserializeObject<HangerNamingRevitConfiguration>(HangersNamingConfigExtensibleStorage.Get(doc), settings) ?? new HangerNamingRevitConfiguration();
                 if (namingSettings.IsEmpty())
                     namingSettings.CopyFrom(new DefaultHangerRevitNamingSettings());

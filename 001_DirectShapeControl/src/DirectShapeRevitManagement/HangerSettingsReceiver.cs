@@ -18,7 +18,7 @@ namespace DirectShapeRevitManagement
         {
             if (namingSettings == null)
             {
-                JsonSerializerSettings serializeSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+                JsonSerializerSettings serializeSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None };
                 HangerNamingRevitConfiguration hangerNamingSettings = JsonConvert.DeserializeObject<HangerNamingRevitConfiguration>(HangersNamingConfigExtensibleStorage.Get(doc), serializeSettings);
 
                 namingSettings = hangerNamingSettings != null ? hangerNamingSettings : new HangerNamingRevitConfiguration();
