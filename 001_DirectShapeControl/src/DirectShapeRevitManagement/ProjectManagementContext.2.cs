@@ -55,7 +55,7 @@ namespace DirectShapeRevitManagement
         {
             get
             {
-                return Jobs.FirstOrDefault(job => job.Id == _jobId);
+                return Jobs?.FirstOrDefault(job => job.Id == _jobId);
             }
         }
 
@@ -67,12 +67,14 @@ namespace DirectShapeRevitManagement
 
         public void SetJob(int jobId)
         {
+            if (_jobId != jobId)
+                _packages = null;
             _jobId = jobId;
         }
 
         public Package GetPackage(string packageId)
         {
-            return Packages.FirstOrDefault(p => p.Id.ToString() == packageId);
+            return Packages?.FirstOrDefault(p => p.Id.ToString() == packageId);
         }
 
         public void SetPackage(int packageId)

@@ -67,7 +67,7 @@ namespace DirectShapeRevitManagement
 
         public Job Job
         {
-            get => Jobs.FirstOrDefault(job => job.Id == _jobId);
+            get => Jobs?.FirstOrDefault(job => job.Id == _jobId);
         }
 
         public ProjectManagementContext(Document doc)
@@ -78,12 +78,14 @@ namespace DirectShapeRevitManagement
 
         public void SetJob(int jobId)
         {
+            if (_jobId != jobId)
+                _packages = null;
             _jobId = jobId;
         }
 
         public Package GetPackage(string packageId)
         {
-            return Packages.FirstOrDefault(p => p.Id.ToString() == packageId);
+            return Packages?.FirstOrDefault(p => p.Id.ToString() == packageId);
         }
 
         public void SetPackage(int packageId)
