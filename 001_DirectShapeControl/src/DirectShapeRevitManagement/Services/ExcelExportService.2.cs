@@ -115,6 +115,7 @@ namespace DirectShapeRevitManagement.Services
             const LengthUnits lengthUnit = LengthUnits.FractionalFootInches;
             var groupedItems =
                 from vm in hangerViewModels
+                where vm?.ReportBody?.BillOfMaterial_Rods != null
                 from r in vm.ReportBody.BillOfMaterial_Rods
                 let x = new
                 {

@@ -128,9 +128,9 @@ namespace DirectShapeRevitManagement.Services
                 TabCell.Create(new List<object>() { "Rods", "Size", "Length Totals" }, isMandatory: true)
             };
 
-            // The null-conditional guards are kept, so a view model with no report body or rod
-            // list reaches SelectMany as a null sequence.
+            // View models with no report body or rod list are skipped before flattening.
             var bomItems = hangerViewModels
+                .Where(vm => vm?.ReportBody?.BillOfMaterial_Rods != null)
                 .SelectMany(
                     vm => vm?.ReportBody?.BillOfMaterial_Rods,
                     (o, r) => new
