@@ -19,7 +19,7 @@ namespace DirectShapeRevitManagement
         {
             if (namingSettings == null)
             {
-                var settings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None };
+                var settings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new HangerNamingSettings.SettingsTypeBinder() };
                 namingSettings = JsonConvert.DeserializeObject<HangerNamingRevitConfiguration>(HangersNamingConfigExtensibleStorage.Get(doc), settings) ?? new HangerNamingRevitConfiguration();
                 if (namingSettings.IsEmpty())
                     namingSettings.CopyFrom(new DefaultHangerRevitNamingSettings());

@@ -18,7 +18,7 @@ namespace DirectShapeRevitManagement
         {
             if (namingSettings == null)
             {
-                JsonSerializerSettings serializeSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None };
+                JsonSerializerSettings serializeSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new HangerNamingSettings.SettingsTypeBinder() };
                 HangerNamingRevitConfiguration hangerNamingSettings = JsonConvert.DeserializeObject<HangerNamingRevitConfiguration>(HangersNamingConfigExtensibleStorage.Get(doc), serializeSettings);
 
                 namingSettings = hangerNamingSettings != null ? hangerNamingSettings : new HangerNamingRevitConfiguration();

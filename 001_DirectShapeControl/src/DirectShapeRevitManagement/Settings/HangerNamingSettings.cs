@@ -48,10 +48,38 @@ namespace DirectShapeRevitManagement.Settings
         {
             var settings = new JsonSerializerSettings
             {
-                TypeNameHandling = TypeNameHandling.All
+                TypeNameHandling = TypeNameHandling.All,
+                SerializationBinder = new SettingsTypeBinder()
             };
 
             return JsonConvert.DeserializeObject<HangerNamingRevitConfiguration>(json, settings) ?? new HangerNamingRevitConfiguration();
+        }
+
+        internal sealed class SettingsTypeBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
+        {
+            public override System.Type BindToType(string assemblyName, string typeName)
+            {
+                System.Type type = base.BindToType(assemblyName, typeName);
+                if (!IsAllowed(type))
+                    throw new JsonSerializationException("Type not permitted in naming settings: " + typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(System.Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType && !type.GetGenericArguments().All(IsAllowed))
+                    return false;
+                if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal))
+                    return true;
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Nullable<>))
+                    return true;
+                string ns = type.Namespace ?? string.Empty;
+                if (ns == "System.Collections.Generic" || ns == "System.Collections.ObjectModel")
+                    return true;
+                return type.Assembly == typeof(HangerNamingRevitConfiguration).Assembly;
+            }
         }
     }
     
