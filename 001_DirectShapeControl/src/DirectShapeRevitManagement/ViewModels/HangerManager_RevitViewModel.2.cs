@@ -133,7 +133,10 @@ namespace DirectShapeRevitManagement.ViewModels
           }
         }
         else
+        {
           _hangers?.Clear();
+          UpdateHangerView();
+        }
         NotifyPropertyChanged(nameof (HangersSource));
       }
     }
@@ -418,9 +421,11 @@ namespace DirectShapeRevitManagement.ViewModels
     public override void ExportPDF(IList selectedItems)
     {
       string commandName = "Export PDF";
-      // When selectedItems is null this shows a message and returns null, and the foreach below
-      // then throws; an empty list simply exports nothing.
+      // When selectedItems is null this shows a message and returns null, and the export stops;
+      // an empty list simply exports nothing.
       ICollection<HangerParameter_ViewModel> viewModels = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>(selectedItems, commandName);
+      if (viewModels == null)
+        return;
       using (CommonOpenFileDialog commonFileDialog = new CommonOpenFileDialog())
       {
         commonFileDialog.IsFolderPicker = true;
@@ -481,6 +486,8 @@ namespace DirectShapeRevitManagement.ViewModels
     public override void ExportCSV(IList selectedItems)
     {
       ICollection<HangerParameter_ViewModel> viewModels = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>(selectedItems, "Export CSV");
+      if (viewModels == null)
+        return;
       List<IHangerReportDlg_ViewModel> dlgViewModels = new List<IHangerReportDlg_ViewModel>();
       foreach (HangerParameter_ViewModel hanger in (IEnumerable<HangerParameter_ViewModel>) viewModels)
       {
@@ -517,6 +524,8 @@ namespace DirectShapeRevitManagement.ViewModels
     public override void ExportExcel(IList selectedItems)
     {
       ICollection<HangerParameter_ViewModel> hangerParameterViewModels = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>(selectedItems, "Export Excel");
+      if (hangerParameterViewModels == null)
+        return;
       // The bill-of-materials tabs come first in the workbook, followed by the per-hanger tabs.
       IEnumerable<Tab> source1 = _excelExportService.ExportBOMToExcel(hangerParameterViewModels);
       IEnumerable<Tab> source2 = _excelExportService.ExportHangersToExcel(hangerParameterViewModels);
@@ -967,9 +976,9 @@ namespace DirectShapeRevitManagement.ViewModels
 
     private void UpdateHangerView()
     {
-      // When the list is null or empty the view is neither created nor refreshed, so bindings keep
+      // When the list is null the view is neither created nor refreshed, so bindings keep
       // showing the previous state.
-      if (this._hangers.IsNullOrEmpty<HangerParameter_ViewModel>())
+      if (this._hangers == null)
         return;
       if (_hangerView == null)
       {

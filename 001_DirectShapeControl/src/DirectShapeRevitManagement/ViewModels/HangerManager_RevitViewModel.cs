@@ -161,6 +161,7 @@ namespace DirectShapeRevitManagement.ViewModels
                     // because the collection view built in UpdateHangerView keeps a reference to
                     // this same list.
                     _hangers.Clear();
+                    UpdateHangerView();
                 }
 
                 NotifyPropertyChanged(nameof(HangersSource));
@@ -541,9 +542,10 @@ namespace DirectShapeRevitManagement.ViewModels
 
         public override void ExportCSV(IList selectedItems)
         {
-            // The result can be null if the items are not a list. In that case the loop below
-            // would throw after the message box has been shown.
+            // The result is null when there are no items; the message box has then been shown and
+            // the export stops.
             var hangers = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>(selectedItems, "Export CSV");
+            if (hangers == null) return;
 
             // Generate report VM
             List<IHangerReportDlg_ViewModel> viewModels = new List<IHangerReportDlg_ViewModel>();
@@ -579,6 +581,7 @@ namespace DirectShapeRevitManagement.ViewModels
         public override void ExportExcel(IList selectedItems)
         {
             var hangers = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>(selectedItems, "Export Excel");
+            if (hangers == null) return;
 
             var bomTabs = _excelExportService.ExportBOMToExcel(hangers);
             var hangerTabs = _excelExportService.ExportHangersToExcel(hangers);
