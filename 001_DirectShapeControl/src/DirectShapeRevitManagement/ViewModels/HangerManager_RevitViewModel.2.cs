@@ -358,7 +358,8 @@ namespace DirectShapeRevitManagement.ViewModels
     public override void Reset()
     {
       base.Reset();
-      externalEventHandler.Raise(Doc, (System.Action) (() => ViewController?.ResetAll(false, false)));
+      BradeLia.Revit.Controllers.ViewsController viewController = ViewController;
+      externalEventHandler.Raise(Doc, (System.Action) (() => viewController?.ResetAll(false, false)));
     }
 
     public override void SelectInModel()
@@ -767,7 +768,7 @@ namespace DirectShapeRevitManagement.ViewModels
       _ = SelectedHangerIds;
       if (_hangers != null)
         _hangers.Clear();
-      IEnumerable<HangerParameter_ViewModel> collection = GetDirectShapes().Select<DirectShape, HangerParameter_ViewModel>(new System.Func<DirectShape, HangerParameter_ViewModel>(HangerParameter_ViewModel.Create));
+      IEnumerable<HangerParameter_ViewModel> collection = GetDirectShapes().Select<DirectShape, HangerParameter_ViewModel>(new System.Func<DirectShape, HangerParameter_ViewModel>(HangerParameter_ViewModel.Create)).Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h != null));
       if (_hangers == null)
         _hangers = new List<HangerParameter_ViewModel>();
       _hangers.AddRange(collection);

@@ -379,7 +379,8 @@ namespace DirectShapeRevitManagement.ViewModels
             base.Reset();
             // The view graphics reset is deferred to the external event. The base state is cleared
             // synchronously before that.
-            externalEventHandler.Raise(Doc, () => ViewController?.ResetAll(false, false));
+            var viewController = ViewController;
+            externalEventHandler.Raise(Doc, () => viewController?.ResetAll(false, false));
         }
 
         public override void SelectInModel()
@@ -802,13 +803,15 @@ namespace DirectShapeRevitManagement.ViewModels
             var elementIds = elements?.Select(el => el.Id).ToList();
             if (elementIds == null || !elementIds.Any() || _hangers == null) return;
             // Hangers that already exist are removed and then re-created from the current element
-            // state. Unlike AddNewHangers, a null result from Create is added to the list, and
-            // later removals clear such entries through the h == null check.
+            // state. As in AddNewHangers, a null result from Create is skipped.
             _hangers.RemoveAll(h => h == null || elementIds.Contains(h.Id));
 
             foreach (DirectShape directShape in elements)
             {
-                _hangers.Add(HangerParameter_ViewModel.Create(directShape));
+                var hanger = HangerParameter_ViewModel.Create(directShape);
+                if (hanger == null) continue;
+
+                _hangers.Add(hanger);
             }
 
             CalculateQuantity(_hangers);
