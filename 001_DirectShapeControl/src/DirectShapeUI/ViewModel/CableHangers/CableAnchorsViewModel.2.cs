@@ -33,9 +33,9 @@ namespace DirectShapeUI.ViewModel.CableHangers
         private Type _cableHangerType;
 
         /// <summary>
-        /// Throws when Wires is empty, because LeftWire is null and its Length is then read.
+        /// Null when Wires is empty, because there is no wire Length to look the anchor up by.
         /// </summary>
-        public PrimaryAnchor PrimaryAnchor => PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
+        public PrimaryAnchor PrimaryAnchor => LeftWire == null ? null : PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
 
         public bool? AreAnchorsOverridden
         {
@@ -139,8 +139,8 @@ namespace DirectShapeUI.ViewModel.CableHangers
         {
             get
             {
-                // Reads LeftWire.Length with no null check, so this throws when Wires is empty.
-                var primaryAnchor = PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
+                // No primary anchor is looked up when Wires is empty.
+                var primaryAnchor = LeftWire == null ? null : PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
 
                 if (primaryAnchor == null)
                 {

@@ -28,10 +28,9 @@ namespace DirectShapeUI.ViewModel.CableHangers
 
 
         /// <summary>
-        /// Throws when Wires is empty, because LeftWire is then null and LeftWire.Length is read
-        /// without a null check.
+        /// Null when Wires is empty, because there is no wire Length to look the anchor up by.
         /// </summary>
-        public PrimaryAnchor PrimaryAnchor => PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
+        public PrimaryAnchor PrimaryAnchor => LeftWire == null ? null : PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
 
         public bool? AreAnchorsOverridden
         {
@@ -138,7 +137,7 @@ namespace DirectShapeUI.ViewModel.CableHangers
         {
             get
             {
-                var anchor = PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
+                var anchor = LeftWire == null ? null : PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
 
                 if (anchor == null)
                 {
