@@ -412,6 +412,7 @@ namespace DirectShapeUI.ViewModel
             // These were set by the reflective copy without notification, so they are raised by
             // hand.
             NotifyPropertyChanged(nameof(IsDepthOverridden));
+            NotifyPropertyChanged(nameof(IsDepthOverriddenRight));
             NotifyPropertyChanged(nameof(Level));
             NotifyPropertyChanged(nameof(IncludeInsulation));
         }
