@@ -467,6 +467,7 @@ namespace DirectShapeUI.ViewModel
             // their setters, so their notifications are raised here by hand.
             NotifyPropertyChanged(nameof(IsClampAttachment));
             NotifyPropertyChanged(nameof(IsDepthOverridden));
+            NotifyPropertyChanged(nameof(IsDepthOverriddenRight));
             NotifyPropertyChanged(nameof(Level));
             NotifyPropertyChanged(nameof(IncludeInsulation));
             NotifyPropertyChanged(nameof(ElbowEvaluation));
