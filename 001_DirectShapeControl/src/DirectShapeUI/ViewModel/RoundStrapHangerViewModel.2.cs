@@ -296,6 +296,7 @@ namespace DirectShapeUI.ViewModel
             // along with the model.
             Depth = 0;
             TopExtension = 0;
+            BottomExtension = 0;
             Model.MetalGaugeThickness = 0.0019916666666666668;
             Model.RoundStrapHangerType = RoundStrapHangerTypes.DEFAULT;
             // Uses INVALID_GUID for the attached element, so AttachmentName looks up the same
