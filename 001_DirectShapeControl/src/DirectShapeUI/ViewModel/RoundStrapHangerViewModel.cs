@@ -348,6 +348,7 @@ namespace DirectShapeUI.ViewModel
             // notification.
             Depth = 0;
             TopExtension = 0;
+            BottomExtension = 0;
             Model.MetalGaugeThickness = 0.0019916666666666668;
             Model.RoundStrapHangerType = RoundStrapHangerTypes.DEFAULT;
             RodAttachmentSettings = new RodAttachmentSettings(RodAttachment.NONE, Constants.INVALID_GUID);
