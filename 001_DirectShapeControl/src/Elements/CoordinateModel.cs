@@ -123,11 +123,12 @@ namespace Elements
         }
 
         /// <summary>
-        /// The hash uses only X, Y and Z, the same fields Equals compares.
+        /// The hash uses only whether X, Y and Z are present, since Equals compares their values
+        /// within a tolerance.
         /// </summary>
         public override int GetHashCode()
         {
-            return this.X.GetHashCode() + this.Y.GetHashCode() + this.Z.GetHashCode();
+            return (this.X.HasValue ? 1 : 0) + (this.Y.HasValue ? 2 : 0) + (this.Z.HasValue ? 4 : 0);
         }
 
 
