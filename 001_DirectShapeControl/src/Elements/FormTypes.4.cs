@@ -221,7 +221,7 @@ namespace Elements
                         {
                             new FormTypeDefinition
                             {
-                                FormType = FormType.Cap
+                                FormType = FormType.Valve
                             }
                         }
                     },
