@@ -66,7 +66,7 @@ namespace EvteRex.DataModels.BradeLiaUpdates
         /// The notice is critical if any listed version is critical, not just the newest one. A
         /// null IsCritical counts as false.
         /// </summary>
-        public bool IsCriticalUpdate => _productVersions.Any(p => p.IsCritical.GetValueOrDefault());
+        public bool IsCriticalUpdate => _productVersions?.Any(p => p.IsCritical.GetValueOrDefault()) ?? false;
 
         public string ProductVersionEntry { get; set; }
 
