@@ -78,19 +78,19 @@ namespace EvteRex.DataModels.ColumnMapper
 
             // Sorts both category lists in place so order does not affect equality; this changes
             // the stored lists.
-            Categories.Sort();
-            other.Categories.Sort();
+            Categories?.Sort();
+            other.Categories?.Sort();
 
             return BIMParamName == other.BIMParamName &&
                    ParamGroup == other.ParamGroup &&
                    PropertySourceDescription == other.PropertySourceDescription &&
-                   Categories.SequenceEqual(other.Categories);
+                   (Categories == null ? other.Categories == null : other.Categories != null && Categories.SequenceEqual(other.Categories));
         }
 
         public override int GetHashCode()
         {
             // Sorts a copy so the hash matches the order-insensitive Equals.
-            var sortedCategories = Categories.OrderBy(c => c).ToList();
+            var sortedCategories = Categories?.OrderBy(c => c).ToList() ?? new List<string>();
 
             unchecked
             {
