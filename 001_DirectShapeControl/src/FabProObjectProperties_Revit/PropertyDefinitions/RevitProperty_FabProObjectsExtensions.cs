@@ -72,14 +72,16 @@ namespace FabProObjectProperties_Revit.PropertyDefinitions
 			return new FabProObject_PropDefintion<TValue>(new PropertyKey("FabProObject_Function_" + fabProPropertyName, fabProPropertyName, new List<string>()));
         }
 		private ObroLix.ProjectManagement.FabProObjectFactory _fpoFactory { get; set; }
+		private Autodesk.Revit.DB.Document _fpoDocument;
         /// <summary>
-        /// The factory is built once from the first element's document and settings, then reused
-        /// for every later element, even one from another document.
+        /// The factory is built from the element's document and settings, then reused for later
+        /// elements of the same document and rebuilt when an element comes from another document.
         /// </summary>
         private ObroLix.ProjectManagement.FabProObjectFactory GetFabProObjectFactory(Autodesk.Revit.DB.Element source)
 		{
-            if (_fpoFactory == null)
+            if (_fpoFactory == null || _fpoDocument == null || !_fpoDocument.Equals(source.Document))
 			{
+				_fpoDocument = source.Document;
 				var spoolSettings = SpoolSheetSettings.GetFromModelOrUser(source.Document);
 				var settings = getFabProObjectSettings(spoolSettings);
 				_fpoFactory = new ObroLix.ProjectManagement.FabProObjectFactory(source.Document, settings) ;	
