@@ -15,7 +15,7 @@ namespace FieldPoints.PointManager
         private static readonly Regex _pointNameRegex = new Regex(PointNamePattern);
 
         /// <summary>Pattern to match the format of Point Names.</summary>
-        private const string PointNamePattern = @"^(?<prefix>\w+?)(?<separator>.?)(?<suffix>[0-9]*?)$";
+        private const string PointNamePattern = @"^(?<prefix>\w+?)(?<separator>[\W_]?)(?<suffix>[0-9]*?)$";
 
         /// <summary>Default # of digits to use when numbering point names.</summary>
         private const int DefaultNameDigitsCount = 3;
