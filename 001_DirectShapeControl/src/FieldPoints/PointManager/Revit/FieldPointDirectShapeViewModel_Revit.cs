@@ -396,7 +396,7 @@ namespace FieldPoints.PointManager.Revit
 
         /// <summary>
         /// The point is never removed. It is marked inactive both in the hanger settings and in the
-        /// point list held since construction. Both copies are then written back.
+        /// point list stored on the hanger. Both copies are then written back.
         /// </summary>
         public void DeletePointData()
         {
@@ -416,8 +416,17 @@ namespace FieldPoints.PointManager.Revit
                     }
                 }
 
-                // Unlike the Change methods, this path uses the list passed to the constructor,
-                // not a fresh read of the parameter.
+                // Like the Change methods, the list passed to the constructor is first refreshed
+                // from the parameter so that later edits are kept.
+                var storedData = _pointsDataParameter?.AsString();
+                var storedPoints = string.IsNullOrEmpty(storedData) ? null : JsonConvert.DeserializeObject<List<PointData>>(storedData);
+
+                if (_allPointsData != null && storedPoints != null)
+                {
+                    _allPointsData.Clear();
+                    _allPointsData.AddRange(storedPoints);
+                }
+
                 if (_allPointsData != null && _allPointsData.Any())
                 {
                     var pointData = _allPointsData.FirstOrDefault(f => f.Id == IdParameter);
