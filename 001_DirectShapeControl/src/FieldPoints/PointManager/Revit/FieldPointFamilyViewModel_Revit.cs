@@ -334,9 +334,21 @@ namespace FieldPoints.PointManager.Revit
                 {
                     if (PointInstance.Symbol != null)
                     {
-                        // For new-version points, this renames the family type itself, so every
-                        // instance of that type is affected and not just this point.
-                        PointInstance.Symbol.Name = newType;
+                        // For new-version points, a name that matches another type of the family
+                        // switches this point to that type. Any other name renames the family type
+                        // itself, so every instance of that type is affected and not just this point.
+                        var existingSymbolId = PointInstance.Symbol.Family.GetFamilySymbolIds().FirstOrDefault(id => Document.GetElement(id)?.Name == newType);
+                        if (existingSymbolId != null)
+                        {
+                            if (!existingSymbolId.Equals(PointInstance.Symbol.Id))
+                            {
+                                PointInstance.ChangeTypeId(existingSymbolId);
+                            }
+                        }
+                        else
+                        {
+                            PointInstance.Symbol.Name = newType;
+                        }
                         if (Category == FieldPointCategory.BrateRioRobotics)
                         {
                             // Drill size comes from type parameters, so it has to be read again
