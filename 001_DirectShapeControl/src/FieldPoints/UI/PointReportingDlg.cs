@@ -503,13 +503,13 @@ namespace FieldPoints.UI
                                 name = token.ToString();
                                 break;
                             case "X":
-                                x = double.Parse(token.ToString());
+                                x = double.Parse(token.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture);
                                 break;
                             case "Y":
-                                y = double.Parse(token.ToString());
+                                y = double.Parse(token.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture);
                                 break;
                             case "Z":
-                                z = double.Parse(token.ToString());
+                                z = double.Parse(token.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture);
                                 break;
                             case "Type":
                                 type = token.GetEnum<FieldPointType>().GetValueOrDefault();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -155,7 +156,7 @@ namespace FieldPoints.PointManager.Revit
                                             else if (propertyName == "X")
                                             {
                                                 if (!string.IsNullOrWhiteSpace(propertyValue) 
-                                                    && double.TryParse(propertyValue, out double x))
+                                                    && double.TryParse(propertyValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double x))
                                                 {
                                                     // Coordinates are always read as decimal feet,
                                                     // whatever unit the header suffix names.
@@ -172,7 +173,7 @@ namespace FieldPoints.PointManager.Revit
                                             else if (propertyName == "Y")
                                             {
                                                 if (!string.IsNullOrWhiteSpace(propertyValue) 
-                                                    && double.TryParse(propertyValue, out double y))
+                                                    && double.TryParse(propertyValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double y))
                                                 {
                                                     importedPoint.ImportedY = new Length(y, LengthUnits.DecimalFeet);
                                                 }
@@ -184,7 +185,7 @@ namespace FieldPoints.PointManager.Revit
                                             else if (propertyName == "Z")
                                             {
                                                 if (!string.IsNullOrWhiteSpace(propertyValue) &&
-                                                    double.TryParse(propertyValue, out double z))
+                                                    double.TryParse(propertyValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double z))
                                                 {
                                                     importedPoint.ImportedZ = new Length(z, LengthUnits.DecimalFeet);
                                                 }
