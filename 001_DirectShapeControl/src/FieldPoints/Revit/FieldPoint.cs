@@ -73,9 +73,9 @@ namespace FieldPoints.Revit
             Autodesk.Revit.DB.Transform parentTransform = parentInstance.GetTotalTransform();
             Autodesk.Revit.DB.Transform nestedTransform = nestedFieldPointInstance.GetTotalTransform();
 
-            // Only the two origins are summed and rotations are ignored, e.g. parent origin
-            // (10,0,0) plus nested origin (2,3,0) gives (12,3,0).
-            XYZ location = new XYZ(nestedTransform.Origin.X + parentTransform.Origin.X, nestedTransform.Origin.Y + parentTransform.Origin.Y, nestedTransform.Origin.Z + parentTransform.Origin.Z);
+            // The nested origin is mapped through the parent's full transform, so the parent's
+            // rotation is applied as well as its translation.
+            XYZ location = parentTransform.OfPoint(nestedTransform.Origin);
 
             // First readout individual properties
             string idParameter = string.Empty;
