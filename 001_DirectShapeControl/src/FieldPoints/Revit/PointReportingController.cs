@@ -189,11 +189,10 @@ namespace FieldPoints.Revit
 				foreach(var op in otherFamilies)
 				{
 					var f = op.Symbol.Family;
-					if(f != null)
+					if(f != null && f.IsEditable)
 					{
 						// EditFamily opens a separate family document so that nested instances can
-						// be searched. Here there is no IsEditable check and no try/catch, so a
-						// family that cannot be edited throws out of the whole method.
+						// be searched. Families that cannot be edited are skipped.
 						var fDoc = Doc.EditFamily(f);
 						var nestedFps = NestedFamilyUtils.GetFilteredNestedFamilyInstances("FabPro_FieldPoint", "FabPro_FieldPoint", fDoc, false);
 						if(nestedFps.Count > 0)
@@ -362,13 +361,21 @@ namespace FieldPoints.Revit
 		}
 		public override void UpdatePoints(List<IFieldPoint> fieldPoints)
 		{
-			// First() throws when no coordinate system has the configured name, so the null check
-			// below never returns for a missing match.
-			var coordinateSystem = coordinateSystems.Where(c => c.Name == Settings.CoordinateSystem).First();
+			// FirstOrDefault() gives null when no coordinate system has the configured name, so the
+			// null check below returns for a missing match.
+			var coordinateSystem = coordinateSystems.Where(c => c.Name == Settings.CoordinateSystem).FirstOrDefault();
 			if(coordinateSystem == null)
 			{
 				return;
 			}
+
+			var currentFieldPoints = new HashSet<IFieldPoint>(new FieldPointComparer());
+
+			// Points are re-read from the model before the transaction starts, because family
+			// documents cannot be opened while it is open. Matching uses the current state and
+			// not the cached FieldPoints. The comparer decides which incoming points count as
+			// existing ones to update; all the others are created as new instances.
+			currentFieldPoints.UnionWith(this.GetFieldPoints().Values);
 
 			using(Transaction trans = new Transaction(Doc, "Add or Update Field Points"))
 			{
@@ -388,14 +395,6 @@ namespace FieldPoints.Revit
 					// This is the factor for the units chosen in the settings. Dividing a value by
 					// it gives the length that is passed to Revit.
 					double toFeet = new Length().Conversions[this.Settings.Units];
-
-					var currentFieldPoints = new HashSet<IFieldPoint>(new FieldPointComparer());
-
-					// Points are re-read from the model inside the transaction, so matching uses
-					// the current state and not the cached FieldPoints. The comparer decides which
-					// incoming points count as existing ones to update; all the others are created
-					// as new instances.
-					currentFieldPoints.UnionWith(this.GetFieldPoints().Values);
 
 					List<IFieldPoint> newPoints = new List<IFieldPoint>();
 					Dictionary<IFieldPoint, IFieldPoint> updatePoints = new Dictionary<IFieldPoint, IFieldPoint>();
