@@ -141,7 +141,7 @@ namespace FieldPoints.UI
                 //get the status and type enums from their previous values on the grid
                 FieldPointStatus status = EnumExtensions
                                            .GetDescriptionMap<FieldPointStatus>()
-                                           .Where(x => x.Value == row[_viewModel.SettingsViewModel.StatusColumn.Id].ToString())
+                                           .Where(x => x.Value == row[_settingsViewModel.StatusColumn.Header].ToString())
                                            .FirstOrDefault().Key;
 
                 // An unmatched description falls back to the enum's default value through the
