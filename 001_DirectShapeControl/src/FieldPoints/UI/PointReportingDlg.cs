@@ -489,6 +489,10 @@ namespace FieldPoints.UI
 
                         // A data line with more fields than the header line has no header for the
                         // extra fields.
+                        if (tokenIndex >= headers.Count)
+                        {
+                            break;
+                        }
                         IPointReportingColDef head = headers[tokenIndex];
                         tokenIndex++;
 
@@ -530,18 +534,18 @@ namespace FieldPoints.UI
                         }
                     }
 
-                    // Imported values are read as the current coordinate system and units, then
-                    // stored in decimal feet like model points.
-                    Vector3 vec = new Vector3((float)x, (float)y, (float)z);
-                    Vector3 transformed = ViewModel.SettingsViewModel.CoordinateSystem.GetTransformedPoint(vec);
+                    // Imported values are read as the current coordinate system and units, turned
+                    // into decimal feet, then taken back into model coordinates like model points.
+                    Vector3 vec = new Vector3((float)new Length(x, units).ConvertTo(LengthUnits.DecimalFeet), (float)new Length(y, units).ConvertTo(LengthUnits.DecimalFeet), (float)new Length(z, units).ConvertTo(LengthUnits.DecimalFeet));
+                    Vector3 transformed = ViewModel.SettingsViewModel.CoordinateSystem.GetUnTransformedPoint(vec);
 
-                    Length lengthX = new Length((double)transformed.X, units);
-                    Length lengthY = new Length((double)transformed.Y, units);
-                    Length lengthZ = new Length((double)transformed.Z, units);
+                    Length lengthX = new Length((double)transformed.X, LengthUnits.DecimalFeet);
+                    Length lengthY = new Length((double)transformed.Y, LengthUnits.DecimalFeet);
+                    Length lengthZ = new Length((double)transformed.Z, LengthUnits.DecimalFeet);
 
                     // Points are keyed by name. A line without a Name field is keyed by an empty
-                    // string.
-                    points.Add(name, new UIFieldPoint(
+                    // string. A name already used is keyed by the point's negative id instead.
+                    points.Add(points.ContainsKey(name) ? negativeId.ToString(CultureInfo.InvariantCulture) : name, new UIFieldPoint(
                                                 lengthX.ConvertTo(LengthUnits.DecimalFeet),
                                                 lengthY.ConvertTo(LengthUnits.DecimalFeet),
                                                 lengthZ.ConvertTo(LengthUnits.DecimalFeet),
@@ -983,9 +987,8 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    // The column is named by its header text, so this relies on the header
-                    // matching the DataTable column name.
-                    filter.Append($"{ViewModel.SettingsViewModel.NameColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    // The column is named by its id, which is the DataTable column name.
+                    filter.Append($"{ViewModel.SettingsViewModel.NameColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1008,7 +1011,7 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    filter.Append($"{ViewModel.SettingsViewModel.XColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    filter.Append($"{ViewModel.SettingsViewModel.XColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1031,7 +1034,7 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    filter.Append($"{ViewModel.SettingsViewModel.YColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    filter.Append($"{ViewModel.SettingsViewModel.YColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1054,7 +1057,7 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    filter.Append($"{ViewModel.SettingsViewModel.ZColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    filter.Append($"{ViewModel.SettingsViewModel.ZColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1076,7 +1079,7 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    filter.Append($"{ViewModel.SettingsViewModel.TypeColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    filter.Append($"{ViewModel.SettingsViewModel.TypeColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1099,7 +1102,7 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    filter.Append($"{ViewModel.SettingsViewModel.StatusColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    filter.Append($"{ViewModel.SettingsViewModel.StatusColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1122,7 +1125,7 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    filter.Append($"{ViewModel.SettingsViewModel.DescriptionColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    filter.Append($"{ViewModel.SettingsViewModel.DescriptionColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1145,7 +1148,7 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    filter.Append($"{ViewModel.SettingsViewModel.HostColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    filter.Append($"{ViewModel.SettingsViewModel.HostColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1168,7 +1171,7 @@ namespace FieldPoints.UI
                     {
                         filter.Append(" OR ");
                     }
-                    filter.Append($"{ViewModel.SettingsViewModel.NestedColumn.Header} = " + "'" + escapeFilterValue(value) + "'");
+                    filter.Append($"{ViewModel.SettingsViewModel.NestedColumn.Id} = " + "'" + escapeFilterValue(value) + "'");
                     orNeeded = true;
                 }
 
@@ -1244,6 +1247,7 @@ namespace FieldPoints.UI
             Dictionary<string, object> selectedItems = new Dictionary<string, object>();
             StringBuilder columnFilter = new StringBuilder();
             bool orNeeded = false;
+            _selected.Clear();
             foreach (var item in pointGrid.SelectedItems)
             {
                 //save currently selected items
