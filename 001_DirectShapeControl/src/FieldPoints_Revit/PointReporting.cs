@@ -66,6 +66,7 @@ namespace FieldPoints_Revit
             // instances are searched for nested points below.
             List<FamilyInstance> revitFieldPoints = selectedFieldPoints.Where(p => p.Symbol != null && p.Category != null && p.Category.Id.GetValue_Integer() == (int)BuiltInCategory.OST_GenericModel && p.Symbol.FamilyName == "FabPro_FieldPoint").ToList();
             List<Tuple<FamilyInstance, FamilyInstance>> nestedRevitFieldPoints = new List<Tuple<FamilyInstance, FamilyInstance>>();
+            List<Document> openedFamilyDocs = new List<Document>();
 
             foreach (FamilyInstance fi in selectedFieldPoints.Except(revitFieldPoints))
             {               
@@ -75,6 +76,7 @@ namespace FieldPoints_Revit
                     // Opens the family document to read its nested points; unlike the view search
                     // below, a failure here is not caught and ends the command.
                     Document d = this.Doc.EditFamily(f);
+                    openedFamilyDocs.Add(d);
                     List<FamilyInstance> instances = FieldPoints.Revit.NestedFamilyUtils.GetFilteredNestedFamilyInstances("FabPro_FieldPoint", "FabPro_FieldPoint", d, false);
                     if (instances.Count > 0)
                     {
@@ -116,6 +118,7 @@ namespace FieldPoints_Revit
 
                             if (d != null)
                             {
+                                openedFamilyDocs.Add(d);
                                 List<FamilyInstance> instances = FieldPoints.Revit.NestedFamilyUtils.GetFilteredNestedFamilyInstances("FabPro_FieldPoint", "FabPro_FieldPoint", d, false);
                                 if (instances.Count > 0)
                                 {
@@ -151,6 +154,9 @@ namespace FieldPoints_Revit
 
             RunPointReportingDlg _dlg = new RunPointReportingDlg(Doc, fieldPoints);
             _dlg.ShowDialog();
+
+            foreach (Document openedFamilyDoc in openedFamilyDocs)
+                openedFamilyDoc.Close(false);
 
             if (!_dlg.DialogResult.GetValueOrDefault())
                 return Autodesk.Revit.UI.Result.Succeeded;
