@@ -38,8 +38,9 @@ namespace Galrinix.Revit.Filters
                 _instance = new MepFilter();
             }
             // These resets run on every request so settings from an earlier pick do not leak into
-            // the next one; LimitedBy and the fittings flag are not reset here.
+            // the next one; LimitedBy is not reset here.
             _instance.AllowLinkedModels = false;
+            _instance._withFittings = false;
             _instance._selectRange = new List<int>();
             _instance._systemType = type;
             _instance._hangerRuleAssignment = HangerRuleAssignment.ANY;
