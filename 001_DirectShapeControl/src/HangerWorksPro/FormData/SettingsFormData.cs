@@ -17,10 +17,11 @@ namespace HangerWorksPro.FormData
         public Dictionary<OffsetFormType, string> OffsetOptions { get; }
         public ViewModelCollection<ServiceDefinition_ViewModel, ServiceDefinition_Settings> ServiceDefinitions { get; set; }
         /// <summary>
-        /// Only the offset options are filled here.
+        /// Only the material and offset options are filled here.
         /// </summary>
         internal SettingsFormData(ISettingsFormData formData)
         {
+            MaterialOptions = getMaterialOptions();
             OffsetOptions = EnumExtensions.GetDescriptionMap<OffsetFormType>();
         }
         private List<string> getMaterialOptions()
