@@ -511,14 +511,14 @@ namespace HangerWorksPro.RunSplitting
             List<HangerRackRun> hangerRackRuns = new List<HangerRackRun>();
             foreach (var runList in parallelRuns)
             {
-                // A list of exactly minNumberOfRuns runs takes this branch and becomes single-run
-                // racks, which the final filter then drops whenever minNumberOfRuns is above 1.
-                // Only lists with more runs than the minimum survive as one shared rack.
-                if (runList.Count <= minNumberOfRuns)
+                // A list with fewer than minNumberOfRuns runs, or with at most one run, becomes
+                // single-run racks, which the final filter then drops whenever minNumberOfRuns is above 1.
+                // Lists with at least the minimum number of runs survive as one shared rack.
+                if (runList.Count < minNumberOfRuns || runList.Count <= 1)
                 {
                     hangerRackRuns.AddRange(runList.Select(x => new HangerRackRun(x, isByOuter, maxOuterDistance)));
                 }
-                else if (runList.Count > minNumberOfRuns)
+                else if (runList.Count >= minNumberOfRuns)
                 {
                     hangerRackRuns.Add(new HangerRackRun(runList, isByOuter, maxOuterDistance));
                 }
