@@ -71,11 +71,13 @@ namespace HangerWorksPro.Settings
         /// </summary>
         public RackHanger_Settings Clone()
         {
-            // The multi-tier flags are not copied, so a clone always has IsMultiTier and
-            // CanSupportMultiTier false.
+            // The multi-tier flags are copied along with the other settings, so a clone keeps
+            // IsMultiTier and CanSupportMultiTier.
             return new RackHanger_Settings()
             {
                 PlaceAcrossMultipleRuns = this.PlaceAcrossMultipleRuns,
+                IsMultiTier = this.IsMultiTier,
+                CanSupportMultiTier = this.CanSupportMultiTier,
                 MaxHorizontalOffset = this.MaxHorizontalOffset?.Clone(),
                 MaxVerticalOffset = this.MaxVerticalOffset?.Clone(),
                 MaxOverallWidth = this.MaxOverallWidth?.Clone(),
