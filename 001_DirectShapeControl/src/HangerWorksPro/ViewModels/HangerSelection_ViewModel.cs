@@ -49,7 +49,7 @@ namespace HangerWorksPro.ViewModels
                 // the old support does not stay with a hanger type it does not match.
                 if (!isFamily)
                 {
-                    FormData.UpdateHangerSupports(value.HangerType.IsFamilyHanger);
+                    FormData.UpdateHangerSupports(value?.HangerType?.IsFamilyHanger);
 
                     if (value?.Settings != null && FormData.HangerSupports.Count > 0)
                     {
