@@ -77,7 +77,7 @@ namespace HangerWorksPro.ViewModels
         /// </summary>
         public int ImageMaxHeight
         {
-            get { return Math.Min((int)Image.Height, 64); }
+            get { var image = Image; return image == null ? 0 : Math.Min((int)image.Height, 64); }
         }
 
         public Hanger_Settings Model => Settings;
