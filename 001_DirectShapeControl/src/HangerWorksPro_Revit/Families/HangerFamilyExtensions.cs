@@ -36,8 +36,9 @@ namespace HangerWorksPro_Revit.Families
             var returnVal = new List<Autodesk.Revit.DB.FamilyInstance>();
             foreach (var item in doc.GetHWPro_HangerContent())
             {
-                // This line fails if a hanger family symbol is null, for example when the family
-                // is not loaded. The generic overload below checks for that case first.
+                // A hanger family whose symbol is null, for example when the family
+                // is not loaded, is skipped. The generic overload below checks for that case first.
+                if (item.FamilySymbol == null) continue;
                 var fiFilter = new FamilyInstanceFilter(doc, item.FamilySymbol.Id);
                 IEnumerable<ElementId> removableIds = new FilteredElementCollector(doc, selectedIds)
                     .OfCategory(BuiltInCategory.OST_GenericModel)
@@ -83,6 +84,7 @@ namespace HangerWorksPro_Revit.Families
 
             foreach (var item in doc.GetHWPro_HangerContent())
             {
+                if (item.FamilySymbol == null) continue;
                 var fiFilter = new FamilyInstanceFilter(doc, item.FamilySymbol.Id);
                 IEnumerable<ElementId> removableIds = new FilteredElementCollector(doc, selectedIds)
                     .OfCategory(BuiltInCategory.OST_GenericModel)
@@ -107,6 +109,7 @@ namespace HangerWorksPro_Revit.Families
                 .Where(x => x.IsValid()).ToList();
             foreach (var item in doc.GetHWPro_HangerContent())
             {
+                if (item.FamilySymbol == null) continue;
                 var fiFilter = new FamilyInstanceFilter(doc, item.FamilySymbol.Id);
                 IEnumerable<ElementId> removableIds = new FilteredElementCollector(doc)
                     .OfCategory(BuiltInCategory.OST_GenericModel)
