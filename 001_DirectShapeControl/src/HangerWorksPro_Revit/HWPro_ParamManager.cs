@@ -190,7 +190,7 @@ namespace HangerWorksPro_Revit
     {
       // ToList takes a snapshot first. Only started transactions match, so transactions committed
       // by an earlier call are skipped.
-      foreach (var transaction in _transactions.Where(x => x?.GetStatus() == Autodesk.Revit.DB.TransactionStatus.Started).ToList())
+      foreach (var transaction in _transactions.Where(x => x != null && x.IsValidObject && x.GetStatus() == Autodesk.Revit.DB.TransactionStatus.Started).ToList())
       {
         BradeLia.Logging.Log.Instance.Info($"Transaction {transaction.GetName()} committed");
         transaction.Commit();
@@ -204,7 +204,7 @@ namespace HangerWorksPro_Revit
     public void RollBack()
     {
       // Same filter as CommitAll, so transactions that were already committed are not touched.
-      foreach (var transaction in _transactions.Where(x => x?.GetStatus() == Autodesk.Revit.DB.TransactionStatus.Started).ToList())
+      foreach (var transaction in _transactions.Where(x => x != null && x.IsValidObject && x.GetStatus() == Autodesk.Revit.DB.TransactionStatus.Started).ToList())
       {
         BradeLia.Logging.Log.Instance.Info($"Transaction {transaction.GetName()} rolled back");
         transaction.RollBack();

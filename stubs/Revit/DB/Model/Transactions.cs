@@ -18,6 +18,9 @@ namespace Autodesk.Revit.DB
 
         internal string Name { get; set; }
 
+        /// <summary>False once disposed.</summary>
+        public bool IsValidObject { get; private set; } = true;
+
         public TransactionStatus GetStatus() => _status;
 
         public string GetName() => Name;
@@ -67,6 +70,7 @@ namespace Autodesk.Revit.DB
         {
             if (_status == TransactionStatus.Started)
                 RollBack();
+            IsValidObject = false;
         }
     }
 
