@@ -508,7 +508,7 @@ namespace HangerWorksPro_Revit
 
             if (hangerSpaceable == null)
             {
-                Element element = ActiveUIDoc.Document.GetElement(id);
+                Element element = Doc.GetElement(id);
                 if (element != null)
                 {
                     Element_MEP_Revit em = new Element_MEP_Revit(element, null);
