@@ -229,7 +229,7 @@ namespace HangerWorksPro_Revit
 
                     setHangerNames(rule, hangers);
                     
-                    tr.Commit();
+                    if (tr.Commit() != TransactionStatus.Committed) { return HangerPlacementResult.Failed("Hanger placement was not kept in the model."); }
                     return HangerPlacementResult.Succeded(hangers);
                 }
                 catch (Exception exc)

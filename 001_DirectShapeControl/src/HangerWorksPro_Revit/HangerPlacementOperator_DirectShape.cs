@@ -102,7 +102,7 @@ namespace HangerWorksPro_Revit
                 {
                     var placedHangers = placeHangers(hangerSettings, runsAndInsertionPoints);
 
-                    tran.Commit();
+                    if (tran.Commit() != TransactionStatus.Committed) { return DirectShapeHangerPlacementResult.Failed("Hanger placement was not kept in the model."); }
 
                     // Ids are gathered only after Commit succeeds, so they are reported only for
                     // hangers that were kept.
