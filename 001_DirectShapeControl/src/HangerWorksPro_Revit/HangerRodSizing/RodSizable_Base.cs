@@ -48,25 +48,26 @@ internal abstract class RodSizable_Base
 
 	/// <summary>
 	/// The box of a level is flattened to the level's elevation, so its distance is measured at
-	/// that height. Other elements use their own box in the active view.
+	/// that height. Other elements use their own box in the active view, or their model box where
+	/// the view gives none.
 	/// </summary>
 	private double getDistanceToStructure(Element structure)
 	{
 		View activeView = structure.Document.ActiveView;
-		global::Autodesk.Revit.DB.BoundingBoxXYZ boundingBoxXYZ = structure.get_BoundingBox(activeView);
+		global::Autodesk.Revit.DB.BoundingBoxXYZ boundingBoxXYZ = structure.get_BoundingBox(activeView) ?? structure.get_BoundingBox(null);
 		global::Autodesk.Revit.DB.Level level = structure as global::Autodesk.Revit.DB.Level;
 		BoundingBox boundingBox = ((level != null) ? new BoundingBox(boundingBoxXYZ.Min.AsVector3Transformed((global::Autodesk.Revit.DB.XYZ p) => (p.X, p.Y, level.Elevation)), boundingBoxXYZ.Max.AsVector3Transformed((global::Autodesk.Revit.DB.XYZ p) => (p.X, p.Y, level.Elevation))) : boundingBoxXYZ.AsBradeLiaBBox());
 		return RodAttachmentIntersection.DistanceTo_Signed(boundingBox.Min.AsXYZ(), Direction);
 	}
 
 	/// <summary>
-	/// The rod length runs to the minimum corner of the structure's box in the active view. A level
-	/// here is not flattened to its elevation.
+	/// The rod length runs to the minimum corner of the structure's box in the active view, or of
+	/// its model box where the view gives none. A level here is not flattened to its elevation.
 	/// </summary>
 	internal void SizeRod(Element structureToAttachTo)
 	{
 		View activeView = structureToAttachTo.Document.ActiveView;
-		global::Autodesk.Revit.DB.BoundingBoxXYZ boundingBoxXYZ = structureToAttachTo.get_BoundingBox(activeView);
+		global::Autodesk.Revit.DB.BoundingBoxXYZ boundingBoxXYZ = structureToAttachTo.get_BoundingBox(activeView) ?? structureToAttachTo.get_BoundingBox(null);
 		double distance_FromRodAttachmentIntersection_ToStructure = RodAttachmentIntersection.DistanceTo_Signed(boundingBoxXYZ.Min, Direction);
 		SetRodLength(distance_FromRodAttachmentIntersection_ToStructure);
 	}
