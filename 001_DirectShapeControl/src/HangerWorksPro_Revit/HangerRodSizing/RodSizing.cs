@@ -329,6 +329,8 @@ namespace HangerWorksPro_Revit.HangerRodSizing
         private XYZ getRodAttachmentIntersetion()
         {
             var anchPt = (Anchor.Location as LocationPoint).Point;
+            if (RodLengthParam is null)
+                return anchPt;
             // The length is parsed from the parameter's display text, so it follows the document's
             // display units.
             var len = new Length(RodLengthParam.GetParameterDisplayValue());
