@@ -174,10 +174,9 @@ namespace HangerWorksPro_Revit.HangerSizing
             if (hangerSpanDimension == null)
                 return;
 
-            // Sum of all rod diameters. Aggregate throws when there are no rods, so at least one
-            // rod is required.
+            // Sum of all rod diameters. With no rods the width is zero.
             Length rodsWidth = RodSizables.Select(x => x.GetRodDiameter()).ToList()
-                .Aggregate((x, y) => x + y);
+                .Aggregate(new Length(0, LengthUnits.DecimalFeet), (x, y) => x + y);
 
             Length elementLength = elementSpanLength;
 
