@@ -36,7 +36,7 @@ namespace HangerWorksPro_Revit.PropertyDefinitions
         public override Length ReadPropertyValue(Element hanger, FabricationConfiguration config)
         {
             var fabPart = hanger as FabricationPart;
-            if (fabPart == null || !fabPart.IsAHanger()) { return string.Empty; }
+            if (fabPart == null || !fabPart.IsAHanger()) { return null; }
 
             var suppportedParts = GetHangerSet(hanger)
                .SupportedStraightElements
@@ -73,7 +73,7 @@ namespace HangerWorksPro_Revit.PropertyDefinitions
             // Positive when the parts sit above the structure. For example, a part bottom at 12 ft
             // over structure at 10 ft gives 2 ft.
             return new Length(bottomOfPipesElevation - ceilingOrRoofElevation,
-                LengthUnits.FractionalFootInches).DisplayValue;
+                LengthUnits.FractionalFootInches);
         }
 
         #endregion Readable KeyDefinition
