@@ -348,6 +348,7 @@ namespace Hangers_Revit
                                           where anchor.Selected == true && anchor.AttachmentStatus.Equals("Calculate Anchor")
                                           group anchor by anchor.HangerId;
 
+                    var pendingRows = new List<Tuple<AnchorRelationship, string>>();
                     foreach (var group in anchorGroupings)
                     {
                         Guid guid = Guid.NewGuid();
@@ -368,15 +369,19 @@ namespace Hangers_Revit
                                     .GetParameters("FP Attachment ID").FirstOrDefault()
                                     .Set(guid.ToString() + "-" + anchor.ConnectorId);
 
-                                // The UI rows are updated directly so the grid shows the new link
+                                // The UI rows are updated after commit so the grid shows the new link
                                 // without rescanning the model.
-                                HangerAnchors.Where(x => x.AnchorId == anchor.AnchorId).FirstOrDefault().Relationship = guid.ToString() + "-" + anchor.ConnectorId;
-                                HangerAnchors.Where(x => x.AnchorId == anchor.AnchorId).FirstOrDefault().AttachmentStatus = "Correct";
+                                pendingRows.Add(Tuple.Create(HangerAnchors.Where(x => x.AnchorId == anchor.AnchorId).FirstOrDefault(), guid.ToString() + "-" + anchor.ConnectorId));
                             }
                         }
                     }
 
                     documentSetting.Commit();
+                    foreach (var row in pendingRows)
+                    {
+                        row.Item1.Relationship = row.Item2;
+                        row.Item1.AttachmentStatus = "Correct";
+                    }
                 }
                 catch (Exception e) { documentSetting.RollBack(); Log.Instance.Error(e); }
             }
@@ -405,12 +410,14 @@ namespace Hangers_Revit
 
                     foreach (var anchor in anchorsSelectedForDeletion)
                     {
-                        // Deleting the element and removing the row happen together; an error
-                        // rolls back the model, but rows already removed stay gone.
                         _doc.Delete(ElementIdUtils.New(anchor.AnchorId));
-                        HangerAnchors.Remove(anchor);
                     }
                     documentSetting.Commit();
+                    // The rows are removed after commit, so a rollback leaves them in the grid.
+                    foreach (var anchor in anchorsSelectedForDeletion)
+                    {
+                        HangerAnchors.Remove(anchor);
+                    }
                 }
                 catch (Exception e) { documentSetting.RollBack(); Log.Instance.Error(e); }
             }
