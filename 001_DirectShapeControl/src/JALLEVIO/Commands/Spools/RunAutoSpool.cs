@@ -200,7 +200,10 @@ namespace JALLEVIO.Commands.Spools
                 }
 
 
-                tg.Assimilate();
+                if (!tg.HasEnded())
+                {
+                    tg.Assimilate();
+                }
             }
 
             return Result.Succeeded;
@@ -586,9 +589,11 @@ namespace JALLEVIO.Commands.Spools
                     t.Commit();
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     t.RollBack();
+                    Log.Instance.Error(ex);
+                    _spoolAssemblies2.Clear();
                 }
             }
 
