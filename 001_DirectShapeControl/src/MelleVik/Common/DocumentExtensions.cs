@@ -53,8 +53,8 @@ namespace MelleVik.Common
         }
 
         /// <summary>
-        /// When elementIds is non-null the search is limited to those ids; an empty collection is
-        /// handed to the collector constructor as is.
+        /// When elementIds is non-null the search is limited to those ids; an empty collection
+        /// yields no elements.
         /// </summary>
         public static IEnumerable<Element> GetElements(this Document document, BuiltInCategory builtInCategory, ElementFilter filter, ICollection<ElementId> elementIds = null, bool filterByExcludingUnsafeFamilyInstanceOrSymbol = true)
         {
@@ -204,7 +204,7 @@ namespace MelleVik.Common
 
         public static Family GetFirstOrDefaultFamily(this Document document, BuiltInCategory builtInCategory, string familyName)
         {
-            return document.GetAll<Family>(builtInCategory).FirstOrDefault(f => f.Name == familyName);
+            return document.GetAll<Family>().FirstOrDefault(f => f.Name == familyName && f.FamilyCategory != null && f.FamilyCategory.Id.Equals(new ElementId(builtInCategory)));
         }
 
         public static FamilySymbol GetFirstOrDefaultFamilySymbol(this Document document, BuiltInCategory builtInCategory, string familyName)
@@ -299,6 +299,11 @@ namespace MelleVik.Common
         {
             FilteredElementCollector collector = null;
             List<ElementId> unsafeElementIds = new List<ElementId>();
+            if (elementIds != null && elementIds.Count == 0)
+            {
+                // An empty id set matches no element; no element is both a type and not a type.
+                return new FilteredElementCollector(document).WherePasses(new LogicalAndFilter(new ElementIsElementTypeFilter(false), new ElementIsElementTypeFilter(true)));
+            }
             if (elementIds != null)
             {
                 // Limiting to elementIds keeps the unsafe-item scan to the same id set.

@@ -161,6 +161,9 @@ namespace Autodesk.Revit.DB
 
         public bool IsInPlace { get; internal set; }
 
+        /// <summary>The category of the elements the family makes.</summary>
+        public Category FamilyCategory { get; internal set; }
+
         /// <summary>The family symbols of the document that belong to this family.</summary>
         public ISet<ElementId> GetFamilySymbolIds() =>
             new HashSet<ElementId>(Document?.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id) ?? Enumerable.Empty<ElementId>());
