@@ -1047,9 +1047,9 @@ namespace MelleVik.Common
                     try
                     {
                         var paramValue = ParameterHelper.GetParameterValue(parameter);
-                        // Convert.ToInt16 throws for values outside -32768..32767, and the catch
-                        // then returns false even for a real integer match.
-                        if (parameter.AsInteger() == Convert.ToInt16(value))
+                        // Convert.ToInt32 throws for text that is not a whole number in the int
+                        // range, and the catch then returns false.
+                        if (parameter.AsInteger() == Convert.ToInt32(value))
                         {
                             return true;
                         }
