@@ -86,7 +86,7 @@ namespace MelleVik.HELPERS
 			// A hit in a link resolves to the link instance in the host, so the element itself is
 			// read from the link document through LinkedElementId.
 			Document doc = (revitElement is RevitLinkInstance) ? (revitElement as RevitLinkInstance).GetLinkDocument() : _doc;
-			Element linkedElement = doc.GetElement(reference.LinkedElementId);
+			Element linkedElement = (revitElement is RevitLinkInstance) ? doc.GetElement(reference.LinkedElementId) : revitElement;
 			XYZ globalPoint = reference?.GlobalPoint;
 
 			// Horizontal distance is strictly under maximumRadius and rise at most maximumZOffset.
