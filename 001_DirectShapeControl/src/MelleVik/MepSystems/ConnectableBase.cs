@@ -287,7 +287,7 @@ namespace MelleVik.MepSystems
 
                 // Ultimately, If Element is a Conduit or a Conduit Fitting return Electrical
                 if (element is Conduit || 
-                    (element is FamilyInstance && element.Category.Equals(BuiltInCategory.OST_ConduitFitting)))
+                    (element is FamilyInstance && element.Category.Id.Equals(new ElementId(BuiltInCategory.OST_ConduitFitting))))
                 {
                     return "Electrical";
                 }
@@ -357,7 +357,7 @@ namespace MelleVik.MepSystems
                 XYZ dir = (centerLineCurves[0].GetEndPoint(1) - centerLineCurves[0].GetEndPoint(0)).Normalize();
                 // Vertical runs are left unprojected because crossing with BasisZ would give a
                 // zero vector there.
-                if (!dir.IsAlmostEqualTo(XYZ.BasisZ, 0.0026041666666666665))
+                if (!dir.IsAlmostEqualTo(XYZ.BasisZ, 0.0026041666666666665) && !dir.IsAlmostEqualTo(XYZ.BasisZ.Negate(), 0.0026041666666666665))
                 {
                     XYZ perpDir = dir.CrossProduct(XYZ.BasisZ).Normalize();
                     // The plane holds the run direction and its horizontal perpendicular, so
