@@ -49,10 +49,9 @@ namespace MelleVik.MepSystems
                         {
                             isAllowed = true;
                         }
-                        // This block runs even when the straight check above already passed, so a
-                        // straight piping fabrication part is accepted when either flag is set.
+                        // Straight piping fabrication parts are governed by the pipe flag above alone.
                         // Hangers are excluded from the fitting path.
-                        if (isAllowPipeFitting && !fab.IsAHanger())
+                        if (isAllowPipeFitting && !fab.IsAHanger() && !fab.IsAStraight())
                         {
                             if ((fab.DomainType.Equals(ConnectorDomainType.Piping)))
                             {
