@@ -292,13 +292,15 @@ namespace MelleVik.MepSystems {
         /// Current Connectable that will be worked on and have its start and end connection points updated.
         /// </param>
         static void FindStartAndEndConnectionPoints(List<ConnectableBase> connectableList, int connectableIndex) {
-            // Assumes at least two connection points; a part with fewer throws here, and the whole
-            // build falls back to an empty list.
+            // A part with a single connection point starts and ends at that point and is not
+            // oriented further.
             List<XYZ> connectionPointList =
                 connectableList[connectableIndex].GetConnectionPoints().ToPointList();
 
             connectableList[connectableIndex].ConnectionStartPoint = connectionPointList[0];
-            connectableList[connectableIndex].ConnectionEndPoint = connectionPointList[1];
+            connectableList[connectableIndex].ConnectionEndPoint = connectionPointList[connectionPointList.Count > 1 ? 1 : 0];
+            if (connectionPointList.Count < 2)
+                return;
 
             //If not the first item in the list, check previous part
             if (connectableIndex > 0) {
@@ -346,9 +348,10 @@ namespace MelleVik.MepSystems {
             ref List<Element> ductPartList, ref List<Element> pipePartList) {
 
             bool found = false;
+            bool alreadyAdded = false;
 
-            // A part already in its list has been traversed before, so returning here stops the
-            // same part from being walked twice.
+            // A part already in its list has been traversed before unless it is a junction, so
+            // only a junction already in its list is walked again.
             if (configuration.CableTrayConnectableFactory != null && cableTrayFilter.AllowElement(element)) {
                 found = true;
 
@@ -357,7 +360,7 @@ namespace MelleVik.MepSystems {
                     cableTrayPartList.Add(element);
                 }
                 else {
-                    return;
+                    alreadyAdded = true;
                 }
             }
 
@@ -369,7 +372,7 @@ namespace MelleVik.MepSystems {
                     conduitPartList.Add(element);
                 }
                 else {
-                    return;
+                    alreadyAdded = true;
                 }
             }
 
@@ -381,7 +384,7 @@ namespace MelleVik.MepSystems {
                     ductPartList.Add(element);
                 }
                 else {
-                    return;
+                    alreadyAdded = true;
                 }
 
             }
@@ -394,7 +397,7 @@ namespace MelleVik.MepSystems {
                     pipePartList.Add(element);
                 }
                 else {
-                    return;
+                    alreadyAdded = true;
                 }
             }
 
@@ -453,6 +456,8 @@ namespace MelleVik.MepSystems {
                 // Sorted connectors give a fixed traversal order, and with it a fixed order of
                 // parts in the lists.
                 var sortedConnectors = Connectors.GetConnectorsSortedById(connectorManager, true);
+                if (alreadyAdded && sortedConnectors.Count(c => c.ConnectorType.Equals(ConnectorType.End)) <= 2)
+                    return;
                 foreach (var connector in sortedConnectors) {
                     TraverseConnectionAndAddToPartLists(element, connector, configuration,
                         ref cableTrayPartList, ref conduitPartList, ref ductPartList, ref pipePartList,
