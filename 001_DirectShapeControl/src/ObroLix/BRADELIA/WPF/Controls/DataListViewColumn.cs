@@ -90,9 +90,9 @@ namespace ObroLix.BRADELIA.WPF.Controls
                 }
                 else
                 {
-                    // Leaving the gripper sets a global Arrow override rather than clearing it, so
-                    // the arrow cursor stays forced app-wide until something else resets it.
-                    System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                    // Leaving the gripper clears the override, so controls show their own cursors
+                    // again.
+                    System.Windows.Input.Mouse.OverrideCursor = null;
                 }
             }
             catch (Exception ex)
@@ -123,7 +123,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
                     // The previously sorted column gives back the 20 pixels of width that were
                     // added for its arrow. For example, a header of 120 grows to 140 when sorted
                     // and shrinks back to 120 when another header is clicked.
-                    this.ParentListView.CurrentSortedColumn.Column.Width = this.ParentListView.CurrentSortedColumn.Width - 20;
+                    this.ParentListView.CurrentSortedColumn.Column.Width = this.ParentListView.CurrentSortedColumn.ActualWidth - 20;
                 }
 
                 // Width is added only when the sorted column changes, so repeated clicks on the
