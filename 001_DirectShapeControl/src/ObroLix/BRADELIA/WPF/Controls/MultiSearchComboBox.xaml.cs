@@ -72,6 +72,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
 		public MultiSearchComboBox()
 		{
 			MultiSearchViewModel = new MultiSearchComboBox_ViewModel();
+			SetCurrentValue(SelectedValuesProperty, new ObservableCollection<MultiSearchComboBoxItem>());
 
 			this.MergeBradeLiaResourceDictionary();
 
