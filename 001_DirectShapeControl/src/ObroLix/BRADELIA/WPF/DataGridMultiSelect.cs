@@ -45,7 +45,7 @@ namespace ObroLix.BRADELIA.WPF
         }
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
-            base.PrepareContainerForItemOverride(element, item as MultiSelectListBoxItem);
+            base.PrepareContainerForItemOverride(element, item);
         }
 
 
