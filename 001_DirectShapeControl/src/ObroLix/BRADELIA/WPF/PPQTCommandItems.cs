@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
@@ -180,7 +181,7 @@ namespace ObroLix.BRADELIA.WPF
                         {
                             // A non-string value is written out as its text, so 3.5 gives [col] =
                             // 3.5.
-                            s = string.Format("[{0}] = {1}", Column, obj);
+                            s = string.Format(CultureInfo.InvariantCulture, obj is DateTime ? "[{0}] = #{1}#" : "[{0}] = {1}", Column, obj);
                         }
                         ss.Add(s);
                     }
