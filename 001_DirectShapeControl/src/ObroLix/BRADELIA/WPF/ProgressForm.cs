@@ -102,7 +102,7 @@ namespace ObroLix.BRADELIA.WPF
         private long _stepTime => _stepTimer.ElapsedMilliseconds;
         const int _minTime = 200;
 
-        private int _current = 1;
+        private int _current = 0;
         System.Diagnostics.Stopwatch _stepTimer = System.Diagnostics.Stopwatch.StartNew();
 
         /// <summary>
@@ -161,7 +161,11 @@ namespace ObroLix.BRADELIA.WPF
             // This is hooked before InitializeComponent, so setting the XAML content also merges
             // the shared resource dictionary.
             var dpd = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ContentControl.ContentProperty, typeof(Window));
-            if (dpd != null) dpd.AddValueChanged(this, OnWindowContentChanged);
+            if (dpd != null)
+            {
+                dpd.AddValueChanged(this, OnWindowContentChanged);
+                Closed += (s, e) => dpd.RemoveValueChanged(this, OnWindowContentChanged);
+            }
 
             ViewModel = viewModel;
             DataContext = ViewModel;
