@@ -276,7 +276,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
         {
             var propertyOrTextViewMatchingPropertyComparer = new PropertyOrTextViewHasEqualPropertyEqualityComparer();
             foreach (var settingsProperty in DataMapperRules.SelectMany(dataMapperRule =>
-                                            dataMapperRule.SourceItems.Where(propertyOrTextView => !propertyOrTextView.IsTextEntry)))
+                                            dataMapperRule.SourceItems.Where(propertyOrTextView => propertyOrTextView != null && !propertyOrTextView.IsTextEntry)))
             {
                 var matchingModelProperty = this.AllSourceItems.FirstOrDefault(
                         modelProperty => propertyOrTextViewMatchingPropertyComparer.Equals(modelProperty, settingsProperty));
