@@ -209,7 +209,7 @@ namespace ObroLix.DrawingAndProductivity
 		/// </summary>
 		public DataMapperAutomationRule CloneDataMapperAutomationRule()
 		{
-			var clone = new DataMapperAutomationRule() { RuleName = RuleName, DataMapperRuleID = DataMapperRuleID };
+			var clone = new DataMapperAutomationRule() { RuleName = RuleName, DataMapperRuleID = DataMapperRuleID, SourceDataUsesPostCommandValues = SourceDataUsesPostCommandValues };
 			foreach (var b in RunsBeforeSelection)
 			{
 				clone.RunsBeforeSelection.Add(b.CloneEnumViewer());
