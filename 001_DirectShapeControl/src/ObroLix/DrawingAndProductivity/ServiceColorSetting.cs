@@ -135,5 +135,14 @@ namespace ObroLix.DrawingAndProductivity
             // are equal even when their colors differ. A null ServiceName on either side throws.
             return this.ServiceName.ToLower() == serviceColorSetting.ServiceName.ToLower();
         }
+
+        /// <summary>
+        /// GetHashCode Function
+        /// </summary>
+        /// <returns>A hash code matching the ServiceName comparison used by Equals.</returns>
+        public override int GetHashCode()
+        {
+            return this.ServiceName?.ToLower().GetHashCode() ?? 0;
+        }
     }
 }

@@ -79,6 +79,14 @@ namespace ObroLix.DrawingAndProductivity
             // flags.
             return this.SpoolId == _setting.SpoolId;
         }
+
+        /// <summary>
+        /// Hash of the SpoolId, the one value Equals compares.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return this.SpoolId.GetHashCode();
+        }
     }
 
     /// <summary>
