@@ -123,6 +123,7 @@ namespace ObroLix.DrawingAndProductivity.UI
             // the list is also an index in the collection.
             var oldIndex = listBox.Items.IndexOf(draggedItem);
             var newIndex = listBox.Items.IndexOf(targetItem);
+            if (oldIndex < 0 || newIndex < 0) return;
             rule.SourceItems.Move(oldIndex, newIndex);
 
             int index = 1;
