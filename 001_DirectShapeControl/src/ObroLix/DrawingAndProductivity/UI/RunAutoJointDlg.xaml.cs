@@ -96,6 +96,8 @@ namespace ObroLix.DrawingAndProductivity.UI
             switch (e.Key)
             {
                 case Key.Return:
+                    btnOK_Click(sender, e);
+                    break;
                 case Key.Escape:
                     this.Close();
                     break;
