@@ -273,7 +273,7 @@ namespace ObroLix.DrawingAndProductivity.UI
                 SourceName + _csvDelimiter +
                 UniqueId + _csvDelimiter +
                 Material + _csvDelimiter +
-                Weight.ToString() + _csvDelimiter +
+                Weight.ToString(System.Globalization.CultureInfo.InvariantCulture) + _csvDelimiter +
                 Center + _csvDelimiter;
         }
 
