@@ -83,8 +83,8 @@ namespace ObroLix.FieldPoints.PointManager.UI
         }
 
         /// <summary>
-        /// Paste bypasses PreviewTextInput, so the pasted text is merged at the caret and
-        /// normalized here, then the default paste is cancelled.
+        /// Paste bypasses PreviewTextInput, so the pasted text replaces the selection (or goes in
+        /// at the caret) and is normalized here, then the default paste is cancelled.
         /// </summary>
         private void prefixTextBox_Pasting(object sender, DataObjectPastingEventArgs e)
         {
@@ -94,8 +94,8 @@ namespace ObroLix.FieldPoints.PointManager.UI
                 string pastingText = e.DataObject.GetData(typeof(string)) as string;
                 if (pastingText != null) 
                 {
-                    string tbNewText = tb.Text;
-                    int caretPosition = tb.CaretIndex;
+                    string tbNewText = tb.Text.Remove(tb.SelectionStart, tb.SelectionLength);
+                    int caretPosition = tb.SelectionStart;
                     tbNewText = tbNewText.Insert(caretPosition, pastingText);
 
                     var normalizedText = normalizeText(tbNewText);
