@@ -65,13 +65,9 @@ namespace ObroLix.FieldPoints
             _surveyPointCoord = new XYZ(surveyPoint.get_Parameter(BuiltInParameter.BASEPOINT_EASTWEST_PARAM).AsDouble(), surveyPoint.get_Parameter(BuiltInParameter.BASEPOINT_NORTHSOUTH_PARAM).AsDouble(), surveyPoint.get_Parameter(BuiltInParameter.BASEPOINT_ELEVATION_PARAM).AsDouble());
 
 
-            // The name map is static and built only once, so it is shared by all instances and
-            // documents and is not refreshed when locations change. Duplicate location names make
-            // ToDictionary throw.
-            if (_locationMappings == null || _locationMappings.Count == 0)
-            {
-                _locationMappings = _doc.ProjectLocations.OfType<ProjectLocation>().ToDictionary(p => GetProjectLocationKey(p), p => p);
-            }
+            // The name map is rebuilt on every call, so it always reflects this document and its
+            // current locations. Duplicate location names make ToDictionary throw.
+            _locationMappings = _doc.ProjectLocations.OfType<ProjectLocation>().ToDictionary(p => GetProjectLocationKey(p), p => p);
 
             bool _isValidProjectBasePointSelected() =>                 (_projectBasePointCoord != null && coordinateSystemName == ProjectBasePoint);
             bool _isValidSurveyPointSelected() =>                      (_surveyPointCoord != null && coordinateSystemName == SurveyPoint);
@@ -120,10 +116,12 @@ namespace ObroLix.FieldPoints
         }
 
         /// <summary>
-        /// The inverted flag is ignored; this always subtracts the project base point position.
+        /// Not inverted subtracts the project base point position and inverted adds it.
         /// </summary>
         private static XYZ getCoord_ModelOriginPoint(Document doc, XYZ input, bool inverted)
         {
+            if (inverted) return input.Add(_projectBasePointPosition);
+
             return input.Subtract(_projectBasePointPosition);
         }
 
