@@ -27,8 +27,8 @@ namespace ObroLix.HELPERS
 
         /// <summary>
         /// Completes its TaskCompletionSource with the function's result. On any exception it
-        /// completes with default(T) rather than faulting, so awaiting callers never see the
-        /// exception.
+        /// completes with default(T) rather than faulting, unless faultOnError is set, in which
+        /// case the task faults with the exception.
         /// </summary>
         private class RevitTask<T> : IRevitTask
         {
@@ -37,12 +37,14 @@ namespace ObroLix.HELPERS
 
             private readonly Func<T> function;
             private readonly TaskCompletionSource<T> taskCompletionSource;
+            private readonly bool faultOnError;
 
-            public RevitTask(Document document, Func<T> function, TaskCompletionSource<T> taskCompletionSource)
+            public RevitTask(Document document, Func<T> function, TaskCompletionSource<T> taskCompletionSource, bool faultOnError = false)
             {
                 Document = document;
                 this.function = function;
                 this.taskCompletionSource = taskCompletionSource;
+                this.faultOnError = faultOnError;
             }
 
             public void Run()
@@ -55,16 +57,21 @@ namespace ObroLix.HELPERS
                 catch (Exception exception)
                 {
                     Log.Instance.Error(exception);
-                    // A failure sets default instead of an exception, so for RaiseAsync(Action) a
-                    // failure shows up as false.
-                    taskCompletionSource.TrySetResult(default);
+                    // A failure sets default instead of an exception, unless faultOnError is set.
+                    if (faultOnError)
+                        taskCompletionSource.TrySetException(exception);
+                    else
+                        taskCompletionSource.TrySetResult(default);
                 }
             }
 
             public void Fail(Exception exception)
             {
                 Log.Instance.Error(exception);
-                taskCompletionSource.TrySetResult(default);
+                if (faultOnError)
+                    taskCompletionSource.TrySetException(exception);
+                else
+                    taskCompletionSource.TrySetResult(default);
             }
         }
 
@@ -206,7 +213,7 @@ namespace ObroLix.HELPERS
                 action.Invoke();
                 return true;
             };
-            var task = new RevitTask<bool>(document, func, taskCompletionSource);
+            var task = new RevitTask<bool>(document, func, taskCompletionSource, true);
             tasksQueue.Enqueue(task);
             externalEvent?.Raise();
 
