@@ -53,7 +53,7 @@ namespace ObroLix.HELPERS.Application
             {
                 int result;
                 if (!int.TryParse(Instance.GetValue(ObroLix.HELPERS.Application.BimProExtensibleStorageManager.Settings.JobID)
-                        .ToString(), out result))
+                        ?.ToString(), out result))
                 {
                     return 0;
                 }
@@ -475,12 +475,12 @@ namespace ObroLix.HELPERS.Application
         /// </summary>
         internal void RemoveExtensibleStorageData(Document doc)
         {
-            this._currentStorageData = new ExtensibleStorageData(doc);
+            ExtensibleStorageData removedData = new ExtensibleStorageData(doc);
 
-            if (_extensibleStorageDatas.Contains(this._currentStorageData))
+            if (_extensibleStorageDatas.Contains(removedData))
             {
                 foreach (ExtensibleStorageData data in _extensibleStorageDatas.Where(data =>
-                             data.IsValid() && data.DocumentTitle == _currentStorageData.DocumentTitle).ToList())
+                             data.IsValid() && data.DocumentTitle == removedData.DocumentTitle).ToList())
                 {
                     _extensibleStorageDatas.Remove(data);
                 }
