@@ -8,16 +8,17 @@ namespace ObroLix.HELPERS.Application
     public class TransactionData
     {
         // use a Guid due to some newly opened Revit document have overlapping transaction IDs
-        public Guid Id { get; private set; }
-        public string Operation { get; private set; }
-        public string Name { get; private set; }
-        public List<string> AddedUniqueIdElementInfos { get; private set; }
-        public List<string> ModifiedUniqueIdElementInfos { get; private set; }
-        public List<string> RemovedUniqueIdElementInfos { get; private set; }
+        [JsonProperty] public Guid Id { get; private set; }
+        [JsonProperty] public string Operation { get; private set; }
+        [JsonProperty] public string Name { get; private set; }
+        [JsonProperty] public List<string> AddedUniqueIdElementInfos { get; private set; }
+        [JsonProperty] public List<string> ModifiedUniqueIdElementInfos { get; private set; }
+        [JsonProperty] public List<string> RemovedUniqueIdElementInfos { get; private set; }
 
         /// <summary>
         /// Each instance gets a new Guid and empty lists.
         /// </summary>
+        [JsonConstructor]
         private TransactionData()
         {
             Id = Guid.NewGuid();
