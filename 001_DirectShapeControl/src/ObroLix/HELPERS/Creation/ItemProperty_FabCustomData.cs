@@ -66,7 +66,8 @@ namespace ObroLix.HELPERS.Creation
             switch (FabDataType)
             {
                 case FabricationCustomDataType.Text:
-                    FabPart.SetPartCustomDataText(CustomPartId, this.Value.ToString());
+                    if (this.Value != null)
+                        FabPart.SetPartCustomDataText(CustomPartId, this.Value.ToString());
                     break;
 
                 case FabricationCustomDataType.Integer:
