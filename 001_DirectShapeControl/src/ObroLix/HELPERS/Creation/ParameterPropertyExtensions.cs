@@ -13,6 +13,8 @@ namespace ObroLix.HELPERS.Creation
     {
         public static HashSet<ElementId> ProjectParameterIdsCache;
 
+        private static Document _projectParameterIdsDocument;
+
         /// <summary>
         /// Returns null when the parameter is missing or has no value, so callers cannot tell an
         /// unset parameter from an absent one.
@@ -87,15 +89,15 @@ namespace ObroLix.HELPERS.Creation
         }
 
         /// <summary>
-        /// Filled once per process from whichever document is passed first and then reused for
-        /// every document, including when that first call got null or a family document and left it
-        /// empty.
+        /// Filled from the document passed and reused while the same document is passed again,
+        /// including when that call got null or a family document and left it empty.
         /// </summary>
         public static HashSet<ElementId> GetAllProjectParameterIds(this Document document)
         {
-            if (ProjectParameterIdsCache is null)
+            if (ProjectParameterIdsCache is null || !Equals(_projectParameterIdsDocument, document))
             {
                 ProjectParameterIdsCache = new();
+                _projectParameterIdsDocument = document;
 
                 if (document is null || document.IsFamilyDocument)
                     return ProjectParameterIdsCache;
@@ -228,7 +230,7 @@ namespace ObroLix.HELPERS.Creation
             return parameter.StorageType switch
             {
                 StorageType.Integer   => parameter.Set(value),
-                StorageType.Double    => parameter.Set(value),
+                StorageType.Double    => parameter.Set((double)value),
                 StorageType.String    => parameter.Set(displayValue ?? value.ToString()),
                 StorageType.ElementId => parameter.Set(ElementIdUtils.New(value)),
                 _                     => false
