@@ -233,8 +233,8 @@ namespace ObroLix.HELPERS.Creation
 			=> element as FabricationPart;
 
 		/// <summary>
-		/// Class properties are cached per calling class name; later elements rebuild entries from
-		/// the cached property info against their own source object.
+		/// Class properties are cached per calling class name and source object type; later elements
+		/// rebuild entries from the cached property info against their own source object.
 		/// </summary>
 		private List<ItemProperty_Class> getElementClassProperties(Element element)
 		{
@@ -253,9 +253,10 @@ namespace ObroLix.HELPERS.Creation
 
 					if (classInstance != null)
 					{
-						if (classPropertiesByType.ContainsKey(typeName))
+						var cacheKey = typeName + "|" + classInstance.GetType().FullName;
+						if (classPropertiesByType.ContainsKey(cacheKey))
 						{
-							var itemProperties = classPropertiesByType[typeName];
+							var itemProperties = classPropertiesByType[cacheKey];
 							var classProperties = itemProperties.Select(p => ItemProperty_Class.Create(classInstance, typeName, p.PropertyInfo, p.PropertySource));
 							result.AddRange(classProperties);
 						}
@@ -267,7 +268,7 @@ namespace ObroLix.HELPERS.Creation
 							if (classProperties != null && classProperties.Any())
 							{
 								result.AddRange(classProperties);
-								classPropertiesByType[typeName] = classProperties.ToList();
+								classPropertiesByType[cacheKey] = classProperties.ToList();
 							}
 						}
 					}
