@@ -138,12 +138,12 @@ namespace ObroLix.HELPERS
 
             void process()
             {
-                // When pre-command values were captured, only those stored values are written and
-                // the post-command rules are not run here at all, even those that read
-                // post-command values.
+                // When pre-command values were captured, those stored values are written and only
+                // the post-command rules that read post-command values are run here.
                 if (PreCommandValuesRequired)
                 {
                     wrapInTransaction(() => UpdatePropertiesInModel(PreCommandValues));
+                    processAutomationRules(PostCommand_AutomationRules.Where(x => x.SourceDataUsesPostCommandValues), elementDataPool, elementDataPool.Objects);
                     return;
                 }
 
@@ -163,11 +163,12 @@ namespace ObroLix.HELPERS
                 return;
             }
 
-            // Same rule as the overload without an element list: stored pre-command values take
-            // precedence and end the post-command step.
+            // Same rule as the overload without an element list: stored pre-command values are
+            // written, then only rules that read post-command values are run.
             if (PreCommandValuesRequired)
             {
                 wrapInTransaction(() => UpdatePropertiesInModel(PreCommandValues));
+                processAutomationRules(PostCommand_AutomationRules.Where(x => x.SourceDataUsesPostCommandValues), elementDataPool, elementDataPool.GetElementDataSets(elementsToProcess.AsList()));
                 return;
             }
 
