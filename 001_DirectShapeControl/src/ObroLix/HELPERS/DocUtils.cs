@@ -476,8 +476,8 @@ namespace ObroLix.HELPERS
         }
 
         /// <summary>
-        /// Removes bindings whose names are in either name list, plus shared parameters whose GUID
-        /// is in the keep list. Any other binding is left in place.
+        /// Removes bindings whose names are in the removal list, except names in the keep list and
+        /// shared parameters whose GUID is in the keep list. Any other binding is left in place.
         /// </summary>
         public static void ClearUnusedParameters(Document doc)
         {
@@ -543,20 +543,15 @@ namespace ObroLix.HELPERS
             {
                 foreach (var definition in paramMapKvp.Value)
                 {
-                    // Definitions not matched by name fall through only when they are shared
-                    // parameters with a listed GUID; non-internal and non-shared definitions are
-                    // skipped.
-                    if (!customBimProNamesToKeep.Contains(paramMapKvp.Key) && !deprecatedFPNamesToRemove.Contains(paramMapKvp.Key))
-                    {
-                        if (!(definition is InternalDefinition internalDefinition))
-                            continue;
+                    // Definitions with a kept name, or shared parameters with a listed GUID, are
+                    // skipped; only definitions named in the removal list fall through.
+                    if (customBimProNamesToKeep.Contains(paramMapKvp.Key) || !deprecatedFPNamesToRemove.Contains(paramMapKvp.Key))
+                        continue;
 
-                        if (!(doc.GetElement(internalDefinition.Id) is SharedParameterElement sharedParameter))
-                            continue;
-
-                        if (!guidsToKeep.Contains(sharedParameter.GuidValue.ToString()))
-                            continue;
-                    }
+                    if (definition is InternalDefinition internalDefinition
+                        && doc.GetElement(internalDefinition.Id) is SharedParameterElement sharedParameter
+                        && guidsToKeep.Contains(sharedParameter.GuidValue.ToString()))
+                        continue;
 
                     doc.ParameterBindings.Remove(definition);
                 }
