@@ -119,10 +119,10 @@ namespace ObroLix.HELPERS {
                         BoundingBoxXYZ oletBBXYZ = olet.get_BoundingBox(null);
                         List<Element> mainStraightCandidates = ElementSelections.GetElements(doc, oletBBXYZ, proximityElementFilter);
 
-                        // With several straights in range the one whose line projects farthest
-                        // from the primary connector is chosen, as OrderByDescending puts the
-                        // largest distance first; a straight with no location line sorts last.
-                        Element mainStraight = mainStraightCandidates.Count == 0 ? null : mainStraightCandidates.Count == 1 ? mainStraightCandidates.First() : mainStraightCandidates.OrderByDescending(p => p.GetLocationCurveLine()?.Project(oletMainConnector.Origin)?.Distance).First();
+                        // With several straights in range the one whose line projects nearest
+                        // to the primary connector is chosen, as OrderBy puts the smallest
+                        // distance first; a straight with no location line sorts last.
+                        Element mainStraight = mainStraightCandidates.Count == 0 ? null : mainStraightCandidates.Count == 1 ? mainStraightCandidates.First() : mainStraightCandidates.OrderBy(p => p.GetLocationCurveLine()?.Project(oletMainConnector.Origin)?.Distance ?? double.MaxValue).First();
                         if (mainStraight != null)
                             mainOletConnectablePairs.Add((mainStraight, olet));
                     }
@@ -185,19 +185,22 @@ namespace ObroLix.HELPERS {
             }
             #endregion
 
-            if (olet is FabricationPart oletFabPart && mainStraight is FabricationPart) {
-                // The branch direction is read before placing because PlaceAsTap moves the olet,
-                // and the difference in direction gives the rotation that undoes that.
-                System.Numerics.Vector3 oletBranchDir = oletBranchEnd.CoordinateSystem.BasisZ.AsVector3(9);
-                FabricationPart.PlaceAsTap(doc, oletBranchStart, mainWayStart, offset, 0, 0);
-                System.Numerics.Vector3 rotEndDir = oletBranchEnd.CoordinateSystem.BasisZ.AsVector3(9);
-                Angle rotationAngle = ScalarFunctions.AngleTo_Signed(oletBranchDir, rotEndDir);
-                FabricationPart.RotateConnectedTap(doc, oletFabPart, rotationAngle[AngleUnits.Radians], 0);
+            try {
+                if (olet is FabricationPart oletFabPart && mainStraight is FabricationPart) {
+                    // The branch direction is read before placing because PlaceAsTap moves the olet,
+                    // and the difference in direction gives the rotation that undoes that.
+                    System.Numerics.Vector3 oletBranchDir = oletBranchEnd.CoordinateSystem.BasisZ.AsVector3(9);
+                    FabricationPart.PlaceAsTap(doc, oletBranchStart, mainWayStart, offset, 0, 0);
+                    System.Numerics.Vector3 rotEndDir = oletBranchEnd.CoordinateSystem.BasisZ.AsVector3(9);
+                    Angle rotationAngle = ScalarFunctions.AngleTo_Signed(oletBranchDir, rotEndDir);
+                    FabricationPart.RotateConnectedTap(doc, oletFabPart, rotationAngle[AngleUnits.Radians], 0);
+                }
             }
-
-            // Reconnect Disconnected OtherSide Connections
-            foreach ((Connector, Connector) connectorPair in disconnectedPairs) {
-                connectorPair.Item1.ConnectTo(connectorPair.Item2);
+            finally {
+                // Reconnect Disconnected OtherSide Connections
+                foreach ((Connector, Connector) connectorPair in disconnectedPairs) {
+                    connectorPair.Item1.ConnectTo(connectorPair.Item2);
+                }
             }
         }
 
@@ -231,10 +234,10 @@ namespace ObroLix.HELPERS {
                         if (connectorData.Key != remCon.Key
                             && connectorData.Value.Owner.Id != remCon.Value.Owner.Id // Not part of same owner's loop
                             && !IsDictionaryContains(connectorIdPairs, remCon.Key) && connectorData.Value.Origin.IsAlmostEqualTo(remCon.Value.Origin)) {
-                            // The inner loop does not break here, so a third connector at the same
-                            // point adds a second entry with the same key and Dictionary.Add
-                            // throws.
+                            // The inner loop stops at the first match, so a third connector at the
+                            // same point does not add a second entry with the same key.
                             connectorIdPairs.Add(connectorData.Key, remCon.Key);
+                            break;
                         }
                     }
                     progressForm.Increment();
