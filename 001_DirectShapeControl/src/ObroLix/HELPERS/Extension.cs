@@ -276,7 +276,7 @@ namespace ObroLix.HELPERS
                               tProdName.Contains("wol");
 
             }
-            else if (tFamName.Contains("coup") && tFamName.Contains("half"))
+            if (tFamName.Contains("coup") && tFamName.Contains("half"))
             {
                 // This is not really an o-let - valve , but it is a half coupling.
                 // PipeMetalWeldoletStub.rfa "Pipe Style Weldolet Station Drain Build"
