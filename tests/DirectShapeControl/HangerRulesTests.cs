@@ -13,6 +13,8 @@ using Newtonsoft.Json;
 using Rules;
 using Rules.Model;
 using Xunit;
+using RodTopHardware = DirectShapeModel.Enums.RodTopHardware;
+using WireRodTypes = Rules.Enums.WireRodTypes;
 
 namespace BIMPro.Tests.DirectShapeControl
 {
@@ -84,6 +86,20 @@ namespace BIMPro.Tests.DirectShapeControl
 
             Assert.Equal("Clevis", rule.Conditions[HangerRuleAssignment.SINGLE].Single().HangerType);
             Assert.Empty(rule.Conditions[HangerRuleAssignment.MUlTIPLE]);
+        }
+
+        // A cloned condition keeps the rod and top hardware that were set up in it.
+        [Fact]
+        public void ClonedConditionKeepsItsRodAndTopHardware()
+        {
+            var condition = new HangerPlacementRulesCondition { HangerType = "Clevis", Size = Inches("1\""), WireRod = WireRodTypes.ROD, RodAbbreviation = "AR", RodTopHardware = RodTopHardware.Clamp, CenterBeamClamp = RodTopHardware.Clamp };
+
+            var copy = (HangerPlacementRulesCondition)condition.Clone();
+
+            Assert.Equal(WireRodTypes.ROD, copy.WireRod);
+            Assert.Equal("AR", copy.RodAbbreviation);
+            Assert.Equal(RodTopHardware.Clamp, copy.RodTopHardware);
+            Assert.Equal(RodTopHardware.Clamp, copy.CenterBeamClamp);
         }
 
         // A rule set up in the rules window holds the category, services and part materials that
