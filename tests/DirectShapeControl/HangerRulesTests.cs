@@ -155,6 +155,17 @@ namespace BIMPro.Tests.DirectShapeControl
             Assert.Single(rule.ParametersRules);
         }
 
+        // A parameter rule naming a project parameter that the model does not hold does not
+        // match; rule matching goes on.
+        [Fact]
+        public void ParameterRuleOnAParameterTheModelDoesNotHoldDoesNotMatch()
+        {
+            var pipe = new Autodesk.Revit.DB.Document("Model.rvt").AddElement(new Autodesk.Revit.DB.Element());
+            var rule = new ParametersRule { Parameter = new FabParameter(4242, "Service Tag", string.Empty) };
+
+            Assert.False(PlacementRulesUtils.ParametersAreVaildForSysMep(new List<ParametersRule> { rule }, pipe));
+        }
+
         // A new rule set takes the first free number after its name.
         [Fact]
         public void NewRuleSetNameSkipsNamesAlreadyTaken()
