@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using DirectShapeManagement.Models;
+using DirectShapeManagement.Serializers.Settings;
 using DirectShapeManagement.Utils;
+using DirectShapeManagement.ViewModels;
 using HangerWorksPro_Revit.Settings;
 using Xunit;
 
@@ -35,6 +37,15 @@ namespace BIMPro.Tests.DirectShapeModel
             var numbered = two.GetListOfValues().ToList();
             Assert.Equal(new[] { "Rod Size 1", "Total Rod Length 1", "Rod Extension 1", "Rod Size 2", "Total Rod Length 2", "Rod Extension 2" }, numbered.Select(item => item.Key));
             Assert.Equal("1/2\"", numbered[3].Value);
+        }
+
+        // The export header numbers every name of an item, so no two columns share a name.
+        [Fact]
+        public void ExportHeaderNumbersEveryNameOfEachItem()
+        {
+            var settings = new MonoHangerReportSerializingSettings(new List<IHangerReportDlg_ViewModel>()) { Rods = 2 };
+
+            Assert.Contains("Rod Size 1,Total Rod Length 1,Rod Extension 1,Rod Size 2,Total Rod Length 2,Rod Extension 2,", settings.GetHeader());
         }
 
         // A report with fewer items than the widest one still fills every column, with empty
