@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DirectShapeManagement.Models;
 using DirectShapeManagement.Serializers.Settings;
+using DirectShapeManagement.Serializers.Settings.TwoRodsSinglePipeSettings;
 using DirectShapeManagement.Utils;
 using DirectShapeManagement.ViewModels;
 using HangerWorksPro_Revit.Settings;
@@ -46,6 +47,21 @@ namespace BIMPro.Tests.DirectShapeModel
             var settings = new MonoHangerReportSerializingSettings(new List<IHangerReportDlg_ViewModel>()) { Rods = 2 };
 
             Assert.Contains("Rod Size 1,Total Rod Length 1,Rod Extension 1,Rod Size 2,Total Rod Length 2,Rod Extension 2,", settings.GetHeader());
+        }
+
+        // A hanger name holding a comma stays one field of the CSV row.
+        [Fact]
+        public void CsvRowKeepsItsColumnsWhenTheNameHoldsAComma()
+        {
+            var report = new TwoRodsSinglePipeHangerReportDlg_ViewModel
+            {
+                HeaderViewModel = new HangerReportHeader_ViewModel(new ReportHeader("H-1, Level 2", 2, "Clevis", "", "Pipe", "North"), false),
+                ReportBodyViewModel = new TwoRodsSinglePipeHangerReportBody_ViewModel()
+            };
+
+            var row = report.ToCSV(new TRSPReportSerializingSettings(new List<IHangerReportDlg_ViewModel>()));
+
+            Assert.Equal("\"H-1, Level 2\",2,Clevis,,Pipe,North,,,,,", row);
         }
 
         // A report with fewer items than the widest one still fills every column, with empty
