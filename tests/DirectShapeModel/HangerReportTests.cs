@@ -1,10 +1,15 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using BradeLia.Maths.Units;
 using DirectShapeManagement.Models;
 using DirectShapeManagement.Serializers.Settings;
 using DirectShapeManagement.Serializers.Settings.TwoRodsSinglePipeSettings;
 using DirectShapeManagement.Utils;
 using DirectShapeManagement.ViewModels;
+using DirectShapeParameters;
 using HangerWorksPro_Revit.Settings;
 using Xunit;
 
@@ -72,6 +77,25 @@ namespace BIMPro.Tests.DirectShapeModel
             Assert.Equal("a,b,", CSVExportUtils.FormValues(3, new List<string> { "a", "b" }, value => value ?? string.Empty));
             Assert.Equal(",", CSVExportUtils.FormValues(2, new List<string>(), value => value ?? string.Empty));
             Assert.Equal(string.Empty, CSVExportUtils.FormValues(0, new List<string> { "a" }, value => value));
+        }
+
+        // A pipe's row names only the insulation on that pipe: a bare pipe shows none, even when
+        // another pipe of the model is insulated.
+        [Fact]
+        public void PipeRowShowsOnlyTheInsulationOnThatPipe()
+        {
+            var document = new Document(Path.Combine(Path.GetTempPath(), "Insulated pipes model.rvt"));
+            var insulated = document.AddElement(new Pipe());
+            var bare = document.AddElement(new Pipe());
+            PipeInsulation.Create(document, insulated.Id, ElementId.InvalidElementId, 1.0 / 12);
+
+            Assert.Equal(string.Empty, InsulationProbe.Of(bare));
+            Assert.StartsWith("1\"", InsulationProbe.Of(insulated));
+        }
+
+        private class InsulationProbe : StrapHangerParameter_ViewModel
+        {
+            internal static string Of(Element element) => GetInsulation(element, LengthUnits.FractionalInches);
         }
     }
 }
