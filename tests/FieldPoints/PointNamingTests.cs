@@ -20,6 +20,15 @@ namespace BIMPro.Tests.FieldPoints
         }
 
         [Fact]
+        public void ANameWithoutSeparatorKeepsItsWholePrefixAndNumber()
+        {
+            "FP012".GetNamePrefixSuffix(out string prefix, out int number);
+
+            Assert.Equal("FP", prefix);
+            Assert.Equal(12, number);
+        }
+
+        [Fact]
         public void ANameWithoutNumberCountsAsZeroAndNoNameHasNoParts()
         {
             "Layout-".GetNamePrefixSuffix(out string prefix, out int number);
