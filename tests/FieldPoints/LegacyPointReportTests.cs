@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.Revit.DB;
 using BradeLia.Net.Utilities;
 using FieldPoints;
 using ObroLix.FieldPoints;
@@ -84,6 +86,25 @@ namespace BIMPro.Tests.FieldPoints
             Assert.Equal(FieldPointType.Control, back.PointType);
             Assert.Equal("Control Point", back.Status);
             Assert.Equal("No Change", Assert.Single(view.ComparisonViews).ChangeTypeDisplay);
+        }
+
+        [Fact]
+        public void ANestedPointTurnsWithTheInstanceOfTheFamilyItIsIn()
+        {
+            var model = new Document("Model.rvt");
+            var family = model.AddElement(new Family { Name = "Sleeve Rack" });
+            var parent = model.AddElement(new FamilyInstance());
+            parent.Symbol = model.AddElement(new FamilySymbol { Family = family });
+            // The rack stands at (10, 0, 0), turned a quarter turn; its point is 2 along its own X.
+            parent.Transform = Transform.CreateTranslation(new XYZ(10, 0, 0)).Multiply(Transform.CreateRotation(XYZ.BasisZ, Math.PI / 2));
+            Document familyDocument = model.EditFamily(family);
+            var nested = familyDocument.AddElement(new FamilyInstance { Transform = Transform.CreateTranslation(new XYZ(2, 0, 0)) });
+
+            var point = new global::FieldPoints.Revit.FieldPoint(parent, nested);
+
+            Assert.Equal(10, point.X.Value, 9);
+            Assert.Equal(2, point.Y.Value, 9);
+            Assert.Equal(0, point.Z.Value, 9);
         }
     }
 }
