@@ -77,5 +77,17 @@ namespace BIMPro.Tests.Hangers
 
             Assert.Equal(new[] { new List<string> { "A" }, new List<string> { "B" } }, RunIds(runs));
         }
+
+        [Fact]
+        public void AGroupOfJustTheMinimumNumberOfRunsIsOneRack()
+        {
+            var a = new Straight("A", new Vector3(0, 0, 0), new Vector3(10, 0, 0));
+            var beside = new Straight("B", new Vector3(0, 1, 0), new Vector3(10, 1, 0));
+            var runs = new HangerRunSplitter().GetRuns(new List<IHangerSpaceable> { a, beside }).Cast<HangerRun>().ToList();
+
+            var racks = new List<List<HangerRun>> { runs }.SplitByRunCount(2, true, double.MaxValue);
+
+            Assert.Equal(new[] { "A", "B" }, Assert.Single(racks).Straights.Select(s => s.Id).OrderBy(x => x));
+        }
     }
 }
