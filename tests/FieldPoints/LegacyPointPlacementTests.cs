@@ -123,5 +123,26 @@ namespace BIMPro.Tests.FieldPoints
                 FieldPoint.SetPrecision(8);
             }
         }
+
+        // The model origin system shows a point relative to the project base point's position; a
+        // point given in that system (a report's imported points) goes back to where it was.
+        [Fact]
+        public void APointTakenBackFromTheModelOriginSystemIsWhereItWas()
+        {
+            var doc = new Document("Points.rvt");
+            foreach (var category in new[] { BuiltInCategory.OST_ProjectBasePoint, BuiltInCategory.OST_SharedBasePoint })
+            {
+                var basePoint = doc.AddElement(new BasePoint { Position = new XYZ(10, 20, 0) });
+                basePoint.Category = doc.GetCategory(new ElementId(category));
+                foreach (var parameter in new[] { BuiltInParameter.BASEPOINT_EASTWEST_PARAM, BuiltInParameter.BASEPOINT_NORTHSOUTH_PARAM, BuiltInParameter.BASEPOINT_ELEVATION_PARAM })
+                    basePoint.AddParameter(new Parameter(new InternalDefinition { BuiltInParameter = parameter }, StorageType.Double)).Set(0d);
+            }
+            var system = new PointReportCoordinateSystem_Revit(doc);
+
+            XYZ shown = system.CoordGetter(new XYZ(1, 2, 3), PointReportCoordinateSystem_Revit.ModelOriginPoint, false);
+
+            Assert.True(shown.IsAlmostEqualTo(new XYZ(-9, -18, 3)));
+            Assert.True(system.CoordGetter(shown, PointReportCoordinateSystem_Revit.ModelOriginPoint, true).IsAlmostEqualTo(new XYZ(1, 2, 3)));
+        }
     }
 }
