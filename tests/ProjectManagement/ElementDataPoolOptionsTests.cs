@@ -41,5 +41,15 @@ namespace BIMPro.Tests.ProjectManagement
 
             Assert.Equal(((int)BuiltInParameter.ALL_MODEL_MARK).ToString(), key.GetKey());
         }
+
+        // A whole number written to a number (length) parameter is stored as that number.
+        [Fact]
+        public void AWholeNumberIsWrittenToANumberParameter()
+        {
+            var length = new Parameter(new InternalDefinition { Name = "Length" }, StorageType.Double);
+
+            Assert.True(length.SetParameterValue(5));
+            Assert.Equal(5.0, length.AsDouble());
+        }
     }
 }
