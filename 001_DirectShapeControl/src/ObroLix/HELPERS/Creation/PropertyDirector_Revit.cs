@@ -47,7 +47,7 @@ namespace ObroLix.HELPERS.Creation
 		{ (element => element, KeyDefinition_Class_RevitElement.CallingClassName),
 			(getClassInstance_ElementType, KeyDefinition_Class_RevitElementType.CallingClassName),
 			(getClassInstance_MEPSystem, KeyDefinition_Class_MEPSystem.CallingClassName),
-			(getClassInstance_MEPSystemType, KeyDefinition_Class_RevitElement.CallingClassName),
+			(getClassInstance_MEPSystemType, KeyDefinition_Class_MEPSystemType.CallingClassName),
 			(getClassInstance_FabricationPart, KeyDefinition_Class_RevitFabPart.CallingClassName)
 		};
 
