@@ -132,9 +132,9 @@ namespace DirectShapeControl.Model.Hangers
                     if (prop.IsNumberVaries(Rod, Constants.VARIES_VALUE, Constants.Geometry.E_DIGIT) ||
                         prop.IsStringVaries(Rod, Constants.DIFFERENT_VALUES) || prop.IsBoolVaries(Rod))
                     {
-                        // When the previous settings are not mono settings, this reads from null
-                        // and the property is set to null or fails.
-                        prop.SetValue(Rod, prop.GetValue(oldHangerSettingsToCopy?.Rod));
+                        // When the previous settings are not mono settings or have no rod, null is
+                        // set, which gives the property type's default.
+                        prop.SetValue(Rod, oldHangerSettingsToCopy?.Rod != null ? prop.GetValue(oldHangerSettingsToCopy.Rod) : null);
                     }
                 }
             }

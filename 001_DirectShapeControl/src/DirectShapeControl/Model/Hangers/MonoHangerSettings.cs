@@ -205,7 +205,7 @@ namespace DirectShapeControl.Model.Hangers
 
             // Every writable Rod property still holding a "varies" marker gets the old rod's
             // value. The markers are a number near VARIES_VALUE within E_DIGIT, the
-            // DIFFERENT_VALUES string, or a varies bool.
+            // DIFFERENT_VALUES string, or a varies bool. With no old mono rod, the type's default is set.
             foreach (PropertyInfo property in Rod.GetType().GetProperties())
             {
                 if (!property.CanWrite) continue;
@@ -214,7 +214,7 @@ namespace DirectShapeControl.Model.Hangers
                     || VariesParameterUtils.IsStringVaries(property, Rod, Constants.DIFFERENT_VALUES)
                     || VariesParameterUtils.IsBoolVaries(property, Rod))
                 {
-                    property.SetValue(Rod, property.GetValue(oldMonoHangerSettings?.Rod));
+                    property.SetValue(Rod, oldMonoHangerSettings?.Rod != null ? property.GetValue(oldMonoHangerSettings.Rod) : null);
                 }
             }
 
