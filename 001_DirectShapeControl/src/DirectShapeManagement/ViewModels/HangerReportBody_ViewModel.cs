@@ -147,8 +147,8 @@ namespace DirectShapeManagement.ViewModels
             else
                 return (BillOfMaterial_Rods?.SequenceEqual(otherModel.BillOfMaterial_Rods) ?? false) &&
                (BillOfMaterial_Hardware?.SequenceEqual(otherModel.BillOfMaterial_Hardware) ?? false) &&
-               (BillOfMaterial_JamNuts?.SequenceEqual(otherModel.BillOfMaterial_JamNuts) ?? otherModel.BillOfMaterial_JamNuts == null) &&
-               (BillOfMaterial_RodCoupling?.SequenceEqual(otherModel.BillOfMaterial_RodCoupling) ?? otherModel.BillOfMaterial_RodCoupling == null) &&
+               BillOfMaterial_JamNuts.NullOfSequenceEqual(otherModel.BillOfMaterial_JamNuts) &&
+               BillOfMaterial_RodCoupling.NullOfSequenceEqual(otherModel.BillOfMaterial_RodCoupling) &&
                BillOfMaterial_Insulation.NullOfSequenceEqual(otherModel.BillOfMaterial_Insulation) &&
                (BillOfMaterial_UpperAttachment?.SequenceEqual(otherModel.BillOfMaterial_UpperAttachment) ?? false) &&
                (BillOfMaterial_WireLockingDevice?.SequenceEqual(otherModel.BillOfMaterial_WireLockingDevice) ?? false) &&
