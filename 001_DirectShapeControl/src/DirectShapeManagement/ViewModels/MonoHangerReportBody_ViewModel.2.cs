@@ -90,8 +90,8 @@ namespace DirectShapeManagement.ViewModels
 
         public override bool Equals(object? obj)
         {
-            // Any list that is null on this side makes the comparison false, even when the other
-            // side is null too.
+            // Any list that is null on either side makes the comparison false, even when both
+            // sides are null.
             if (obj is not MonoHangerReportBody_ViewModel viewModel) return false;
 
             if ((viewModel.BillOfMaterial_Rods != null && (BillOfMaterial_Rods?.SequenceEqual(viewModel.BillOfMaterial_Rods) ?? false))
