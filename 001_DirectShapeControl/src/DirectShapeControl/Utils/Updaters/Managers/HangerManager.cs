@@ -316,9 +316,8 @@ namespace DirectShapeControl.Utils.Updaters.Managers
         {
             // Hangers that are deleted are always skipped. Hangers that were modified in this same
             // change are skipped unless a forced update is active.
-            if (!hanger.IsValidObject || modifiedIds.Contains(hanger.Id.GetValue_Integer()))
-                if (!hanger.IsValidObject || !ToForceRunUpdate)
-                    return true;
+            if (!hanger.IsValidObject || (modifiedIds.Contains(hanger.Id.GetValue_Integer()) && !ToForceRunUpdate))
+                return true;
 
             HangerSettings hangerSettings = hanger.GetHangerProperties();
 
