@@ -679,7 +679,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.HangerManagers
                 .Where(mep => mep != null && !lastGalrinixUpdated.Contains(mep.Id.GetValue_Integer()))
                 .ToList())
             {
-                if (mepToUpdate != null && !lastGalrinixUpdated.Contains(mepToUpdate.Id.GetValue_Integer()))
+                if (!lastGalrinixUpdated.Contains(mepToUpdate.Id.GetValue_Integer()))
                 {
                     ExceptionsExtensions.RunSafe(() => updateHangersByMep(mepToUpdate, modifiedIds, hangersRunUpdated, documentInfo), $"Updater HMM: update hangers for MEP (recursively) {mepToUpdate.Id.GetValue_Integer()} was failed.");
                 }
