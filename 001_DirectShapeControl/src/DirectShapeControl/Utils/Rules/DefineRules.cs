@@ -280,7 +280,6 @@ namespace DirectShapeControl.Utils.Rules
 
             if (settingsCondition.ConditionType == SettingsConditionType.Fabrication)
             {
-                // The first fabrication part is used, skipping any non-fabrication elements before it.
                 var rule = PlacementRulesUtils.GetRuleByFabMep(placementRule, conditionGalrinix.OfType<FabricationPart>().FirstOrDefault());
 
                 settingsCondition.FabricationCondition = new HangerSettingsFabricationCondition()
