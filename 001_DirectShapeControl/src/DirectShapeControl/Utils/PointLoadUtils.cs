@@ -655,15 +655,15 @@ namespace DirectShapeControl.Utils
             return left.SetEquals(right);
         }
 
+        /// <summary>
+        /// Tables built for every category (an empty set) cover any hanger, and a hanger with no
+        /// MEP (an empty required set) is covered by any tables.
+        /// </summary>
         private static bool CoversCategorySet(HashSet<int> built, HashSet<int> required)
         {
-            if (built == null || required == null || required.Count == 0)
-            {
-                return false;
-            }
-
             return built.Count == 0 || built.IsSupersetOf(required);
         }
+
         /// <summary>
         /// Computes and stores hanger load for hanger.
         /// </summary>
