@@ -267,9 +267,6 @@ namespace DirectShapeControl.Utils
             referenceHangers = referenceHangers.OrderBy(e => pipeLine.Project(e.ExtractHangerTransform().Origin).Parameter).ToList();
             hangersForAligment = hangersForAligment.OrderBy(e => pipeLine.Project(e.ExtractHangerTransform().Origin).Parameter).ToList();
 
-            // Null when the pipe has no hangers; the cloned settings are not used further in
-            // this method.
-            var blueprint = hangersForAligment.FirstOrDefault()?.GetHangerProperties().Clone();
             // The target spacing is the straight-line distance between the first two reference
             // hangers after sorting. For example, reference origins 3 ft apart give a step of 3
             // ft, whatever spacing the later reference hangers have.

@@ -258,8 +258,6 @@ namespace DirectShapeControl.Utils
             // and the step offsets run in run order.
             referenceHangers = referenceHangers.OrderBy(e => pipeLine.Project(e.ExtractHangerTransform().Origin).Parameter).ToList();
             hangersForAligment = hangersForAligment.OrderBy(e => pipeLine.Project(e.ExtractHangerTransform().Origin).Parameter).ToList();
-            // Null when the pipe has no hangers; nothing is then aligned or moved.
-            var lastHangerSettings = hangersForAligment.FirstOrDefault()?.GetHangerProperties().Clone();
             // The step is the straight distance between the first two reference hangers after
             // sorting. For example, origins 1.5 m apart give a step of 1.5 m.
             var step = referenceHangers[0]
