@@ -38,9 +38,8 @@ namespace DirectShapeRevitManagement.Comparers
 
             // The branch is chosen from both values: when both texts parse as lengths, they are
             // compared by value, so "10'" sorts below "2'-6"" by value rather than by characters.
-            if (valueX is string strX && Length.IsLength(strX) && valueY is string textY && Length.IsLength(textY))
+            if (valueX is string strX && Length.IsLength(strX) && valueY is string strY && Length.IsLength(strY))
             {
-                var strY = valueY as string;
                 Length lengthX = new Length(strX);
                 Length lengthY = new Length(strY);
 
