@@ -132,7 +132,7 @@ namespace DirectShapeRevitManagement.Services
             var bomItems = hangerViewModels
                 .Where(vm => vm?.ReportBody?.BillOfMaterial_Rods != null)
                 .SelectMany(
-                    vm => vm?.ReportBody?.BillOfMaterial_Rods,
+                    vm => vm.ReportBody.BillOfMaterial_Rods,
                     (o, r) => new
                     {
                         r.RodSize,
