@@ -543,8 +543,8 @@ namespace DirectShapeRevitManagement.ViewModels
 
         public override void ExportCSV(IList selectedItems)
         {
-            // The result is null when there are no items; the message box has then been shown and
-            // the export stops.
+            // The result is null only when selectedItems is null; the message box has then been
+            // shown and the export stops.
             var hangers = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>(selectedItems, "Export CSV");
             if (hangers == null) return;
 
