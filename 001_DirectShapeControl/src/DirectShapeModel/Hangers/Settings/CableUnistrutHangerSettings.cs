@@ -197,7 +197,7 @@ namespace DirectShapeModel.Hangers.Settings
             // The rule is always taken from the old settings.
             Rule = oldSettings.Rule;
 
-            if (CableUnistrutHangerTierType.GetDescription() == "<direct_varies>")
+            if (CableUnistrutHangerTierType == CableMultiTierHangerTypes.VARIES)
             {
                 MepGroupSettings = oldSettings.MepGroupSettings;
                 // The list is cleared and refilled, so the existing Clamps instance is kept rather
