@@ -139,8 +139,7 @@ namespace DirectShapeUI.ViewModel.CableHangers
         {
             get
             {
-                // No primary anchor is looked up when Wires is empty.
-                var primaryAnchor = LeftWire == null ? null : PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
+                var primaryAnchor = PrimaryAnchor;
 
                 if (primaryAnchor == null)
                 {

@@ -137,7 +137,7 @@ namespace DirectShapeUI.ViewModel.CableHangers
         {
             get
             {
-                var anchor = LeftWire == null ? null : PrimaryAnchorManager.GetInstance().GetAnchorByDescription(SelectedPrimaryAnchor, LeftWire.Length);
+                var anchor = PrimaryAnchor;
 
                 if (anchor == null)
                 {
