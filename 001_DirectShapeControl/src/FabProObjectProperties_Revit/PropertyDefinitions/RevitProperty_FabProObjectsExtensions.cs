@@ -79,7 +79,7 @@ namespace FabProObjectProperties_Revit.PropertyDefinitions
         /// </summary>
         private ObroLix.ProjectManagement.FabProObjectFactory GetFabProObjectFactory(Autodesk.Revit.DB.Element source)
 		{
-            if (_fpoFactory == null || _fpoDocument == null || !_fpoDocument.Equals(source.Document))
+            if (_fpoFactory == null || !_fpoDocument.Equals(source.Document))
 			{
 				_fpoDocument = source.Document;
 				var spoolSettings = SpoolSheetSettings.GetFromModelOrUser(source.Document);
