@@ -539,16 +539,12 @@ namespace FieldPoints.UI
                     Vector3 vec = new Vector3((float)new Length(x, units).ConvertTo(LengthUnits.DecimalFeet), (float)new Length(y, units).ConvertTo(LengthUnits.DecimalFeet), (float)new Length(z, units).ConvertTo(LengthUnits.DecimalFeet));
                     Vector3 transformed = ViewModel.SettingsViewModel.CoordinateSystem.GetUnTransformedPoint(vec);
 
-                    Length lengthX = new Length((double)transformed.X, LengthUnits.DecimalFeet);
-                    Length lengthY = new Length((double)transformed.Y, LengthUnits.DecimalFeet);
-                    Length lengthZ = new Length((double)transformed.Z, LengthUnits.DecimalFeet);
-
                     // Points are keyed by name. A line without a Name field is keyed by an empty
                     // string. A name already used is keyed by the point's negative id instead.
                     points.Add(points.ContainsKey(name) ? negativeId.ToString(CultureInfo.InvariantCulture) : name, new UIFieldPoint(
-                                                lengthX.ConvertTo(LengthUnits.DecimalFeet),
-                                                lengthY.ConvertTo(LengthUnits.DecimalFeet),
-                                                lengthZ.ConvertTo(LengthUnits.DecimalFeet),
+                                                (double)transformed.X,
+                                                (double)transformed.Y,
+                                                (double)transformed.Z,
                                                       negativeId,
                                                       description,
                                                       name,
