@@ -518,7 +518,7 @@ namespace HangerWorksPro.RunSplitting
                 {
                     hangerRackRuns.AddRange(runList.Select(x => new HangerRackRun(x, isByOuter, maxOuterDistance)));
                 }
-                else if (runList.Count >= minNumberOfRuns)
+                else
                 {
                     hangerRackRuns.Add(new HangerRackRun(runList, isByOuter, maxOuterDistance));
                 }
