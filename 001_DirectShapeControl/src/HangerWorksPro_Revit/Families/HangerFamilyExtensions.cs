@@ -36,8 +36,8 @@ namespace HangerWorksPro_Revit.Families
             var returnVal = new List<Autodesk.Revit.DB.FamilyInstance>();
             foreach (var item in doc.GetHWPro_HangerContent())
             {
-                // A hanger family whose symbol is null, for example when the family
-                // is not loaded, is skipped. The generic overload below checks for that case first.
+                // A hanger family whose symbol is null, for example when the family is not loaded,
+                // is skipped, as in the generic overload and the id lookups below.
                 if (item.FamilySymbol == null) continue;
                 var fiFilter = new FamilyInstanceFilter(doc, item.FamilySymbol.Id);
                 IEnumerable<ElementId> removableIds = new FilteredElementCollector(doc, selectedIds)
