@@ -112,9 +112,11 @@ namespace ObroLix.DrawingAndProductivity
                     // Row status is reset only after Commit succeeds, so after a rollback the
                     // edits stay marked Modified and can be saved again.
                     if (transaction.Commit() == ADB.TransactionStatus.Committed)
-                    foreach (var modifiedTrackedRow in FabricationTrackedTable.Tracked_GetTrackedRowsByStatus(TrackedStatus.Modified))
                     {
-                        modifiedTrackedRow.Tracked_SetRowStatus(TrackedStatus.Unmodified);
+                        foreach (var modifiedTrackedRow in FabricationTrackedTable.Tracked_GetTrackedRowsByStatus(TrackedStatus.Modified))
+                        {
+                            modifiedTrackedRow.Tracked_SetRowStatus(TrackedStatus.Unmodified);
+                        }
                     }
                 }
                 catch (Exception ex)
