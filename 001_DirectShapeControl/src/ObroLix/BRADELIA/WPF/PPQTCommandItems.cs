@@ -179,8 +179,8 @@ namespace ObroLix.BRADELIA.WPF
                         }
                         else
                         {
-                            // A non-string value is written out as its text, so 3.5 gives [col] =
-                            // 3.5.
+                            // A non-string value is written out as invariant text, so 3.5 gives
+                            // [col] = 3.5; a date is also wrapped in #, as the filter syntax needs.
                             s = string.Format(CultureInfo.InvariantCulture, obj is DateTime ? "[{0}] = #{1}#" : "[{0}] = {1}", Column, obj);
                         }
                         ss.Add(s);
