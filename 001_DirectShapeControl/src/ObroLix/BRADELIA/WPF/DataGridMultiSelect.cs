@@ -43,10 +43,6 @@ namespace ObroLix.BRADELIA.WPF
         {
             base.ClearContainerForItemOverride(element, item as MultiSelectListBoxItem);
         }
-        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
-        {
-            base.PrepareContainerForItemOverride(element, item);
-        }
 
 
     }
