@@ -72,7 +72,7 @@ namespace ObroLix.FieldPoints
             bool _isValidProjectBasePointSelected() =>                 (_projectBasePointCoord != null && coordinateSystemName == ProjectBasePoint);
             bool _isValidSurveyPointSelected() =>                      (_surveyPointCoord != null && coordinateSystemName == SurveyPoint);
             bool _isValidModelOriginPointSelected() =>                 (coordinateSystemName == ModelOriginPoint);
-            bool _isValidLocationByNameSelected() =>                   (_locationMappings != null && _locationMappings.Count > 0 && _locationMappings.ContainsKey(coordinateSystemName));
+            bool _isValidLocationByNameSelected() =>                   (_locationMappings.ContainsKey(coordinateSystemName));
 
 
             // Order matters: the fixed names are tested before the location names. An unknown name
