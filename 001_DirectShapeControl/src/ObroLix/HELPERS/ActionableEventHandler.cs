@@ -142,8 +142,8 @@ namespace ObroLix.HELPERS
                 catch (Exception e)
                 {
                     // Fail is reached here only if Run or the validity check throws past the
-                    // task's own catch. Because TrySetResult ignores a second completion, it
-                    // cannot double-complete.
+                    // task's own catch. Because TrySetResult and TrySetException ignore a second
+                    // completion, it cannot double-complete.
                     action.Fail(e);
                     Log.Instance.Error(e);
                 }
