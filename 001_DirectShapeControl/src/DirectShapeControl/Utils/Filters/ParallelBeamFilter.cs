@@ -41,8 +41,8 @@ internal class ParallelBeamFilter : ISelectionFilter
         {
             elem = inst.GetLinkDocument().GetElement(reference.LinkedElementId);
         }
-        // Covers a link whose linked element cannot be resolved or is not a family instance.
-        if (elem is null || (!(elem is FamilyInstance) && !(elem is RevitLinkInstance))) return false;
+        // Covers a link whose linked element cannot be resolved.
+        if (elem is null) return false;
         return isParallel(elem);
 
     }
