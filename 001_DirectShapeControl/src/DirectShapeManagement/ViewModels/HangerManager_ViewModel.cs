@@ -442,6 +442,8 @@ namespace DirectShapeManagement.ViewModels
                 HangerView.CustomSort = new LiteralNumericalComparer(ListSortDirection.Ascending);
                 //only show items not duplicated
                 HangerView.Filter = DistinctFilter;
+                //apply the saved grouping to the new view
+                ToggleGrouping();
             }
 
             NotifyHangerViewCollection();
@@ -479,7 +481,7 @@ namespace DirectShapeManagement.ViewModels
         /// <summary>
         /// Toggle the "PackageName" Grouping on Hanger View
         /// </summary>
-        private void ToggleGrouping()
+        protected void ToggleGrouping()
         {
             // Ends any pending edit, since group descriptions cannot change while the view is
             // editing.

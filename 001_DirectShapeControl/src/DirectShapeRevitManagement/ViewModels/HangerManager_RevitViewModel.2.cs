@@ -988,6 +988,8 @@ namespace DirectShapeRevitManagement.ViewModels
         this._hangerView = CollectionViewSource.GetDefaultView((object) this._hangers);
         HangerView.CustomSort = (IComparer) new DirectShapeManagement.Comparers.LiteralNumericalComparer(ListSortDirection.Ascending);
         HangerView.Filter = new Predicate<object>(DistinctFilter);
+        // The saved grouping is applied to the new view, as the Group by Package box shows it.
+        ToggleGrouping();
       }
       UpdateWindowMessage();
       NotifyPropertyChanged("HangerView", (Action) (() => HangerView.Refresh()));
