@@ -113,7 +113,7 @@ namespace DirectShapeManagement.ViewModels
                 ToggleGrouping();
                 NotifyPropertyChanged(nameof(IsGroupingToggled), () =>
                 {
-                    HangerView.Refresh();
+                    HangerView?.Refresh();
                 });
                 // Raised after the refresh so listeners see the view already regrouped.
                 OnGroupingToggled?.Invoke(this, new GroupingEventArgs(value));
@@ -492,12 +492,12 @@ namespace DirectShapeManagement.ViewModels
             {
                 // Reads the value already stored by the setter, so the call must follow that
                 // assignment.
-                HangerView.GroupDescriptions.Add(new PropertyGroupDescription("PackageName"));
+                HangerView?.GroupDescriptions.Add(new PropertyGroupDescription("PackageName"));
             }
             //clear groupings
             else
             {
-                HangerView.GroupDescriptions.Clear();
+                HangerView?.GroupDescriptions.Clear();
             }
         }
 
