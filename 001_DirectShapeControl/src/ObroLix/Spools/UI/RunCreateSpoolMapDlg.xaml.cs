@@ -251,6 +251,9 @@ namespace ObroLix.Spools.UI
         {
             // A fresh settings object is filled from the controls, so values bound from the loaded
             // file are not carried over.
+            // A failed name or title block check puts the bound object back, so closing afterwards
+            // saves what the controls show.
+            var boundSettings = Settings;
             Settings = new SpoolMapSettings();
 
             Settings.Name = tbName.Text;
@@ -268,6 +271,7 @@ namespace ObroLix.Spools.UI
                     TaskDialog.Show("Spool Map already exists. Please change the name of the spool map to a new name.",
                         "Error: Spool Map Name(View) Already Exists");
                     Result = ObroLix.HELPERS.Application.FabPro1.DialogResult.Cancel;
+                    Settings = boundSettings;
                     return;
                 }
 
@@ -277,6 +281,7 @@ namespace ObroLix.Spools.UI
                     TaskDialog.Show("Spool Map already exists. Please change the name of the spool map to a new name.",
                         "Error: Spool Map Name(Sheet) Already Exists");
                     Result = ObroLix.HELPERS.Application.FabPro1.DialogResult.Cancel;
+                    Settings = boundSettings;
                     return;
                 }
 
@@ -297,6 +302,7 @@ namespace ObroLix.Spools.UI
                 MessageBox.Show("Titleblock is missing. Please choose a titleblock to add to the sheet.",
                     "Error: Titleblock is Missing");
                 Result = ObroLix.HELPERS.Application.FabPro1.DialogResult.Cancel;
+                Settings = boundSettings;
                 return;
             }
 
