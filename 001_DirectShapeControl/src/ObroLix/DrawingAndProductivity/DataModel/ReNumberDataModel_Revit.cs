@@ -135,7 +135,7 @@ namespace ObroLix.DrawingAndProductivity.DataModel
         {
             // A prefix ending in a space is reduced to at most one trailing space, so "A  " is
             // stored as "A " before it is used.
-            if (_prefix.EndsWith(" "))
+            if (_prefix != null && _prefix.EndsWith(" "))
             {
                 string trimmedPrefix = _prefix.Trim();
                 Settings.XMLSettings.Prefix = trimmedPrefix + " ";
