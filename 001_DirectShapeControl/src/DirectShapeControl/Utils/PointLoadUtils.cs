@@ -640,21 +640,6 @@ namespace DirectShapeControl.Utils
             return false;
         }
 
-        private static bool AreSameCategorySet(HashSet<int> left, HashSet<int> right)
-        {
-            if ((left == null || left.Count == 0) && (right == null || right.Count == 0))
-            {
-                return true;
-            }
-
-            if (left == null || right == null || left.Count != right.Count)
-            {
-                return false;
-            }
-
-            return left.SetEquals(right);
-        }
-
         /// <summary>
         /// Tables built for every category (an empty set) cover any hanger, and a hanger with no
         /// MEP (an empty required set) is covered by any tables.
@@ -1275,8 +1260,7 @@ namespace DirectShapeControl.Utils
                 // covered by those they were built for. Otherwise the tables from a previous run are
                 // reused.
                 if (HangerSpanDictionary == null || HangerIdsByMepElement == null ||
-                    (!AreSameCategorySet(CurrentRelevantMepCategoryIds, relevantMepCategoryIds) &&
-                     !CoversCategorySet(CurrentRelevantMepCategoryIds, relevantMepCategoryIds)))
+                    !CoversCategorySet(CurrentRelevantMepCategoryIds, relevantMepCategoryIds))
                 {
                     BuildHangerSpanData(HangerUtils.GetAllDirectShapeHangers(hanger.Document), relevantMepCategoryIds);
                 }
