@@ -1,3 +1,4 @@
+using BradeLia.Net.Extensions.System_Classes;
 using BradeLia.ViewModels;
 using DirectShapeManagement.Serializers.Settings;
 
@@ -40,9 +41,7 @@ namespace DirectShapeManagement.ViewModels
         /// </summary>
         protected static string CsvField(object value)
         {
-            var text = value?.ToString() ?? string.Empty;
-            if (text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0) return text;
-            return "\"" + text.Replace("\"", "\"\"") + "\"";
+            return DataTableExtensions.escape(value?.ToString() ?? string.Empty, ",");
         }
     }
 }

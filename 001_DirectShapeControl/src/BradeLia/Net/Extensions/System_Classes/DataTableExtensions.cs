@@ -148,7 +148,7 @@ namespace BradeLia.Net.Extensions.System_Classes
         /// <summary>
         /// Quotes a value that holds the delimiter, a quote or a line break, doubling its quotes.
         /// </summary>
-        private static string escape(string value, string delimiter)
+        internal static string escape(string value, string delimiter)
         {
             return value.Contains(delimiter) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r")
                 ? "\"" + value.Replace("\"", "\"\"") + "\""
