@@ -85,9 +85,14 @@ namespace Dimensions_Revit
         internal static void AddFamilyReferencePoints(Document doc, IEnumerable<BIMProElement_Revit> bimproElements
         )
         {
-            // The symbol must be active before instances of it can be placed.
+            // The symbol must be active before instances of it can be placed. If the family is not
+            // loaded the symbol is null and no points are created.
             var familySymbol = FamilyUtils.GetFamilySymbol(doc, "FabPro_ReferencePoint.rfa", "FabPro_ReferencePoint");
-            if (familySymbol != null && !familySymbol.IsActive)
+            if (familySymbol == null)
+            {
+                return;
+            }
+            if (!familySymbol.IsActive)
             {
                 familySymbol.Activate();
             }
