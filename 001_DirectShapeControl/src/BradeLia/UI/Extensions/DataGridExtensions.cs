@@ -289,9 +289,10 @@ namespace BradeLia.UI.Extensions
                         var selectedColumn = dataGrid.CurrentColumn.DisplayIndex;
 
                         //Get selected rows
-                        var rowMin = dataGrid.SelectedItems.Cast<object>().Min(x => dataGrid.Items.IndexOf(x));
                         // The lowest and highest item indexes of the selection bound the wrap range.
-                        var rowMax = dataGrid.SelectedItems.Cast<object>().Max(x => dataGrid.Items.IndexOf(x));
+                        var selectedRowIndexes = dataGrid.SelectedItems.Cast<object>().Select(x => dataGrid.Items.IndexOf(x)).ToList();
+                        var rowMin = selectedRowIndexes.Min();
+                        var rowMax = selectedRowIndexes.Max();
 
                         //Get Current Row
                         var rowSel = sender.FindParent<DataGridRow>().GetIndex();
