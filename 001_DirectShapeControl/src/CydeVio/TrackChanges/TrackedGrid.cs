@@ -362,15 +362,9 @@ namespace CydeVio.TrackChanges
         public bool AllowAcceptReject
         {
             get { return (bool)GetValue(AllowAcceptRejectProperty); }
-            // The context menu is rebuilt through this setter, the property-changed callback or
-            // OnInitialized.
-            set
-            {
-                var oldValue = AllowAcceptReject;
-                SetValue(AllowAcceptRejectProperty, value);
-                OnAllowAcceptRejectChanged(oldValue, value);
-
-            }
+            // The context menu is rebuilt by the property-changed callback, however the value is
+            // set, or by OnInitialized.
+            set { SetValue(AllowAcceptRejectProperty, value); }
         }
 
         public static readonly DependencyProperty AllowAcceptRejectProperty =
