@@ -519,8 +519,8 @@ namespace BP.Commands.DataTools
             List<BIMProMajItem> foundItems = null;
 
             // Placing markers, setting up the view and writing custom data happen in one
-            // transaction. Any exception rolls all of them back and is passed on to the caller
-            // after being logged.
+            // transaction. Any exception rolls all of them back and is passed on to
+            // runValidateMAJImport, which logs it and reports the command as failed.
             using (Transaction ts = new Transaction(doc, "Validate MAJ Import"))
             {
                 ts.Start();
@@ -538,10 +538,9 @@ namespace BP.Commands.DataTools
 
                     ts.Commit();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     ts.RollBack();
-                    Log.Instance.Error(ex);
                     throw;
                 }
             }
