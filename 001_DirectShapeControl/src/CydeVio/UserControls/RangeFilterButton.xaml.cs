@@ -28,7 +28,8 @@ namespace CydeVio.UserControls
 
         /// <summary>
         /// WPF shares a default value like this among every instance that leaves the property
-        /// unset, so these Length objects are the same objects across controls.
+        /// unset, so these Length objects are the same objects across controls. Start and End are
+        /// changed in place, so the constructor gives each control its own copies of those two.
         /// </summary>
         public static readonly DependencyProperty MeasurementMinimumProperty =
             DependencyProperty.Register(
