@@ -30,8 +30,8 @@ namespace BradeLia.OpenXML.Spreadsheets
 
             var sheetIndex = 0;
 
-            // sheetIndex pairs each worksheet part with the Sheet entry at the same position,
-            // which is where ExcelWorksheet gets its name.
+            // Each Sheet entry's own worksheet part is loaded, and sheetIndex is that entry's
+            // position, which is where ExcelWorksheet gets its name.
             foreach (Sheet sheet in _workbook.Sheets.Elements<Sheet>())
             {
                 if (_workbookPart.GetPartById(sheet.Id.Value) is not WorksheetPart worksheetPart)
