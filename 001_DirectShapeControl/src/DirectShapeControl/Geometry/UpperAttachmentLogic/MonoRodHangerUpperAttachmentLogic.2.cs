@@ -230,7 +230,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
             settings.Rod.ClampTopOfBeam = false;
 
             // Both branches set ClampZOffset before this point; if neither hardware is accepted,
-            // nothing is returned above.
+            // null is returned above.
             return attachPoint.Z - settings.Rod.ClampZOffset;
 
         }
