@@ -6,7 +6,6 @@ using DirectShapeRevitManagement.ExtensibleStorage;
 using DirectShapeRevitManagement.Models.NamingConfigurations;
 using DirectShapeRevitManagement.Settings;
 using DirectShapeRevitManagement.ViewModel;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
@@ -19,8 +18,7 @@ namespace DirectShapeRevitManagement
         {
             if (namingSettings == null)
             {
-                var settings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new HangerNamingSettings.SettingsTypeBinder() };
-                namingSettings = JsonConvert.DeserializeObject<HangerNamingRevitConfiguration>(HangersNamingConfigExtensibleStorage.Get(doc), settings) ?? new HangerNamingRevitConfiguration();
+                namingSettings = HangerNamingSettings.DeserializeSettings(HangersNamingConfigExtensibleStorage.Get(doc));
                 if (namingSettings.IsEmpty())
                     namingSettings.CopyFrom(new DefaultHangerRevitNamingSettings());
             }

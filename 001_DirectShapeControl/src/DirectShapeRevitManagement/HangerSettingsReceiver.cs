@@ -7,7 +7,6 @@ using DirectShapeManagement.Models.NamingConfigurations;
 using DirectShapeRevitManagement.ExtensibleStorage;
 using DirectShapeRevitManagement.Models.NamingConfigurations;
 using DirectShapeRevitManagement.Settings;
-using Newtonsoft.Json;
 using DirectShapeControl.Model.Hangers.Settings;
 
 namespace DirectShapeRevitManagement
@@ -18,10 +17,7 @@ namespace DirectShapeRevitManagement
         {
             if (namingSettings == null)
             {
-                JsonSerializerSettings serializeSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new HangerNamingSettings.SettingsTypeBinder() };
-                HangerNamingRevitConfiguration hangerNamingSettings = JsonConvert.DeserializeObject<HangerNamingRevitConfiguration>(HangersNamingConfigExtensibleStorage.Get(doc), serializeSettings);
-
-                namingSettings = hangerNamingSettings != null ? hangerNamingSettings : new HangerNamingRevitConfiguration();
+                namingSettings = HangerNamingSettings.DeserializeSettings(HangersNamingConfigExtensibleStorage.Get(doc));
                 if (namingSettings.IsEmpty())
                 {
                     namingSettings.CopyFrom(new DefaultHangerRevitNamingSettings());

@@ -44,7 +44,11 @@ namespace DirectShapeRevitManagement.Settings
             return configuration;
         }
 
-        private static HangerNamingRevitConfiguration DeserializeSettings(string json)
+        /// <summary>
+        /// Reads stored naming settings; the stored type names may pick only the types
+        /// SettingsTypeBinder allows. JSON that reads as null gives an empty configuration.
+        /// </summary>
+        internal static HangerNamingRevitConfiguration DeserializeSettings(string json)
         {
             var settings = new JsonSerializerSettings
             {
@@ -55,7 +59,7 @@ namespace DirectShapeRevitManagement.Settings
             return JsonConvert.DeserializeObject<HangerNamingRevitConfiguration>(json, settings) ?? new HangerNamingRevitConfiguration();
         }
 
-        internal sealed class SettingsTypeBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
+        private sealed class SettingsTypeBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
         {
             public override System.Type BindToType(string assemblyName, string typeName)
             {
