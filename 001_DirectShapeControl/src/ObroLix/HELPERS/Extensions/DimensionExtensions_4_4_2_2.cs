@@ -117,7 +117,7 @@ namespace ObroLix.HELPERS.Extensions
         public static Dimensions_Revit.DimensionDataModel_Revit_4_4_2_2 ConvertToDataModel(this Dimensions.BRADELIA_DimensionBuilderOptions_4_4_2_2 options, Document doc, string path = null)
         {
             BradeLia.XMLSettings.SettingsXML<Dimensions.DimensionSettings_4_4_2_2> settingsXML
-                = new BradeLia.XMLSettings.SettingsXML<Dimensions.DimensionSettings_4_4_2_2>(string.IsNullOrEmpty(path) || !File.Exists(path) ? Environment.ExpandEnvironmentVariables("%Temp") : path, null, null, true);
+                = new BradeLia.XMLSettings.SettingsXML<Dimensions.DimensionSettings_4_4_2_2>(string.IsNullOrEmpty(path) || !File.Exists(path) ? Environment.ExpandEnvironmentVariables("%Temp%") : path, null, null, true);
 
             Dimensions_Revit.DimensionDataModel_Revit_4_4_2_2 dimensionDataModel = new Dimensions_Revit.DimensionDataModel_Revit_4_4_2_2(doc, settingsXML.XMLSettings);
             foreach (var rule in dimensionDataModel.Rules)
