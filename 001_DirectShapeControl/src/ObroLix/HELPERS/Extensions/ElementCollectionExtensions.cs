@@ -62,7 +62,7 @@ namespace ObroLix.HELPERS.Extensions
             List<StraightSet> _straightSetSplits = _groupByLines.Select(x => new StraightSet(x.Key.Direction.AsXYZ(), x.Value))
                                                                .SelectMany(x => SplitIntoConnectedSets(x)).ToList();
 
-            List<StraightRackSet> _straightRackSets = _straightSetSplits.GroupIntoRackSets(groupingRule).ToList();
+            List<StraightRackSet> _straightRackSets = _straightSetSplits.GroupIntoRackSets(groupingRule)?.ToList() ?? new List<StraightRackSet>();
             return _straightRackSets;
         }
 
@@ -276,7 +276,8 @@ namespace ObroLix.HELPERS.Extensions
                         // or vertical offset, or, under MaxGroupSize, when the span from the first
                         // run of the group is larger than the overall width. Each limit gets a
                         // 1e-6 tolerance so that runs sitting exactly on a limit stay together.
-                        _groupedSetsByDistance.Add(_currentSetGroup.ToList());
+                        if (groupingRule.SplitType != ParallelRunGrouping_SplitType.EvenGroupSize)
+                            _groupedSetsByDistance.Add(_currentSetGroup.ToList());
 
                         //if the split type is even, split the group into equal parts and clear the group
                         if (groupingRule.SplitType == ParallelRunGrouping_SplitType.EvenGroupSize)
@@ -287,7 +288,7 @@ namespace ObroLix.HELPERS.Extensions
                             // limit gives ceil(2.25) = 3 stacks.
                             int _numOfStacks = (int)Math.Ceiling(_furthestLength / groupingRule.MaxOverall_Horizontal[LengthUnits.DecimalFeet]);
 
-                            var _splitSets = _currentSetGroup.SplitEvenly(_numOfStacks);
+                            var _splitSets = _currentSetGroup.ToList().SplitEvenly(_numOfStacks);
 
                             _groupedSetsByDistance.AddRange(_splitSets);
                         }
