@@ -341,13 +341,13 @@ namespace ObroLix.HELPERS.Extensions
 
         /// <summary>
         /// Takes the system type from the first connector, in id order, whose owner is an MEP
-        /// curve, or null when there is none.
+        /// curve, or null when there is none or that curve is in no system.
         /// </summary>
         internal static MEPSystemType GetConnectedSystemType(this Element element)
         {
             var firstOrDefault = element.GetConnectorsSortedById(true).FirstOrDefault(p => p.Owner is MEPCurve);
 
-            return firstOrDefault?.Owner is MEPCurve firstCurve ?
+            return firstOrDefault?.Owner is MEPCurve firstCurve && firstCurve.MEPSystem != null ?
                        element.Document.GetElement(firstCurve.MEPSystem.GetTypeId()) as MEPSystemType :
                        null;
         }
@@ -863,9 +863,9 @@ namespace ObroLix.HELPERS.Extensions
 
             var sourceConnectorDatas = connectorDatas.ToList();
 
-            // Each item is cast to ITraversable; every traversed element must implement it or the
-            // loop throws.
-            foreach (ITraversable item in traversed)
+            // Only traversed elements that implement ITraversable are considered; others are
+            // skipped.
+            foreach (var item in traversed.OfType<ITraversable>())
             {
                 ConnectorData connectedConnector = null;
                 var itemConnectorDatas = item.ConnectorDatas;
