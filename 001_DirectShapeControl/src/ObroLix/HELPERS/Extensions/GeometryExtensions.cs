@@ -154,7 +154,7 @@ namespace ObroLix.HELPERS.Extensions
          * The Get...ReferenceByCoord methods return a result only if the element references
          * are within the given tolerance of the coordinates specified (0.001 feet by default).
          * 
-         * The GetClosest...ReferenceByCoord methods for points and lines return the closest
+         * The GetClosest...ReferenceByCoord methods for points, lines and faces return the closest
          * element reference from the coordinates specified, if there is any.
          */
 
@@ -221,7 +221,7 @@ namespace ObroLix.HELPERS.Extensions
 
         public static Reference GetClosestFaceReferenceByCoord(this IEnumerable<Solid> solids, XYZ coordinate)
         {
-            var face = solids.GetGeometryByCoord<Solid, PlanarFace>(coordinate, 0.001);
+            var face = solids.getClosestFaceByCoord(coordinate);
             return face?.Reference;
         }
 
@@ -233,7 +233,7 @@ namespace ObroLix.HELPERS.Extensions
 
         public static Reference GetClosestFaceReferenceByCoord(this IEnumerable<PlanarFace> faces, XYZ coordinate)
         {
-            var solid = faces.GetGeometryByCoord<PlanarFace>(coordinate, 0.001);
+            var solid = faces.getClosestFaceByCoord(coordinate);
             return solid?.Reference;
         }
 
