@@ -241,8 +241,8 @@ namespace ObroLix.HELPERS.FabParts
 
             FabricationPartType straightDef = doc.GetElement(fabPartStraight.GetTypeId()) as FabricationPartType;
             // Returns without reading any buttons, including the straight button, when no joint
-            // was found and couplings are either not wanted or a coupling was found.
-            if (jointDef == null && (readCouplings == false || couplingDef != null))
+            // was found and couplings are either not wanted or no coupling was found either.
+            if (jointDef == null && (readCouplings == false || couplingDef == null))
             {
                 return;
             }
