@@ -69,8 +69,11 @@ namespace Dimensions_Revit.Families
             VectorBasis = AssemblyElementSet.Basis;
 
             // The placement straight must run within 0.1 degree (in radians) of the assembly X
-            // axis; if none does, the next line throws.
+            // axis; if none does, there is no box.
             PlacementElement = straights.FirstOrDefault(x => x.Basis.X.IsParallelTo(AssemblyElementSet.Basis.X, 0.0017453292519943296));
+            IsValidToBox = PlacementElement != null;
+            if (!IsValidToBox)
+                return;
 
             InsertionPoint = PlacementElement.CenterXYZ.AsVector3();
 

@@ -63,8 +63,10 @@ namespace ObroLix.HELPERS.Families
             if (!IsValidToBox) return;
             VectorBasis = AssemblyElementSet.Basis as VectorBasis_Revit;
             // Picks the first straight parallel to the assembly X axis; if none is parallel this
-            // is null and the next line throws.
+            // is null and construction stops early.
             PlacementElement = straights.FirstOrDefault(x => x.Basis.X.AsXYZ().IsParallelTo(AssemblyElementSet.Basis.X.AsXYZ()));
+            IsValidToBox = PlacementElement != null;
+            if (!IsValidToBox) return;
             InsertionPoint = PlacementElement.CenterXYZ;
             var Extents = elements.GetGeometryExtents();
             CoordsSortedOnX = XyzExtensions.SortPointsByDistanceTo_Signed(InsertionPoint, AssemblyElementSet.Basis.X.AsXYZ(), Extents);
