@@ -84,12 +84,16 @@ namespace ObroLix.HELPERS.Families
             }
         }
         /// <summary>
-        /// Symbol stays null when nothing matches, and setGeometry is not called again, so Height
+        /// Symbol stays null when nothing matches, and then setGeometry is not called, so Height
         /// and Width stay at zero.
         /// </summary>
         internal void GetSymbol(IEnumerable<FamilySymbol> familySymbols)
         {
             Symbol = FamilyUtils.GetSymbol(familySymbols, _familyName, _symbolName, _symbolId);
+            if (Symbol != null)
+            {
+                setGeometry();
+            }
         }
         #endregion
     }
