@@ -41,7 +41,7 @@ namespace ObroLix.HELPERS
             // already found.
             foreach (var item in firstTree.Except(itemsFound))
             {
-                var fi = item as FamilyInstance;
+                var fi = (item as BIMProElement_Revit)?.Element as FamilyInstance;
                 if (fi != null)
                 {
                     if (!(item is BIMProElement_Revit biproEl))
