@@ -61,7 +61,7 @@ namespace ObroLix.HELPERS
                     }
                     return CalculateFittingCenterCoordinate(fittingFamilyInstance);
                 }
-                return GeometryUtils_4_4_2_2.GetFittingCenter(fittingElement).Coord;
+                return GeometryUtils_4_4_2_2.GetFittingCenter(fittingElement)?.Coord;
             }
 
             BoundingBoxXYZ bBox = element.get_BoundingBox(null);
@@ -366,12 +366,12 @@ namespace ObroLix.HELPERS
             //number of lines made by Point given and line with all the points of polygon(each point itself)) (big when -ve odd story:then is within) 
             public static bool IsInPolygon(Point point, Point[] edges, bool includeEdgesAndCorners = false)
             {
-                // The test ray runs from the point in +X for the full diagonal of the polygon's
-                // extents, so it always leaves the polygon. Counting crossings then gives inside
+                // The test ray runs from the point in +X past the right side of the polygon's
+                // extents by their full diagonal, so it always leaves the polygon. Counting crossings then gives inside
                 // on odd and outside on even.
                 Tuple<Point, Point> Extents = GetExtents(edges.ToList());
                 double Extent = Extents.Item2.Distance(Extents.Item1);
-                Point PointBeyondPolygon = point + new Point(Extent, 0.0, 0.0);
+                Point PointBeyondPolygon = point + new Point(Extent + Math.Max(0.0, Extents.Item2.X - point.X), 0.0, 0.0);
                 Point b = null;
                 int NumberIntersections = 0;
 

@@ -34,7 +34,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                 DimensionableBPE_Builder = nameof(DimensionableBPE_FabPart_Fitting_4_4_2_2)
             };
 
-            if (_fittingCenter.Coord.IsAlmostEqualTo(_fittingCenterCoord))
+            if (_fittingCenter != null && _fittingCenter.Coord.IsAlmostEqualTo(_fittingCenterCoord))
             {
                 longReference.Reference = _fittingCenter.Reference.ConvertToLongReference(this.Fitting);
                 longReference.Coord = _fittingCenter.Coord;

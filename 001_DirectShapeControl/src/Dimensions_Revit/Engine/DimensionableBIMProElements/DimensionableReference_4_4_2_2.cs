@@ -251,7 +251,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
 
             // When the center point lies on the fitting, a single point is used; otherwise the
             // center is expressed as an end of the connector lines.
-            if (referenceOnFitting.Coord.IsAlmostEqualTo(fittingCenter))
+            if (referenceOnFitting != null && referenceOnFitting.Coord.IsAlmostEqualTo(fittingCenter))
             {
                 reference.Coord = referenceOnFitting.Coord;
                 reference.GeometryObjectType = GeometryObjectTypes.Point;
