@@ -96,6 +96,10 @@ namespace ObroLix.HELPERS
                     {
                         transaction.RollBack();
                     }
+                    else if (transaction.HasStarted())
+                    {
+                        transaction.Commit();
+                    }
                     return rslt;
                 }
                 catch (Exception ex)
