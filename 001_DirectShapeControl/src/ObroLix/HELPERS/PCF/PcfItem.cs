@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Autodesk.Revit.DB;
@@ -51,9 +52,10 @@ namespace ObroLix.HELPERS.PCF
                 ExportToPCF(spool.Assembly.Document, targetDirectory, part);
             }
 
-            // Every .pcf file in the temp folder is picked up, including ones not written by this
-            // export.
-            string[] pcfFiles = Directory.GetFiles(targetDirectory, "*.pcf");
+            // Only .pcf files in the temp folder named after a part of this spool are picked up.
+            string[] pcfFiles = Directory.GetFiles(targetDirectory, "*.pcf")
+                .Where(f => spool.SpoolElements.Any(p => p.Element.UniqueId.Equals(Path.GetFileNameWithoutExtension(f), StringComparison.InvariantCultureIgnoreCase)))
+                .ToArray();
             
             if (pcfFiles is not null && pcfFiles.Length == 0) return null;
 
@@ -229,27 +231,27 @@ namespace ObroLix.HELPERS.PCF
                             switch(items[0])
                             {
                                 case "END-POINT":
-                                    // END-POINT is read as x y z size end-type, so it needs six
-                                    // tokens.
-                                    coord = new PcfCoord(pcfItem, Convert.ToDouble(items[1]), Convert.ToDouble(items[2]), Convert.ToDouble(items[3]), Convert.ToDouble(items[4]), items[5]);
+                                    // END-POINT is read as x y z size and, optionally, an
+                                    // end type.
+                                    coord = new PcfCoord(pcfItem, Convert.ToDouble(items[1], CultureInfo.InvariantCulture), Convert.ToDouble(items[2], CultureInfo.InvariantCulture), Convert.ToDouble(items[3], CultureInfo.InvariantCulture), Convert.ToDouble(items[4], CultureInfo.InvariantCulture), items.Length > 5 ? items[5] : string.Empty);
                                     pcfItem.EndPoints.Add(coord);
                                     break;
                                 case "BRANCH1-POINT":
-                                    // A branch point with more than four tokens carries a size and
-                                    // end type; otherwise it has coordinates only.
+                                    // A branch point with more than four tokens carries a size and,
+                                    // optionally, an end type; otherwise it has coordinates only.
                                     if(items.Length > 4)
                                     {
-                                        coord = new PcfCoord(pcfItem, Convert.ToDouble(items[1]), Convert.ToDouble(items[2]), Convert.ToDouble(items[3]), Convert.ToDouble(items[4]), items[5]);
+                                        coord = new PcfCoord(pcfItem, Convert.ToDouble(items[1], CultureInfo.InvariantCulture), Convert.ToDouble(items[2], CultureInfo.InvariantCulture), Convert.ToDouble(items[3], CultureInfo.InvariantCulture), Convert.ToDouble(items[4], CultureInfo.InvariantCulture), items.Length > 5 ? items[5] : string.Empty);
                                         pcfItem.BranchPoints.Add(coord);
                                     }
                                     else
                                     {
-                                        coord = new PcfCoord(pcfItem, Convert.ToDouble(items[1]), Convert.ToDouble(items[2]), Convert.ToDouble(items[3]));
+                                        coord = new PcfCoord(pcfItem, Convert.ToDouble(items[1], CultureInfo.InvariantCulture), Convert.ToDouble(items[2], CultureInfo.InvariantCulture), Convert.ToDouble(items[3], CultureInfo.InvariantCulture));
                                         pcfItem.BranchPoints.Add(coord);
                                     }
                                     break;
                                 case "CENTRE-POINT":
-                                    coord = new PcfCoord(pcfItem, Convert.ToDouble(items[1]), Convert.ToDouble(items[2]), Convert.ToDouble(items[3]));
+                                    coord = new PcfCoord(pcfItem, Convert.ToDouble(items[1], CultureInfo.InvariantCulture), Convert.ToDouble(items[2], CultureInfo.InvariantCulture), Convert.ToDouble(items[3], CultureInfo.InvariantCulture));
                                     pcfItem.CenterPoint = coord;
                                     break;
                                 case "SKEY":
@@ -300,11 +302,12 @@ namespace ObroLix.HELPERS.PCF
                                 case "ITEM-ATTRIBUTE0":
                                     if(items.Length > 1)
                                     {
-                                        string[] attribueNameValue = items[1].Split(new char[] { '=' });
+                                        string[] attribueNameValue = lines[idx].Trim().Substring(items[0].Length).Trim().Split(new char[] { '=' }, 2);
+                                        string attributeValue = attribueNameValue.Length > 1 ? attribueNameValue[1] : string.Empty;
                                         // The value keeps only the text between the first and last
                                         // characters, which drops surrounding quotes: NAME="abc" →
                                         // abc.
-                                        PcfAttribute attribute = new PcfAttribute(attribueNameValue[0], attribueNameValue[1].Substring(1, attribueNameValue[1].Length - 2));
+                                        PcfAttribute attribute = new PcfAttribute(attribueNameValue[0], attributeValue.Length > 1 ? attributeValue.Substring(1, attributeValue.Length - 2) : attributeValue);
                                         pcfItem.ItemAttributes.Add(attribute);
                                     }
                                     else
