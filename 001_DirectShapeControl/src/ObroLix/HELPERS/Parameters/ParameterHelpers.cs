@@ -170,7 +170,7 @@ namespace ObroLix.HELPERS.Parameters
                 if (String.Compare(currentDefinition.Name, paramName, true) == 0)
                 {
                     // Is bound to category
-                    var instBinding = bindingMap[currentDefinition] as InstanceBinding;
+                    var instBinding = bindingMap[currentDefinition] as ElementBinding;
                     foreach (Category cat in instBinding.Categories)
                     {
                         if (category == cat.Id) return true;
