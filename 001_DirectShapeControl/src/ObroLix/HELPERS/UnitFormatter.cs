@@ -23,7 +23,9 @@ namespace ObroLix.HELPERS
                 Units = _doc.GetUnits();
 
                 // set to Fractional Inches
-                Units.GetFormatOptions(RevitUnitType.Length.GetUnitType()).SetUnitTypeId(UnitTypeId.FractionalInches);
+                var lengthFormatOptions = Units.GetFormatOptions(RevitUnitType.Length.GetUnitType());
+                lengthFormatOptions.SetUnitTypeId(UnitTypeId.FractionalInches);
+                Units.SetFormatOptions(RevitUnitType.Length.GetUnitType(), lengthFormatOptions);
             }
             else
                 throw new ArgumentNullException();
@@ -157,7 +159,7 @@ namespace ObroLix.HELPERS
                     break;
                 case UnitType.Weight:
                     if (UnitFormatUtils.TryParse(Units, RevitUnitType.Weight.GetUnitType(), value, out internalVal))
-                        ret = UnitUtils.ConvertFromInternalUnits(internalVal, RevitDisplayUnitType.PoundsMass.GetDisplayUnitType());
+                        ret = UnitUtils.ConvertFromInternalUnits(internalVal, RevitDisplayUnitType.PoundsForce.GetDisplayUnitType());
                     break;
                 case UnitType.Pressure:
                     if (UnitFormatUtils.TryParse(Units, RevitUnitType.Piping_Pressure.GetUnitType(), value, out internalVal))

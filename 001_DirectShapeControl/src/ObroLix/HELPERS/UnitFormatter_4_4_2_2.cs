@@ -26,7 +26,9 @@ namespace ObroLix.HELPERS
                 Units = _doc.GetUnits();
 
                 // Length
-                Units.GetFormatOptions(RevitUnitExtensions.GetUnitType(RevitUnitType.Length)).SetUnitTypeId(RevitDoc.UnitTypeId.FractionalInches);
+                var lengthFormatOptions = Units.GetFormatOptions(RevitUnitExtensions.GetUnitType(RevitUnitType.Length));
+                lengthFormatOptions.SetUnitTypeId(RevitDoc.UnitTypeId.FractionalInches);
+                Units.SetFormatOptions(RevitUnitExtensions.GetUnitType(RevitUnitType.Length), lengthFormatOptions);
             }
             else
             {
@@ -210,7 +212,7 @@ namespace ObroLix.HELPERS
                 case UnitType.Weight:
                     if (RevitDoc.UnitFormatUtils.TryParse(Units, RevitUnitExtensions.GetUnitType(RevitUnitType.Weight), value, out doubleResult))
                     {
-                        internalUnitVal = RevitDoc.UnitUtils.ConvertFromInternalUnits(doubleResult, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.PoundsMass));
+                        internalUnitVal = RevitDoc.UnitUtils.ConvertFromInternalUnits(doubleResult, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.PoundsForce));
                     }
                     break;
                 case UnitType.Pressure:

@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>The format options of a document, one a spec.</summary>
+    /// <summary>The format options of a document, one a spec: GetFormatOptions gives a copy, SetFormatOptions stores one.</summary>
     public class Units
     {
         private readonly Dictionary<ForgeTypeId, FormatOptions> _formatOptions = new Dictionary<ForgeTypeId, FormatOptions>();
@@ -14,8 +14,10 @@ namespace Autodesk.Revit.DB
         {
             if (!_formatOptions.TryGetValue(specTypeId, out var options))
                 _formatOptions[specTypeId] = options = new FormatOptions();
-            return options;
+            return new FormatOptions(options);
         }
+
+        public void SetFormatOptions(ForgeTypeId specTypeId, FormatOptions options) => _formatOptions[specTypeId] = new FormatOptions(options);
     }
 
     public class FormatOptions
@@ -29,6 +31,13 @@ namespace Autodesk.Revit.DB
         public FormatOptions(ForgeTypeId unitTypeId)
         {
             _unitTypeId = unitTypeId;
+        }
+
+        public FormatOptions(FormatOptions other)
+        {
+            _unitTypeId = other._unitTypeId;
+            UseDefault = other.UseDefault;
+            Accuracy = other.Accuracy;
         }
 
         public bool UseDefault { get; set; } = true;
