@@ -76,8 +76,8 @@ namespace ObroLix.HELPERS.Updaters
             if (DeletedIds.Count > 0)
             {
                 Dictionary<int, List<ElementId>> _deletedHangerSets = ModelAttachments
-                    .GroupBy(x => BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(x)?.GetParameterDisplayValue())
-                    .ToDictionary(x => Int32.TryParse(x.Key, out int i) ? i : -1, x => x.Select(y => y.Id).ToList());
+                    .GroupBy(x => Int32.TryParse(BIMPro.FpOwnerId.GetPotentiallyDepricatedFamilyParameter(x)?.GetParameterDisplayValue(), out int i) ? i : -1)
+                    .ToDictionary(x => x.Key, x => x.Select(y => y.Id).ToList());
 
                 // A deleted hanger's id is matched against each attachment's owner id. Attachments
                 // whose owner id is missing or not an integer are grouped under -1, so they can
@@ -124,7 +124,7 @@ namespace ObroLix.HELPERS.Updaters
                         // The connector id is the last dash-separated part of the attachment id
                         // text. For example, "1234-2" gives connector 2. If the text is missing or
                         // its last part is not an integer, the attachment is skipped.
-                        if (Int32.TryParse(_tempAttchment.get_Parameter(BIMPro.FpAttachmentId.GUID)?.AsString().Trim().Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault(), out Int32 _connectorId))
+                        if (Int32.TryParse(_tempAttchment.get_Parameter(BIMPro.FpAttachmentId.GUID)?.AsString()?.Trim().Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault(), out Int32 _connectorId))
                         {
                             // An attachment moves only when its hanger still has a connector with
                             // that id. Otherwise it stays where it is and keeps its size.
