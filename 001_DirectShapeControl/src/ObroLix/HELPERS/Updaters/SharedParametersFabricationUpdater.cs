@@ -180,7 +180,7 @@ namespace ObroLix.HELPERS.Updaters
             {
                 string s = PropDefs.BuiltInRevit.PartMaterialThickness.GetProperty(sheetMetalPart)?.DisplayValue;
                 double st = 0.0;
-                if (!double.TryParse(s, out st))
+                if (s == null || !UnitFormatUtils.TryParse(doc.GetUnits(), SpecTypeId.Length, s, out st))
                 {
                     BradeLia.Logging.Log.Instance.Error("Cannot parse material thickness value");
                 }

@@ -128,9 +128,9 @@ namespace ObroLix.HELPERS.Updaters
                 var materialThicknessString = PropDefs.BuiltInRevit.PartMaterialThickness.GetProperty(part)?.DisplayValue;
 
                 double materialThickness = 0.0;
-                // The displayed value may carry unit text and fail to parse. When parsing fails,
-                // TryParse leaves 0.0 and that zero is still written.
-                if (!double.TryParse(materialThicknessString, out materialThickness))
+                // The displayed value carries the document's length units and is read back in
+                // them. When parsing fails, 0.0 is written.
+                if (materialThicknessString == null || !UnitFormatUtils.TryParse(doc.GetUnits(), SpecTypeId.Length, materialThicknessString, out materialThickness))
                 {
                     BradeLia.Logging.Log.Instance.Error("Cannot parse material thickness value");
                 }
