@@ -63,12 +63,16 @@ namespace ObroLix.HELPERS.Views
 
         /// <summary>
         /// Ordering goes only by Property, so text entries, whose Property is null, compare equal
-        /// to each other; a text entry compared with a property entry dereferences a null Property.
+        /// to each other; a text entry sorts before a property entry.
         /// </summary>
         public int CompareTo(PropertyOrTextView other)
         {
             if (this.Property == other?.Property)
                 return 0;
+            else if (Property == null)
+                return -1;
+            else if (other?.Property == null)
+                return 1;
             else
                 return Property.CompareTo(other.Property);
         }
