@@ -1037,14 +1037,11 @@ namespace ViewFrames_Revit.Views
                                 results.Add(primaryAxis);
                                 results.Add(primaryAxis.Negate());
                                 var secondaryCross = primaryAxis.CrossProduct(XYZ.BasisZ);
-                                // The branch is multiplied with the run perpendicular one
-                                // component at a time, which gives a combined plan direction for
-                                // an angled branch.
-                                var planarAngle = new XYZ(
-                                    (perpDirection.X * secondaryCross.X),
-                                    (perpDirection.Y * secondaryCross.Y),
-                                    0
-                                );
+                                // The run perpendicular is turned toward the side the angled
+                                // branch points to.
+                                var planarAngle = secondaryCross.DotProduct(perpDirection) < 0
+                                    ? secondaryCross.Negate()
+                                    : secondaryCross;
                                 results.Add(planarAngle.Normalize());
                             }
                         }

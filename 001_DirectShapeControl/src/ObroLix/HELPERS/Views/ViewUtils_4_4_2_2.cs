@@ -459,7 +459,7 @@ namespace ObroLix.HELPERS.Views
                                 // against the other connector. A connector on the run axis
                                 // therefore stops the inner loop at once. Only a connector
                                 // pointing off that axis can become v2vectorWithoutZ.
-                                isParallel = v1vector.IsAlmostEqualTo(v1vectorWithoutZ) || v1vector.IsAlmostEqualTo(v1vectorWithoutZ.Negate());
+                                isParallel = v1vectorWithoutZ != null && (v1vector.IsAlmostEqualTo(v1vectorWithoutZ) || v1vector.IsAlmostEqualTo(v1vectorWithoutZ.Negate()));
 
                                 if (isParallel)
                                     break;
@@ -494,8 +494,8 @@ namespace ObroLix.HELPERS.Views
                         probables.Add(v1vectorWithoutZ);
                         probables.Add(v1vectorWithoutZ.Negate());
                         Autodesk.Revit.DB.XYZ perpV1 = v1vectorWithoutZ.CrossProduct(Autodesk.Revit.DB.XYZ.BasisZ);
-                        //Multiply perp1 by the direction of V2
-                        Autodesk.Revit.DB.XYZ whereVectorIspointing = new Autodesk.Revit.DB.XYZ(v2vectorWithoutZ.X * perpV1.X, v2vectorWithoutZ.Y * perpV1.Y, 0);
+                        //Orient perp1 toward the side V2 points to
+                        Autodesk.Revit.DB.XYZ whereVectorIspointing = perpV1.DotProduct(v2vectorWithoutZ) < 0 ? perpV1.Negate() : perpV1;
                         probables.Add(whereVectorIspointing.Normalize());
                     }
                 }
