@@ -100,7 +100,7 @@ namespace ObroLix.Hangers.DataModel
 
         private double? getHangerAnchorElevation()
         {
-            var elevation = HostLevel.Elevation;
+            var elevation = HostLevel?.Elevation;
             var relProp = RelativeAttachmentElevation?.AsDouble();
 
             // A missing attachment parameter yields null rather than the level elevation alone.
