@@ -313,7 +313,12 @@ namespace ObroLix.Hangers.DataModel
 				hangerUI.ZoomToFit();
 			}
 
-			HangerClashesModelView.SetOrientation(_originalViewOrientation);
+			using (var transaction = new Transaction(_uiDoc.Document, "Reset Camera View"))
+			{
+				transaction.Start();
+				HangerClashesModelView.SetOrientation(_originalViewOrientation);
+				transaction.Commit();
+			}
 		}
 
 		public override void ResetSectionBox()
@@ -398,7 +403,7 @@ namespace ObroLix.Hangers.DataModel
 			// ResetSectionBox and ResetCameraView can later put back what the user had.
 			_originalSectionBoxIsActive = activeView.IsSectionBoxActive;
 			_originalSectionBox = activeView.GetSectionBox();
-			_originalGraphicOverrides = activeView.GetCategoryOverrides(activeView.Id);
+			_originalGraphicOverrides = new OverrideGraphicSettings();
 			_originalViewOrientation = activeView.GetOrientation();
 
 			using (Transaction trans = new Transaction(doc, "Configure Hanger Clashes View"))

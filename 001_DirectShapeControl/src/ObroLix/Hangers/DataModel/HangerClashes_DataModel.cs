@@ -141,7 +141,7 @@ namespace ObroLix.Hangers.DataModel
             {
                 OriginalSectionBoxIsActive = v.IsSectionBoxActive;
                 OriginalSectionBox = v.GetSectionBox();
-                OriginalGraphicOverrides = v.GetCategoryOverrides(v.Id);
+                OriginalGraphicOverrides = new OverrideGraphicSettings();
                 OriginalViewOrientation = v.GetOrientation();
             }
 
