@@ -542,7 +542,12 @@ namespace ObroLix.Hangers.DataModel
         {
             var view = _uiDoc.GetOpenUIViews().FirstOrDefault(x => x.ViewId == HangerClashesView.Id);
             view?.ZoomToFit();
-            HangerClashesView.SetOrientation(OriginalViewOrientation);
+            using (Transaction t = new Transaction(_uiDoc.Document, "Reset Camera View"))
+            {
+                t.Start();
+                HangerClashesView.SetOrientation(OriginalViewOrientation);
+                t.Commit();
+            }
         }
 
         /// <summary>
