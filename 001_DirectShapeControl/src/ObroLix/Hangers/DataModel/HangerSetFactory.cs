@@ -184,7 +184,7 @@ namespace ObroLix.Hangers.DataModel
             // clashable id set is built from _ignorableElements.
             _ignorableElements.UnionWith(this.getHangerClashExclusions().Select(p => p.Id));
 
-            return GetIntersectedElements().Select(x => HangerClashFactory.Create(x.Hanger, x.RelatedElements)).Where(x => x is not null).ToList();
+            return GetIntersectedElements()?.Select(x => HangerClashFactory.Create(x.Hanger, x.RelatedElements)).Where(x => x is not null).ToList() ?? new List<HangerClash>();
         }
 
         private List<HangerSet> GetIntersectedElements(double tolerance = 0)
