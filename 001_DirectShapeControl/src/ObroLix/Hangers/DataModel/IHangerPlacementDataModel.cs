@@ -198,12 +198,12 @@ namespace ObroLix.Hangers.DataModel
             }
             
             //sort these and make it where they are all unique
-            AvailableServices_ElementSelectionAndRules.AddRange(HangerPlacementRules.SelectMany(x=> x.Services)
+            AvailableServices_ElementSelectionAndRules.AddRange(HangerPlacementRules.Where(x => x.Services != null).SelectMany(x=> x.Services)
                 .Where(x=> ServicesFromElementSelection.Contains(x) is false)
                 .Select(x=> x).Distinct().ToList() ?? new List<string>());
-            // Throws if any rule has a null Materials, and the Services step above likewise; the
-            // Unfound lists guard this but these steps do not.
-            AvailableMaterials_ElementSelectionAndRules.AddRange(HangerPlacementRules.SelectMany(x=> x.Materials)
+            // Rules with a null Materials, and likewise a null Services above, are skipped, as the
+            // Unfound lists do.
+            AvailableMaterials_ElementSelectionAndRules.AddRange(HangerPlacementRules.Where(x => x.Materials != null).SelectMany(x=> x.Materials)
                 .Where(x=> MaterialsFromElementSelection.Contains(x) is false)
                 .Select(x=> x).Distinct().ToList() ?? new List<string>());;
 
