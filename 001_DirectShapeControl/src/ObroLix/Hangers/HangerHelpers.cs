@@ -330,9 +330,8 @@ namespace ObroLix.Hangers
 
 			var l = Line.CreateBound(connector.Origin, _remainderConnector.Origin);
 
-			// The offset is measured from the first sorted connector, not from the given one, so a
-			// hanger placed from the second connector lands at the first one's end.
-			var _insertionCoord = _connectors.First().Origin.Add(l.Direction.Multiply(_calcDistanceFromConnector));
+			// The offset is measured from the given connector along the host.
+			var _insertionCoord = connector.Origin.Add(l.Direction.Multiply(_calcDistanceFromConnector));
 			// Picks the highest level strictly below the insertion point. With no level below,
 			// this is null and the plane reference call throws.
 			var levels = LevelUtils.GetLevels(doc).OrderByDescending(p => p.ProjectElevation)
@@ -398,12 +397,15 @@ namespace ObroLix.Hangers
 					XYZ.BasisZ)?.GetReference()
 				?.GlobalPoint;
 
-			var _anchor1Offset = _getUpwards.Z - levels.Elevation;
-			var _anchor2Offset = _getUpwards.Z - levels.Elevation;
+			if (_getUpwards != null)
+			{
+				var _anchor1Offset = _getUpwards.Z - levels.Elevation;
+				var _anchor2Offset = _getUpwards.Z - levels.Elevation;
 
-			ParameterHelpers.SetParameterValue(_hanger.LookupParameter("Anchor 1 Elevation"), _anchor1Offset, _anchor1Offset.ToString(), true);
-			// Both anchors get the same upward hit elevation as their numeric value.
-			ParameterHelpers.SetParameterValue(_hanger.LookupParameter("Anchor 2 Elevation"), _anchor1Offset, _anchor2Offset.ToString(), true);
+				ParameterHelpers.SetParameterValue(_hanger.LookupParameter("Anchor 1 Elevation"), _anchor1Offset, _anchor1Offset.ToString(), true);
+				// Both anchors get the same upward hit elevation as their numeric value.
+				ParameterHelpers.SetParameterValue(_hanger.LookupParameter("Anchor 2 Elevation"), _anchor1Offset, _anchor2Offset.ToString(), true);
+			}
 
 			// Rotate Hanger to correct angle
 			var XDirection = l.Direction.CrossProduct(XYZ.BasisZ);
