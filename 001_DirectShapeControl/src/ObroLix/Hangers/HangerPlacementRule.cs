@@ -497,6 +497,7 @@ namespace ObroLix.Hangers {
                 FilterBySize_Rect = this.FilterBySize_Rect,
                 ElementInsulation = this.ElementInsulation,
                 MinStraightLength = this.MinStraightLength.Clone(),
+                MaxStraightLength = this.MaxStraightLength.Clone(),
                 MinRoundSize = this.MinRoundSize.Clone(),
                 MaxRoundSize = this.MaxRoundSize.Clone(),
                 MinRectHeight = this.MinRectHeight.Clone(),
@@ -532,6 +533,12 @@ namespace ObroLix.Hangers {
                 FieldPoint_StartNumber = this.FieldPoint_StartNumber,
                 FieldPoint_Description = this.FieldPoint_Description,
                 FieldPoint_AppendData = this.FieldPoint_AppendData,
+                SelectedBraceType = this.SelectedBraceType,
+                AddLateralBracing = this.AddLateralBracing,
+                LateralBracingSpacing = this.LateralBracingSpacing.Clone(),
+                AddLongitudinalSplayedBracing = this.AddLongitudinalSplayedBracing,
+                LongitudinalSplayedBracingSpacing = this.LongitudinalSplayedBracingSpacing.Clone(),
+                HangerSource = this.HangerSource,
                 ParallelRunGroupingRule = this.ParallelRunGroupingRule?.Clone() ?? new ParallelRunGroupingRule(),
                 // mutable collections
             };
