@@ -616,6 +616,13 @@ namespace ObroLix.Hangers.OldSettings._3_7_2
 				AreaOfInfluenceDiameter = AreaOfInfluenceDiameter.Clone(),
 				ShowAreaOfInfluence = ShowAreaOfInfluence,
 
+				SelectedBraceType = SelectedBraceType,
+				AddLateralBracing = AddLateralBracing,
+				LateralBracingSpacing = LateralBracingSpacing.Clone(),
+				AddLongitudinalSplayedBracing = AddLongitudinalSplayedBracing,
+				LongitudinalSplayedBracingSpacing = LongitudinalSplayedBracingSpacing.Clone(),
+				HangerSource = HangerSource,
+
 				AddFieldPoint = AddFieldPoint,
 				FieldPoint_Status = FieldPoint_Status,
 				FieldPoint_NamingPrefix = FieldPoint_NamingPrefix,
