@@ -109,6 +109,14 @@ namespace ObroLix.Hangers.Views
             return Equals(other);
         }
 
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                return ((HangerName?.GetHashCode() ?? 0) * 397) ^ IsBearerHanger.GetHashCode();
+            }
+        }
+
         public bool Equals(HangerServicesView other)
         {
             return other.HangerName == HangerName && other.IsBearerHanger == IsBearerHanger;
