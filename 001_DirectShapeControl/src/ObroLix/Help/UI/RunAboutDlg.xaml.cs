@@ -96,6 +96,8 @@ namespace ObroLix.Help.UI
                        "Visit ";
 
             tbAbout.Inlines.Clear();
+            tbAbout.Inlines.Add(_message);
+            tbAbout.Inlines.Add(_link);
 
             // Null when there is no login data. The version line then shows "Version: " with
             // nothing after it.
