@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS;
 using ObroLix.HELPERS.Creation;
@@ -831,21 +833,11 @@ namespace ObroLix.ProjectManagement
 	                if (_revitBIMProElement.FormType == FormType.Aerator || _revitBIMProElement.FormType == FormType.DeAerator)
 	                {
 		                var allowedConnectorSizes = new List<double>();
-		                var thicknessString = string.Empty;
 
 		                var productSizeDescription = fabricationPart.ProductSizeDescription;
-		                // Keeps only digits and dots; for example "4\" x 4\"" becomes "44", so a
-		                // description with two numbers joins them into one value.
-		                for (var charIndex = 0; charIndex < productSizeDescription.Length; charIndex++)
-		                {
-			                var nextChar = productSizeDescription[charIndex];
-			                if (char.IsDigit(nextChar) || nextChar == '.')
-			                {
-				                thicknessString += nextChar.ToString();
-			                }
-		                }
-
-		                if (double.TryParse(thicknessString, out var _size))
+		                // Reads the first size in the description, fractions included; for example
+		                // "4\" x 4\"" gives 4 and "1-1/2\"" gives 1.5.
+		                if (tryParseFirstSize(productSizeDescription, out var _size))
 		                {
 			                // The parsed size is in inches and connector sizes are in feet, hence
 			                // /12: 6 in matches a 0.5 ft connector.
@@ -864,6 +856,29 @@ namespace ObroLix.ProjectManagement
 
                 return _connectorDatas;
             }
+
+			internal static bool tryParseFirstSize(string text, out double size)
+			{
+				size = 0d;
+				var match = Regex.Match(text, @"(\d+)[\s-]+(\d+)/(\d+)|(\d+)/(\d+)|(\d*\.?\d+)");
+				if (!match.Success) return false;
+
+				if (match.Groups[1].Success)
+				{
+					size = double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture)
+					       + double.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture) / double.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture);
+				}
+				else if (match.Groups[4].Success)
+				{
+					size = double.Parse(match.Groups[4].Value, CultureInfo.InvariantCulture) / double.Parse(match.Groups[5].Value, CultureInfo.InvariantCulture);
+				}
+				else
+				{
+					size = double.Parse(match.Groups[6].Value, CultureInfo.InvariantCulture);
+				}
+
+				return true;
+			}
 
         #endregion Connector Info
 
@@ -1495,9 +1510,8 @@ namespace ObroLix.ProjectManagement
                     }
                 }
 
-                // Only missed joints that already have a data element are retried here, so a joint
-                // added to the missed list without one is skipped.
-                foreach (var _missedJoint in _missedJoints.Where(p => p.JointDataElement != null))
+                // Missed joints that have no data element yet are retried here.
+                foreach (var _missedJoint in _missedJoints.Where(p => p.JointDataElement == null))
                 {
                     // Swap: the joint that holds this joint's element gives it up and moves to a
                     // free element of its own; this joint takes the freed element.

@@ -1046,23 +1046,15 @@ namespace ObroLix.HELPERS.Extensions
         {
             var ret = new List<string>();
 
-            // Aerators and deaerators take their size from digits and dots in the product size
-            // description, so "4\" Aerator" parses as 4. Any other digits in the text are joined
-            // in as well and can make the parse fail, which leaves no size.
+            // Aerators and deaerators take their size from the first size in the product size
+            // description, fractions included, so "4\" x 4\"" gives 4 and "1-1/2\"" gives 1.5.
             if (revitElementType == RevitElementType.FabricationPart
                 && element is FabricationPart fabricationPart
                 && (formType == FormType.Aerator || formType == FormType.DeAerator))
             {
                 var productSizeDescription = fabricationPart.ProductSizeDescription;
-                var diameter = string.Empty;
 
-                foreach (char c in productSizeDescription)
-                {
-                    if (char.IsDigit(c) || c == '.')
-                        diameter += c;
-                }
-
-                if (double.TryParse(diameter, out var parsedSize))
+                if (ObroLix.ProjectManagement.FabProObjectExtensions_Revit.tryParseFirstSize(productSizeDescription, out var parsedSize))
                     ret.Add(new Length(parsedSize, LengthUnits.FractionalInches).DisplayValue);
             }
             else
