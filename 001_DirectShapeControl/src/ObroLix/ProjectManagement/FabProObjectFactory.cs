@@ -461,6 +461,11 @@ namespace ObroLix.ProjectManagement
                         false,
                         RevitConnectorType.Invalid);
 
+                    if (connectorModeled == null)
+                    {
+                        continue;
+                    }
+
                     // Only the first two connectors fill EndPrep1 and EndPrep2, in list order;
                     // later connectors add data but no end prep. A blank connector name becomes
                     // "Plain End".
