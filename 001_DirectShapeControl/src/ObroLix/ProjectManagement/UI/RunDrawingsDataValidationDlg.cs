@@ -187,6 +187,10 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 
 	private void TblInvalidElements_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
 	{
+		if (e.EditAction == DataGridEditAction.Cancel)
+		{
+			return;
+		}
 		List<(Parameter, string)> list = new List<(Parameter, string)>();
 		foreach (FabProObjectView item in tblInvalidElements.SelectedItems.OfType<FabProObjectView>())
 		{
