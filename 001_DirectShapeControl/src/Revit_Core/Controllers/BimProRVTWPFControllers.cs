@@ -257,8 +257,8 @@ namespace Revit_Core.Controllers
         }
 
         /// <summary>
-        /// Returns null when the dialog is cancelled. If the post returns null, the job is still
-        /// selected, with Id 0.
+        /// Returns null when the dialog is cancelled, or when the post returns null, after an
+        /// error is shown.
         /// </summary>
         public Job AddJob()
         {
@@ -269,6 +269,11 @@ namespace Revit_Core.Controllers
                 return null;
 
            var job = Job.PostOne(addJobDlg.Job);
+            if (job == null)
+            {
+                TaskDialog.Show("Job Not Created", "The job could not be created. Try again");
+                return null;
+            }
             addJobDlg.Job.Id = job == null ? 0 : job.Id;
             this.SelectedJob = addJobDlg.Job;
             return this.SelectedJob;

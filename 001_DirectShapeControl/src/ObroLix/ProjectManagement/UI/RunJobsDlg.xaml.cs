@@ -77,8 +77,13 @@ namespace ObroLix.ProjectManagement.UI
             if (!(addJobDlg.DialogResult ?? false))
             { return; }
 
-            // If PostOne returns null, the job is still listed and selected, with Id 0.
+            // If PostOne returns null, an error is shown and the job is not listed.
             var job = Job.PostOne(addJobDlg.Job);
+            if (job == null)
+            {
+                TaskDialog.Show("Job Not Created", "The job could not be created. Try again");
+                return;
+            }
             addJobDlg.Job.Id = job == null ? 0 : job.Id;
             // Added to JobViews and selected by reference, so the combo shows and picks it without
             // a refresh.
