@@ -258,21 +258,30 @@ namespace ObroLix.DrawingAndProductivity.UI
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(sProp));
         }
 
+        private static string csvField(string value)
+        {
+            if (value == null)
+                return "";
+            if (value.Contains(_csvDelimiter) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r"))
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
+            return value;
+        }
+
         /// <summary>
-        /// Fields are joined with commas without quoting, so a value containing a comma shifts the
-        /// columns after it; each line ends with a trailing delimiter.
+        /// A text field that contains a comma, quote or line break is quoted, so it stays in one
+        /// column; Center comes already quoted. Each line ends with a trailing delimiter.
         /// </summary>
         public string GetCSVLine()
         {
-            return AcadHandle + _csvDelimiter +
-                Name + _csvDelimiter +
-                SpoolName + _csvDelimiter +
+            return csvField(AcadHandle) + _csvDelimiter +
+                csvField(Name) + _csvDelimiter +
+                csvField(SpoolName) + _csvDelimiter +
                 CID + _csvDelimiter +
                 ServiceId + _csvDelimiter +
-                ServiceName + _csvDelimiter +
-                SourceName + _csvDelimiter +
+                csvField(ServiceName) + _csvDelimiter +
+                csvField(SourceName) + _csvDelimiter +
                 UniqueId + _csvDelimiter +
-                Material + _csvDelimiter +
+                csvField(Material) + _csvDelimiter +
                 Weight.ToString(System.Globalization.CultureInfo.InvariantCulture) + _csvDelimiter +
                 Center + _csvDelimiter;
         }

@@ -106,8 +106,7 @@ namespace ObroLix.ProjectManagement.Views
         #endregion
         #region class members
         /// <summary>
-        /// The values are joined without quoting, so a field that contains a comma adds an extra
-        /// column to the line.
+        /// A field that contains a comma, quote or line break is quoted, so it stays in one column.
         /// </summary>
         private static string _csvDelimiter = ",";
         /// <summary>
@@ -154,11 +153,19 @@ namespace ObroLix.ProjectManagement.Views
         }
         #endregion // INotifyPropertyChanged members
 
+        private static string csvField(string value)
+        {
+            if (value == null)
+                return "";
+            if (value.Contains(_csvDelimiter) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r"))
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
+            return value;
+        }
+
         public string GetCSVLine()
         {            
-            // A null field becomes an empty column, because string concatenation treats null as
-            // empty.
-            return SpoolName + _csvDelimiter + Type + _csvDelimiter + Description + _csvDelimiter + MaterialName + _csvDelimiter + Size + _csvDelimiter + EndPrep1 + _csvDelimiter + EndPrep2;
+            // A null field becomes an empty column.
+            return csvField(SpoolName) + _csvDelimiter + csvField(Type) + _csvDelimiter + csvField(Description) + _csvDelimiter + csvField(MaterialName) + _csvDelimiter + csvField(Size) + _csvDelimiter + csvField(EndPrep1) + _csvDelimiter + csvField(EndPrep2);
         }
         public FabProObject GetFabProObject()
         {
