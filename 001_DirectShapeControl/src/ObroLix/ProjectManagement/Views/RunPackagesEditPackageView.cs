@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -109,7 +110,7 @@ namespace ObroLix.ProjectManagement.Views
                     DateTime newDate;
                     // DueDate is kept as text; text that does not parse shows as no date instead
                     // of failing.
-                    if (DateTime.TryParse(Package.DueDate, out newDate))
+                    if (DateTime.TryParse(Package.DueDate, CultureInfo.GetCultureInfo("en-US"), DateTimeStyles.None, out newDate))
                     {
                         return newDate;
                     }
@@ -226,6 +227,10 @@ namespace ObroLix.ProjectManagement.Views
                 if (string.IsNullOrWhiteSpace(_jobSiteCountry))
                 {
                     _jobSiteCountry = GetCountry(JobSiteState);
+                    if (_jobSiteCountry.Equals(Geolocation.Country.Canada.GetDescription()))
+                    {
+                        States = new ObservableCollection<string>(GetStates(Geolocation.Country.Canada));
+                    }
                 }
                 return _jobSiteCountry;
             }
