@@ -111,15 +111,13 @@ namespace ObroLix.Spools
                 { currentLine = lcCurve; }
 
                 // Only the longest straight run is kept as the length reference. A straight member
-                // whose location is not a Line leaves currentLine null, and this comparison then
-                // throws when _lengthLine is already set.
-                if (_lengthLine == null || _lengthLine.Length < currentLine.Length)
+                // whose location is not a Line leaves currentLine null and is not used here.
+                if (currentLine != null && (_lengthLine == null || _lengthLine.Length < currentLine.Length))
                 { _lengthLine = currentLine; }
             }
 
-            // The cast yields null for members that are not BIMProElement_Revit, and
-            // addCoordinates reads from its argument without checking for null.
-            addCoordinates(bimproElement as BIMProElement_Revit);
+            // Only members that are BIMProElement_Revit supply coordinates.
+            if (bimproElement is BIMProElement_Revit revitMember) { addCoordinates(revitMember); }
             calculateExtents(true);
 
             addFormType(bimproElement);
@@ -134,8 +132,8 @@ namespace ObroLix.Spools
         }
         /// <summary>
         /// The summary sets and weight are rebuilt from the remaining members, because the add
-        /// helpers only accumulate and cannot subtract. Coordinates and _lengthLine are left as
-        /// they are, so extents still include points from removed members.
+        /// helpers only accumulate and cannot subtract. Coordinates are rebuilt from the remaining
+        /// members as well; _lengthLine is kept as the measuring frame.
         /// </summary>
         internal bool Remove(ITraversable bimproElement)
         {
@@ -143,7 +141,12 @@ namespace ObroLix.Spools
 
             _bimproElements.Remove(bimproElement);
 
-            calculateExtents(true);
+            Coordinates.Clear();
+            foreach (var member in _bimproElements.OfType<BIMProElement_Revit>())
+            { addCoordinates(member); }
+
+            if (Coordinates.Count > 0) { calculateExtents(true); }
+            else { Length = 0; Width = 0; Height = 0; }
 
             FormTypes = new HashSet<FormType>(this.GetFormTypes());
             MaterialNames = new HashSet<string>(this.GetMaterials());
@@ -362,6 +365,10 @@ namespace ObroLix.Spools
                 calculateExtentsByBounds();
                 return;
             }
+
+            // Members that are not BIMProElement_Revit add no points; with no points to measure,
+            // the extents stay as they are.
+            if (Coordinates.Count == 0) { return; }
 
             calculateExtentsByLines(resetCoordinates);
         }
