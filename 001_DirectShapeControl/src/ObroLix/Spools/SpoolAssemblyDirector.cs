@@ -145,6 +145,13 @@ namespace ObroLix.Spools
                         var removeMembers = DepthFirstSearch(bimproElementGraph, start,
                             _setting, builder);
 
+                        // A start that fails the rules on its own is removed, so the next walk
+                        // starts at another end.
+                        if (removeMembers.Count == 0)
+                        {
+                            removeMembers.Add(start);
+                        }
+
                         builders.Add(builder);
 
                         foreach (var node in removeMembers)
@@ -323,12 +330,13 @@ namespace ObroLix.Spools
                     bool keepLastElements;
                     if (!AreBreakRulesFollowed(setting, builder, out keepLastElements))
                     {
-                        // The vertex stays in visited but is removed from the builder and pushed
-                        // back. On the next pop it is already visited and is skipped, so it ends
-                        // up in the returned set and leaves the graph without belonging to any
-                        // spool.
-                        builder.Remove(vertex);
-                        stack.Push(vertex);
+                        // A vertex kept by the rule stays in this spool; otherwise the visit and
+                        // the add are undone as above. Either way its neighbors are not pushed.
+                        if (!keepLastElements)
+                        {
+                            visited.Remove(vertex);
+                            builder.Remove(vertex);
+                        }
                         continue;
                     }
 
@@ -585,13 +593,14 @@ namespace ObroLix.Spools
                         if (!(connectorData.ConnectedConnector.Owner.Id == currentConnector.Owner.Id))
                         {
                             // The step does not go back to the owner it came from or loop onto the
-                            // current owner. Other cycles are not guarded, so a looped run can
-                            // recurse without end.
+                            // current owner. Owners already traversed are not entered again, so a
+                            // looped run ends.
                             if (previousConnector == null ||
                                 !(connectorData.ConnectedConnector.Owner.Id == previousConnector.Owner.Id))
                             {
                                 // Owners in disallowed categories stop the walk and are not added.
-                                if (!Traversal.DisallowedTraversalCategoryIds.Contains(connectorData.ConnectedConnector.Owner.CategoryName))
+                                if (!Traversal.DisallowedTraversalCategoryIds.Contains(connectorData.ConnectedConnector.Owner.CategoryName) &&
+                                    !traversed.Any(p => p != null && p.Id == connectorData.ConnectedConnector.Owner.Id))
                                 {
                                     TraverseConnectedOwners(elementPool, ref traversed, connectorData.ConnectedConnector, currentConnector);
                                 }
