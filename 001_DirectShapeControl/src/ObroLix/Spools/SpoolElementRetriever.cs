@@ -201,10 +201,10 @@ namespace ObroLix.Spools
                         foreach (var nestedelement in nestedelements)
                         {
                             var fi = nestedelement as FamilyInstance;
-                            // Keeps only nested instances whose immediate parent is not itself
-                            // among the dependents, so a component nested several levels deep is
-                            // not added twice through its parents.
-                            if (fi.SuperComponent != null && nestedelements.Contains(fi.SuperComponent) == false)
+                            // Keeps only nested instances that have no subcomponents of their own,
+                            // so the deepest components are added and not the parents that hold
+                            // them.
+                            if (fi.SuperComponent != null && fi.GetSubComponentIds().Count == 0)
                             {
                                 newElesToAdd.Add(nestedelement);
                             }
