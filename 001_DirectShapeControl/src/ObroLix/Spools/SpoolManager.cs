@@ -405,8 +405,17 @@ namespace ObroLix.Spools
 
             // Views must be set before calling this; the set is saved under a fixed name, which
             // each call replaces, and printing is then submitted with the selected range.
+            var existingSet = new FilteredElementCollector(uiDoc.Document)
+                .OfClass(typeof(ViewSheetSet))
+                .Cast<ViewSheetSet>()
+                .FirstOrDefault(s => s.Name == "MyViewSet");
+            if (existingSet != null)
+                viewSheetSetting.CurrentViewSheetSet = existingSet;
             viewSheetSetting.CurrentViewSheetSet.Views = this.Views;
-            viewSheetSetting.SaveAs("MyViewSet");
+            if (existingSet != null)
+                viewSheetSetting.Save();
+            else
+                viewSheetSetting.SaveAs("MyViewSet");
             printMang.Apply();
             printMang.SubmitPrint();
         }
@@ -438,7 +447,7 @@ namespace ObroLix.Spools
             viewController.ResetColorChanges(viewIdOfSelectedElements);
 
             // The primary spool is taken out of the list so it is never merged into itself.
-            selectedAssemblies.Remove(primarySpool);
+            selectedAssemblies.RemoveAll(a => a.Id.Equals(primarySpool.Id));
             SpoolMerger_Revit.MergeSpools(uiDoc, primarySpool, selectedAssemblies);
         }
     }

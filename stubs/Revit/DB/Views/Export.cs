@@ -55,16 +55,22 @@ namespace Autodesk.Revit.DB
     {
         internal Dictionary<string, ViewSet> SavedSets { get; } = new Dictionary<string, ViewSet>();
 
-        public ViewSheetSet CurrentViewSheetSet { get; } = new ViewSheetSet();
+        public ViewSheetSet CurrentViewSheetSet { get; set; } = new ViewSheetSet();
 
         public bool SaveAs(string newName)
         {
             SavedSets[newName] = CurrentViewSheetSet.Views;
             return true;
         }
+
+        public bool Save()
+        {
+            SavedSets[CurrentViewSheetSet.Name] = CurrentViewSheetSet.Views;
+            return true;
+        }
     }
 
-    public class ViewSheetSet
+    public class ViewSheetSet : Element
     {
         public ViewSet Views { get; set; }
     }
