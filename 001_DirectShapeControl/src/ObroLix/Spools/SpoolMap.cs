@@ -270,10 +270,10 @@ namespace ObroLix.Spools
                     planViewRange.SetOffset(PlanViewPlane.CutPlane, cutOffsetFromTopLevel);
                     planViewRange.SetLevelId(PlanViewPlane.BottomClipPlane, bottomLevel.Id);
                     planViewRange.SetOffset(PlanViewPlane.BottomClipPlane, bottomOffsetFromBottomLevel);
-                    // The bottom clip, top clip and view depth planes all sit at Min.Z on the
-                    // bottom level. Only the cut plane is taken from the top level.
-                    planViewRange.SetLevelId(PlanViewPlane.TopClipPlane, bottomLevel.Id);
-                    planViewRange.SetOffset(PlanViewPlane.TopClipPlane, bottomOffsetFromBottomLevel);
+                    // The bottom clip and view depth planes sit at Min.Z on the bottom level.
+                    // The cut and top clip planes are taken from the top level.
+                    planViewRange.SetLevelId(PlanViewPlane.TopClipPlane, topLevel.Id);
+                    planViewRange.SetOffset(PlanViewPlane.TopClipPlane, cutOffsetFromTopLevel);
                     planViewRange.SetLevelId(PlanViewPlane.ViewDepthPlane, bottomLevel.Id);
                     planViewRange.SetOffset(PlanViewPlane.ViewDepthPlane, bottomOffsetFromBottomLevel);
                     planView.SetViewRange(planViewRange);
@@ -732,7 +732,7 @@ namespace ObroLix.Spools
             double totalSheetGridTilesWidth = 0;
             if (sheetElementDefinition.TopRightCell.ColumnIndex == 0)
             {
-                totalSheetGridTilesWidth = (sheetElementDefinition.TopRightCell.ColumnIndex - sheetElementDefinition.BottomLeftCell.ColumnIndex) * (sheetElementDefinition.SheetGrid.ColumnWidth);
+                totalSheetGridTilesWidth = ((sheetElementDefinition.TopRightCell.ColumnIndex + 1) - sheetElementDefinition.BottomLeftCell.ColumnIndex) * (sheetElementDefinition.SheetGrid.ColumnWidth);
             }
             else
             {
@@ -744,7 +744,7 @@ namespace ObroLix.Spools
             double totalSheetGridTilesHeight = 0;
             if (sheetElementDefinition.TopRightCell.RowIndex == 0)
             {
-                totalSheetGridTilesHeight = (sheetElementDefinition.TopRightCell.RowIndex - sheetElementDefinition.BottomLeftCell.RowIndex) * (sheetElementDefinition.SheetGrid.RowHeight);
+                totalSheetGridTilesHeight = ((sheetElementDefinition.TopRightCell.RowIndex + 1) - sheetElementDefinition.BottomLeftCell.RowIndex) * (sheetElementDefinition.SheetGrid.RowHeight);
             }
             else
             {

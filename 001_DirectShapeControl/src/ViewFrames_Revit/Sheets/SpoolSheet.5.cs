@@ -290,7 +290,7 @@ namespace ViewFrames_Revit.Sheets
             double gridWidth = 0;
             if (sheetElementDefinition.TopRightCell.ColumnIndex == 0)
             {
-                gridWidth = (sheetElementDefinition.TopRightCell.ColumnIndex - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
+                gridWidth = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
             }
             else
             {
@@ -300,7 +300,7 @@ namespace ViewFrames_Revit.Sheets
             double gridHeight = 0;
             if (sheetElementDefinition.TopRightCell.RowIndex == 0)
             {
-                gridHeight = (sheetElementDefinition.TopRightCell.RowIndex - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
+                gridHeight = (sheetElementDefinition.TopRightCell.RowIndex + 1 - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
             }
             else
             {

@@ -155,21 +155,19 @@ namespace ViewFrames_Revit.Sheets
             double gridScaledRequiredSizeX = 0;
             // A cell span is counted inclusively, so the width is (top column + 1 - bottom column)
             // * column width. For columns 1..3 with a 0.1 column width, that is 3 * 0.1 = 0.3.
-            // When the top column index is 0, the +1 is left out.
             if (sheetElementDefinition.TopRightCell.ColumnIndex == 0)
             {
-                gridScaledRequiredSizeX = (sheetElementDefinition.TopRightCell.ColumnIndex - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
+                gridScaledRequiredSizeX = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
             }
             else
             {
                 gridScaledRequiredSizeX = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
             }
             double gridScaledRequiredSizeY = 0;
-            // Rows follow the same inclusive count as columns, with the +1 left out when the top
-            // row index is 0.
+            // Rows follow the same inclusive count as columns.
             if (sheetElementDefinition.TopRightCell.RowIndex == 0)
             {
-                gridScaledRequiredSizeY = (sheetElementDefinition.TopRightCell.RowIndex - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
+                gridScaledRequiredSizeY = (sheetElementDefinition.TopRightCell.RowIndex + 1 - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
             }
             else
             {
