@@ -114,9 +114,9 @@ namespace ObroLix.Spools.Views
                             var nextName = !nameIsInt ? prefix + suffixInt.ToString("D" + precedingZeroCount) : currentNum.ToString();
 
                             // A sheet counts as a clash only when the name is not already a spool
-                            // name. Its sheet names are kept so that the second pass will not give
+                            // name. Its sheet numbers are kept so that the second pass will not give
                             // the base name back to this spool.
-                            IEnumerable<string> conflictingSheets = views.Where(x => !existingNames.Contains(nextName) && x.SheetNumber == nextName).Select(a => a.Name);
+                            IEnumerable<string> conflictingSheets = views.Where(x => !existingNames.Contains(nextName) && x.SheetNumber == nextName).Select(a => a.SheetNumber);
                             if (existingNames.Distinct().Contains(nextName) || conflictingSheets.Any())
                             {
                                 conflictingSpoolNames.AddRange(conflictingSheets);
