@@ -110,9 +110,9 @@ namespace ObroLix.Spools.Views
                             ? prefix + suffixInt.ToString($"D{precedingZeroCount}")
                             : currentNum.ToString();
                         // Sheets are matched by sheet number only when the name is not already in
-                        // existingNames. Their sheet names are kept in conflictingSpoolNames so
+                        // existingNames. Their sheet numbers are kept in conflictingSpoolNames so
                         // the revert pass below leaves them alone.
-                        var matchingSpoolNames = views.Where(x => !existingNames.Contains(nextName) && x.SheetNumber == nextName).Select(a => a.Name);
+                        var matchingSpoolNames = views.Where(x => !existingNames.Contains(nextName) && x.SheetNumber == nextName).Select(a => a.SheetNumber);
                         if (existingNames.Distinct().Contains(nextName) || matchingSpoolNames.Any())
                         {
                             conflictingSpoolNames.AddRange(matchingSpoolNames);
