@@ -148,7 +148,7 @@ namespace ObroLix.Spools.Views
                 {
                     return;
                 }
-                List<IndependentTag> nodeTags = getExistingNodeTags(bimproView);
+                List<IndependentTag> nodeTags = getExistingNodeTags(bimproView).Where(p => p.IsValidObject).ToList();
                 List<FamilySymbolSize> tagTypes = new List<FamilySymbolSize>();
 
                 //collect tag symbols...
