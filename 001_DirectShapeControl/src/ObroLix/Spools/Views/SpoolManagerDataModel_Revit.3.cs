@@ -288,7 +288,7 @@ namespace ObroLix.Spools.Views
 				{
 					return;
 				}
-				List<IndependentTag> list = getExistingNodeTags(bimproView);
+				List<IndependentTag> list = getExistingNodeTags(bimproView).Where((IndependentTag p) => p.IsValidObject).ToList();
 				List<FamilySymbolSize> list2 = new List<FamilySymbolSize>();
 				if (settings.MaterialTagSymbol != null)
 				{
