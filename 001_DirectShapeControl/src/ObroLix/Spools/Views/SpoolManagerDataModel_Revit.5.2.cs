@@ -222,8 +222,13 @@ namespace ObroLix.Spools.Views
                     var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Assembly.GetMemberIds());
                     foreach (var bimProElement in spool.AssemblyBIMProElements)
                     {
-                        ((BIMProElement_Revit)bimProElement).Managers.Except(((BIMProElement_Revit)bimProElement).Managers.Where(x => x.GetType() == typeof(AssemblyProvider)));
+                        var managers = ((BIMProElement_Revit)bimProElement).Managers;
+                        foreach (var manager in managers.Where(x => x.GetType() == typeof(AssemblyProvider)).ToList())
+                            managers.Remove(manager);
                     }
+                    Spools.Remove(spool);
+                    if (reloadedSpool != null)
+                        Spools.Add(reloadedSpool);
                 }
             }
         }
@@ -260,8 +265,13 @@ namespace ObroLix.Spools.Views
                         var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Assembly.GetMemberIds());
                         foreach (var bimProElement in spool.AssemblyBIMProElements)
                         {
-                            ((BIMProElement_Revit)bimProElement).Managers.Except(((BIMProElement_Revit)bimProElement).Managers.Where(x => x.GetType() == typeof(AssemblyProvider)));
+                            var managers = ((BIMProElement_Revit)bimProElement).Managers;
+                            foreach (var manager in managers.Where(x => x.GetType() == typeof(AssemblyProvider)).ToList())
+                                managers.Remove(manager);
                         }
+                        Spools.Remove(spool);
+                        if (reloadedSpool != null)
+                            Spools.Add(reloadedSpool);
                     }
                 }
             }
