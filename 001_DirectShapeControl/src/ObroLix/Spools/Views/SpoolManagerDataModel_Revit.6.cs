@@ -38,7 +38,7 @@ namespace ObroLix.Spools.Views
         /// <summary>
         /// jobObject is read dynamically, so it must expose JobId, PackageId and ActiveView, or a
         /// binder exception is thrown here. Cancellation is checked between stages, and IsBusy is
-        /// cleared only when the run reaches the end.
+        /// cleared once the steps inside the try block end, however they end.
         /// </summary>
         public override void BuildJobs(object jobObject)
         {
@@ -126,6 +126,13 @@ namespace ObroLix.Spools.Views
             catch (OperationCanceledException)
             {
 
+            }
+            finally
+            {
+                this.Dispatcher.Invoke(() =>
+                {
+                    this.IsBusy = false;
+                });
             }
         }
     }
