@@ -326,11 +326,15 @@ namespace ObroLix.Spools.Views
             {
                 try
                 {
-                    // Nothing here checks that the picked element belongs to the selection. A
-                    // foreign pick adds to the count without matching any assembly, so the loop
-                    // can end before every assembly has been picked.
+                    // A picked element that is not one of the selected assemblies is ignored, so
+                    // it never adds to the count.
                     var r = _uiDoc.Selection.PickObject(ObjectType.Element);
                     var elementId = r.ElementId;
+
+                    if (!selectedAssemblies.Any(a => a.Id == elementId))
+                    {
+                        continue;
+                    }
 
                     if (pickedItems.Contains(elementId))
                     {
