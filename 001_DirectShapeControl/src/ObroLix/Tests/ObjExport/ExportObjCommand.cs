@@ -95,15 +95,14 @@ namespace ObroLix.Tests.ObjExport
 					{
 						_solidsParsed++;
 					}
-					// Overwritten on every object, so it is non-null only when the last object in
-					// the geometry is a GeometryInstance.
-					instance = obj as GeometryInstance;
+					// Keeps the last GeometryInstance found among the objects.
+					instance = (obj as GeometryInstance) ?? instance;
 				}
-		        // Symbol geometry is read only when no top-level solid was found. It is in the
-		        // symbol's own coordinates, without the instance transform.
+		        // Instance geometry is read only when no top-level solid was found. It has the
+		        // instance transform applied.
 		        if (_solidsParsed == 0 && null != instance)
 		        {
-		            geom = instance.GetSymbolGeometry();
+		            geom = instance.GetInstanceGeometry();
                     foreach (GeometryObject obj in geom)
                     {
                         Solid solid = obj as Solid;
