@@ -165,7 +165,7 @@ namespace ObroLix.Tests
 
             // All three angles divide by sqrt(1 - x[2]^2), which is zero when xDirection is
             // vertical, and are only valid for a unit input.
-            var yRotation = Math.Asin(x[1] / Math.Sqrt(1 - Math.Pow(x[2], 2)));
+            var yRotation = Math.Atan2(x[1] / Math.Sqrt(1 - Math.Pow(x[2], 2)), x[0] / Math.Sqrt(1 - Math.Pow(x[2], 2)));
             var zRotation = Math.Asin(-x[2]);
             // With y0 = BasisY, y0[2] is zero, so xRotation is always 0.
             var xRotation = Math.Asin(y0[2] / Math.Sqrt(1 - Math.Pow(x[2], 2)));
