@@ -41,7 +41,7 @@ namespace PriraFen.Controllers_CAD
         // ForgeSpoolMaterials
         public const string API_GET_MATERIALS = "/cadapi/spoolmaterial";
         public const string API_POST_MATERIAL = "/cadapi/spoolmaterial";
-        public const string API_PUT_MATERIAL = "/cadapi/spoolmaterial{id}";
+        public const string API_PUT_MATERIAL = "/cadapi/spoolmaterial/{id}";
         public const string API_DELETE_MATERIAL = "/cadapi/spoolmaterial/{id}";
 
         public const string API_GET_PACKAGES = "/cadapi/packages";
