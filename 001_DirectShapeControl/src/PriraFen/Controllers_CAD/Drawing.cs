@@ -237,7 +237,11 @@ namespace PriraFen.Controllers_CAD
             {
                 m_sName = sName;
 
-                m_lNameParts = SplitByIntSets(Name);
+                m_lNameParts = SplitByIntSets(Name ?? string.Empty);
+                if (m_lNameParts.Count == 0)
+                {
+                    m_lNameParts.Add(new SortableNamePart(string.Empty));
+                }
             }
 
             #endregion
