@@ -69,9 +69,9 @@ namespace PriraFen.Controllers_CAD
 
     public static void PutOne(Package package, RestClient client)
     {
-      // The id is substituted wrapped in braces, e.g. Id 42 gives "/cadapi/packages/{42}"; a null
-      // Id gives "/cadapi/packages/{}".
-      ClientHelper.PutOne<Package>("/cadapi/packages/{id}".Replace("{id}", "{" + package.Id.ToString() + "}"), package, null, null, client);
+      // The id is substituted directly, e.g. Id 42 gives "/cadapi/packages/42"; a null
+      // Id gives "/cadapi/packages/".
+      ClientHelper.PutOne<Package>("/cadapi/packages/{id}".Replace("{id}", package.Id.ToString()), package, null, null, client);
     }
   }
 
