@@ -87,7 +87,7 @@ namespace PriraFen.Data_CAD
                 string s = string.Empty;
                 if (sServerName.Contains("/"))
                 {
-                    s = sServerName.Substring(sServerName.LastIndexOf('/') + 1);
+                    s = sServerName.Substring(sServerName.IndexOf(':') + 1).TrimStart('/');
                 }
                 else if (sServerName.Contains(":"))
                 {
