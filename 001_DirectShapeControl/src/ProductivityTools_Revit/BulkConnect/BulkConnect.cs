@@ -224,6 +224,8 @@ namespace ProductivityTools_Revit.BulkConnect
             // The source flange is left out because the final flange already replaces it in the
             // copy.
             var toCopyIDs = elementsGroup.Select(e => e.Id).Where(id => id != srcConn.Owner.Id).ToList();
+            if (toCopyIDs.Count == 0)
+                return new BulkConnectResult(TransactionStatus.Committed, new List<ElementId> { finalFlange.Id });
             //find for offset beetween connectors
             XYZ offset = newFlangeExConn.Origin - srcFlangeExConn.Origin;
 
@@ -356,8 +358,10 @@ namespace ProductivityTools_Revit.BulkConnect
                 XYZ axis = newZ.CrossProduct(srcZ);
                 double angle = newZ.AngleTo(srcZ);
 
-                // A zero cross product means the axes are parallel or opposite, and then no
-                // rotation is applied.
+                // A zero cross product with a nonzero angle means the axes are opposite, and then
+                // the turn is made about the new X axis.
+                if (axis.IsZeroLength() && angle > 1e-9)
+                    axis = newX;
                 if (!axis.IsZeroLength() && angle > 1e-9)
                 {
                     //rotate around the target point
@@ -450,7 +454,7 @@ namespace ProductivityTools_Revit.BulkConnect
         /// <summary>
         /// Turns the copied group about a vertical axis through the olet connector so the olet
         /// branch is at 90 degrees to the host in plan. Returns early when the plan angles already
-        /// differ by 90 or 180 degrees.
+        /// differ by 90 degrees.
         /// </summary>
         private void rotateCopiedElementsTo90Degrees(Connector oLetConnector, Element oLetElement,
             Element straightElement, List<ElementId> newElementsId, XYZ projectPoint)
@@ -472,8 +476,7 @@ namespace ProductivityTools_Revit.BulkConnect
 
             double phi = 90 * (Math.PI / 180);
             bool areAnglesAlmostEqual = Math.Abs(theta).IsAlmostEqualTo(phi) ||
-                (Math.Abs(straightAngle) - Math.Abs(oletAngle)).IsAlmostEqualTo(180 * (Math.PI / 180)) ||
-                (Math.Abs(straightAngle) - Math.Abs(oletAngle)).IsAlmostEqualTo(phi);
+                Math.Abs(theta).IsAlmostEqualTo(270 * (Math.PI / 180));
 
             if (areAnglesAlmostEqual)
             {
