@@ -82,10 +82,10 @@ namespace ProductivityTools_Revit.ConnectAnything
                     var firstConnector = getFirstConnector(firstElement, firstPoint);
                     // An element with no open connector, or a target with no open connector of the
                     // same domain and sizes, skips this pair and asks for a new one.
-                    if (firstConnector is null) continue;
+                    if (firstConnector is null) { selectionMode.UpdateSelectionFilter(firstElement); continue; }
 
                     var secondConnector = getSecondConnector(secondElement, secondPoint, firstConnector);
-                    if (secondConnector is null) continue;
+                    if (secondConnector is null) { selectionMode.UpdateSelectionFilter(firstElement); continue; }
 
                     // Get all elements connected to the "first element"
                     var groupOfFirstItems = ProductivityToolUtils.GetAllConnectedElements(firstElement);
