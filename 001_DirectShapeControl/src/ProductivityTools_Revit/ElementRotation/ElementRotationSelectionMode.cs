@@ -38,8 +38,8 @@ namespace ProductivityTools_Revit.ElementRotation
             revitOptionBarMessage.SetNewMessage(message);
             RibbonController.ShowOptionsBar(revitOptionBarMessage, true);
             var isFitting = true;
-            // Picks are retried after any failure other than a user cancel. A cancel returns null,
-            // and the caller treats null as the end of the command.
+            // A pick that returns no reference is retried. A cancel or any other pick failure
+            // returns null, and the caller treats null as the end of the command.
             do
             {
                 try
@@ -55,7 +55,7 @@ namespace ProductivityTools_Revit.ElementRotation
                 }
                 catch (Exception)
                 {
-                    isFitting = false;
+                    return null;
                 }
             } while (!isFitting);
             RibbonController.HideOptionsBar();
@@ -181,6 +181,10 @@ namespace ProductivityTools_Revit.ElementRotation
                     element1Connector = item;
                     break;
                 }
+            }
+            if (element1Connector == null)
+            {
+                return null;
             }
             return getNextFreeElement(parentElement1, element1Connector);
         }
