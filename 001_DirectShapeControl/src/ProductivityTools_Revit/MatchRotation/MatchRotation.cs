@@ -261,8 +261,15 @@ namespace ProductivityTools_Revit.MatchRotation
         private static double getRotationAngleByTwoVectors(XYZ start, XYZ end, Line rotationAxis)
         {
             XYZ axis = rotationAxis.Direction;
+            start = start - axis.Multiply(start.DotProduct(axis));
+            end = end - axis.Multiply(end.DotProduct(axis));
+            // A vector along the axis has no plan direction, so it gives no turn.
+            if (start.IsZeroLength() || end.IsZeroLength())
+            {
+                return 0;
+            }
             // The cosine is clamped to [-1, 1] because rounding can push it just outside, which
-            // would make Acos return NaN. Zero-length vectors still divide by zero.
+            // would make Acos return NaN.
             double angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, start.DotProduct(end) / (start.GetLength() * end.GetLength()))));
             XYZ cross = start.CrossProduct(end);
             // Sign rule: when the source-to-target turn is counter-clockwise about the axis, the
