@@ -23,6 +23,7 @@ namespace ProductivityTools_Revit.MatchSlopeToStructure
         private UIDocument UIDocument { get; }
         public Element ReferenceElement;
         public Element TargetElement;
+        private RevitLinkInstance referenceLinkInstance;
 
         private ViewController revitViewController { get; }
         public MatchSlopeViewController(UIDocument uiDoc)
@@ -73,24 +74,26 @@ namespace ProductivityTools_Revit.MatchSlopeToStructure
             }
 
             // Picking the current reference again deselects it, while picking a different element
-            // replaces it.
+            // replaces it. A linked element is highlighted through an overlay of its link instance.
             if (ReferenceElement == null)
             {
                 ReferenceElement = element;
-                revitViewController.HighlightOnlyPrimaryElement(new List<ElementId>() { ReferenceElement.Id });
+                referenceLinkInstance = revitLinkInstance;
+                revitViewController.HighlightPrimaryElement(new List<Element>() { ReferenceElement }, new List<Element>(), referenceLinkInstance);
                 return;
             }
 
             else if (element.Id.IntegerValue == ReferenceElement.Id.IntegerValue)
             {
                 ReferenceElement = null;
-                revitViewController.ResetColorChanges(new List<ElementId>() { element.Id });
+                revitViewController.ResetColorChanges(new List<Element>() { element }, referenceLinkInstance);
                 return;
             }
 
-            revitViewController.ResetColorChanges(new List<ElementId>() { ReferenceElement.Id });
+            revitViewController.ResetColorChanges(new List<Element>() { ReferenceElement }, referenceLinkInstance);
             ReferenceElement = element;
-            revitViewController.HighlightOnlyPrimaryElement(new List<ElementId>() { ReferenceElement.Id });
+            referenceLinkInstance = revitLinkInstance;
+            revitViewController.HighlightPrimaryElement(new List<Element>() { ReferenceElement }, new List<Element>(), referenceLinkInstance);
         }
 
         private void EmptySelection(string msg)
