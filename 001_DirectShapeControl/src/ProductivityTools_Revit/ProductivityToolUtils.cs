@@ -264,7 +264,7 @@ namespace ProductivityTools_Revit
                     // The search starts from the first connector by id that differs from the base
                     // connector, not from the connector being disconnected. .Value throws when no
                     // free element is found.
-                    FreeStraightConnector = GetNextFreeElementAndConnector(baseOLetConnector.Owner,
+                    FreeStraightConnector = FreeStraightConnector ?? GetNextFreeElementAndConnector(baseOLetConnector.Owner,
                                                 baseOLetConnector.Owner.GetConnectorsSortedById()
                                                     .Where(c => c.Id != baseOLetConnector.Id)
                                                     .FirstOrDefault(),
