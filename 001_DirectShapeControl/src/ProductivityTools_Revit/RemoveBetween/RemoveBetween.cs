@@ -130,14 +130,18 @@ namespace ProductivityTools_Revit.RemoveBetween
 
                         HangersProcessing(firstConnector, connectedHangers);
 
-                        // Only a committed connection is kept; otherwise the group stays started
-                        // and is rolled back when disposed on exit.
+                        // Only a committed connection is kept; otherwise the group is rolled back
+                        // and restarted on the next pass.
                         if (status == TransactionStatus.Committed)
                         {
                             if (acttransgroup.GetStatus() == TransactionStatus.Started)
                             {
                                 acttransgroup.Assimilate();
                             }
+                        }
+                        else if (acttransgroup.GetStatus() == TransactionStatus.Started)
+                        {
+                            acttransgroup.RollBack();
                         }
                     }
                 }
