@@ -71,7 +71,7 @@ namespace ProductivityTools_Revit.RemoveStraight
                         // With an open connector present, no rejoin is attempted: everything
                         // reached through each tap's far side, the hangers and the straight itself
                         // are deleted in one transaction, and the loop moves to the next pick.
-                        var allConnectedElementsForOLetConnectors = otherConnectedElements.SelectMany(oLetConnector =>ProductivityToolUtils.GetAllConnectedElements(BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(oLetConnector.Owner).Where(c => c.Id != oLetConnector.Id).FirstOrDefault())).ToList();
+                        var allConnectedElementsForOLetConnectors = otherConnectedElements.Where(oLetConnector => oLetConnector != null).SelectMany(oLetConnector =>ProductivityToolUtils.GetAllConnectedElements(BradeLia.Revit.ElementDistillation.Connectors.GetConnectorsSortedById(oLetConnector.Owner).Where(c => c.Id != oLetConnector.Id).FirstOrDefault())).ToList();
 
                         allConnectedElementsForOLetConnectors.AddRange(connectedHangers.Select(h => h.Id).ToList());
                         allConnectedElementsForOLetConnectors.Add(selectedElement.Id);
