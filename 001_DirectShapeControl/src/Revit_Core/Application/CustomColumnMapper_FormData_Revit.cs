@@ -184,7 +184,9 @@ namespace Revit_Core.Application
 
             Autodesk.Revit.ApplicationServices.Application revitApp = Doc.Application;
             // Points the application at the add-in's shared parameter file; this changes the
-            // session-wide setting, not just this document.
+            // session-wide setting, not just this document, so the previous file is put back
+            // once the bindings have been read.
+            string previousSharedParamFile = revitApp.SharedParametersFilename;
             revitApp.SharedParametersFilename = BradeLia_SharedParamManager.BradeLiaSharedParam_FileLocation;
             DefinitionFile fabPro_parameterDefinitions = revitApp.OpenSharedParameterFile();
 
@@ -231,6 +233,7 @@ namespace Revit_Core.Application
                     BIMParameters_Items[paramObj.Key] = BIMParameters_Drawings[paramObj.Key] = paramObj;
                 }
             }
+            revitApp.SharedParametersFilename = previousSharedParamFile;
         }
         #endregion
 
