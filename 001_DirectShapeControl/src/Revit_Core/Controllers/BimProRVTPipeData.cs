@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Autodesk.Revit.DB;
 using ObroLix.HELPERS.Extensions;
@@ -238,9 +239,9 @@ namespace Revit_Core.Controllers
             if (!string.IsNullOrWhiteSpace(connectorModel.Coordinate))
             {
                 var match = _xyzRegex.Match(connectorModel.Coordinate);
-                if (match.Success && double.TryParse(match.Groups["x"].Value, out double x)
-                    && double.TryParse(match.Groups["y"].Value, out double y)
-                    && double.TryParse(match.Groups["z"].Value, out double z))
+                if (match.Success && double.TryParse(match.Groups["x"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double x)
+                    && double.TryParse(match.Groups["y"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double y)
+                    && double.TryParse(match.Groups["z"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double z))
                 {
                     // Dividing by 12 converts inches to feet, Revit's internal unit. For example,
                     // "24,12,0" becomes (2, 1, 0).
