@@ -106,7 +106,8 @@ namespace Revit_Core.Controllers
                 case ColorCommand.ColorServices:
                 case ColorCommand.SpoolSheetColorServices:
                     coloredItems = Revit_Core.Utilities.GraphicUtils_Revit.ColorServices(UIDocument.Document, CommandTitle,
-                        UIDocument.ActiveView, Elements, ColorSelections);
+                        CommandTitle == ColorCommand.SpoolSheetColorServices ? CurrentView : UIDocument.ActiveView,
+                        Elements, ColorSelections);
                     break;
 
                 default:
