@@ -5,6 +5,7 @@ using BradeLia.XMLSettings;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Revit_Core.Controllers
@@ -142,12 +143,11 @@ namespace Revit_Core.Controllers
                 Match match = _xyzRegex.Match(missingItem.ExtentsMin);
                 if (match.Success)
                 {
-                    // TryParse follows the current culture, so under a comma-decimal culture "1.5"
-                    // may not parse and the point stays null.
+                    // TryParse uses the invariant culture, so "1.5" reads the same on every machine.
                     if (
-                        Double.TryParse(match.Groups["x"].Value, out Double x) &&
-                        Double.TryParse(match.Groups["y"].Value, out Double y) &&
-                        Double.TryParse(match.Groups["z"].Value, out Double z)
+                        Double.TryParse(match.Groups["x"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double x) &&
+                        Double.TryParse(match.Groups["y"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double y) &&
+                        Double.TryParse(match.Groups["z"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double z)
                     )
                     {
                         // inches to feet
@@ -165,9 +165,9 @@ namespace Revit_Core.Controllers
                 if (match.Success)
                 {
                     if (
-                        Double.TryParse(match.Groups["x"].Value, out Double x) &&
-                        Double.TryParse(match.Groups["y"].Value, out Double y) &&
-                        Double.TryParse(match.Groups["z"].Value, out Double z)
+                        Double.TryParse(match.Groups["x"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double x) &&
+                        Double.TryParse(match.Groups["y"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double y) &&
+                        Double.TryParse(match.Groups["z"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double z)
                     )
                     {
                         // inches to feet
@@ -205,9 +205,9 @@ namespace Revit_Core.Controllers
                     if (match.Success)
                     {
                         if (
-                            Double.TryParse(match.Groups["x"].Value, out Double x) &&
-                            Double.TryParse(match.Groups["y"].Value, out Double y) &&
-                            Double.TryParse(match.Groups["z"].Value, out Double z)
+                            Double.TryParse(match.Groups["x"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double x) &&
+                            Double.TryParse(match.Groups["y"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double y) &&
+                            Double.TryParse(match.Groups["z"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Double z)
                         )
                         {
                             // inches to feet
