@@ -276,15 +276,6 @@ namespace Revit_Core.Utilities
                                         assemblyIdColorCounts.Add(ele.AssemblyInstanceId, new Dictionary<string, int> { { colorSelection.Identifier, 1 } });
                                     }
                                 }
-                                // This runs for every element and rewrites the current selection's
-                                // colour onto every assembly counted so far, including assemblies
-                                // counted under earlier selections, so the last selection
-                                // processed decides each assembly's stored colour.
-                                if (assemblyIdColorCounts.Any())
-                                {
-                                    setColorParameters(doc, colorSelection, commandTitle, null, null, assemblyIdColorCounts);
-                                }
-
                                 _coloredElementIds.Add(ele.Id);
                             }
 
@@ -292,6 +283,19 @@ namespace Revit_Core.Utilities
                             // total given to the form along with the steps before and after the
                             // loop.
                             progressForm.Increment();
+                        }
+                    }
+
+                    // Each assembly takes the colour of the selection with the most of its
+                    // elements; ties go to the selection counted first.
+                    foreach (var assemblyIdCount in assemblyIdColorCounts)
+                    {
+                        var topIdentifier = assemblyIdCount.Value.OrderByDescending(p => p.Value).First().Key;
+                        var topSelection = colorSelections.FirstOrDefault(p => p.Identifier == topIdentifier);
+                        if (topSelection != null)
+                        {
+                            setColorParameters(doc, topSelection, commandTitle, null, null,
+                                new Dictionary<ElementId, Dictionary<string, int>> { { assemblyIdCount.Key, assemblyIdCount.Value } });
                         }
                     }
 
