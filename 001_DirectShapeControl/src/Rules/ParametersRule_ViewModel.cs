@@ -71,7 +71,8 @@ namespace Rules
                 var displayValues = value.Select(v => v.Name).ToList();
                 // Only display names are matched back to the known possible values; names with no
                 // matching possible value are dropped silently.
-                Rule.Values = PossibleParameterValues.Where(pv => displayValues.Contains(pv.DisplayValue)).ToList();
+                Rule.Values = PossibleParameterValues?.Where(pv => displayValues.Contains(pv.DisplayValue)).ToList()
+                    ?? new List<FabParameterValue>();
                 NotifyPropertyChanged(nameof(Values));
             }
         }
