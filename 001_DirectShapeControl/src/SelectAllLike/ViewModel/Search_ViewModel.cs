@@ -307,6 +307,7 @@ namespace SelectAllLike.ViewModel
 			this.MissingParameters = searchData.MissingParameters;
 			this.MissingFabricationProperties = searchData.MissingFabricationProperties;
 			this.MissingCustomDataProperties = searchData.MissingCustomDataProperties;
+			this.MissingHangerProperties = searchData.MissingHangerProperties;
 		}
 
 
