@@ -99,7 +99,7 @@ namespace SelectAllLike.ViewModel
 		public bool IntersectResults
 		{
 			get => !UnionResults;
-			set => UnionResults = value;
+			set => UnionResults = !value;
 		}
 
 		public System.Windows.Media.SolidColorBrush MatchesAnyBrush
