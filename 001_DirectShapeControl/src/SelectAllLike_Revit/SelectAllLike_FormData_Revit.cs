@@ -164,7 +164,11 @@ namespace SelectAllLike_Revit
         private List<SearchCriteriaValue> getPropertySearchCriteriaValues(Dictionary<ItemProperty_Settings, HashSet<ElementId>> propertyElementMapping , ItemProperty_Settings itemPropSetting)
         {
             //Add combobox values logic settings...
-            var result = this.getSettingsDataByFilterType(this.SettingsData_Parameters , itemPropSetting);
+            var settingsData = ReferenceEquals(propertyElementMapping, this.ModelData.CustomDataMappings) ? this.SettingsData_CustomData
+                : ReferenceEquals(propertyElementMapping, this.ModelData.FabPartPropertyMappings) ? this.SettingsData_FabProperties
+                : ReferenceEquals(propertyElementMapping, this.ModelData.HangerDataMappings) ? this.SettingsData_HangerData
+                : this.SettingsData_Parameters;
+            var result = this.getSettingsDataByFilterType(settingsData , itemPropSetting);
 
             //Add combobox values logic model...
             if (!propertyElementMapping.ContainsKey(itemPropSetting))
