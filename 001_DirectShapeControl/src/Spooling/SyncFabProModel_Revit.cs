@@ -47,14 +47,14 @@ namespace Spooling
         }
 
         /// <summary>
-        /// Deletes every 3D view that shows no assembly, except views whose name contains the
-        /// hanger view name.
+        /// Deletes every 3D view that shows no assembly, except view templates and views whose
+        /// name contains the hanger view name.
         /// </summary>
         public void removeUnusedViews()
         {
             var doc = UiDoc.Document;
             var view3Ds = new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>()
-                .Where(x => !x.Name.Contains(BradeLia.Revit.Utilities.ViewUtils.FPHangerViewName)).ToList();
+                .Where(x => !x.IsTemplate && !x.Name.Contains(BradeLia.Revit.Utilities.ViewUtils.FPHangerViewName)).ToList();
 
             foreach (var view3D in view3Ds)
             {
