@@ -102,7 +102,7 @@ namespace Spooling_Revit.Coloring
 
                 var _service = ElementUtils.GetElementServiceName(_element, doc);
 
-                if (_service == string.Empty) continue;
+                if (string.IsNullOrEmpty(_service)) continue;
 
 
                 if (_elementsDict.ContainsKey(_service))
