@@ -99,7 +99,7 @@ namespace Spooling_Revit.ExternalEventHandlers
             // This count may include the primary spool, which is only taken out on the next line.
             TaskDialog.Show("Merge Spools", $"{secondaryAssemblies.Count} spools were selected, which will be merged to the primary spool");
             // Removing the primary keeps it from being broken and added to itself.
-            secondaryAssemblies.Remove(this.PrimarySpool);
+            secondaryAssemblies.RemoveAll(a => a.Id.Equals(this.PrimarySpool.Id));
             SpoolMerger_Revit.MergeSpools(app.ActiveUIDocument, this.PrimarySpool, secondaryAssemblies);
         }
         public string GetName()
