@@ -38,9 +38,10 @@ namespace Spooling_Revit
                     var spoolViews = list1.Where<View>((System.Func<View, bool>)(p =>
                     {
                         // A view belongs to the spool when it is tied to the assembly, when its
-                        // name starts with the assembly type name (trimmed, case-insensitive), or
+                        // name is the assembly type name or starts with it followed by a space, as
+                        // in "SP-1 - 3D" (trimmed, case-insensitive), or
                         // when it is a sheet whose number equals the spool name.
-                        if (p.AssociatedAssemblyInstanceId == ((Element)_spool).Id || ((Element)p).Name.Trim().ToLower().StartsWith(_spool.AssemblyTypeName.Trim().ToLower()))
+                        if (p.AssociatedAssemblyInstanceId == ((Element)_spool).Id || SpoolBreakingService.NameStartsWithSpool(((Element)p).Name, _spool.AssemblyTypeName))
                             return true;
                         return p is ViewSheet sheet && sheet.SheetNumber == ((Element)_spool).Name;
                     }));
@@ -63,6 +64,13 @@ namespace Spooling_Revit
             // Returns every id the document removed, which may include dependents of the deleted
             // views.
             return document.Delete((System.Collections.Generic.ICollection<ElementId>)list2).ToList<ElementId>();
+        }
+
+        private static bool NameStartsWithSpool(string viewName, string typeName)
+        {
+            string name = viewName.Trim().ToLower();
+            string prefix = typeName.Trim().ToLower();
+            return name.StartsWith(prefix) && (name.Length == prefix.Length || char.IsWhiteSpace(name[prefix.Length]));
         }
     }
 }
