@@ -33,16 +33,17 @@ namespace Spooling_Revit
         {
             UIDocument uiDocument = app.ActiveUIDocument;
             Document document = uiDocument.Document;
-            List<ElementId> selectedElementIds = SelectElements(uiDocument);
+            List<ElementId> selectedElementIds = SelectElements(uiDocument)?.Where<ElementId>((Func<ElementId, bool>)(x => document.GetElement(x).AssemblyInstanceId.Equals(((Element)sourceAssembly).Id))).ToList<ElementId>();
             // A cancelled or empty pick leaves the model untouched.
             if (!(selectedElementIds is null || !selectedElementIds.Any<ElementId>()))
             {
                 // Members in categories listed in InvalidCatsForCalcs are excluded, so the count
                 // reflects only the elements that can be picked and counted.
-                int count = ElementSelections.GetMembers(sourceAssembly, ((Element)sourceAssembly).Document, false).Where<Element>((Func<Element, bool>)(x => !CategoryHelpers.InvalidCatsForCalcs.Contains((BuiltInCategory)ElementIdExtensions.GetValue_Integer(x.Category.Id)))).ToList<Element>().Count;
+                List<Element> countable = ElementSelections.GetMembers(sourceAssembly, ((Element)sourceAssembly).Document, false).Where<Element>((Func<Element, bool>)(x => !CategoryHelpers.InvalidCatsForCalcs.Contains((BuiltInCategory)ElementIdExtensions.GetValue_Integer(x.Category.Id)))).ToList<Element>();
+                int count = countable.Count;
                 // The division is blocked when the pick covers every counted member of the source,
                 // because the original spool must keep at least one element.
-                if (selectedElementIds.Count == count && selectedElementIds.All<ElementId>((Func<ElementId, bool>)(x => document.GetElement(x).AssemblyInstanceId.Equals(((Element)sourceAssembly).Id))))
+                if (count > 0 && countable.All<Element>((Func<Element, bool>)(x => selectedElementIds.Contains(x.Id))) && selectedElementIds.All<ElementId>((Func<ElementId, bool>)(x => document.GetElement(x).AssemblyInstanceId.Equals(((Element)sourceAssembly).Id))))
                     TaskDialog.Show("Divide Spools", "All elements in the spool have been selected. Please ensure that at least one element remains in the original spool to proceed with the division. Adjust your selection and try again.");
                 else
                 {
