@@ -95,13 +95,13 @@ namespace Spooling_Revit
 
                 SpoolMerger_Revit.MergeSpools(_uiDoc, primaryAssembly, secondaryAssemblies);
 
-                // The ribbon is re-enabled only after a merge succeeds; when it throws, it stays
-                // as it was.
+                // The ribbon is re-enabled after the merge, whether it succeeds or throws.
                 ComponentManager.Ribbon.IsPanelEnabled = true;
             }
             catch (Exception ex)
             {
                 Log.Instance.Error(ex);
+                ComponentManager.Ribbon.IsPanelEnabled = true;
                 return;
             }
         }
