@@ -149,14 +149,13 @@ namespace SydeNor.MepSystems.Model
                 if (!connectables.Any(c => c.UniqueId == connection.Connectable1.UniqueId))
                 {
                     connectables.Add(connection.Connectable1);
+                }
 
-                    // Connectable2 is considered only when Connectable1 was new; if Connectable1
-                    // was already listed, Connectable2 is skipped even if it was not.
-                    if (connection.Connectable2 != null &&
-                        !connectables.Any(c => c.UniqueId == connection.Connectable2.UniqueId))
-                    {
-                        connectables.Add(connection.Connectable2);
-                    }
+                // Connectable2 is considered whether or not Connectable1 was already listed.
+                if (connection.Connectable2 != null &&
+                    !connectables.Any(c => c.UniqueId == connection.Connectable2.UniqueId))
+                {
+                    connectables.Add(connection.Connectable2);
                 }
             }
 
@@ -200,10 +199,10 @@ namespace SydeNor.MepSystems.Model
                     }
                 }
 
-                // With the match at index 0 nothing is trimmed, and with no match (-1) nothing is
-                // trimmed either. Example: 5 connections, match at 2, so indices 4 and 3 are
+                // With the match at index 0 only the first connection remains, and with no match
+                // (-1) nothing is trimmed. Example: 5 connections, match at 2, so indices 4 and 3 are
                 // removed and 3 remain.
-                if (indexToLimitTo > 0)
+                if (indexToLimitTo >= 0)
                 {
                     for (int i = foundNode.SingleConnections.Count - 1; i > indexToLimitTo; i--)
                     {
