@@ -247,14 +247,14 @@ namespace Tags.UI.ViewModel
         public QuickTagRule_ViewModel Clone()
         {
             // The copy gets a new ID so it is not confused with the source rule, and its search
-            // holds the same criteria settings as the source.
+            // holds copies of the source's criteria, so editing one rule's search leaves the other's.
             var vm = new QuickTagRule_ViewModel(new QuickTagRule
             {
                 ID = Guid.NewGuid(),
                 RuleName = RuleName,
                 IsSelected = IsSelected,
                 IsBySearch = IsBySearch,
-                SALRule = new SelectAllLike.Model.Search { SearchCriteria = SALRule.SearchCriteria.Select(x => x.Settings).ToList() },
+                SALRule = new SelectAllLike.Model.Search { SearchCriteria = SALRule.SearchCriteria.Select(x => x.Settings.Clone()).ToList() },
                 TagOnValueChange = this.TagOnValueChange,
                 ParameterToWatchForChanges = this.ParameterToWatchForChanges?.ClonePropertyView(),
                 TagName = TagName,
