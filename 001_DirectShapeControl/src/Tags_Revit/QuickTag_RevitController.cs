@@ -444,13 +444,13 @@ namespace Tags_Revit
         }
 
         /// <summary>
-        /// Deletes tags in the active view that match this family name and tag any element of the
-        /// whole selection, not just the rule's elements. A tag pointing at several selected
+        /// Deletes tags in the active view that match this family name and tag any of the rule's
+        /// elements. A tag pointing at several of these
         /// elements adds its id repeatedly.
         /// </summary>
         private void deleteExistingTags(List<BIMProElement_Revit> bimProElements, FamilySymbol tagSymbol)
         {
-            var bimProElementIds = ElementSelection.Select(x => x.Id).ToList();
+            var bimProElementIds = bimProElements.Select(x => x.Element.Id).ToList();
             var toDeleteIds = new List<ElementId>();
             foreach (IndependentTag tag in new FilteredElementCollector(uiDoc.Document, uiDoc.Document.ActiveView.Id).OfClass(typeof(IndependentTag)).Where(x=>x.Name.Equals(tagSymbol.FamilyName)))
             {
