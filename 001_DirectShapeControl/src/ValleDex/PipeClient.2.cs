@@ -1,5 +1,6 @@
 using System;
 using System.IO.Pipes;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Threading.Tasks;
@@ -57,7 +58,8 @@ namespace ValleDex
         /// <returns>An object that was passed to the PipeClient</returns>
         public T Deserialize<T>() where T : class
         {
-            return binaryFormatter.Deserialize(client) as T;
+            var formatter = new BinaryFormatter { Binder = new RestrictedBinder(typeof(T)) };
+            return formatter.Deserialize(client) as T;
         }
 
         /// <summary>
@@ -99,6 +101,45 @@ namespace ValleDex
 
         readonly NamedPipeClientStream client;
         private static readonly BinaryFormatter binaryFormatter = new BinaryFormatter();
+
+        private sealed class RestrictedBinder : SerializationBinder
+        {
+            private readonly Type expected;
+
+            public RestrictedBinder(Type expected)
+            {
+                this.expected = expected;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                {
+                    throw new SerializationException("Type not permitted: " + typeName);
+                }
+                return type;
+            }
+
+            private bool IsAllowed(Type type)
+            {
+                if (type.IsArray) return IsAllowed(type.GetElementType());
+                bool ownAssembly = type.Assembly == expected.Assembly && expected.Assembly != typeof(object).Assembly;
+                if (type.IsGenericType)
+                {
+                    Type definition = type.GetGenericTypeDefinition();
+                    if (!ownAssembly && definition != typeof(System.Collections.Generic.List<>) && definition != typeof(Nullable<>)) return false;
+                    foreach (Type argument in type.GetGenericArguments())
+                    {
+                        if (!IsAllowed(argument)) return false;
+                    }
+                    return true;
+                }
+                return type == expected || ownAssembly || type.IsPrimitive || type.IsEnum
+                    || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
+                    || type == typeof(TimeSpan) || type == typeof(Guid);
+            }
+        }
         #endregion
     }
 }
