@@ -19,9 +19,8 @@ namespace ViewFrames_Revit.Schedules
 
         internal BomScheduleModel(BOMSchedule bomSchedule)
         {
-            // Throws if the schedule object exists but its Schedule is null, since only the outer
-            // reference is null-checked.
-            this.ScheduleName = bomSchedule?.Schedule.Name;
+            // Stays null if the schedule object or its Schedule is null.
+            this.ScheduleName = bomSchedule?.Schedule?.Name;
 
             // A missing schedule, an invalid template id, or an element that is not a View all
             // leave this null.

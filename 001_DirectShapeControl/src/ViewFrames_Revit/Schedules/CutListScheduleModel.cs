@@ -19,9 +19,8 @@ namespace ViewFrames_Revit.Schedules
 
         internal CutListScheduleModel(CutListSchedule cutListSchedule)
         {
-            // Only the cut-list object is null-checked here; a null Schedule on a non-null object
-            // throws.
-            this.ScheduleName = cutListSchedule?.Schedule.Name;
+            // Stays null if the cut-list object or its Schedule is null.
+            this.ScheduleName = cutListSchedule?.Schedule?.Name;
 
             // Null when there is no schedule, no template id, or the element is not a View.
             Autodesk.Revit.DB.View viewTemplate = cutListSchedule?.Schedule?.Document?.GetElement(cutListSchedule?.Schedule.ViewTemplateId) as Autodesk.Revit.DB.View;

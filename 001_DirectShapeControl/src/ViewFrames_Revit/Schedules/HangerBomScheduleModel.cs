@@ -19,8 +19,8 @@ namespace ViewFrames_Revit.Schedules
 
 		internal HangerBomScheduleModel(HangerBOMSchedule hangerbomSchedule)
 		{
-			// A null Schedule on a non-null object throws here.
-			this.ScheduleName = hangerbomSchedule?.Schedule.Name;
+			// Stays null if the schedule object or its Schedule is null.
+			this.ScheduleName = hangerbomSchedule?.Schedule?.Name;
 
 			// Null when there is no schedule, no template, or the element is not a View.
 			Autodesk.Revit.DB.View viewTemplate = hangerbomSchedule?.Schedule?.Document?.GetElement(hangerbomSchedule?.Schedule.ViewTemplateId) as Autodesk.Revit.DB.View;
