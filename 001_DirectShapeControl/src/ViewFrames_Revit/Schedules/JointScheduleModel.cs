@@ -13,7 +13,7 @@ namespace ViewFrames_Revit.Schedules
         /// </summary>
         internal JointScheduleModel(JointSchedule jointSchedule)
         {
-            ScheduleName = jointSchedule?.Schedule.Name;
+            ScheduleName = jointSchedule?.Schedule?.Name;
             var viewTemplate = jointSchedule?.Schedule?.Document?.GetElement(jointSchedule?.Schedule.ViewTemplateId) as View;
             if (viewTemplate == null)
             {
