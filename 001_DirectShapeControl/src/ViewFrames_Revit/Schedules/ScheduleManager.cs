@@ -220,8 +220,11 @@ namespace ViewFrames_Revit.Schedules
                 newScheduleField.IsHidden = isHidden;
                 _fields.Add(newScheduleField);
 
-                var bip = (BuiltInParameter)fieldID.GetValue_Integer();
-                var t = currentDocument.get_TypeOfStorage(bip);
+                var sharedParam = new FilteredElementCollector(currentDocument, _schedule.Id)
+                    .WhereElementIsNotElementType()
+                    .Select(e => e.get_Parameter(parameterGuid))
+                    .FirstOrDefault(p => p != null);
+                var t = sharedParam?.StorageType;
 
                 newScheduleField.HorizontalAlignment = horizontalAlignment;
                 // Width scaling only applies to text or element-id storage; numeric columns keep
