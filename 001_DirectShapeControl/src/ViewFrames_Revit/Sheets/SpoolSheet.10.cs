@@ -437,7 +437,8 @@ namespace ViewFrames_Revit.Sheets
             {
                 //Get the tag
                 string familyName = rule.TagName.Split(':').FirstOrDefault();
-                FamilySymbol familySymbol = new FilteredElementCollector(view.Document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().FirstOrDefault(x => x.FamilyName == familyName);
+                string typeName = rule.TagName.Split(new[] { ':' }, 2).Skip(1).FirstOrDefault()?.Trim();
+                FamilySymbol familySymbol = new FilteredElementCollector(view.Document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().FirstOrDefault(x => x.FamilyName == familyName && (typeName == null || x.Name == typeName));
 
                 //Get the applicable elements from the rule
                 List<BIMProElement_Revit> foundElements = tagController.GetTaggableBIMProElementsFromRule(rule);
