@@ -227,8 +227,11 @@ namespace ViewFrames_Revit.Sheets
                 }
             }
             //Get Text Notes
-            var textNotes = new FilteredElementCollector(_doc, isometricView.SketchableView.View.Id).OfClass(typeof(TextNote)).Cast<TextNote>().ToList();
-            isometricView.ContinuationTextNotes = textNotes;
+            if (isometricView.SketchableView != null && isometricView.SketchableView.View != null)
+            {
+                var textNotes = new FilteredElementCollector(_doc, isometricView.SketchableView.View.Id).OfClass(typeof(TextNote)).Cast<TextNote>().ToList();
+                isometricView.ContinuationTextNotes = textNotes;
+            }
             //Get All Tags
             //Take MEP Tags and parse out JointMarks
             if (isometricView.SketchableView != null && isometricView.SketchableView.View != null)
