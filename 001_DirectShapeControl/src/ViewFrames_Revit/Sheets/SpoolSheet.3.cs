@@ -131,12 +131,12 @@ namespace ViewFrames_Revit.Sheets
                 // Alphabetic joint tags are turned into numbers, so a mix of numeric and
                 // alphabetic tags can still give one maximum. Existing joints "3" and "7" give 7,
                 // and new joints then start at 8.
-                jointInts = existingFabProObjects.Where(p => p.ObjectType == ObjectType.Joint).Select(p => p.JointDataElement).OfType<BIMProElement_Revit>().Where(p => p != null).Select(p => p.Element.get_Parameter(FpJointTag.GUID)).Select(p => p.AsString()).Where(p => p != null).Select(p => int.TryParse(p, out int i) ? i : p.ConvertAlphaTagToNumber()).ToList();
+                jointInts = existingFabProObjects.Where(p => p.ObjectType == ObjectType.Joint).Select(p => p.JointDataElement).OfType<BIMProElement_Revit>().Where(p => p != null).Select(p => p.Element.get_Parameter(FpJointTag.GUID)).Select(p => p?.AsString()).Where(p => p != null).Select(p => int.TryParse(p, out int i) ? i : p.ConvertAlphaTagToNumber()).ToList();
                 if (jointInts.Count > 0) maxHangerValue = jointInts.Max();
 
                 // Every existing non-joint object counts toward the shared maximum, whether cut,
                 // material or hanger. This keeps the new numbers past all of them.
-                hangerInts = existingFabProObjects.Where(p => p.ObjectType != ObjectType.Joint).Select(p => p.BimProElement).OfType<BIMProElement_Revit>().Where(p => p != null).Select(p => p.Element.get_Parameter(FpTagNumber.GUID).AsString()).Where(p => p != null).Select(p => int.TryParse(p, out int i) ? i : p.ConvertAlphaTagToNumber()).ToList();
+                hangerInts = existingFabProObjects.Where(p => p.ObjectType != ObjectType.Joint).Select(p => p.BimProElement).OfType<BIMProElement_Revit>().Where(p => p != null).Select(p => p.Element.get_Parameter(FpTagNumber.GUID)?.AsString()).Where(p => p != null).Select(p => int.TryParse(p, out int i) ? i : p.ConvertAlphaTagToNumber()).ToList();
 
                 if (hangerInts.Count > 0) previousValue = hangerInts.Max();
 
