@@ -98,7 +98,7 @@ namespace ViewFrames_Revit.Sheets
 
                     foreach (FabProObject_Revit joint in joints)
                     {
-                        var val = joint.BimProElement.Element.get_Parameter(FpJointTag.GUID);
+                        var val = joint.JointDataElement?.Element?.get_Parameter(FpJointTag.GUID);
                         if (val != null)
                         {
                             var valString = val.AsString();

@@ -102,9 +102,9 @@ namespace ViewFrames_Revit.Sheets
 
                     foreach (var c in joints)
                     {
-                        // Joints keep their number in the joint tag parameter of their own
-                        // element, not in the ordinary tag number parameter.
-                        var tagParameter = c.BimProElement.Element.get_Parameter(KeyDefs.BIMPro.FpJointTag.GUID);
+                        // Joints keep their number in the joint tag parameter of their joint
+                        // data element, not in the ordinary tag number parameter.
+                        var tagParameter = c.JointDataElement?.Element?.get_Parameter(KeyDefs.BIMPro.FpJointTag.GUID);
                         if (tagParameter != null)
                         {
                             var value = tagParameter.AsString();
