@@ -251,7 +251,7 @@ namespace ViewFrames_Revit.Sheets
                         {
                             Image = this.Logo,
                             Height = (13.125 / 24.0),
-                            Width = (7.0625 / 96.0)
+                            Width = (70.625 / 96.0)
                         };
                     }
                 case TitleBlockSize.ThirtySixByFourtyEight:
@@ -260,7 +260,7 @@ namespace ViewFrames_Revit.Sheets
                         {
                             Image = this.Logo,
                             Height = (13.125 / 24.0),
-                            Width = (7.0625 / 96.0)
+                            Width = (70.625 / 96.0)
                         };
                     }
             }
