@@ -168,14 +168,14 @@ namespace ViewFrames_Revit.Sheets
                     {
                         Image = Logo,
                         Height = 0.546875,
-                        Width = 0.0735677083333333
+                        Width = 0.735677083333333
                     };
                 case TitleBlockSize.ThirtySixByFourtyEight:
                     return new ImageDetails()
                     {
                         Image = Logo,
                         Height = 0.546875,
-                        Width = 0.0735677083333333
+                        Width = 0.735677083333333
                     };
             }
             return null;
