@@ -310,7 +310,7 @@ namespace ViewFrames_Revit.Sheets
             // The reserved additional width and annotation buffer are taken out of the cell span
             // before dividing, so the view is sized to the space left over.
             double xRatio = viewSize.X / (gridWidth - sheetElementDefinition.AdditionalWidth - annotationBuffer);
-            double yRatio = viewSize.Y / (gridHeight - (sheetElementDefinition.AdditionalHeight - annotationBuffer));
+            double yRatio = viewSize.Y / (gridHeight - sheetElementDefinition.AdditionalHeight - annotationBuffer);
 
             int x;
 

@@ -175,7 +175,7 @@ namespace ViewFrames_Revit.Sheets
             }
 
             double ratioX = requiredOutlinePatch.X / (gridScaledRequiredSizeX - sheetElementDefinition.AdditionalWidth - annotationBuffer);
-            double ratioY = requiredOutlinePatch.Y / (gridScaledRequiredSizeY - (sheetElementDefinition.AdditionalHeight - annotationBuffer));
+            double ratioY = requiredOutlinePatch.Y / (gridScaledRequiredSizeY - sheetElementDefinition.AdditionalHeight - annotationBuffer);
 
             //Max View Scale fits the view inside the allocated area.
             int scaleX;
