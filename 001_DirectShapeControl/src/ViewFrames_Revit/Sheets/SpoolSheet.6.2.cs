@@ -478,8 +478,8 @@ namespace ViewFrames_Revit.Sheets
                 {
                     if (setting.MinX.HasValue && setting.MaxX.HasValue && setting.MinY.HasValue && setting.MaxY.HasValue)
                     {
-                        int column1 = Convert.ToInt32(Math.Ceiling(setting.MinX.Value / SheetGrid.RowHeight)) - 1;
-                        int column2 = Convert.ToInt32(Math.Ceiling(setting.MaxX.Value / SheetGrid.RowHeight)) - 2;
+                        int column1 = Convert.ToInt32(Math.Ceiling(setting.MinX.Value / SheetGrid.ColumnWidth)) - 1;
+                        int column2 = Convert.ToInt32(Math.Ceiling(setting.MaxX.Value / SheetGrid.ColumnWidth)) - 2;
                         int row1 = Convert.ToInt32(Math.Ceiling(setting.MinY.Value / SheetGrid.RowHeight)) - 1;
                         int row2 = Convert.ToInt32(Math.Ceiling(setting.MaxY.Value / SheetGrid.RowHeight)) - 2;
                         SheetGrid.AssignContents(sheetElementDefinition, column1, column2, row1, row2);

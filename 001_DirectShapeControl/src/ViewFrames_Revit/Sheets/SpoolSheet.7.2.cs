@@ -292,11 +292,11 @@ namespace ViewFrames_Revit.Sheets
                     // the default calculated size instead of failing.
                     if (setting.MinX.HasValue && setting.MaxX.HasValue && setting.MinY.HasValue && setting.MaxY.HasValue)
                     {
-                        // Custom bounds become grid indices by dividing by RowHeight for both
-                        // axes, X included. Min takes Ceiling minus 1 and max takes Ceiling minus
-                        // 2. Example with RowHeight 0.1: MinX 0.25 gives 2, MaxX 0.55 gives 4.
-                        int colMin = Convert.ToInt32(Math.Ceiling(setting.MinX.Value / SheetGrid.RowHeight)) - 1;
-                        int colMax = Convert.ToInt32(Math.Ceiling(setting.MaxX.Value / SheetGrid.RowHeight)) - 2;
+                        // Custom bounds become grid indices by dividing X by ColumnWidth and Y by
+                        // RowHeight. Min takes Ceiling minus 1 and max takes Ceiling minus
+                        // 2. Example with ColumnWidth 0.1: MinX 0.25 gives 2, MaxX 0.55 gives 4.
+                        int colMin = Convert.ToInt32(Math.Ceiling(setting.MinX.Value / SheetGrid.ColumnWidth)) - 1;
+                        int colMax = Convert.ToInt32(Math.Ceiling(setting.MaxX.Value / SheetGrid.ColumnWidth)) - 2;
                         int rowMin = Convert.ToInt32(Math.Ceiling(setting.MinY.Value / SheetGrid.RowHeight)) - 1;
                         // These indices go to the overload that takes a column range and a row
                         // range. The default path uses the rows/columns count overload.
@@ -481,8 +481,8 @@ namespace ViewFrames_Revit.Sheets
                 {
                     if (setting.MinX.HasValue && setting.MaxX.HasValue && setting.MinY.HasValue && setting.MaxY.HasValue)
                     {
-                        int colMin = Convert.ToInt32(Math.Ceiling(setting.MinX.Value / SheetGrid.RowHeight)) - 1;
-                        int colMax = Convert.ToInt32(Math.Ceiling(setting.MaxX.Value / SheetGrid.RowHeight)) - 2;
+                        int colMin = Convert.ToInt32(Math.Ceiling(setting.MinX.Value / SheetGrid.ColumnWidth)) - 1;
+                        int colMax = Convert.ToInt32(Math.Ceiling(setting.MaxX.Value / SheetGrid.ColumnWidth)) - 2;
                         int rowMin = Convert.ToInt32(Math.Ceiling(setting.MinY.Value / SheetGrid.RowHeight)) - 1;
                         int rowMax = Convert.ToInt32(Math.Ceiling(setting.MaxY.Value / SheetGrid.RowHeight)) - 2;
 
