@@ -331,14 +331,15 @@ namespace ViewFrames_Revit.Sheets
             spoolSheet.BomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, bomScheduleInstance);
 
             ScheduleSheetInstance scheduleInstance2 = schedules.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Non Fab Parts"));
-            // Each return stops the remaining lookups. The non-fab BOM is read only when a main
-            // BOM exists, and the hanger BOM only when both exist. Properties not reached keep
-            // whatever value they already had on spoolSheet.
-            if (scheduleInstance2 == null) { return; }
-            spoolSheet.SecondBomSchedule = new BOMSchedule();
-            spoolSheet.SecondBomSchedule.ScheduleInstance = scheduleInstance2;
-            spoolSheet.SecondBomSchedule.Schedule = doc.GetElement(scheduleInstance2.ScheduleId) as ViewSchedule;
-            spoolSheet.SecondBomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, scheduleInstance2);
+            // The non-fab and hanger BOMs are read only when a main BOM exists. Properties not
+            // found keep whatever value they already had on spoolSheet.
+            if (scheduleInstance2 != null)
+            {
+                spoolSheet.SecondBomSchedule = new BOMSchedule();
+                spoolSheet.SecondBomSchedule.ScheduleInstance = scheduleInstance2;
+                spoolSheet.SecondBomSchedule.Schedule = doc.GetElement(scheduleInstance2.ScheduleId) as ViewSchedule;
+                spoolSheet.SecondBomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, scheduleInstance2);
+            }
 
             ScheduleSheetInstance scheduleInstance3 = schedules.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Hangers"));
             if (scheduleInstance3 == null) { return; }
@@ -364,7 +365,7 @@ namespace ViewFrames_Revit.Sheets
         {
             Document doc = viewSheet.Document;
             List<ScheduleSheetInstance> schedules = new FilteredElementCollector(doc, viewSheet.Id).OfClass(typeof(ScheduleSheetInstance)).Cast<ScheduleSheetInstance>().ToList();
-            ScheduleSheetInstance cutListScheduleInstance = schedules.FirstOrDefault(sched => sched.Name.Contains("Cut List"));
+            ScheduleSheetInstance cutListScheduleInstance = schedules.FirstOrDefault(sched => sched.Name.Contains("Cut List") && !sched.Name.Contains("Cut List - Non Fab Parts"));
             if (cutListScheduleInstance == null) { return; }
             spoolSheet.CutListSchedule = new CutListSchedule();
             spoolSheet.CutListSchedule.ScheduleInstance = cutListScheduleInstance;
@@ -372,7 +373,7 @@ namespace ViewFrames_Revit.Sheets
             spoolSheet.CutListSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, cutListScheduleInstance);
 
             ScheduleSheetInstance scheduleInstance2 = schedules.FirstOrDefault(sched => sched.Name.Contains("Cut List - Non Fab Parts"));
-            // The non-fab cut list is read only when an instance containing "Cut List" was found
+            // The non-fab cut list is read only when a main cut list instance was found
             // first. Otherwise SecondCutListSchedule is left unchanged.
             if (scheduleInstance2 == null) { return; }
             spoolSheet.SecondCutListSchedule = new CutListSchedule();

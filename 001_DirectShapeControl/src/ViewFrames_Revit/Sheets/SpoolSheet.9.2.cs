@@ -367,7 +367,7 @@ namespace ViewFrames_Revit.Sheets
             var instances = collectors.Cast<ScheduleSheetInstance>().ToList();
 
             // find the cut list
-            var scheduleSheetInstance = instances.FirstOrDefault(sched => sched.Name.Contains("Cut List"));
+            var scheduleSheetInstance = instances.FirstOrDefault(sched => sched.Name.Contains("Cut List") && !sched.Name.Contains("Cut List - Non Fab Parts"));
 
             // With no cut list on the sheet, the second cut list is not looked for either.
             if (scheduleSheetInstance == null)
