@@ -314,20 +314,17 @@ namespace ViewFrames_Revit.Sheets
             var scheduleSheetInstanceSecondBOM =
                 instances.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Non Fab Parts"));
 
-            // Returning here also skips the hanger BOM search, so a hanger BOM is read only when
-            // both the main and the second BOM are on the sheet.
-            if (scheduleSheetInstanceSecondBOM == null)
+            // The hanger BOM is looked for whether or not the second BOM is on the sheet.
+            if (scheduleSheetInstanceSecondBOM != null)
             {
-                return;
+                spoolSheet.SecondBomSchedule = new Schedules.BOMSchedule();
+                spoolSheet.SecondBomSchedule.ScheduleInstance = scheduleSheetInstanceSecondBOM;
+                spoolSheet.SecondBomSchedule.Schedule = doc.GetElement(scheduleSheetInstanceSecondBOM.ScheduleId) as
+                    ViewSchedule;
+                spoolSheet.SecondBomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet,
+                    spoolSheet.SheetGrid,
+                    ViewFrames.Sheets.SheetPositionType.TopLeft, scheduleSheetInstanceSecondBOM);
             }
-
-            spoolSheet.SecondBomSchedule = new Schedules.BOMSchedule();
-            spoolSheet.SecondBomSchedule.ScheduleInstance = scheduleSheetInstanceSecondBOM;
-            spoolSheet.SecondBomSchedule.Schedule = doc.GetElement(scheduleSheetInstanceSecondBOM.ScheduleId) as
-                ViewSchedule;
-            spoolSheet.SecondBomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet,
-                spoolSheet.SheetGrid,
-                ViewFrames.Sheets.SheetPositionType.TopLeft, scheduleSheetInstanceSecondBOM);
 
             // find the hanger bom
             var scheduleSheetInstanceHangerBOM =
