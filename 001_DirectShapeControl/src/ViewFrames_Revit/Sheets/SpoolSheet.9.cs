@@ -272,11 +272,15 @@ namespace ViewFrames_Revit.Sheets
             }
 
             //read ContinuationTextNotes
-            var allTextNotesOnView = new FilteredElementCollector(_doc, isometricView.SketchableView.View.Id)
-                .OfClass(typeof(TextNote))
-                .Cast<TextNote>()
-                .ToList();
-            isometricView.ContinuationTextNotes = allTextNotesOnView;
+            if (isometricView.SketchableView != null &&
+                isometricView.SketchableView.View != null)
+            {
+                var allTextNotesOnView = new FilteredElementCollector(_doc, isometricView.SketchableView.View.Id)
+                    .OfClass(typeof(TextNote))
+                    .Cast<TextNote>()
+                    .ToList();
+                isometricView.ContinuationTextNotes = allTextNotesOnView;
+            }
 
             if (isometricView.SketchableView != null &&
                 isometricView.SketchableView.View != null)
