@@ -70,13 +70,12 @@ namespace ViewFrames_Revit.Views
 
             setSketchableView(view);
 
-            // This overload moves the origin one extra row and one extra column down and left
-            // beyond half the grid. Its BottomLeftCoord therefore differs from the count-based
-            // constructor's, and it sits one cell outside the centred grid. Example: 4 rows of
-            // height 2 gives an offset of 0.5*2*4 + 2 = 6, not 4.
+            // This overload moves the origin half the grid down and left, like the count-based
+            // constructor, so the grid is centred on Center. Example: 4 rows of height 2 gives an
+            // offset of 0.5*2*4 = 4.
             BottomLeftCoord = ViewUtils.ProjectOnto(SketchableView.Plane, Center)
-                    .Subtract(view.UpDirection.Multiply(0.5 * rowHeight * Rows.Length + rowHeight))
-                    .Subtract(view.RightDirection.Multiply(0.5 * columnWidth * Columns.Length + columnWidth));
+                    .Subtract(view.UpDirection.Multiply(0.5 * rowHeight * Rows.Length))
+                    .Subtract(view.RightDirection.Multiply(0.5 * columnWidth * Columns.Length));
 
             BottomLine = Line.CreateUnbound(BottomLeftCoord, SketchableView.View.RightDirection);
             LeftLine = Line.CreateUnbound(BottomLeftCoord, SketchableView.View.UpDirection);
@@ -276,9 +275,10 @@ namespace ViewFrames_Revit.Views
 
                 Line _dimLine = null;
 
-                // The code indexes up to _coords[3]. A dimension whose references gave fewer than
-                // four points throws here. Ends closer together than ShortCurveTolerance skip the
-                // dimension, because Line.CreateBound rejects such short lines.
+                // The code reads up to _coords[3]. A dimension whose references gave fewer than
+                // four points gets stub witness lines in place of the missing ones. Ends closer
+                // together than ShortCurveTolerance skip the dimension, because Line.CreateBound
+                // rejects such short lines.
                 if (_coords[0].DistanceTo(_coords[1]) > _doc.Application.ShortCurveTolerance)
                 {
 
@@ -286,7 +286,7 @@ namespace ViewFrames_Revit.Views
 
                     Line _coordLine0 = null;
 
-                    if (_coords[0].DistanceTo(_coords[2]) > _doc.Application.ShortCurveTolerance)
+                    if (_coords.Count > 2 && _coords[0].DistanceTo(_coords[2]) > _doc.Application.ShortCurveTolerance)
                     {
                         _coordLine0 = Line.CreateBound(_coords[0], _coords[2]);
                     }
@@ -303,7 +303,7 @@ namespace ViewFrames_Revit.Views
 
                     Line _coordLine1 = null;
 
-                    if (_coords[1].DistanceTo(_coords[3]) > _doc.Application.ShortCurveTolerance)
+                    if (_coords.Count > 3 && _coords[1].DistanceTo(_coords[3]) > _doc.Application.ShortCurveTolerance)
                     {
                         _coordLine1 = Line.CreateBound(_coords[1], _coords[3]);
                     }
