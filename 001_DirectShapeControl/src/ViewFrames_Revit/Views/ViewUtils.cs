@@ -205,7 +205,7 @@ namespace ViewFrames_Revit.Views
         public static double GetElevationTrueNorthAngle(View view)
         {
             XYZ trueNorthDirection = XYZ.BasisY;
-            XYZ viewOrientation = view.UpDirection;
+            XYZ viewOrientation = view.ViewDirection.Negate();
 
             // AngleTo is unsigned, so a view rotated either way by the same amount gives the same
             // angle.

@@ -179,13 +179,13 @@ namespace ObroLix.HELPERS.Views
         }
 
         /// <summary>
-        /// Angle between the view's up direction and world Y, in radians from 0 to pi. The sign is
-        /// lost, so clockwise and counterclockwise give the same value.
+        /// Angle between the direction the view faces and world Y, in radians from 0 to pi. The
+        /// sign is lost, so clockwise and counterclockwise give the same value.
         /// </summary>
         public static double GetElevationTrueNorthAngle(Autodesk.Revit.DB.View view)
         {
             var baseVec = Autodesk.Revit.DB.XYZ.BasisY;
-            var otherVec = view.UpDirection;
+            var otherVec = view.ViewDirection.Negate();
             return baseVec.AngleTo(otherVec);
         }
 
