@@ -317,9 +317,9 @@ namespace ZalraVel.Data
 									getSplitPipeFamilyEndPrep(_propLookup, _connectors2,
 										_sourceConnector);
 
-							// Accepted names are lowercase, so an uppercase result from the name
-							// split always goes on to the lookup table name.
-							if (!AcceptedEndPreps.Contains(_endPrep))
+							// Accepted names are lowercase, so the result from the name split is
+							// compared in lowercase.
+							if (!AcceptedEndPreps.Contains(_endPrep?.ToLower()))
 							{
 								var _lookupTableName = _endPrepsComputable.ElementData
 									.GetProperty(BradeLia.Data.KeyDefs.BuiltInRevit.LookupTableName, false)?.DisplayValue;

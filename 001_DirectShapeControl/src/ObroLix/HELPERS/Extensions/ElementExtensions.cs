@@ -908,7 +908,7 @@ namespace ObroLix.HELPERS.Extensions
 
                         // When the family-and-type name gives no accepted end prep, the lookup
                         // table name is tried as a second source.
-                        if (!(EndPrepsComputableExtensions.AcceptedEndPreps.Contains(ret)))
+                        if (!(EndPrepsComputableExtensions.AcceptedEndPreps.Contains(ret?.ToLower())))
                         {
                             lookupTableName = computable.ElementData.GetProperty(LookupTableName, false)?.DisplayValue;
 
