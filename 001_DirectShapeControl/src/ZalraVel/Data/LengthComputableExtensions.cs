@@ -15,9 +15,8 @@ namespace ZalraVel.Data
         {
             double? length = lengthComputable.ElementData.ItemProperties.FirstOrDefault(p => p.IsRevitInstanceParameter && p.PropertyName == "Length")?.Value as double?;
 
-            // Fallbacks run only when a length exists and is zero or negative; a missing "Length"
-            // stays null and skips them.
-            if (length is { } && length <= 0.0d)
+            // Fallbacks run when "Length" is missing, zero or negative.
+            if (length is null || length <= 0.0d)
             {
                 if (FormTypes.IsCap(lengthComputable.FormType))
                 {

@@ -673,8 +673,8 @@ namespace ObroLix.HELPERS.Extensions
         }
 
         /// <summary>
-        /// Fabrication length, plus randomsLength when a length exists. Null means the part has no
-        /// length parameter with a value; randoms are never added to null.
+        /// Fabrication length, plus randomsLength when a length exists. Null means neither the
+        /// length parameter nor a fallback dimension has a value; randoms are never added to null.
         /// </summary>
         internal static double? GetLength(this Element element, double randomsLength = 0, FormType formType = FormType.None, RevitElementType revitElementType = RevitElementType.None, List<DimensionModel> dimensionModels = null)
         {
@@ -691,10 +691,10 @@ namespace ObroLix.HELPERS.Extensions
                 ret = parameter.AsDouble();
 
 
-            // Caps, nipples and olets/taps can report zero length, so a "length" (or for caps also
-            // "height") dimension is used instead; these fallbacks apply only to fabrication
+            // Caps, nipples and olets/taps can report no or zero length, so a "length" (or for caps
+            // also "height") dimension is used instead; these fallbacks apply only to fabrication
             // parts.
-            if (ret.HasValue && ret <= 0)
+            if (!ret.HasValue || ret <= 0)
             {
                 if (FormTypes.IsCap(formType))
                 {
