@@ -23,10 +23,10 @@ namespace ZalraVel.Data
 
             if (sizeComputable.RevitElementType == RevitElementType.FabricationPart && (sizeComputable.FormType == FormType.Aerator || sizeComputable.FormType == FormType.DeAerator))
             {
-                // Aerator sizes come from the size description; a null description throws here.
+                // Aerator sizes come from the size description; a null description adds no part.
                 string size = sizeComputable.ElementData.GetProperty(KeyDefs.Class.FabPart.ProductSizeDescription)?.DisplayValue;//BIM360-947Transition dimesnions of measurement to 1/16" fraction for Deaerators and Aerators
                 string numericString = string.Empty;
-                foreach (char character in size)
+                foreach (char character in size ?? string.Empty)
                 {
                     if (char.IsDigit(character) || character == '.')
                     {
