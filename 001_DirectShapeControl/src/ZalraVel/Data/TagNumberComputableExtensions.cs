@@ -68,12 +68,16 @@ namespace ZalraVel.Data
                 {
                     if (alphabeticalTags)
                     {
-                        // Maps 1 to A through 26 to Z; after that a run of leading A's is
-                        // prefixed, e.g. 28 gives cCount 1 and 'B', so "AB". Start numbers below 1
-                        // give characters before 'A'.
+                        // Maps 1 to A through 26 to Z; after that leading letters are prefixed
+                        // as in ConvertAlphaTagToNumber, e.g. 28 gives "AB" and 53 gives "BA".
+                        // Start numbers below 1 give characters before 'A'.
                         var c = (char)((tagNumber - 1) % 26 + 65);
-                        var cCount = (tagNumber - 1) / 26;
-                        joint.TagNumber = $"{new string('A', cCount)}{c.ToString()}";
+                        var prefix = string.Empty;
+                        for (var cCount = (tagNumber - 1) / 26; cCount > 0; cCount = (cCount - 1) / 26)
+                        {
+                            prefix = (char)((cCount - 1) % 26 + 65) + prefix;
+                        }
+                        joint.TagNumber = $"{prefix}{c.ToString()}";
                     }
                     else
                     {
