@@ -32,9 +32,14 @@ namespace BradeLia.Common.Products
     }
     /// <summary>
     /// Unknown is declared after this initializer, and static initializers run in text order, so
-    /// ApplicationProduct starts out null rather than Unknown.
+    /// the static constructor sets ApplicationProduct to Unknown once all initializers have run.
     /// </summary>
     public static BradeLiaProduct ApplicationProduct { get; private set; } = Unknown;
+
+    static BradeLiaProducts()
+    {
+      ApplicationProduct = Unknown;
+    }
 
     public static BradeLiaProduct FabCadMEP { get; } = new BradeLiaProduct
     {
