@@ -31,7 +31,7 @@ namespace BradeLia.Logging.Analytics
         private static string accountExternalId => BradeLiaFabRestClient.Instance?.ZohoAccountId ?? "1";
         private static string contactExternalId => BradeLiaFabRestClient.Instance?.UserName ?? "1";
         
-        public static string MachineInfo => $"BRADELIA Login: {BradeLiaFabRestClient.Instance.UserName}\n" +
+        public static string MachineInfo => $"BRADELIA Login: {BradeLiaFabRestClient.Instance?.UserName ?? "Not Logged In"}\n" +
                                             $"Win Login: {Environment.UserName}\n" +
                                             $"Win Domain: {Environment.UserDomainName}\n" +
                                             $"WorkStation: {Environment.MachineName}\n" +
