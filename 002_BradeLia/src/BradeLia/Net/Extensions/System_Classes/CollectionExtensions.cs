@@ -104,10 +104,11 @@ namespace BradeLia.Net.Extensions.System_Classes
                     // When includeSplittingElement is false the chunk starts just past the
                     // splitter.
                     var indexToStart = includeSplittingElement ? splittingElementIndex : splittingElementIndex + 1;
-                    // The length counts from the current splitter to the next one inclusive, so
-                    // the next splitter also appears at the end of this chunk; with splitters at 2
-                    // and 5 and includeSplittingElement true, elements 2 through 5 are taken.
-                    var elementsBetweenSplitters = itemsToSplitAsList.Skip(indexToStart).Take(nextSplitterInfo.elementIndex - splittingElementIndex + 1).ToList();
+                    // The length runs from the start index to the next splitter inclusive, so
+                    // the next splitter also ends this chunk; with splitters at 2 and 5,
+                    // elements 2 through 5 are taken, or 3 through 5 when
+                    // includeSplittingElement is false.
+                    var elementsBetweenSplitters = itemsToSplitAsList.Skip(indexToStart).Take(nextSplitterInfo.elementIndex - indexToStart + 1).ToList();
                     result.Add(elementsBetweenSplitters);
                 }
             }
@@ -432,10 +433,9 @@ namespace BradeLia.Net.Extensions.System_Classes
             }
             if (e.Action == NotifyCollectionChangedAction.Move)
             {
-                // The observable collection reports NewStartingIndex as the final position, while
-                // Move decrements forward targets, so forward moves in the base list land one slot
-                // earlier than in the observed collection.
-                baseList.Move(e.OldStartingIndex, e.NewStartingIndex);
+                // The observable collection reports NewStartingIndex as the final position, so
+                // the base list inserts at that index after removal without any adjustment.
+                (baseList as IList)?.Move_ForCollection(e.OldStartingIndex, e.NewStartingIndex);
                 return;
             }
             else
