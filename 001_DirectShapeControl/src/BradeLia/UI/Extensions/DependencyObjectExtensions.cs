@@ -103,7 +103,7 @@ namespace BradeLia.UI.Extensions
         /// </summary>
         public static UIElement FindParent(this DependencyObject child, string parentName)
         {
-            if (child == null) return null;
+            if (!(child is Visual || child is System.Windows.Media.Media3D.Visual3D)) return null;
             UIElement parent = null;
             var parentObject = VisualTreeHelper.GetParent(child);
             if (parentObject == null) return null;

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Media3D;
 
 namespace BradeLia.UI.Extensions;
 
@@ -155,7 +156,7 @@ internal static class DependencyObjectExtensions
     /// <returns></returns>
     public static UIElement? FindParent(this DependencyObject child, string parentName)
     {
-        if (child == null)
+        if (child is not (Visual or Visual3D))
             return null;
 
         UIElement? element = null;
@@ -163,7 +164,7 @@ internal static class DependencyObjectExtensions
         var parent = VisualTreeHelper.GetParent(child);
 
         int count = 0;
-        do
+        while (parent != null && count < 100)
         {
             var frameworkElement = parent as FrameworkElement;
             if (frameworkElement?.Name == parentName)
@@ -177,7 +178,7 @@ internal static class DependencyObjectExtensions
             //Continue the process until we dont get any parent or we find the element  
             parent = VisualTreeHelper.GetParent(parent);
             count++;
-        } while (parent != null && count < 100);
+        }
         
         return element;
     }
