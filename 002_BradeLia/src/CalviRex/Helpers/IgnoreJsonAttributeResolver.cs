@@ -49,7 +49,11 @@ namespace CalviRex.Helpers
                 }
                 // The marker converters only carry flags, so they are cleared and never used to
                 // serialize values.
-                property.Converter = null;
+                if (property.Converter is IxviDex.Helpers.IgnoreOnPostConverter || property.Converter is BradeLia.Fab.Authentication.IgnoreOnPostConverter
+                    || property.Converter is IxviDex.Helpers.IgnoreIfFeatureLockedConverter || property.Converter is BradeLia.Fab.Authentication.IgnoreIfFeatureLockedConverter)
+                {
+                    property.Converter = null;
+                }
             }
 
             return properties;
