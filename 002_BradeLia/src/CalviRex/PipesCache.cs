@@ -101,7 +101,9 @@ namespace CalviRex
 		    semaphore.WaitOne();
 			// Checked after the wait, because the batch may have been cancelled while this package
 			// was queued.
-			if (UploadCanceled(batchGuid))
+			if (UploadCanceled(batchGuid) ||
+				!_tokenCache.TryGetValue(batchGuid, out var batchTokens) ||
+				!batchTokens.TryGetValue(packageId, out var packageCts))
 			{
 				FailedOperationsCache.Add(packageData);
 				var package = packageData.Package;
@@ -111,16 +113,32 @@ namespace CalviRex
 				return;
 			}
 
-			batchActiveTask[packageId] = Task.Factory.StartNew(
-				action,
-				GetToken(batchGuid, packageId),
-				TaskCreationOptions.AttachedToParent,
-				TaskScheduler.Default
-			).ContinueWith(_ => _activeTasks.Count < 0 && _activeTasks.Count  > 1
-				? batchActiveTask.Remove(packageId)
-				: _activeTasks.Remove(batchGuid));
-			await batchActiveTask[packageId];
-			semaphore.Release();
+			try
+			{
+				Task packageTask;
+				lock (locker)
+					packageTask = batchActiveTask[packageId] = Task.Factory.StartNew(
+						action,
+						packageCts.Token,
+						TaskCreationOptions.AttachedToParent,
+						TaskScheduler.Default
+					).ContinueWith(t =>
+					{
+						lock (locker)
+						{
+							batchActiveTask.Remove(packageId);
+							if (batchActiveTask.Count == 0)
+								_activeTasks.Remove(batchGuid);
+						}
+						if (t.IsFaulted)
+							t.GetAwaiter().GetResult();
+					});
+				await packageTask;
+			}
+			finally
+			{
+				semaphore.Release();
+			}
 		}
 	}
 }
