@@ -72,7 +72,7 @@ namespace CalviRex
         private async Task RunLoopInTask(Action action)
         {
             await Task.Factory.StartNew(
-                async () =>
+                () =>
                 {
                     while (true)
                     {
