@@ -13,7 +13,7 @@ namespace CydeVio
         /// MDL2 Assets is used when the embedded family lacks a glyph.
         /// </summary>
         public static string Font => $"pack://application:,,,/{BradeLiaProducts.ApplicationProduct.ResourcesAssemblyName};component/Fonts/#Segoe Fluent Icons, Segoe MDL2 Assets";
-        public static string SFProFontPath => $"pack://application:,,,/{BradeLiaProducts.ApplicationProduct.ResourcesAssemblyName};;component/";
+        public static string SFProFontPath => $"pack://application:,,,/{BradeLiaProducts.ApplicationProduct.ResourcesAssemblyName};component/";
         public static string SFProFontName => "./Fonts/#SF Pro";
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace CydeVio
             get
             {
 
-                return $"pack://application:,,,/{BradeLiaProducts.ApplicationProduct.ResourcesAssemblyName};;component/";
+                return $"pack://application:,,,/{BradeLiaProducts.ApplicationProduct.ResourcesAssemblyName};component/";
             }
         }
 
