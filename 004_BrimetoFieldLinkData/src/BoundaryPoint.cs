@@ -19,6 +19,7 @@ namespace Brimeto.FieldLink.Data
         {
         }
 
+        [JsonInclude]
         public Guid BoundaryId { get; internal set; }
 
         public int Order { get; set; }
