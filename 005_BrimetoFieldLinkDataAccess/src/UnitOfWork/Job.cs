@@ -529,7 +529,7 @@ internal class Job : UnitOfWork<JobContext>, IJob
     {
         // The default layer may still be updated, but only while its name stays "0". Any other
         // name throws before the repository sees the change.
-        if (layer == this.DefaultLayer && layer.Name != "0")
+        if (layer.Id == this.DefaultLayer.Id && layer.Name != "0")
         {
             throw new System.InvalidOperationException("Cannot update default layer name");
         }
@@ -560,7 +560,14 @@ internal class Job : UnitOfWork<JobContext>, IJob
     /// <param name="layers">The layers.</param>
     public void RemoveRange(IEnumerable<Layer> layers)
     {
-        this.LayerRepo.RemoveRangeInternal(layers);
+        var layerList = layers.ToList();
+        var defaultLayerId = this.DefaultLayer.Id;
+        if (layerList.Any(layer => layer.Id == defaultLayerId))
+        {
+            throw new System.InvalidOperationException("Cannot delete default layer");
+        }
+
+        this.LayerRepo.RemoveRangeInternal(layerList);
     }
 
     /// <summary>
