@@ -57,7 +57,7 @@ namespace Brimeto.FieldLink.DataRepository
 
             // ModifiedDate is optional: null or empty leaves the proxy's ModifiedDate unset.
             if (!string.IsNullOrEmpty(modifiedDate))
-                ProxyEntity.ModifiedDate = DateTime.Parse(modifiedDate); 
+                ProxyEntity.ModifiedDate = DateTime.Parse(modifiedDate, DateTimeFormatInfo.InvariantInfo); 
         }
     }
 }
