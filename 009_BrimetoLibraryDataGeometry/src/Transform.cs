@@ -54,7 +54,7 @@ namespace Brimeto.Library.Data.Geometry
                     VectorX + Seperator.ToString() +
                     VectorY + Seperator.ToString() +
                     VectorZ + Seperator.ToString() +
-                    Scale.ToString("R"));
+                    Scale.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private const char Seperator = ':';
