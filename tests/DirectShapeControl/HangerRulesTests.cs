@@ -155,6 +155,34 @@ namespace BIMPro.Tests.DirectShapeControl
             Assert.Single(rule.ParametersRules);
         }
 
+        // Clearing the parameter of a parameter rule clears the values chosen for it.
+        [Fact]
+        public void ClearingARulesParameterClearsItsValues()
+        {
+            var pipes = new FabCategory(2, "Pipes");
+            var serviceTag = new FabParameter(4242, "Service Tag", string.Empty);
+            var tags = new[] { new FabParameterValue("A", "A"), new FabParameterValue("B", "B") };
+            var fabSettings = new FabSettings(new FabCategoryServicePartMaterials[0],
+                new[] { new FabConditionCategories(ConditionsTypes.Parameters, new[] { pipes }) },
+                new[] { new FabCategoryParametersValues(pipes, new[] { new FabParameterValues(serviceTag, new System.Lazy<IEnumerable<FabParameterValue>>(() => tags)) }) },
+                new FabCategory[0], new FabCategory[0], new FabCategory[0]);
+            var rules = new PlacementRulesCollection_ViewModel(fabSettings, new List<InchesPerFeetSlope>());
+            rules.AddRuleCommand.Execute(null);
+            var rule = rules.PlacementRules.Single();
+            rule.Category = pipes;
+            var group = rule.ParametersRules.Single();
+            group.AddParametersRuleCommand.Execute(null);
+            var parameterRule = group.ParametersRules.Single();
+            parameterRule.Parameter = serviceTag;
+            parameterRule.Values = new ObservableCollection<MultiSearchComboBoxItem>(parameterRule.PossibleValues.Where(v => v.Name == "A"));
+            Assert.Equal(new[] { "A" }, parameterRule.Rule.Values.Select(v => v.DisplayValue));
+
+            parameterRule.Parameter = null;
+
+            Assert.Null(parameterRule.Rule.Parameter);
+            Assert.Empty(parameterRule.Rule.Values);
+        }
+
         // A parameter rule naming a project parameter that the model does not hold does not
         // match; rule matching goes on.
         [Fact]
