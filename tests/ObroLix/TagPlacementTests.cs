@@ -1,7 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using Autodesk.Revit.DB;
+using Dimensions_Revit;
 using ObroLix.HELPERS.Annotations;
 using ViewFrames;
+using ViewFrames_Revit.Views;
 using Xunit;
 
 namespace BIMPro.Tests.ObroLix
@@ -23,6 +26,44 @@ namespace BIMPro.Tests.ObroLix
             // Level with the head, halfway across to the element's centre.
             var tag = Assert.Single(tags);
             Assert.True(tag.GetLeaderElbow(tag.GetTaggedReferences()[0]).IsAlmostEqualTo(new XYZ(3, 2, 0)));
+        }
+
+        // The grid that spool sheet tags are placed on to avoid overlaps: a 10 x 10 plan view in
+        // cells of 1, centred on (5, 5).
+        private static (Document Document, View View, BIMProViewGrid Grid) tagGrid()
+        {
+            var document = new Document(Path.Combine(Path.GetTempPath(), "Tag grid test model.rvt"));
+            var view = document.AddElement(new ViewPlan { Outline = new BoundingBoxUV(0, 0, 1, 1), Scale = 10 });
+            return (document, view, new BIMProViewGrid(view, new XYZ(5, 5, 0), 1.0, 1.0));
+        }
+
+        [Fact]
+        public void TheTagGridIsCentredOnTheSpool()
+        {
+            var (_, _, grid) = tagGrid();
+
+            var cell = grid[new XYZ(5, 5, 0)];
+
+            Assert.Equal(grid.HorizontalCenter, cell.ColumnIndex);
+            Assert.Equal(grid.VerticalCenter, cell.RowIndex);
+        }
+
+        [Fact]
+        public void ADimensionBetweenTwoGridsKeepsTagsOffItsLine()
+        {
+            var (document, view, grid) = tagGrid();
+            document.Application.ShortCurveTolerance = 1 / 256.0;
+            var dimensionType = document.AddElement(new DimensionType());
+            var gridA = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(3, 0, 0), new XYZ(3, 10, 0)) });
+            var gridB = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(7, 0, 0), new XYZ(7, 10, 0)) });
+            var dimension = document.AddElement(new Dimension { Curve = Line.CreateBound(new XYZ(3, 5.5, 0), new XYZ(7, 5.5, 0)), OwnerViewId = view.Id });
+            dimension.ChangeTypeId(dimensionType.Id);
+            dimension.References.Append(new Reference(gridA));
+            dimension.References.Append(new Reference(gridB));
+
+            grid.AssignContents(new List<DimensionDefinition_4_4_2_2> { new DimensionDefinition_4_4_2_2(grid.SketchableView, dimension) });
+
+            Assert.True(grid[new XYZ(5, 5.5, 0)].Contents.Count > 0);
         }
     }
 }
