@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using BradeLia.Common.Products;
 using CalviRex;
 using CalviRex.Helpers.Enums;
+using CalviRex.Helpers.EventArguments;
 using IxviDex.Entities;
 using IxviDex.Entities.Messages.ResponseMessages;
 using IxviDex.Entities.Responses;
@@ -66,6 +67,9 @@ namespace BIMPro.Tests.BradeLia
             return response;
         }
 
+        private static async Task<bool> finishes(Task task) =>
+            await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(30))) == task;
+
         private const string savedDrawing = "[{\"id\":100,\"name\":\"D1\",\"original_name\":\"D1\",\"package_id\":42,\"job_id\":7}]";
         private const string savedItems = "{\"created\":[{\"id\":5001,\"drawing_name\":\"D1\",\"drawing_id\":100,\"element_id\":\"1001\"}],\"not_modified\":[]}";
 
@@ -117,6 +121,51 @@ namespace BIMPro.Tests.BradeLia
             await upload(package, 43);
             Assert.Equal(PackageUploadStatus.Success, package.Status);
             Assert.DoesNotContain(RestRequests.DrawingsRoute, requests);
+        }
+
+        [Fact]
+        public async Task APackageCancelledWhileQueuedIsReportedCancelledAndTheNextPackageStillRuns()
+        {
+            answer(route => route switch
+            {
+                RestRequests.DrawingsRoute => ok(savedDrawing),
+                RestRequests.RevitItemsRoute => ok(savedItems),
+                _ => ok("[]"),
+            });
+            var batch = Guid.NewGuid();
+            var running = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var first = PipesCache.StartTask(batch, 46, newPackage(batch, 46), () => { running.Set(); release.Wait(); });
+            Assert.True(running.Wait(TimeSpan.FromSeconds(30)));
+
+            // The second package waits for the first; it is cancelled while it waits.
+            var second = newPackage(batch, 47);
+            var statuses = new List<OperationStatus>();
+            second.ServiceProcessingProgress += (s, e) => statuses.Add(((BatchProcessingProgressEventArgs)e).Status);
+            var queued = Task.Run(() => PipesCache.StartTask(batch, 47, second, () => { }));
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                try { PipesCache.GetToken(batch, 47); return true; }
+                catch (KeyNotFoundException) { return false; }
+            }, TimeSpan.FromSeconds(30)));
+            PipesCache.CancelPackage(batch, 47);
+            release.Set();
+            await first;
+
+            Assert.True(await finishes(queued));
+            Assert.Equal(new[] { OperationStatus.Canceled }, statuses);
+            var next = newPackage(batch, 48);
+            Assert.True(await finishes(Task.Run(() => upload(next, 48))));
+            Assert.Equal(PackageUploadStatus.Success, next.Status);
+        }
+
+        [Fact]
+        public async Task AnErrorInAPackageTaskReachesTheCaller()
+        {
+            var batch = Guid.NewGuid();
+            var error = await Assert.ThrowsAsync<InvalidOperationException>(() =>
+                PipesCache.StartTask(batch, 49, newPackage(batch, 49), () => throw new InvalidOperationException("upload step failed")));
+            Assert.Equal("upload step failed", error.Message);
         }
     }
 }
