@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using BradeLia.Common.Enumerations;
+using BradeLia.Data;
+using ObroLix.HELPERS.Extensions;
+using Xunit;
+using ZalraVel.Data;
+using DimensionModel = Elements.DimensionModel;
+
+namespace BIMPro.Tests.ProjectManagement
+{
+    // The takeoff length written for a part: its length value, or for caps, nipples and olets
+    // the part's own length (or height) dimension when the length value is missing or zero.
+    public class TakeoffLengthTests
+    {
+        private class NoProperties : PropertyDirector
+        {
+            internal override List<ItemProperty> GetProperties(object item) => new List<ItemProperty>();
+        }
+
+        private class Part : ILengthComputable
+        {
+            public FormType FormType { get; set; }
+            public RevitElementType RevitElementType { get; set; }
+            public ItemDataSet ElementData { get; } = new ItemDataSet(new NoProperties(), null, "part");
+            public List<DimensionModel> DimensionModels { get; set; }
+        }
+
+        private static List<DimensionModel> Dimensions(string name, double value) =>
+            new List<DimensionModel> { new DimensionModel(name, value, false, "double", "length") };
+
+        [Fact]
+        public void AFabricationCapOrNippleWithNoLengthValueTakesItsLengthDimension()
+        {
+            var cap = new Part { FormType = FormType.Cap, RevitElementType = RevitElementType.FabricationPart, DimensionModels = Dimensions("Height", 0.25) };
+            Assert.Equal(0.25, cap.GetLength());
+
+            var nipple = new Part { FormType = FormType.Nipple, RevitElementType = RevitElementType.FabricationPart, DimensionModels = Dimensions("Length", 0.5) };
+            Assert.Equal(0.75, nipple.GetLength(0.25));
+        }
+
+        [Fact]
+        public void ASpoolSheetCapWithNoFabricationLengthTakesItsLengthDimension()
+        {
+            var cap = new FabricationPart();
+
+            Assert.Equal(0.25, cap.GetLength(0, FormType.Cap, RevitElementType.FabricationPart, Dimensions("Length", 0.25)));
+        }
+    }
+}
