@@ -76,6 +76,7 @@ namespace BIMPro.Tests.Data
 
             Assert.Throws<InvalidOperationException>(() => job.Remove(layer));
             Assert.Throws<InvalidOperationException>(() => job.Remove<Layer>(layer.Id));
+            Assert.Throws<InvalidOperationException>(() => job.RemoveRange(new[] { layer }));
             layer.Name = "Renamed";
             Assert.Throws<InvalidOperationException>(() => job.Update(layer));
             // Types with no removal branch are refused.
