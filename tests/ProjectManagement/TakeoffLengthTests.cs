@@ -11,6 +11,7 @@ namespace BIMPro.Tests.ProjectManagement
 {
     // The takeoff length written for a part: its length value, or for caps, nipples and olets
     // the part's own length (or height) dimension when the length value is missing or zero.
+    // Its size is read alongside.
     public class TakeoffLengthTests
     {
         private class NoProperties : PropertyDirector
@@ -18,8 +19,11 @@ namespace BIMPro.Tests.ProjectManagement
             internal override List<ItemProperty> GetProperties(object item) => new List<ItemProperty>();
         }
 
-        private class Part : ILengthComputable
+        private class Part : ILengthComputable, ISizeComputable
         {
+            public string CategoryName => "MEP Fabrication Pipework";
+            public MepType MepType => MepType.Pipe;
+            public List<global::BradeLia.Geometry.ConnectorData> ConnectorDatas { get; } = new List<global::BradeLia.Geometry.ConnectorData>();
             public FormType FormType { get; set; }
             public RevitElementType RevitElementType { get; set; }
             public ItemDataSet ElementData { get; } = new ItemDataSet(new NoProperties(), null, "part");
@@ -45,6 +49,14 @@ namespace BIMPro.Tests.ProjectManagement
             var cap = new FabricationPart();
 
             Assert.Equal(0.25, cap.GetLength(0, FormType.Cap, RevitElementType.FabricationPart, Dimensions("Length", 0.25)));
+        }
+
+        [Fact]
+        public void AnAeratorWithNoSizeDescriptionHasAnEmptySize()
+        {
+            var aerator = new Part { FormType = FormType.Aerator, RevitElementType = RevitElementType.FabricationPart };
+
+            Assert.Equal(string.Empty, aerator.GetSize("-", "x"));
         }
     }
 }
