@@ -41,11 +41,10 @@ namespace ObroLix.HELPERS
             // already found.
             foreach (var item in firstTree.Except(itemsFound))
             {
-                var fi = (item as BIMProElement_Revit)?.Element as FamilyInstance;
+                var biproEl = item as BIMProElement_Revit;
+                var fi = biproEl?.Element as FamilyInstance;
                 if (fi != null)
                 {
-                    if (!(item is BIMProElement_Revit biproEl))
-                        continue;
                     switch (biproEl.Element.Category.Id.GetValue_Integer())
                     {
                         case (int)BuiltInCategory.OST_PipeFitting:
