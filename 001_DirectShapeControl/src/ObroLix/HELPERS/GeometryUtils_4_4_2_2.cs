@@ -367,8 +367,8 @@ namespace ObroLix.HELPERS
             public static bool IsInPolygon(Point point, Point[] edges, bool includeEdgesAndCorners = false)
             {
                 // The test ray runs from the point in +X past the right side of the polygon's
-                // extents by their full diagonal, so it always leaves the polygon. Counting crossings then gives inside
-                // on odd and outside on even.
+                // extents by their full diagonal, so it always leaves the polygon. Counting
+                // crossings then gives inside on odd and outside on even.
                 Tuple<Point, Point> Extents = GetExtents(edges.ToList());
                 double Extent = Extents.Item2.Distance(Extents.Item1);
                 Point PointBeyondPolygon = point + new Point(Extent + Math.Max(0.0, Extents.Item2.X - point.X), 0.0, 0.0);
