@@ -58,9 +58,9 @@ namespace ObroLix.Hangers.DataModel
         private View3D HangerClashesView { get; set; }
 
         /// <summary>
-        /// Dimmed grey when DimNonClashes is set, otherwise the overrides captured from the view.
-        /// When that choice is null, an empty OverrideGraphicSettings is used, which clears element
-        /// overrides.
+        /// Dimmed grey when DimNonClashes is set, otherwise the original overrides, which are empty.
+        /// When that choice is null, an empty OverrideGraphicSettings is used too; either clears
+        /// element overrides.
         /// </summary>
         private OverrideGraphicSettings _unselectedOGS => (DimNonClashes ? _dimmedOGS : OriginalGraphicOverrides) ?? new OverrideGraphicSettings();
 
@@ -70,7 +70,7 @@ namespace ObroLix.Hangers.DataModel
         {
             Settings = settings;
             _uiDoc = uiDoc;
-            // The argument is evaluated before createHangerClashesView captures
+            // The argument is evaluated before createHangerClashesView sets
             // OriginalGraphicOverrides and before initializeOverrideGraphicsSettings builds the
             // dimmed settings. The filter therefore always receives an empty
             // OverrideGraphicSettings here.
@@ -130,8 +130,9 @@ namespace ObroLix.Hangers.DataModel
         }
 
         /// <summary>
-        /// Reuses the active view rather than creating one. Its section box, overrides and
-        /// orientation are captured before any change so the reset methods can restore them.
+        /// Reuses the active view rather than creating one. Its section box and orientation are
+        /// captured before any change so the reset methods can restore them; the original
+        /// overrides are empty settings, which give elements back their plain look.
         /// Returns null when the active view is not a 3D view.
         /// </summary>
         private View3D createHangerClashesView(Document doc, OverrideGraphicSettings _nonHangerOGS)
