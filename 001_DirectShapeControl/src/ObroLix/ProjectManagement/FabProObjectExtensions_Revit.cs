@@ -1595,30 +1595,6 @@ namespace ObroLix.ProjectManagement
                     Log.Instance.Info($"Failed to set Data Element: {_missedJoint.BimProElement.Element.Id},{_missedJoint.JointPrimaryElement.Element.Id},{_missedJoint.JointSecondaryElement.Element.Id}");
                     joints.Remove(_missedJoint);
                 }
-
-                var final_Joints = joints.Where(p => p.JointDataElement == null).ToList();
-
-                if (final_Joints.Count > 0)
-                {
-                    // Any joint still without a data element gets one of the elements no joint has
-                    // claimed, in the order given.
-                    var unAssignedElements = elements.Where(e => !_setJointIds.Contains(e.Id)).ToList();
-
-                    foreach (var final_Joint in final_Joints)
-                    {
-                        // Stops once the unclaimed elements run out; the joints left over keep a
-                        // null data element.
-                        if (unAssignedElements.Count == 0)
-                        {
-                            return;
-                        }
-
-                        // OfType<BIMProElement_Revit> runs on plain Revit Elements, so it can
-                        // yield null here, and the next line then reads Element from null.
-                        final_Joint.JointDataElement = unAssignedElements.OfType<BIMProElement_Revit>().FirstOrDefault();
-                        unAssignedElements.Remove(final_Joint.JointDataElement.Element);
-                    }
-                }
             }
 
             internal static void SetJointDescription(this FabProObject_Revit fabproObject)
