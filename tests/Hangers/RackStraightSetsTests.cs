@@ -26,8 +26,9 @@ namespace BIMPro.Tests.Hangers
         public void AGroupWiderThanTheOverallWidthIsSplitEvenlyAndNoGroupIsLost()
         {
             var document = new Document("Model.rvt");
-            // Runs 1 ft apart form one group; a gap over the 2 ft offset starts the next.
-            var runs = new[] { 30, 13, 12, 11, 10, 0 }.Select(y => run(document, y)).ToList();
+            // Runs 1 ft apart form one group; a gap over the 2 ft offset starts the next. The first
+            // and the last group are both wider than the overall width.
+            var runs = new[] { 33, 32, 31, 30, 20, 3, 2, 1, 0 }.Select(y => run(document, y)).ToList();
             var rule = new ParallelRunGroupingRule { MaxOverall_Horizontal = new Length(1.5, LengthUnits.DecimalFeet) };
 
             var racks = runs.GroupIntoRackSets(rule);
@@ -35,10 +36,11 @@ namespace BIMPro.Tests.Hangers
             var names = racks.Select(r => r.Straights.Select(s => s.Name).OrderBy(n => n).ToList()).OrderBy(n => n.First()).ToList();
             Assert.Equal(new[]
             {
-                new List<string> { "0" },
-                new List<string> { "10", "11" },
-                new List<string> { "12", "13" },
-                new List<string> { "30" },
+                new List<string> { "0", "1" },
+                new List<string> { "2", "3" },
+                new List<string> { "20" },
+                new List<string> { "30", "31" },
+                new List<string> { "32", "33" },
             }, names);
         }
 

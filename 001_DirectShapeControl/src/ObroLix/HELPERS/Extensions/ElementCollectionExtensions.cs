@@ -304,8 +304,13 @@ namespace ObroLix.HELPERS.Extensions
                 }
             }
 
-            //add the last group if it has any sets.
-            if (_currentSetGroup.Count > 0)
+            //add the last group if it has any sets; under EvenGroupSize it is split like the others.
+            if (_currentSetGroup.Count > 0 && groupingRule.SplitType == ParallelRunGrouping_SplitType.EvenGroupSize)
+            {
+                var _furthestLength = _currentSetGroup.Select(x => x.StartCoord).GetFurthestDistanceBetween(horizontalDirection);
+                _groupedSetsByDistance.AddRange(_currentSetGroup.SplitEvenly((int)Math.Ceiling(_furthestLength / groupingRule.MaxOverall_Horizontal[LengthUnits.DecimalFeet])));
+            }
+            else if (_currentSetGroup.Count > 0)
                 _groupedSetsByDistance.Add(_currentSetGroup);
 
             return _groupedSetsByDistance;
