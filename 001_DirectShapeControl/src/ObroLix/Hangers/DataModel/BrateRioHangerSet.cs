@@ -103,7 +103,8 @@ namespace ObroLix.Hangers.DataModel
             var elevation = HostLevel?.Elevation;
             var relProp = RelativeAttachmentElevation?.AsDouble();
 
-            // A missing attachment parameter yields null rather than the level elevation alone.
+            // A missing attachment parameter yields null rather than the level elevation alone; a
+            // missing host level yields null too.
             return relProp == null ? null : elevation + relProp;
         }
 
