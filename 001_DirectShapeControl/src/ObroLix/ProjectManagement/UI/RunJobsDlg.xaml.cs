@@ -84,7 +84,7 @@ namespace ObroLix.ProjectManagement.UI
                 TaskDialog.Show("Job Not Created", "The job could not be created. Try again");
                 return;
             }
-            addJobDlg.Job.Id = job == null ? 0 : job.Id;
+            addJobDlg.Job.Id = job.Id;
             // Added to JobViews and selected by reference, so the combo shows and picks it without
             // a refresh.
             View.JobViews.Add(addJobDlg.Job);
