@@ -274,7 +274,7 @@ namespace Revit_Core.Controllers
                 TaskDialog.Show("Job Not Created", "The job could not be created. Try again");
                 return null;
             }
-            addJobDlg.Job.Id = job == null ? 0 : job.Id;
+            addJobDlg.Job.Id = job.Id;
             this.SelectedJob = addJobDlg.Job;
             return this.SelectedJob;
         }
