@@ -486,10 +486,7 @@ namespace ObroLix.ProjectManagement
                         }
                     }
 
-                    if (connectorModeled != null)
-                    {
-                        modeledPart.ConnectorDatas.Add(connectorModeled);
-                    }
+                    modeledPart.ConnectorDatas.Add(connectorModeled);
                 }
                 modeledPart.Length = length;
 
