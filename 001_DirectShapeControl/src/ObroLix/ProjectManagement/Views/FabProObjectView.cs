@@ -1,4 +1,5 @@
 using BradeLia.Controllers;
+using BradeLia.Net.Extensions.System_Classes;
 using System;
 using System.ComponentModel;
 
@@ -153,14 +154,7 @@ namespace ObroLix.ProjectManagement.Views
         }
         #endregion // INotifyPropertyChanged members
 
-        private static string csvField(string value)
-        {
-            if (value == null)
-                return "";
-            if (value.Contains(_csvDelimiter) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r"))
-                return "\"" + value.Replace("\"", "\"\"") + "\"";
-            return value;
-        }
+        private static string csvField(string value) => DataTableExtensions.escape(value ?? string.Empty, _csvDelimiter);
 
         public string GetCSVLine()
         {            
