@@ -1,5 +1,6 @@
 using ObroLix.BRADELIA.WPF.Controls;
 using BradeLia.Logging;
+using BradeLia.Net.Extensions.System_Classes;
 using Revit_Core.Controllers;
 using System;
 using System.Collections.Generic;
@@ -258,14 +259,7 @@ namespace ObroLix.DrawingAndProductivity.UI
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(sProp));
         }
 
-        private static string csvField(string value)
-        {
-            if (value == null)
-                return "";
-            if (value.Contains(_csvDelimiter) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r"))
-                return "\"" + value.Replace("\"", "\"\"") + "\"";
-            return value;
-        }
+        private static string csvField(string value) => DataTableExtensions.escape(value ?? string.Empty, _csvDelimiter);
 
         /// <summary>
         /// A text field that contains a comma, quote or line break is quoted, so it stays in one
