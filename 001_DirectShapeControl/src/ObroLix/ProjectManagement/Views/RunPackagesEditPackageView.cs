@@ -272,7 +272,8 @@ namespace ObroLix.ProjectManagement.Views
         {
             Package = package;
             RefreshWorkflows(Package?.JobId);
-            // The state list always starts with US states whatever the package's country is.
+            // The state list starts with US states; JobSiteCountry loads Canada's when it infers
+            // Canada from the stored state.
             States = new ObservableCollection<string>(GetStates(Geolocation.Country.UnitedStates));
             NotifyPropertyChanged("States");
 
