@@ -729,27 +729,11 @@ namespace ObroLix.Spools
         internal void SetViewScaleByGridSize(SketchableView_Revit sketchableView, SheetElementDefinition sheetElementDefinition)
         {
             var viewSize = ViewUtils.CalculateSizeOnView(sketchableView.View);
-            double totalSheetGridTilesWidth = 0;
-            if (sheetElementDefinition.TopRightCell.ColumnIndex == 0)
-            {
-                totalSheetGridTilesWidth = ((sheetElementDefinition.TopRightCell.ColumnIndex + 1) - sheetElementDefinition.BottomLeftCell.ColumnIndex) * (sheetElementDefinition.SheetGrid.ColumnWidth);
-            }
-            else
-            {
-                // The cell indices are inclusive. Example: columns 1 to 3 at 0.5 ft give
-                // (3+1-1)*0.5 = 1.5 ft.
-                totalSheetGridTilesWidth = ((sheetElementDefinition.TopRightCell.ColumnIndex + 1) - sheetElementDefinition.BottomLeftCell.ColumnIndex) * (sheetElementDefinition.SheetGrid.ColumnWidth);
-            }
+            // The cell indices are inclusive. Example: columns 1 to 3 at 0.5 ft give
+            // (3+1-1)*0.5 = 1.5 ft.
+            double totalSheetGridTilesWidth = ((sheetElementDefinition.TopRightCell.ColumnIndex + 1) - sheetElementDefinition.BottomLeftCell.ColumnIndex) * (sheetElementDefinition.SheetGrid.ColumnWidth);
             
-            double totalSheetGridTilesHeight = 0;
-            if (sheetElementDefinition.TopRightCell.RowIndex == 0)
-            {
-                totalSheetGridTilesHeight = ((sheetElementDefinition.TopRightCell.RowIndex + 1) - sheetElementDefinition.BottomLeftCell.RowIndex) * (sheetElementDefinition.SheetGrid.RowHeight);
-            }
-            else
-            {
-                totalSheetGridTilesHeight = ((sheetElementDefinition.TopRightCell.RowIndex + 1) - sheetElementDefinition.BottomLeftCell.RowIndex) * (sheetElementDefinition.SheetGrid.RowHeight);
-            }
+            double totalSheetGridTilesHeight = ((sheetElementDefinition.TopRightCell.RowIndex + 1) - sheetElementDefinition.BottomLeftCell.RowIndex) * (sheetElementDefinition.SheetGrid.RowHeight);
             
             // The Additional width and height are taken from the cell area before dividing, which
             // reserves margin.
