@@ -287,25 +287,9 @@ namespace ViewFrames_Revit.Sheets
 
             XYZ viewSize = ViewUtils.CalculateSizeOnView(sketchableView.View);
 
-            double gridWidth = 0;
-            if (sheetElementDefinition.TopRightCell.ColumnIndex == 0)
-            {
-                gridWidth = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
-            }
-            else
-            {
-                gridWidth = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
-            }
+            double gridWidth = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
 
-            double gridHeight = 0;
-            if (sheetElementDefinition.TopRightCell.RowIndex == 0)
-            {
-                gridHeight = (sheetElementDefinition.TopRightCell.RowIndex + 1 - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
-            }
-            else
-            {
-                gridHeight = (sheetElementDefinition.TopRightCell.RowIndex + 1 - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
-            }
+            double gridHeight = (sheetElementDefinition.TopRightCell.RowIndex + 1 - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
 
             // The reserved additional width and annotation buffer are taken out of the cell span
             // before dividing, so the view is sized to the space left over.
