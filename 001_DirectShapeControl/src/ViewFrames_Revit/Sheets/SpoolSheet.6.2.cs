@@ -152,27 +152,11 @@ namespace ViewFrames_Revit.Sheets
         {
             XYZ requiredOutlinePatch = ViewUtils.CalculateSizeOnView(sketchableView.View);
 
-            double gridScaledRequiredSizeX = 0;
             // A cell span is counted inclusively, so the width is (top column + 1 - bottom column)
             // * column width. For columns 1..3 with a 0.1 column width, that is 3 * 0.1 = 0.3.
-            if (sheetElementDefinition.TopRightCell.ColumnIndex == 0)
-            {
-                gridScaledRequiredSizeX = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
-            }
-            else
-            {
-                gridScaledRequiredSizeX = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
-            }
-            double gridScaledRequiredSizeY = 0;
+            double gridScaledRequiredSizeX = (sheetElementDefinition.TopRightCell.ColumnIndex + 1 - sheetElementDefinition.BottomLeftCell.ColumnIndex) * sheetElementDefinition.SheetGrid.ColumnWidth;
             // Rows follow the same inclusive count as columns.
-            if (sheetElementDefinition.TopRightCell.RowIndex == 0)
-            {
-                gridScaledRequiredSizeY = (sheetElementDefinition.TopRightCell.RowIndex + 1 - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
-            }
-            else
-            {
-                gridScaledRequiredSizeY = (sheetElementDefinition.TopRightCell.RowIndex + 1 - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
-            }
+            double gridScaledRequiredSizeY = (sheetElementDefinition.TopRightCell.RowIndex + 1 - sheetElementDefinition.BottomLeftCell.RowIndex) * sheetElementDefinition.SheetGrid.RowHeight;
 
             double ratioX = requiredOutlinePatch.X / (gridScaledRequiredSizeX - sheetElementDefinition.AdditionalWidth - annotationBuffer);
             double ratioY = requiredOutlinePatch.Y / (gridScaledRequiredSizeY - sheetElementDefinition.AdditionalHeight - annotationBuffer);
