@@ -62,7 +62,8 @@ namespace ObroLix.Spools.Views
             return textNotes;
         }
         /// <summary>
-        /// Unlike the other getters, this does not filter out tags whose element has been deleted.
+        /// Unlike the other getters, this does not filter out tags whose element has been deleted;
+        /// its caller drops them.
         /// </summary>
         private List<IndependentTag> getExistingNodeTags(BIMProView bimproView)
         {
