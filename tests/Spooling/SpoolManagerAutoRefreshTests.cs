@@ -31,6 +31,7 @@ namespace BIMPro.Tests.Spooling
             var listed = Assert.IsType<AssemblyDataModel_Revit>(Assert.Single(spoolManager.Spools));
             Assert.Equal(spool.Id, listed.AssemblyId);
             Assert.Equal(new[] { pipe.Id, elbow.Id }, listed.MemberIds);
+            Assert.False(listed.Selected);
         }
 
         // The pane's model for the document. Its constructor makes WPF objects (see SpoolManagerSelectionTests), so

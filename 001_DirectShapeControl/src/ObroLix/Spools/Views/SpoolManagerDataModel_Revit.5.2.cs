@@ -219,7 +219,7 @@ namespace ObroLix.Spools.Views
 
                     // The model is rebuilt from the assembly's current member ids, not from the
                     // MemberIds list trimmed above.
-                    var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Assembly.GetMemberIds());
+                    var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Selected, spool.Assembly.GetMemberIds());
                     foreach (var bimProElement in spool.AssemblyBIMProElements)
                     {
                         var managers = ((BIMProElement_Revit)bimProElement).Managers;
@@ -262,7 +262,7 @@ namespace ObroLix.Spools.Views
                     foreach (var spool in modifiedSpools)
                     {
                         spool.MemberIds.Remove(modifiedId);
-                        var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Assembly.GetMemberIds());
+                        var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Selected, spool.Assembly.GetMemberIds());
                         foreach (var bimProElement in spool.AssemblyBIMProElements)
                         {
                             var managers = ((BIMProElement_Revit)bimProElement).Managers;
