@@ -111,17 +111,6 @@ namespace ObroLix.Spools.Views
                         }
                     }
                 }
-
-                if (token.IsCancellationRequested) return;
-
-                // IsBusy is changed through the dispatcher so the change happens on the UI thread.
-                this.Dispatcher.Invoke(() =>
-                {
-                    this.IsBusy = false;
-                });
-
-
-                return;
             }
             catch (OperationCanceledException)
             {
@@ -129,6 +118,7 @@ namespace ObroLix.Spools.Views
             }
             finally
             {
+                // IsBusy is changed through the dispatcher so the change happens on the UI thread.
                 this.Dispatcher.Invoke(() =>
                 {
                     this.IsBusy = false;
