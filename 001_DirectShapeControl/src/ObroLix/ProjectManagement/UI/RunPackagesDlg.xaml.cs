@@ -56,9 +56,14 @@ namespace ObroLix.ProjectManagement.UI
             if (!(addPackageDlg.DialogResult ?? false))
             { return; }
 
-            // If PostOne returns null, the package is still listed and selected, with Id 0.
+            // If PostOne returns null, an error is shown and the package is not listed.
             var package = Package.PostOne(addPackageDlg.Package);
-            addPackageDlg.Package.Id = package == null ? 0 : package.Id;
+            if (package == null)
+            {
+                TaskDialog.Show("Package Not Created", "The package could not be created. Try again");
+                return;
+            }
+            addPackageDlg.Package.Id = package.Id;
             View.PackageViews.Add(addPackageDlg.Package);
             packages.SelectedItem = addPackageDlg.Package;
         }
