@@ -294,7 +294,12 @@ namespace Revit_Core.Controllers
                 return null;
 
            var package = Package.PostOne(addPackageDlg.Package);
-            addPackageDlg.Package.Id = package == null ? 0 : package.Id;
+            if (package == null)
+            {
+                TaskDialog.Show("Package Not Created", "The package could not be created. Try again");
+                return null;
+            }
+            addPackageDlg.Package.Id = package.Id;
             this.SelectedPackage = addPackageDlg.Package;
             return this.SelectedPackage;
         }
