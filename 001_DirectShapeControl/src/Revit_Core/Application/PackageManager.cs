@@ -87,8 +87,7 @@ namespace Revit_Core.Application
                 { Settings.DueDate, _package.DueDate },
             });
         /// <summary>
-        /// Returns null if the dialog is cancelled; if posting fails the package is still returned
-        /// with Id 0.
+        /// Returns null if the dialog is cancelled, or if posting fails, after an error is shown.
         /// </summary>
         public static Package CreatePackage(int jobId)
         {
@@ -97,7 +96,12 @@ namespace Revit_Core.Application
             if (!(dlg.DialogResult ?? false)) return null;
 
             var package = Package.PostOne(dlg.Package);
-            dlg.Package.Id = package == null ? 0 : package.Id;
+            if (package == null)
+            {
+                TaskDialog.Show("Package Not Created", "The package could not be created. Try again");
+                return null;
+            }
+            dlg.Package.Id = package.Id;
             return dlg.Package;
         }
         private static void OverrideProjectInfo(Package _package, Document _doc) =>
