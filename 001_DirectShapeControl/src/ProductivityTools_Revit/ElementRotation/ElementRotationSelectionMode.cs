@@ -47,14 +47,10 @@ namespace ProductivityTools_Revit.ElementRotation
                     references = UIDoc.Selection.PickObject(ObjectType.Element, filter, message);
                     isFitting = references != null;
                 }
-                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
-                {
-                    // The options bar is left visible on cancel here and is hidden only in
-                    // Dispose.
-                    return null;
-                }
                 catch (Exception)
                 {
+                    // The options bar is left visible on cancel or failure here and is hidden
+                    // only in Dispose.
                     return null;
                 }
             } while (!isFitting);
