@@ -131,7 +131,7 @@ namespace ProductivityTools_Revit.ElementRotation
                 if (connector.IsConnected)
                 {
                     // Can add null when a connector's references lead only back to the element
-                    // itself.
+                    // itself, or when a skipped part has no other connector.
                     baseRotationIds.Add(getNextFreeElement(element, connector));
                 }
             }
