@@ -550,8 +550,17 @@ namespace ProductivityTools_Revit
         }
         private static double getRotationAngleByTwoVectors(XYZ start, XYZ end, Line rotationAxis)
         {
-            // When either vector has zero length, or rounding pushes the cosine just past ±1, Acos
-            // yields NaN, which is returned as 0 below.
+            // Only the plan parts of the two directions count, since the turn is about the axis.
+            XYZ axis = rotationAxis.Direction;
+            start = start - axis.Multiply(start.DotProduct(axis));
+            end = end - axis.Multiply(end.DotProduct(axis));
+            // A vector along the axis has no plan direction, so it gives no turn.
+            if (start.IsZeroLength() || end.IsZeroLength())
+            {
+                return 0.0;
+            }
+            // When rounding pushes the cosine just past ±1, Acos yields NaN, which is returned as
+            // 0 below.
             double angle = Math.Acos(start.DotProduct(end) / (start.GetLength() * end.GetLength()));
             // The sign follows the rotation axis: the angle is negated when the turn from start to
             // end runs counterclockwise about the axis.
