@@ -3,6 +3,7 @@ using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
+using ProductivityTools_Revit;
 using ProductivityTools_Revit.MatchRotation;
 using Xunit;
 
@@ -34,6 +35,28 @@ namespace BIMPro.Tests.ProductivityTools
             Assert.True(direction.X > 0);
             // The slope stays as it was.
             Assert.Equal(5 / new XYZ(5, 5, 5).GetLength(), direction.Z, 9);
+        }
+
+        // Connect Anything and Remove Between turn the moved run the same way, about a vertical
+        // axis, until its end faces the target's end in plan.
+        [Fact]
+        public void ARunAlreadyFacingASlopedTargetInPlanIsNotTurned()
+        {
+            var document = new Document("Model.rvt");
+            var moved = Run(document, XYZ.Zero, new XYZ(10, 0, 0));
+            // Sloped one in one, rising towards the moved run's end.
+            var target = Run(document, new XYZ(20, 0, -10), new XYZ(12, 0, -2));
+            Connector end(Pipe pipe, XYZ origin, XYZ outwards)
+            {
+                var connector = new Connector(pipe.ConnectorManager, 0) { Origin = origin, CoordinateSystem = new Transform(Transform.Identity) { BasisZ = outwards } };
+                pipe.ConnectorManager.Connectors.Insert(connector);
+                return connector;
+            }
+
+            ProductivityToolUtils.MatchRotationByConnectors(document, end(moved, new XYZ(10, 0, 0), XYZ.BasisX),
+                end(target, new XYZ(12, 0, -2), new XYZ(-1, 0, 1).Normalize()), new List<ElementId> { moved.Id });
+
+            Assert.True(Direction(moved).IsAlmostEqualTo(XYZ.BasisX));
         }
     }
 }
