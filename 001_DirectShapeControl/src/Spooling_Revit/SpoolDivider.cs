@@ -34,7 +34,8 @@ namespace Spooling_Revit
             UIDocument uiDocument = app.ActiveUIDocument;
             Document document = uiDocument.Document;
             List<ElementId> selectedElementIds = SelectElements(uiDocument)?.Where<ElementId>((Func<ElementId, bool>)(x => document.GetElement(x).AssemblyInstanceId.Equals(((Element)sourceAssembly).Id))).ToList<ElementId>();
-            // A cancelled or empty pick leaves the model untouched.
+            // Only picked members of the source spool are kept. A cancelled pick, or one with no
+            // such member, leaves the model untouched.
             if (!(selectedElementIds is null || !selectedElementIds.Any<ElementId>()))
             {
                 // Members in categories listed in InvalidCatsForCalcs are excluded, so the count
@@ -43,7 +44,7 @@ namespace Spooling_Revit
                 int count = countable.Count;
                 // The division is blocked when the pick covers every counted member of the source,
                 // because the original spool must keep at least one element.
-                if (count > 0 && countable.All<Element>((Func<Element, bool>)(x => selectedElementIds.Contains(x.Id))) && selectedElementIds.All<ElementId>((Func<ElementId, bool>)(x => document.GetElement(x).AssemblyInstanceId.Equals(((Element)sourceAssembly).Id))))
+                if (count > 0 && countable.All<Element>((Func<Element, bool>)(x => selectedElementIds.Contains(x.Id))))
                     TaskDialog.Show("Divide Spools", "All elements in the spool have been selected. Please ensure that at least one element remains in the original spool to proceed with the division. Adjust your selection and try again.");
                 else
                 {
