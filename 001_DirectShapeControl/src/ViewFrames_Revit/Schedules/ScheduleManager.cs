@@ -213,8 +213,6 @@ namespace ViewFrames_Revit.Schedules
 
             if (instanceField != null)
             {
-                var fieldID = instanceField.ParameterId;
-
                 newScheduleField = _schedule.Definition.AddField(instanceField);
                 newScheduleField.ColumnHeading = headerName;
                 newScheduleField.IsHidden = isHidden;
