@@ -445,8 +445,7 @@ namespace Tags_Revit
 
         /// <summary>
         /// Deletes tags in the active view that match this family name and tag any of the rule's
-        /// elements. A tag pointing at several of these
-        /// elements adds its id repeatedly.
+        /// elements. A tag pointing at several of these elements adds its id repeatedly.
         /// </summary>
         private void deleteExistingTags(List<BIMProElement_Revit> bimProElements, FamilySymbol tagSymbol)
         {
