@@ -322,17 +322,20 @@ namespace ViewFrames_Revit.Sheets
             // "Bill Of Materials - Hangers" instances, since those names carry a suffix. The main
             // BOM is therefore the first instance whose name ends exactly in "Bill Of Materials".
             ScheduleSheetInstance bomScheduleInstance = schedules.FirstOrDefault(sched => sched.Name.EndsWith("Bill Of Materials"));
-            if (bomScheduleInstance == null) { return; }
-            spoolSheet.BomSchedule = new BOMSchedule();
-            spoolSheet.BomSchedule.ScheduleInstance = bomScheduleInstance;
-            spoolSheet.BomSchedule.Schedule = doc.GetElement(bomScheduleInstance.ScheduleId) as ViewSchedule;
-            // Read-back definitions are always built with TopLeft, whatever position the schedule
-            // was originally placed at.
-            spoolSheet.BomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, bomScheduleInstance);
+            // Each BOM is read when it is on the sheet, so the hanger BOM of a spool of hangers,
+            // which has no main BOM, is read too. Properties not found keep whatever value they
+            // already had on spoolSheet.
+            if (bomScheduleInstance != null)
+            {
+                spoolSheet.BomSchedule = new BOMSchedule();
+                spoolSheet.BomSchedule.ScheduleInstance = bomScheduleInstance;
+                spoolSheet.BomSchedule.Schedule = doc.GetElement(bomScheduleInstance.ScheduleId) as ViewSchedule;
+                // Read-back definitions are always built with TopLeft, whatever position the
+                // schedule was originally placed at.
+                spoolSheet.BomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, bomScheduleInstance);
+            }
 
             ScheduleSheetInstance scheduleInstance2 = schedules.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Non Fab Parts"));
-            // The non-fab and hanger BOMs are read only when a main BOM exists. Properties not
-            // found keep whatever value they already had on spoolSheet.
             if (scheduleInstance2 != null)
             {
                 spoolSheet.SecondBomSchedule = new BOMSchedule();

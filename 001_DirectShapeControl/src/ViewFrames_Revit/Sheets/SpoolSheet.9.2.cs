@@ -295,26 +295,23 @@ namespace ViewFrames_Revit.Sheets
             var scheduleSheetInstanceBOM =
                 instances.FirstOrDefault(sched => sched.Name.EndsWith("Bill Of Materials"));
 
-            // With no main BOM on the sheet the second and hanger BOMs are not looked for, and the
-            // spool sheet's BOM properties stay as they were.
-            if (scheduleSheetInstanceBOM == null)
+            // Each BOM is read when it is on the sheet, so the hanger BOM of a spool of hangers,
+            // which has no main BOM, is read too. BOM properties not found stay as they were.
+            if (scheduleSheetInstanceBOM != null)
             {
-                return;
+                spoolSheet.BomSchedule = new Schedules.BOMSchedule();
+                spoolSheet.BomSchedule.ScheduleInstance = scheduleSheetInstanceBOM;
+                spoolSheet.BomSchedule.Schedule = doc.GetElement(scheduleSheetInstanceBOM.ScheduleId) as
+                    ViewSchedule;
+                spoolSheet.BomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet,
+                    spoolSheet.SheetGrid,
+                    ViewFrames.Sheets.SheetPositionType.TopLeft, scheduleSheetInstanceBOM);
             }
-
-            spoolSheet.BomSchedule = new Schedules.BOMSchedule();
-            spoolSheet.BomSchedule.ScheduleInstance = scheduleSheetInstanceBOM;
-            spoolSheet.BomSchedule.Schedule = doc.GetElement(scheduleSheetInstanceBOM.ScheduleId) as
-                ViewSchedule;
-            spoolSheet.BomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet,
-                spoolSheet.SheetGrid,
-                ViewFrames.Sheets.SheetPositionType.TopLeft, scheduleSheetInstanceBOM);
 
             // find the second bill of materials
             var scheduleSheetInstanceSecondBOM =
                 instances.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Non Fab Parts"));
 
-            // The hanger BOM is looked for whether or not the second BOM is on the sheet.
             if (scheduleSheetInstanceSecondBOM != null)
             {
                 spoolSheet.SecondBomSchedule = new Schedules.BOMSchedule();
