@@ -24,16 +24,16 @@ namespace BIMPro.Tests.Sheets
             return instance;
         }
 
+        // A spool of hangers only gets the hanger BOM, with no main or non-fab BOM beside it.
         [Fact]
-        public void TheHangerBillOfMaterialsIsReadWithoutANonFabBillOfMaterials()
+        public void TheHangerBillOfMaterialsIsReadWithoutTheOtherBillsOfMaterials()
         {
-            var bom = place("Bill Of Materials");
             var hangerBom = place("Bill Of Materials - Hangers");
             var spoolSheet = new SpoolSheet(sheet, null);
 
             SpoolSheet.ReadBillOfMaterials(sheet, spoolSheet);
 
-            Assert.Same(bom, spoolSheet.BomSchedule.ScheduleInstance);
+            Assert.Null(spoolSheet.BomSchedule);
             Assert.Null(spoolSheet.SecondBomSchedule);
             Assert.Same(hangerBom, spoolSheet.HangerBomSchedule?.ScheduleInstance);
         }
