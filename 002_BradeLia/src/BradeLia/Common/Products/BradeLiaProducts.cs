@@ -31,10 +31,10 @@ namespace BradeLia.Common.Products
       ApplicationProduct = product;
     }
     /// <summary>
-    /// Unknown is declared after this initializer, and static initializers run in text order, so
+    /// Unknown is declared after this property, and static initializers run in text order, so
     /// the static constructor sets ApplicationProduct to Unknown once all initializers have run.
     /// </summary>
-    public static BradeLiaProduct ApplicationProduct { get; private set; } = Unknown;
+    public static BradeLiaProduct ApplicationProduct { get; private set; }
 
     static BradeLiaProducts()
     {
