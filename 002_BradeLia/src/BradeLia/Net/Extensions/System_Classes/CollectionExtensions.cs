@@ -49,8 +49,8 @@ namespace BradeLia.Net.Extensions.System_Classes
         }
 
         /// <summary>
-        /// Splits the <paramref name="itemsToSplit"/> using each element in the list that meets the <paramref name="splitCriteria"/>
-        /// as the beginning of a new collection.
+        /// Splits the <paramref name="itemsToSplit"/> at each element in the list that meets the <paramref name="splitCriteria"/>.
+        /// Each splitter ends the collection before it and, when <paramref name="includeSplittingElement"/> is true, also begins the next one.
         /// </summary>
         internal static List<List<T>> SplitBy<T>(
             this IEnumerable<T> itemsToSplit,
