@@ -282,9 +282,6 @@ namespace BradeLia.Net.Extensions.System_Classes
             // target is decremented: moving index 1 to 4 in six items inserts at 3.
             if (newIndex > oldIndex)
             {
-                // If we're attempting to move a NewItem in a ObservableCollection.CollectionChange event,
-                // we need to subtract one from the NewStartingIndex, or else when the base list's
-                // item is moved, it will move too far
                 newIndex--;
             }
             // Insert throws if newIndex is past the end of the now shorter list.
@@ -299,14 +296,6 @@ namespace BradeLia.Net.Extensions.System_Classes
         /// <para>This function looks to remove that +1 tally, which is exclusive to ObservableCollections,
         /// because of how they save the NewStartingIndex/OldStartingIndex.</para>
         /// <para>Ugh!</para>
-        /// <remarks>
-        /// Move works just fine for ObservableCollection.CollectionChange events, where
-        /// we need to subtract one because the OldIndex has already been removed in the OC,
-        /// and we need to account for that to update the base list.
-        /// If we use the same Move method in a click event, we need to work around that
-        /// because the shifting isn't as evident until we click on the same Item
-        /// (by OldStartingIndex) a second time.
-        /// </remarks>
         /// </summary>
         /// <param name="list">The list to move the item within.</param>
         /// <param name="oldIndex">The starting index, containing the item to move.</param>
