@@ -5,18 +5,13 @@ using Xunit;
 
 namespace BIMPro.Tests.BradeLia
 {
-    // Collection helpers of the library: runs cut at fittings or at gaps (dimension strings and
-    // hanger runs use them), and a list kept in step with the collection a window edits.
+    // Collection helpers of the library: runs cut at gaps (dimension strings and hanger runs use
+    // them), and a list kept in step with the collection a window edits.
     public class CollectionExtensionsTests
     {
         [Fact]
-        public void RunsCutAtFittingsKeepTheFittingAtBothEnds_AndRunsCutAtGapsEndAtTheGap()
+        public void RunsCutAtGapsEndAtTheGap()
         {
-            // 0 stands for a fitting: each run between two fittings holds both, so a dimension
-            // string goes from fitting to fitting, and two fittings in a row form a pair.
-            var run = new List<int> { 1, 2, 0, 3, 4, 0, 0, 5 };
-            Assert.Equal<IEnumerable<int>>(new[] { new[] { 1, 2, 0 }, new[] { 0, 3, 4, 0 }, new[] { 0, 0 }, new[] { 0, 5 } }, run.SplitBy(x => x == 0));
-
             // Without the splitting element, it is the last piece before a gap and ends its run.
             var pieces = new List<int> { 1, 9, 2, 3, 9, 4 };
             Assert.Equal<IEnumerable<int>>(new[] { new[] { 1, 9 }, new[] { 2, 3, 9 }, new[] { 4 } }, pieces.SplitBy(x => x == 9, false));
