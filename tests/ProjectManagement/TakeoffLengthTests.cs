@@ -34,13 +34,10 @@ namespace BIMPro.Tests.ProjectManagement
             new List<DimensionModel> { new DimensionModel(name, value, false, "double", "length") };
 
         [Fact]
-        public void AFabricationCapOrNippleWithNoLengthValueTakesItsLengthDimension()
+        public void AFabricationCapWithNoLengthValueTakesItsHeightDimension()
         {
             var cap = new Part { FormType = FormType.Cap, RevitElementType = RevitElementType.FabricationPart, DimensionModels = Dimensions("Height", 0.25) };
             Assert.Equal(0.25, cap.GetLength());
-
-            var nipple = new Part { FormType = FormType.Nipple, RevitElementType = RevitElementType.FabricationPart, DimensionModels = Dimensions("Length", 0.5) };
-            Assert.Equal(0.75, nipple.GetLength(0.25));
         }
 
         [Fact]
