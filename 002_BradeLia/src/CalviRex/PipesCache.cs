@@ -86,7 +86,6 @@ namespace CalviRex
 
 		internal static async Task StartTask(Guid batchGuid, int packageId, PackageData packageData, Action action)
 		{
-			Dictionary<int, Task> batchActiveTask = null;
 		    lock (locker) // this is needed for dictionary concurrency
 		    {
 			    // Creates the batch and package entries before waiting, so cancelling can reach
@@ -94,8 +93,6 @@ namespace CalviRex
 			    if (!_tokenCache.TryGetValue(batchGuid, out var cts) || cts == null)
 				    cts = _tokenCache[batchGuid] = new ConcurrentDictionary<int, CancellationTokenSource>();
 			    cts[packageId] = new CancellationTokenSource();
-			    if (!_activeTasks.TryGetValue(batchGuid, out batchActiveTask) || batchActiveTask == null)
-				    batchActiveTask = _activeTasks[batchGuid] = new Dictionary<int, Task>();
 			}
 
 		    semaphore.WaitOne();
@@ -117,6 +114,11 @@ namespace CalviRex
 			{
 				Task packageTask;
 				lock (locker)
+				{
+					// Looked up once the slot is taken: the batch entry is dropped whenever its
+					// last running package ends, also while later packages of the batch wait.
+					if (!_activeTasks.TryGetValue(batchGuid, out var batchActiveTask) || batchActiveTask == null)
+						batchActiveTask = _activeTasks[batchGuid] = new Dictionary<int, Task>();
 					packageTask = batchActiveTask[packageId] = Task.Factory.StartNew(
 						action,
 						packageCts.Token,
@@ -133,6 +135,7 @@ namespace CalviRex
 						if (t.IsFaulted)
 							t.GetAwaiter().GetResult();
 					});
+				}
 				await packageTask;
 			}
 			finally
