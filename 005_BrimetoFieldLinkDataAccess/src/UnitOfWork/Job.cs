@@ -558,6 +558,7 @@ internal class Job : UnitOfWork<JobContext>, IJob
     /// Removes the range.
     /// </summary>
     /// <param name="layers">The layers.</param>
+    /// <exception cref="System.InvalidOperationException">Cannot delete default layer</exception>
     public void RemoveRange(IEnumerable<Layer> layers)
     {
         var layerList = layers.ToList();
