@@ -62,8 +62,7 @@ namespace ObroLix.Spools.Views
             return textNotes;
         }
         /// <summary>
-        /// Unlike the other getters, this does not filter out tags whose element has been deleted;
-        /// its caller drops them.
+        /// Tags deleted from the document (IsValidObject false) are dropped.
         /// </summary>
         private List<IndependentTag> getExistingNodeTags(BIMProView bimproView)
         {
@@ -90,6 +89,7 @@ namespace ObroLix.Spools.Views
                     }
                 }
             }
+            nodeTags = nodeTags.Where(p => p.IsValidObject).ToList();
             return nodeTags;
         }
         /// <summary>
@@ -149,7 +149,7 @@ namespace ObroLix.Spools.Views
                 {
                     return;
                 }
-                List<IndependentTag> nodeTags = getExistingNodeTags(bimproView).Where(p => p.IsValidObject).ToList();
+                List<IndependentTag> nodeTags = getExistingNodeTags(bimproView);
                 List<FamilySymbolSize> tagTypes = new List<FamilySymbolSize>();
 
                 //collect tag symbols...

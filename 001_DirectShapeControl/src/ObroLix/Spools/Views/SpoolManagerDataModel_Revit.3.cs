@@ -223,7 +223,9 @@ namespace ObroLix.Spools.Views
 					}
 				}
 			}
-			// This returns the view's own list instance, not a copy.
+			// Tags deleted from the document stay in the stored list, so invalid ones are dropped
+			// before use.
+			list = list.Where((IndependentTag p) => p.IsValidObject).ToList();
 			return list;
 		}
 
@@ -288,7 +290,7 @@ namespace ObroLix.Spools.Views
 				{
 					return;
 				}
-				List<IndependentTag> list = getExistingNodeTags(bimproView).Where((IndependentTag p) => p.IsValidObject).ToList();
+				List<IndependentTag> list = getExistingNodeTags(bimproView);
 				List<FamilySymbolSize> list2 = new List<FamilySymbolSize>();
 				if (settings.MaterialTagSymbol != null)
 				{
