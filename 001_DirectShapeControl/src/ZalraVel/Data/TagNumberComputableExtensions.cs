@@ -1,5 +1,6 @@
 using BradeLia.Common.Enumerations;
 using BradeLia.Logging;
+using BradeLia.OpenXML.Spreadsheets;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,15 +70,12 @@ namespace ZalraVel.Data
                     if (alphabeticalTags)
                     {
                         // Maps 1 to A through 26 to Z; after that leading letters are prefixed
-                        // as in ConvertAlphaTagToNumber, e.g. 28 gives "AB" and 53 gives "BA".
-                        // Start numbers below 1 give characters before 'A'.
+                        // as spreadsheet column names, the reverse of ConvertAlphaTagToNumber,
+                        // e.g. 28 gives "AB" and 53 gives "BA". Start numbers below 1 give
+                        // characters before 'A'.
                         var c = (char)((tagNumber - 1) % 26 + 65);
-                        var prefix = string.Empty;
-                        for (var cCount = (tagNumber - 1) / 26; cCount > 0; cCount = (cCount - 1) / 26)
-                        {
-                            prefix = (char)((cCount - 1) % 26 + 65) + prefix;
-                        }
-                        joint.TagNumber = $"{prefix}{c.ToString()}";
+                        var cCount = (tagNumber - 1) / 26;
+                        joint.TagNumber = $"{ExcelHelpers.GetColumnName(cCount)}{c.ToString()}";
                     }
                     else
                     {
