@@ -260,6 +260,7 @@ namespace ProductivityTools_Revit.MatchRotation
 
         private static double getRotationAngleByTwoVectors(XYZ start, XYZ end, Line rotationAxis)
         {
+            // Only the plan parts of the two directions count, since the turn is about the axis.
             XYZ axis = rotationAxis.Direction;
             start = start - axis.Multiply(start.DotProduct(axis));
             end = end - axis.Multiply(end.DotProduct(axis));
