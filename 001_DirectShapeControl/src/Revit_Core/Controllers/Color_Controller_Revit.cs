@@ -101,8 +101,8 @@ namespace Revit_Core.Controllers
                         UIDocument.ActiveView, Elements, ColorSelections);
                     break;
 
-                // Service commands go through ColorServices; every other command uses Color with
-                // the active view.
+                // Service commands go through ColorServices, the spool sheet one on CurrentView;
+                // a command not listed uses Color with the active view.
                 case ColorCommand.ColorServices:
                 case ColorCommand.SpoolSheetColorServices:
                     coloredItems = Revit_Core.Utilities.GraphicUtils_Revit.ColorServices(UIDocument.Document, CommandTitle,
