@@ -375,10 +375,11 @@ namespace ProductivityTools_Revit.BulkConnect
                 newX = clonedfabTransform.BasisX.Normalize();
 
                 //rotation around Z to align newX with srcX
-                XYZ axis2 = newX.CrossProduct(srcX);
                 double angle2 = newX.AngleTo(srcX);
 
-                if (!axis2.IsZeroLength() && angle2 > 1e-9)
+                // The turn is about srcZ, so opposite X axes, whose cross product is zero, are
+                // turned too.
+                if (angle2 > 1e-9)
                 {
                     Line axisLine = Line.CreateBound(targetPoint, targetPoint + srcZ);
 
