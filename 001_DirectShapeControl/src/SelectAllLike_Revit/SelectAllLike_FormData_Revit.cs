@@ -135,22 +135,22 @@ namespace SelectAllLike_Revit
 
         public List<SearchCriteriaValue> GetParameterValueOptions(ItemProperty_Settings paramProperty)
         {
-            return this.getPropertySearchCriteriaValues(this.ModelData.ParamItemPropertyToElementIdsMappings, paramProperty);
+            return this.getPropertySearchCriteriaValues(this.ModelData.ParamItemPropertyToElementIdsMappings, this.SettingsData_Parameters, paramProperty);
         }
 
         public List<SearchCriteriaValue> GetCustomDataValueOptions(ItemProperty_Settings customDataProperty)
         {
-            return this.getPropertySearchCriteriaValues(this.ModelData.CustomDataMappings, customDataProperty);
+            return this.getPropertySearchCriteriaValues(this.ModelData.CustomDataMappings, this.SettingsData_CustomData, customDataProperty);
         }
 
         public List< SearchCriteriaValue> GetFabricationPartPropertiesValueOptions(ItemProperty_Settings fabProperty)
         {
-            return this.getPropertySearchCriteriaValues(this.ModelData.FabPartPropertyMappings, fabProperty);
+            return this.getPropertySearchCriteriaValues(this.ModelData.FabPartPropertyMappings, this.SettingsData_FabProperties, fabProperty);
         }
 
         public List<SearchCriteriaValue> GetHangerDataValueOptions(ItemProperty_Settings hangerProperty)
         {
-            return this.getPropertySearchCriteriaValues( this.ModelData.HangerDataMappings, hangerProperty);
+            return this.getPropertySearchCriteriaValues( this.ModelData.HangerDataMappings, this.SettingsData_HangerData, hangerProperty);
         }
 
         #endregion
@@ -161,13 +161,9 @@ namespace SelectAllLike_Revit
         /// Returns saved values for the property, then one entry per distinct display text found on
         /// live elements that carry the property.
         /// </summary>
-        private List<SearchCriteriaValue> getPropertySearchCriteriaValues(Dictionary<ItemProperty_Settings, HashSet<ElementId>> propertyElementMapping , ItemProperty_Settings itemPropSetting)
+        private List<SearchCriteriaValue> getPropertySearchCriteriaValues(Dictionary<ItemProperty_Settings, HashSet<ElementId>> propertyElementMapping , List<SearchCriteria> settingsData, ItemProperty_Settings itemPropSetting)
         {
             //Add combobox values logic settings...
-            var settingsData = ReferenceEquals(propertyElementMapping, this.ModelData.CustomDataMappings) ? this.SettingsData_CustomData
-                : ReferenceEquals(propertyElementMapping, this.ModelData.FabPartPropertyMappings) ? this.SettingsData_FabProperties
-                : ReferenceEquals(propertyElementMapping, this.ModelData.HangerDataMappings) ? this.SettingsData_HangerData
-                : this.SettingsData_Parameters;
             var result = this.getSettingsDataByFilterType(settingsData , itemPropSetting);
 
             //Add combobox values logic model...
