@@ -81,7 +81,8 @@ namespace ProductivityTools_Revit.ConnectAnything
 
                     var firstConnector = getFirstConnector(firstElement, firstPoint);
                     // An element with no open connector, or a target with no open connector of the
-                    // same domain and sizes, skips this pair and asks for a new one.
+                    // same domain and sizes, clears the first element's highlight, skips this pair
+                    // and asks for a new one.
                     if (firstConnector is null) { selectionMode.UpdateSelectionFilter(firstElement); continue; }
 
                     var secondConnector = getSecondConnector(secondElement, secondPoint, firstConnector);
