@@ -261,9 +261,9 @@ namespace ProductivityTools_Revit
                 if (oletConnector.IsConnected)
                 {
 
-                    // The search starts from the first connector by id that differs from the base
-                    // connector, not from the connector being disconnected. .Value throws when no
-                    // free element is found.
+                    // The search runs once, before any connector is disconnected, and starts from
+                    // the first connector by id that differs from the base connector, not from the
+                    // connector being disconnected. .Value throws when no free element is found.
                     FreeStraightConnector = FreeStraightConnector ?? GetNextFreeElementAndConnector(baseOLetConnector.Owner,
                                                 baseOLetConnector.Owner.GetConnectorsSortedById()
                                                     .Where(c => c.Id != baseOLetConnector.Id)
