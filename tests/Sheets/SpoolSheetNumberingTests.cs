@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
 using BradeLia.Common.Enumerations;
@@ -10,6 +11,7 @@ using ObroLix.Spools.Views;
 using Tags.Model;
 using ViewFrames_Revit.Sheets;
 using Xunit;
+using ZalraVel.Data;
 
 namespace BIMPro.Tests.Sheets
 {
@@ -67,6 +69,18 @@ namespace BIMPro.Tests.Sheets
                 false, false, false, false, new SpoolSheetTagRule(), NumberingApproach.SetEmptyValuesOnly);
 
             Assert.Equal("1", tag(jointData, KeyDefs.BIMPro.FpJointTag));
+        }
+
+        [Fact]
+        public void AlphabeticalJointTagsPastZReadBackAsTheNumbersTheyWereGiven()
+        {
+            var joints = Enumerable.Range(0, 4).Select(_ => new FabProObject_Revit { ObjectType = ObjectType.Joint }).ToList();
+
+            joints.SetTagNumbers(true, 52);
+
+            Assert.Equal(new[] { "AZ", "BA", "BB", "BC" }, joints.Select(j => j.TagNumber));
+            // The next spool sheet continues from the tags it reads back.
+            Assert.Equal(new[] { 52, 53, 54, 55 }, joints.Select(j => j.TagNumber.ConvertAlphaTagToNumber()));
         }
     }
 }

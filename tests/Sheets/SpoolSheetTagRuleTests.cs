@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.Linq;
 using BradeLia.Common.Enumerations;
 using Tags.Model;
 using Tags.UI.ViewModel;
 using Xunit;
-using ZalraVel.Data;
 
 namespace BIMPro.Tests.Sheets
 {
@@ -41,35 +39,6 @@ namespace BIMPro.Tests.Sheets
             viewModel.NumericJointTags = true;
             Assert.False(rule.AlphabeticalJointTags);
             Assert.False(viewModel.AlphabeticalJointTags);
-        }
-
-        private class Joint : ITagNumberComputable
-        {
-            public string Description => null;
-            public string EndPrep1 => null;
-            public string EndPrep2 => null;
-            public string EndPrep3 => null;
-            public string EndPrep4 => null;
-            public double? HangerRodSize => null;
-            public double? HangerRodLength1 => null;
-            public double? HangerRodLength2 => null;
-            public string MaterialName => null;
-            public ObjectType ObjectType => ObjectType.Joint;
-            public string Size => null;
-            public double? Weight => null;
-            public string TagNumber { get; set; }
-        }
-
-        [Fact]
-        public void AlphabeticalJointTagsPastZReadBackAsTheNumbersTheyWereGiven()
-        {
-            var joints = Enumerable.Range(0, 4).Select(_ => new Joint()).ToList();
-
-            joints.SetTagNumbers(true, 52);
-
-            Assert.Equal(new[] { "AZ", "BA", "BB", "BC" }, joints.Select(j => j.TagNumber));
-            // The next spool sheet continues from the tags it reads back.
-            Assert.Equal(new[] { 52, 53, 54, 55 }, joints.Select(j => j.TagNumber.ConvertAlphaTagToNumber()));
         }
     }
 }
