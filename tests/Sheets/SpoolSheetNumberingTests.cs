@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Autodesk.Revit.DB;
 using BradeLia.Common.Enumerations;
 using BradeLia.Controllers;
@@ -27,7 +26,7 @@ namespace BIMPro.Tests.Sheets
         {
             internal Part(Element element) : base(element.Id.ToString(), element.UniqueId, element.AssemblyInstanceId.ToString())
             {
-                typeof(BIMProElement_Revit).GetField("<Element>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, element);
+                typeof(BIMProElement_Revit).GetProperty(nameof(Element)).SetValue(this, element);
             }
         }
 
