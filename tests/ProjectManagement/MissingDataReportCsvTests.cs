@@ -43,6 +43,7 @@ namespace BIMPro.Tests.ProjectManagement
             Assert.Equal("Elbow, Long Radius", line[6]);
             Assert.Equal("Copper", line[8]);
             Assert.Equal("(1, 2, 3)", line[10]);
+            // The line ends with a delimiter, so it holds one empty field more than the header.
             Assert.Equal(fields(BIMProMajItemInfo.CSVHeader).Length + 1, line.Length);
         }
     }
