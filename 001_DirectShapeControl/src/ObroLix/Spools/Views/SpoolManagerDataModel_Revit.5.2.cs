@@ -216,19 +216,7 @@ namespace ObroLix.Spools.Views
                     var spool = Spools.OfType<AssemblyDataModel_Revit>().First(s => s.MemberIds.Contains(deletedId));
 
                     spool.MemberIds.Remove(deletedId);
-
-                    // The model is rebuilt from the assembly's current member ids, not from the
-                    // MemberIds list trimmed above.
-                    var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Selected, spool.Assembly.GetMemberIds());
-                    foreach (var bimProElement in spool.AssemblyBIMProElements)
-                    {
-                        var managers = ((BIMProElement_Revit)bimProElement).Managers;
-                        foreach (var manager in managers.Where(x => x.GetType() == typeof(AssemblyProvider)).ToList())
-                            managers.Remove(manager);
-                    }
-                    Spools.Remove(spool);
-                    if (reloadedSpool != null)
-                        Spools.Add(reloadedSpool);
+                    reloadSpool(spool);
                 }
             }
         }
@@ -262,19 +250,26 @@ namespace ObroLix.Spools.Views
                     foreach (var spool in modifiedSpools)
                     {
                         spool.MemberIds.Remove(modifiedId);
-                        var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Selected, spool.Assembly.GetMemberIds());
-                        foreach (var bimProElement in spool.AssemblyBIMProElements)
-                        {
-                            var managers = ((BIMProElement_Revit)bimProElement).Managers;
-                            foreach (var manager in managers.Where(x => x.GetType() == typeof(AssemblyProvider)).ToList())
-                                managers.Remove(manager);
-                        }
-                        Spools.Remove(spool);
-                        if (reloadedSpool != null)
-                            Spools.Add(reloadedSpool);
+                        reloadSpool(spool);
                     }
                 }
             }
+        }
+
+        // The model is rebuilt from the assembly's current member ids, not from the trimmed
+        // MemberIds list, keeps its row's selection and replaces the listed spool.
+        private void reloadSpool(AssemblyDataModel_Revit spool)
+        {
+            var reloadedSpool = buildAssemblyDataModel(spool.Assembly, spool.Selected, spool.Assembly.GetMemberIds());
+            foreach (var bimProElement in spool.AssemblyBIMProElements)
+            {
+                var managers = ((BIMProElement_Revit)bimProElement).Managers;
+                foreach (var manager in managers.Where(x => x.GetType() == typeof(AssemblyProvider)).ToList())
+                    managers.Remove(manager);
+            }
+            Spools.Remove(spool);
+            if (reloadedSpool != null)
+                Spools.Add(reloadedSpool);
         }
 
         public void AddAsSpool(ElementId addedId)
