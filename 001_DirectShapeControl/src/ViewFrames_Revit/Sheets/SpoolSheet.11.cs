@@ -226,16 +226,14 @@ namespace ViewFrames_Revit.Sheets
                     isometricView.DimensionDefinitions.Add(dimDef);
                 }
             }
-            //Get Text Notes
             if (isometricView.SketchableView != null && isometricView.SketchableView.View != null)
             {
+                //Get Text Notes
                 var textNotes = new FilteredElementCollector(_doc, isometricView.SketchableView.View.Id).OfClass(typeof(TextNote)).Cast<TextNote>().ToList();
                 isometricView.ContinuationTextNotes = textNotes;
-            }
-            //Get All Tags
-            //Take MEP Tags and parse out JointMarks
-            if (isometricView.SketchableView != null && isometricView.SketchableView.View != null)
-            {
+
+                //Get All Tags
+                //Take MEP Tags and parse out JointMarks
                 var mepTags = new FilteredElementCollector(_doc, isometricView.SketchableView.View.Id)
                     .OfClass(typeof(IndependentTag)).Cast<IndependentTag>().ToList();
 

@@ -271,20 +271,16 @@ namespace ViewFrames_Revit.Sheets
                 }
             }
 
-            //read ContinuationTextNotes
             if (isometricView.SketchableView != null &&
                 isometricView.SketchableView.View != null)
             {
+                //read ContinuationTextNotes
                 var allTextNotesOnView = new FilteredElementCollector(_doc, isometricView.SketchableView.View.Id)
                     .OfClass(typeof(TextNote))
                     .Cast<TextNote>()
                     .ToList();
                 isometricView.ContinuationTextNotes = allTextNotesOnView;
-            }
 
-            if (isometricView.SketchableView != null &&
-                isometricView.SketchableView.View != null)
-            {
                 //read JointNodeTags
                 var allTagsOnView = new FilteredElementCollector(_doc, isometricView.SketchableView.View.Id)
                     .OfClass(typeof(IndependentTag))
