@@ -56,18 +56,14 @@ namespace ObroLix.HELPERS
                 }
                 catch (Exception exception)
                 {
-                    Log.Instance.Error(exception);
-                    // A failure sets default instead of an exception, unless faultOnError is set.
-                    if (faultOnError)
-                        taskCompletionSource.TrySetException(exception);
-                    else
-                        taskCompletionSource.TrySetResult(default);
+                    Fail(exception);
                 }
             }
 
             public void Fail(Exception exception)
             {
                 Log.Instance.Error(exception);
+                // A failure sets default instead of an exception, unless faultOnError is set.
                 if (faultOnError)
                     taskCompletionSource.TrySetException(exception);
                 else
