@@ -276,22 +276,7 @@ namespace ObroLix.HELPERS.Extensions
                         // or vertical offset, or, under MaxGroupSize, when the span from the first
                         // run of the group is larger than the overall width. Each limit gets a
                         // 1e-6 tolerance so that runs sitting exactly on a limit stay together.
-                        if (groupingRule.SplitType != ParallelRunGrouping_SplitType.EvenGroupSize)
-                            _groupedSetsByDistance.Add(_currentSetGroup.ToList());
-
-                        //if the split type is even, split the group into equal parts and clear the group
-                        if (groupingRule.SplitType == ParallelRunGrouping_SplitType.EvenGroupSize)
-                        {
-                            var _furthestLength = _currentSetGroup.Select(x => x.StartCoord).GetFurthestDistanceBetween(horizontalDirection);
-                            // The number of stacks is the group's full lateral span divided by the
-                            // overall width, rounded up. For example, a 9 ft span with a 4 ft
-                            // limit gives ceil(2.25) = 3 stacks.
-                            int _numOfStacks = (int)Math.Ceiling(_furthestLength / groupingRule.MaxOverall_Horizontal[LengthUnits.DecimalFeet]);
-
-                            var _splitSets = _currentSetGroup.ToList().SplitEvenly(_numOfStacks);
-
-                            _groupedSetsByDistance.AddRange(_splitSets);
-                        }
+                        addGroup(_currentSetGroup.ToList());
 
                         // Clearing happens after the group has been copied with ToList(). That
                         // copy is needed because this same list instance is reused for the next
@@ -305,15 +290,28 @@ namespace ObroLix.HELPERS.Extensions
             }
 
             //add the last group if it has any sets; under EvenGroupSize it is split like the others.
-            if (_currentSetGroup.Count > 0 && groupingRule.SplitType == ParallelRunGrouping_SplitType.EvenGroupSize)
-            {
-                var _furthestLength = _currentSetGroup.Select(x => x.StartCoord).GetFurthestDistanceBetween(horizontalDirection);
-                _groupedSetsByDistance.AddRange(_currentSetGroup.SplitEvenly((int)Math.Ceiling(_furthestLength / groupingRule.MaxOverall_Horizontal[LengthUnits.DecimalFeet])));
-            }
-            else if (_currentSetGroup.Count > 0)
-                _groupedSetsByDistance.Add(_currentSetGroup);
+            if (_currentSetGroup.Count > 0)
+                addGroup(_currentSetGroup);
 
             return _groupedSetsByDistance;
+
+            //if the split type is even, split the group into equal parts; otherwise add it whole.
+            void addGroup(List<StraightSet> group)
+            {
+                if (groupingRule.SplitType != ParallelRunGrouping_SplitType.EvenGroupSize)
+                {
+                    _groupedSetsByDistance.Add(group);
+                    return;
+                }
+
+                var _furthestLength = group.Select(x => x.StartCoord).GetFurthestDistanceBetween(horizontalDirection);
+                // The number of stacks is the group's full lateral span divided by the overall
+                // width, rounded up. For example, a 9 ft span with a 4 ft limit gives
+                // ceil(2.25) = 3 stacks.
+                int _numOfStacks = (int)Math.Ceiling(_furthestLength / groupingRule.MaxOverall_Horizontal[LengthUnits.DecimalFeet]);
+
+                _groupedSetsByDistance.AddRange(group.SplitEvenly(_numOfStacks));
+            }
         }
 
         /// <summary>
