@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using ObroLix.HELPERS;
 using ObroLix.ProjectManagement;
 using Xunit;
+using Part = BIMPro.Tests.Sheets.SpoolSheetNumberingTests.Part;
 
 namespace BIMPro.Tests.ProjectManagement
 {
@@ -10,15 +10,6 @@ namespace BIMPro.Tests.ProjectManagement
     // share an element.
     public class JointDataElementTests
     {
-        // A model part stood in by its element alone; the joint data step reads nothing else.
-        private class Part : BIMProElement_Revit
-        {
-            internal Part(Element element) : base(element.Id.ToString(), element.UniqueId, "-1")
-            {
-                typeof(BIMProElement_Revit).GetProperty(nameof(Element)).SetValue(this, element);
-            }
-        }
-
         private static FabProObject_Revit Joint(Part part, Part primary, Part secondary) =>
             new FabProObject_Revit { BimProElement = part, JointPrimaryElement = primary, JointSecondaryElement = secondary };
 

@@ -20,9 +20,10 @@ namespace BIMPro.Tests.Sheets
     {
         private readonly Document doc = new Document("Spool numbering.rvt");
 
-        // A part of the spool read from the model. Building one from the model classifies it with
-        // the form type settings of the started plug-in, so the test gives it its element directly.
-        private class Part : BIMProElement_Revit
+        // A part of the spool read from the model (the joint data tests' parts too). Building one from the
+        // model classifies it with the form type settings of the started plug-in, so the test gives it its
+        // element directly.
+        internal class Part : BIMProElement_Revit
         {
             internal Part(Element element) : base(element.Id.ToString(), element.UniqueId, element.AssemblyInstanceId.ToString())
             {
