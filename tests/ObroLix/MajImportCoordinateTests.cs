@@ -10,7 +10,8 @@ namespace BIMPro.Tests.ObroLix
     // dot for the decimals; they land at the same place on a machine whose decimal mark is a comma.
     public class MajImportCoordinateTests
     {
-        private static T UnderCommaDecimals<T>(Func<T> read)
+        // Reads under a culture whose decimal mark is a comma (the PCF reading tests read so too).
+        internal static T UnderCommaDecimals<T>(Func<T> read)
         {
             var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");

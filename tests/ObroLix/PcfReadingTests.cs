@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using ObroLix.HELPERS.PCF;
 using Xunit;
@@ -24,17 +23,7 @@ namespace BIMPro.Tests.ObroLix
                 "    ITEM-ATTRIBUTE0 Material=\"Carbon Steel\"",
                 "MATERIALS",
             });
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma decimal separator
-            PcfItem item;
-            try
-            {
-                item = PcfItem.ReadFromFile(file, null);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
+            var item = MajImportCoordinateTests.UnderCommaDecimals(() => PcfItem.ReadFromFile(file, null));
 
             Assert.Equal("TEE", item.Name);
             Assert.Equal(new double?[] { 0.5, 12.5 }, item.EndPoints.ConvertAll(p => p.X));
