@@ -33,24 +33,8 @@ namespace HangerWorksPro_Revit.Families
         internal static List<Autodesk.Revit.DB.FamilyInstance> GetHWPro_FamilyHangerInstances(this Document doc,
             ICollection<Autodesk.Revit.DB.ElementId> selectedIds)
         {
-            var returnVal = new List<Autodesk.Revit.DB.FamilyInstance>();
-            foreach (var item in doc.GetHWPro_HangerContent())
-            {
-                // A hanger family whose symbol is null, for example when the family is not loaded,
-                // is skipped, as in the generic overload and the id lookups below.
-                if (item.FamilySymbol == null) continue;
-                var fiFilter = new FamilyInstanceFilter(doc, item.FamilySymbol.Id);
-                IEnumerable<ElementId> removableIds = new FilteredElementCollector(doc, selectedIds)
-                    .OfCategory(BuiltInCategory.OST_GenericModel)
-                    .WherePasses(fiFilter)
-                    .ToElementIds()
-                    .Where(x => x.IsValid());
-
-                // The "as" cast yields null for any element that is not a FamilyInstance.
-                returnVal.AddRange(removableIds.Select(x=>doc.GetElement(x) as Autodesk.Revit.DB.FamilyInstance));
-            }
-
-            return returnVal;
+            // The "as" cast yields null for any element that is not a FamilyInstance.
+            return getFamilyHangerIds(doc, () => new FilteredElementCollector(doc, selectedIds)).Select(x => doc.GetElement(x) as Autodesk.Revit.DB.FamilyInstance).ToList();
         }
         /// <summary>
         /// Same as above but limited to the one content class whose exact type is T. Subclasses of
@@ -82,18 +66,7 @@ namespace HangerWorksPro_Revit.Families
                 .ToElementIds()
                 .Where(x => x.IsValid()).ToList();
 
-            foreach (var item in doc.GetHWPro_HangerContent())
-            {
-                if (item.FamilySymbol == null) continue;
-                var fiFilter = new FamilyInstanceFilter(doc, item.FamilySymbol.Id);
-                IEnumerable<ElementId> removableIds = new FilteredElementCollector(doc, selectedIds)
-                    .OfCategory(BuiltInCategory.OST_GenericModel)
-                    .WherePasses(fiFilter)
-                    .ToElementIds()
-                    .Where(x => x.IsValid());
-
-                returnVal.AddRange(removableIds);
-            }
+            returnVal.AddRange(getFamilyHangerIds(doc, () => new FilteredElementCollector(doc, selectedIds)));
 
             return returnVal;
         }
@@ -107,19 +80,31 @@ namespace HangerWorksPro_Revit.Families
                 .OfCategory(BuiltInCategory.OST_FabricationHangers)
                 .ToElementIds()
                 .Where(x => x.IsValid()).ToList();
+            returnVal.AddRange(getFamilyHangerIds(doc, () => new FilteredElementCollector(doc)));
+            return returnVal;
+        }
+
+        /// <summary>
+        /// Ids of the generic-model instances of each hanger family in GetHWPro_HangerContent, in
+        /// that order, each family searched with a new collector from newCollector. A hanger
+        /// family whose symbol is null, for example when the family is not loaded, is skipped, as
+        /// in the generic overload above.
+        /// </summary>
+        private static IEnumerable<ElementId> getFamilyHangerIds(Document doc, System.Func<FilteredElementCollector> newCollector)
+        {
             foreach (var item in doc.GetHWPro_HangerContent())
             {
                 if (item.FamilySymbol == null) continue;
                 var fiFilter = new FamilyInstanceFilter(doc, item.FamilySymbol.Id);
-                IEnumerable<ElementId> removableIds = new FilteredElementCollector(doc)
+                foreach (var id in newCollector()
                     .OfCategory(BuiltInCategory.OST_GenericModel)
                     .WherePasses(fiFilter)
                     .ToElementIds()
-                    .Where(x => x.IsValid());
-
-                returnVal.AddRange(removableIds);
+                    .Where(x => x.IsValid()))
+                {
+                    yield return id;
+                }
             }
-            return returnVal;
         }
     }
 }
