@@ -670,41 +670,10 @@ namespace CydeVio.UserControls
                     {
                         dataGrid.CommitEdit();
 
-                        // SelectedItems is not kept in grid order, so the lowest and highest item
-                        // indexes of the selection give the top and bottom rows.
-                        var selectedRowIndexes = dataGrid.SelectedItems.Cast<object>().Select(x => dataGrid.Items.IndexOf(x)).ToList();
-                        int minSelectedRow = selectedRowIndexes.Min();
-                        int maxSelectedRow = selectedRowIndexes.Max();
-
-                        //This is a little funky
-                        //  Members of the currently selected items are stored in SelectedItems
-                        //  Not in any order and I'm not sure how to determine an order
-                        //I could loop through dataGrid.Items and if that items is in SelectedItems
-                        //  track that index and giving that index and the indices from the selected items
-                        //  I could take the min and the max
-                        //Might be expensive and not sure I need to handle it given it's an edge case
-
                         var row = sender.FindParent<DataGridRow>();
-                        int maxColumnIndex = dataGrid.Columns.Max(x => x.DisplayIndex);
-                        int selectedColumnIndex = dataGrid.CurrentColumn.DisplayIndex;
                         int rowIndex = row.GetIndex();
-                        // Tab is clamped at the first and last columns rather than wrapping. The
-                        // column is looked up and fetched by DisplayIndex, so reordered columns
-                        // are followed.
-                        int newBoundColumnIndex = e.Key == Key.Tab
-                            ? Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift)
-                                ? Math.Max(selectedColumnIndex - 1, 0)              //move left
-                                : Math.Min(selectedColumnIndex + 1, maxColumnIndex) //move right
-                            : selectedColumnIndex;
 
-                        //Possible this still isn't bound between minSelectedRow and maxSelected row if users are clicking Enter and not tabbing
-                        int newBoundRowIndex = e.Key == Key.Return
-                            ? Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift)
-                                ? rowIndex - 1 < minSelectedRow ? maxSelectedRow : rowIndex - 1
-                                : rowIndex + 1 > maxSelectedRow ? minSelectedRow : rowIndex + 1
-                            : rowIndex;
-
-                        DataGridCellInfo dataGridCellInfo = new DataGridCellInfo(dataGrid.Items[newBoundRowIndex], dataGrid.Columns.First(x => x.DisplayIndex == newBoundColumnIndex));
+                        DataGridCellInfo dataGridCellInfo = dataGrid.GetNextCellInSelection(rowIndex, e.Key);
                         e.Handled = true;
                         dataGrid.CurrentCell = dataGridCellInfo;
                     }

@@ -249,6 +249,30 @@ namespace BradeLia.UI.Extensions
         }
 
         /// <summary>
+        /// The cell that Enter or Tab moves to from row rowIndex while several rows are selected.
+        /// Enter moves down and Shift+Enter moves up, wrapping between the lowest and highest
+        /// selected item indexes, since SelectedItems is not kept in grid order. Example: with rows
+        /// 4..7, Enter on 7 goes to 4 and Shift+Enter on 4 goes to 7. Tab and Shift+Tab step one
+        /// column, clamped to 0..the highest DisplayIndex with no wrap; the column is looked up and
+        /// fetched by DisplayIndex, so reordered columns are followed.
+        /// </summary>
+        internal static DataGridCellInfo GetNextCellInSelection(this DataGrid dataGrid, int rowIndex, Key key)
+        {
+            var maxColumns = dataGrid.Columns.Max(x => x.DisplayIndex);
+            var selectedColumn = dataGrid.CurrentColumn.DisplayIndex;
+
+            var selectedRowIndexes = dataGrid.SelectedItems.Cast<object>().Select(x => dataGrid.Items.IndexOf(x)).ToList();
+            var rowMin = selectedRowIndexes.Min();
+            var rowMax = selectedRowIndexes.Max();
+
+            var shift = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
+            var nextColumn = key == Key.Tab ? (shift ? Math.Max(selectedColumn - 1, 0) : Math.Min(selectedColumn + 1, maxColumns)) : selectedColumn;
+            var nextRow = key == Key.Return ? (shift ? (rowIndex - 1) < rowMin ? rowMax : (rowIndex - 1) : (rowIndex + 1) > rowMax ? rowMin : (rowIndex + 1)) : rowIndex;
+
+            return new DataGridCellInfo(dataGrid.Items[nextRow], dataGrid.Columns.First(x => x.DisplayIndex == nextColumn));
+        }
+
+        /// <summary>
         /// For the editing element's KeyDown. It acts only when more than one row is selected;
         /// otherwise the grid's normal key handling applies.
         /// </summary>
@@ -282,31 +306,11 @@ namespace BradeLia.UI.Extensions
                 {
                     try
                     {
-                        //Get number of cells in row
-                        var maxColumns = dataGrid.Columns.Max(x => x.DisplayIndex);
-
-                        //Get Cell
-                        var selectedColumn = dataGrid.CurrentColumn.DisplayIndex;
-
-                        //Get selected rows
-                        // The lowest and highest item indexes of the selection bound the wrap range.
-                        var selectedRowIndexes = dataGrid.SelectedItems.Cast<object>().Select(x => dataGrid.Items.IndexOf(x)).ToList();
-                        var rowMin = selectedRowIndexes.Min();
-                        var rowMax = selectedRowIndexes.Max();
-
                         //Get Current Row
                         var rowSel = sender.FindParent<DataGridRow>().GetIndex();
 
-                        //If "Tab" then column else row
-                        var nextColumn = e.Key == Key.Tab ? (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? Math.Max(selectedColumn - 1, 0) : Math.Min(selectedColumn + 1, maxColumns)) :selectedColumn;
-                        // Enter moves down and Shift+Enter moves up, wrapping inside the range.
-                        // Example: with rows 4..7, Enter on 7 goes to 4 and Shift+Enter on 4 goes
-                        // to 7. Tab and Shift+Tab step one column, clamped to 0..maxColumns with
-                        // no wrap.
-                        var nextRow = e.Key == Key.Return ? (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? (rowSel - 1) < rowMin ? rowMax : (rowSel - 1) : (rowSel + 1) > rowMax ? rowMin : (rowSel + 1)) : rowSel;
-
                         // Build the next cell
-                        var cell = new DataGridCellInfo(dataGrid.Items[nextRow], dataGrid.Columns.First(x => x.DisplayIndex == nextColumn));
+                        var cell = dataGrid.GetNextCellInSelection(rowSel, e.Key);
                         // Handled stops the grid's own navigation from moving a second time or
                         // dropping the selection.
                         e.Handled = true;
