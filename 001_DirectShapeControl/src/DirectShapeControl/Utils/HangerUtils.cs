@@ -1176,8 +1176,10 @@ namespace DirectShapeControl.Utils
       var properties = HangerParametersUtils.GetHangerProperties(hanger);
       var documentInfo = GetDocumentInfo(hanger, properties);
       var hangersOnMep = GetHangersOnElement(mep, documentInfo)
-          .Where(q => q.Id != hanger.Id && ExtractHangerTransform(q) != null)
-          .Select(q => ExtractHangerTransform(q).Origin);
+          .Where(q => q.Id != hanger.Id)
+          .Select(q => ExtractHangerTransform(q))
+          .Where(t => t != null)
+          .Select(t => t.Origin);
       foreach (var connector in connectors)
       {
         var d = connector.Origin.DistanceTo(hangerLocation);
