@@ -47,6 +47,25 @@ namespace DirectShapeManagement.Serializers.Settings
                 }
             }
         }
+
+        /// <summary>
+        /// Repeats the header group once per index from 1 to the count, numbering every name. With
+        /// headers {"A","B"} and a count of 2 the result is "A 1,B 1,A 2,B 2". A count of zero or
+        /// less gives "".
+        /// </summary>
+        internal static string FormHeaders(int estimatedHeadersNum, params string[] headers)
+        {
+            string output = "";
+            for (int i = 1; i <= estimatedHeadersNum; i++)
+            {
+                // Join puts the number between names, and the last name in each group gets its
+                // number appended.
+                string headersToAdd = string.Join($" {i},", headers) + $" {i}";
+                output = string.IsNullOrEmpty(output) ? headersToAdd : string.Join(",", output, headersToAdd);
+            }
+
+            return output;
+        }
     }
 
     internal static class MonoHangerReportHeadersConstants

@@ -2,6 +2,7 @@ using DirectShapeManagement.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static DirectShapeManagement.Serializers.Settings.HangerReportSerializingSettings;
 
 namespace DirectShapeManagement.Serializers.Settings
 {
@@ -63,24 +64,6 @@ namespace DirectShapeManagement.Serializers.Settings
 			return string.Join(",", baseHeaders, billOfMaterialRodsHeaders, hangerHeaders, hardwareHeaders,
 				billOfMaterialUpperAttachmentHeaders, billOfMaterialWireLockingDeviceHeaders,
 				billOfMaterialWireComponentHeaders, constructionHeaders);
-		}
-
-		/// <summary>
-		/// Numbers each header group from 1, e.g. 2 with {"Quantity","Size"} gives "Quantity 1,Size
-		/// 1,Quantity 2,Size 2".
-		/// </summary>
-		private string FormHeaders(int estimatedHeadersNum, params string[] headers)
-		{
-			string output = "";
-			for (int i = 1; i <= estimatedHeadersNum; i++)
-			{
-				// Join puts the number between names, and the last name in each group gets its
-				// number appended.
-				string headersToAdd = string.Join($" {i},", headers) + $" {i}";
-				output = string.IsNullOrEmpty(output) ? headersToAdd : string.Join(",", output, headersToAdd);
-			}
-
-			return output;
 		}
 	}
 }

@@ -2,6 +2,7 @@ using DirectShapeManagement.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static DirectShapeManagement.Serializers.Settings.HangerReportSerializingSettings;
 
 namespace DirectShapeManagement.Serializers.Settings
 {
@@ -61,22 +62,6 @@ namespace DirectShapeManagement.Serializers.Settings
             // header. A section with a count of zero is an empty string but still takes a slot,
             // e.g. "A", "" and "B" join to "A,,B".
             return string.Join(",", new string[] { baseHeaders, bodyChannels, bodyRods, billOfMaterialRods, billOfMaterialChannels, billOfMaterialHardwares, billOfMaterialUpperAttachments });
-        }
-
-        /// <summary>
-        /// Every name gets " i" appended. For 2 and {"Quantity","Description"} this gives
-        /// "Quantity 1,Description 1,Quantity 2,Description 2". A count of zero or less returns "".
-        /// </summary>
-        private string FormHeaders(int estimatedHeadersNum, params string[] headers)
-        {
-            string columns = "";
-            for (int i = 1; i <= estimatedHeadersNum; i++)
-            {
-                string headerRow = string.Join(string.Format(" {0},", i), headers) + string.Format(" {0}", i);
-                columns = string.IsNullOrEmpty(columns) ? headerRow : string.Join(",", new string[] { columns, headerRow });
-            }
-
-            return columns;
         }
     }
 }

@@ -2,6 +2,7 @@ using DirectShapeManagement.ViewModels;
 using DirectShapeManagement.ViewModels.HangerManagerBody;
 using System;
 using System.Collections.Generic;
+using static DirectShapeManagement.Serializers.Settings.HangerReportSerializingSettings;
 
 namespace DirectShapeManagement.Serializers.Settings.StrapHangerSettings
 {
@@ -47,23 +48,6 @@ namespace DirectShapeManagement.Serializers.Settings.StrapHangerSettings
             headersPart4 , headersPart5});
 
             return resultingRow;
-        }
-
-        /// <summary>
-        /// Repeats the header group once per index from 1 to the count. With headers {"A","B"} and
-        /// a count of 2 the result is "A 1,B 1,A 2,B 2". A count of zero or less gives "".
-        /// </summary>
-        private string FormHeaders(int estimatedHeadersNum, params string[] headers)
-        {
-            string result = "";
-
-            for (int i = 1; i <= estimatedHeadersNum; i++)
-            {
-                string newHead = String.Join(" " + i + ",", headers) + " " + i;
-                result = String.IsNullOrEmpty(result) ? newHead : String.Join(",", result, newHead);
-            }
-
-            return result;
         }
     }
 }

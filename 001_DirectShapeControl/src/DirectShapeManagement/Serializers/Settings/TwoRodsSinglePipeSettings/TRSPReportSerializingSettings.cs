@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
 using DirectShapeManagement.ViewModels;
+using static DirectShapeManagement.Serializers.Settings.HangerReportSerializingSettings;
 
 namespace DirectShapeManagement.Serializers.Settings.TwoRodsSinglePipeSettings
 {
@@ -77,22 +78,6 @@ namespace DirectShapeManagement.Serializers.Settings.TwoRodsSinglePipeSettings
             // Column order is base, rods, hangers, hardware, upper attachments, then associated
             // elements. Zero-count sections still add a comma, leaving an empty field.
             return string.Join(",", new string[] { baseHeaders, billOfMaterialRods, billOfMaterialHangers, billOfMaterialHardwares, billOfMaterialUpperAttachments, bodyConstructions });
-        }
-
-        /// <summary>
-        /// Every name of each block carries the index. For 2 with the rod headers this gives "Rod
-        /// Size 1,Total Rod Length 1,Rod Extension 1,Rod Size 2,Total Rod Length 2,Rod Extension 2".
-        /// </summary>
-        private string FormHeaders(int estimatedHeadersNum, params string[] headers)
-        {
-            string columns = "";
-            for (int i = 1; i <= estimatedHeadersNum; i++)
-            {
-                string headerRow = string.Join(string.Format(" {0},", i), headers) + string.Format(" {0}", i);
-                columns = string.IsNullOrEmpty(columns) ? headerRow : string.Join(",", new string[] { columns, headerRow });
-            }
-
-            return columns;
         }
     }
 }
