@@ -22,16 +22,7 @@ namespace DirectShapeManagement.Views
                     ContentProperty,
                     typeof(Window));
 
-            if (dependencyPropertyDescriptor != null)
-            {
-                dependencyPropertyDescriptor.AddValueChanged(this, OnWindowContentChanged);
-                Loaded += (s, e) =>
-                {
-                    dependencyPropertyDescriptor.RemoveValueChanged(this, OnWindowContentChanged);
-                    dependencyPropertyDescriptor.AddValueChanged(this, OnWindowContentChanged);
-                };
-                Unloaded += (s, e) => dependencyPropertyDescriptor.RemoveValueChanged(this, OnWindowContentChanged);
-            }
+            this.AddValueChangedWhileLoaded(dependencyPropertyDescriptor, OnWindowContentChanged);
 
             InitializeComponent();
         }

@@ -2,6 +2,7 @@ using System.Windows.Controls;
 using System;
 using System.ComponentModel;
 using System.Windows;
+using BradeLia.UI.Extensions;
 
 namespace DirectShapeManagement.Views
 {
@@ -15,16 +16,7 @@ namespace DirectShapeManagement.Views
             // The descriptor watches Window.ContentProperty on this control, so the resource
             // dictionary is merged again each time that value changes.
             DependencyPropertyDescriptor descriptor = DependencyPropertyDescriptor.FromProperty(ContentControl.ContentProperty, typeof(Window));
-            if (descriptor != null)
-            {
-                descriptor.AddValueChanged(this, OnWindowContentChanged);
-                Loaded += (s, e) =>
-                {
-                    descriptor.RemoveValueChanged(this, OnWindowContentChanged);
-                    descriptor.AddValueChanged(this, OnWindowContentChanged);
-                };
-                Unloaded += (s, e) => descriptor.RemoveValueChanged(this, OnWindowContentChanged);
-            }
+            this.AddValueChangedWhileLoaded(descriptor, OnWindowContentChanged);
             // The descriptor is attached before InitializeComponent, so any change made while the
             // XAML loads is also seen.
             InitializeComponent();

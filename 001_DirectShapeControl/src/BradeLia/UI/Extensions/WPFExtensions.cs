@@ -35,6 +35,27 @@ namespace BradeLia.UI.Extensions
                 as ResourceDictionary;
         }
 
+        /// <summary>
+        /// Subscribes the handler to the descriptor's value changes on the element, drops it when
+        /// the element is unloaded and takes it up again when it is loaded, so the descriptor does
+        /// not keep an unloaded element alive. A null descriptor subscribes nothing.
+        /// </summary>
+        internal static void AddValueChangedWhileLoaded(this FrameworkElement element, System.ComponentModel.DependencyPropertyDescriptor descriptor, EventHandler handler)
+        {
+            if (descriptor == null)
+            {
+                return;
+            }
+
+            descriptor.AddValueChanged(element, handler);
+            element.Loaded += (s, e) =>
+            {
+                descriptor.RemoveValueChanged(element, handler);
+                descriptor.AddValueChanged(element, handler);
+            };
+            element.Unloaded += (s, e) => descriptor.RemoveValueChanged(element, handler);
+        }
+
         internal static void MergeBradeLiaResourceDictionary(this FrameworkElement element)
         {
             element.MergeResourceDictionary("BradeLia_ResourceDictionary");

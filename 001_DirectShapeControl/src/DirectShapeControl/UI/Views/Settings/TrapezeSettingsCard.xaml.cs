@@ -49,15 +49,9 @@ namespace DirectShapeControl.UI.Views.Settings
         public TrapezeSettingsCard()
         {
             // The descriptor is bound to Window.Content, yet it is attached to this card. It can
-            // come back null, which is why the call is null-conditional.
+            // come back null, which the subscription helper skips.
             var dpd = DependencyPropertyDescriptor.FromProperty(ContentControl.ContentProperty, typeof(Window));
-            dpd?.AddValueChanged(this, OnWindowContentChanged);
-            Loaded += (s, e) =>
-            {
-                dpd?.RemoveValueChanged(this, OnWindowContentChanged);
-                dpd?.AddValueChanged(this, OnWindowContentChanged);
-            };
-            Unloaded += (s, e) => dpd?.RemoveValueChanged(this, OnWindowContentChanged);
+            this.AddValueChangedWhileLoaded(dpd, OnWindowContentChanged);
             InitializeComponent();
         }
 
