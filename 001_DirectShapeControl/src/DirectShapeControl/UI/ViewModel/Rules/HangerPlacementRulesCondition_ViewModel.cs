@@ -206,14 +206,7 @@ namespace DirectShapeControl.UI.ViewModel.Rules
                 List<DefaultItem> possibleSizes = HangerViewModelUtils.GetDiameterDefaultItemsByHangerType(HangerType);
                 HasPossibleRodSizes = possibleSizes.Any();
 
-                Length currentRodSize = HangerPlacementRulesCondition.RodSize;
-                // Sizes match within 0.001 decimal feet, so values that went through unit
-                // conversion still count as equal. For example, 0.0416 ft and 0.04167 ft match.
-                if (currentRodSize == null ||
-                    !possibleSizes.Select(item => item.Value as Length).Any(x => ScalarMath.IsAlmostEqualTo(x[LengthUnits.DecimalFeet], currentRodSize[LengthUnits.DecimalFeet], 0.001)))
-                {
-                    RodSize = possibleSizes.FirstOrDefault();
-                }
+                SetFirstRodSizeIfNull(possibleSizes);
 
                 return possibleSizes;
             }
@@ -521,9 +514,18 @@ namespace DirectShapeControl.UI.ViewModel.Rules
 
         private void SetFirstRodSizeIfNull()
         {
-            var possibleRootSizes = HangerViewModelUtils.GetDiameterDefaultItemsByHangerType(HangerType);
+            SetFirstRodSizeIfNull(HangerViewModelUtils.GetDiameterDefaultItemsByHangerType(HangerType));
+        }
+
+        /// <summary>
+        /// Replaces the stored rod size with the first possible one, which can be null, when it is
+        /// null or not among the possible sizes.
+        /// </summary>
+        private void SetFirstRodSizeIfNull(List<DefaultItem> possibleRootSizes)
+        {
             Length currentRodSize = HangerPlacementRulesCondition.RodSize;
-            // This check uses the same 0.001 decimal feet tolerance as PossibleRodSizes.
+            // Sizes match within 0.001 decimal feet, so values that went through unit
+            // conversion still count as equal. For example, 0.0416 ft and 0.04167 ft match.
             if (currentRodSize == null ||
                 !possibleRootSizes.Select(item => item.Value as Length).Any(x => ScalarMath.IsAlmostEqualTo(x[LengthUnits.DecimalFeet], currentRodSize[LengthUnits.DecimalFeet], 0.001)))
             {
