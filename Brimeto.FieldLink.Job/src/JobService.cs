@@ -24,8 +24,8 @@ namespace Brimeto.FieldLink.Job {
         // The folder comes from the assembly that called this constructor, so every listed plug-in
         // must sit beside that caller. LoadFrom throws if any file is absent.
         string path = Path.GetDirectoryName(Assembly.GetCallingAssembly().Location)!;
-        Assembly assembly1 = Assembly.LoadFrom(Path.Combine(path, assembly));
-        container.WithAssembly(assembly1);
+        Assembly loadedAssembly = Assembly.LoadFrom(Path.Combine(path, assembly));
+        container.WithAssembly(loadedAssembly);
       }
 
       // Parts are composed once here, and every later lookup uses this host.
