@@ -38,8 +38,7 @@ namespace Brimeto.FieldLink.Job {
         throw new FileNotFoundException("provide valid job", filePath);
       }
 
-      IMetadata result = GetInstance<IJobProvider>().GetMetadata(filePath);
-      return result;
+      return GetInstance<IJobProvider>().GetMetadata(filePath);
     }
 
     public IJob OpenJob(string filePath) {
