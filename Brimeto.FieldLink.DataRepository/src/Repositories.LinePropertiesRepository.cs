@@ -20,7 +20,7 @@ namespace Brimeto.FieldLink.DataRepository
              // Replaces the query set so each line comes with both endpoints, their layers and
              // their design point properties. EF Core loads no navigation unless it is included,
              // so dropping an Include leaves that reference unloaded on returned lines.
-             querySet = ((DbContext)Context).Set<Line>()
+             querySet = Context.Set<Line>()
                 .Include(x => x.StartPoint)
                 .ThenInclude(x => x.Layer)
                 .Include(x => x.EndPoint)

@@ -22,7 +22,7 @@ namespace Brimeto.FieldLink.DataRepository
             // Eager-loads each measured point's design point together with that design point's
             // layer and AprilTag measurement. Without an Include, EF Core leaves that reference
             // unloaded.
-            querySet = ((DbContext)Context).Set<MeasuredPoint>()
+            querySet = Context.Set<MeasuredPoint>()
                 .Include(x => x.DesignPoint)
                 .Include(x => x.DesignPoint.Layer)
                 .Include(x => x.DesignPoint.AprilTagMeasurement);

@@ -28,7 +28,7 @@ namespace Brimeto.FieldLink.DataRepository
 
         public IMetadata Metadata => ProxyEntity;
 
-        protected override IEnumerable<INameValueEntity> EntitySet => ((DbContext)Context).Set<Metadata>();
+        protected override IEnumerable<INameValueEntity> EntitySet => Context.Set<Metadata>();
 
 
         public void UpdatePropertyValue(string propertyName, string propertyValue)

@@ -26,7 +26,7 @@ namespace Brimeto.FieldLink.DataRepository
 
         public ISetting JobSettings => ProxyEntity;
 
-        protected override IEnumerable<INameValueEntity> EntitySet => ((DbContext)Context).Set<Setting>();
+        protected override IEnumerable<INameValueEntity> EntitySet => Context.Set<Setting>();
 
 
         public void UpdatePropertyValue(string propertyName, string propertyValue)
