@@ -83,7 +83,7 @@ internal class Job : UnitOfWork<JobContext>, IJob
     /// repository, so the layer must exist in every job. Delete and rename guards compare against
     /// this value.
     /// </summary>
-    public Layer DefaultLayer => this.LayerRepo[System.Guid.Parse("8715bb57-27ed-4cd9-85df-c45d86004f5a")];
+    public Layer DefaultLayer => this.LayerRepo[System.Guid.Parse(DefaultProperties.DefaultLayerID)];
 
     /// <summary>
     /// The type must match exactly. Subclasses and types with no branch here, such as MeasuredPoint
@@ -529,7 +529,7 @@ internal class Job : UnitOfWork<JobContext>, IJob
     {
         // The default layer may still be updated, but only while its name stays "0". Any other
         // name throws before the repository sees the change.
-        if (layer.Id == this.DefaultLayer.Id && layer.Name != "0")
+        if (layer.Id == this.DefaultLayer.Id && layer.Name != DefaultProperties.DefaultLayerName)
         {
             throw new System.InvalidOperationException("Cannot update default layer name");
         }
