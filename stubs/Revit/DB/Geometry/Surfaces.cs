@@ -30,7 +30,7 @@ namespace Autodesk.Revit.DB
         {
             XYZ n = normal.Normalize();
             // Any in-plane X axis will do: the world X axis when the normal is vertical, else the horizontal one.
-            XYZ xVec = Math.Abs(n.Z) > 1 - 1.0e-9 ? XYZ.BasisX : XYZ.BasisZ.CrossProduct(n).Normalize();
+            XYZ xVec = Math.Abs(n.Z) > 1 - XYZ.Tolerance ? XYZ.BasisX : XYZ.BasisZ.CrossProduct(n).Normalize();
             return new Plane(origin, xVec, n.CrossProduct(xVec).Normalize(), n);
         }
 
