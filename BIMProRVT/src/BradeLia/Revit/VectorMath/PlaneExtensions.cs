@@ -53,10 +53,10 @@ namespace BradeLia.Revit.VectorMath
             }
             catch (Exception exception)
             {
-                string str2 = normal == null ? string.Empty : "Normal: " + normal + "; ";
-                str2 += origin == null ? string.Empty : "Origin: " + origin + "; ";
-                str2 += preserveDistanceToOrigin + "; ";
-                Log.Instance.Error(exception, str2);
+                string message = normal == null ? string.Empty : "Normal: " + normal + "; ";
+                message += origin == null ? string.Empty : "Origin: " + origin + "; ";
+                message += preserveDistanceToOrigin + "; ";
+                Log.Instance.Error(exception, message);
             }
             return plane;
         }
