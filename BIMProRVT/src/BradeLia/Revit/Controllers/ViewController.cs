@@ -646,7 +646,7 @@ namespace BradeLia.Revit.Controllers
             _activeInstances.RemoveAll(entry => entry.Instance.UiDoc == null || !entry.Instance.UiDoc.IsValidObject || entry.Instance.UiDoc.Document == null || !entry.Instance.UiDoc.Document.IsValidObject);
             // The hash is computed the same way as in Register, so entries for this document
             // match.
-            var docHash = ((object)document).GetHashCode();
+            var docHash = document.GetHashCode();
             // Iterates over a copy, so the registry is not iterated while it is in use.
             foreach (var entry in _activeInstances.ToList())
             {
