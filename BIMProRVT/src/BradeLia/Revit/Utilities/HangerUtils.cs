@@ -134,8 +134,8 @@ namespace BradeLia.Revit.Utilities
             {
                 // Single-rod round hanger: rod length is π times the diameter plus the extension
                 // above. For example, a diameter of 0.5 and an extension of 1 gives about 2.571.
-                var dim = Math.PI * (double)fabricationHanger.GetDimensionValue(diameter) +
-                          (double)fabricationHanger.GetDimensionValue(exta);
+                var dim = Math.PI * fabricationHanger.GetDimensionValue(diameter) +
+                          fabricationHanger.GetDimensionValue(exta);
                 return new List<double> { dim };
             }
 
@@ -150,22 +150,22 @@ namespace BradeLia.Revit.Utilities
             {
                 // Depth and supported depth are each counted twice in this single-rod formula.
                 // Bearer extension, supported width and width are counted once.
-                var dim = (double)fabricationHanger.GetDimensionValue(bE) +
-                          (double)fabricationHanger.GetDimensionValue(depth) * 2d +
-                          (double)fabricationHanger.GetDimensionValue(supDepth) * 2d +
-                          (double)fabricationHanger.GetDimensionValue(supWidth) +
-                          (double)fabricationHanger.GetDimensionValue(width);
+                var dim = fabricationHanger.GetDimensionValue(bE) +
+                          fabricationHanger.GetDimensionValue(depth) * 2d +
+                          fabricationHanger.GetDimensionValue(supDepth) * 2d +
+                          fabricationHanger.GetDimensionValue(supWidth) +
+                          fabricationHanger.GetDimensionValue(width);
                 return new List<double> { dim };
             }
 
             if (rodCount == 2 && bE is not null && bottom is not null && depth is not null && supDepth is not null &&
                 supWidth is not null)
             {
-                var dim = (double)fabricationHanger.GetDimensionValue(bE) +
-                          (double)fabricationHanger.GetDimensionValue(bottom) +
-                          (double)fabricationHanger.GetDimensionValue(depth) +
-                          (double)fabricationHanger.GetDimensionValue(supDepth) +
-                          (double)fabricationHanger.GetDimensionValue(supWidth);
+                var dim = fabricationHanger.GetDimensionValue(bE) +
+                          fabricationHanger.GetDimensionValue(bottom) +
+                          fabricationHanger.GetDimensionValue(depth) +
+                          fabricationHanger.GetDimensionValue(supDepth) +
+                          fabricationHanger.GetDimensionValue(supWidth);
                 // Both rods get the same length.
                 return new List<double> { dim, dim };
             }
@@ -176,7 +176,7 @@ namespace BradeLia.Revit.Utilities
                 // exist, each rod gets 0.
                 var dim = new List<FabricationDimensionDefinition> { bE, bottom, depth, supDepth, supWidth }
                     .Where(x => x is not null)
-                    .Sum(x => (double)fabricationHanger.GetDimensionValue(x));
+                    .Sum(x => fabricationHanger.GetDimensionValue(x));
                 return new List<double> { dim, dim };
             }
 
