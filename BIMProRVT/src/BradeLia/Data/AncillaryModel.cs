@@ -103,9 +103,7 @@ namespace BradeLia.Data
                 string json = Ancillary.Serialize();
                 Jsons.Add(json);
             }
-            string returnJson = "[" + string.Join(",", Jsons) + "]";
-
-            return returnJson;
+            return "[" + string.Join(",", Jsons) + "]";
         }
 
         /// <summary>

@@ -239,8 +239,7 @@ namespace BradeLia.Traversal
 		public override int GetHashCode()
 		{
 			// The hash depends only on the Guid, which matches Equals.
-			var hashCode = 2108858624 + EqualityComparer<Guid>.Default.GetHashCode(_id);
-			return hashCode;
+			return 2108858624 + EqualityComparer<Guid>.Default.GetHashCode(_id);
 		}
 	}
 }

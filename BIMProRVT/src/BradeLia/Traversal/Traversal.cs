@@ -778,8 +778,7 @@ namespace BradeLia.Traversal
 				}
 			}
 
-			var _result = new Graph<ITraversable>(filteredBIMProList, _graphConnections);
-			return _result;
+			return new Graph<ITraversable>(filteredBIMProList, _graphConnections);
 		}
 		/// <summary>
 		/// This splits the graph into connected groups. Isolated elements become single-element

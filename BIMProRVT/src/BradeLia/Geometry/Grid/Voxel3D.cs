@@ -70,8 +70,7 @@ namespace BradeLia.Geometry.Grid
 		}
 		public static string GetAddress(int x, int y, int z)
 		{
-			var id = $"X: {x.ToString()}, Y: {y.ToString()}, Z: {z.ToString()}";
-			return id;
+			return $"X: {x.ToString()}, Y: {y.ToString()}, Z: {z.ToString()}";
 		}
 
 		#endregion

@@ -44,8 +44,7 @@ namespace BradeLia.Maths.Vectors
         internal static bool IsConnectedPolygon(this IEnumerable<LineSegment2D> lines)
         {
             var verticies = lines.SelectMany(x => x.Verticies);
-            var result = verticies.All(x => verticies.Count(v => v.IsAlmostEqualTo(x)) == 2);
-            return result;
+            return verticies.All(x => verticies.Count(v => v.IsAlmostEqualTo(x)) == 2);
         }
 
         /// <summary>

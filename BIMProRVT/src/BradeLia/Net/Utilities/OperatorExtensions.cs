@@ -69,8 +69,7 @@ namespace BradeLia.Net.Utilities
                     return x.ToString();
             }).Where(x => !string.IsNullOrEmpty(x));
 
-            var valuesString = string.Join(delimiter, generalValueList);
-            return valuesString;
+            return string.Join(delimiter, generalValueList);
         }
 
     }

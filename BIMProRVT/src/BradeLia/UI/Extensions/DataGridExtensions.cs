@@ -241,11 +241,10 @@ namespace BradeLia.UI.Extensions
         /// </summary>
         internal static Binding GetBinding(this DataGridColumn column)
         {
-            var binding = ((column as DataGridTextColumn)?.Binding as Binding) ??
+            return ((column as DataGridTextColumn)?.Binding as Binding) ??
                           ((column as DataGridCheckBoxColumn)?.Binding as Binding) ??
                           ((column as DataGridComboBoxColumn)?.SelectedItemBinding as Binding) ??
                           ((column as DataGridComboBoxColumn)?.SelectedValueBinding as Binding);
-            return binding;
         }
 
         /// <summary>

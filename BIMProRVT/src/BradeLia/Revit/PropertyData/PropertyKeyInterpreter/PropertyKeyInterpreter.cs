@@ -25,8 +25,7 @@ namespace BradeLia.Revit.PropertyData.PropertyKeyInterpreter
             // Types are matched by exact, case-sensitive string; if two groups register the same
             // Type, whichever the set enumerates first wins.
             var definitionType = AvailablePropertyDefintionTypes.FirstOrDefault(x => x.Type == propertyKey.Type);
-            var definition = definitionType?.DefinitionBuilder(propertyKey);
-            return definition;
+            return definitionType?.DefinitionBuilder(propertyKey);
 
         }
         /// <summary>
