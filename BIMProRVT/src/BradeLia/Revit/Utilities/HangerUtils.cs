@@ -102,7 +102,7 @@ namespace BradeLia.Revit.Utilities
             rodInfo = rodInfo ?? fabricationHanger.GetRodInfo();
             var rod1EndPoint = rodInfo.GetRodEndPosition(0);
 
-            var lines = ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetGeometryObjects(fabricationHanger)
+            return ObroLix.HELPERS.GeometryUtils_4_4_2_2.GetGeometryObjects(fabricationHanger)
                 .OfType<Line>()
                 .Where(x => x.Direction.IsParallelTo(XYZ.BasisZ, 1d.ToRadians()))
                 .GroupBy(x => new ValueTuple<double, double>(x.Distance(rod1EndPoint), x.Length))
@@ -111,8 +111,6 @@ namespace BradeLia.Revit.Utilities
                 .Select(x => x.FirstOrDefault(line => line.Length.IsAlmostEqualTo(x.Key.Item2)))
                 .Select(x => x.ToLineSegment())
                 .ToList();
-
-            return lines;
         }
 
 
