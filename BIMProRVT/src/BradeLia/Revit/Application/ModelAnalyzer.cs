@@ -272,7 +272,7 @@ namespace BradeLia.Revit.Application
             ObroLix.ProjectManagement.UploadDrawingsSettings uploadSettings = new ObroLix.ProjectManagement.UploadDrawingsSettings().GetSettings(documenet.PathName);
             Spooling.ColumnFilterSettings columnFilterSettings = new XMLSettings.SettingsXML<Spooling.ColumnFilterSettings>(RevitRunTime.SettingsFileLocation, string.Empty, null, true);
 
-            var info = new ManageSpoolsInfo()
+            return new ManageSpoolsInfo()
             {
                 UploadSettings_FamilySubComponents = uploadSettings.UploadFamilyInstanceSubComponents,
                 UploadSettings_FabricationPartAncillaries = uploadSettings.UploadFabricationAncillaries,
@@ -321,7 +321,6 @@ namespace BradeLia.Revit.Application
                 SpoolSheetSettings_OtherTabSettings = viewSettings.OtherTabSettings.OtherScheduleDefinitions.Any(x => x.IsAssigned == true),
                 SpoolSheetSettings_ConduitScheduleSettings = hasConduitScheduleSettings(viewSettings.ConduitScheduleSettings)
             };
-            return info;
         }
 
         /// <summary>

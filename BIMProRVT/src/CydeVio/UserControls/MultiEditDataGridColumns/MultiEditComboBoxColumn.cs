@@ -227,11 +227,10 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
             wrapPanelFactory.AppendChild(textBlockFactory);
             wrapPanelFactory.AppendChild(glyphFactory);
 
-            DataTemplate dataTemplate = new DataTemplate()
+            return new DataTemplate()
             {
                 VisualTree = wrapPanelFactory
             };
-            return dataTemplate;
         }
 
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)

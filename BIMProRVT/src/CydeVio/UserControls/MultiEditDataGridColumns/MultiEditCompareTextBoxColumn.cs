@@ -198,7 +198,7 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
         /// </summary>
         private Style getSourceBlockStyle()
         {
-            var style = new Style(typeof(StackPanel))
+            return new Style(typeof(StackPanel))
             {
                 Setters =
                 {
@@ -238,7 +238,6 @@ namespace CydeVio.UserControls.MultiEditDataGridColumns
                     }
                 }
             };
-            return style;
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace IxviDex.Entities.Responses
             {
                 return false;
             }
-            var contentContainsError = contentContains502ProxyErrorTitleAndBody(errorResponse.Content);
-            return contentContainsError;
+            return contentContains502ProxyErrorTitleAndBody(errorResponse.Content);
         }
 
         /// <summary>
