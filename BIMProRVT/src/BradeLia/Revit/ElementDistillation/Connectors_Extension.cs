@@ -94,8 +94,7 @@ namespace BradeLia.Revit.ElementDistillation
             {
                 // Create gets the pool and traversable so each connection can be resolved against
                 // pooled elements.
-                var wip = Connectors.GetConnectorsSortedById(element, true).Select(p => ConnectorData_Revit.Create(elementPool, traversable, p)).Where(p => p != null);
-                return wip;
+                return Connectors.GetConnectorsSortedById(element, true).Select(p => ConnectorData_Revit.Create(elementPool, traversable, p)).Where(p => p != null);
             }
 
         }
@@ -116,8 +115,7 @@ namespace BradeLia.Revit.ElementDistillation
 
             IEnumerable<ConnectorData> getRevitConnections()
             {
-                var wip = Connectors.GetConnectorsSortedById(element, true).Select(p => ConnectorData_Revit.Create(elementPool, traversable, p)).Where(p => p != null);
-                return wip.OfType<ConnectorData>();
+                return Connectors.GetConnectorsSortedById(element, true).Select(p => ConnectorData_Revit.Create(elementPool, traversable, p)).Where(p => p != null).OfType<ConnectorData>();
             }
         }
 
