@@ -114,8 +114,7 @@ namespace BradeLia.Revit.ElementDistillation
         internal static string GetPotentiallyDepricatedFamilyParameterName(this KeyDefinition keyDef)
         {
             // A key that is not a shared-parameter key yields null.
-            var x = keyDef as KeyDefinition_SharedParam_BIMPro;
-            return x?.ParameterName;
+            return (keyDef as KeyDefinition_SharedParam_BIMPro)?.ParameterName;
         }
 
         /// <summary>
