@@ -37,7 +37,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="vector">vector</param>
         /// <param name="other">vector to compare to</param>
         /// <param name="tolerance">absolute tolerance</param>
-        internal static bool IsAlmostEqualTo_Point(this Vector3 vector, Vector3 other, double tolerance = 1.0 / 32 / 12)
+        internal static bool IsAlmostEqualTo_Point(this Vector3 vector, Vector3 other, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             var delta = Vector3.Abs(vector - other);
             return delta.X.IsLessThanEqualTo((float)tolerance, 1e-3)
@@ -51,7 +51,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="pointToMeasurFrom">point to measure the distance from</param>
         /// <param name="other">vector to compare to</param>
         /// <param name="tolerance">absolute tolerance</param>
-        public static bool IsSameDistanceTo(this Vector3 xyz, Vector3 pointToMeasurFrom, Vector3 other, double tolerance = 1.0 / 32 / 12)
+        public static bool IsSameDistanceTo(this Vector3 xyz, Vector3 pointToMeasurFrom, Vector3 other, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             var delta = System.Math.Abs(xyz.DistanceTo(pointToMeasurFrom) - other.DistanceTo(pointToMeasurFrom));
             return delta.IsLessThan((float)tolerance, 1e-3);
@@ -64,7 +64,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="other">vector to compare to</param>
         /// <param name="direction">direction to measure distance in</param>
         /// <param name="tolerance">absolute tolerance</param>
-        public static bool IsSameDistanceTo(this Vector3 xyz, Vector3 pointToMeasurFrom, Vector3 other, Vector3 direction, double tolerance = 1.0 / 32 / 12)
+        public static bool IsSameDistanceTo(this Vector3 xyz, Vector3 pointToMeasurFrom, Vector3 other, Vector3 direction, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             var delta = System.Math.Abs(xyz.DistanceTo(pointToMeasurFrom, direction) - other.DistanceTo(pointToMeasurFrom, direction));
             return delta.IsLessThan((float)tolerance);
@@ -75,7 +75,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="point">vector</param>
         /// <param name="infiniteLine">infinite line</param>
         /// <param name="tolerance">absolute tolerance</param>
-        public static bool IsCollinearTo(this Vector3 point, InfiniteLine infiniteLine, double tolerance = 1.0 / 32 / 12)
+        public static bool IsCollinearTo(this Vector3 point, InfiniteLine infiniteLine, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             return point.IsOnLine_Infinite(infiniteLine, tolerance);
         }
@@ -85,7 +85,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="point">vector</param>
         /// <param name="infiniteLine">infinite line</param>
         /// <param name="tolerance">absolute tolerance</param>
-        internal static bool IsOnLine_Infinite(this Vector3 point, InfiniteLine infiniteLine, double tolerance = 1.0 / 32 / 12)
+        internal static bool IsOnLine_Infinite(this Vector3 point, InfiniteLine infiniteLine, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             return new Vector3(0, 0, 0).IsAlmostEqualTo_Point(point - point.ProjectOnto(infiniteLine.Direction, infiniteLine.Origin), tolerance);
         }
@@ -95,7 +95,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="point">vector</param>
         /// <param name="lineSegment">line segment</param>
         /// <param name="tolerance">absolute tolerance</param>
-        internal static bool IsOnLine_Segment(this Vector3 point, LineSegment lineSegment, double tolerance = 1.0 / 32 / 12)
+        internal static bool IsOnLine_Segment(this Vector3 point, LineSegment lineSegment, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             var dir = new InfiniteLine(lineSegment.Start, lineSegment.Start.DirectionTo(lineSegment.End));
             return point.IsCollinearTo(dir, tolerance) && point.IsBetweenPoints(lineSegment.Start, lineSegment.End, tolerance);
@@ -107,7 +107,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="point1">vector 1</param>
         /// <param name="point2">vector 2</param>
         /// <param name="tolerance">absolute tolerance</param>
-        public static bool IsBetweenPoints(this Vector3 xyz, Vector3 point1, Vector3 point2, double tolerance = 1.0 / 32 / 12)
+        public static bool IsBetweenPoints(this Vector3 xyz, Vector3 point1, Vector3 point2, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             return xyz.IsBetweenPoints(point1, point2, point1.DirectionTo(point2), tolerance);
         }
@@ -119,7 +119,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="point2">vector 2</param>
         /// <param name="direction">direction to measure distance in</param>
         /// <param name="tolerance">absolute tolerance</param>
-        public static bool IsBetweenPoints(this Vector3 xyz, Vector3 point1, Vector3 point2, Vector3 direction, double tolerance = 1.0 / 32 / 12)
+        public static bool IsBetweenPoints(this Vector3 xyz, Vector3 point1, Vector3 point2, Vector3 direction, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             if (xyz.IsAlmostEqualTo_Point(point1, tolerance) || xyz.IsAlmostEqualTo_Point(point2, tolerance))
             {
@@ -164,7 +164,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="equalityTolerance">absolute tolerance for checking whether two vectors are equal</param>
         public static bool IsParallelAndNotEqualTo(this Vector3 xyz, Vector3 other,
                                                    double parallelTolerance = 0.0017453292519943296,
-                                                   double equalityTolerance = 1.0 / 32 / 12)
+                                                   double equalityTolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             return xyz.IsParallelTo(other, parallelTolerance) && !xyz.IsAlmostEqualTo_Direction(other, equalityTolerance);
         }
@@ -184,7 +184,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="direction">direction</param>
         /// <param name="other">direction to compare to</param>
         /// <param name="tolerance">absolute tolerance</param>
-        public static bool IsAlmostEqualTo_Direction(this Vector3 direction, Vector3 other, double tolerance = 1.0 / 32 / 12)
+        public static bool IsAlmostEqualTo_Direction(this Vector3 direction, Vector3 other, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             return direction.Normalize().IsAlmostEqualTo_Point(other.Normalize(), tolerance);
         }
@@ -194,7 +194,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="direction">input direction</param>
         /// <param name="tolerance">Tolerance</param>
         /// <returns>Number of project basis axes the input direction is orthogonal to</returns>
-        public static int OrthogonalProjectBasisCount(this Vector3 direction, double tolerance = 1.0 / 32 / 12)
+        public static int OrthogonalProjectBasisCount(this Vector3 direction, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             return (direction.IsOrthogonalTo(Vector3.UnitX, tolerance) ? 1 : 0)
                  + (direction.IsOrthogonalTo(Vector3.UnitY, tolerance) ? 1 : 0)
@@ -208,7 +208,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="tolerance">Tolerance</param>
         /// <returns>True if direction is orthogonal to any axis, else false
         /// </returns>
-        public static bool IsOrthogonalTo_AnyProjectBasis(this Vector3 direction, double tolerance = 1.0 / 32 / 12)
+        public static bool IsOrthogonalTo_AnyProjectBasis(this Vector3 direction, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             return direction.IsOrthogonalTo(Vector3.UnitX, tolerance)
                  || direction.IsOrthogonalTo(Vector3.UnitY, tolerance)

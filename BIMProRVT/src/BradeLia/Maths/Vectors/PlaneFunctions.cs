@@ -1,3 +1,4 @@
+using BradeLia.Maths.Geometry;
 using System;
 using System.Numerics;
 
@@ -91,7 +92,7 @@ namespace BradeLia.Maths.Vectors
         /// <param name="xyz">vector</param>
         /// <param name="plane">plane</param>
         /// <param name="tolerance">If the vector's distance to the plane is smaller than this value, it's considered on the plane</param>
-        internal static bool IsOnPlane(this Vector3 xyz, Plane plane, double tolerance = 1.0 / 32 / 12)
+        internal static bool IsOnPlane(this Vector3 xyz, Plane plane, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
         {
             return Math.Abs(VectorFunctions.DotProduct(plane.Origin() - xyz, plane.Normal)) <= tolerance;
         }
