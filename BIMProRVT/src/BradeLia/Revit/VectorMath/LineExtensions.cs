@@ -109,7 +109,7 @@ namespace BradeLia.Revit.VectorMath
         {
             // Endpoints closer than 0.0026041666666666665 feet (1/384 ft, 1/32 inch) give null
             // rather than a Revit exception for a line that is too short.
-            if (start.DistanceTo(end) <= 0.0026041666666666665) return null;
+            if (start.DistanceTo(end) <= GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch) return null;
             return Line.CreateBound(start, end);
         }
 

@@ -78,12 +78,12 @@ namespace BradeLia.Revit.VectorMath
 		{
 			// The same default distance tolerance is used throughout this class. It is compared
 			// against distances in the model's length units.
-			return BradeLia.Maths.Vectors.LogicalFunctions.IsSameDistanceTo(AsVector3(xyz), AsVector3(pointToMeasurFrom), AsVector3(other), 0.002604166666666666666666666667);
+			return BradeLia.Maths.Vectors.LogicalFunctions.IsSameDistanceTo(AsVector3(xyz), AsVector3(pointToMeasurFrom), AsVector3(other), GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch);
 		}
 
 		public static bool IsSameDistanceTo(this XYZ xyz, XYZ pointToMeasurFrom, XYZ other, XYZ direction)
 		{
-			return BradeLia.Maths.Vectors.LogicalFunctions.IsSameDistanceTo(AsVector3(xyz), AsVector3(pointToMeasurFrom), AsVector3(other), AsVector3(direction), 0.002604166666666666666666666667);
+			return BradeLia.Maths.Vectors.LogicalFunctions.IsSameDistanceTo(AsVector3(xyz), AsVector3(pointToMeasurFrom), AsVector3(other), AsVector3(direction), GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch);
 		}
 
 		/// <summary>
@@ -286,7 +286,7 @@ namespace BradeLia.Revit.VectorMath
 		{
 			return coordinate.AsVector3().ProjectOnto(line.Direction.AsVector3(), line.Origin.AsVector3()).AsXYZ();
 		}
-		public static bool IsOnLine(this XYZ xyz, Line line, double tolerance = 0.002604166666666666666666666667)
+		public static bool IsOnLine(this XYZ xyz, Line line, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
 		{
 			return LogicalFunctions.IsOnLine_Infinite(xyz.AsVector3(), new InfiniteLine(line.Origin.AsVector3(), line.Direction.AsVector3()), tolerance);
 		}
@@ -296,7 +296,7 @@ namespace BradeLia.Revit.VectorMath
 			// Converts the Length to decimal feet before using the double overload.
 			return xyz.IsOnLineBound(line, tolerance[LengthUnits.DecimalFeet]);
 		}
-		public static bool IsOnLineBound(this XYZ xyz, Line line, double tolerance = 0.002604166666666666666666666667)
+		public static bool IsOnLineBound(this XYZ xyz, Line line, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
 		{
 			// Both tests must pass. An unbound line passes the end-point test automatically, so
 			// only distance from the infinite line matters for it.
@@ -318,7 +318,7 @@ namespace BradeLia.Revit.VectorMath
 			return xyz.AsVector3().IsBetweenPoints(line.GetEndPoint(0).AsVector3(), line.GetEndPoint(1).AsVector3(), tolerance);
 		}
 
-		public static bool IsOnPlane(this XYZ xyz, Autodesk.Revit.DB.Plane plane, double tolerance = 0.002604166666666666666666666667)
+		public static bool IsOnPlane(this XYZ xyz, Autodesk.Revit.DB.Plane plane, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
 		{
 			return xyz.AsVector3().IsOnPlane(plane.AsNumericsPlane(), tolerance);
 		}
@@ -363,7 +363,7 @@ namespace BradeLia.Revit.VectorMath
 			return xyz.AsVector3().IsParallelTo(other.AsVector3(), tolerance);
 		}
 
-		public static bool IsOrthogonalTo(this XYZ xyz, XYZ other, double tolerance = 0.002604166666666666666666666667)
+		public static bool IsOrthogonalTo(this XYZ xyz, XYZ other, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
 		{
 			return xyz.AsVector3().IsOrthogonalTo(other.AsVector3(), tolerance);
 		}
@@ -405,11 +405,11 @@ namespace BradeLia.Revit.VectorMath
 			return xyz.AsVector3().GetNearestParallelDirection(other.AsVector3()).AsXYZ();
 		}
 
-		public static int OrthogonalProjectBasisCount(this XYZ direction,double tolerance = 0.002604166666666666666666666667)
+		public static int OrthogonalProjectBasisCount(this XYZ direction,double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
 		{
 			return direction.AsVector3().OrthogonalProjectBasisCount(tolerance);
 		}
-		public static bool IsOrthogonalTo_AnyProjectBasis(this XYZ direction, double tolerance = 0.002604166666666666666666666667)
+		public static bool IsOrthogonalTo_AnyProjectBasis(this XYZ direction, double tolerance = GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
 		{
 			return direction.AsVector3().IsOrthogonalTo_AnyProjectBasis(tolerance);
 		}
