@@ -32,8 +32,8 @@ namespace BradeLia.Revit.VectorMath
 		/// </summary>
 		public static Numerics.Vector3 AsVector3Transformed(this Autodesk.Revit.DB.XYZ xyz, System.Func<XYZ, (double x, double y, double z)> transform, int precision = 9)
 		{
-			var tt = transform(xyz);
-			return new System.Numerics.Vector3((float)System.Math.Round(tt.x, precision), (float)System.Math.Round(tt.y, precision), (float)System.Math.Round(tt.z, precision));
+			var coordinates = transform(xyz);
+			return new System.Numerics.Vector3((float)System.Math.Round(coordinates.x, precision), (float)System.Math.Round(coordinates.y, precision), (float)System.Math.Round(coordinates.z, precision));
 		}
 
 		/// <summary>
