@@ -599,10 +599,10 @@ namespace BradeLia.Revit.Controllers
         public void ResetIsolate()
         {
             if ((UiDoc?.Document == null) || !ElementIdentification.IsValidAndExists(this.OriginalViewId, UiDoc?.Document)) { return; }
-            var tmp = this.OriginalView?.TemporaryViewModes;
+            var temporaryViewModes = this.OriginalView?.TemporaryViewModes;
             wrapInTransaction(() =>
             {
-                tmp?.DeactivateMode(TemporaryViewMode.TemporaryHideIsolate);
+                temporaryViewModes?.DeactivateMode(TemporaryViewMode.TemporaryHideIsolate);
             }, "Clear Temporary Isolate");
         }
 
