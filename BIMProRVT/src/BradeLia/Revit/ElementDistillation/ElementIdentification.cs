@@ -31,15 +31,15 @@ namespace BradeLia.Revit.ElementDistillation
 			// keys must be used by the element type lookup that reads them.
 			Dictionary<string, string> customParams = new Dictionary<string, string>();
 
-			Parameter param = element.get_Parameter(SysQue.SysCopyright.GUID);
-			if (param != null)
+			Parameter copyrightParam = element.get_Parameter(SysQue.SysCopyright.GUID);
+			if (copyrightParam != null)
 			{
-				customParams.Add(SysQue.SysCopyright.GUID.ToString(), param.AsString());
+				customParams.Add(SysQue.SysCopyright.GUID.ToString(), copyrightParam.AsString());
 			}
-			Parameter param1 = element.get_Parameter(Quaretix.VicDescriptionBom.GUID);
-			if (param1 != null)
+			Parameter descriptionBomParam = element.get_Parameter(Quaretix.VicDescriptionBom.GUID);
+			if (descriptionBomParam != null)
 			{
-				customParams.Add(Quaretix.VicDescriptionBom.GUID.ToString(), param1.AsString());
+				customParams.Add(Quaretix.VicDescriptionBom.GUID.ToString(), descriptionBomParam.AsString());
 			}
 			// An element without a category, or with an invalid one, gives an empty category name
 			// rather than an enum name.
@@ -49,27 +49,27 @@ namespace BradeLia.Revit.ElementDistillation
 			ElementType type = element.Document.GetElement(element.GetTypeId()) as ElementType;
 			if (type != null)
 			{
-				Parameter paramBuiltIn1 = type.get_Parameter(BuiltInParameter.ALL_MODEL_MANUFACTURER);
-				if (paramBuiltIn1 != null)
+				Parameter manufacturerParam = type.get_Parameter(BuiltInParameter.ALL_MODEL_MANUFACTURER);
+				if (manufacturerParam != null)
 				{
-					customParams.Add(BuiltInParameter.ALL_MODEL_MANUFACTURER.ToString(), paramBuiltIn1.AsString());
+					customParams.Add(BuiltInParameter.ALL_MODEL_MANUFACTURER.ToString(), manufacturerParam.AsString());
 				}
-				Parameter paramBuiltIn2 = type.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL);
-				if (paramBuiltIn2 != null)
+				Parameter modelParam = type.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL);
+				if (modelParam != null)
 				{
-					customParams.Add(BuiltInParameter.ALL_MODEL_MODEL.ToString(), paramBuiltIn2.AsString());
+					customParams.Add(BuiltInParameter.ALL_MODEL_MODEL.ToString(), modelParam.AsString());
 				}
 				// Looking a parameter up by name is case-sensitive, so the text must match the
 				// shared parameter name exactly.
-				Parameter param2 = type.LookupParameter("Vic_Version"); // From Vic_Parameters shared parameter file; is a case sensitive parameter name
-				if (param2 != null)
+				Parameter versionParam = type.LookupParameter("Vic_Version"); // From Vic_Parameters shared parameter file; is a case sensitive parameter name
+				if (versionParam != null)
 				{
-					customParams.Add("Vic_Version", param2.AsString());
+					customParams.Add("Vic_Version", versionParam.AsString());
 				}
-				Parameter param3 = type.LookupParameter("Product data url"); // From Vic_Parameters shared parameter file; is a case sensitive parameter name
-				if (param3 != null)
+				Parameter productDataUrlParam = type.LookupParameter("Product data url"); // From Vic_Parameters shared parameter file; is a case sensitive parameter name
+				if (productDataUrlParam != null)
 				{
-					customParams.Add("Product data url", param3.AsString());
+					customParams.Add("Product data url", productDataUrlParam.AsString());
 				}
 				Guid vicCodePlumbingGUID = new Guid("fdd52cc7-b368-4e20-a982-efa3d89f7c4d");
 				Parameter codeTypeParam = type.get_Parameter(vicCodePlumbingGUID); // From Vic_Parameters shared parameter file
