@@ -34,17 +34,17 @@ namespace BradeLia.Revit.Extensions
         /// </summary>
         internal static int UseChecked(long elementId)
         {
-            int x = 0;
+            int result = 0;
             try
             {
-                x = checked((int)elementId);
+                result = checked((int)elementId);
             }
             catch (OverflowException ex)
             {
                 Log.Instance.Error(ex.Message);
             }
 
-            return x;
+            return result;
         }
     }
 }
