@@ -57,15 +57,15 @@ namespace CalviRex.Services
 
             var timer = System.Diagnostics.Stopwatch.StartNew();
 
-            var x = await postAllPackages(batch);
+            var response = await postAllPackages(batch);
 
             timer.Stop();
 
-            x.TimeSpent = timer.ElapsedMilliseconds;
+            response.TimeSpent = timer.ElapsedMilliseconds;
 
             ServiceProcessingFinished?.Invoke(this, new BatchProcessingFinishedEventArgs(batch.Id, timer.ElapsedMilliseconds));
 
-            return x;
+            return response;
         }
         private async Task<BatchResponse> postAllPackages(BatchDataMessage batch)
         {
