@@ -203,21 +203,21 @@ namespace ObroLix.BRADELIA.WPF.Controls
 				// command when there is no second-to-last tracker.
 				var commandToSend = CommandStack.SecondToLastTracker?.Command ?? CommandStack.LastCommand;
 
-				var product = CommandStack.LastCommand?.ProductPrefix ?? BradeLiaProducts.ApplicationProduct.Prefix;
+				var productPrefix = CommandStack.LastCommand?.ProductPrefix ?? BradeLiaProducts.ApplicationProduct.Prefix;
 				var category = "Feedback";
 				var action = 1;
 				var label = SendPostiveFeedback == true ? "Positive" : "Negative";
 				var comment = txtBox_FeedBack.Text;
 				var value = "0";
-				var metadata1 = label;
-				var metadata2 = commandToSend?.Name ?? CommandStack.LastCommand?.Name ?? "";
-				var metadata3 = commandToSend?.SubGroup ?? CommandStack.LastCommand?.SubGroup ?? "";
-				var metadata4 = CommandStack.LastCommand?.Product ?? BradeLiaProducts.ApplicationProduct.Name;
-				var metadata5 = commandToSend?.ModelName ?? CommandStack.LastCommand?.ModelName ?? "";
+				var feedbackResult = label;
+				var commandName = commandToSend?.Name ?? CommandStack.LastCommand?.Name ?? "";
+				var subgroup = commandToSend?.SubGroup ?? CommandStack.LastCommand?.SubGroup ?? "";
+				var productName = CommandStack.LastCommand?.Product ?? BradeLiaProducts.ApplicationProduct.Name;
+				var modelName = commandToSend?.ModelName ?? CommandStack.LastCommand?.ModelName ?? "";
 				// With no command available, the model year falls back to the application year.
-				var metadata6 = commandToSend?.ModelYear ?? CommandStack.LastCommand?.ModelYear ?? Log.ApplicationYear;
+				var modelYear = commandToSend?.ModelYear ?? CommandStack.LastCommand?.ModelYear ?? Log.ApplicationYear;
 
-				ChurnZeroClient.PostEvent(product, category, action, comment, value, metadata1, metadata2, metadata4, metadata3, metadata5, metadata6);
+				ChurnZeroClient.PostEvent(productPrefix, category, action, comment, value, feedbackResult, commandName, productName, subgroup, modelName, modelYear);
 			}
 			catch (Exception)
 			{
