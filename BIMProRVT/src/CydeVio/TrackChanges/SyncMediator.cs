@@ -109,7 +109,7 @@ namespace CydeVio.TrackChanges
             targetTable.TableName = targetTableName;
             // Target is stored as a copy, while SetSourceTable stores the passed table itself.
             this.Sync_TargetTable = (TrackedTable)targetTable.Copy();
-            this.SyncedTable = new TrackedTable( targetTable, ((string)targetTable.Tracked_PrimaryKeyColumn.ColumnName), tableName: syncedTableName, status: TrackedStatus.Unmodified);
+            this.SyncedTable = new TrackedTable( targetTable, targetTable.Tracked_PrimaryKeyColumn.ColumnName, tableName: syncedTableName, status: TrackedStatus.Unmodified);
 
             Tables.Add(Sync_TargetTable);
             Tables.Add(SyncedTable);
@@ -136,7 +136,7 @@ namespace CydeVio.TrackChanges
             // Synced is rebuilt from the current target so results from the old source are
             // discarded.
             if (TableIsValid(Sync_TargetTable))
-                this.SyncedTable = new TrackedTable((TrackedTable)Sync_TargetTable.Copy(), ((string)Sync_TargetTable.Tracked_PrimaryKeyColumn.ColumnName), tableName: syncedTableName, status: TrackedStatus.Unmodified);
+                this.SyncedTable = new TrackedTable((TrackedTable)Sync_TargetTable.Copy(), Sync_TargetTable.Tracked_PrimaryKeyColumn.ColumnName, tableName: syncedTableName, status: TrackedStatus.Unmodified);
 
             Tables.Add(Sync_SourceTable);
             if (SyncedTable != null)
@@ -213,7 +213,7 @@ namespace CydeVio.TrackChanges
             var syncableRows = SyncedTable.Tracked_Rows.Where(x => !(x.TrackedStatus == TrackedStatus.Unsyncable));
             // Only columns that exist in both Synced and Source are copied; other target columns
             // keep their values.
-            var sourceTablecolumnNames = ((System.Data.DataColumnCollection)SyncedTable.Columns).Cast<DataColumn>().Where(x => Sync_SourceTable.Columns.Contains(x.ColumnName)).Select(x => x.ColumnName); //We only need to update the columns that are in both sources.
+            var sourceTablecolumnNames = SyncedTable.Columns.Cast<DataColumn>().Where(x => Sync_SourceTable.Columns.Contains(x.ColumnName)).Select(x => x.ColumnName); //We only need to update the columns that are in both sources.
 
             foreach(var row in syncableRows)
             {
