@@ -385,29 +385,29 @@ public class PackageData
 
 		foreach (var draws in drawsList)
 		{
-			var ret = await RestRequests.PostDrawings(this.ApiUrl, packageId, draws, "revit", cancelationToken);
+			var chunkResponse = await RestRequests.PostDrawings(this.ApiUrl, packageId, draws, "revit", cancelationToken);
 			// A null result from a chunk is skipped, so a batch whose requests all return null
 			// leaves the merged response null and is treated as a failure.
-			if(ret is not null)
+			if(chunkResponse is not null)
 			{
 				if(drawingResponse == null)
 				{
-					drawingResponse = ret;
+					drawingResponse = chunkResponse;
 				}
 				else
 				{
 					// The merged response takes the status code of the latest failing chunk, and
 					// error texts are joined with newlines. Data from failed chunks is dropped.
-					if(ret.StatusCode != System.Net.HttpStatusCode.OK)
+					if(chunkResponse.StatusCode != System.Net.HttpStatusCode.OK)
 					{
-						drawingResponse.StatusCode = ret.StatusCode;
+						drawingResponse.StatusCode = chunkResponse.StatusCode;
 						if (string.IsNullOrWhiteSpace(drawingResponse.ErrorMessage))
 						{
-							drawingResponse.ErrorMessage = ret.ErrorMessage;
+							drawingResponse.ErrorMessage = chunkResponse.ErrorMessage;
 						}
 						else
 						{
-							drawingResponse.ErrorMessage += "\n" + ret.ErrorMessage;
+							drawingResponse.ErrorMessage += "\n" + chunkResponse.ErrorMessage;
 						}
 
 					}
@@ -415,7 +415,7 @@ public class PackageData
 					{
 						// Data from successful chunks is appended, so the merged Data holds every
 						// saved drawing from every chunk.
-						drawingResponse.Data.AddRange(ret.Data);
+						drawingResponse.Data.AddRange(chunkResponse.Data);
 					}
 				}
 			}
@@ -988,11 +988,11 @@ public class PackageData
 		bool lastBatchFullShort = true;
 		// Objects are grouped by DrawingName so that one drawing's items always travel in the same
 		// request; a group is never split across batches.
-		foreach (var op in fabProObjects.GroupBy(f => f.DrawingName))
+		foreach (var drawingGroup in fabProObjects.GroupBy(f => f.DrawingName))
 		{
 			// A group at or above the limit gets a batch of its own, so a single batch can exceed
 			// the limit. Example: a group of 200 becomes one batch of 200.
-			if (op.Count() >= length)
+			if (drawingGroup.Count() >= length)
 			{
 				lastBatchFullShort = true; // force this large batch to create its own package
 			}
@@ -1000,7 +1000,7 @@ public class PackageData
 			{
 				// A group is appended to the open batch only while the sum stays within the limit.
 				// Example with length 150: groups of 100, 40 and 30 give batches of 140 and 30.
-				lastBatchFullShort = op.Count() + lastBatch.Count() > length;   // would we overflow if we added the whole drawing ??
+				lastBatchFullShort = drawingGroup.Count() + lastBatch.Count() > length;   // would we overflow if we added the whole drawing ??
 			}
 			
 			// The open batch is closed only when it holds items; this keeps an oversized first
@@ -1011,7 +1011,7 @@ public class PackageData
 				lastBatch = new List<FabProDataMessage>();
 			}
 
-			lastBatch.AddRange(op);
+			lastBatch.AddRange(drawingGroup);
 		}
 
 		// The last open batch is flushed after the loop; empty input gives an empty list, so no
@@ -1036,15 +1036,15 @@ public class PackageData
 		bool lastBatchFullShort = true;
 		// Same drawing-grouped batching as the fab pro split: batches stay at or below the limit
 		// unless a single drawing's group is larger.
-		foreach (var op in conduitBendData.GroupBy(f => f.DrawingName))
+		foreach (var drawingGroup in conduitBendData.GroupBy(f => f.DrawingName))
 		{
-			if (op.Count() >= length)
+			if (drawingGroup.Count() >= length)
 			{
 				lastBatchFullShort = true; // force this large batch to create its own package
 			}
 			else
 			{
-				lastBatchFullShort = op.Count() + lastBatch.Count() > length;   // would we overflow if we added the whole drawing ??
+				lastBatchFullShort = drawingGroup.Count() + lastBatch.Count() > length;   // would we overflow if we added the whole drawing ??
 			}
 
 			if (lastBatchFullShort && lastBatch.Any())
@@ -1053,7 +1053,7 @@ public class PackageData
 				lastBatch = new List<ConduitDataMessage>();
 			}
 
-			lastBatch.AddRange(op);
+			lastBatch.AddRange(drawingGroup);
 		}
 		if (lastBatch.Any())
 		{
