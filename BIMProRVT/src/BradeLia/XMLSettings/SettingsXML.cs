@@ -84,12 +84,12 @@ namespace BradeLia.XMLSettings
             // The model file wins. With neither flag set the name is null, the write fails inside
             // its try, and the user sees the box below.
             var fileName = IsModelSpecific ? FilePath_ModelSpecific : IsGeneric ? FilePath_Generic : null;
-            var res = SerializeToXML(fileName);
+            var saved = SerializeToXML(fileName);
 
-            if (!res)
+            if (!saved)
                 System.Windows.MessageBox.Show($"Failed writing to: {fileName}{Environment.NewLine}Please check that this file is not read-only or in use by another process.", "Error - Settings not saved.");
 
-            return res;
+            return saved;
         }
 
         public bool IsFileInUse(string filePathName)
