@@ -32,25 +32,25 @@ namespace ObroLix.Spools.Views
 			try
 			{
 				failedIds = new List<ElementId>();
-				IEnumerable<FabProObject_Revit> source = from p in newObjects.OfType<FabProObject_Revit>()
+				IEnumerable<FabProObject_Revit> cutObjects = from p in newObjects.OfType<FabProObject_Revit>()
 				where p.ObjectType == BradeLia.Common.Enumerations.ObjectType.Cut
 				select p;
-				IEnumerable<FabProObject_Revit> source2 = from p in newObjects.OfType<FabProObject_Revit>()
+				IEnumerable<FabProObject_Revit> hangerObjects = from p in newObjects.OfType<FabProObject_Revit>()
 				where p.ObjectType == BradeLia.Common.Enumerations.ObjectType.Hanger
 				select p;
-				IEnumerable<FabProObject_Revit> source3 = from p in newObjects.OfType<FabProObject_Revit>()
+				IEnumerable<FabProObject_Revit> jointObjects = from p in newObjects.OfType<FabProObject_Revit>()
 				where p.ObjectType == BradeLia.Common.Enumerations.ObjectType.Joint
 				select p;
 				// Only the material set is materialized here; the other three are deferred queries
 				// that filter newObjects again each time they are enumerated.
-				IEnumerable<FabProObject_Revit> source4 = (from p in newObjects.OfType<FabProObject_Revit>()
+				IEnumerable<FabProObject_Revit> materialObjects = (from p in newObjects.OfType<FabProObject_Revit>()
 				where p.ObjectType == BradeLia.Common.Enumerations.ObjectType.Material
 				select p).ToList();
 				// With BOM grouping, cuts are grouped by straightness, and materials by
 				// IsFabProCut under the three treat-as-cut settings.
 				if (settings.GroupBom)
 				{
-					foreach (FabProObject_Revit item in source)
+					foreach (FabProObject_Revit item in cutObjects)
 					{
 						if (item.ObjectType == BradeLia.Common.Enumerations.ObjectType.Cut)
 						{
@@ -68,16 +68,16 @@ namespace ObroLix.Spools.Views
 							}
 						}
 					}
-					foreach (FabProObject_Revit item2 in source4)
+					foreach (FabProObject_Revit materialObject in materialObjects)
 					{
-						if (item2.ObjectType != BradeLia.Common.Enumerations.ObjectType.Material)
+						if (materialObject.ObjectType != BradeLia.Common.Enumerations.ObjectType.Material)
 						{
 							continue;
 						}
-						Parameter parameter2 = item2.BimProElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.m_bom_group.GUID);
+						Parameter parameter2 = materialObject.BimProElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.m_bom_group.GUID);
 						if (parameter2 != null && !parameter2.IsReadOnly)
 						{
-							if (item2.BimProElement.IsFabProCut(settings.TreatNonBoughtOutCapsAsCuts, settings.TreatNonBoughtOutNipplesAsCuts, settings.TreatNonBoughtOutOLetsAsCuts))
+							if (materialObject.BimProElement.IsFabProCut(settings.TreatNonBoughtOutCapsAsCuts, settings.TreatNonBoughtOutNipplesAsCuts, settings.TreatNonBoughtOutOLetsAsCuts))
 							{
 								parameter2.Set("Piping");
 							}
@@ -90,34 +90,34 @@ namespace ObroLix.Spools.Views
 				}
 				// Distinct is needed because several FabProObjects can share one element, and each
 				// element's status and spool name should be written once.
-				foreach (BIMProElement_Revit item3 in newObjects.Select((FabProObject p) => p.BimProElement).OfType<BIMProElement_Revit>().Distinct())
+				foreach (BIMProElement_Revit bimProElement in newObjects.Select((FabProObject p) => p.BimProElement).OfType<BIMProElement_Revit>().Distinct())
 				{
-					Parameter parameter3 = item3.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpStatus.GUID);
+					Parameter statusParameter = bimProElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpStatus.GUID);
 					// Status reads "Spooled" only while the element belongs to an assembly;
 					// otherwise it is reset to an empty string.
-					if (item3.Element.AssemblyInstanceId != ElementId.InvalidElementId)
+					if (bimProElement.Element.AssemblyInstanceId != ElementId.InvalidElementId)
 					{
-						if (parameter3 != null && !parameter3.IsReadOnly)
+						if (statusParameter != null && !statusParameter.IsReadOnly)
 						{
-							parameter3.Set("Spooled");
+							statusParameter.Set("Spooled");
 						}
 					}
-					else if (parameter3 != null && !parameter3.IsReadOnly)
+					else if (statusParameter != null && !statusParameter.IsReadOnly)
 					{
-						parameter3.Set(string.Empty);
+						statusParameter.Set(string.Empty);
 					}
 					// Spool name is written only on fabrication parts; other element kinds keep
 					// only the status parameter.
-					FabricationPart val = item3.Element as FabricationPart;
-					if (val != null)
+					FabricationPart fabricationPart = bimProElement.Element as FabricationPart;
+					if (fabricationPart != null)
 					{
-						val.SpoolName = spoolName;
+						fabricationPart.SpoolName = spoolName;
 					}
 				}
-				SpoolSheet.SetCutParameters(source.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
-				SpoolSheet.SetMaterialParameters(source4.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
-				SpoolSheet.SetHangerParameters(source2.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
-				SpoolSheet.SetJointParameters(source3.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
+				SpoolSheet.SetCutParameters(cutObjects.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
+				SpoolSheet.SetMaterialParameters(materialObjects.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
+				SpoolSheet.SetHangerParameters(hangerObjects.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
+				SpoolSheet.SetJointParameters(jointObjects.Cast<FabProObject_Revit>(), overrideExistingValues: true, ref failedIds);
 				// Objects already on the spool are passed apart from the new ones; Except uses the
 				// objects' own equality and also drops duplicates.
 				SpoolSheet.SetNodeTagNumbers(objects.Except(newObjects), newObjects, settings.GroupBom, settings.SortBom, settings.BomSortOrder, settings.TreatNonBoughtOutCapsAsCuts, settings.TreatNonBoughtOutNipplesAsCuts, settings.TreatNonBoughtOutOLetsAsCuts, overrideExistingValues: false, settings.JointTagRule, settings.NodeTagNumberingApproach);
@@ -125,19 +125,19 @@ namespace ObroLix.Spools.Views
 				{
 					// Joints take their display flag from JointDataElement, while all other kinds
 					// take it from BimProElement.
-					BIMProElement_Revit bIMProElement_Revit = ((newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Joint) ? (newObject.JointDataElement as BIMProElement_Revit) : (newObject.BimProElement as BIMProElement_Revit));
-					Parameter parameter4 = null;
+					BIMProElement_Revit displayElement = ((newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Joint) ? (newObject.JointDataElement as BIMProElement_Revit) : (newObject.BimProElement as BIMProElement_Revit));
+					Parameter displayParameter = null;
 					if (newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Cut)
 					{
-						parameter4 = bIMProElement_Revit.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayCutsheet.GUID);
+						displayParameter = displayElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayCutsheet.GUID);
 					}
 					else if (newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Material)
 					{
-						parameter4 = bIMProElement_Revit.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayBom.GUID);
+						displayParameter = displayElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayBom.GUID);
 					}
 					else if (newObject.ObjectType == BradeLia.Common.Enumerations.ObjectType.Hanger)
 					{
-						parameter4 = bIMProElement_Revit.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayHangerBom.GUID);
+						displayParameter = displayElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayHangerBom.GUID);
 					}
 					else
 					{
@@ -151,12 +151,12 @@ namespace ObroLix.Spools.Views
 						{
 							continue;
 						}
-						parameter4 = bIMProElement_Revit.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayJoint.GUID);
+						displayParameter = displayElement.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDisplayJoint.GUID);
 					}
-					if (parameter4 != null && !parameter4.IsReadOnly)
+					if (displayParameter != null && !displayParameter.IsReadOnly)
 					{
 						// Display flags are only switched on (1) here and never cleared.
-						parameter4.Set(1);
+						displayParameter.Set(1);
 					}
 				}
 			}
@@ -262,50 +262,50 @@ namespace ObroLix.Spools.Views
 		{
 			try
 			{
-				bool flag = false;
+				bool hasNodeTags = false;
 				ViewCreationElevationSetting viewCreationElevationSetting = setting as ViewCreationElevationSetting;
 				if (viewCreationElevationSetting != null && viewCreationElevationSetting.HasNodeTags)
 				{
-					flag = true;
+					hasNodeTags = true;
 				}
 				else
 				{
 					ViewCreationIsometricSetting viewCreationIsometricSetting = setting as ViewCreationIsometricSetting;
 					if (viewCreationIsometricSetting != null && viewCreationIsometricSetting.HasNodeTags)
 					{
-						flag = true;
+						hasNodeTags = true;
 					}
 					else
 					{
 						ViewCreationPlanSetting viewCreationPlanSetting = setting as ViewCreationPlanSetting;
 						if (viewCreationPlanSetting != null && viewCreationPlanSetting.HasNodeTags)
 						{
-							flag = true;
+							hasNodeTags = true;
 						}
 					}
 				}
 				// Only the three known setting kinds can enable node tags; any other setting
 				// leaves the view untouched.
-				if (!flag)
+				if (!hasNodeTags)
 				{
 					return;
 				}
-				List<IndependentTag> list = getExistingNodeTags(bimproView);
-				List<FamilySymbolSize> list2 = new List<FamilySymbolSize>();
+				List<IndependentTag> existingNodeTags = getExistingNodeTags(bimproView);
+				List<FamilySymbolSize> tagSymbols = new List<FamilySymbolSize>();
 				if (settings.MaterialTagSymbol != null)
 				{
-					list2.Add(settings.MaterialTagSymbol);
+					tagSymbols.Add(settings.MaterialTagSymbol);
 				}
 				if (settings.JointTagSymbol != null)
 				{
-					list2.Add(settings.JointTagSymbol);
+					tagSymbols.Add(settings.JointTagSymbol);
 				}
 				if (settings.CutTagSymbol != null)
 				{
-					list2.Add(settings.CutTagSymbol);
+					tagSymbols.Add(settings.CutTagSymbol);
 				}
 				// With no tag symbols configured, there is nothing to place.
-				if (list2.Count <= 0)
+				if (tagSymbols.Count <= 0)
 				{
 					return;
 				}
@@ -314,18 +314,18 @@ namespace ObroLix.Spools.Views
 				bimproView.SketchableView.View.Document.Regenerate();
 				// A tag is assigned to a kind only when its Name equals that symbol's FamilyName,
 				// and elements already carrying it are skipped so a rerun does not tag them twice.
-				HashSet<ElementId> taggedCutIds = new HashSet<ElementId>((from p in list
+				HashSet<ElementId> taggedCutIds = new HashSet<ElementId>((from p in existingNodeTags
 				where settings.CutTagSymbol != null && p.Name.Equals(settings.CutTagSymbol.FamilyName)
 				select p).SelectMany((IndependentTag p) => getTaggedLocalElementIds(p)).Distinct());
-				HashSet<ElementId> taggedJointIds = new HashSet<ElementId>((from p in list
+				HashSet<ElementId> taggedJointIds = new HashSet<ElementId>((from p in existingNodeTags
 				where settings.JointTagSymbol != null && p.Name.Equals(settings.JointTagSymbol.FamilyName)
 				select p).SelectMany((IndependentTag p) => getTaggedLocalElementIds(p)).Distinct());
-				HashSet<ElementId> taggedMaterialIds = new HashSet<ElementId>((from p in list
+				HashSet<ElementId> taggedMaterialIds = new HashSet<ElementId>((from p in existingNodeTags
 				where settings.MaterialTagSymbol != null && p.Name.Equals(settings.MaterialTagSymbol.FamilyName)
 				select p).SelectMany((IndependentTag p) => getTaggedLocalElementIds(p)).Distinct());
 				List<DimensionDefinition_4_4_2_2> existingDimensionDefinitions = getExistingDimensionDefinitions(bimproView);
 				// Size tags and node tags are passed together as the existing tags.
-				List<IndependentTag> independentTags = getExistingSizeTags(bimproView).Concat(list).ToList();
+				List<IndependentTag> independentTags = getExistingSizeTags(bimproView).Concat(existingNodeTags).ToList();
 				List<TextNote> existingContinuations = getExistingContinuations(bimproView);
 				List<FabProObject_Revit> cutObjects = fabproObjects.Where((FabProObject p) => p.ObjectType == BradeLia.Common.Enumerations.ObjectType.Cut).OfType<FabProObject_Revit>().Where((FabProObject_Revit p) => !taggedCutIds.Contains(p.BimProElement.Element.Id))
 					.ToList();
@@ -337,7 +337,7 @@ namespace ObroLix.Spools.Views
 					.ToList();
 				List<FabProObject_Revit> jointObjects = fabproObjects.Where((FabProObject p) => p.ObjectType == BradeLia.Common.Enumerations.ObjectType.Joint).OfType<FabProObject_Revit>().Where((FabProObject_Revit p) => !taggedJointIds.Contains(p.BimProElement.Element.Id))
 					.ToList();
-				SpoolSheet.CreateNodeTags(_uiDoc, bimproView.SketchableView.View, spoolAssembly, jointObjects, materialObject, cutObjects, hangerObjects, existingDimensionDefinitions, independentTags, existingContinuations, list2, settings);
+				SpoolSheet.CreateNodeTags(_uiDoc, bimproView.SketchableView.View, spoolAssembly, jointObjects, materialObject, cutObjects, hangerObjects, existingDimensionDefinitions, independentTags, existingContinuations, tagSymbols, settings);
 			}
 			catch (Exception ex)
 			{
@@ -358,44 +358,44 @@ namespace ObroLix.Spools.Views
 		{
 			try
 			{
-				bool flag = false;
+				bool hasContinuationTexts = false;
 				ViewCreationElevationSetting viewCreationElevationSetting = setting as ViewCreationElevationSetting;
 				if (viewCreationElevationSetting != null && viewCreationElevationSetting.HasContinuationTexts)
 				{
-					flag = true;
+					hasContinuationTexts = true;
 				}
 				else
 				{
 					ViewCreationIsometricSetting viewCreationIsometricSetting = setting as ViewCreationIsometricSetting;
 					if (viewCreationIsometricSetting != null && viewCreationIsometricSetting.HasContinuationTexts)
 					{
-						flag = true;
+						hasContinuationTexts = true;
 					}
 					else
 					{
 						ViewCreationPlanSetting viewCreationPlanSetting = setting as ViewCreationPlanSetting;
 						if (viewCreationPlanSetting != null && viewCreationPlanSetting.HasContinuationTexts)
 						{
-							flag = true;
+							hasContinuationTexts = true;
 						}
 					}
 				}
-				if (!flag)
+				if (!hasContinuationTexts)
 				{
 					return;
 				}
 				List<TextNote> existingContinuations = getExistingContinuations(bimproView);
-				List<TextNoteType> list = new FilteredElementCollector(Document).OfClass(typeof(TextNoteType)).Cast<TextNoteType>().ToList();
+				List<TextNoteType> textNoteTypes = new FilteredElementCollector(Document).OfClass(typeof(TextNoteType)).Cast<TextNoteType>().ToList();
 				TextNoteType selectedType = null;
 				if (!string.IsNullOrWhiteSpace(continuationRule.TextNoteTypeName))
 				{
-					selectedType = list.FirstOrDefault((TextNoteType p) => p.Name == continuationRule.TextNoteTypeName);
+					selectedType = textNoteTypes.FirstOrDefault((TextNoteType p) => p.Name == continuationRule.TextNoteTypeName);
 				}
 				// A missing or unmatched type name falls back to the first text note type in the
 				// document; with none at all, nothing is placed and the old notes stay.
 				if (selectedType == null)
 				{
-					selectedType = list.FirstOrDefault();
+					selectedType = textNoteTypes.FirstOrDefault();
 				}
 				if (selectedType != null)
 				{
