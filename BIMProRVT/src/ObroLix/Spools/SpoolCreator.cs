@@ -82,41 +82,41 @@ namespace ObroLix.Spools
 			// Get Detailing information
 			ViewFrames_Revit.Sheets.SpoolSheetSettings fromModelOrUser = ViewFrames_Revit.Sheets.SpoolSheetSettings.GetFromModelOrUser(document);
 			// Model assemblies
-			List<Autodesk.Revit.DB.AssemblyInstance> list = (from p in SpoolHelpers_Revit.GetModelAssemblies(document).Distinct()
+			List<Autodesk.Revit.DB.AssemblyInstance> modelAssemblies = (from p in SpoolHelpers_Revit.GetModelAssemblies(document).Distinct()
 			                                                 select p).ToList();
 			// Selected elements
-			List<Autodesk.Revit.DB.Element> list2 = new List<Autodesk.Revit.DB.Element>();
+			List<Autodesk.Revit.DB.Element> namingElements = new List<Autodesk.Revit.DB.Element>();
 			// Only the service-abbreviation and existing-spool rules read element data. For the
 			// other rules the element list stays empty.
 			if (settings.SpoolNameGenerationOption == SpoolNameGenerationOption.ByExistingSpools || settings.SpoolNameGenerationOption == SpoolNameGenerationOption.ByServiceAbbreviation)
 			{
-				list2 = selectedElements;
+				namingElements = selectedElements;
 			}
 			bool addSuffix = false;
-			string text = null;
+			string spoolName = null;
 			switch (settings.SpoolNameGenerationOption)
 			{
 			case SpoolNameGenerationOption.ByServiceAbbreviation:
-				text = SpoolHelpers_Revit.CreateSpoolNameByServiceAbbreviation(list2, list, settings, out addSuffix, null);
+				spoolName = SpoolHelpers_Revit.CreateSpoolNameByServiceAbbreviation(namingElements, modelAssemblies, settings, out addSuffix, null);
 				break;
 			case SpoolNameGenerationOption.ByExistingSpools:
-				text = SpoolHelpers_Revit.CreateSpoolNameByCustomConventionMatching(list2, list, settings, out addSuffix, null);
+				spoolName = SpoolHelpers_Revit.CreateSpoolNameByCustomConventionMatching(namingElements, modelAssemblies, settings, out addSuffix, null);
 				break;
 			case SpoolNameGenerationOption.ByPrefix:
-				text = SpoolHelpers_Revit.CreateSpoolNameByPrefix(settings.Prefix, list, settings, out addSuffix);
+				spoolName = SpoolHelpers_Revit.CreateSpoolNameByPrefix(settings.Prefix, modelAssemblies, settings, out addSuffix);
 				break;
 			case SpoolNameGenerationOption.RevitDefault:
-				text = "";
+				spoolName = "";
 				break;
 			case SpoolNameGenerationOption.UserDefinedNaming:
-				text = SpoolCreator.CreateSpoolNameByUserDefinedNaming(document, selectedElements, list, settings);
+				spoolName = SpoolCreator.CreateSpoolNameByUserDefinedNaming(document, selectedElements, modelAssemblies, settings);
 				break;
 			}
 			// Convert to TypeNames
-			List<string> typeNames = list.Select((Autodesk.Revit.DB.AssemblyInstance p) => p.AssemblyTypeName).ToList();
-			List<string> suggestedNames = new List<string> { text };
+			List<string> typeNames = modelAssemblies.Select((Autodesk.Revit.DB.AssemblyInstance p) => p.AssemblyTypeName).ToList();
+			List<string> suggestedNames = new List<string> { spoolName };
 			// Validate naming
-			bool flag2 = false;
+			bool isCancelled = false;
 			// Any AssemblyInstance in the selection switches the command into append mode.
 			bool isNewSpool = !selectedElements.Any((Autodesk.Revit.DB.Element el) => el is Autodesk.Revit.DB.AssemblyInstance);
 			IEnumerable<Autodesk.Revit.DB.AssemblyInstance> assemblyIsntances = from el in selectedElements
@@ -126,22 +126,22 @@ namespace ObroLix.Spools
 			// spools or by prefix) asked for a suffix or wants every spool named individually. It
 			// also opens for any rule when the generated name fails the UTF-8 check. Revit default
 			// and user-defined names skip it unless that check fails.
-			if (isNewSpool && settings.SpoolNameGenerationOption != SpoolNameGenerationOption.RevitDefault && settings.SpoolNameGenerationOption != SpoolNameGenerationOption.UserDefinedNaming && (addSuffix || settings.NameSpoolsIndividually) || !text.IsUTF8Encodable(true))
+			if (isNewSpool && settings.SpoolNameGenerationOption != SpoolNameGenerationOption.RevitDefault && settings.SpoolNameGenerationOption != SpoolNameGenerationOption.UserDefinedNaming && (addSuffix || settings.NameSpoolsIndividually) || !spoolName.IsUTF8Encodable(true))
 			{
-				RunSpoolNaming_DataModel vm = new RunSpoolNaming_DataModel(text, typeNames, suggestedNames);
+				RunSpoolNaming_DataModel vm = new RunSpoolNaming_DataModel(spoolName, typeNames, suggestedNames);
 				RunSpoolNamingDlg runSpoolNamingDlg = new RunSpoolNamingDlg(vm);
 				runSpoolNamingDlg.ShowDialog();
-				text = vm.SpoolName;
+				spoolName = vm.SpoolName;
 				bool? dialogResult = runSpoolNamingDlg.DialogResult;
 				// A closed or cancelled dialog gives a null DialogResult, and GetValueOrDefault
 				// turns it into false. Cancelling therefore aborts the command, as does a typed
 				// name that still fails the UTF-8 check.
-				if (!dialogResult.GetValueOrDefault() || !text.IsUTF8Encodable(true))
+				if (!dialogResult.GetValueOrDefault() || !spoolName.IsUTF8Encodable(true))
 				{
-					flag2 = true;
+					isCancelled = true;
 				}
 			}
-			if (flag2)
+			if (isCancelled)
 			{
 				BradeLia.Logging.Log.Instance.Info("createSpool cancelled");
 				return null;
@@ -211,28 +211,28 @@ namespace ObroLix.Spools
 					try
 					{
 						// Rename the spool
-						if (isNewSpool && !string.IsNullOrWhiteSpace(text))
+						if (isNewSpool && !string.IsNullOrWhiteSpace(spoolName))
 						{
-							assemblyInstance.AssemblyTypeName = text;
+							assemblyInstance.AssemblyTypeName = spoolName;
 						}
 						else
 						{
 							// An empty name or an existing assembly keeps its current type name,
 							// which is read back here so that the member parameters below can be
 							// set from it.
-							text = assemblyInstance.AssemblyTypeName;
+							spoolName = assemblyInstance.AssemblyTypeName;
 						}
 						// Set the name of the Fabrication Parts
-						if (!string.IsNullOrWhiteSpace(text))
+						if (!string.IsNullOrWhiteSpace(spoolName))
 						{
 							// Fabrication parts receive the name through their spool field, and
 							// every member through the spool-name parameter. Both are skipped when
 							// there is no name.
-							assemblyInstance.SetAssemblyFabPartSpoolNames(text);
-							assemblyInstance.SetAssemblyMemberSpoolNameParameters(text);
+							assemblyInstance.SetAssemblyFabPartSpoolNames(spoolName);
+							assemblyInstance.SetAssemblyMemberSpoolNameParameters(spoolName);
 						}
 						// Get BIMPro Elements
-						List<Autodesk.Revit.DB.Element> list3 = BradeLia.Revit.Utilities.ElementSelections.GetMembers(assemblyInstance, document, false);
+						List<Autodesk.Revit.DB.Element> memberElements = BradeLia.Revit.Utilities.ElementSelections.GetMembers(assemblyInstance, document, false);
 						// Fabpro parameters
 						if (settings.SetFabProParameters)
 						{
@@ -245,7 +245,7 @@ namespace ObroLix.Spools
 								UseInterpretedEndPreps = fromModelOrUser.UseInterpretedEndPreps
 							};
 							new FabProObjectFactory(document, fabProObjectSettings);
-							ViewFrames_Revit.Sheets.SpoolSheet.SetElementParameters(list3, true);
+							ViewFrames_Revit.Sheets.SpoolSheet.SetElementParameters(memberElements, true);
 						}
 						// Spool
 						SpoolHelpers_Revit.SetSpoolParameters(document, assemblyInstance, selectedElements, null);
@@ -253,7 +253,7 @@ namespace ObroLix.Spools
 						if (settings.ColorSpools)
 						{
 							// Color selections
-							List<ZalraVel.ColorSelection> list4 = new List<ZalraVel.ColorSelection>();
+							List<ZalraVel.ColorSelection> colorSelections = new List<ZalraVel.ColorSelection>();
 							BradeLia.XMLSettings.SettingsXML<EvteRex.DataModels.Colors.ColorSpoolsSettings> settingsXML = new BradeLia.XMLSettings.SettingsXML<EvteRex.DataModels.Colors.ColorSpoolsSettings>(BradeLia.Revit.Application.RevitRunTime.SettingsFileLocation, string.Empty, null, true);
 							// An empty colour settings file falls back to the default colour
 							// selections.
@@ -261,8 +261,8 @@ namespace ObroLix.Spools
 							{
 								settingsXML.XMLSettings.GetDefaultSettings();
 							}
-							list4.convertSettingToSelection(settingsXML.XMLSettings.Settings);
-							Revit_Core.Controllers.Color_Controller_Revit color_Controller_Revit = new Revit_Core.Controllers.Color_Controller_Revit(uiDoc, Revit_Core.Controllers.ColorCommand.SpoolCreator, list4, new List<Autodesk.Revit.DB.ElementId> { assemblyInstance.Id }, document.ActiveView);
+							colorSelections.convertSettingToSelection(settingsXML.XMLSettings.Settings);
+							Revit_Core.Controllers.Color_Controller_Revit color_Controller_Revit = new Revit_Core.Controllers.Color_Controller_Revit(uiDoc, Revit_Core.Controllers.ColorCommand.SpoolCreator, colorSelections, new List<Autodesk.Revit.DB.ElementId> { assemblyInstance.Id }, document.ActiveView);
 							color_Controller_Revit.ApplyColor();
 						}
 						transaction.Commit();
@@ -299,18 +299,18 @@ namespace ObroLix.Spools
 			// Get Detailing information
 			ViewFrames_Revit.Sheets.SpoolSheetSettings fromModelOrUser = ViewFrames_Revit.Sheets.SpoolSheetSettings.GetFromModelOrUser(document);
 			// Model assemblies
-			List<Autodesk.Revit.DB.AssemblyInstance> list = (from p in SpoolHelpers_Revit.GetModelAssemblies(document).Distinct()
+			List<Autodesk.Revit.DB.AssemblyInstance> modelAssemblies = (from p in SpoolHelpers_Revit.GetModelAssemblies(document).Distinct()
 			                                                 select p).ToList();
 			// Selected elements
-			List<Elements.BIMProElement> list2 = new List<Elements.BIMProElement>();
+			List<Elements.BIMProElement> namingElements = new List<Elements.BIMProElement>();
 			// Only the service-abbreviation and existing-spool rules need the member elements, as
 			// BIMProElement instances.
 			if (settings.SpoolNameGenerationOption == SpoolNameGenerationOption.ByExistingSpools || settings.SpoolNameGenerationOption == SpoolNameGenerationOption.ByServiceAbbreviation)
 			{
-				list2 = spoolElementRetriever.AllPotentialMembers.OfType<Elements.BIMProElement>().ToList();
-				if (list2.Count == 0)
+				namingElements = spoolElementRetriever.AllPotentialMembers.OfType<Elements.BIMProElement>().ToList();
+				if (namingElements.Count == 0)
 				{
-					list2 = spoolElementRetriever.AllPotentialMembers.OfType<Elements.BIMProElement>().ToList();
+					namingElements = spoolElementRetriever.AllPotentialMembers.OfType<Elements.BIMProElement>().ToList();
 				}
 			}
 			bool addSuffix = false;
@@ -318,26 +318,26 @@ namespace ObroLix.Spools
 			switch (settings.SpoolNameGenerationOption)
 			{
 			case SpoolNameGenerationOption.ByServiceAbbreviation:
-				spoolName = SpoolHelpers_Revit.CreateSpoolNameByServiceAbbreviation(list2, list, settings, out addSuffix, null);
+				spoolName = SpoolHelpers_Revit.CreateSpoolNameByServiceAbbreviation(namingElements, modelAssemblies, settings, out addSuffix, null);
 				break;
 			case SpoolNameGenerationOption.ByExistingSpools:
-				spoolName = SpoolHelpers_Revit.CreateSpoolNameByCustomConventionMatching(list2, spoolElementRetriever.BimProElementPool, document, list, settings, out addSuffix, null);
+				spoolName = SpoolHelpers_Revit.CreateSpoolNameByCustomConventionMatching(namingElements, spoolElementRetriever.BimProElementPool, document, modelAssemblies, settings, out addSuffix, null);
 				break;
 			case SpoolNameGenerationOption.ByPrefix:
-				spoolName = SpoolHelpers_Revit.CreateSpoolNameByPrefix(settings.Prefix, list, settings, out addSuffix);
+				spoolName = SpoolHelpers_Revit.CreateSpoolNameByPrefix(settings.Prefix, modelAssemblies, settings, out addSuffix);
 				break;
 			case SpoolNameGenerationOption.RevitDefault:
 				spoolName = "";
 				break;
 			case SpoolNameGenerationOption.UserDefinedNaming:
-				spoolName = SpoolCreator.CreateSpoolNameByUserDefinedNaming(document, spoolElementRetriever.AllValidMembers, list, settings);
+				spoolName = SpoolCreator.CreateSpoolNameByUserDefinedNaming(document, spoolElementRetriever.AllValidMembers, modelAssemblies, settings);
 				break;
 			}
 			// Convert to TypeNames
-			List<string> typeNames = list.Select((Autodesk.Revit.DB.AssemblyInstance p) => p.AssemblyTypeName).ToList();
+			List<string> typeNames = modelAssemblies.Select((Autodesk.Revit.DB.AssemblyInstance p) => p.AssemblyTypeName).ToList();
 			List<string> suggestedNames = new List<string> { spoolName };
 			// Validate naming
-			bool flag2 = false;
+			bool isCancelled = false;
 			// The dialog rules match the element-list overload. Appending to a selected assembly
 			// never opens the dialog for suffix reasons, because that assembly keeps its own name.
 			if (spoolElementRetriever.IsNewSpool && settings.SpoolNameGenerationOption != SpoolNameGenerationOption.RevitDefault && settings.SpoolNameGenerationOption != SpoolNameGenerationOption.UserDefinedNaming && (addSuffix || settings.NameSpoolsIndividually) || !spoolName.IsUTF8Encodable(true))
@@ -351,10 +351,10 @@ namespace ObroLix.Spools
 				// before any transaction starts, so the model is untouched.
 				if (!dialogResult.GetValueOrDefault() || !spoolName.IsUTF8Encodable(true))
 				{
-					flag2 = true;
+					isCancelled = true;
 				}
 			}
-			if (flag2)
+			if (isCancelled)
 			{
 				BradeLia.Logging.Log.Instance.Info("createSpool cancelled");
 				return null;
@@ -463,7 +463,7 @@ namespace ObroLix.Spools
 						// Fabpro parameters
 						if (settings.SetFabProParameters)
 						{
-							Creation.FabProObjectSettings settings2 = new Creation.FabProObjectSettings
+							Creation.FabProObjectSettings fabProObjectSettings = new Creation.FabProObjectSettings
 							{
 								TreatNonBoughtOutCapsAsCuts = fromModelOrUser.TreatNonBoughtOutCapsAsCuts,
 								TreatNonBoughtOutNipplesAsCuts = fromModelOrUser.TreatNonBoughtOutNipplesAsCuts,
@@ -473,7 +473,7 @@ namespace ObroLix.Spools
 							};
 							// NumberingApproach.DoNotSet leaves item numbering unchanged while the
 							// other FabPro parameters are written.
-							ViewFrames_Revit.Sheets.SpoolSheet.SetElementParameters(new FabProObjectFactory(spoolElementRetriever.BimProElementPool, settings2), new List<BradeLia.Controllers.FabProObject>(), spoolAssembly.SpoolElements, fromModelOrUser, NumberingApproach.DoNotSet, true);
+							ViewFrames_Revit.Sheets.SpoolSheet.SetElementParameters(new FabProObjectFactory(spoolElementRetriever.BimProElementPool, fabProObjectSettings), new List<BradeLia.Controllers.FabProObject>(), spoolAssembly.SpoolElements, fromModelOrUser, NumberingApproach.DoNotSet, true);
 						}
 						// Spool
 						SpoolHelpers_Revit.SetSpoolParameters(document, spoolAssembly);
@@ -481,14 +481,14 @@ namespace ObroLix.Spools
 						if (settings.ColorSpools)
 						{
 							// Color selections
-							List<ZalraVel.ColorSelection> list3 = new List<ZalraVel.ColorSelection>();
+							List<ZalraVel.ColorSelection> colorSelections = new List<ZalraVel.ColorSelection>();
 							BradeLia.XMLSettings.SettingsXML<EvteRex.DataModels.Colors.ColorSpoolsSettings> settingsXML = new BradeLia.XMLSettings.SettingsXML<EvteRex.DataModels.Colors.ColorSpoolsSettings>(BradeLia.Revit.Application.RevitRunTime.SettingsFileLocation, string.Empty, null, true);
 							if (!settingsXML.XMLSettings.Settings.Any<EvteRex.DataModels.Colors.ColorSelectionSetting>())
 							{
 								settingsXML.XMLSettings.GetDefaultSettings();
 							}
-							list3.convertSettingToSelection(settingsXML.XMLSettings.Settings);
-							Revit_Core.Controllers.Color_Controller_Revit color_Controller_Revit = new Revit_Core.Controllers.Color_Controller_Revit(uiDoc, Revit_Core.Controllers.ColorCommand.SpoolCreator, list3, new List<Autodesk.Revit.DB.ElementId> { BradeLia.Revit.Utilities.ElementIdUtils.New(spoolAssembly.AssemblyId) });
+							colorSelections.convertSettingToSelection(settingsXML.XMLSettings.Settings);
+							Revit_Core.Controllers.Color_Controller_Revit color_Controller_Revit = new Revit_Core.Controllers.Color_Controller_Revit(uiDoc, Revit_Core.Controllers.ColorCommand.SpoolCreator, colorSelections, new List<Autodesk.Revit.DB.ElementId> { BradeLia.Revit.Utilities.ElementIdUtils.New(spoolAssembly.AssemblyId) });
 							color_Controller_Revit.ApplyColor();
 						}
 						transaction.Commit();
@@ -564,10 +564,10 @@ namespace ObroLix.Spools
 			{
 				if (element.LevelId != null && !(element.LevelId == Autodesk.Revit.DB.ElementId.InvalidElementId))
 				{
-					Autodesk.Revit.DB.Element element2 = doc.GetElement(element.LevelId);
-					if (!(element2 == null))
+					Autodesk.Revit.DB.Element levelElement = doc.GetElement(element.LevelId);
+					if (!(levelElement == null))
 					{
-						return element2.Name ?? string.Empty;
+						return levelElement.Name ?? string.Empty;
 					}
 				}
 			}
