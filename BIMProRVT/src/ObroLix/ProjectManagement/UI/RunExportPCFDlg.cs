@@ -100,19 +100,19 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 		_job = _doc.GetAssignedJob();
 		_package = _doc.GetAssignedPackage(_job?.Id);
 		InitializeComponent();
-		List<AssemblyInstance> list = SpoolHelpers_Revit.GetSelectedAssemblies(uiDoc);
-		if (list.Count == 0)
+		List<AssemblyInstance> spoolAssemblies = SpoolHelpers_Revit.GetSelectedAssemblies(uiDoc);
+		if (spoolAssemblies.Count == 0)
 		{
-			list = SpoolHelpers_Revit.GetActiveViewAssemblies(uiDoc);
+			spoolAssemblies = SpoolHelpers_Revit.GetActiveViewAssemblies(uiDoc);
 		}
-		if (list.Count == 0)
+		if (spoolAssemblies.Count == 0)
 		{
-			list = _allAssemblies;
+			spoolAssemblies = _allAssemblies;
 		}
-		foreach (AssemblyInstance item in list)
+		foreach (AssemblyInstance item in spoolAssemblies)
 		{
-			PCFSpool item2 = new PCFSpool(item);
-			_availableSpools.Add(item2);
+			PCFSpool pcfSpool = new PCFSpool(item);
+			_availableSpools.Add(pcfSpool);
 		}
 		DgAvailableSpools.ItemsSource = _availableSpools;
 	}
@@ -175,88 +175,88 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 
 	internal void WritePcfFile(string FilePath, string FileName, PcfFile pcfFile)
 	{
-		List<string> list = new List<string>();
+		List<string> pcfLines = new List<string>();
 		char c = ' ';
-		string text = new string(c, 4);
+		string indent = new string(c, 4);
 		foreach (string header in pcfFile.Headers)
 		{
-			list.Add(header);
+			pcfLines.Add(header);
 		}
 		foreach (PcfItem item in pcfFile.Items)
 		{
 			if (item.Name != null)
 			{
-				list.Add(item.Name);
+				pcfLines.Add(item.Name);
 			}
 			if (item.EndPoints != null)
 			{
 				foreach (PcfCoord endPoint in item.EndPoints)
 				{
-					string text2 = endPoint.X.ToString() + c + endPoint.Y.ToString() + c + endPoint.Z.ToString() + c + endPoint.Size.ToString() + c + endPoint.EndType.ToString();
-					list.Add(text + "END-POINT " + text2);
+					string endPointText = endPoint.X.ToString() + c + endPoint.Y.ToString() + c + endPoint.Z.ToString() + c + endPoint.Size.ToString() + c + endPoint.EndType.ToString();
+					pcfLines.Add(indent + "END-POINT " + endPointText);
 				}
 			}
 			if (item.CenterPoint != null)
 			{
-				string text3 = item.CenterPoint.X.ToString() + c + item.CenterPoint.Y.ToString() + c + item.CenterPoint.Z.ToString();
-				list.Add(text + "CENTRE-POINT " + text3);
+				string centrePointText = item.CenterPoint.X.ToString() + c + item.CenterPoint.Y.ToString() + c + item.CenterPoint.Z.ToString();
+				pcfLines.Add(indent + "CENTRE-POINT " + centrePointText);
 			}
 			if (item.BranchPoints != null)
 			{
 				foreach (PcfCoord branchPoint in item.BranchPoints)
 				{
-					string text4 = branchPoint.X.ToString() + c + branchPoint.Y.ToString() + c + branchPoint.Z.ToString() + c;
+					string branchPointText = branchPoint.X.ToString() + c + branchPoint.Y.ToString() + c + branchPoint.Z.ToString() + c;
 					if (branchPoint.Size > 0.0)
 					{
-						text4 = text4 + branchPoint.Size.ToString() + c;
+						branchPointText = branchPointText + branchPoint.Size.ToString() + c;
 					}
 					if (branchPoint.EndType != EndType.None.ToString())
 					{
-						text4 += branchPoint.EndType.ToString();
+						branchPointText += branchPoint.EndType.ToString();
 					}
-					list.Add(text + "BRANCH1-POINT " + text4);
+					pcfLines.Add(indent + "BRANCH1-POINT " + branchPointText);
 				}
 			}
 			if (item.SKey != null)
 			{
-				list.Add(text + "SKEY " + item.SKey);
+				pcfLines.Add(indent + "SKEY " + item.SKey);
 			}
 			if (item.ItemCode != null)
 			{
-				list.Add(text + "ITEM-CODE " + item.ItemCode);
+				pcfLines.Add(indent + "ITEM-CODE " + item.ItemCode);
 			}
 			if (item.ItemDescription != null)
 			{
-				list.Add(text + "ITEM-DESCRIPTION " + item.ItemDescription);
+				pcfLines.Add(indent + "ITEM-DESCRIPTION " + item.ItemDescription);
 			}
 			if (item.PcfElementType == PcfElementType.FabricationItem.GetDescription())
 			{
-				list.Add(text + "FABRICATION-ITEM");
+				pcfLines.Add(indent + "FABRICATION-ITEM");
 			}
 			if (item.PipingSpec != null)
 			{
-				list.Add(text + "PIPING-SPEC " + item.PipingSpec);
+				pcfLines.Add(indent + "PIPING-SPEC " + item.PipingSpec);
 			}
 			if (item.SpoolIdentifier != null)
 			{
-				list.Add(text + "SPOOL-IDENTIFIER " + item.SpoolIdentifier);
+				pcfLines.Add(indent + "SPOOL-IDENTIFIER " + item.SpoolIdentifier);
 			}
 			if (item.UniqueComponentIdentifier != null)
 			{
-				list.Add(text + "UNIQUE-IDENTIFIER " + item.UniqueComponentIdentifier);
+				pcfLines.Add(indent + "UNIQUE-IDENTIFIER " + item.UniqueComponentIdentifier);
 			}
 			if (item.Weight != null)
 			{
-				list.Add(text + "WEIGHT " + item.Weight);
+				pcfLines.Add(indent + "WEIGHT " + item.Weight);
 			}
 		}
 		try
 		{
 			using (StreamWriter streamWriter = new StreamWriter(FilePath + "\\" + FileName))
 			{
-				foreach (string item2 in list)
+				foreach (string pcfLine in pcfLines)
 				{
-					streamWriter.WriteLine(item2);
+					streamWriter.WriteLine(pcfLine);
 				}
 				streamWriter.Close();
 			}
