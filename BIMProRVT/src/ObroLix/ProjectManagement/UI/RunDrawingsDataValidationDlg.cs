@@ -127,10 +127,10 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 
 	private void btnExportToCsv_Click(object sender, RoutedEventArgs e)
 	{
-		List<string> list = new List<string> { FabProObjectView.CSVHeader };
+		List<string> csvLines = new List<string> { FabProObjectView.CSVHeader };
 		foreach (FabProObjectView fabProObjectItemInfo in _fabProObjectItemInfos)
 		{
-			list.Add(fabProObjectItemInfo.GetCSVLine());
+			csvLines.Add(fabProObjectItemInfo.GetCSVLine());
 		}
 		string fileName;
 		using (System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog
@@ -147,7 +147,7 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 			}
 			fileName = saveFileDialog.FileName;
 		}
-		System.IO.File.WriteAllLines(fileName, list);
+		System.IO.File.WriteAllLines(fileName, csvLines);
 		System.Diagnostics.Process.Start(fileName);
 	}
 
@@ -155,28 +155,28 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 	{
 		try
 		{
-			List<ElementId> list = new List<ElementId>();
+			List<ElementId> selectedIds = new List<ElementId>();
 			foreach (object selectedItem in tblInvalidElements.SelectedItems)
 			{
 				BIMProElement_Revit selectedElement = ((FabProObjectView)selectedItem).GetFabProObject().BimProElement as BIMProElement_Revit;
-				list.Add(selectedElement.Element.Id);
+				selectedIds.Add(selectedElement.Element.Id);
 			}
-			if (list.Count <= 0)
+			if (selectedIds.Count <= 0)
 			{
 				return;
 			}
-			List<BIMProElement_Revit> list2 = new List<BIMProElement_Revit>();
-			foreach (ElementId id in list)
+			List<BIMProElement_Revit> selectedElements = new List<BIMProElement_Revit>();
+			foreach (ElementId id in selectedIds)
 			{
-				BIMProElement_Revit bIMProElement_Revit = BIMProElement_Revit.Create(_doc.GetElement(id), _elementPool);
-				if (bIMProElement_Revit != null)
+				BIMProElement_Revit bimProElement = BIMProElement_Revit.Create(_doc.GetElement(id), _elementPool);
+				if (bimProElement != null)
 				{
-					list2.Add(bIMProElement_Revit);
+					selectedElements.Add(bimProElement);
 				}
 			}
-			if (list2.Count != 1 || !list2.First().IsOLetOrTap)
+			if (selectedElements.Count != 1 || !selectedElements.First().IsOLetOrTap)
 			{
-				_uiDoc.Selection.SetElementIds(list);
+				_uiDoc.Selection.SetElementIds(selectedIds);
 			}
 		}
 		catch (Exception ex)
@@ -191,12 +191,12 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 		{
 			return;
 		}
-		List<(Parameter, string)> list = new List<(Parameter, string)>();
+		List<(Parameter, string)> parameterEdits = new List<(Parameter, string)>();
 		foreach (FabProObjectView item in tblInvalidElements.SelectedItems.OfType<FabProObjectView>())
 		{
 			FabProObject fabProObject = item.GetFabProObject();
 			Parameter parameter = null;
-			string text = string.Empty;
+			string newValue = string.Empty;
 			if (e.Column == clDescription)
 			{
 				if (!(e.EditingElement is System.Windows.Controls.TextBox textBox))
@@ -205,7 +205,7 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 				}
 				fabProObject.Description = textBox.Text;
 				parameter = ((fabProObject.ObjectType == ObjectType.Joint) ? (fabProObject.JointDataElement as BIMProElement_Revit)?.Element.get_Parameter(FpJointDescription.GUID) : (fabProObject.BimProElement as BIMProElement_Revit)?.Element.get_Parameter(FpDescription.GUID));
-				text = textBox.Text;
+				newValue = textBox.Text;
 			}
 			if (e.Column == clMaterialName)
 			{
@@ -215,7 +215,7 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 				}
 				fabProObject.MaterialName = textBox2.Text;
 				parameter = ((fabProObject.ObjectType == ObjectType.Joint) ? (fabProObject.JointDataElement as BIMProElement_Revit)?.Element.get_Parameter(FpJointMaterialName.GUID) : (fabProObject.BimProElement as BIMProElement_Revit)?.Element.get_Parameter(FpMaterialName.GUID));
-				text = textBox2.Text;
+				newValue = textBox2.Text;
 			}
 			if (e.Column == clSize)
 			{
@@ -225,7 +225,7 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 				}
 				fabProObject.Size = textBox3.Text;
 				parameter = ((fabProObject.ObjectType == ObjectType.Joint) ? (fabProObject.JointDataElement as BIMProElement_Revit)?.Element.get_Parameter(FpJointSize.GUID) : (fabProObject.BimProElement as BIMProElement_Revit)?.Element.get_Parameter(FpSize.GUID));
-				text = textBox3.Text;
+				newValue = textBox3.Text;
 			}
 			if (e.Column == clEndPrep1 && fabProObject.ObjectType == ObjectType.Cut)
 			{
@@ -235,7 +235,7 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 				}
 				fabProObject.EndPrep1 = textBox4.Text;
 				parameter = (fabProObject.BimProElement as BIMProElement_Revit)?.Element.get_Parameter(FpEndPrep1.GUID);
-				text = textBox4.Text;
+				newValue = textBox4.Text;
 			}
 			if (e.Column == clEndprep2 && fabProObject.ObjectType == ObjectType.Cut)
 			{
@@ -245,11 +245,11 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 				}
 				fabProObject.EndPrep2 = textBox5.Text;
 				parameter = (fabProObject.BimProElement as BIMProElement_Revit)?.Element.get_Parameter(FpEndPrep2.GUID);
-				text = textBox5.Text;
+				newValue = textBox5.Text;
 			}
 			if (parameter != null && !parameter.IsReadOnly)
 			{
-				list.Add((parameter, text));
+				parameterEdits.Add((parameter, newValue));
 			}
 		}
 		try
@@ -257,9 +257,9 @@ public class RunDrawingsDataValidationDlg : BIMProWindow, IComponentConnector, I
 			using (Transaction transaction = new Transaction(_doc, "Update Parameters on Invalid Elements"))
 			{
 				transaction.Start();
-				foreach (var item2 in list)
+				foreach (var parameterEdit in parameterEdits)
 				{
-					item2.Item1.Set(item2.Item2);
+					parameterEdit.Item1.Set(parameterEdit.Item2);
 				}
 				transaction.Commit();
 			}
