@@ -53,10 +53,8 @@ namespace ObroLix.HELPERS.Extensions
                 || !element.CategoryEquals(BuiltInCategory.OST_GenericModel))
                 return false;
 
-            var ret = (BIMProFamilyName.InsertedDimensionHelperFamilies.Contains(familyInstance.Symbol.FamilyName)
+            return (BIMProFamilyName.InsertedDimensionHelperFamilies.Contains(familyInstance.Symbol.FamilyName)
                     || familyInstance.Symbol.FamilyName == "RalriNo_SpoolId");
-
-            return ret;
         }
 
         internal static bool IsValidForCalcs(this Element element) =>
@@ -590,18 +588,18 @@ namespace ObroLix.HELPERS.Extensions
 
             #endregion
 
-            var ret1 = string.Empty;
-            var ret2 = string.Empty;
+            var endPrep1 = string.Empty;
+            var endPrep2 = string.Empty;
 
             // Both values are always empty at this point, so this early return is never taken.
-            if (!string.IsNullOrEmpty(ret1) && !string.IsNullOrEmpty(ret2))
+            if (!string.IsNullOrEmpty(endPrep1) && !string.IsNullOrEmpty(endPrep2))
             {
-                return (ret1, ret2);
+                return (endPrep1, endPrep2);
             }
 
             if (connectorDatas == null || !connectorDatas.Any())
             {
-                return (ret1, ret2);
+                return (endPrep1, endPrep2);
             }
 
             // Connectors are ordered by id so the lowest non-curve connector supplies end 1 and
@@ -612,33 +610,33 @@ namespace ObroLix.HELPERS.Extensions
                 {
                     if (revitElementType == RevitElementType.FabricationPart)
                     {
-                        if (string.IsNullOrEmpty(ret1))
-                            ret1 = connectorData.Name;
-                        else if (string.IsNullOrEmpty(ret2))
-                            ret2 = connectorData.Name;
+                        if (string.IsNullOrEmpty(endPrep1))
+                            endPrep1 = connectorData.Name;
+                        else if (string.IsNullOrEmpty(endPrep2))
+                            endPrep2 = connectorData.Name;
                     }
                 }
             }
 
-            if (string.IsNullOrWhiteSpace(ret1))
+            if (string.IsNullOrWhiteSpace(endPrep1))
             {
                 // Falling back to the first and last non-curve connectors lets a two-ended part
                 // fill each side from what is connected there.
                 var firstConnectorData = connectorDatas.FirstOrDefault(p => p.RevitConnectorType != RevitConnectorType.Curve);
 
                 if (firstConnectorData != null)
-                    ret1 = element.GetConnectedFamilyEndPrep(elements, firstConnectorData, connectorDatas);
+                    endPrep1 = element.GetConnectedFamilyEndPrep(elements, firstConnectorData, connectorDatas);
             }
 
-            if (string.IsNullOrWhiteSpace(ret2))
+            if (string.IsNullOrWhiteSpace(endPrep2))
             {
                 var lastConnectorData = connectorDatas.LastOrDefault(p => p.RevitConnectorType != RevitConnectorType.Curve);
 
                 if (lastConnectorData != null)
-                    ret2 = element.GetConnectedFamilyEndPrep(elements, lastConnectorData, connectorDatas);
+                    endPrep2 = element.GetConnectedFamilyEndPrep(elements, lastConnectorData, connectorDatas);
             }
 
-            if (string.IsNullOrWhiteSpace(ret1) && string.IsNullOrWhiteSpace(ret2))
+            if (string.IsNullOrWhiteSpace(endPrep1) && string.IsNullOrWhiteSpace(endPrep2))
             {
                 var electricalElementCategoryNames = new HashSet<string>
                 {
@@ -652,24 +650,24 @@ namespace ObroLix.HELPERS.Extensions
                 {
                     // Both ends read the same RBS_END_PREP_PARAM, so the two values can only
                     // differ once other sources have run.
-                    ret1 = ret2 = element.get_Parameter(BuiltInParameter.RBS_END_PREP_PARAM).AsStringSafe();
+                    endPrep1 = endPrep2 = element.get_Parameter(BuiltInParameter.RBS_END_PREP_PARAM).AsStringSafe();
                 }
             }
 
             // Straights default to "Plain End"; other forms fall back to their form-type
             // description.
-            if (string.IsNullOrWhiteSpace(ret1))
-                ret1 = FormTypes.IsStraight(formType) ? "Plain End" : formType.GetDescription();
+            if (string.IsNullOrWhiteSpace(endPrep1))
+                endPrep1 = FormTypes.IsStraight(formType) ? "Plain End" : formType.GetDescription();
 
-            if (string.IsNullOrWhiteSpace(ret2))
-                ret2 = FormTypes.IsStraight(formType) ? "Plain End" : formType.GetDescription();
+            if (string.IsNullOrWhiteSpace(endPrep2))
+                endPrep2 = FormTypes.IsStraight(formType) ? "Plain End" : formType.GetDescription();
 
-            if (string.IsNullOrWhiteSpace(ret1) && !string.IsNullOrWhiteSpace(ret2))
-                ret1 = ret2;
-            else if (!string.IsNullOrWhiteSpace(ret1) && string.IsNullOrWhiteSpace(ret2))
-                ret2 = ret1;
+            if (string.IsNullOrWhiteSpace(endPrep1) && !string.IsNullOrWhiteSpace(endPrep2))
+                endPrep1 = endPrep2;
+            else if (!string.IsNullOrWhiteSpace(endPrep1) && string.IsNullOrWhiteSpace(endPrep2))
+                endPrep2 = endPrep1;
 
-            return (ret1, ret2);
+            return (endPrep1, endPrep2);
         }
 
         /// <summary>
@@ -799,9 +797,7 @@ namespace ObroLix.HELPERS.Extensions
         {
             var exceptIds = elementsToExcept.Select(x => x.Id.GetValue_Integer()).ToList();
 
-            var filteredElements = elements.Where(m => !exceptIds.Contains(m.Id.GetValue_Integer())).ToList();
-
-            return filteredElements;
+            return elements.Where(m => !exceptIds.Contains(m.Id.GetValue_Integer())).ToList();
         }
 
         /// <summary>
@@ -825,9 +821,7 @@ namespace ObroLix.HELPERS.Extensions
                                    .Select(m => m.Id.GetValue_Integer()))
                       .Distinct();
 
-            var unionElements = ids.Select(id => document.GetElement(New(id))).ToList();
-
-            return unionElements;
+            return ids.Select(id => document.GetElement(New(id))).ToList();
         }
 
         /// <summary>
@@ -971,21 +965,21 @@ namespace ObroLix.HELPERS.Extensions
             List<ConnectorData> connectorDatas)
         {
             var endPreps = new List<string>();
-            var ret1 = endPrepsComputable.get_Parameter(FpEndPrep1.GUID).AsStringSafe();
-            var ret2 = endPrepsComputable.get_Parameter(FpEndPrep2.GUID).AsStringSafe();
-            var ret3 = endPrepsComputable.get_Parameter(FpEndPrep3.GUID).AsStringSafe();
-            var ret4 = endPrepsComputable.get_Parameter(FpEndPrep4.GUID).AsStringSafe();
+            var endPrep1 = endPrepsComputable.get_Parameter(FpEndPrep1.GUID).AsStringSafe();
+            var endPrep2 = endPrepsComputable.get_Parameter(FpEndPrep2.GUID).AsStringSafe();
+            var endPrep3 = endPrepsComputable.get_Parameter(FpEndPrep3.GUID).AsStringSafe();
+            var endPrep4 = endPrepsComputable.get_Parameter(FpEndPrep4.GUID).AsStringSafe();
 
             // When all four parameters have values the connector data is not consulted at all.
-            if (!string.IsNullOrEmpty(ret1)
-                && !string.IsNullOrEmpty(ret2)
-                && !string.IsNullOrEmpty(ret3)
-                && !string.IsNullOrEmpty(ret4))
+            if (!string.IsNullOrEmpty(endPrep1)
+                && !string.IsNullOrEmpty(endPrep2)
+                && !string.IsNullOrEmpty(endPrep3)
+                && !string.IsNullOrEmpty(endPrep4))
             {
-                endPreps.Add(ret1);
-                endPreps.Add(ret2);
-                endPreps.Add(ret3);
-                endPreps.Add(ret4);
+                endPreps.Add(endPrep1);
+                endPreps.Add(endPrep2);
+                endPreps.Add(endPrep3);
+                endPreps.Add(endPrep4);
 
                 return endPreps;
             }
@@ -999,23 +993,23 @@ namespace ObroLix.HELPERS.Extensions
                     switch (connectorData.Id)
                     {
                         case 0:
-                            if (string.IsNullOrEmpty(ret1))
-                                ret1 = connectorData.Name;
+                            if (string.IsNullOrEmpty(endPrep1))
+                                endPrep1 = connectorData.Name;
 
                             break;
                         case 1:
-                            if (string.IsNullOrEmpty(ret2))
-                                ret2 = connectorData.Name;
+                            if (string.IsNullOrEmpty(endPrep2))
+                                endPrep2 = connectorData.Name;
 
                             break;
                         case 2:
-                            if (string.IsNullOrEmpty(ret3))
-                                ret3 = connectorData.Name;
+                            if (string.IsNullOrEmpty(endPrep3))
+                                endPrep3 = connectorData.Name;
 
                             break;
                         case 3:
-                            if (string.IsNullOrEmpty(ret4))
-                                ret4 = connectorData.Name;
+                            if (string.IsNullOrEmpty(endPrep4))
+                                endPrep4 = connectorData.Name;
 
                             break;
                         default:
@@ -1024,10 +1018,10 @@ namespace ObroLix.HELPERS.Extensions
                 }
             }
 
-            endPreps.Add(ret1);
-            endPreps.Add(ret2);
-            endPreps.Add(ret3);
-            endPreps.Add(ret4);
+            endPreps.Add(endPrep1);
+            endPreps.Add(endPrep2);
+            endPreps.Add(endPrep3);
+            endPreps.Add(endPrep4);
 
             return endPreps;
         }
