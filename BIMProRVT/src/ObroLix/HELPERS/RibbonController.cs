@@ -15,11 +15,11 @@ namespace ObroLix.HELPERS
         internal static FrameworkElement OptionsBar { get; private set; }
 
         /// <summary>
-        /// Puts the bar in the host's options bar. With flag, the bar takes the place of the host's own bar (the
+        /// Puts the bar in the host's options bar. With hideHostBar, the bar takes the place of the host's own bar (the
         /// tools that pick one element at a time and end the pick with their bar's own buttons); without it, the
         /// host's bar stays beside it (its Finish and Cancel end a pick of several elements).
         /// </summary>
-        internal static void ShowOptionsBar(FrameworkElement bar, bool flag = false)
+        internal static void ShowOptionsBar(FrameworkElement bar, bool hideHostBar = false)
         {
             HideOptionsBar();
             OptionsBar = bar;
@@ -28,7 +28,7 @@ namespace ObroLix.HELPERS
                 OptionsBar.Visibility = Visibility.Visible;
                 if (OptionsBarPlace.AddInBar != null)
                     OptionsBarPlace.AddInBar.Content = OptionsBar;
-                if (flag && OptionsBarPlace.HostBar != null)
+                if (hideHostBar && OptionsBarPlace.HostBar != null)
                     OptionsBarPlace.HostBar.Visibility = Visibility.Collapsed;
             }
         }
