@@ -1104,12 +1104,12 @@ namespace ObroLix.HELPERS
                     // repeated at each sample. If the element has no planar faces, GetFaceByCoord
                     // returns null and Triangulate throws, which the outer catch logs, leaving the
                     // list empty.
-                    List<XYZ> list2 = (GetFaceByCoord(fabPart, curve.GetEndPoint(0)) as Face).Triangulate().Vertices.ToList<XYZ>();
-                    int num = 0;
+                    List<XYZ> startFaceVertices = (GetFaceByCoord(fabPart, curve.GetEndPoint(0)) as Face).Triangulate().Vertices.ToList<XYZ>();
+                    int sampleIndex = 0;
                     foreach (XYZ xyz in coordsFromGeometry)
                     {
-                        List<XYZ> list3;
-                        if (num != 0)
+                        List<XYZ> sampleVertices;
+                        if (sampleIndex != 0)
                         {
                             // Samples closer to the first point than the short curve tolerance are
                             // skipped because Line.CreateBound throws on a line that short.
@@ -1118,24 +1118,24 @@ namespace ObroLix.HELPERS
                                 continue;
                             }
                             Line line = Line.CreateBound(xyz, coordsFromGeometry.First<XYZ>());
-                            list3 = new List<XYZ>();
-                            foreach (XYZ xyz2 in list2)
+                            sampleVertices = new List<XYZ>();
+                            foreach (XYZ xyz2 in startFaceVertices)
                             {
                                 // Each face vertex is moved by the vector from the first sampled
                                 // point to this sample, so the start face is copied along the
                                 // curve. Line is built from xyz to the first sample, so its
                                 // negated direction times its length equals xyz minus first.
-                                XYZ item = xyz2.Add(line.Direction.Negate().Multiply(line.Length));
-                                list3.Add(item);
+                                XYZ movedVertex = xyz2.Add(line.Direction.Negate().Multiply(line.Length));
+                                sampleVertices.Add(movedVertex);
                             }
                         }
                         else
                         {
                             // The first sample uses the face vertices as they are, with no offset.
-                            list3 = list2;
+                            sampleVertices = startFaceVertices;
                         }
-                        list.AddRange(list3);
-                        num++;
+                        list.AddRange(sampleVertices);
+                        sampleIndex++;
                     }
                 }
                 else if (Elements.FormTypes.IsTeeOrWye(formType) || formType == FormType.Cross || formType == FormType.CrossCoupling)
@@ -1154,31 +1154,31 @@ namespace ObroLix.HELPERS
                         {
                             continue;
                         }
-                        List<XYZ> list4 = faceByCoord.Triangulate().Vertices.ToList<XYZ>();
-                        int num2 = 0;
+                        List<XYZ> branchFaceVertices = faceByCoord.Triangulate().Vertices.ToList<XYZ>();
+                        int branchSampleIndex = 0;
                         foreach (XYZ xyz3 in coordsFromGeometry2)
                         {
-                            List<XYZ> list5;
-                            if (num2 != 0)
+                            List<XYZ> branchSampleVertices;
+                            if (branchSampleIndex != 0)
                             {
                                 if (xyz3.DistanceTo(coordsFromGeometry2.First<XYZ>()) < doc.Application.ShortCurveTolerance)
                                 {
                                     continue;
                                 }
                                 Line line2 = Line.CreateBound(xyz3, coordsFromGeometry2.First<XYZ>());
-                                list5 = new List<XYZ>();
-                                foreach (XYZ xyz4 in list4)
+                                branchSampleVertices = new List<XYZ>();
+                                foreach (XYZ xyz4 in branchFaceVertices)
                                 {
-                                    XYZ item2 = xyz4.Add(line2.Direction.Negate().Multiply(line2.Length));
-                                    list5.Add(item2);
+                                    XYZ movedBranchVertex = xyz4.Add(line2.Direction.Negate().Multiply(line2.Length));
+                                    branchSampleVertices.Add(movedBranchVertex);
                                 }
                             }
                             else
                             {
-                                list5 = list4;
+                                branchSampleVertices = branchFaceVertices;
                             }
-                            list.AddRange(list5);
-                            num2++;
+                            list.AddRange(branchSampleVertices);
+                            branchSampleIndex++;
                         }
                     }
                 }
@@ -1230,31 +1230,31 @@ namespace ObroLix.HELPERS
                 });
                 // Same sweep as the straight fabrication case. This overload has no try block, so
                 // a null face here reaches the caller as an exception.
-                List<XYZ> list2 = (GetFaceByCoord(mepCurve, curve.GetEndPoint(0)) as Face).Triangulate().Vertices.ToList<XYZ>();
-                int num = 0;
+                List<XYZ> startFaceVertices = (GetFaceByCoord(mepCurve, curve.GetEndPoint(0)) as Face).Triangulate().Vertices.ToList<XYZ>();
+                int sampleIndex = 0;
                 foreach (XYZ xyz in coordsFromGeometry)
                 {
-                    List<XYZ> list3;
-                    if (num != 0)
+                    List<XYZ> sampleVertices;
+                    if (sampleIndex != 0)
                     {
                         if (xyz.DistanceTo(coordsFromGeometry.First<XYZ>()) < doc.Application.ShortCurveTolerance)
                         {
                             continue;
                         }
                         Line line = Line.CreateBound(xyz, coordsFromGeometry.First<XYZ>());
-                        list3 = new List<XYZ>();
-                        foreach (XYZ xyz2 in list2)
+                        sampleVertices = new List<XYZ>();
+                        foreach (XYZ xyz2 in startFaceVertices)
                         {
-                            XYZ item = xyz2.Add(line.Direction.Negate().Multiply(line.Length));
-                            list3.Add(item);
+                            XYZ movedVertex = xyz2.Add(line.Direction.Negate().Multiply(line.Length));
+                            sampleVertices.Add(movedVertex);
                         }
                     }
                     else
                     {
-                        list3 = list2;
+                        sampleVertices = startFaceVertices;
                     }
-                    list.AddRange(list3);
-                    num++;
+                    list.AddRange(sampleVertices);
+                    sampleIndex++;
                 }
             }
             return list;
@@ -1287,10 +1287,10 @@ namespace ObroLix.HELPERS
                 // feet. A 1 ft line gives parameters 0, 1/6, ..., up to 1, about seven points, but
                 // accumulated rounding can drop the last one. A curve shorter than 1/6 gives only
                 // its start point.
-                for (double num = 0.0; num <= item.Length; num += 0.16666666666666666)
+                for (double curveParameter = 0.0; curveParameter <= item.Length; curveParameter += 0.16666666666666666)
                 {
-                    XYZ item2 = item.Evaluate(num, false);
-                    list.Add(item2);
+                    XYZ sampledPoint = item.Evaluate(curveParameter, false);
+                    list.Add(sampledPoint);
                 }
             }
             return list;
@@ -1300,9 +1300,9 @@ namespace ObroLix.HELPERS
             List<XYZ> list = new List<XYZ>();
             foreach (Mesh item in meshes)
             {
-                foreach (XYZ item2 in item.Vertices)
+                foreach (XYZ vertex in item.Vertices)
                 {
-                    list.Add(item2);
+                    list.Add(vertex);
                 }
             }
             return list;
@@ -1455,11 +1455,11 @@ namespace ObroLix.HELPERS
                     GeometryInstance geometryInstance = item as GeometryInstance;
                     if (geometryInstance != null)
                     {
-                        foreach (GeometryObject item2 in from p in geometryInstance.GetInstanceGeometry()
+                        foreach (GeometryObject instanceObject in from p in geometryInstance.GetInstanceGeometry()
                                                          where _validVisibilities.Contains(p.Visibility)
                                                          select p)
                         {
-                            list.Add(item2);
+                            list.Add(instanceObject);
                         }
                         continue;
                     }
@@ -1495,9 +1495,9 @@ namespace ObroLix.HELPERS
                 GeometryInstance geometryInstance = item as GeometryInstance;
                 if (geometryInstance != null)
                 {
-                    foreach (GeometryObject item2 in geometryInstance.GetInstanceGeometry())
+                    foreach (GeometryObject instanceObject in geometryInstance.GetInstanceGeometry())
                     {
-                        list.Add(item2);
+                        list.Add(instanceObject);
                     }
                     continue;
                 }
@@ -1534,16 +1534,16 @@ namespace ObroLix.HELPERS
             }
             if (line == null && !requireExactMatch)
             {
-                foreach (Line item2 in from p in geometry
+                foreach (Line boundLine in from p in geometry
                                        where p.IsBound
                                        select p)
                 {
                     // Fallback when no endpoint matches: the line is extended 100 units both ways
                     // from its start, and the coordinate must lie on it within 1e-9, almost
                     // exactly on the infinite line.
-                    if (Line.CreateBound(item2.GetEndPoint(0).Add(item2.Direction.Multiply(100.0)), item2.GetEndPoint(0).Subtract(item2.Direction.Multiply(100.0))).Distance(coordinate) <= 1E-09)
+                    if (Line.CreateBound(boundLine.GetEndPoint(0).Add(boundLine.Direction.Multiply(100.0)), boundLine.GetEndPoint(0).Subtract(boundLine.Direction.Multiply(100.0))).Distance(coordinate) <= 1E-09)
                     {
-                        line = item2;
+                        line = boundLine;
                         break;
                     }
                 }
@@ -1566,13 +1566,13 @@ namespace ObroLix.HELPERS
             }
             if (line == null && !requireExactMatch)
             {
-                foreach (Line item2 in from p in geometry
+                foreach (Line boundLine in from p in geometry
                                        where p.IsBound
                                        select p)
                 {
-                    if (Line.CreateBound(item2.GetEndPoint(0).Add(item2.Direction.Multiply(100.0)), item2.GetEndPoint(0).Subtract(item2.Direction.Multiply(100.0))).Distance(coordinate) <= 1E-09)
+                    if (Line.CreateBound(boundLine.GetEndPoint(0).Add(boundLine.Direction.Multiply(100.0)), boundLine.GetEndPoint(0).Subtract(boundLine.Direction.Multiply(100.0))).Distance(coordinate) <= 1E-09)
                     {
-                        line = item2;
+                        line = boundLine;
                         break;
                     }
                 }
