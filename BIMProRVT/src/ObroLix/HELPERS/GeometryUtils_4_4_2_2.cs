@@ -1057,8 +1057,7 @@ namespace ObroLix.HELPERS
         public static Line GetReferencePointLine(FamilyInstance center)
         {
             XYZ xyz = ((LocationPoint)center.Location).Point;
-            Line lineByEndCoord = GetLineByEndCoord(center, xyz, false);
-            return lineByEndCoord;
+            return GetLineByEndCoord(center, xyz, false);
         }
         public static List<XYZ> GetCoordsByGeometry(BIMProElement_Revit element)
         {
