@@ -25,23 +25,23 @@ namespace ObroLix.HELPERS
     public static ImageType GetImageTypeFromModel(Document doc, string imageFullPath, bool mustBeUsed)
     {
       string _imageName = Path.GetFileNameWithoutExtension(imageFullPath);
-      System.Collections.Generic.List<ImageType> list1 = new FilteredElementCollector(doc).OfClass(typeof (ImageType)).Cast<ImageType>().ToList<ImageType>();
-      System.Collections.Generic.List<ImageType> list2 = new System.Collections.Generic.List<ImageType>();
+      System.Collections.Generic.List<ImageType> imageTypes = new FilteredElementCollector(doc).OfClass(typeof (ImageType)).Cast<ImageType>().ToList<ImageType>();
+      System.Collections.Generic.List<ImageType> usedOrAllTypes = new System.Collections.Generic.List<ImageType>();
       if (mustBeUsed)
       {
-        foreach (ImageType _imageType in list1)
+        foreach (ImageType _imageType in imageTypes)
         {
           // Re-collects every raster image for each type, so the cost grows with types times
           // placed images.
           if (new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_RasterImages).ToElements().ToList<Element>().Where<Element>((Func<Element, bool>) (image => image.GetTypeId() == _imageType.Id)).ToList<Element>().Count > 0)
-            list2.Add(_imageType);
+            usedOrAllTypes.Add(_imageType);
         }
       }
       else
-        list2 = list1;
+        usedOrAllTypes = imageTypes;
       // Matches by substring, so the first type whose name contains the file name wins, e.g.
       // "R255-G000-B000" also matches a type named "R255-G000-B000 (2)".
-      ImageType imageType = list2.FirstOrDefault<ImageType>((Func<ImageType, bool>) (imageType1 => imageType1.Name.Contains(_imageName)));
+      ImageType imageType = usedOrAllTypes.FirstOrDefault<ImageType>((Func<ImageType, bool>) (imageType1 => imageType1.Name.Contains(_imageName)));
       return imageType;
     }
 
@@ -53,15 +53,15 @@ namespace ObroLix.HELPERS
 
     public static void CreateImage(string imageFullPath, System.Drawing.Color color)
     {
-      Bitmap bitmap1 = new Bitmap(16, 16);
-      Graphics graphics = Graphics.FromImage((System.Drawing.Image) bitmap1);
+      Bitmap bitmap = new Bitmap(16, 16);
+      Graphics graphics = Graphics.FromImage((System.Drawing.Image) bitmap);
       System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(color);
       graphics.Clear(color);
       // The clear already fills every pixel with the colour; the rectangle starts at (1,1) and is
       // clipped at the 16-pixel edge.
       graphics.FillRectangle((System.Drawing.Brush) solidBrush, 1, 1, 16, 16);
       graphics.Flush();
-      bitmap1.Save(imageFullPath, ImageFormat.Png);
+      bitmap.Save(imageFullPath, ImageFormat.Png);
     }
 
     public static ImageType GetImageType(Document doc, System.Drawing.Color color)
