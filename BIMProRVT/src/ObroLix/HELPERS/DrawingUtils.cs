@@ -41,8 +41,7 @@ namespace ObroLix.HELPERS
         usedOrAllTypes = imageTypes;
       // Matches by substring, so the first type whose name contains the file name wins, e.g.
       // "R255-G000-B000" also matches a type named "R255-G000-B000 (2)".
-      ImageType imageType = usedOrAllTypes.FirstOrDefault<ImageType>((Func<ImageType, bool>) (imageType1 => imageType1.Name.Contains(_imageName)));
-      return imageType;
+      return usedOrAllTypes.FirstOrDefault<ImageType>((Func<ImageType, bool>) (imageType1 => imageType1.Name.Contains(_imageName)));
     }
 
     public static ImageType GetImageTypeFromPath(Document doc, string imageFullPath)
