@@ -133,15 +133,13 @@ namespace ObroLix.Hangers.DataModel
             // subcomponents, since they are not nested in it.
             if (Hanger == null) return [];
 
-            var output = Hanger.Document
+            return Hanger.Document
                 .GetElements(Hanger.get_BoundingBox(null).GetEnlargedBBox(1.0))
                 .Where(p => HangerAttachment.IsASeismic(p))
                 .Select(x => BrateRioSeismic.BuildSeismic(Hanger, x))
                 .OfType<BrateRioSeismic>()
                 .Where(x => Supports.Any(y => x.InsertionPoint.IsOnLineBound(y.LocationLine, (Length)@"0.1''")))
                 .ToList();
-
-            return output;
         }
 
         private double getHangerSupportElevation()
@@ -197,7 +195,7 @@ namespace ObroLix.Hangers.DataModel
             var transform = Transform.CreateRotationAtPoint(XYZ.BasisZ, locPt.Rotation, centralAttPt);
             var newLine = line.CreateTransformed(transform) as Line;
 
-            var output = new BrateRioStrut
+            return new BrateRioStrut
             {
                 Hanger = hanger,
                 FamilyInstance = familyInstance,
@@ -205,8 +203,6 @@ namespace ObroLix.Hangers.DataModel
                 InsertionPoint = locPt.Point,
                 LocationLine = newLine
             };
-            
-            return output;
         }
     }
     
@@ -229,7 +225,7 @@ namespace ObroLix.Hangers.DataModel
             var modPoint = new XYZ(point.X, point.Y, botRodElevation);
             
             var length1 = (hanger.Location as LocationPoint)?.Point.Z;
-            var output = new BrateRioSupport
+            return new BrateRioSupport
             {
                 Hanger = hanger, 
                 FamilyInstance = familyInstance,
@@ -237,8 +233,6 @@ namespace ObroLix.Hangers.DataModel
                 InsertionPoint = modPoint,
                 LocationLine = Line.CreateBound(modPoint, modPoint + length.AsDouble() * XYZ.BasisZ)
             };
-            
-            return output;
         }
     }
     
@@ -275,8 +269,7 @@ namespace ObroLix.Hangers.DataModel
             var location = Location.Point.AsVector3(9);
             var direction = LocationLine.Direction.AsVector3(9);
             
-            var output = new SeismicSupportDefinition(location, direction, type, configuration, Hanger);
-            return output;
+            return new SeismicSupportDefinition(location, direction, type, configuration, Hanger);
         }
 
         private BrateRioSeismic()
@@ -319,7 +312,7 @@ namespace ObroLix.Hangers.DataModel
 
             var displacedLine = Line.CreateBound(seismicLine.GetEndPoint(0) + seisPartOffset, seismicLine.GetEndPoint(1) + seisPartOffset);
 
-            var output = new BrateRioSeismic
+            return new BrateRioSeismic
             {
                 Hanger = hanger,
                 FamilyInstance = familyInstance,
@@ -327,8 +320,6 @@ namespace ObroLix.Hangers.DataModel
                 InsertionPoint = botAtt1,
                 ElevationOfLevelBelow = (familyInstance.Location as LocationPoint)?.Point.Z
             };
-
-            return output;
         }
     }
 }
