@@ -30,8 +30,7 @@ namespace ObroLix.Spools
             int count = ((IEnumerable<ITraversable>)obj).Where((ITraversable x) => IdsToBreakAt.Contains(x.Id)).Count();
             // Strict comparison: a MaxCount of zero or less makes every non-empty run fail the
             // rule.
-            bool output = count < MaxCount;
-            return output;
+            return count < MaxCount;
         }
     }
     public class BreakByFormTypeGroupSetting : ISpoolAssemblyBreakSetting
@@ -49,8 +48,7 @@ namespace ObroLix.Spools
             // The group is looked up on each call; a group missing from FormTypesByGroup throws
             // instead of returning false.
             int count = ((IEnumerable<FormType>)obj).Where((FormType x) => Elements.FormTypes.FormTypesByGroup[FormTypeGroup].Contains(x)).Count();
-            bool output = count < MaxCount;
-            return output;
+            return count < MaxCount;
         }
     }
     public class BreakByFormTypeSetting : ISpoolAssemblyBreakSetting
@@ -68,8 +66,7 @@ namespace ObroLix.Spools
             // The rule holds while the number of matching form types stays below MaxCount, so
             // MaxCount 3 allows two.
             int x = ((IEnumerable<FormType>)obj).Where(p => p == FormType).ToList().Count;
-            bool output = x < MaxCount;
-            return output;
+            return x < MaxCount;
         }
     }
 }
