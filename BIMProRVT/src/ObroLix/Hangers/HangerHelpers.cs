@@ -713,8 +713,7 @@ namespace ObroLix.Hangers
 		{
 			// Only fabrication parts report a material here. Other elements are skipped, so an
 			// MEPCurve gives an empty list and passes the material filter.
-			var materials = elements.OfType<FabricationPart>().Select(x => config.GetMaterialName(x.Material)).Distinct()?.ToList();
-			return materials;
+			return elements.OfType<FabricationPart>().Select(x => config.GetMaterialName(x.Material)).Distinct()?.ToList();
 		}
 
 		/// <summary>
@@ -866,14 +865,12 @@ namespace ObroLix.Hangers
 			List<(FabricationService, FabricationServiceButtonData)> serviceAndHangerButtonData)
 		{
 			// Group by hanger name and create a dictionary mapping each to a unique list of service names
-			var hangerMap = serviceAndHangerButtonData
+			return serviceAndHangerButtonData
 				.GroupBy(pair => pair.Item2.Name) // Group by hanger name
 				.ToDictionary(
 					group => group.Key, // Use hanger name as the key
 					group => group.Select(x => x.Item1.Name).ToHashSet() // Get distinct service names for each hanger
 				);
-
-			return hangerMap;
 		}
 
 		public static Dictionary<FabricationService, List<FabricationServiceButton>> GetHangerFabricationServiceButtons(
@@ -900,7 +897,7 @@ namespace ObroLix.Hangers
 					services = elementServices;
 			}
 
-			var hangers = serviceAndHangerButtonData
+			return serviceAndHangerButtonData
 				.Where(pair => services.Any(service => service.Name == pair.Item1.Name))
 				.GroupBy(entry => entry.Item1)
 				.ToDictionary(
@@ -908,7 +905,6 @@ namespace ObroLix.Hangers
 					group => group.Select(x => x.Item2.Button).ToList()
 				)
 			;
-			return hangers;
 
 		}
 
@@ -1433,14 +1429,12 @@ namespace ObroLix.Hangers
 			FamilyInstance _createBrateRioHanger (HangerDefinition_BrateRio hangerDefinition_BrateRio)
 			{
 				var familySymbol = hangerDefinition_BrateRio.HangerSymbol;
-				var _hangerFamilyInstance = HangerHelpers.CreateBrateRioHanger(doc, 
+				return HangerHelpers.CreateBrateRioHanger(doc, 
 					hangerDefinition_BrateRio.HangerPlacementRule,
 					familySymbol,hangerDefinition_BrateRio.Hosts.FirstOrDefault(),
 					hangerDefinition_BrateRio.Connector,
 					hangerDefinition_BrateRio.DistanceFromConnector.Value,
 					hangerDefinition_BrateRio.MinimumOffsetForHosts.Value);
-
-				return _hangerFamilyInstance;
 			}
 
 			if (hangerDefinitions.Count > 0)
@@ -1528,9 +1522,7 @@ namespace ObroLix.Hangers
 					return null;
 				}
 
-				var _line = pts.First().ToLineBound(pts.Last());
-
-				return _line;
+				return pts.First().ToLineBound(pts.Last());
 			}
 			catch (Exception e)
 			{
