@@ -37,10 +37,8 @@ namespace ObroLix.HELPERS.Extensions
 
             var _groupByLines = straights.GroupByCollinearLine(_groupingLineOptions);
 
-            List<StraightSet> _straightSetSplits = _groupByLines.Select(x => new StraightSet(x.Key.Direction.AsXYZ(), x.Value))
+            return _groupByLines.Select(x => new StraightSet(x.Key.Direction.AsXYZ(), x.Value))
                                                               .SelectMany(x => SplitIntoConnectedSets(x)).ToList();
-
-            return _straightSetSplits;
         }
         public static List<StraightRackSet> GetRackStraightSets(this List<ITraversable_Revit> straights, ParallelRunGroupingRule groupingRule)
         {
@@ -62,8 +60,7 @@ namespace ObroLix.HELPERS.Extensions
             List<StraightSet> _straightSetSplits = _groupByLines.Select(x => new StraightSet(x.Key.Direction.AsXYZ(), x.Value))
                                                                .SelectMany(x => SplitIntoConnectedSets(x)).ToList();
 
-            List<StraightRackSet> _straightRackSets = _straightSetSplits.GroupIntoRackSets(groupingRule)?.ToList() ?? new List<StraightRackSet>();
-            return _straightRackSets;
+            return _straightSetSplits.GroupIntoRackSets(groupingRule)?.ToList() ?? new List<StraightRackSet>();
         }
 
         /// <summary>
