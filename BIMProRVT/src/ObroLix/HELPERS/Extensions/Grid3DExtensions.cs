@@ -200,9 +200,7 @@ namespace ObroLix.HELPERS.Extensions
 
         static IEnumerable<XYZ> getCoords(Face face, float precision)
         {
-            List<XYZ> coords = new List<XYZ>();
-
-            return coords;
+            return new List<XYZ>();
         }
 
     }
