@@ -577,8 +577,7 @@ namespace ObroLix.HELPERS.Updaters
                 _filters.Add(_filter);
             }
 
-            LogicalOrFilter filter = new LogicalOrFilter(_filters);
-            return filter;
+            return new LogicalOrFilter(_filters);
         }
 
         /// <summary>
