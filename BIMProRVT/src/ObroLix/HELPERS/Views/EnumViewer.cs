@@ -29,8 +29,7 @@ namespace ObroLix.HELPERS.Views
         {
             // Rebuilds from Value, so the clone's Description is read again from the enum rather
             // than copied.
-            EnumViewer<T> clone = new EnumViewer<T>(Value);
-            return clone;
+            return new EnumViewer<T>(Value);
         }
 
         public override bool Equals(object obj) => Equals(obj as EnumViewer<T>);
