@@ -462,15 +462,13 @@ namespace ObroLix.HELPERS
         public static bool IsWeldOrJoint(this FamilyInstance _FamInst)
         {
             // These are 90% true in valdalor. Not all installs however.
-            var tIsWeldOrJoint = _FamInst.Symbol.FamilyName.ToLower().Contains("weld gap") ||
+            return _FamInst.Symbol.FamilyName.ToLower().Contains("weld gap") ||
                                  _FamInst.Symbol.FamilyName.ToLower().Contains("shop weld") ||
                                  _FamInst.Symbol.FamilyName.ToLower().Contains("field weld") ||
                                  _FamInst.Symbol.FamilyName.ToLower().Contains("screw set") ||
                                  _FamInst.Symbol.FamilyName.ToLower().Contains("cap screw") ||
                                  _FamInst.Symbol.FamilyName.ToLower().Contains("grind weld") ||
                                  _FamInst.Symbol.FamilyName.ToLower().Contains("joint");
-
-            return tIsWeldOrJoint;
         }
 
         /// <summary>
