@@ -221,7 +221,7 @@ namespace ObroLix.DrawingAndProductivity
         /// </summary>
         internal static SpoolColorSettings GetDefaultSettings()
         {
-            SpoolColorSettings _returnValue = new SpoolColorSettings()
+            return new SpoolColorSettings()
             {
                 Settings = new List<SpoolColorSetting>()
             {
@@ -329,7 +329,6 @@ namespace ObroLix.DrawingAndProductivity
                 }
             }
             };
-            return _returnValue;
         }
     }
     #endregion
