@@ -132,8 +132,7 @@ namespace ObroLix.Spools
                 ElementFilter filter = new ElementCategoryFilter(builtInCategory);
                 filters.Add(filter);
             }
-            LogicalOrFilter output = new LogicalOrFilter(filters);
-            return output;
+            return new LogicalOrFilter(filters);
         }
     }
     /// <summary>
