@@ -532,7 +532,7 @@ namespace ObroLix.ProjectManagement
 			{
 				// Copies the listed fields only; the subcomponents, hanger cuts, custom data,
 				// dimensions and joint fields are not copied.
-				var ret = new FabProObject_Revit
+				return new FabProObject_Revit
 				{
 					Alias = fabProObject.Alias,
 					Area = fabProObject.Area,
@@ -595,8 +595,6 @@ namespace ObroLix.ProjectManagement
 					BimProElement = fabProObject.BimProElement as BIMProElement_Revit,
 					TagEndCoordinate = fabProObject.TagEndCoordinate
 				};
-
-				return ret;
 			}
 
         #endregion Subcomponents
