@@ -52,7 +52,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
                 VisualTree = tbkfactory,
             };
 
-            Style style = new Style(typeof(Button))
+            return new Style(typeof(Button))
             {
                 Setters = {
                     new Setter
@@ -81,8 +81,6 @@ namespace ObroLix.BRADELIA.WPF.Controls
                     }
                 }
             };
-
-            return style;
         }
 
     }
