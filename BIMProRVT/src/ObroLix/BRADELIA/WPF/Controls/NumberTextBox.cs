@@ -192,7 +192,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
 
             // Example: with MaxValue 10, 9 steps to 10, but 9.5 (ceiling 10, plus 1 is 11) does
             // not step.
-            if (Math.Ceiling((double)val.Value) + 1 <= MaxValue)
+            if (Math.Ceiling(val.Value) + 1 <= MaxValue)
             {
                 textBox.Text = (val + 1).ToString();
             }
@@ -205,7 +205,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
                 return;
 
             // Example: 1.5 steps down to 0.5, but 0.5 (truncates to 0, minus 1 is -1) stays.
-            if (Math.Truncate((double)val.Value) - 1 >= 0)
+            if (Math.Truncate(val.Value) - 1 >= 0)
             {
                 textBox.Text = (val - 1).ToString();
             }
