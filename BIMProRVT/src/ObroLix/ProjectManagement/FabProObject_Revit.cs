@@ -285,7 +285,7 @@ namespace ObroLix.ProjectManagement
             foreach(var ancillaryUsage in ancillaries)
             {
                 var ancillaryName = fabricationConfiguration.GetAncillaryName(ancillaryUsage.AncillaryId);
-                var ancillaryString = ancillaryName + "[" + (double)ancillaryUsage.Quantity + "; " + new Length(ancillaryUsage.Length, LengthUnits.FractionalFootInches).DisplayValue + "]";
+                var ancillaryString = ancillaryName + "[" + ancillaryUsage.Quantity + "; " + new Length(ancillaryUsage.Length, LengthUnits.FractionalFootInches).DisplayValue + "]";
                 strList.Add(ancillaryString);
             }
 
