@@ -130,7 +130,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
                 // same header flip direction without growing the column.
                 if (this.ParentListView.CurrentSortedColumn != this.ColumnHeader)
                 {
-                    this.ColumnHeader.Column.Width = (double)this.ColumnHeader.ActualWidth + 20;
+                    this.ColumnHeader.Column.Width = this.ColumnHeader.ActualWidth + 20;
                 }
 
                 this.ParentListView.CurrentSortedColumn = this.ColumnHeader;
