@@ -84,7 +84,7 @@ namespace ObroLix.DrawingAndProductivity.Views
         {
             get
             {
-                if (SpoolColorSetting == null) return ((int)0).ToString();
+                if (SpoolColorSetting == null) return 0.ToString();
                 return SpoolColorSetting.R.ToString();
             }
             set
@@ -117,7 +117,7 @@ namespace ObroLix.DrawingAndProductivity.Views
         {
             get
             {
-                if (SpoolColorSetting == null) return ((int)0).ToString();
+                if (SpoolColorSetting == null) return 0.ToString();
                 return SpoolColorSetting.G.ToString();
             }
             set
@@ -145,7 +145,7 @@ namespace ObroLix.DrawingAndProductivity.Views
         {
             get
             {
-                if (SpoolColorSetting == null) return ((int)0).ToString();
+                if (SpoolColorSetting == null) return 0.ToString();
                 return SpoolColorSetting.B.ToString();
             }
             set
