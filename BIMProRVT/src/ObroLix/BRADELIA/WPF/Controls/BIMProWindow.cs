@@ -53,7 +53,7 @@ namespace ObroLix.BRADELIA.WPF.Controls
 
 		public Visibility MinimizeVisibility { get { return (Visibility)GetValue(MinimizeVisibilityProperty); } set { SetValue(MinimizeVisibilityProperty, value); } }
 		public Visibility ThumbsUpDownVisibility { get { return (Visibility)GetValue(ThumbsUpDownVisibilityProperty); } set { SetValue(ThumbsUpDownVisibilityProperty, value); } }
-		public object Subtitle { get { return (object)GetValue(SubtitleProperty); } set { SetValue(SubtitleProperty, value); } }
+		public object Subtitle { get { return GetValue(SubtitleProperty); } set { SetValue(SubtitleProperty, value); } }
 
 		public List<string> Clicks { get; private set; } = new();
 
