@@ -33,7 +33,7 @@ namespace ObroLix.HELPERS
         {
           // Re-collects every raster image for each type, so the cost grows with types times
           // placed images.
-          if (new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_RasterImages).ToElements().ToList<Element>().Where<Element>((Func<Element, bool>) (image => image.GetTypeId() == _imageType.Id)).ToList<Element>().Count > 0)
+          if (new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_RasterImages).ToElements().ToList<Element>().Where<Element>(image => image.GetTypeId() == _imageType.Id).ToList<Element>().Count > 0)
             usedOrAllTypes.Add(_imageType);
         }
       }
@@ -41,7 +41,7 @@ namespace ObroLix.HELPERS
         usedOrAllTypes = imageTypes;
       // Matches by substring, so the first type whose name contains the file name wins, e.g.
       // "R255-G000-B000" also matches a type named "R255-G000-B000 (2)".
-      return usedOrAllTypes.FirstOrDefault<ImageType>((Func<ImageType, bool>) (imageType1 => imageType1.Name.Contains(_imageName)));
+      return usedOrAllTypes.FirstOrDefault<ImageType>(imageType1 => imageType1.Name.Contains(_imageName));
     }
 
     public static ImageType GetImageTypeFromPath(Document doc, string imageFullPath)
@@ -53,12 +53,12 @@ namespace ObroLix.HELPERS
     public static void CreateImage(string imageFullPath, System.Drawing.Color color)
     {
       Bitmap bitmap = new Bitmap(16, 16);
-      Graphics graphics = Graphics.FromImage((System.Drawing.Image) bitmap);
+      Graphics graphics = Graphics.FromImage(bitmap);
       System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(color);
       graphics.Clear(color);
       // The clear already fills every pixel with the colour; the rectangle starts at (1,1) and is
       // clipped at the 16-pixel edge.
-      graphics.FillRectangle((System.Drawing.Brush) solidBrush, 1, 1, 16, 16);
+      graphics.FillRectangle(solidBrush, 1, 1, 16, 16);
       graphics.Flush();
       bitmap.Save(imageFullPath, ImageFormat.Png);
     }
@@ -86,7 +86,7 @@ namespace ObroLix.HELPERS
       {
         // Returns null rather than letting type creation fail on a missing file.
         if (!File.Exists(imageFullPath))
-          return (ImageType) null;
+          return null;
         imageType = DrawingUtils.GetImageTypeFromPath(doc, imageFullPath);
       }
       return imageType;
@@ -96,7 +96,7 @@ namespace ObroLix.HELPERS
     {
       FilteredElementCollector elementCollector = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_RasterImages);
       // Returns null when no placed image uses this type.
-      return (Element) elementCollector?.ToElements()?.FirstOrDefault<Element>((Func<Element, bool>) (x => x.GetTypeId() == imageType.Id));
+      return elementCollector?.ToElements()?.FirstOrDefault<Element>(x => x.GetTypeId() == imageType.Id);
     }
 
             public static void PaintElement(
