@@ -106,7 +106,7 @@ namespace ObroLix.HELPERS
               View view,
               Document doc)
             {
-                Autodesk.Revit.DB.Color red = new Autodesk.Revit.DB.Color((byte)0, (byte)0, (byte)0);
+                Autodesk.Revit.DB.Color black = new Autodesk.Revit.DB.Color((byte)0, (byte)0, (byte)0);
                 OverrideGraphicSettings overrideGraphicSettings = new OverrideGraphicSettings();
                 // Pure black (0,0,0) leaves the settings empty, so the element and its sub-parts
                 // get their overrides cleared instead of painted.
@@ -115,7 +115,7 @@ namespace ObroLix.HELPERS
                     // From Revit 2018.2 on, projection lines are drawn black instead of taking the
                     // fill colour; older versions use the fill colour.
                     if (ObroLix.HELPERS.Application.FabPro1.RevitSubVersionNumber >= 2018.2)
-                        overrideGraphicSettings.SetProjectionLineColor(red);
+                        overrideGraphicSettings.SetProjectionLineColor(black);
                     else
                         overrideGraphicSettings.SetProjectionLineColor(color);
                     overrideGraphicSettings.SetSurfaceForegroundPatternColor(color);
