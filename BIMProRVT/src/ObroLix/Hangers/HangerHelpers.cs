@@ -2132,7 +2132,7 @@ namespace ObroLix.Hangers
 				attachmentSupport.get_Parameter(KeyDefs.BIMPro.FpAttachmentId.GUID);
 			if (_param != null)
 				if (!_param.IsReadOnly)
-					_param.Set((string)newCopperAttachmentId);
+					_param.Set(newCopperAttachmentId);
 		}
 
 		/// <summary>
