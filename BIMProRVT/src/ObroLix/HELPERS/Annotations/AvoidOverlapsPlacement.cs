@@ -191,7 +191,7 @@ namespace ObroLix.HELPERS.Annotations
                 }
             }
 
-            var result1 = new Dictionary<OverlapEdge, List<XYZ>>();
+            var overlapPointsByEdge = new Dictionary<OverlapEdge, List<XYZ>>();
 
             foreach (var otherLine in overlappingLines)
             {
@@ -218,13 +218,13 @@ namespace ObroLix.HELPERS.Annotations
                     if (overlapPoint != null)
                     {
                         // Only add once if there are multiple overlaps on the same edge
-                        if (result1.ContainsKey(OverlapEdge.Top))
+                        if (overlapPointsByEdge.ContainsKey(OverlapEdge.Top))
                         {
-                            result1[OverlapEdge.Top].Add(overlapPoint);
+                            overlapPointsByEdge[OverlapEdge.Top].Add(overlapPoint);
                         }
                         else
                         {
-                            result1.Add(OverlapEdge.Top, new List<XYZ> { overlapPoint });
+                            overlapPointsByEdge.Add(OverlapEdge.Top, new List<XYZ> { overlapPoint });
                         }
                     }
                 }
@@ -246,13 +246,13 @@ namespace ObroLix.HELPERS.Annotations
                     if (overlapPoint != null)
                     {
                         // Only add once if there are multiple overlaps on the same edge
-                        if (result1.ContainsKey(OverlapEdge.Left))
+                        if (overlapPointsByEdge.ContainsKey(OverlapEdge.Left))
                         {
-                            result1[OverlapEdge.Left].Add(overlapPoint);
+                            overlapPointsByEdge[OverlapEdge.Left].Add(overlapPoint);
                         }
                         else
                         {
-                            result1.Add(OverlapEdge.Left, new List<XYZ> { overlapPoint });
+                            overlapPointsByEdge.Add(OverlapEdge.Left, new List<XYZ> { overlapPoint });
                         }
                     }
                 }
@@ -274,13 +274,13 @@ namespace ObroLix.HELPERS.Annotations
                     if (overlapPoint != null)
                     {
                         // Only add once if there are multiple overlaps on the same edge
-                        if (result1.ContainsKey(OverlapEdge.Right))
+                        if (overlapPointsByEdge.ContainsKey(OverlapEdge.Right))
                         {
-                            result1[OverlapEdge.Right].Add(overlapPoint);
+                            overlapPointsByEdge[OverlapEdge.Right].Add(overlapPoint);
                         }
                         else
                         {
-                            result1.Add(OverlapEdge.Right, new List<XYZ> { overlapPoint });
+                            overlapPointsByEdge.Add(OverlapEdge.Right, new List<XYZ> { overlapPoint });
                         }
                     }
                 }
@@ -302,23 +302,23 @@ namespace ObroLix.HELPERS.Annotations
                     if (overlapPoint != null)
                     {
                         // Only add once if there are multiple overlaps on the same edge
-                        if (result1.ContainsKey(OverlapEdge.Bottom))
+                        if (overlapPointsByEdge.ContainsKey(OverlapEdge.Bottom))
                         {
-                            result1[OverlapEdge.Bottom].Add(overlapPoint);
+                            overlapPointsByEdge[OverlapEdge.Bottom].Add(overlapPoint);
                         }
                         else
                         {
-                            result1.Add(OverlapEdge.Bottom, new List<XYZ> { overlapPoint });
+                            overlapPointsByEdge.Add(OverlapEdge.Bottom, new List<XYZ> { overlapPoint });
                         }
                     }
                 }
                 // Once all four edges have at least one point, the remaining lines are skipped.
                 // Later crossings therefore add no further points, and the point lists may be
                 // incomplete.
-                if (result1.Count == 4) break;
+                if (overlapPointsByEdge.Count == 4) break;
             }
 
-            return result1;
+            return overlapPointsByEdge;
         }
 
         /// <summary>
