@@ -689,21 +689,21 @@ namespace ObroLix.Spools
             _schedule.Name = this.Settings.Name + " Spools";
             _schedule.Definition.ShowHeaders = false;
             _schedule.Definition.ShowTitle = false;
-            var f1 = sharedParameters.FirstOrDefault(p => p.Name == KeyDefs.BIMPro.FpSpoolMap.ParameterName);
-            var sf1 = _schedule.Definition.AddField(new SchedulableField(ScheduleFieldType.Instance, f1.Id));
-            _schedule.Definition.AddFilter(new ScheduleFilter(sf1.FieldId, ScheduleFilterType.Equal, Settings.Name));
-            sf1.IsHidden = true;
-            var f2 = _schedule.Definition.AddField(new SchedulableField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.ALL_MODEL_MARK)));
+            var spoolMapParameter = sharedParameters.FirstOrDefault(p => p.Name == KeyDefs.BIMPro.FpSpoolMap.ParameterName);
+            var spoolMapField = _schedule.Definition.AddField(new SchedulableField(ScheduleFieldType.Instance, spoolMapParameter.Id));
+            _schedule.Definition.AddFilter(new ScheduleFilter(spoolMapField.FieldId, ScheduleFilterType.Equal, Settings.Name));
+            spoolMapField.IsHidden = true;
+            var markField = _schedule.Definition.AddField(new SchedulableField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.ALL_MODEL_MARK)));
             // The width is in feet, the internal unit: 0.1458 ft is 1.75 in. The category column
             // below is 0.0417 ft, which is 0.5 in.
-            f2.SheetColumnWidth = 0.14583333333333334;
-            _schedule.Definition.AddSortGroupField(new ScheduleSortGroupField(f2.FieldId));
+            markField.SheetColumnWidth = 0.14583333333333334;
+            _schedule.Definition.AddSortGroupField(new ScheduleSortGroupField(markField.FieldId));
             // A category column is added only when either view is colour coded.
             if (Settings.DefaultView.ColorCodeView || (Settings.AddSecondView && Settings.SecondView.ColorCodeView))
             {
-                var f4 = _schedule.Definition.AddField(new SchedulableField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.ELEM_CATEGORY_PARAM_MT)));
-                f4.SheetColumnWidth = 0.041666666666666664;
-                f4.ColumnHeading = "";
+                var categoryField = _schedule.Definition.AddField(new SchedulableField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.ELEM_CATEGORY_PARAM_MT)));
+                categoryField.SheetColumnWidth = 0.041666666666666664;
+                categoryField.ColumnHeading = "";
             }
         }
 
