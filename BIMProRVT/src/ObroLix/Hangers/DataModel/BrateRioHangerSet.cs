@@ -224,12 +224,12 @@ namespace ObroLix.Hangers.DataModel
             var botRodElevation = botRodParam.AsDouble() + hangerElevationParam;
             var modPoint = new XYZ(point.X, point.Y, botRodElevation);
             
-            var length1 = (hanger.Location as LocationPoint)?.Point.Z;
+            var hangerElevation = (hanger.Location as LocationPoint)?.Point.Z;
             return new BrateRioSupport
             {
                 Hanger = hanger, 
                 FamilyInstance = familyInstance,
-                ElevationOfLevelBelow = length1,
+                ElevationOfLevelBelow = hangerElevation,
                 InsertionPoint = modPoint,
                 LocationLine = Line.CreateBound(modPoint, modPoint + length.AsDouble() * XYZ.BasisZ)
             };
