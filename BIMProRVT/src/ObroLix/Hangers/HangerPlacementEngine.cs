@@ -585,9 +585,9 @@ namespace ObroLix.Hangers
 
                         try
                         {
-                            foreach (var (item1, item2, item3) in hangerAttachments)
+                            foreach (var (attachmentSupport, hangerId, rodConnectorId) in hangerAttachments)
                             {
-                                HangerHelpers.SetAttachmentId(item1, item2, item3);
+                                HangerHelpers.SetAttachmentId(attachmentSupport, hangerId, rodConnectorId);
                             }
 
                             attachmentIds.Commit();
