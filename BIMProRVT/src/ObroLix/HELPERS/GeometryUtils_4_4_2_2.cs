@@ -669,14 +669,14 @@ namespace ObroLix.HELPERS
             #region Operations
             public void Normalize(double len = 1.0)
             {
-                var num = Length();
+                var currentLength = Length();
                 // A zero-length vector is left unchanged rather than divided by zero. The default
                 // len of 1 scales to unit length.
-                if (num != 0.0)
+                if (currentLength != 0.0)
                 {
-                    if (num != 1.0)
+                    if (currentLength != 1.0)
                     {
-                        len /= num;
+                        len /= currentLength;
                     }
                     if (len != 1.0)
                     {
