@@ -55,14 +55,14 @@ namespace ObroLix.HELPERS
         /// <returns></returns>
         public string Display(double value, UnitType unitType)
         {
-            string str = "";
+            string displayText = "";
             double doubleValue = 0;
 
             // NaN is reported as text rather than passed to Units.Format, so the caller always
             // gets a string back.
             if (double.IsNaN(value))
             {
-                str = "Invalid!";
+                displayText = "Invalid!";
             }
             else
             {
@@ -74,14 +74,14 @@ namespace ObroLix.HELPERS
                     // decimal inches and shown as a pipe size.
                     case UnitType.Diameter:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.DecimalInches));
-                        str = Units.Format(RevitUnitType.PipeSize, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.PipeSize, doubleValue, false, false);
                         break;
                     case UnitType.PipeLength:
                     // PipeLength and Length share the value in decimal feet and the document's
                     // length format.
                     case UnitType.Length:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.DecimalFeet));
-                        str = Units.Format(RevitUnitType.Length, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Length, doubleValue, false, false);
                         break;
                     case UnitType.LengthInches:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.DecimalFeet));
@@ -93,39 +93,39 @@ namespace ObroLix.HELPERS
                         format.Accuracy = 0.0625; // Round to nearest 1/16"
                         var formatOption = new RevitDoc.FormatValueOptions();
                         formatOption.SetFormatOptions(format);
-                        str = Units.Format(RevitUnitType.Length, doubleValue, false, false, formatOption);
+                        displayText = Units.Format(RevitUnitType.Length, doubleValue, false, false, formatOption);
                         break;
                     case UnitType.Velocity:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.FeetPerSecond));
-                        str = Units.Format(RevitUnitType.Piping_Velocity, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Piping_Velocity, doubleValue, false, false);
                         break;
                     case UnitType.Flow:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.GallonsPerMinute));
-                        str = Units.Format(RevitUnitType.Piping_Flow, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Piping_Flow, doubleValue, false, false);
                         break;
                     case UnitType.Volume:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.Gallons));
-                        str = Units.Format(RevitUnitType.Piping_Volume, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Piping_Volume, doubleValue, false, false);
                         break;
                     case UnitType.Weight:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.PoundsForce));
-                        str = Units.Format(RevitUnitType.Weight, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Weight, doubleValue, false, false);
                         break;
                     case UnitType.Pressure:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.PoundsForcePerSquareInch));
-                        str = Units.Format(RevitUnitType.Piping_Pressure, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Piping_Pressure, doubleValue, false, false);
                         break;
                     case UnitType.Density:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.PoundsMassPerCubicFoot));
-                        str = Units.Format(RevitUnitType.Piping_Density, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Piping_Density, doubleValue, false, false);
                         break;
                     case UnitType.Area:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.SquareFeet));
-                        str = Units.Format(RevitUnitType.Area, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Area, doubleValue, false, false);
                         break;
                     case UnitType.PipeSize:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.DecimalInches));
-                        str = Units.Format(RevitUnitType.PipeSize, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.PipeSize, doubleValue, false, false);
                         break;
                     case UnitType.Kfactor:
                         // K-factors have no Revit unit type, so they are scaled by hand and
@@ -135,28 +135,28 @@ namespace ObroLix.HELPERS
                             // The metric value is the stored value times this factor; ReadVal
                             // divides by the same factor, so the two constants must stay identical
                             // or entered K-factors will not round-trip.
-                            str = string.Format("{0:0.#}", value * 14.416294563865552);
+                            displayText = string.Format("{0:0.#}", value * 14.416294563865552);
                         }
                         else
                         {
                             // Imperial K-factors are shown as stored, only rounded to one decimal
                             // place.
-                            str = string.Format("{0:0.#}", value);
+                            displayText = string.Format("{0:0.#}", value);
                         }
                         break;
                     case UnitType.Angle:
                         doubleValue = RevitDoc.UnitUtils.ConvertToInternalUnits(value, RevitUnitExtensions.GetDisplayUnitType(RevitDisplayUnitType.DecimalFeet));
-                        str = Units.Format(RevitUnitType.Angle, doubleValue, false, false);
+                        displayText = Units.Format(RevitUnitType.Angle, doubleValue, false, false);
                         break;
                     // Unknown unit types are shown with double.ToString, using the current culture
                     // and no unit label.
                     default:
-                        str = value.ToString();
+                        displayText = value.ToString();
                         break;
                 }
             }
 
-            return str;
+            return displayText;
         }
 
 
