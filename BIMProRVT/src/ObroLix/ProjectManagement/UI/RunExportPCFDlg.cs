@@ -176,8 +176,8 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 	internal void WritePcfFile(string FilePath, string FileName, PcfFile pcfFile)
 	{
 		List<string> pcfLines = new List<string>();
-		char c = ' ';
-		string indent = new string(c, 4);
+		char space = ' ';
+		string indent = new string(space, 4);
 		foreach (string header in pcfFile.Headers)
 		{
 			pcfLines.Add(header);
@@ -192,23 +192,23 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 			{
 				foreach (PcfCoord endPoint in item.EndPoints)
 				{
-					string endPointText = endPoint.X.ToString() + c + endPoint.Y.ToString() + c + endPoint.Z.ToString() + c + endPoint.Size.ToString() + c + endPoint.EndType.ToString();
+					string endPointText = endPoint.X.ToString() + space + endPoint.Y.ToString() + space + endPoint.Z.ToString() + space + endPoint.Size.ToString() + space + endPoint.EndType.ToString();
 					pcfLines.Add(indent + "END-POINT " + endPointText);
 				}
 			}
 			if (item.CenterPoint != null)
 			{
-				string centrePointText = item.CenterPoint.X.ToString() + c + item.CenterPoint.Y.ToString() + c + item.CenterPoint.Z.ToString();
+				string centrePointText = item.CenterPoint.X.ToString() + space + item.CenterPoint.Y.ToString() + space + item.CenterPoint.Z.ToString();
 				pcfLines.Add(indent + "CENTRE-POINT " + centrePointText);
 			}
 			if (item.BranchPoints != null)
 			{
 				foreach (PcfCoord branchPoint in item.BranchPoints)
 				{
-					string branchPointText = branchPoint.X.ToString() + c + branchPoint.Y.ToString() + c + branchPoint.Z.ToString() + c;
+					string branchPointText = branchPoint.X.ToString() + space + branchPoint.Y.ToString() + space + branchPoint.Z.ToString() + space;
 					if (branchPoint.Size > 0.0)
 					{
-						branchPointText = branchPointText + branchPoint.Size.ToString() + c;
+						branchPointText = branchPointText + branchPoint.Size.ToString() + space;
 					}
 					if (branchPoint.EndType != EndType.None.ToString())
 					{
