@@ -69,8 +69,8 @@ namespace ObroLix.Spools
 				ObroLix.Models.AssemblyModel model = new ObroLix.Models.AssemblyModel(assemblyInstance);
 				// Remembers the new spool for later spool commands in this session.
 				Spooling_Revit.SpoolUtils.mostRecentlyCreatedSpool = assemblyInstance.Id;
-				string text = model.SerializeToJson();
-				BradeLia.Logging.Log.Instance.Info("Results: " + text);
+				string resultsJson = model.SerializeToJson();
+				BradeLia.Logging.Log.Instance.Info("Results: " + resultsJson);
 			}
 			return Autodesk.Revit.UI.Result.Succeeded;
 		}
