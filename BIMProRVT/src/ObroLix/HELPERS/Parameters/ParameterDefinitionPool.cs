@@ -84,28 +84,28 @@ namespace ObroLix.HELPERS.Parameters
         private Dictionary<int, List<ParameterDefinition>> getByDefinitionId(IEnumerable<Parameter> typeParameters, IEnumerable<Parameter> instanceParameters)
         {
             // Initialize the dictionary from type parameters
-            var d = typeParameters
+            var definitionsById = typeParameters
                 .GroupBy(p => ((InternalDefinition)p.Definition).Id.GetValue_Integer())
                 .ToDictionary(p => p.Key, p => p.Select(q => q.ToParameterDefinition(false)).ToList());
 
             // Loop through instance parameters grouped by their definition id
-            foreach (var j in instanceParameters.GroupBy(p => ((InternalDefinition)p.Definition).Id.GetValue_Integer()))
+            foreach (var instanceGroup in instanceParameters.GroupBy(p => ((InternalDefinition)p.Definition).Id.GetValue_Integer()))
             {
                 // The true argument marks these definitions as coming from instances rather than
                 // types.
-                var newParameterDefinitions = j.Select(q => q.ToParameterDefinition(true)).ToList();
+                var newParameterDefinitions = instanceGroup.Select(q => q.ToParameterDefinition(true)).ToList();
 
-                if (d.ContainsKey(j.Key))
+                if (definitionsById.ContainsKey(instanceGroup.Key))
                 {
-                    d[j.Key].AddRange(newParameterDefinitions);
+                    definitionsById[instanceGroup.Key].AddRange(newParameterDefinitions);
                 }
                 else
                 {
-                    d.Add(j.Key, newParameterDefinitions);
+                    definitionsById.Add(instanceGroup.Key, newParameterDefinitions);
                 }
             }
 
-            return d;
+            return definitionsById;
         }
 
 
@@ -115,23 +115,23 @@ namespace ObroLix.HELPERS.Parameters
         /// </summary>
         private Dictionary<int, List<ParameterDefinition>> getByTypeId(IEnumerable<Parameter> typeParameters, IEnumerable<Parameter> instanceParameters)
         {
-            var d = typeParameters.GroupBy(p => p.Element.Id.GetValue_Integer()).ToDictionary(p => p.Key, p => p.Select(q => q.ToParameterDefinition(false)).ToList());
+            var definitionsByTypeId = typeParameters.GroupBy(p => p.Element.Id.GetValue_Integer()).ToDictionary(p => p.Key, p => p.Select(q => q.ToParameterDefinition(false)).ToList());
 
-            foreach (var j in instanceParameters.GroupBy(p => p.Element.GetTypeId().GetValue_Integer()))
+            foreach (var instanceGroup in instanceParameters.GroupBy(p => p.Element.GetTypeId().GetValue_Integer()))
             {
-                var newParameterDefinitions = j.Select(q => q.ToParameterDefinition(true)).ToList();
+                var newParameterDefinitions = instanceGroup.Select(q => q.ToParameterDefinition(true)).ToList();
 
-                if (d.ContainsKey(j.Key))
+                if (definitionsByTypeId.ContainsKey(instanceGroup.Key))
                 {
-                    d[j.Key].AddRange(newParameterDefinitions);
+                    definitionsByTypeId[instanceGroup.Key].AddRange(newParameterDefinitions);
                 }
                 else
                 {
-                    d.Add(j.Key, newParameterDefinitions);
+                    definitionsByTypeId.Add(instanceGroup.Key, newParameterDefinitions);
                 }
             }
 
-            return d;
+            return definitionsByTypeId;
         }
 
         #endregion --- Methods ---
