@@ -178,13 +178,13 @@ namespace ObroLix.HELPERS.Updaters
         {
             foreach (var sheetMetalPart in elements.Where(x => ElementIdentification.CategoryEquals(x, BuiltInCategory.OST_FabricationDuctwork)))
             {
-                string s = PropDefs.BuiltInRevit.PartMaterialThickness.GetProperty(sheetMetalPart)?.DisplayValue;
-                double st = 0.0;
-                if (s == null || !UnitFormatUtils.TryParse(doc.GetUnits(), SpecTypeId.Length, s, out st))
+                string thicknessText = PropDefs.BuiltInRevit.PartMaterialThickness.GetProperty(sheetMetalPart)?.DisplayValue;
+                double parsedThickness = 0.0;
+                if (thicknessText == null || !UnitFormatUtils.TryParse(doc.GetUnits(), SpecTypeId.Length, thicknessText, out parsedThickness))
                 {
                     BradeLia.Logging.Log.Instance.Error("Cannot parse material thickness value");
                 }
-                PropDefs.BIMPro.m_part_material_thickness.GetProperty(sheetMetalPart).WriteValue(st);
+                PropDefs.BIMPro.m_part_material_thickness.GetProperty(sheetMetalPart).WriteValue(parsedThickness);
             }
         }
 
@@ -192,16 +192,16 @@ namespace ObroLix.HELPERS.Updaters
         {
             foreach (Element insulationPart in elements)
             {
-                string s = PropDefs.BuiltInRevit.PartMaterialThickness.GetProperty(insulationPart)?.DisplayValue;
-                if (!string.IsNullOrEmpty(s))
+                string thicknessText = PropDefs.BuiltInRevit.PartMaterialThickness.GetProperty(insulationPart)?.DisplayValue;
+                if (!string.IsNullOrEmpty(thicknessText))
                 {
-                    if (s.Contains("ø"))
+                    if (thicknessText.Contains("ø"))
                     {
-                        s = s.Replace("ø", "");
+                        thicknessText = thicknessText.Replace("ø", "");
                     }
-                    if (s.Contains("Ø"))
+                    if (thicknessText.Contains("Ø"))
                     {
-                        s = s.Replace("Ø", "");
+                        thicknessText = thicknessText.Replace("Ø", "");
                     }
                 }
             }
@@ -228,10 +228,10 @@ namespace ObroLix.HELPERS.Updaters
 
                     var formatOptions = units.GetFormatOptions(specType);
 
-                    var formatOptions2 = new FormatValueOptions();
-                    formatOptions2.SetFormatOptions(formatOptions);
+                    var valueOptions = new FormatValueOptions();
+                    valueOptions.SetFormatOptions(formatOptions);
 
-                    values[dim.Name] = UnitFormatUtils.Format(units, specType, value, false, formatOptions2);
+                    values[dim.Name] = UnitFormatUtils.Format(units, specType, value, false, valueOptions);
                 }
             }
             return values;
