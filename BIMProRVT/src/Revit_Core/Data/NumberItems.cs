@@ -517,20 +517,20 @@ namespace Revit_Core.Data
         }
 
         /// <summary>
-        /// Runs the dialog and the optional pick-order loop, then numbers and tags the items. flag
-        /// repeats the dialog, flag2 becomes true when Finish is pressed in the pick loop, flag3
-        /// cancels everything, and flag4 reopens the dialog with the existing data model instead of
-        /// rebuilding it.
+        /// Runs the dialog and the optional pick-order loop, then numbers and tags the items.
+        /// reopenDialog repeats the dialog, finishPressed becomes true when Finish is pressed in the
+        /// pick loop, numberingCancelled cancels everything, and reuseDataModel reopens the dialog
+        /// with the existing data model instead of rebuilding it.
         /// </summary>
         private void numberItems(UIDocument uiDoc)
         {
-            bool flag = false;
-            bool flag2 = false;
-            bool flag3 = false;
-            bool flag4 = false;
-            List<BIMProElement_Revit> list = new List<BIMProElement_Revit>();
+            bool reopenDialog = false;
+            bool finishPressed = false;
+            bool numberingCancelled = false;
+            bool reuseDataModel = false;
+            List<BIMProElement_Revit> itemsToNumber = new List<BIMProElement_Revit>();
             SelectionOrderOptionBar selectionOrderOptionBar = new SelectionOrderOptionBar("Use this if you want to number the remaining items automatically", "Cancel Numbering functionality without numbering items", null, true);
-            List<Element> list2 = null;
+            List<Element> dialogItems = null;
             List<Element> itemsMainListStruct = (from id in uiDoc.Selection.GetElementIds()
                                                  select uiDoc.Document.GetElement(id)).ToList<Element>();
             // All elements visible in the active view, offered by the dialog as an alternative
@@ -544,17 +544,17 @@ namespace Revit_Core.Data
             List<ItemStructure> activeViewStructure = null;
             do
             {
-                flag = false;
+                reopenDialog = false;
                 // After a cancelled re-selection or pick-order pass, the previous model is kept so
                 // the user's dialog settings survive. Otherwise the model is rebuilt from the
                 // state the last dialog returned.
-                if (!flag4)
+                if (!reuseDataModel)
                 {
                     numberItemsDataModel = new NumberItemsDataModel_Revit(uiDoc.Document, itemsMainListStruct, activeViewMainListStruct, localStorage, activeViewFilterFields, selectionViewStructure, activeViewStructure);
                 }
                 RunItemNumberingDlg runItemNumberingDlg = new RunItemNumberingDlg(numberItemsDataModel);
                 runItemNumberingDlg.ShowDialog();
-                flag4 = false;
+                reuseDataModel = false;
                 bool? dialogResult = runItemNumberingDlg.DialogResult;
                 // Closing or cancelling the dialog, or returning without settings, ends the
                 // command without changes.
@@ -574,9 +574,9 @@ namespace Revit_Core.Data
                 {
                     uiDoc.Selection.SetElementIds(new List<ElementId>());
                     BIMProElementFilter _filter = new BIMProElementFilter(ElementPool, null);
-                    List<Element> list3 = new List<Element>();
-                    int num = SelectionMode(_filter, out list3);
-                    switch (num)
+                    List<Element> pickedElements = new List<Element>();
+                    int selectionResult = SelectionMode(_filter, out pickedElements);
+                    switch (selectionResult)
                     {
                         case 0:
                             return;
@@ -585,31 +585,31 @@ namespace Revit_Core.Data
                             // reused.
                             uiDoc.Selection.SetElementIds((from x in itemsMainListStruct
                                                            select x.Id).ToList<ElementId>());
-                            flag4 = true;
+                            reuseDataModel = true;
                             break;
                         case 2:
-                            itemsMainListStruct = list3;
-                            uiDoc.Selection.SetElementIds((from x in list3
+                            itemsMainListStruct = pickedElements;
+                            uiDoc.Selection.SetElementIds((from x in pickedElements
                                                            select x.Id).ToList<ElementId>());
                             break;
                     }
-                    flag = true;
-                    flag3 = false;
+                    reopenDialog = true;
+                    numberingCancelled = false;
                     continue;
                 }
                 // Items to number, in the order the dialog lists them. This order gives the
                 // sequence unless pick order is used.
-                list2 = this.GetFilteredSelectionList(numberItemsDataModel.GetIds(numberItemsDataModel.ItemsListStructure), numberItemsDataModel.LocalStorage);
-                list = (from e in list2
+                dialogItems = this.GetFilteredSelectionList(numberItemsDataModel.GetIds(numberItemsDataModel.ItemsListStructure), numberItemsDataModel.LocalStorage);
+                itemsToNumber = (from e in dialogItems
                         select BIMProElement_Revit.Create(e, ElementPool)).ToList<BIMProElement_Revit>();
                 // Pick-order mode: the user clicks items one by one and the click order becomes
                 // the numbering order. Clicking an already picked item removes it again.
                 if (numberItemsDataModel.Settings.SelectionOrder)
                 {
                     RibbonController.ShowOptionsBar(selectionOrderOptionBar, true);
-                    List<ElementId> list4 = new List<ElementId>();
+                    List<ElementId> pickedIds = new List<ElementId>();
                     ViewController viewController = new ViewController(UIDoc, null, null, null);
-                    HashSet<ElementId> allowedIds = new HashSet<ElementId>(from element in list2
+                    HashSet<ElementId> allowedIds = new HashSet<ElementId>(from element in dialogItems
                                                                            select element.Id);
                     // Only items that are in the numbering list can be picked.
                     BIMProElementFilter _filter2 = new BIMProElementFilter(ElementPool, (Element element) => allowedIds.Contains(element.Id));
@@ -623,54 +623,54 @@ namespace Revit_Core.Data
                             if (numberItemsDataModel.Settings.GroupSimilar && numberItemsDataModel.Settings.Fields.Count != 0)
                             {
                                 ElementId elementId = uiDoc.Selection.PickObject(ObjectType.Element, _filter2).ElementId;
-                                if (list4.Contains(elementId))
+                                if (pickedIds.Contains(elementId))
                                 {
-                                    List<ElementId> list5 = this.FindSame(elementId.ToString(), list, (from x in runItemNumberingDlg.NumberItemsDataModel.Settings.Fields
+                                    List<ElementId> matchingIds = this.FindSame(elementId.ToString(), itemsToNumber, (from x in runItemNumberingDlg.NumberItemsDataModel.Settings.Fields
                                                                                                        select x.Name).ToList<string>());
-                                    list5.Add(elementId);
+                                    matchingIds.Add(elementId);
                                     // Unpicking removes the clicked item together with all its
                                     // matches.
-                                    list4 = list4.Except(list5).ToList<ElementId>();
-                                    foreach (ElementId item in list5)
+                                    pickedIds = pickedIds.Except(matchingIds).ToList<ElementId>();
+                                    foreach (ElementId item in matchingIds)
                                     {
                                         viewController.ResetVisibilityGhostElement(item);
                                     }
                                 }
                                 else
                                 {
-                                    List<ElementId> list6 = this.FindSame(elementId.ToString(), list, (from x in runItemNumberingDlg.NumberItemsDataModel.Settings.Fields
+                                    List<ElementId> matchingIds = this.FindSame(elementId.ToString(), itemsToNumber, (from x in runItemNumberingDlg.NumberItemsDataModel.Settings.Fields
                                                                                                        select x.Name).ToList<string>());
-                                    list6.Insert(0, elementId);
-                                    list4.AddRange(list6);
+                                    matchingIds.Insert(0, elementId);
+                                    pickedIds.AddRange(matchingIds);
                                     // Distinct keeps the first position of an id that is already
                                     // present, so a group that overlaps earlier picks does not
                                     // appear twice.
-                                    list4 = list4.Distinct<ElementId>().ToList<ElementId>();
-                                    viewController.VisibilityGhostElement(list6);
+                                    pickedIds = pickedIds.Distinct<ElementId>().ToList<ElementId>();
+                                    viewController.VisibilityGhostElement(matchingIds);
                                 }
                             }
                             else
                             {
                                 Reference reference = uiDoc.Selection.PickObject(ObjectType.Element, _filter2);
-                                ElementId elementId2 = reference.ElementId;
-                                if (list4.Contains(elementId2))
+                                ElementId elementId = reference.ElementId;
+                                if (pickedIds.Contains(elementId))
                                 {
-                                    list4.Remove(elementId2);
-                                    viewController.ResetVisibilityGhostElement(elementId2);
+                                    pickedIds.Remove(elementId);
+                                    viewController.ResetVisibilityGhostElement(elementId);
                                 }
                                 else
                                 {
-                                    list4.Add(elementId2);
+                                    pickedIds.Add(elementId);
                                     viewController.VisibilityGhostElement(new List<ElementId>
                                     {
-                                        elementId2
+                                        elementId
                                     });
                                 }
                             }
                         }
                         catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                         {
-                            flag = true;
+                            reopenDialog = true;
                             break;
                         }
                         catch (Exception)
@@ -684,20 +684,20 @@ namespace Revit_Core.Data
                                     // Finish appends every item that has not been picked yet, in
                                     // dialog order, after the picked ones. This is the "number the
                                     // remaining items automatically" choice.
-                                    foreach (Element element2 in list2)
+                                    foreach (Element dialogElement in dialogItems)
                                     {
-                                        if (!list4.Contains(element2.Id))
+                                        if (!pickedIds.Contains(dialogElement.Id))
                                         {
-                                            list4.Add(element2.Id);
+                                            pickedIds.Add(dialogElement.Id);
                                         }
                                     }
-                                    flag2 = !flag2;
+                                    finishPressed = !finishPressed;
                                     break;
                                 case SelectionModeState.Cancel:
-                                    flag3 = true;
+                                    numberingCancelled = true;
                                     break;
                                 case SelectionModeState.IsolateEnabled:
-                                    viewController.VisibilityIsolate<Element>(list2, true);
+                                    viewController.VisibilityIsolate<Element>(dialogItems, true);
                                     break;
                                 case SelectionModeState.IsolateDisabled:
                                     viewController.ResetIsolate();
@@ -705,30 +705,30 @@ namespace Revit_Core.Data
                             }
                         }
                     }
-                    while (list4.Count != list2.Count && !flag2 && !flag3);
+                    while (pickedIds.Count != dialogItems.Count && !finishPressed && !numberingCancelled);
                     viewController.ResetAll();
-                    if (!flag3)
+                    if (!numberingCancelled)
                     {
-                        if (!flag)
+                        if (!reopenDialog)
                         {
                             // The numbering list is replaced by the picked ids, in click order.
-                            list = (from e in (from x in list4
+                            itemsToNumber = (from e in (from x in pickedIds
                                                select uiDoc.Document.GetElement(x)).ToList<Element>()
                                     select BIMProElement_Revit.Create(e, ElementPool)).ToList<BIMProElement_Revit>();
                         }
                         else
                         {
                             RibbonController.HideOptionsBar();
-                            uiDoc.Selection.SetElementIds((from e in list2
+                            uiDoc.Selection.SetElementIds((from e in dialogItems
                                                            select e.Id).ToList<ElementId>());
-                            flag4 = true;
+                            reuseDataModel = true;
                         }
                     }
                 }
             }
-            while (flag && !flag3);
+            while (reopenDialog && !numberingCancelled);
             RibbonController.HideOptionsBar();
-            if (!flag3)
+            if (!numberingCancelled)
             {
                 ProgressForm progressForm;
                 // There are three progress steps when tags will be added after numbering, and two
@@ -754,10 +754,10 @@ namespace Revit_Core.Data
                             // "007" gives D3, so the numbers run 007, 008, …; after 999 the next
                             // is 1000, which is wider. A starting number that is not numeric makes
                             // int.Parse throw, and the transaction is rolled back.
-                            int num2 = int.Parse(startingNumber);
+                            int itemNumber = int.Parse(startingNumber);
                             int length = startingNumber.Length;
-                            List<string> list7 = new List<string>();
-                            List<string> list8 = new List<string>();
+                            List<string> fieldNames = new List<string>();
+                            List<string> signature = new List<string>();
                             // Each item's property signature for the chosen fields, built in the
                             // same way as in FindSame. The Dynamic Holes values and a parameter of
                             // that name are both appended when both exist.
@@ -765,36 +765,36 @@ namespace Revit_Core.Data
                             Parameter parameter;
                             foreach (FilterFieldWithSource filterFieldWithSource in numberItemsDataModel.Settings.Fields)
                             {
-                                list7.Add(filterFieldWithSource.Name);
+                                fieldNames.Add(filterFieldWithSource.Name);
                             }
-                            foreach (BIMProElement_Revit bimproElement_Revit in list)
+                            foreach (BIMProElement_Revit bimproElement_Revit in itemsToNumber)
                             {
-                                list8 = new List<string>();
-                                using (List<string>.Enumerator enumerator6 = list7.GetEnumerator())
+                                signature = new List<string>();
+                                using (List<string>.Enumerator enumerator6 = fieldNames.GetEnumerator())
                                 {
                                     while (enumerator6.MoveNext())
                                     {
                                         string name = enumerator6.Current;
                                         if (name == FabricationDimensions)
                                         {
-                                            Element element3 = bimproElement_Revit.Element;
+                                            Element element = bimproElement_Revit.Element;
                                             FabricationPart fabricationPart;
-                                            if (element3 != null && (fabricationPart = (element3 as FabricationPart)) != null)
+                                            if (element != null && (fabricationPart = (element as FabricationPart)) != null)
                                             {
-                                                List<string> list9 = new List<string>();
+                                                List<string> dimensionTexts = new List<string>();
                                                 using (IEnumerator<FabricationDimensionDefinition> enumerator7 = fabricationPart.GetDimensions().GetEnumerator())
                                                 {
                                                     while (enumerator7.MoveNext())
                                                     {
                                                         FabricationDimensionDefinition fabricationDimensionDefinition = enumerator7.Current;
-                                                        DimensionModel_Revit dimensionModel_Revit2 = DimensionModel_Revit.Create(fabricationPart, fabricationDimensionDefinition);
-                                                        if (dimensionModel_Revit2 != null)
+                                                        DimensionModel_Revit dimensionModel_Revit = DimensionModel_Revit.Create(fabricationPart, fabricationDimensionDefinition);
+                                                        if (dimensionModel_Revit != null)
                                                         {
-                                                            list9.Add(dimensionModel_Revit2.Name + ": " + dimensionModel_Revit2.Value);
+                                                            dimensionTexts.Add(dimensionModel_Revit.Name + ": " + dimensionModel_Revit.Value);
                                                         }
                                                     }
                                                 }
-                                                list8.AddRange(list9);
+                                                signature.AddRange(dimensionTexts);
                                                 continue;
                                             }
                                         }
@@ -803,7 +803,7 @@ namespace Revit_Core.Data
                                             List<string> dynamicHolesProperties = GetDynamicHolesProperties(bimproElement_Revit, Doc);
                                             if (dynamicHolesProperties.Count != 0)
                                             {
-                                                list8.AddRange(dynamicHolesProperties);
+                                                signature.AddRange(dynamicHolesProperties);
                                             }
                                         }
                                         parameter = bimproElement_Revit?.Element?.LookupParameter(name);
@@ -812,20 +812,16 @@ namespace Revit_Core.Data
                                             switch (parameter.StorageType)
                                             {
                                                 case StorageType.ElementId:
-                                                    ElementId totalSections = parameter.AsElementId();
-                                                    list8.Add(totalSections.ToString());
+                                                    signature.Add(parameter.AsElementId().ToString());
                                                     break;
                                                 case StorageType.String:
-                                                    string text = parameter.AsString();
-                                                    list8.Add(text);
+                                                    signature.Add(parameter.AsString());
                                                     break;
                                                 case StorageType.Double:
-                                                    double num3 = parameter.AsDouble();
-                                                    list8.Add(num3.ToString());
+                                                    signature.Add(parameter.AsDouble().ToString());
                                                     break;
                                                 case StorageType.Integer:
-                                                    int num4 = parameter.AsInteger();
-                                                    list8.Add(num4.ToString());
+                                                    signature.Add(parameter.AsInteger().ToString());
                                                     break;
                                             }
                                         }
@@ -833,20 +829,20 @@ namespace Revit_Core.Data
                                 }
                                 if (dictionary.ContainsKey(bimproElement_Revit))
                                 {
-                                    dictionary[bimproElement_Revit].AddRange(list8);
+                                    dictionary[bimproElement_Revit].AddRange(signature);
                                 }
                                 else
                                 {
-                                    dictionary.Add(bimproElement_Revit, list8);
+                                    dictionary.Add(bimproElement_Revit, signature);
                                 }
                             }
                             progressForm.SetMessage("Numbering of elements");
                             progressForm.Increment();
-                            Parameter parameter2 = null;
+                            Parameter numberParameter = null;
                             // With grouping, every item whose signature equals this one in the
                             // same order gets the same number. Groups already numbered produce an
                             // empty match list, so the counter only increases once per new group.
-                            if (numberItemsDataModel.Settings.GroupSimilar && list7.Count != 0)
+                            if (numberItemsDataModel.Settings.GroupSimilar && fieldNames.Count != 0)
                             {
                                 List<BIMProElement_Revit> _numbered = new List<BIMProElement_Revit>();
                                 using (Dictionary<BIMProElement_Revit, List<string>>.Enumerator enumerator8 = dictionary.GetEnumerator())
@@ -854,45 +850,45 @@ namespace Revit_Core.Data
                                     while (enumerator8.MoveNext())
                                     {
                                         KeyValuePair<BIMProElement_Revit, List<string>> _pair = enumerator8.Current;
-                                        List<BIMProElement_Revit> list10 = (from p in dictionary
+                                        List<BIMProElement_Revit> sameGroup = (from p in dictionary
                                                                             where !_numbered.Contains(p.Key) && _pair.Value.SequenceEqual(p.Value)
                                                                             select p.Key).ToList<BIMProElement_Revit>();
-                                        if (list10.Count > 0)
+                                        if (sameGroup.Count > 0)
                                         {
-                                            using (List<BIMProElement_Revit>.Enumerator enumerator9 = list10.GetEnumerator())
+                                            using (List<BIMProElement_Revit>.Enumerator enumerator9 = sameGroup.GetEnumerator())
                                             {
                                                 while (enumerator9.MoveNext())
                                                 {
-                                                    BIMProElement_Revit bimproElement_Revit2 = enumerator9.Current;
+                                                    BIMProElement_Revit groupMember = enumerator9.Current;
                                                     // The first parameter with the target name is used.
                                                     // If there is none, the fixed tag-number parameter
                                                     // found by GUID is used. A fabrication part also
                                                     // gets its ItemNumber set, even when no parameter
                                                     // can be written.
-                                                    IList<Parameter> parameters = bimproElement_Revit2.Element.GetParameters(numberItemsDataModel.TargetParameter.Name);
+                                                    IList<Parameter> parameters = groupMember.Element.GetParameters(numberItemsDataModel.TargetParameter.Name);
                                                     if (parameters != null && parameters.Count != 0)
                                                     {
-                                                        parameter2 = parameters[0];
+                                                        numberParameter = parameters[0];
                                                     }
                                                     else
                                                     {
-                                                        parameter2 = bimproElement_Revit2.Element?.get_Parameter(FpTagNumber.GUID);
+                                                        numberParameter = groupMember.Element?.get_Parameter(FpTagNumber.GUID);
                                                     }
-                                                    FabricationPart fabricationPart2;
-                                                    if ((fabricationPart2 = (bimproElement_Revit2.Element as FabricationPart)) != null)
+                                                    FabricationPart fabricationPart;
+                                                    if ((fabricationPart = (groupMember.Element as FabricationPart)) != null)
                                                     {
-                                                        fabricationPart2.ItemNumber = prefix + num2.ToString(string.Format("D{0}", length));
+                                                        fabricationPart.ItemNumber = prefix + itemNumber.ToString(string.Format("D{0}", length));
                                                     }
                                                     // Read-only or missing parameters are skipped
                                                     // silently, and the counter still advances.
-                                                    if (parameter2 != null && !parameter2.IsReadOnly)
+                                                    if (numberParameter != null && !numberParameter.IsReadOnly)
                                                     {
-                                                        parameter2.Set(prefix + num2.ToString(string.Format("D{0}", length)));
+                                                        numberParameter.Set(prefix + itemNumber.ToString(string.Format("D{0}", length)));
                                                     }
-                                                    _numbered.Add(bimproElement_Revit2);
+                                                    _numbered.Add(groupMember);
                                                 }
                                             }
-                                            num2++;
+                                            itemNumber++;
                                         }
                                     }
                                 }
@@ -901,28 +897,28 @@ namespace Revit_Core.Data
                             {
                                 // Without grouping, every item gets its own consecutive number in
                                 // list order.
-                                foreach (BIMProElement_Revit bimproElement_Revit3 in list)
+                                foreach (BIMProElement_Revit bimproElement_Revit in itemsToNumber)
                                 {
-                                    IList<Parameter> parameters2 = bimproElement_Revit3.Element.GetParameters(numberItemsDataModel.TargetParameter.Name);
-                                    if (parameters2 == null || parameters2.Count == 0)
+                                    IList<Parameter> parameters = bimproElement_Revit.Element.GetParameters(numberItemsDataModel.TargetParameter.Name);
+                                    if (parameters == null || parameters.Count == 0)
                                     {
-                                        parameter = bimproElement_Revit3.Element?.get_Parameter(FpTagNumber.GUID);
-                                        parameter2 = parameter;
+                                        parameter = bimproElement_Revit.Element?.get_Parameter(FpTagNumber.GUID);
+                                        numberParameter = parameter;
                                     }
                                     else
                                     {
-                                        parameter2 = parameters2[0];
+                                        numberParameter = parameters[0];
                                     }
-                                    FabricationPart fabricationPart3;
-                                    if ((fabricationPart3 = (bimproElement_Revit3.Element as FabricationPart)) != null)
+                                    FabricationPart fabricationPart;
+                                    if ((fabricationPart = (bimproElement_Revit.Element as FabricationPart)) != null)
                                     {
-                                        fabricationPart3.ItemNumber = prefix + num2.ToString(string.Format("D{0}", length));
+                                        fabricationPart.ItemNumber = prefix + itemNumber.ToString(string.Format("D{0}", length));
                                     }
-                                    if (parameter2 != null && !parameter2.IsReadOnly)
+                                    if (numberParameter != null && !numberParameter.IsReadOnly)
                                     {
-                                        parameter2.Set(prefix + num2.ToString(string.Format("D{0}", length)));
+                                        numberParameter.Set(prefix + itemNumber.ToString(string.Format("D{0}", length)));
                                     }
-                                    num2++;
+                                    itemNumber++;
                                 }
                             }
                             transaction.Commit();
@@ -938,21 +934,21 @@ namespace Revit_Core.Data
                     }
                     if (numberItemsDataModel.NumberOfSelectedItems_Bool && numberItemsDataModel.AnnotateTagsFlag && numberItemsDataModel.AnnotateTags_Bool)
                     {
-                        string targetAnnotationTag2 = numberItemsDataModel.TargetAnnotationTag;
+                        string targetAnnotationTag = numberItemsDataModel.TargetAnnotationTag;
                         // A named tag choice takes priority over the default tag. Tagging uses
-                        // list2, the dialog's items, rather than the pick-order list.
-                        if (!numberItemsDataModel.DefaultTag && targetAnnotationTag2 != null)
+                        // dialogItems, the dialog's items, rather than the pick-order list.
+                        if (!numberItemsDataModel.DefaultTag && targetAnnotationTag != null)
                         {
                             progressForm.SetMessage("Setting tags");
                             progressForm.Increment();
-                            this.SetAnnotationTag(list2, numberItemsDataModel.TargetAnnotationTag);
+                            this.SetAnnotationTag(dialogItems, numberItemsDataModel.TargetAnnotationTag);
                             return;
                         }
                         if (numberItemsDataModel.DefaultTag)
                         {
                             progressForm.SetMessage("Setting tags");
                             progressForm.Increment();
-                            this.SetDefaultTag(list2);
+                            this.SetDefaultTag(dialogItems);
                         }
                     }
                 }
