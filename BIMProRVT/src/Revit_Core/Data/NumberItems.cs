@@ -196,7 +196,7 @@ namespace Revit_Core.Data
             Dictionary<BIMProElement_Revit, List<string>> dictionary = new Dictionary<BIMProElement_Revit, List<string>>();
             foreach (BIMProElement_Revit bimproElement_Revit in initialFabProObjects)
             {
-                List<string> list = new List<string>();
+                List<string> signature = new List<string>();
                 using (List<string>.Enumerator enumerator2 = fieldNames.GetEnumerator())
                 {
                     while (enumerator2.MoveNext())
@@ -209,7 +209,7 @@ namespace Revit_Core.Data
                             List<string> dynamicHolesProperties = GetDynamicHolesProperties(bimproElement_Revit, Doc);
                             if (dynamicHolesProperties.Count != 0)
                             {
-                                list.AddRange(dynamicHolesProperties);
+                                signature.AddRange(dynamicHolesProperties);
                             }
                         }
                         else
@@ -220,7 +220,7 @@ namespace Revit_Core.Data
                                 FabricationPart fabricationPart;
                                 if (element != null && (fabricationPart = (element as FabricationPart)) != null)
                                 {
-                                    List<string> list2 = new List<string>();
+                                    List<string> dimensionTexts = new List<string>();
                                     using (IEnumerator<FabricationDimensionDefinition> enumerator3 = fabricationPart.GetDimensions().GetEnumerator())
                                     {
                                         while (enumerator3.MoveNext())
@@ -229,11 +229,11 @@ namespace Revit_Core.Data
                                             DimensionModel_Revit dimensionModel_Revit = DimensionModel_Revit.Create(fabricationPart, fabricationDimensionDefinition);
                                             if (dimensionModel_Revit != null)
                                             {
-                                                list2.Add(dimensionModel_Revit.Name + ": " + dimensionModel_Revit.Value);
+                                                dimensionTexts.Add(dimensionModel_Revit.Name + ": " + dimensionModel_Revit.Value);
                                             }
                                         }
                                     }
-                                    list.AddRange(list2);
+                                    signature.AddRange(dimensionTexts);
                                     // A fabrication part's dimensions replace the parameter lookup
                                     // for this field. A non-fabrication element falls through and
                                     // is looked up as an ordinary parameter with that name.
@@ -249,20 +249,16 @@ namespace Revit_Core.Data
                                 switch (parameter.StorageType)
                                 {
                                     case StorageType.ElementId:
-                                        ElementId totalSections = parameter.AsElementId();
-                                        list.Add(totalSections.ToString());
+                                        signature.Add(parameter.AsElementId().ToString());
                                         break;
                                     case StorageType.String:
-                                        string text = parameter.AsString();
-                                        list.Add(text);
+                                        signature.Add(parameter.AsString());
                                         break;
                                     case StorageType.Double:
-                                        double num = parameter.AsDouble();
-                                        list.Add(num.ToString());
+                                        signature.Add(parameter.AsDouble().ToString());
                                         break;
                                     case StorageType.Integer:
-                                        int num2 = parameter.AsInteger();
-                                        list.Add(num2.ToString());
+                                        signature.Add(parameter.AsInteger().ToString());
                                         break;
                                 }
                             }
@@ -271,14 +267,14 @@ namespace Revit_Core.Data
                 }
                 if (dictionary.ContainsKey(bimproElement_Revit))
                 {
-                    dictionary[bimproElement_Revit].AddRange(list);
+                    dictionary[bimproElement_Revit].AddRange(signature);
                 }
                 else
                 {
-                    dictionary.Add(bimproElement_Revit, list);
+                    dictionary.Add(bimproElement_Revit, signature);
                 }
             }
-            List<string> list3 = new List<string>();
+            List<string> pickedSignature = new List<string>();
             using (Dictionary<BIMProElement_Revit, List<string>>.Enumerator enumerator5 = dictionary.GetEnumerator())
             {
                 while (enumerator5.MoveNext())
@@ -288,7 +284,7 @@ namespace Revit_Core.Data
                     // Id of BIMProElement_Revit.
                     if (keyValuePair.Key.Id == Id)
                     {
-                        list3 = keyValuePair.Value;
+                        pickedSignature = keyValuePair.Value;
                         // The loop breaks right after Remove, so the dictionary is not changed
                         // while the enumerator is still in use.
                         dictionary.Remove(keyValuePair.Key);
@@ -296,16 +292,15 @@ namespace Revit_Core.Data
                     }
                 }
             }
-            List<ElementId> list4 = new List<ElementId>();
-            foreach (KeyValuePair<BIMProElement_Revit, List<string>> keyValuePair2 in dictionary)
+            List<ElementId> sameIds = new List<ElementId>();
+            foreach (KeyValuePair<BIMProElement_Revit, List<string>> keyValuePair in dictionary)
             {
-                if (new HashSet<string>(list3).SetEquals(keyValuePair2.Value))
+                if (new HashSet<string>(pickedSignature).SetEquals(keyValuePair.Value))
                 {
-                    int num3 = Convert.ToInt32(keyValuePair2.Key.Id);
-                    list4.Add(new ElementId(num3));
+                    sameIds.Add(new ElementId(Convert.ToInt32(keyValuePair.Key.Id)));
                 }
             }
-            return list4;
+            return sameIds;
         }
 
         /// <summary>
