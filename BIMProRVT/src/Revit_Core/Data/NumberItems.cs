@@ -347,32 +347,32 @@ namespace Revit_Core.Data
             {
                 tagName
             };
-            List<FamilySymbolSize> list = (from p in new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
+            List<FamilySymbolSize> symbolSizes = (from p in new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
                                            where _tagNames.Contains(BIMProFamilyName.GetFullName(p.FamilyName, p.Name))
                                            select new FamilySymbolSize(p)).ToList<FamilySymbolSize>();
-            double num = 0.0;
-            double num2 = 0.0;
-            using (List<FamilySymbolSize>.Enumerator enumerator = list.GetEnumerator())
+            double cellHeight = 0.0;
+            double cellWidth = 0.0;
+            using (List<FamilySymbolSize>.Enumerator enumerator = symbolSizes.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     FamilySymbolSize familySymbolSize = enumerator.Current;
                     double scaledHeight = familySymbolSize.GetScaledHeight(ActiveView.Scale);
-                    if (scaledHeight > num)
+                    if (scaledHeight > cellHeight)
                     {
-                        num = scaledHeight;
+                        cellHeight = scaledHeight;
                     }
                     double scaledWidth = familySymbolSize.GetScaledWidth(ActiveView.Scale);
-                    if (scaledWidth > num2)
+                    if (scaledWidth > cellWidth)
                     {
-                        num2 = scaledWidth;
+                        cellWidth = scaledWidth;
                     }
                 }
             }
             // A margin of 0.05 is added to each cell dimension so that adjacent tags do not touch.
-            num += 0.05;
-            num2 += 0.05;
-            BIMProViewGrid bimproViewGrid = new BIMProViewGrid(ActiveView, GeometryUtils_4_4_2_2.GetBBoxCenter(boundingBoxXYZ), num2, num);
+            cellHeight += 0.05;
+            cellWidth += 0.05;
+            BIMProViewGrid bimproViewGrid = new BIMProViewGrid(ActiveView, GeometryUtils_4_4_2_2.GetBBoxCenter(boundingBoxXYZ), cellWidth, cellHeight);
             List<BIMProElement_Revit> bimproObjects = (from p in (from x in elements
                                                                   select BIMProElement_Revit.Create(x, ElementPool))
                                                        where p != null
@@ -390,7 +390,7 @@ namespace Revit_Core.Data
         {
             View activeView = UIApp?.ActiveUIDocument?.ActiveView;
             UIDocument uidoc = UIApp?.ActiveUIDocument;
-            List<BIMProElement_Revit> list = (from p in (from x in elements
+            List<BIMProElement_Revit> bimproObjects = (from p in (from x in elements
                                                          select BIMProElement_Revit.Create(x, ElementPool))
                                               where p != null
                                               select p).ToList<BIMProElement_Revit>();
@@ -416,7 +416,7 @@ namespace Revit_Core.Data
 
                     BIMProViewGrid bimproViewGrid = this.BuildGridFromDataModel(elements, tagSymbol.FamilyName + ": " + ((Element)tagSymbol).Name, activeView);
 
-                    if (bimproViewGrid != null && list.Count > 0)
+                    if (bimproViewGrid != null && bimproObjects.Count > 0)
                     {
                         QuickTagRule quickTagRule = new QuickTagRule
                         {
@@ -426,7 +426,7 @@ namespace Revit_Core.Data
                             TagName = ((Element)tagSymbol).Name,
                             AnnotationPlacementType = AnnotationPlacementType.AvoidOverlaps
                         };
-                        TagUtils.AddQuickTagNodeTags(list, bimproViewGrid, tagSymbol, quickTagRule);
+                        TagUtils.AddQuickTagNodeTags(bimproObjects, bimproViewGrid, tagSymbol, quickTagRule);
                     }
                     transaction.Commit();
                 }
