@@ -444,30 +444,29 @@ namespace Revit_Core.Data
         /// </summary>
         private void SetAnnotationTag(List<Element> elements, string targetAnnotationTagName)
         {
-            HashSet<BuiltInCategory> hashSet = new HashSet<BuiltInCategory>(from x in (from x in elements
+            HashSet<BuiltInCategory> tagCategories = new HashSet<BuiltInCategory>(from x in (from x in elements
                                                                                        where x.Category != null
                                                                                        select (BuiltInCategory)x.Category.Id.GetValue_Integer())
                                                                              where TagUtils.ElementTagCategoryMappings.ContainsKey(x)
                                                                              select TagUtils.ElementTagCategoryMappings[x]);
-            List<FamilySymbol> list = new List<FamilySymbol>();
-            foreach (BuiltInCategory builtInCategory in hashSet)
+            List<FamilySymbol> tagSymbols = new List<FamilySymbol>();
+            foreach (BuiltInCategory builtInCategory in tagCategories)
             {
-                List<FamilySymbol> list2 = new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).OfCategory(builtInCategory).Cast<FamilySymbol>().ToList<FamilySymbol>();
-                list.AddRange(list2);
+                tagSymbols.AddRange(new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).OfCategory(builtInCategory).Cast<FamilySymbol>().ToList<FamilySymbol>());
             }
-            FamilySymbol familySymbol = list.FirstOrDefault((FamilySymbol item) => item.FamilyName == targetAnnotationTagName);
+            FamilySymbol familySymbol = tagSymbols.FirstOrDefault((FamilySymbol item) => item.FamilyName == targetAnnotationTagName);
             // If no symbol with that family name is found, INVALID is used and nothing is tagged.
-            BuiltInCategory builtInCategoryTag = (familySymbol?.Category?.Id == null)
+            BuiltInCategory elementCategory = (familySymbol?.Category?.Id == null)
                 ? BuiltInCategory.INVALID
                 : TagUtils.TagElementCategoryMappings[(BuiltInCategory)familySymbol.Category.Id.GetValue_Integer()];
-            List<Element> elements2 = (builtInCategoryTag == BuiltInCategory.INVALID)
+            List<Element> categoryElements = (elementCategory == BuiltInCategory.INVALID)
                 ? new List<Element>()
                 : (from x in elements
-                   where x.Category != null && (BuiltInCategory)x.Category.Id.GetValue_Integer() == builtInCategoryTag
+                   where x.Category != null && (BuiltInCategory)x.Category.Id.GetValue_Integer() == elementCategory
                    select x).ToList<Element>();
-            if (elements2.Count != 0 && builtInCategoryTag != BuiltInCategory.INVALID)
+            if (categoryElements.Count != 0 && elementCategory != BuiltInCategory.INVALID)
             {
-                this.SetTagsBySelectionTagName(elements2, familySymbol);
+                this.SetTagsBySelectionTagName(categoryElements, familySymbol);
             }
         }
 
@@ -477,34 +476,33 @@ namespace Revit_Core.Data
         /// </summary>
         private void SetDefaultTag(List<Element> elements)
         {
-            HashSet<BuiltInCategory> hashSet = new HashSet<BuiltInCategory>(from x in (from x in elements
+            HashSet<BuiltInCategory> tagCategories = new HashSet<BuiltInCategory>(from x in (from x in elements
                                                                                        where x.Category != null
                                                                                        select (BuiltInCategory)x.Category.Id.GetValue_Integer())
                                                                              where TagUtils.ElementTagCategoryMappings.ContainsKey(x)
                                                                              select TagUtils.ElementTagCategoryMappings[x]);
-            List<FamilySymbol> list = new List<FamilySymbol>();
-            foreach (BuiltInCategory builtInCategory in hashSet)
+            List<FamilySymbol> tagSymbols = new List<FamilySymbol>();
+            foreach (BuiltInCategory builtInCategory in tagCategories)
             {
-                List<FamilySymbol> list2 = new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).OfCategory(builtInCategory).Cast<FamilySymbol>().ToList<FamilySymbol>();
-                list.AddRange(list2);
+                tagSymbols.AddRange(new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).OfCategory(builtInCategory).Cast<FamilySymbol>().ToList<FamilySymbol>());
             }
-            foreach (BuiltInCategory builtInCategory2 in hashSet)
+            foreach (BuiltInCategory tagCategory in tagCategories)
             {
-                ElementId defaultCategoryId = Doc.GetDefaultFamilyTypeId(new ElementId(builtInCategory2));
+                ElementId defaultTypeId = Doc.GetDefaultFamilyTypeId(new ElementId(tagCategory));
                 // An id value of -1 means the category has no default family type, so that
                 // category is skipped.
-                if (defaultCategoryId.GetValue_Integer() != -1)
+                if (defaultTypeId.GetValue_Integer() != -1)
                 {
-                    FamilySymbol familySymbol = list.FirstOrDefault((FamilySymbol x) => x.Id == defaultCategoryId);
+                    FamilySymbol familySymbol = tagSymbols.FirstOrDefault((FamilySymbol x) => x.Id == defaultTypeId);
                     if (familySymbol != null)
                     {
-                        BuiltInCategory builtInCategory3 = TagUtils.TagElementCategoryMappings[(BuiltInCategory)familySymbol.Category.Id.GetValue_Integer()];
-                        List<Element> list3 = (from x in elements
-                                               where x.Category != null && x.IsValidObject && (BuiltInCategory)x.Category.Id.GetValue_Integer() == builtInCategory3
+                        BuiltInCategory elementCategory = TagUtils.TagElementCategoryMappings[(BuiltInCategory)familySymbol.Category.Id.GetValue_Integer()];
+                        List<Element> categoryElements = (from x in elements
+                                               where x.Category != null && x.IsValidObject && (BuiltInCategory)x.Category.Id.GetValue_Integer() == elementCategory
                                                select x).ToList<Element>();
-                        if (list3.Count != 0)
+                        if (categoryElements.Count != 0)
                         {
-                            this.SetTagsBySelectionTagName(list3, familySymbol);
+                            this.SetTagsBySelectionTagName(categoryElements, familySymbol);
                         }
                     }
                 }
