@@ -33,41 +33,41 @@ namespace Spooling_Revit
         {
             UIDocument uiDocument = app.ActiveUIDocument;
             Document document = uiDocument.Document;
-            List<ElementId> selectedElementIds = SelectElements(uiDocument)?.Where<ElementId>((Func<ElementId, bool>)(x => document.GetElement(x).AssemblyInstanceId.Equals(((Element)sourceAssembly).Id))).ToList<ElementId>();
+            List<ElementId> selectedElementIds = SelectElements(uiDocument)?.Where<ElementId>(x => document.GetElement(x).AssemblyInstanceId.Equals(((Element)sourceAssembly).Id)).ToList<ElementId>();
             // Only picked members of the source spool are kept. A cancelled pick, or one with no
             // such member, leaves the model untouched.
             if (!(selectedElementIds is null || !selectedElementIds.Any<ElementId>()))
             {
                 // Members in categories listed in InvalidCatsForCalcs are excluded, so the count
                 // reflects only the elements that can be picked and counted.
-                List<Element> countable = ElementSelections.GetMembers(sourceAssembly, ((Element)sourceAssembly).Document, false).Where<Element>((Func<Element, bool>)(x => !CategoryHelpers.InvalidCatsForCalcs.Contains((BuiltInCategory)ElementIdExtensions.GetValue_Integer(x.Category.Id)))).ToList<Element>();
+                List<Element> countable = ElementSelections.GetMembers(sourceAssembly, ((Element)sourceAssembly).Document, false).Where<Element>(x => !CategoryHelpers.InvalidCatsForCalcs.Contains((BuiltInCategory)ElementIdExtensions.GetValue_Integer(x.Category.Id))).ToList<Element>();
                 int count = countable.Count;
                 // The division is blocked when the pick covers every counted member of the source,
                 // because the original spool must keep at least one element.
-                if (count > 0 && countable.All<Element>((Func<Element, bool>)(x => selectedElementIds.Contains(x.Id))))
+                if (count > 0 && countable.All<Element>(x => selectedElementIds.Contains(x.Id)))
                     TaskDialog.Show("Divide Spools", "All elements in the spool have been selected. Please ensure that at least one element remains in the original spool to proceed with the division. Adjust your selection and try again.");
                 else
                 {
                     List<Element> elements = ElementSelections.GetElements(document, selectedElementIds, false);
                     // Members are removed from the source in their own transaction before the new
                     // spool is built, so the picked elements are free to join the new assembly.
-                    TransactionUtils.WrapInTransaction(document, (Action)(() => sourceAssembly.RemoveMemberIds((ICollection<ElementId>)selectedElementIds)), "Remove divided elements from assembly");
+                    TransactionUtils.WrapInTransaction(document, () => sourceAssembly.RemoveMemberIds((ICollection<ElementId>)selectedElementIds), "Remove divided elements from assembly");
                     CreateSpoolSettings xmlSettings = new SettingsXML<CreateSpoolSettings>(command.SettingsFolderPath, (string)null, (string)null, true).XMLSettings;
-                    AssemblyInstance newSpool = SpoolCreator.runCreateSpool(((UIApplication)app).ActiveUIDocument, elements, xmlSettings, true);
+                    AssemblyInstance newSpool = SpoolCreator.runCreateSpool(app.ActiveUIDocument, elements, xmlSettings, true);
                     // By this point the source has already lost the picked members, and that
                     // committed transaction is not reverted here.
                     if (newSpool is null || !((Element)newSpool).IsValidObject)
                         throw new InvalidOperationException("New spool has not been created");
-                    TransactionUtils.WrapInTransaction(document, (Action)(() =>
+                    TransactionUtils.WrapInTransaction(document, () =>
                     {
                         // The source parameters are recalculated after the split, because the
                         // source now has fewer members.
                         SpoolHelpers_Revit.SetSpoolParameters(document, sourceAssembly, (List<Element>)null, new double?());
                         // The new spool's name property is set to the element name that Revit
                         // assigned.
-                        ElementProperty_Extensions.GetProperty((IElementPropertyDefinition)PropDefs.BIMPro.m_spool_name, (Element)newSpool).WriteValue((object)((Element)newSpool).Name, false);
+                        ElementProperty_Extensions.GetProperty((IElementPropertyDefinition)PropDefs.BIMPro.m_spool_name, (Element)newSpool).WriteValue(((Element)newSpool).Name, false);
                         SpoolDivider.WriteProperties(sourceAssembly, (Element)newSpool, PropDefs.BIMPro.m_package_id, PropDefs.BIMPro.m_package_name, PropDefs.BIMPro.m_job_id, PropDefs.BIMPro.m_job_number, PropDefs.BIMPro.m_job_name);
-                    }), "Update new divided assembly parameters");
+                    }, "Update new divided assembly parameters");
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace Spooling_Revit
           Element target,
           params SharedParameterDefinition[] definitions)
         {
-            BradeLia.Net.Extensions.System_Classes.CollectionExtensions.ForEach<SharedParameterDefinition>((IEnumerable<SharedParameterDefinition>)definitions, (Action<SharedParameterDefinition>)(def => SpoolDivider.WriteProperty(source, target, def)));
+            BradeLia.Net.Extensions.System_Classes.CollectionExtensions.ForEach<SharedParameterDefinition>((IEnumerable<SharedParameterDefinition>)definitions, def => SpoolDivider.WriteProperty(source, target, def));
         }
 
         private static void WriteProperty(
