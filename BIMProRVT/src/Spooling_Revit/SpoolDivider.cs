@@ -74,11 +74,8 @@ namespace Spooling_Revit
 
         private static List<ElementId> SelectElements(UIDocument uiDocument)
         {
-            string str = "Select the items to remove from the selected spool.";
-            ObjectType objectType = ObjectType.Element;
-            string prompt = str;
-            IList<Reference> source = uiDocument.Selection.PickObjects(objectType, prompt);
-            return source is null ? (List<ElementId>)null : source.Select<Reference, ElementId>((Func<Reference, ElementId>)(a => a.ElementId)).ToList<ElementId>();
+            IList<Reference> source = uiDocument.Selection.PickObjects(ObjectType.Element, "Select the items to remove from the selected spool.");
+            return source is null ? (List<ElementId>)null : source.Select<Reference, ElementId>(a => a.ElementId).ToList<ElementId>();
         }
 
         private static void WriteProperties(
