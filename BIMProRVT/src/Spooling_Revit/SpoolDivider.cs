@@ -93,8 +93,8 @@ namespace Spooling_Revit
         {
             // Values are copied raw from the source, so an empty value on the source ends up as an
             // empty value on the target.
-            object obj = ElementProperty_Extensions.GetProperty((IElementPropertyDefinition)definition, source).ReadValue(false);
-            ElementProperty_Extensions.GetProperty((IElementPropertyDefinition)definition, target).WriteValue(obj, false);
+            object value = ElementProperty_Extensions.GetProperty((IElementPropertyDefinition)definition, source).ReadValue(false);
+            ElementProperty_Extensions.GetProperty((IElementPropertyDefinition)definition, target).WriteValue(value, false);
         }
     }
 
