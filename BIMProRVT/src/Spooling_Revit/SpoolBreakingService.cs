@@ -19,15 +19,15 @@ namespace Spooling_Revit
             // The member ids are collected by disassembling the spools before their views are
             // looked up, and they are returned even when the view removal below declines to delete
             // anything.
-            List<ElementId> list = assemblyInstances.SelectMany<AssemblyInstance, ElementId>((System.Func<AssemblyInstance, IEnumerable<ElementId>>)(a => a.Disassemble())).ToList<ElementId>();
+            List<ElementId> memberIds = assemblyInstances.SelectMany<AssemblyInstance, ElementId>(a => a.Disassemble()).ToList<ElementId>();
             SpoolBreakingService.RemoveSpoolViews(uiDocument, assemblyInstances);
-            return list;
+            return memberIds;
         }
 
         public static List<ElementId> RemoveSpoolViews(UIDocument uiDocument, List<AssemblyInstance> assemblyInstances)
         {
             Document document = uiDocument.Document;
-            List<View> list1 = new FilteredElementCollector(document).OfClass(typeof(View)).Cast<View>().ToList<View>();
+            List<View> allViews = new FilteredElementCollector(document).OfClass(typeof(View)).Cast<View>().ToList<View>();
             List<View> _viewsToDelete = new List<View>();
             using (List<AssemblyInstance>.Enumerator enumerator = assemblyInstances.GetEnumerator())
             {
@@ -35,7 +35,7 @@ namespace Spooling_Revit
                 {
                     AssemblyInstance _spool = enumerator.Current;
                     List<View> viewList = _viewsToDelete;
-                    var spoolViews = list1.Where<View>((System.Func<View, bool>)(p =>
+                    var spoolViews = allViews.Where<View>(p =>
                     {
                         // A view belongs to the spool when it is tied to the assembly, when its
                         // name is the assembly type name or starts with it followed by a space, as
@@ -44,14 +44,14 @@ namespace Spooling_Revit
                         if (p.AssociatedAssemblyInstanceId == ((Element)_spool).Id || SpoolBreakingService.NameStartsWithSpool(((Element)p).Name, _spool.AssemblyTypeName))
                             return true;
                         return p is ViewSheet sheet && sheet.SheetNumber == ((Element)_spool).Name;
-                    }));
+                    });
                     // A view matched by several spools is added once per match.
                     viewList.AddRange(spoolViews);
                 }
             }
             // Deletion is refused only when the active view would be deleted and every open view
             // would go with it, because the UI would then be left with no view open.
-            if (_viewsToDelete.Any<View>((System.Func<View, bool>)(x => ((Element)x).Id == ((Element)document.ActiveView).Id)) && uiDocument.GetOpenUIViews().FirstOrDefault<UIView>((System.Func<UIView, bool>)(x => !_viewsToDelete.Select<View, ElementId>((System.Func<View, ElementId>)(y => ((Element)y).Id)).Contains<ElementId>(x.ViewId))) == null)
+            if (_viewsToDelete.Any<View>(x => ((Element)x).Id == ((Element)document.ActiveView).Id) && uiDocument.GetOpenUIViews().FirstOrDefault<UIView>(x => !_viewsToDelete.Select<View, ElementId>(y => ((Element)y).Id).Contains<ElementId>(x.ViewId)) == null)
             {
                 string message = "Currently opened views must be deleted to break this spool. Open another view to break this spool.";
                 TaskDialog.Show("Open New View", message);
@@ -60,10 +60,10 @@ namespace Spooling_Revit
             }
             // Null and invalidated views are dropped so that the delete call receives only live
             // ids.
-            List<ElementId> list2 = _viewsToDelete.Where<View>((System.Func<View, bool>)(p => p != null && ((Element)p).IsValidObject)).Select<View, ElementId>((System.Func<View, ElementId>)(p => ((Element)p).Id)).ToList<ElementId>();
+            List<ElementId> liveViewIds = _viewsToDelete.Where<View>(p => p != null && ((Element)p).IsValidObject).Select<View, ElementId>(p => ((Element)p).Id).ToList<ElementId>();
             // Returns every id the document removed, which may include dependents of the deleted
             // views.
-            return document.Delete((System.Collections.Generic.ICollection<ElementId>)list2).ToList<ElementId>();
+            return document.Delete((System.Collections.Generic.ICollection<ElementId>)liveViewIds).ToList<ElementId>();
         }
 
         private static bool NameStartsWithSpool(string viewName, string typeName)
