@@ -47,19 +47,19 @@ namespace ProductivityTools_Revit.ElementRotation
                 RunElementRotationDlg window;
                 using (ElementRotationSelectionMode elementRotation = new ElementRotationSelectionMode(UIDoc))
                 {
-                    var element0 = elementRotation.SelectElementRotation("Select element for rotation");
-                    if (element0 == null)
+                    var elementToRotate = elementRotation.SelectElementRotation("Select element for rotation");
+                    if (elementToRotate == null)
                     {
                         // Returning here disposes the group without assimilating it, which
                         // discards any changes made so far.
                         return;
                     }
-                    var element1 = elementRotation.SelectBaseRotationElement(element0.Value.element, "Select the element around whose connection the rotation will be performed");
-                    if (element1 == null)
+                    var rotationBase = elementRotation.SelectBaseRotationElement(elementToRotate.Value.element, "Select the element around whose connection the rotation will be performed");
+                    if (rotationBase == null)
                     {
                         return;
                     }
-                    var elementRotationDataModel = new ElementRotationDataModel_Revit(Doc, element0.Value.element, element1.Value.element, element1.Value.xyz);
+                    var elementRotationDataModel = new ElementRotationDataModel_Revit(Doc, elementToRotate.Value.element, rotationBase.Value.element, rotationBase.Value.xyz);
                     window = new RunElementRotationDlg(elementRotationDataModel);
                     window.ShowDialog();
                 }
