@@ -62,11 +62,11 @@ namespace Elements
                 };
                 // Each definition gets the part type of the table entry that holds it, so that
                 // field never has to be set by hand in every entry above.
-                foreach (var item0 in _evolveRevitPartTypeFormTypeDefinitions)
+                foreach (var partTypeEntry in _evolveRevitPartTypeFormTypeDefinitions)
                 {
-                    foreach (var item1 in item0.Value)
+                    foreach (var definition in partTypeEntry.Value)
                     {
-                        item1.RevitPartType = item0.Key;
+                        definition.RevitPartType = partTypeEntry.Key;
                     }
                 }
             }
