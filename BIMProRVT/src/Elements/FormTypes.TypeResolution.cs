@@ -67,10 +67,10 @@ namespace Elements
 			{
 				// An empty or unrecognised part type string becomes Undefined rather than failing,
 				// so name-based matching can still proceed.
-				RevitPartType revitPartType2;
-				if (!Enum.TryParse(revitPartType, out revitPartType2))
+				RevitPartType parsedPartType;
+				if (!Enum.TryParse(revitPartType, out parsedPartType))
 				{
-					revitPartType2 = RevitPartType.Undefined;
+					parsedPartType = RevitPartType.Undefined;
 				}
 				if (revitElementType == "FabricationPart")
 				{
@@ -81,20 +81,20 @@ namespace Elements
 					// BrateRio and hanger hardware is checked before any manufacturer-specific
 					// family. A hanger match therefore takes precedence over the SysQue, Evolve,
 					// Quaretix and electrical tables.
-					result = GetFormTypeBrateRioHanger(familyName, symbolName, connectorCount, revitPartType2);
+					result = GetFormTypeBrateRioHanger(familyName, symbolName, connectorCount, parsedPartType);
 					if (result == FormType.None)
 					{
 						if (revitElementType == "SysQueFamily")
 						{
-							result = GetFormTypeSysQue(familyName, symbolName, connectorCount, revitPartType2);
+							result = GetFormTypeSysQue(familyName, symbolName, connectorCount, parsedPartType);
 						}
 						if (revitElementType == "EvolveFamily")
 						{
-							result = GetFormTypeEvolve(familyName, symbolName, connectorCount, revitPartType2);
+							result = GetFormTypeEvolve(familyName, symbolName, connectorCount, parsedPartType);
 						}
 						else if (revitElementType == "QuaretixFamily")
 						{
-							result = GetFormTypeQuaretix(familyName, symbolName, connectorCount, revitPartType2);
+							result = GetFormTypeQuaretix(familyName, symbolName, connectorCount, parsedPartType);
 						}
 						else if (new HashSet<string>
 						{
@@ -102,20 +102,20 @@ namespace Elements
 							"OST_ConduitFitting"
 						}.Contains(categoryName))
 						{
-							result = GetFormTypeElectricalFamily(familyName, symbolName, connectorCount, revitPartType2);
+							result = GetFormTypeElectricalFamily(familyName, symbolName, connectorCount, parsedPartType);
 						}
 						else
 						{
 							// The family is not tagged with a known manufacturer, so each
 							// catalogue is tried in turn: SysQue, then Evolve, then Quaretix.
-							result = GetFormTypeSysQue(familyName, symbolName, connectorCount, revitPartType2);
+							result = GetFormTypeSysQue(familyName, symbolName, connectorCount, parsedPartType);
 							if (result == FormType.None)
 							{
-								result = GetFormTypeEvolve(familyName, symbolName, connectorCount, revitPartType2);
+								result = GetFormTypeEvolve(familyName, symbolName, connectorCount, parsedPartType);
 							}
 							if (result == FormType.None)
 							{
-								result = GetFormTypeQuaretix(familyName, symbolName, connectorCount, revitPartType2);
+								result = GetFormTypeQuaretix(familyName, symbolName, connectorCount, parsedPartType);
 							}
 						}
 					}
