@@ -21,7 +21,7 @@ internal static class FabProExtensions
 	{
 		FabProDataMessage fabProDataMessage = new FabProDataMessage();
 		PropertyInfo[] properties = fabProObject.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public);
-		PropertyInfo[] properties2 = fabProDataMessage.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public);
+		PropertyInfo[] messageProperties = fabProDataMessage.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public);
 		PropertyInfo[] array = properties;
 		for (int i = 0; i < array.Length; i++)
 		{
@@ -30,7 +30,7 @@ internal static class FabProExtensions
 			// explicitly below.
 			if (!typeof(IEnumerable<object>).IsAssignableFrom(_originalObjProp.PropertyType))
 			{
-				PropertyInfo propertyInfo = properties2.FirstOrDefault((PropertyInfo p) => p.Name.Equals(_originalObjProp.Name));
+				PropertyInfo propertyInfo = messageProperties.FirstOrDefault((PropertyInfo p) => p.Name.Equals(_originalObjProp.Name));
 				if (propertyInfo != null)
 				{
 					object value = _originalObjProp.GetValue(fabProObject);
