@@ -73,7 +73,7 @@ internal static class FabProExtensions
 		};
 		// Connector fields are filled only when the model is also connector data; plain
 		// coordinates leave them at their defaults.
-		if ((object)coordinateModel is ConnectorData connectorData)
+		if (coordinateModel is ConnectorData connectorData)
 		{
 			coordinateInfo.ConnectorType = (IxviDex.Entities.Data.ConnectorType)connectorData.RevitConnectorType;
 			coordinateInfo.ConnectedConnectorOwnerId = connectorData.ConnectedConnectorOwnerId;
