@@ -27,13 +27,13 @@ internal static class DrawingInfoExtensions
 		};
 		// JobId and DueDate are set only when they parse; unparsable text leaves the message
 		// defaults in place.
-		if (int.TryParse(spoolView.JobId, out var result))
+		if (int.TryParse(spoolView.JobId, out var jobId))
 		{
-			drawingDataMessage.JobId = result;
+			drawingDataMessage.JobId = jobId;
 		}
-		if (DateTime.TryParse(spoolView.DueDate, out var result2))
+		if (DateTime.TryParse(spoolView.DueDate, out var dueDate))
 		{
-			drawingDataMessage.DueDate = result2.AsUnix();
+			drawingDataMessage.DueDate = dueDate.AsUnix();
 		}
 		return drawingDataMessage;
 	}
