@@ -8,7 +8,7 @@ namespace ZalraVel.Utilities
     {
         internal ContactBradeLia()
         {
-            var s2 =
+            var body =
                 "Press Ctrl + v to paste your BIMPro log file as an attachment.";
             var loginData = LoginData.Instance(LoginApplication.Revit);
             var version = loginData?.ApplicationVersion;
@@ -18,7 +18,7 @@ namespace ZalraVel.Utilities
             LogExtensions.CopyEncryptedFileToClipboard(Log.Instance);
             // Subject and body go into the mailto link without escaping, so their spaces and
             // symbols are passed as typed.
-            Process.Start(new ProcessStartInfo($"mailto:support@helpdesk.example?subject={subject}&body={s2}")
+            Process.Start(new ProcessStartInfo($"mailto:support@helpdesk.example?subject={subject}&body={body}")
             {
                 UseShellExecute = true
             });
