@@ -143,25 +143,25 @@ namespace ClashDetection.UI.ViewModels
             string otherClashInformationLinkUniqueId = other.ClashInformation?.LinkUniqueId ?? string.Empty;
 
             // Same elements in the same roles.
-            bool comparison1 = 
+            bool sameRoles = 
                 itemDetailsUniqueId == otherItemDetailsUniqueId
                 && itemDetailsLinkUniqueId == otherItemDetailsLinkUniqueId
                 && clashInformationUniqueId == otherClashInformationUniqueId
                 && clashInformationLinkUniqueId == otherClashInformationLinkUniqueId;
 
-            if (comparison1)
+            if (sameRoles)
                 return true;
 
 
             // Same elements with the roles swapped, so a clash of A with B equals a clash of B
             // with A.
-            bool comparison2 = 
+            bool swappedRoles = 
                 itemDetailsUniqueId == otherClashInformationUniqueId
                 && itemDetailsLinkUniqueId == otherClashInformationLinkUniqueId
                 && clashInformationUniqueId == otherItemDetailsUniqueId
                 && clashInformationLinkUniqueId == otherItemDetailsLinkUniqueId;
 
-            return comparison2;
+            return swappedRoles;
         }
 
         #endregion
