@@ -368,17 +368,17 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
                 // deleted.
                 foreach (var id in deleted)
                 {
-                    int val = id.GetValue_Integer();
-                    accumulatedDeletedIds.Add(val);
-                    accumulatedModifiedIds.Remove(val);
+                    int idValue = id.GetValue_Integer();
+                    accumulatedDeletedIds.Add(idValue);
+                    accumulatedModifiedIds.Remove(idValue);
                 }
                 foreach (var id in modified)
                 {
-                    int val = id.GetValue_Integer();
+                    int idValue = id.GetValue_Integer();
                     // A modified id is skipped once it has been seen as deleted, so a later edit
                     // event cannot turn a deleted element back into a modified one.
-                    if (!accumulatedDeletedIds.Contains(val))
-                        accumulatedModifiedIds.Add(val);
+                    if (!accumulatedDeletedIds.Contains(idValue))
+                        accumulatedModifiedIds.Add(idValue);
                 }
                 // Bursts of change events are folded into one pass: only the first event in a
                 // burst queues work, and later events just grow the sets until that pass runs at
