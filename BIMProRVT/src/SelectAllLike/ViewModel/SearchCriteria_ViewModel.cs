@@ -670,7 +670,7 @@ namespace SelectAllLike.ViewModel
                         return false;
 
                     return _validForTextEntryFilterTypes.Contains(FilterType)
-                        || !_validForTextEntryEvaluations.Contains((EvaluationType)(object)enumModel.EnumValue);
+                        || !_validForTextEntryEvaluations.Contains((EvaluationType)enumModel.EnumValue);
                 };
 
                 return val;
