@@ -415,10 +415,10 @@ namespace SelectAllLike.ViewModel
         {
             get
             {
-                var val = CollectionViewSource.GetDefaultView(Properties);
-                val.Filter = p => string.IsNullOrWhiteSpace(PropertySearch)
+                var view = CollectionViewSource.GetDefaultView(Properties);
+                view.Filter = p => string.IsNullOrWhiteSpace(PropertySearch)
                     || (p is ItemProperty_ViewModel analyticalMember && analyticalMember.PropertyName.Contains(PropertySearch, StringComparison.InvariantCultureIgnoreCase));
-                return val;
+                return view;
             }
         }
 
@@ -533,9 +533,9 @@ namespace SelectAllLike.ViewModel
         {
             get
             {
-                var val = CollectionViewSource.GetDefaultView(AllValues);
-                val.Filter = new Predicate<object>(valuePassesSearch);
-                return val;
+                var view = CollectionViewSource.GetDefaultView(AllValues);
+                view.Filter = new Predicate<object>(valuePassesSearch);
+                return view;
             }
         }
 
@@ -663,8 +663,8 @@ namespace SelectAllLike.ViewModel
         {
             get
             {
-                var val = CollectionViewSource.GetDefaultView(AllEvaluationTypes);
-                val.Filter = x =>
+                var view = CollectionViewSource.GetDefaultView(AllEvaluationTypes);
+                view.Filter = x =>
                 {
                     if (!(x is EnumViewModel enumModel))
                         return false;
@@ -673,7 +673,7 @@ namespace SelectAllLike.ViewModel
                         || !_validForTextEntryEvaluations.Contains((EvaluationType)enumModel.EnumValue);
                 };
 
-                return val;
+                return view;
             }
         }
     }
