@@ -14,8 +14,7 @@ namespace ContentManager.UI.ViewModels
         {
             get
             {
-                var result = $"Save as {(SaveAsNew ? "New" : "Existing")} Parameter Set";
-                return result;
+                return $"Save as {(SaveAsNew ? "New" : "Existing")} Parameter Set";
             }
         }
 
