@@ -872,12 +872,11 @@ namespace Creation
             // material that is not a joint or coupling.
             List<BIMProElement> GetPotentialPipes()
             {
-                var _elements = bimproElements.Where(p =>
+                return bimproElements.Where(p =>
                                                            p.HasAnyCutParameter ||
                                                            p.IsFabProCut(this.Settings.TreatNonBoughtOutCapsAsCuts, this.Settings.TreatNonBoughtOutNipplesAsCuts, this.Settings.TreatNonBoughtOutOLetsAsCuts) ||
                                                            ((p.HasAnyMaterialParameter || p.IsFabProMaterial) && (!p.IsCoupling && !p.IsJoint))
                                                         ).ToList();
-                return _elements;
             }
         }
         #endregion
