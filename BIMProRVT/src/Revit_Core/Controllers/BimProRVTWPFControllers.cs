@@ -240,8 +240,7 @@ namespace Revit_Core.Controllers
         /// </summary>
         public List<Job> GetJobs()
         {
-            var jobs = Job.GetMany().OrderBy(x => x.JobName).ToList();
-            return jobs;
+            return Job.GetMany().OrderBy(x => x.JobName).ToList();
         }
 
         /// <summary>
