@@ -205,12 +205,10 @@ namespace Revit_Core.Controllers
                 default:
                     // Keeps only elements whose category id is in ColorCategories; elements with
                     // no category are skipped.
-                    List<ElementId> val = ObroLix.HELPERS.Selections.GetSelectedOrActiveViewElements(UIDocument, false, false)
+                    return ObroLix.HELPERS.Selections.GetSelectedOrActiveViewElements(UIDocument, false, false)
                     .Where(p => p.Category != null
                                 && CategoryHelpers.ColorCategories.Contains(p.Category.Id.GetValue_Integer()))
                     .Select(p => p.Id).ToList();
-
-                    return val;
             }
         }
     }
