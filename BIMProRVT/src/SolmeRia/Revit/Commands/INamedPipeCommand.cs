@@ -123,9 +123,7 @@ namespace SolmeRia.Revit.Commands
 
         private static string GetBradeLiaDesktopPath()
         {
-            var path = Path.Combine(DESKTOP_APP_PATH, WPF_APP_NAME);
-
-            return path;
+            return Path.Combine(DESKTOP_APP_PATH, WPF_APP_NAME);
         }
     }
 }
