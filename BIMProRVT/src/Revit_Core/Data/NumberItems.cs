@@ -121,7 +121,7 @@ namespace Revit_Core.Data
             // before subtracting, so an item that is moved or rotated still gives the same
             // offsets.
             XYZ origin = geometryInstance.Transform.Origin;
-            Dictionary<XYZ, double> dictionary = new Dictionary<XYZ, double>();
+            Dictionary<XYZ, double> holeAreas = new Dictionary<XYZ, double>();
             foreach (ConnectorData connectorData in bimProObject.ConnectorDatas)
             {
                 if (connectorData.RevitConnectorType == RevitConnectorType.Curve)
@@ -132,34 +132,34 @@ namespace Revit_Core.Data
                     // Offsets are rounded to 5 decimals so tiny floating-point noise does not
                     // split items that are really identical. For example, 1.2345678 and 1.2345681
                     // both become 1.23457.
-                    dictionary.Add(new XYZ(Math.Round(sub.X, 5), Math.Round(sub.Y, 5), Math.Round(sub.Z, 5)), connectorData.Area);
+                    holeAreas.Add(new XYZ(Math.Round(sub.X, 5), Math.Round(sub.Y, 5), Math.Round(sub.Z, 5)), connectorData.Area);
                 }
             }
-            if (dictionary.Count == 0)
+            if (holeAreas.Count == 0)
             {
                 return new List<string>();
             }
 
             // The connectors are sorted by X, then by Y, so the signature does not depend on the
             // order in which the connectors are reported.
-            dictionary = dictionary
+            holeAreas = holeAreas
     .OrderBy(obj => obj.Key.X)
     .ThenBy(obj => obj.Key.Y)
     .ToDictionary(obj => obj.Key, obj => obj.Value);
 
-            List<string> list = new List<string>();
-            using (Dictionary<XYZ, double>.Enumerator enumerator2 = dictionary.GetEnumerator())
+            List<string> holeValues = new List<string>();
+            using (Dictionary<XYZ, double>.Enumerator enumerator2 = holeAreas.GetEnumerator())
             {
                 while (enumerator2.MoveNext())
                 {
                     KeyValuePair<XYZ, double> keyValuePair = enumerator2.Current;
-                    list.Add(keyValuePair.Key.X.ToString());
-                    list.Add(keyValuePair.Key.Y.ToString());
-                    list.Add(keyValuePair.Key.Z.ToString());
-                    list.Add(keyValuePair.Value.ToString());
+                    holeValues.Add(keyValuePair.Key.X.ToString());
+                    holeValues.Add(keyValuePair.Key.Y.ToString());
+                    holeValues.Add(keyValuePair.Key.Z.ToString());
+                    holeValues.Add(keyValuePair.Value.ToString());
                 }
             }
-            return list;
+            return holeValues;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace Revit_Core.Data
         /// </summary>
         private List<ElementId> FindSame(string Id, List<BIMProElement_Revit> initialFabProObjects, List<string> fieldNames)
         {
-            Dictionary<BIMProElement_Revit, List<string>> dictionary = new Dictionary<BIMProElement_Revit, List<string>>();
+            Dictionary<BIMProElement_Revit, List<string>> signatures = new Dictionary<BIMProElement_Revit, List<string>>();
             foreach (BIMProElement_Revit bimproElement_Revit in initialFabProObjects)
             {
                 List<string> signature = new List<string>();
@@ -265,17 +265,17 @@ namespace Revit_Core.Data
                         }
                     }
                 }
-                if (dictionary.ContainsKey(bimproElement_Revit))
+                if (signatures.ContainsKey(bimproElement_Revit))
                 {
-                    dictionary[bimproElement_Revit].AddRange(signature);
+                    signatures[bimproElement_Revit].AddRange(signature);
                 }
                 else
                 {
-                    dictionary.Add(bimproElement_Revit, signature);
+                    signatures.Add(bimproElement_Revit, signature);
                 }
             }
             List<string> pickedSignature = new List<string>();
-            using (Dictionary<BIMProElement_Revit, List<string>>.Enumerator enumerator5 = dictionary.GetEnumerator())
+            using (Dictionary<BIMProElement_Revit, List<string>>.Enumerator enumerator5 = signatures.GetEnumerator())
             {
                 while (enumerator5.MoveNext())
                 {
@@ -287,13 +287,13 @@ namespace Revit_Core.Data
                         pickedSignature = keyValuePair.Value;
                         // The loop breaks right after Remove, so the dictionary is not changed
                         // while the enumerator is still in use.
-                        dictionary.Remove(keyValuePair.Key);
+                        signatures.Remove(keyValuePair.Key);
                         break;
                     }
                 }
             }
             List<ElementId> sameIds = new List<ElementId>();
-            foreach (KeyValuePair<BIMProElement_Revit, List<string>> keyValuePair in dictionary)
+            foreach (KeyValuePair<BIMProElement_Revit, List<string>> keyValuePair in signatures)
             {
                 if (new HashSet<string>(pickedSignature).SetEquals(keyValuePair.Value))
                 {
@@ -754,7 +754,7 @@ namespace Revit_Core.Data
                             // Each item's property signature for the chosen fields, built in the
                             // same way as in FindSame. The Dynamic Holes values and a parameter of
                             // that name are both appended when both exist.
-                            Dictionary<BIMProElement_Revit, List<string>> dictionary = new Dictionary<BIMProElement_Revit, List<string>>();
+                            Dictionary<BIMProElement_Revit, List<string>> signatures = new Dictionary<BIMProElement_Revit, List<string>>();
                             Parameter parameter;
                             foreach (FilterFieldWithSource filterFieldWithSource in numberItemsDataModel.Settings.Fields)
                             {
@@ -820,13 +820,13 @@ namespace Revit_Core.Data
                                         }
                                     }
                                 }
-                                if (dictionary.ContainsKey(bimproElement_Revit))
+                                if (signatures.ContainsKey(bimproElement_Revit))
                                 {
-                                    dictionary[bimproElement_Revit].AddRange(signature);
+                                    signatures[bimproElement_Revit].AddRange(signature);
                                 }
                                 else
                                 {
-                                    dictionary.Add(bimproElement_Revit, signature);
+                                    signatures.Add(bimproElement_Revit, signature);
                                 }
                             }
                             progressForm.SetMessage("Numbering of elements");
@@ -838,12 +838,12 @@ namespace Revit_Core.Data
                             if (numberItemsDataModel.Settings.GroupSimilar && fieldNames.Count != 0)
                             {
                                 List<BIMProElement_Revit> _numbered = new List<BIMProElement_Revit>();
-                                using (Dictionary<BIMProElement_Revit, List<string>>.Enumerator enumerator8 = dictionary.GetEnumerator())
+                                using (Dictionary<BIMProElement_Revit, List<string>>.Enumerator enumerator8 = signatures.GetEnumerator())
                                 {
                                     while (enumerator8.MoveNext())
                                     {
                                         KeyValuePair<BIMProElement_Revit, List<string>> _pair = enumerator8.Current;
-                                        List<BIMProElement_Revit> sameGroup = (from p in dictionary
+                                        List<BIMProElement_Revit> sameGroup = (from p in signatures
                                                                             where !_numbered.Contains(p.Key) && _pair.Value.SequenceEqual(p.Value)
                                                                             select p.Key).ToList<BIMProElement_Revit>();
                                         if (sameGroup.Count > 0)
