@@ -85,8 +85,8 @@ namespace Elements
 				if (categoryName == "OST_DuctAccessory" || categoryName == "OST_DuctFitting")
 				{
 					List<Tuple<string, FormType>> namesToFormTypes = new List<Tuple<string, FormType>>() { new Tuple<string, FormType>("union", FormType.Union), };
-					Tuple<string, FormType> found2 = namesToFormTypes.FirstOrDefault(p => ($"{familyName}: {typeName}").ToLower().Contains(p.Item1));
-					if (found2 != null) { formType = found2.Item2; }
+					Tuple<string, FormType> nameMatch = namesToFormTypes.FirstOrDefault(p => ($"{familyName}: {typeName}").ToLower().Contains(p.Item1));
+					if (nameMatch != null) { formType = nameMatch.Item2; }
 				}
 			}
 
