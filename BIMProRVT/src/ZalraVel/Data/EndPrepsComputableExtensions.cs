@@ -276,8 +276,8 @@ namespace ZalraVel.Data
 			foreach (var _connectedElement in _connectedTraversables)
 			{
 				ConnectorData _sourceConnector = null;
-				var _connectors2 = _connectedElement.ConnectorDatas;
-				foreach (var _connectedElementConnector in _connectors2)
+				var _neighbourConnectors = _connectedElement.ConnectorDatas;
+				foreach (var _connectedElementConnector in _neighbourConnectors)
 				{
 					if (_connectedElementConnector.ConnectedConnector != null)
 					{
@@ -289,7 +289,7 @@ namespace ZalraVel.Data
 						{
 							_sourceConnector = _connectedElementConnector;
 							// Later matches compare against the connectors of this neighbour.
-							_connectedElementConnectors = _connectors2;
+							_connectedElementConnectors = _neighbourConnectors;
 							break;
 						}
 
@@ -314,7 +314,7 @@ namespace ZalraVel.Data
 								?.DisplayValue;
 							if (!string.IsNullOrWhiteSpace(_propLookup))
 								_endPrep =
-									getSplitPipeFamilyEndPrep(_propLookup, _connectors2,
+									getSplitPipeFamilyEndPrep(_propLookup, _neighbourConnectors,
 										_sourceConnector);
 
 							// Accepted names are lowercase, so the result from the name split is
@@ -325,7 +325,7 @@ namespace ZalraVel.Data
 									.GetProperty(BradeLia.Data.KeyDefs.BuiltInRevit.LookupTableName, false)?.DisplayValue;
 								if (!string.IsNullOrWhiteSpace(_lookupTableName))
 									_endPrep =
-										getSplitPipeFamilyEndPrep(_lookupTableName, _connectors2,
+										getSplitPipeFamilyEndPrep(_lookupTableName, _neighbourConnectors,
 											_sourceConnector);
 							}
 						}
