@@ -203,13 +203,13 @@ namespace ProductivityTools_Revit.MatchRotation
         private XYZ getScopeVector(Element scopeBox)
         {
             Options options = new Options();
-            var s = scopeBox.get_Geometry(options);
+            var geometry = scopeBox.get_Geometry(options);
             XYZ v1 = null;
             XYZ v2 = null;
             XYZ v3 = null;
             XYZ v4 = null;
 
-            foreach (var item in s)
+            foreach (var item in geometry)
             {
                 var line = item as Line;
                 var start = line.GetEndPoint(0);
