@@ -446,7 +446,7 @@ namespace ClashDetection.UI.ViewModels
             filterTokenSource = new CancellationTokenSource();
             var token = filterTokenSource.Token;
 
-            _ = Task.Delay(millisecondsDelay: 250)
+            _ = Task.Delay(millisecondsDelay: ClashConstants.SearchBoxDelay)
                 .ContinueWith(_ =>
                 {
                     Dispatcher.Invoke(() =>
