@@ -576,12 +576,12 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
                 bool wasDeletedPreviously = elementModel.Status == ClashElementStatus.Deleted;
                 // For elements in a linked model, deleting or modifying the link instance counts
                 // as a change to the element; -1 marks an element with no link instance.
-                if ((deletedToProcess.Contains(rvtElement.Id) || (rvtElement.LinkInstanceId != -1 && deletedToProcess.Contains(rvtElement.LinkInstanceId))) && !wasDeletedPreviously)
+                if ((deletedToProcess.Contains(rvtElement.Id) || (rvtElement.LinkInstanceId != ElementInfoModel.InvalidId && deletedToProcess.Contains(rvtElement.LinkInstanceId))) && !wasDeletedPreviously)
                 {
                     elementModel.Status = ClashElementStatus.Deleted;
                     return true;
                 }
-                else if ((modifiedToProcess.Contains(rvtElement.Id) || (rvtElement.LinkInstanceId != -1 && modifiedToProcess.Contains(rvtElement.LinkInstanceId))) && !wasDeletedPreviously && elementModel.Status != ClashElementStatus.Modified)
+                else if ((modifiedToProcess.Contains(rvtElement.Id) || (rvtElement.LinkInstanceId != ElementInfoModel.InvalidId && modifiedToProcess.Contains(rvtElement.LinkInstanceId))) && !wasDeletedPreviously && elementModel.Status != ClashElementStatus.Modified)
                 {
                     elementModel.Status = ClashElementStatus.Modified;
                     return true;

@@ -568,12 +568,12 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
             // The && is evaluated before ||. A host-model element matches on its own id, while any
             // element that comes from a link matches when the whole link instance id is pending.
             // Deleted is checked first and so takes priority over Modified.
-            if (revitElementModel.LinkInstanceId == -1 && pendingDeletedIds.Contains(revitElementModel.Id) || pendingDeletedIds.Contains(revitElementModel.LinkInstanceId))
+            if (revitElementModel.LinkInstanceId == ElementInfoModel.InvalidId && pendingDeletedIds.Contains(revitElementModel.Id) || pendingDeletedIds.Contains(revitElementModel.LinkInstanceId))
             {
                 elementModel.Status = ClashElementStatus.Deleted;
                 return true;
             }
-            if (revitElementModel.LinkInstanceId == -1 && pendingModifiedIds.Contains(revitElementModel.Id) || pendingModifiedIds.Contains(revitElementModel.LinkInstanceId))
+            if (revitElementModel.LinkInstanceId == ElementInfoModel.InvalidId && pendingModifiedIds.Contains(revitElementModel.Id) || pendingModifiedIds.Contains(revitElementModel.LinkInstanceId))
             {
                 elementModel.Status = ClashElementStatus.Modified;
                 return true;
