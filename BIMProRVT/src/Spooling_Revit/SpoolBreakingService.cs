@@ -34,7 +34,6 @@ namespace Spooling_Revit
                 while (enumerator.MoveNext())
                 {
                     AssemblyInstance _spool = enumerator.Current;
-                    List<View> viewList = _viewsToDelete;
                     var spoolViews = allViews.Where<View>(p =>
                     {
                         // A view belongs to the spool when it is tied to the assembly, when its
@@ -46,7 +45,7 @@ namespace Spooling_Revit
                         return p is ViewSheet sheet && sheet.SheetNumber == ((Element)_spool).Name;
                     });
                     // A view matched by several spools is added once per match.
-                    viewList.AddRange(spoolViews);
+                    _viewsToDelete.AddRange(spoolViews);
                 }
             }
             // Deletion is refused only when the active view would be deleted and every open view
