@@ -86,11 +86,11 @@ namespace Spooling
                     Directory.CreateDirectory(directoryPath);
                 }
 
-                XmlSerializer x = new XmlSerializer(typeof(ColumnFilterSettings));
+                XmlSerializer serializer = new XmlSerializer(typeof(ColumnFilterSettings));
 
                 using (TextWriter writer = new StreamWriter(filePathName))
                 {
-                    x.Serialize(writer, this);
+                    serializer.Serialize(writer, this);
                 }
             }
             catch (Exception e)
