@@ -109,9 +109,9 @@ namespace ContentManager.UI
 
         private void launchParamSetSaveDlg(ParamSetSave_VM viewModel)
         {
-            var w = this.TryFindAncestor<Window>();
-            var d = new ParamSetSaveDlg(viewModel) { Owner = w };
-            d.ShowDialog();
+            var owner = this.TryFindAncestor<Window>();
+            var dialog = new ParamSetSaveDlg(viewModel) { Owner = owner };
+            dialog.ShowDialog();
         }
 
         private void resetParamSetToDefault()
