@@ -21,11 +21,11 @@ namespace ContentManager_Revit.BradeLiaFab.PropertyDefinitions
             //Retrieve Element UniqueId
             var UniqueId = BradeLia.Revit.PropertyData.PropDefs.Class.Element.UniqueId.GetProperty(source)?.DisplayValue;
             //Convert the last part of the Unique Id string to a number
-            var v = int.Parse(UniqueId.Substring(37), System.Globalization.NumberStyles.AllowHexSpecifier);
+            var elementId = int.Parse(UniqueId.Substring(37), System.Globalization.NumberStyles.AllowHexSpecifier);
             // Characters 28 to 35 are XORed with it, e.g. 0000000a ^ 00000003 gives 00000009.
-            var v2 = int.Parse(UniqueId.Substring(28, 8), System.Globalization.NumberStyles.AllowHexSpecifier) ^ v;
+            var guidLastPart = int.Parse(UniqueId.Substring(28, 8), System.Globalization.NumberStyles.AllowHexSpecifier) ^ elementId;
             //Return the GUID part of the Unique Id with its last 8 hex digits combined with the element id
-            return UniqueId.Substring(0, 28) + string.Format("{0:x8}", v2);
+            return UniqueId.Substring(0, 28) + string.Format("{0:x8}", guidLastPart);
         }
     }
 }
