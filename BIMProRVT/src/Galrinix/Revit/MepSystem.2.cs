@@ -137,7 +137,7 @@ namespace Galrinix.Revit
                 Func<Connector, bool> rotated = (connector) =>
                 {
                     var angles = GeometryUtils.GetEulerAnglesFromTransform(connector.CoordinateSystem);
-                    return ScalarMath.IsAlmostEqualTo(angles[1], Math.PI / 2, 0.000001) || ScalarMath.IsAlmostEqualTo(angles[1], 3 * Math.PI / 2, 0.000001);
+                    return ScalarMath.IsAlmostEqualTo(angles[1], Math.PI / 2, Constants.E) || ScalarMath.IsAlmostEqualTo(angles[1], 3 * Math.PI / 2, Constants.E);
                 };
 
                 var connectors = mep.ConnectorManager.Connectors.OfType<Connector>();

@@ -23,7 +23,7 @@ namespace Galrinix.Revit.Systems
                 // three quarters of a turn; if the angle cannot be read, the error is logged and
                 // the unswapped size is returned.
                 double angle = GeometryUtils.GetEulerAnglesFromTransform(mep.GetTransform())[0];
-                if (ScalarMath.IsAlmostEqualTo(angle, System.Math.PI / 2, 0.000001) || ScalarMath.IsAlmostEqualTo(angle, 3 * System.Math.PI / 2, 0.000001))
+                if (ScalarMath.IsAlmostEqualTo(angle, System.Math.PI / 2, Static.Constants.E) || ScalarMath.IsAlmostEqualTo(angle, 3 * System.Math.PI / 2, Static.Constants.E))
                     return new MepSize(height, width);
             }
             catch (System.Exception e) 
