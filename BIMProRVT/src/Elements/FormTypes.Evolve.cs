@@ -98,10 +98,10 @@ namespace Elements
                 // against the part-type table. Both lookups compare against one key in the form
                 // "family: type". For example, family "eE_CN_Offset" and type "A" give
                 // "eE_CN_Offset: A".
-                var r = sharedFormTypeDefinitions.FirstOrDefault(p => p.IsEquivalentTo(familyName + ": " + typeName, connectorCount, revitPartType));
-                if (r != null)
+                var match = sharedFormTypeDefinitions.FirstOrDefault(p => p.IsEquivalentTo(familyName + ": " + typeName, connectorCount, revitPartType));
+                if (match != null)
                 {
-                    formType = r.FormType;
+                    formType = match.FormType;
                 }
             }
 
@@ -111,10 +111,10 @@ namespace Elements
                 // Only the table entry for the given part type is searched. As built, the table
                 // holds just RevitPartType.Undefined, so any other part type gets null here and
                 // the form stays None.
-                var r = !_evolveRevitPartTypeFormTypeDefinitions.ContainsKey(revitPartType) ? null : _evolveRevitPartTypeFormTypeDefinitions[revitPartType].FirstOrDefault(p => p.IsEquivalentTo(familyName + ": " + typeName, connectorCount, revitPartType));
-                if (r != null)
+                var match = !_evolveRevitPartTypeFormTypeDefinitions.ContainsKey(revitPartType) ? null : _evolveRevitPartTypeFormTypeDefinitions[revitPartType].FirstOrDefault(p => p.IsEquivalentTo(familyName + ": " + typeName, connectorCount, revitPartType));
+                if (match != null)
                 {
-                    formType = r.FormType;
+                    formType = match.FormType;
                 }
             }
 
