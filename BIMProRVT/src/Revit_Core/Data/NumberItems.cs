@@ -605,7 +605,7 @@ namespace Revit_Core.Data
                     HashSet<ElementId> allowedIds = new HashSet<ElementId>(from element in dialogItems
                                                                            select element.Id);
                     // Only items that are in the numbering list can be picked.
-                    BIMProElementFilter _filter2 = new BIMProElementFilter(ElementPool, (Element element) => allowedIds.Contains(element.Id));
+                    BIMProElementFilter _pickOrderFilter = new BIMProElementFilter(ElementPool, (Element element) => allowedIds.Contains(element.Id));
                     do
                     {
                         try
@@ -615,7 +615,7 @@ namespace Revit_Core.Data
                             // order.
                             if (numberItemsDataModel.Settings.GroupSimilar && numberItemsDataModel.Settings.Fields.Count != 0)
                             {
-                                ElementId elementId = uiDoc.Selection.PickObject(ObjectType.Element, _filter2).ElementId;
+                                ElementId elementId = uiDoc.Selection.PickObject(ObjectType.Element, _pickOrderFilter).ElementId;
                                 if (pickedIds.Contains(elementId))
                                 {
                                     List<ElementId> matchingIds = this.FindSame(elementId.ToString(), itemsToNumber, (from x in runItemNumberingDlg.NumberItemsDataModel.Settings.Fields
@@ -644,7 +644,7 @@ namespace Revit_Core.Data
                             }
                             else
                             {
-                                Reference reference = uiDoc.Selection.PickObject(ObjectType.Element, _filter2);
+                                Reference reference = uiDoc.Selection.PickObject(ObjectType.Element, _pickOrderFilter);
                                 ElementId elementId = reference.ElementId;
                                 if (pickedIds.Contains(elementId))
                                 {
