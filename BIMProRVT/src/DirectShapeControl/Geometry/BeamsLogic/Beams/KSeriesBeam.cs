@@ -48,17 +48,17 @@ namespace DirectShapeControl.Geometry.BeamsLogic.Beams
             {
                 return new ClampCalculationResult();
             }
-            (List<Line>, double, double, double)? valueTuple = GetGeometry(inputData.HostDoc, element);
-            if (!valueTuple.HasValue)
+            (List<Line>, double, double, double)? geometry = GetGeometry(inputData.HostDoc, element);
+            if (!geometry.HasValue)
             {
                 return new ClampCalculationResult();
             }
-            (List<Line>, double, double, double) value = valueTuple.Value;
-            List<Line> item = value.Item1;
-            double item2 = value.Item2;
-            double item3 = value.Item3;
-            double item4 = value.Item4;
-            return GetClampCalculationInfo(item, item2, item3, item4, locationLine, inputData);
+            (List<Line>, double, double, double) geometryParts = geometry.Value;
+            List<Line> beamLines = geometryParts.Item1;
+            double beamWidth = geometryParts.Item2;
+            double insideWidth = geometryParts.Item3;
+            double bottomHeight = geometryParts.Item4;
+            return GetClampCalculationInfo(beamLines, beamWidth, insideWidth, bottomHeight, locationLine, inputData);
         }
 
         public BeamTypes GetBeamType(Document doc, Element element, Line locationLine)
@@ -78,13 +78,13 @@ namespace DirectShapeControl.Geometry.BeamsLogic.Beams
         protected ClampCalculationResult GetClampCalculationInfo(List<Line> beamLines, double beamWidth, double insideWidth, double bottomHeight, Line locationLine, ClampCalculationInputData inputData)
         {
             // Sorted by mean Z, highest first, so the first half are the higher lines.
-            List<Line> list = (from l in beamLines
+            List<Line> linesByHeight = (from l in beamLines
                 orderby (l.GetEndPoint(0).Z + l.GetEndPoint(1).Z) / 2.0 descending
                 select l).ToList();
             // Taking Count / 2 puts the higher half in the bottom list and the lower half in the
             // top list; with the expected eight lines each gets four.
-            List<Line> bottomPlateLines = list.Take(list.Count / 2).ToList();
-            List<Line> topPlateLines = list.Skip(list.Count / 2).ToList();
+            List<Line> bottomPlateLines = linesByHeight.Take(linesByHeight.Count / 2).ToList();
+            List<Line> topPlateLines = linesByHeight.Skip(linesByHeight.Count / 2).ToList();
             return GetClampCalculationInfoCore(bottomPlateLines, topPlateLines, beamWidth, insideWidth, bottomHeight, locationLine, inputData);
         }
 
@@ -97,9 +97,9 @@ namespace DirectShapeControl.Geometry.BeamsLogic.Beams
                 return null;
             }
             FamilyInstance familyInstance = element as FamilyInstance;
-            List<Solid> list = new List<Solid>();
+            List<Solid> chordVolumes = new List<Solid>();
             Transform beamTransform = GetBeamTransform(hostDoc, familyInstance);
-            double item = 0.0;
+            double beamWidth = 0.0;
             Options options = new Options
             {
                 ComputeReferences = true,
@@ -111,49 +111,49 @@ namespace DirectShapeControl.Geometry.BeamsLogic.Beams
             {
                 return null;
             }
-            foreach (GeometryObject item2 in (geometryElement.FirstOrDefault() as GeometryInstance).SymbolGeometry)
+            foreach (GeometryObject geometryObject in (geometryElement.FirstOrDefault() as GeometryInstance).SymbolGeometry)
             {
                 // A chord solid is recognized by exactly 14 faces and 36 edges, and it must split
                 // into two volumes; anything else is skipped.
-                if (item2 is Solid solid && solid.Faces.Size == 14 && solid.Edges.Size == 36)
+                if (geometryObject is Solid solid && solid.Faces.Size == 14 && solid.Edges.Size == 36)
                 {
-                    IList<Solid> list2 = SolidUtils.SplitVolumes(solid);
-                    if (list2.Count == 2)
+                    IList<Solid> splitVolumes = SolidUtils.SplitVolumes(solid);
+                    if (splitVolumes.Count == 2)
                     {
                         // Symbol geometry is in family coordinates, so each volume is moved by the
                         // beam transform before measuring.
-                        list.AddRange(from s in list2
+                        chordVolumes.AddRange(from s in splitVolumes
                             select SolidUtils.CreateTransformed(s, beamTransform));
                     }
                 }
             }
             // Four qualifying solids, each split into two, give the eight volumes required.
-            if (list.Count != 8)
+            if (chordVolumes.Count != 8)
             {
                 return null;
             }
             // Volumes without at least two qualifying vertical curves drop out here, which the
             // count of eight then rejects.
-            List<List<Curve>> list3 = (from solid in list
+            List<List<Curve>> verticalCurves = (from solid in chordVolumes
                 select FindTwoShortestLongestVerticalCurves(solid, true) into curves
                 where curves != null && curves.Count >= 2
                 select curves).ToList();
-            (double, double)? valueTuple = GetBottomDimensions(list);
-            if (!valueTuple.HasValue || list3.IsNullOrEmpty() || list3.Count != 8)
+            (double, double)? bottomDimensions = GetBottomDimensions(chordVolumes);
+            if (!bottomDimensions.HasValue || verticalCurves.IsNullOrEmpty() || verticalCurves.Count != 8)
             {
                 return null;
             }
-            List<Line> horizontalLines = GetHorizontalLines(list3);
+            List<Line> horizontalLines = GetHorizontalLines(verticalCurves);
             if (horizontalLines.IsNullOrEmpty() || horizontalLines.Count != 8)
             {
                 return null;
             }
-            (double, double) value = valueTuple.Value;
-            double item3 = value.Item1;
-            double item4 = value.Item2;
+            (double, double) dimensions = bottomDimensions.Value;
+            double insideWidth = dimensions.Item1;
+            double bottomHeight = dimensions.Item2;
             // Beam width is taken from the first curve of the first volume.
-            item = list3.FirstOrDefault().FirstOrDefault().Length;
-            return (horizontalLines, item, item3, item4);
+            beamWidth = verticalCurves.FirstOrDefault().FirstOrDefault().Length;
+            return (horizontalLines, beamWidth, insideWidth, bottomHeight);
         }
     }
 }
