@@ -28,16 +28,16 @@ namespace DirectShapeControl.Geometry.BeamsLogic.Beams
             {
                 return new ClampCalculationResult();
             }
-            (Line, Line, double)? valueTuple = GetGeometry(inputData.HostDoc, element, locationLine, inputData.TopOfBeam);
-            if (!valueTuple.HasValue)
+            (Line, Line, double)? geometry = GetGeometry(inputData.HostDoc, element, locationLine, inputData.TopOfBeam);
+            if (!geometry.HasValue)
             {
                 return new ClampCalculationResult();
             }
-            (Line, Line, double) value = valueTuple.Value;
-            Line item = value.Item1;
-            Line item2 = value.Item2;
-            double item3 = value.Item3;
-            return GetClampCalculationInfo(item, item2, item3, inputData);
+            (Line, Line, double) geometryParts = geometry.Value;
+            Line profileLine = geometryParts.Item1;
+            Line bottomLine = geometryParts.Item2;
+            double cornerHeight = geometryParts.Item3;
+            return GetClampCalculationInfo(profileLine, bottomLine, cornerHeight, inputData);
         }
 
         public BeamTypes GetBeamType(Document doc, Element element, Line locationLine)
@@ -62,60 +62,60 @@ namespace DirectShapeControl.Geometry.BeamsLogic.Beams
                 return null;
             }
             Profile sweptProfile = familyInstance.GetSweptProfile().GetSweptProfile();
-            List<Line> list = sweptProfile.Curves.OfType<Line>().ToList();
-            List<Arc> list2 = sweptProfile.Curves.OfType<Arc>().ToList();
+            List<Line> lines = sweptProfile.Curves.OfType<Line>().ToList();
+            List<Arc> arcs = sweptProfile.Curves.OfType<Arc>().ToList();
             // Lines and arcs are counted again below, so a profile failing either count is still
             // rejected.
-            if (list.Count != 8 && list2.Count != 4)
+            if (lines.Count != 8 && arcs.Count != 4)
             {
                 return null;
             }
             // Horizontal lines only: non-zero X direction with zero Y direction.
-            List<Line> list3 = (from l in list
+            List<Line> horizontalLines = (from l in lines
                 where !BradeLia.Maths.ScalarMath.IsAlmostEqualTo(l.Direction.X, 0.0, 1E-06) && BradeLia.Maths.ScalarMath.IsAlmostEqualTo(l.Direction.Y, 0.0, 1E-06)
                 select l).ToList();
             // Vertical lines only: zero X direction with non-zero Y direction.
-            List<Line> list4 = (from l in list
+            List<Line> verticalLines = (from l in lines
                 where !BradeLia.Maths.ScalarMath.IsAlmostEqualTo(l.Direction.Y, 0.0, 1E-06) && BradeLia.Maths.ScalarMath.IsAlmostEqualTo(l.Direction.X, 0.0, 1E-06)
                 select l).ToList();
             // Sloped lines, with both direction components non-zero.
-            List<Line> list5 = (from l in list
+            List<Line> slopedLines = (from l in lines
                 where !BradeLia.Maths.ScalarMath.IsAlmostEqualTo(l.Direction.Y, 0.0, 1E-06) && !BradeLia.Maths.ScalarMath.IsAlmostEqualTo(l.Direction.X, 0.0, 1E-06)
                 select l).ToList();
             // The shape must have two horizontal flanges of equal length within 0.001, four
             // vertical lines and two sloped lines.
-            if (list4.Count != 4 || list3.Count != 2 || list2.Count != 4 || list5.Count != 2 || !BradeLia.Maths.ScalarMath.IsAlmostEqualTo(list3[0].Length, list3[1].Length, 0.001))
+            if (verticalLines.Count != 4 || horizontalLines.Count != 2 || arcs.Count != 4 || slopedLines.Count != 2 || !BradeLia.Maths.ScalarMath.IsAlmostEqualTo(horizontalLines[0].Length, horizontalLines[1].Length, 0.001))
             {
                 return null;
             }
             // Only the two shortest vertical lines are kept for finding the corner.
-            list4 = list4.OrderBy((Line line) => line.Length).Take(2).ToList();
+            verticalLines = verticalLines.OrderBy((Line line) => line.Length).Take(2).ToList();
             // The upper horizontal line is the one with the larger start-point Y.
-            Line line2 = ((list3[0].GetEndPoint(0).Y > list3[1].GetEndPoint(0).Y) ? list3[0] : list3[1]);
-            if (list5.Count != 2)
+            Line upperHorizontalLine = ((horizontalLines[0].GetEndPoint(0).Y > horizontalLines[1].GetEndPoint(0).Y) ? horizontalLines[0] : horizontalLines[1]);
+            if (slopedLines.Count != 2)
             {
                 return null;
             }
-            Line firstLine = ((list5[0].GetEndPoint(0).Y < list5[1].GetEndPoint(0).Y) ? list5[0] : list5[1]);
-            Line secondLine = ((list4[0].GetEndPoint(0).Y < list4[1].GetEndPoint(0).Y) ? list4[0] : list4[1]);
+            Line firstLine = ((slopedLines[0].GetEndPoint(0).Y < slopedLines[1].GetEndPoint(0).Y) ? slopedLines[0] : slopedLines[1]);
+            Line secondLine = ((verticalLines[0].GetEndPoint(0).Y < verticalLines[1].GetEndPoint(0).Y) ? verticalLines[0] : verticalLines[1]);
             // For top-of-beam placement, the point used is the upper flange end with the smaller
             // X.
-            XYZ endPoint = ((line2.GetEndPoint(0).X < line2.GetEndPoint(1).X) ? line2.GetEndPoint(0) : line2.GetEndPoint(1));
+            XYZ endPoint = ((upperHorizontalLine.GetEndPoint(0).X < upperHorizontalLine.GetEndPoint(1).X) ? upperHorizontalLine.GetEndPoint(0) : upperHorizontalLine.GetEndPoint(1));
             XYZ cornerPointFromLines = BeamUtils.GetCornerPointFromLines(firstLine, secondLine, 1000.0);
             // The height is measured from the intersection of the lower sloped and lower vertical
             // lines down to the lower end of that vertical line.
-            double num = cornerPointFromLines.Y - GeometryUtils.GetNonMaxYPoint(secondLine).Y;
-            var (transform, line4) = BeamUtils.GetSimpleBeamTypeTransform(hostDoc, familyInstance, locationLine);
-            locationLine = line4;
+            double cornerHeight = cornerPointFromLines.Y - GeometryUtils.GetNonMaxYPoint(secondLine).Y;
+            var (transform, hostLocationLine) = BeamUtils.GetSimpleBeamTypeTransform(hostDoc, familyInstance, locationLine);
+            locationLine = hostLocationLine;
             // Profile points are in profile space, so they must be moved through the transform
             // before the result is centred on them.
             XYZ pt = (topOfBeam ? transform.OfPoint(endPoint) : transform.OfPoint(cornerPointFromLines));
             XYZ normalize = (locationLine.GetEndPoint(1) - locationLine.GetEndPoint(0)).Normalize();
             // This line has the location line's length and direction and is centred on the chosen
             // point, so half its length lies on each side.
-            Line item = Line.CreateBound(pt - normalize * locationLine.Length / 2.0, pt + normalize * locationLine.Length / 2.0);
-            Line bottomPlateLine = MelleVik.Common.GeometryHelper.CreateLineBounded(transform.OfPoint(line2.GetEndPoint(0)), transform.OfPoint(line2.GetEndPoint(1)), false);
-            return (item, bottomPlateLine, num);
+            Line profileLine = Line.CreateBound(pt - normalize * locationLine.Length / 2.0, pt + normalize * locationLine.Length / 2.0);
+            Line bottomPlateLine = MelleVik.Common.GeometryHelper.CreateLineBounded(transform.OfPoint(upperHorizontalLine.GetEndPoint(0)), transform.OfPoint(upperHorizontalLine.GetEndPoint(1)), false);
+            return (profileLine, bottomPlateLine, cornerHeight);
         }
     }
 }
