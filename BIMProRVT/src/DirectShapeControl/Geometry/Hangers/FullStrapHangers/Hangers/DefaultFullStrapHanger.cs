@@ -19,31 +19,31 @@ namespace DirectShapeControl.Geometry.Hangers.FullStrapHangers.Hangers
 
         public override IList<GeometryObject> CreateGeometry(Transform transform, XYZ center)
         {
-            double point = 0.125;
+            double strapWidth = 0.125;
             double xSize = Properties.Width;
-            double size1 = Properties.Depth;
-            double size2 = Properties.RightDepth;
-            double num1 = 0.5 * Properties.MepHeight;
+            double leftDepth = Properties.Depth;
+            double rightDepth = Properties.RightDepth;
+            double halfMepHeight = 0.5 * Properties.MepHeight;
             double metalGaugeThickness = Properties.MetalGaugeThickness;
-            GeometryObject topExtensionGeometry1 = GetTopExtensionGeometry(transform, Properties.LeftUpperAttachmentSettings, center, size1,
+            GeometryObject topExtensionGeometry1 = GetTopExtensionGeometry(transform, Properties.LeftUpperAttachmentSettings, center, leftDepth,
                 Properties.TopExtension, true);
-            GeometryObject topExtensionGeometry2 = GetTopExtensionGeometry(transform, Properties.RightUpperAttachmentSettings, center, size2, 
+            GeometryObject topExtensionGeometry2 = GetTopExtensionGeometry(transform, Properties.RightUpperAttachmentSettings, center, rightDepth, 
                 Properties.RightTopExtension, false);
             // Geometry is the same as the half strap except the bottom, which is a single piece.
-            double num2 = 0.5 * xSize;
-            XYZ xyz1 = XYZ.BasisX * num2;
-            XYZ xyz2 = XYZ.BasisZ * (0.5 * (size1 - metalGaugeThickness) - num1);
-            XYZ xyz3 = XYZ.BasisZ * (0.5 * (size2 - metalGaugeThickness) - num1);
-            XYZ xyz4 = center - xyz1 + xyz2;
-            XYZ startPt1 = center + xyz1 + xyz3;
-            GeometryObject extrude1 = GeometryUtils.CreateRectangularExtrude(xyz4, XYZ.BasisZ, XYZ.BasisY, size1 - metalGaugeThickness, point,
+            double halfWidth = 0.5 * xSize;
+            XYZ sideOffset = XYZ.BasisX * halfWidth;
+            XYZ leftLegZOffset = XYZ.BasisZ * (0.5 * (leftDepth - metalGaugeThickness) - halfMepHeight);
+            XYZ rightLegZOffset = XYZ.BasisZ * (0.5 * (rightDepth - metalGaugeThickness) - halfMepHeight);
+            XYZ leftLegStart = center - sideOffset + leftLegZOffset;
+            XYZ rightLegStart = center + sideOffset + rightLegZOffset;
+            GeometryObject extrude1 = GeometryUtils.CreateRectangularExtrude(leftLegStart, XYZ.BasisZ, XYZ.BasisY, leftDepth - metalGaugeThickness, strapWidth,
                 metalGaugeThickness, transform);
-            GeometryObject extrude2 = GeometryUtils.CreateRectangularExtrude(startPt1, XYZ.BasisY, XYZ.BasisZ, point, size2 - metalGaugeThickness,
+            GeometryObject extrude2 = GeometryUtils.CreateRectangularExtrude(rightLegStart, XYZ.BasisY, XYZ.BasisZ, strapWidth, rightDepth - metalGaugeThickness,
                 metalGaugeThickness, transform);
             // Bottom strap centred under the duct, spanning width plus both leg thicknesses so it
             // meets the outer faces of the legs.
-            XYZ startPt2 = center - XYZ.BasisZ * num1;
-            GeometryObject extrude3 = GeometryUtils.CreateRectangularExtrude(startPt2, XYZ.BasisY, XYZ.BasisX, point, xSize + 2.0 * metalGaugeThickness, 
+            XYZ bottomStart = center - XYZ.BasisZ * halfMepHeight;
+            GeometryObject extrude3 = GeometryUtils.CreateRectangularExtrude(bottomStart, XYZ.BasisY, XYZ.BasisX, strapWidth, xSize + 2.0 * metalGaugeThickness, 
                 metalGaugeThickness, transform);
             return new List<GeometryObject>
             {
@@ -63,8 +63,8 @@ namespace DirectShapeControl.Geometry.Hangers.FullStrapHangers.Hangers
             XYZ center, double depth, double topExtension, bool isFirstPart)
         {
             double metalGaugeThickness = Properties.MetalGaugeThickness;
-            double point = 0.125;
-            XYZ xyz = XYZ.Zero;
+            double strapWidth = 0.125;
+            XYZ xOffset = XYZ.Zero;
             if (upperAttachmentSettings.RodTopHardware == RodTopHardware.Clamp)
             {
                 if (IsInvertedExtensionPart(upperAttachmentSettings.ClampAngle))
@@ -72,36 +72,36 @@ namespace DirectShapeControl.Geometry.Hangers.FullStrapHangers.Hangers
                     if (isFirstPart)
                     {
                         topExtension += metalGaugeThickness;
-                        xyz = -(XYZ.BasisX * (0.5 * Properties.Width));
-                        xyz += XYZ.BasisX * (0.5 * topExtension);
-                        xyz = xyz - new XYZ(metalGaugeThickness, 0.0, 0.0);
+                        xOffset = -(XYZ.BasisX * (0.5 * Properties.Width));
+                        xOffset += XYZ.BasisX * (0.5 * topExtension);
+                        xOffset = xOffset - new XYZ(metalGaugeThickness, 0.0, 0.0);
                     }
                     else
                     {
                         topExtension += metalGaugeThickness;
-                        xyz = XYZ.BasisX * (0.5 * (topExtension + Properties.Width));
+                        xOffset = XYZ.BasisX * (0.5 * (topExtension + Properties.Width));
                     }
                 }
                 else if (isFirstPart)
                 {
                     topExtension += metalGaugeThickness;
-                    xyz = -(XYZ.BasisX * (0.5 * (topExtension + Properties.Width)));
+                    xOffset = -(XYZ.BasisX * (0.5 * (topExtension + Properties.Width)));
                 }
                 else
                 {
-                    xyz = XYZ.BasisX * (0.5 * Properties.Width);
-                    xyz -= XYZ.BasisX * (0.5 * topExtension);
-                    xyz = xyz + new XYZ(metalGaugeThickness, 0.0, 0.0);
+                    xOffset = XYZ.BasisX * (0.5 * Properties.Width);
+                    xOffset -= XYZ.BasisX * (0.5 * topExtension);
+                    xOffset = xOffset + new XYZ(metalGaugeThickness, 0.0, 0.0);
                 }
             }
             else
             {
-                xyz = XYZ.BasisX * (0.5 * (topExtension + Properties.Width));
-                xyz = isFirstPart ? -xyz : xyz;
+                xOffset = XYZ.BasisX * (0.5 * (topExtension + Properties.Width));
+                xOffset = isFirstPart ? -xOffset : xOffset;
             }
-            XYZ xyz1 = XYZ.BasisZ * (depth - 0.5 * Properties.MepHeight - metalGaugeThickness);
-            XYZ startPt = center + xyz1 + xyz;
-            return GeometryUtils.CreateRectangularExtrude(startPt, XYZ.BasisX, XYZ.BasisY, topExtension, point, metalGaugeThickness, transform);
+            XYZ legTopOffset = XYZ.BasisZ * (depth - 0.5 * Properties.MepHeight - metalGaugeThickness);
+            XYZ startPt = center + legTopOffset + xOffset;
+            return GeometryUtils.CreateRectangularExtrude(startPt, XYZ.BasisX, XYZ.BasisY, topExtension, strapWidth, metalGaugeThickness, transform);
         }
 
         /// <summary>
