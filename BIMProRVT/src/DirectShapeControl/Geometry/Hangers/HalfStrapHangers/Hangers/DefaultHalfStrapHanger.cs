@@ -21,40 +21,40 @@ namespace DirectShapeControl.Geometry.Hangers.HalfStrapHangers.Hangers
         public override IList<GeometryObject> CreateGeometry(Transform transform, XYZ center)
         {
             // Strap width along Y, fixed at 0.125 regardless of settings.
-            double point = 0.125;
+            double strapWidth = 0.125;
             double xSize = Properties.Width;
-            double size1 = Properties.Depth;
-            double size2 = Properties.RightDepth;
-            double num1 = 0.5 * Properties.MepHeight;
+            double leftDepth = Properties.Depth;
+            double rightDepth = Properties.RightDepth;
+            double halfMepHeight = 0.5 * Properties.MepHeight;
             double metalGaugeThickness = Properties.MetalGaugeThickness;
-            double new_size = Properties.BottomExtension;
-            double num2 = 0.5 * xSize;
-            GeometryObject topExtensionGeometry1 = GetTopExtensionGeometry(transform, Properties.LeftUpperAttachmentSettings, center, size1, Properties.TopExtension, true);
-            GeometryObject topExtensionGeometry2 = GetTopExtensionGeometry(transform, Properties.RightUpperAttachmentSettings, center, size2, Properties.RightTopExtension, false);
+            double bottomExtension = Properties.BottomExtension;
+            double halfWidth = 0.5 * xSize;
+            GeometryObject topExtensionGeometry1 = GetTopExtensionGeometry(transform, Properties.LeftUpperAttachmentSettings, center, leftDepth, Properties.TopExtension, true);
+            GeometryObject topExtensionGeometry2 = GetTopExtensionGeometry(transform, Properties.RightUpperAttachmentSettings, center, rightDepth, Properties.RightTopExtension, false);
      
-            XYZ xyz1 = XYZ.BasisX * num2;
+            XYZ sideOffset = XYZ.BasisX * halfWidth;
             // Raises the left leg so its centre sits midway between the duct bottom and the leg
             // top; e.g. depth 2, gauge 0.1, MEP height 1 gives 0.5*1.9 - 0.5 = 0.45.
-            XYZ xyz2 = XYZ.BasisZ * (0.5 * (size1 - metalGaugeThickness) - num1);
-            XYZ xyz3 = XYZ.BasisZ * (0.5 * (size2 - metalGaugeThickness) - num1);
+            XYZ leftLegZOffset = XYZ.BasisZ * (0.5 * (leftDepth - metalGaugeThickness) - halfMepHeight);
+            XYZ rightLegZOffset = XYZ.BasisZ * (0.5 * (rightDepth - metalGaugeThickness) - halfMepHeight);
      
             // Left and right legs take their own depth, so the two sides may differ in height.
-            XYZ xyz4 = center - xyz1 + xyz2;
-            XYZ startPt1 = center + xyz1 + xyz3;
-            GeometryObject extrude1 = GeometryUtils.CreateRectangularExtrude(xyz4, XYZ.BasisZ, XYZ.BasisY, size1 - metalGaugeThickness, point, metalGaugeThickness, transform);
+            XYZ leftLegStart = center - sideOffset + leftLegZOffset;
+            XYZ rightLegStart = center + sideOffset + rightLegZOffset;
+            GeometryObject extrude1 = GeometryUtils.CreateRectangularExtrude(leftLegStart, XYZ.BasisZ, XYZ.BasisY, leftDepth - metalGaugeThickness, strapWidth, metalGaugeThickness, transform);
             // Width and height arguments are swapped against the left leg to match the swapped
             // direction vectors, so both legs come out vertical.
-            GeometryObject extrude2 = GeometryUtils.CreateRectangularExtrude(startPt1, XYZ.BasisY, XYZ.BasisZ, point, size2 - metalGaugeThickness, metalGaugeThickness, transform);
+            GeometryObject extrude2 = GeometryUtils.CreateRectangularExtrude(rightLegStart, XYZ.BasisY, XYZ.BasisZ, strapWidth, rightDepth - metalGaugeThickness, metalGaugeThickness, transform);
             
             // Tabs sit one gauge below the duct bottom so they lie under it rather than inside it.
-            XYZ xyz5 = XYZ.BasisZ * (num1 + metalGaugeThickness);
+            XYZ tabZOffset = XYZ.BasisZ * (halfMepHeight + metalGaugeThickness);
             // Each tab is centred half its length inward from the leg's outer face; e.g. width 2,
             // gauge 0.1, bottom extension 0.5 gives 1 + 0.1 - 0.25 = 0.85.
-            XYZ xyz6 = XYZ.BasisX * (num2 + metalGaugeThickness - 0.5 * new_size);
-            XYZ xyz7 = center - xyz6 - xyz5;
-            XYZ startPt2 = center + xyz6 - xyz5;
-            GeometryObject extrude3 = GeometryUtils.CreateRectangularExtrude(xyz7, XYZ.BasisX, XYZ.BasisY, new_size, point, metalGaugeThickness, transform);
-            GeometryObject extrude4 = GeometryUtils.CreateRectangularExtrude(startPt2, XYZ.BasisX, XYZ.BasisY, new_size, point, metalGaugeThickness, transform);
+            XYZ tabXOffset = XYZ.BasisX * (halfWidth + metalGaugeThickness - 0.5 * bottomExtension);
+            XYZ leftTabStart = center - tabXOffset - tabZOffset;
+            XYZ rightTabStart = center + tabXOffset - tabZOffset;
+            GeometryObject extrude3 = GeometryUtils.CreateRectangularExtrude(leftTabStart, XYZ.BasisX, XYZ.BasisY, bottomExtension, strapWidth, metalGaugeThickness, transform);
+            GeometryObject extrude4 = GeometryUtils.CreateRectangularExtrude(rightTabStart, XYZ.BasisX, XYZ.BasisY, bottomExtension, strapWidth, metalGaugeThickness, transform);
             // Order is top extensions, legs, then tabs.
             return new List<GeometryObject>
             {
@@ -76,8 +76,8 @@ namespace DirectShapeControl.Geometry.Hangers.HalfStrapHangers.Hangers
             XYZ center, double depth, double topExtension, bool isFirstPart)
         {
             double metalGaugeThickness = Properties.MetalGaugeThickness;
-            double point = 0.125;
-            XYZ xyz = XYZ.Zero;
+            double strapWidth = 0.125;
+            XYZ xOffset = XYZ.Zero;
             // With a clamp, the extension may point inward over the duct rather than outward.
             if (upperAttachmentSettings.RodTopHardware == RodTopHardware.Clamp)
             {
@@ -88,39 +88,39 @@ namespace DirectShapeControl.Geometry.Hangers.HalfStrapHangers.Hangers
                     if (isFirstPart)
                     {
                         topExtension += metalGaugeThickness;
-                        xyz = -(XYZ.BasisX * (0.5 * Properties.Width));
-                        xyz += XYZ.BasisX * (0.5 * topExtension);
-                        xyz = xyz - new XYZ(metalGaugeThickness, 0.0, 0.0);
+                        xOffset = -(XYZ.BasisX * (0.5 * Properties.Width));
+                        xOffset += XYZ.BasisX * (0.5 * topExtension);
+                        xOffset = xOffset - new XYZ(metalGaugeThickness, 0.0, 0.0);
                     }
                     else
                     {
                         topExtension += metalGaugeThickness;
-                        xyz = XYZ.BasisX * (0.5 * (topExtension + Properties.Width));
+                        xOffset = XYZ.BasisX * (0.5 * (topExtension + Properties.Width));
                     }
                 }
                 else if (isFirstPart)
                 {
                     topExtension += metalGaugeThickness;
-                    xyz = -(XYZ.BasisX * (0.5 * (topExtension + Properties.Width)));
+                    xOffset = -(XYZ.BasisX * (0.5 * (topExtension + Properties.Width)));
                 }
                 else
                 {
-                    xyz = XYZ.BasisX * (0.5 * Properties.Width);
-                    xyz -= XYZ.BasisX * (0.5 * topExtension);
-                    xyz = xyz + new XYZ(metalGaugeThickness, 0.0, 0.0);
+                    xOffset = XYZ.BasisX * (0.5 * Properties.Width);
+                    xOffset -= XYZ.BasisX * (0.5 * topExtension);
+                    xOffset = xOffset + new XYZ(metalGaugeThickness, 0.0, 0.0);
                 }
             }
             else
             {
                 // Without a clamp both extensions point outward, mirrored for the left side.
-                xyz = XYZ.BasisX * (0.5 * (topExtension + Properties.Width));
-                xyz = isFirstPart ? -xyz : xyz;
+                xOffset = XYZ.BasisX * (0.5 * (topExtension + Properties.Width));
+                xOffset = isFirstPart ? -xOffset : xOffset;
             }
             // Extension sits at the leg top, one gauge below the depth measured from the duct
             // bottom.
-            XYZ xyz1 = XYZ.BasisZ * (depth - 0.5 * Properties.MepHeight - metalGaugeThickness);
-            XYZ xyz2 = center + xyz1 + xyz;
-            return GeometryUtils.CreateRectangularExtrude(xyz2, XYZ.BasisX, XYZ.BasisY, topExtension, point, metalGaugeThickness, transform);
+            XYZ legTopOffset = XYZ.BasisZ * (depth - 0.5 * Properties.MepHeight - metalGaugeThickness);
+            XYZ startPt = center + legTopOffset + xOffset;
+            return GeometryUtils.CreateRectangularExtrude(startPt, XYZ.BasisX, XYZ.BasisY, topExtension, strapWidth, metalGaugeThickness, transform);
         }
 
         /// <summary>
