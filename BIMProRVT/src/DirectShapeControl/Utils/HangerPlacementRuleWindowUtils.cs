@@ -219,7 +219,7 @@ namespace DirectShapeControl.Utils
             {
                 // Stays true unless a name conflict needs an answer from the prompt.
                 bool ruleProcessed = true;
-                var duplicate = (object)rule.Rules as HangerPlacementRulesModel;
+                var duplicate = rule.Rules as HangerPlacementRulesModel;
                 DuplicateAction duplicateAction = DuplicateAction.None;
 
                 if (existenceRules.Contains(duplicate.Name))
