@@ -10,12 +10,12 @@ namespace DirectShapeControl.Ribbon
     public static class RibbonController
     {
         /// <summary>
-        /// Puts the bar in the options bar. The flag is passed on to ObroLix as it is; the hanger
+        /// Puts the bar in the options bar. hideHostBar is passed on to ObroLix as it is; the hanger
         /// pickers leave it out.
         /// </summary>
-        public static void ShowOptionsBar(FrameworkElement bar, bool flag = false)
+        public static void ShowOptionsBar(FrameworkElement bar, bool hideHostBar = false)
         {
-            ObroLix.HELPERS.RibbonController.ShowOptionsBar(bar, flag);
+            ObroLix.HELPERS.RibbonController.ShowOptionsBar(bar, hideHostBar);
         }
 
         /// <summary>
