@@ -278,11 +278,11 @@ namespace DirectShapeControl.UI.ViewModel
             set
             {
                 Model.Rod.Diameter = value;
-                Length value1 = new Length(Model.Rod.Diameter, LengthUnits.DecimalFeet);
-                Anchor anAcr = HangerViewModelUtils.GetNewAnchor(Model.Rod.Anchor, value1);
-                Length unit = anAcr?.Diameters.FirstOrDefault(d => d == value1);
+                Length diameterLength = new Length(Model.Rod.Diameter, LengthUnits.DecimalFeet);
+                Anchor anAcr = HangerViewModelUtils.GetNewAnchor(Model.Rod.Anchor, diameterLength);
+                Length unit = anAcr?.Diameters.FirstOrDefault(d => d == diameterLength);
 
-                RodDiameterUnit = unit ?? value1;
+                RodDiameterUnit = unit ?? diameterLength;
                 Model.Rod.Anchor = anAcr?.Number ?? Constants.DIFFERENT_VALUES;
             }
         }
@@ -339,9 +339,9 @@ namespace DirectShapeControl.UI.ViewModel
         {
             get
             {
-                var temp = Model.PossibleOverridens;
-                temp.Add(Constants.DIFFERENT_VALUES);
-                return new ObservableCollection<string>(temp);
+                var hangerTypes = Model.PossibleOverridens;
+                hangerTypes.Add(Constants.DIFFERENT_VALUES);
+                return new ObservableCollection<string>(hangerTypes);
             }
         }
 
