@@ -700,13 +700,13 @@ namespace DirectShapeControl.Utils
             {
                 // The offset is negated so it points toward the beam. It is the fixed 0.0625 when
                 // moving along, and the builder's width shift otherwise.
-                var result2 = -(result.IsAlongMove ? 0.0625 : attachmentBuilder.GetWidthShift());
+                var offset = -(result.IsAlongMove ? 0.0625 : attachmentBuilder.GetWidthShift());
 
                 // ManualAttachFunctionality is saved as true just for the move and reset
                 // afterwards. If the move throws, the flag stays saved as true.
                 UpdateManualAttachFunctionalityParameter(globalSettings, true);
 
-                TopClampUtils.MoveElementByAttachToBeamFunctionality(doc, result.IsAlongMove ? hanger : pipe, result, rodPoint, result2);
+                TopClampUtils.MoveElementByAttachToBeamFunctionality(doc, result.IsAlongMove ? hanger : pipe, result, rodPoint, offset);
 
                 UpdateManualAttachFunctionalityParameter(globalSettings, false);
             }
@@ -743,21 +743,21 @@ namespace DirectShapeControl.Utils
 
             if (attachmentBuilder is not null)
             {
-                var result2 = -attachmentBuilder.GetWidthShift();
+                var offset = -attachmentBuilder.GetWidthShift();
 
                 if (result.IsClose)
                 {
                     // The right-hand part can never be true inside the IsClose block, so in
                     // practice only isLeft decides the extra gauge offset.
                     if (isLeft || (!result.IsClose))
-                        result2 -= settings.MetalGaugeThickness;
+                        offset -= settings.MetalGaugeThickness;
                 }
                 // Moving along overrides every offset computed above.
                 if (result.IsAlongMove)
-                    result2 = -0.0625;
+                    offset = -0.0625;
 
                 UpdateManualAttachFunctionalityParameter(globalSettings, true);
-                TopClampUtils.MoveElementByAttachToBeamFunctionality(doc, result.IsAlongMove ? hanger : pipe, result, selectedPoint, result2);
+                TopClampUtils.MoveElementByAttachToBeamFunctionality(doc, result.IsAlongMove ? hanger : pipe, result, selectedPoint, offset);
 
                 UpdateManualAttachFunctionalityParameter(globalSettings, false);
             }
