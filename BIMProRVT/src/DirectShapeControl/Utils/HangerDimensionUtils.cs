@@ -122,7 +122,7 @@ namespace DirectShapeControl.Utils
 
                             // With a single rod point, the line runs along the run.
                             var secondPoint = points.Count > 1 ? points[1] : points[0] + hangerInfo.GetRevitLinkTransform().OfVector(line.Direction);
-                            var result1 = doc.Create.NewDimension(activeView, GetDimensionLine(points[0], secondPoint, singleSelectionViewController.SelectedPoint), linearArray, dimType);
+                            doc.Create.NewDimension(activeView, GetDimensionLine(points[0], secondPoint, singleSelectionViewController.SelectedPoint), linearArray, dimType);
                         },
                         "Dimension Hangers");
                     transGroup.Assimilate();
