@@ -298,10 +298,10 @@ namespace DirectShapeControl.Geometry.Utils
                 attSetting = newSettings.RightUpperAttachmentSettings;
             }
 
-            var tmp = XYZ.BasisX.Multiply(offsetValue);
+            var xOffset = XYZ.BasisX.Multiply(offsetValue);
             // Recomputes the same point as the branch above, in hanger-local coordinates, before
             // it is mapped to model space.
-            point = pointOffset + (part == 0 ? -tmp : tmp);
+            point = pointOffset + (part == 0 ? -xOffset : xOffset);
             point = hangerTransform.OfPoint(point);
 
             var сlampBuilder = BeamAttachmentBuilderManager.GetInstance().GetHangerClampGeometryByName(attSetting.SideHangerClamp) as IHangerClampBuilder;
