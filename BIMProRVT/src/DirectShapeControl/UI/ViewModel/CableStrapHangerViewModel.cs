@@ -271,24 +271,24 @@ namespace DirectShapeControl.UI.ViewModel
                 specificSettings.Select(properties => properties.CableStrapHangerType));
             RodAttachmentSettings = DirectShapeVariesParameterUtils.GetVariesValue(hangerSettings.Select(properties => properties.RodAttachmentSettings)); 
 
-            // Every wire of every selected hanger is combined into obj. The model then keeps only
+            // Every wire of every selected hanger is combined into one wire. The model then keeps only
             // that single wire.
             var trapezeWireModels = specificSettings.SelectMany(properties => properties.TrapezeWireModels);
-            var obj = new TrapezeWireModel();
-            DirectShapeVariesParameterUtils.SetSimpleParametersToTrapezeWireModel(trapezeWireModels, obj);
-            Model.TrapezeWireModels = new List<TrapezeWireModel> { obj };
+            var combinedWire = new TrapezeWireModel();
+            DirectShapeVariesParameterUtils.SetSimpleParametersToTrapezeWireModel(trapezeWireModels, combinedWire);
+            Model.TrapezeWireModels = new List<TrapezeWireModel> { combinedWire };
 
             // Wire fields are applied only when the wire size agrees. The diameter comes first so
             // the SKU and the device list are recomputed. The stored SKU is then reapplied.
-            if (obj.WireSize != Constants.DIFFERENT_VALUES)
+            if (combinedWire.WireSize != Constants.DIFFERENT_VALUES)
             {
-                WireDiameter = obj.Diameter;
+                WireDiameter = combinedWire.Diameter;
                 SupportedWireLockingDevices = CatalogCableHangerSystemExtensions
                     .GetWireLockingDevicesByTypeAndWireDiameter(CatalogRegister.Instance,
                     WireLockingDeviceTypes.TOUGHLOCK, Model.Wire.Diameter)
                     .Select(model => model.Name).ToList();
-                WireLockingDevice = obj.WireLockingDeviceSKU;
-                Model.Wire.Length = obj.Length;
+                WireLockingDevice = combinedWire.WireLockingDeviceSKU;
+                Model.Wire.Length = combinedWire.Length;
             }
 
 
