@@ -92,11 +92,11 @@ namespace DirectShapeControl.UI.ViewModel
             get => base.Diameter;
             set
             {
-                var temp = base.Diameter;
+                var oldDiameter = base.Diameter;
                 base.Diameter = value;
                 OnPropertyChanged(nameof(Diameter));
                 // The old diameter is passed so that subscribers can apply the difference.
-                DiameterChanged?.Invoke(this, temp);
+                DiameterChanged?.Invoke(this, oldDiameter);
             }
         }
 
@@ -105,10 +105,10 @@ namespace DirectShapeControl.UI.ViewModel
             get => base.Strut;
             set
             {
-                var temp = base.Strut;
+                var oldStrut = base.Strut;
                 base.Strut = value;
                 OnPropertyChanged(nameof(Strut));
-                StrutChanged?.Invoke(this, temp);
+                StrutChanged?.Invoke(this, oldStrut);
             }
         }
 
@@ -134,7 +134,7 @@ namespace DirectShapeControl.UI.ViewModel
             get => new Length(OffsetBot, LengthUnits.FractionalFootInches);
             set
             {
-                var temp = OffsetBot;
+                var oldOffsetBot = OffsetBot;
                 // NaN input is stored as zero rather than passed on.
                 OffsetBot = double.IsNaN(value.Value) ? 0 : value.Value;
                 OnPropertyChanged(nameof(OffsetBotLength));
@@ -142,9 +142,9 @@ namespace DirectShapeControl.UI.ViewModel
                 // Moving the bottom offset changes the length by the same amount, which keeps the
                 // top of the rod fixed. This is skipped when the length or the old offset is
                 // "varies", because a sentinel must not be altered or used in arithmetic.
-                if (!IsLengthVaries && temp != Static.Constants.VARIES_VALUE)
+                if (!IsLengthVaries && oldOffsetBot != Static.Constants.VARIES_VALUE)
                 {
-                    Length = Length + (OffsetBot - temp);
+                    Length = Length + (OffsetBot - oldOffsetBot);
                     OnPropertyChanged(nameof(LengthLength));
                 }
             }
@@ -345,14 +345,14 @@ namespace DirectShapeControl.UI.ViewModel
             IsLast = isLast;
             IsFirst = isFirst;
             rodDiameters = new ObservableCollection<DefaultItem>(HangerViewModelUtils.GetDiametersList(tierTypes));
-            var temp = new Length(Diameter, LengthUnits.DecimalFeet);
-            var anchor = HangerViewModelUtils.GetNewAnchor(Anchor, temp);
+            var rawDiameter = new Length(Diameter, LengthUnits.DecimalFeet);
+            var anchor = HangerViewModelUtils.GetNewAnchor(Anchor, rawDiameter);
             // Prefers the matching diameter instance from the anchor's own list, so that list
             // selection compares equal; otherwise the raw value is used.
-            Length diameter = anchor?.Diameters.FirstOrDefault(d => d == temp);
+            Length diameter = anchor?.Diameters.FirstOrDefault(d => d == rawDiameter);
             if (diameter is null)
             {
-                diameter = temp;
+                diameter = rawDiameter;
             }
             DiameterLength = diameter;
         }
