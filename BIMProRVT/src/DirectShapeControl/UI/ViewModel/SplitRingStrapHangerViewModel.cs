@@ -161,12 +161,12 @@ namespace DirectShapeControl.UI.ViewModel
             set
             {
                 Model.SecondRod.Diameter = value;
-                BradeLia.Maths.Units.Length temp = new BradeLia.Maths.Units.Length(Model.SecondRod.Diameter, LengthUnits.DecimalFeet);
-                var anchor = HangerViewModelUtils.GetNewAnchor(Model.SecondRod.Anchor, temp);
+                BradeLia.Maths.Units.Length rawDiameter = new BradeLia.Maths.Units.Length(Model.SecondRod.Diameter, LengthUnits.DecimalFeet);
+                var anchor = HangerViewModelUtils.GetNewAnchor(Model.SecondRod.Anchor, rawDiameter);
                 // Prefers the anchor's own Length instance for this diameter so the bound unit
                 // matches an entry the anchor offers; falls back to the raw decimal-feet value.
-                var tempDiameterUnit = anchor?.Diameters.FirstOrDefault(d => d == temp);
-                RightRodDiameterUnit = tempDiameterUnit is null ? temp : tempDiameterUnit;
+                var tempDiameterUnit = anchor?.Diameters.FirstOrDefault(d => d == rawDiameter);
+                RightRodDiameterUnit = tempDiameterUnit is null ? rawDiameter : tempDiameterUnit;
                 // Overwrites whatever the anchors-list refresh picked; with no matching anchor the
                 // rod gets the different-values marker.
                 Model.SecondRod.Anchor = anchor?.Number ?? Constants.DIFFERENT_VALUES;
@@ -253,12 +253,12 @@ namespace DirectShapeControl.UI.ViewModel
             }
             set
             {
-                var temp = HangerViewModelUtils.GetHangerToHangerAttachment(value);
+                var hardware = HangerViewModelUtils.GetHangerToHangerAttachment(value);
                 // Names that map to RodTopHardware.None are ignored and the previous hardware is
                 // kept.
-                if (temp != RodTopHardware.None)
+                if (hardware != RodTopHardware.None)
                 {
-                    Model.SecondRod.RodTopHardware = temp;
+                    Model.SecondRod.RodTopHardware = hardware;
                 }
                 NotifyPropertyChanged(nameof(RightRodHangerToHangerAttachment));
             }
