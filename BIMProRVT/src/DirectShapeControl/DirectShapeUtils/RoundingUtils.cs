@@ -43,11 +43,11 @@ namespace DirectShapeControl.DirectShapeUtils
             double valueInInches = new Length(length).ConvertTo(LengthUnits.FractionalInches);
 
             double whole = Math.Truncate(valueInInches / rounding);
-            double res = valueInInches % rounding;
+            double remainder = valueInInches % rounding;
 
             // Adds one step whenever any remainder is left over, which gives ceiling behaviour for
             // positive lengths.
-            var roundedLengthInInches = new Length((whole + Convert.ToInt32(res > 0)) * rounding, LengthUnits.FractionalInches);
+            var roundedLengthInInches = new Length((whole + Convert.ToInt32(remainder > 0)) * rounding, LengthUnits.FractionalInches);
 
             return roundedLengthInInches.ConvertTo(LengthUnits.FractionalFootInches);
         }
@@ -57,9 +57,9 @@ namespace DirectShapeControl.DirectShapeUtils
             double valueInInches = new Length(length).ConvertTo(LengthUnits.FractionalInches);
 
             double whole = Math.Truncate(valueInInches / rounding);
-            double res = valueInInches % rounding;
+            double remainder = valueInInches % rounding;
 
-            var roundedLengthInInches = new Length((whole + Convert.ToInt32(res > 0)) * rounding, LengthUnits.FractionalInches);
+            var roundedLengthInInches = new Length((whole + Convert.ToInt32(remainder > 0)) * rounding, LengthUnits.FractionalInches);
 
             return roundedLengthInInches.ConvertTo(LengthUnits.FractionalFootInches);
         }
