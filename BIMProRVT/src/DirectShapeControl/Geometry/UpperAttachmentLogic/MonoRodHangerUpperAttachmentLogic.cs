@@ -300,7 +300,7 @@ namespace DirectShapeControl.Geometry.UpperAttachmentLogic
 
                 // The rod top is the clamp point lowered by the same adjusted distance stored as
                 // ClampZOffset.
-                return (double?)(clampCalculationInfo.ClampAttachmentPoint.Z - clampCalculationInfo.AdjustedDistance);
+                return clampCalculationInfo.ClampAttachmentPoint.Z - clampCalculationInfo.AdjustedDistance;
             }
 
             return null;
