@@ -807,21 +807,21 @@ namespace DirectShapeControl.Utils
         WriteToLog("Total Load = " + Math.Round(UnitUtils.ConvertFromInternalUnits(totalLoad, UnitTypeId.PoundsForce),1));
         for (var i = 0; i < 3; i++)
         {
-          var param = hanger.LookupParameter("m_hanger_pointload_" + (i + 1));
-          param?.Set(rodLoads[i]);
-          var param2 = hanger.LookupParameter("m_hanger_pointload_distribution_percent_" + (i + 1));
+          var loadParam = hanger.LookupParameter("m_hanger_pointload_" + (i + 1));
+          loadParam?.Set(rodLoads[i]);
+          var percentParam = hanger.LookupParameter("m_hanger_pointload_distribution_percent_" + (i + 1));
           if (totalLoad > 0)
           {
-            var val = 100.0 * rodLoads[i] / totalLoad;
-            param2?.Set(Math.Round(val, 1));
+            var loadPercent = 100.0 * rodLoads[i] / totalLoad;
+            percentParam?.Set(Math.Round(loadPercent, 1));
           }
           else
           {
-            param2?.Set(0);
+            percentParam?.Set(0);
           }
         }
-        var totalLoad2 = hanger.LookupParameter("m_hanger_pointload_total");
-        totalLoad2?.Set(totalLoad);
+        var totalLoadParam = hanger.LookupParameter("m_hanger_pointload_total");
+        totalLoadParam?.Set(totalLoad);
         if (added)
           t.Commit();
       }
