@@ -596,8 +596,7 @@ namespace DirectShapeControl.Utils
       controller.UpdateLevelList(levels.Select(level => new DefaultItem(level.Name, level.UniqueId)));
 
       var hangerPlacementWindowUtils = new HangerPlacementRuleWindowUtils(activeUIDoc, selectedGroups, currentHangerType);
-      var results = hangerPlacementWindowUtils.SelectPlacementRules();
-      return results;
+      return hangerPlacementWindowUtils.SelectPlacementRules();
     }
 
     internal static SelectPlacementRulesResult QuickPlaceHanger(UIDocument activeUIDoc,
