@@ -187,9 +187,8 @@ namespace DirectShapeControl.Traverse
             {
                 return false;
             }
-            var results = GeometryUtils.IsPointInsideLineScope(hangerOrigin, elementLine) ||
+            return GeometryUtils.IsPointInsideLineScope(hangerOrigin, elementLine) ||
                           isGroupingByMep && GeometryUtils.IsLineInsideLineScope(elementLine, mepLine);
-            return results;
         }
 
         /// <summary>

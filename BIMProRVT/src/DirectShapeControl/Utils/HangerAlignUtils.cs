@@ -498,8 +498,7 @@ namespace DirectShapeControl.Utils
             // The projection keeps the position's own Z, so the result is the horizontal offset
             // across the run from the group centre.
             var projectedPerpXyz = new XYZ(projectedPoint.X, projectedPoint.Y, position.Z);
-            var distance = position.DistanceTo(projectedPerpXyz);
-            return distance;
+            return position.DistanceTo(projectedPerpXyz);
         }
 
         internal static void UpdateSplittedAssignment(Document document, XYZ hangerOrigin, HangerSettings settings, Transform revitLinkTransform)

@@ -890,8 +890,7 @@ namespace DirectShapeControl.Geometry.Utils
             var diagLine = GetBBoxDiagonal(hostDocument, element);
             if (diagLine is null)
                 return XYZ.Zero;
-            var closestPoint = GetClosestPointOnLine(diagLine, point);
-            return closestPoint;
+            return GetClosestPointOnLine(diagLine, point);
         }
 
         private static List<Element> GetIntersectedFamilyInstanceBySolid(Document doc, Solid solid)

@@ -140,8 +140,7 @@ namespace DirectShapeControl.Geometry.Clamps.PipeClamps
             XYZ normal = new XYZ(0, 1, 0);
             // The profile lies in the plane at Y = -clampDepth/2, so extruding along +Y by
             // clampDepth centres the bracket on Y = 0.
-            Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { path }, normal, clampDepth);
-            return solid;
+            return GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { path }, normal, clampDepth);
         }
 
         public static Solid CreateLock(double clampDepth, double thickness, double pipeRadius, double extension = 0)

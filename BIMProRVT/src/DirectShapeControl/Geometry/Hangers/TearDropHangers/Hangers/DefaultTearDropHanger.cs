@@ -136,9 +136,7 @@ namespace DirectShapeControl.Geometry.Hangers.TearDropHangers.Hangers
             double middleAngle = (startAngle + endAngle) * 0.5;
             XYZ middlePoint = PointOnCircle(center, radius, middleAngle);
 
-            var arc = Arc.Create(startPoint, endPoint, middlePoint);
-
-            return arc;
+            return Arc.Create(startPoint, endPoint, middlePoint);
         }
 
         /// <summary>
