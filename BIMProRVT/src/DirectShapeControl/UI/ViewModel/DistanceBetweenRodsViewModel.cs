@@ -124,12 +124,12 @@ namespace DirectShapeControl.UI.ViewModel
 
         public void RefreshDistance()
         {
-                var price1 = Rod1.Shift + Rod1.Diameter / 2;
-                var price2 = Rod2.Shift + Rod2.Diameter / 2;
+                var rod1CenterOffset = Rod1.Shift + Rod1.Diameter / 2;
+                var rod2CenterOffset = Rod2.Shift + Rod2.Diameter / 2;
                 // Shift plus half the diameter, difference taken. Shifts 0 and 1 with diameter 0.5
                 // give 1.25 - 0.25 = 1. Any varying input makes the distance VARIES_VALUE.
                 Distance = (Rod1.Shift != Constants.VARIES_VALUE && Rod2.Shift != Constants.VARIES_VALUE
-                    && Rod1.Diameter != Constants.VARIES_VALUE && Rod2.Diameter != Constants.VARIES_VALUE) ? (price2 - price1) : Constants.VARIES_VALUE;
+                    && Rod1.Diameter != Constants.VARIES_VALUE && Rod2.Diameter != Constants.VARIES_VALUE) ? (rod2CenterOffset - rod1CenterOffset) : Constants.VARIES_VALUE;
         }
     }
 }
