@@ -1223,11 +1223,9 @@ namespace DirectShapeControl.Utils
             // (grow). The end rod's shift is the negative distance when the pull vector points
             // toward the other end.
             var hasDirectionSameLength = (pointDataProj - pointData2Proj).Normalize().IsAlmostEqualTo(adjacentProj.Normalize());
-            var hasDirectionSameLength2 = pointsData.Count != 3 ? double.MaxValue : ((pointOnBeam2Proj - pointDataProj).Normalize().IsAlmostEqualTo(adjacentMidProj.Normalize()) ? -distancePoint2Proj : distancePoint2Proj);
-            var hasDirectionSameLength3 = (pointData2Proj - pointDataProj).Normalize().IsAlmostEqualTo(adjacent2Proj.Normalize()) ? -distance3PointProj : distance3PointProj;
+            var shift2 = pointsData.Count != 3 ? double.MaxValue : ((pointOnBeam2Proj - pointDataProj).Normalize().IsAlmostEqualTo(adjacentMidProj.Normalize()) ? -distancePoint2Proj : distancePoint2Proj);
+            var shift3 = (pointData2Proj - pointDataProj).Normalize().IsAlmostEqualTo(adjacent2Proj.Normalize()) ? -distance3PointProj : distance3PointProj;
             var shift1 = hasDirectionSameLength ? -distancePointProj : distancePointProj;
-            var shift2 = hasDirectionSameLength2;
-            var shift3 = hasDirectionSameLength3;
 
             if (!HasRodShift(0, shift1))
             {
