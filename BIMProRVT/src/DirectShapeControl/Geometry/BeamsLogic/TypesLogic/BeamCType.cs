@@ -76,13 +76,11 @@ namespace DirectShapeControl.Geometry.BeamsLogic.TypesLogic
         {
             if (!areDirectionsAligned)
             {
-                var attach = clampAttachInfo.IsClose ? clampAttachInfo.AdditionalStrut - delta : clampAttachInfo.AdditionalStrut + delta;
-                return attach;
+                return clampAttachInfo.IsClose ? clampAttachInfo.AdditionalStrut - delta : clampAttachInfo.AdditionalStrut + delta;
             }
             else
             {
-                var attach = !clampAttachInfo.IsClose ? -clampAttachInfo.AdditionalStrut - delta : -clampAttachInfo.AdditionalStrut + delta;
-                return attach;
+                return !clampAttachInfo.IsClose ? -clampAttachInfo.AdditionalStrut - delta : -clampAttachInfo.AdditionalStrut + delta;
             }
         }
     }

@@ -51,9 +51,7 @@ namespace DirectShapeControl.Geometry.Clamp.HangerClampBuilders
             var r1 = dimension.E[LengthUnits.DecimalFeet];
             var r2 = new Length("1\"", LengthUnits.FractionalFootInches);
 
-            var diff = a + r2[LengthUnits.DecimalFeet]; 
-
-            return diff;
+            return a + r2[LengthUnits.DecimalFeet];
         }
         
         public double GetWidthShift()
