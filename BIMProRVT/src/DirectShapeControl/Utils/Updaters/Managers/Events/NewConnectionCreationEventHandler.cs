@@ -19,16 +19,16 @@ namespace DirectShapeControl.Utils.Updaters.Managers.Events
 	{
 		public void Execute(UIApplication app)
 		{
-			Document LuleDoc = app.ActiveUIDocument.Document;
+			Document document = app.ActiveUIDocument.Document;
 
 			// Every join runs in its own transaction inside this group, so the whole batch undoes
 			// as one step.
-			using (TransactionGroup tg = new TransactionGroup(LuleDoc, Constants.Transactions.CONNECTION_CREATION_GROUP))
+			using (TransactionGroup tg = new TransactionGroup(document, Constants.Transactions.CONNECTION_CREATION_GROUP))
 			{
 				tg.Start();
 				try
 				{
-					createConnections(LuleDoc);
+					createConnections(document);
 					tg.Assimilate();
 				}
 				catch (Exception)
@@ -41,7 +41,7 @@ namespace DirectShapeControl.Utils.Updaters.Managers.Events
 
 			// Runs on success and on failure, so a failed pair is dropped rather than retried on
 			// the next run.
-			ConnectorsCache.Instance(LuleDoc).ClearCache();
+			ConnectorsCache.Instance(document).ClearCache();
 		}
 
 		public void AddToQueue(Connector connector1, Connector connector2)
