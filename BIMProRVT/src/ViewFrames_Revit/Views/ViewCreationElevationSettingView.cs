@@ -66,35 +66,35 @@ namespace ViewFrames_Revit.Views
             }
             set
             {
-                ViewOrientationOptions value2;
+                ViewOrientationOptions orientation;
                 // Matching is by exact description text; an unknown or changed description becomes
                 // BestFit.
                 if (value.Equals(ViewOrientationOptions.Back.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.Back;
+                    orientation = ViewOrientationOptions.Back;
                 }
                 else if (value.Equals(ViewOrientationOptions.Front.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.Front;
+                    orientation = ViewOrientationOptions.Front;
                 }
                 else if (value.Equals(ViewOrientationOptions.Left.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.Left;
+                    orientation = ViewOrientationOptions.Left;
                 }
                 else if (value.Equals(ViewOrientationOptions.Right.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.Right;
+                    orientation = ViewOrientationOptions.Right;
                 }
                 else if (value.Equals(ViewOrientationOptions.PerpendicularElevation.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.PerpendicularElevation;
+                    orientation = ViewOrientationOptions.PerpendicularElevation;
                 }
                 else
                 {
-                    value2 = ViewOrientationOptions.BestFit;
+                    orientation = ViewOrientationOptions.BestFit;
                 }
                 // Unlike the plan and isometric views, no change notification is raised here.
-                this._setting.Orientation = value2;
+                this._setting.Orientation = orientation;
             }
         }
         public bool HasContinuationTexts

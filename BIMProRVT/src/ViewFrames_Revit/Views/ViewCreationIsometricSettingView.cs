@@ -58,49 +58,49 @@ namespace ViewFrames_Revit.Views
             }
             set
             {
-                ViewOrientationOptions value2;
+                ViewOrientationOptions orientation;
                 // Exact description matching; any text not listed, including SE's own, gives SE.
                 if (value.Equals(ViewOrientationOptions.E.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.E;
+                    orientation = ViewOrientationOptions.E;
                 }
                 else if (value.Equals(ViewOrientationOptions.N.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.N;
+                    orientation = ViewOrientationOptions.N;
                 }
                 else if (value.Equals(ViewOrientationOptions.NE.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.NE;
+                    orientation = ViewOrientationOptions.NE;
                 }
                 else if (value.Equals(ViewOrientationOptions.NW.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.NW;
+                    orientation = ViewOrientationOptions.NW;
                 }
                 else if (value.Equals(ViewOrientationOptions.S.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.S;
+                    orientation = ViewOrientationOptions.S;
                 }
                 else if (value.Equals(ViewOrientationOptions.SW.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.SW;
+                    orientation = ViewOrientationOptions.SW;
                 }
                 else if (value.Equals(ViewOrientationOptions.W.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.W;
+                    orientation = ViewOrientationOptions.W;
                 }
                 else if (value.Equals(ViewOrientationOptions.BestFit.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.BestFit;
+                    orientation = ViewOrientationOptions.BestFit;
                 }
                 else if (value.Equals(ViewOrientationOptions.PerpendicularElevation.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.PerpendicularElevation;
+                    orientation = ViewOrientationOptions.PerpendicularElevation;
                 }
                 else
                 {
-                    value2 = ViewOrientationOptions.SE;
+                    orientation = ViewOrientationOptions.SE;
                 }
-                this._setting.Orientation = value2;
+                this._setting.Orientation = orientation;
                 // Raised so the bound control shows the normalised text when input fell back to
                 // SE.
                 onChanged("OrientationDisplay");

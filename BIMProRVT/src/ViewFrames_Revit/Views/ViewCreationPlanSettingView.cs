@@ -49,25 +49,25 @@ namespace ViewFrames_Revit.Views
             }
             set
             {
-                ViewOrientationOptions value2;
+                ViewOrientationOptions orientation;
                 // Default has no own branch: its text and any unknown text both give Default.
                 if (value.Equals(ViewOrientationOptions.BestFit.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.BestFit;
+                    orientation = ViewOrientationOptions.BestFit;
                 }
                 else if (value.Equals(ViewOrientationOptions.HorizontalOnSheet.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.HorizontalOnSheet;
+                    orientation = ViewOrientationOptions.HorizontalOnSheet;
                 }
                 else if (value.Equals(ViewOrientationOptions.VerticalOnSheet.GetDescription()))
                 {
-                    value2 = ViewOrientationOptions.VerticalOnSheet;
+                    orientation = ViewOrientationOptions.VerticalOnSheet;
                 }
                 else
                 {
-                    value2 = ViewOrientationOptions.Default;
+                    orientation = ViewOrientationOptions.Default;
                 }
-                this._setting.Orientation = value2;
+                this._setting.Orientation = orientation;
                 onChanged("OrientationDisplay");
             }
         }
