@@ -755,21 +755,21 @@ void textLineOffset_AdjustForColinearOverlaps()
     {
         for (int i = 0; i < groupedKey.Value.Count; i ++)
         {
-            var item2 = groupedKey.Value[i].Item1;
+            var definition = groupedKey.Value[i].Item1;
             if (i != 0)
             {
                 count = count + 1;
             }
 
-            BIMPro_DimensionType dt = item2.GetDimensionType(_doc);
+            BIMPro_DimensionType dt = definition.GetDimensionType(_doc);
             double dtWidth = dt.TextSize * _scale + dt.TextOffset * _scale;
             // Each label after the first in a group is stepped out by 4.5 times the text height
             // plus offset. For example, with 0.01 ft text, 0.005 ft offset and scale 48, the step
             // is 4.5 × 0.72 = 3.24 ft.
             var moveDist = 4.5 * dtWidth;
-            XYZ transform = count * moveDist * item2.TextLineOffsetDirection;
+            XYZ transform = count * moveDist * definition.TextLineOffsetDirection;
 
-            item2.TextLine = Line.CreateUnbound(item2.TextLine.Origin + transform, item2.TextLine.Direction);
+            definition.TextLine = Line.CreateUnbound(definition.TextLine.Origin + transform, definition.TextLine.Direction);
         }
         // The step counter restarts for each group, so the first label of every group stays in
         // place.
