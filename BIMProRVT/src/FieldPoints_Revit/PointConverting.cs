@@ -357,13 +357,13 @@ namespace FieldPoints_Revit
 							case FieldPoints.FieldPointType.Hanger:
                                 // Hanger points prefer the generic type and fall back to the
                                 // hanger types only when the generic type is not loaded.
-                                FamilySymbol localGtpFamily = allFieldPointTypes.FirstOrDefault((FamilySymbol p) => p.Name == "Generic Pt");
-								if (localGtpFamily == null)
+                                FamilySymbol hangerPointFamily = allFieldPointTypes.FirstOrDefault((FamilySymbol p) => p.Name == "Generic Pt");
+								if (hangerPointFamily == null)
 								{
-									FamilySymbol localGtpFamily2 = allFieldPointTypes.FirstOrDefault((FamilySymbol p) => p.Name == "Hanger Pt");
-									localGtpFamily = (localGtpFamily2 ?? allFieldPointTypes.FirstOrDefault((FamilySymbol p) => p.Name == "BRATERIO Hanger Pt"));
+									FamilySymbol hangerPtFamily = allFieldPointTypes.FirstOrDefault((FamilySymbol p) => p.Name == "Hanger Pt");
+									hangerPointFamily = (hangerPtFamily ?? allFieldPointTypes.FirstOrDefault((FamilySymbol p) => p.Name == "BRATERIO Hanger Pt"));
 								}
-								gtpFamily = localGtpFamily;
+								gtpFamily = hangerPointFamily;
 								description = convertPt.Description + "_" + EnumExtensions.GetDescription(FieldPoints.FieldPointType.Hanger);
 								break;
 							case FieldPoints.FieldPointType.Layout:
