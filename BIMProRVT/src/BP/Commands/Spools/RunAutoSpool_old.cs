@@ -1831,8 +1831,8 @@ namespace BP.Commands.Spools
 
                 if (oLet != null)
                 {
-                    Element element1 = null;
-                    Element element2 = null;
+                    Element firstNeighbour = null;
+                    Element secondNeighbour = null;
                     double diameter1 = 0;
                     double diameter2 = 0;
                     double spoolLength = 0;
@@ -1849,27 +1849,27 @@ namespace BP.Commands.Spools
 
                                 if (connectedElement != null)
                                 {
-                                    if (element1 == null)
+                                    if (firstNeighbour == null)
                                     {
-                                        element1 = connectedElement;
+                                        firstNeighbour = connectedElement;
                                     }
-                                    else if (element2 == null)
+                                    else if (secondNeighbour == null)
                                     {
-                                        element2 = connectedElement;
+                                        secondNeighbour = connectedElement;
                                     }
                                 }
                             }
                         }
                     }
 
-                    if (element1 != null)
+                    if (firstNeighbour != null)
                     {
-                        diameter1 = ElementUtils.GetDiameter(element1);
+                        diameter1 = ElementUtils.GetDiameter(firstNeighbour);
                     }
 
-                    if (element2 != null)
+                    if (secondNeighbour != null)
                     {
-                        diameter2 = ElementUtils.GetDiameter(element2);
+                        diameter2 = ElementUtils.GetDiameter(secondNeighbour);
                     }
 
                     // Create transaction
@@ -1880,12 +1880,12 @@ namespace BP.Commands.Spools
                             t.Start();
                             AssemblyInstance specialSpool = null;
                             // The O-let goes to the spool of its larger-diameter neighbour. On a
-                            // tie, or when only one neighbour was found, element2 is used.
+                            // tie, or when only one neighbour was found, secondNeighbour is used.
                             if (diameter1 > diameter2)
                             {
                                 // skip this o-let if it has no valid
                                 // spool parent or is not already part of a spool
-                                if (element1 == null || element1.AssemblyInstanceId == ElementId.InvalidElementId)
+                                if (firstNeighbour == null || firstNeighbour.AssemblyInstanceId == ElementId.InvalidElementId)
                                 {
                                     // Leaving the using block disposes the started transaction, so
                                     // nothing is kept for this O-let.
@@ -1893,19 +1893,19 @@ namespace BP.Commands.Spools
                                 }
 
                                 // otherwise, get the spool parent for the o-let
-                                specialSpool = Doc.GetElement(element1.AssemblyInstanceId) as AssemblyInstance;
+                                specialSpool = Doc.GetElement(firstNeighbour.AssemblyInstanceId) as AssemblyInstance;
                             }
                             else
                             {
                                 // skip this o-let if it has no valid
                                 // spool parent or is not already part of a spool
-                                if (element2 == null || element2.AssemblyInstanceId == ElementId.InvalidElementId)
+                                if (secondNeighbour == null || secondNeighbour.AssemblyInstanceId == ElementId.InvalidElementId)
                                 {
                                     continue;
                                 }
 
                                 // otherwise, get the spool parent for the o-let
-                                specialSpool = Doc.GetElement(element2?.AssemblyInstanceId) as AssemblyInstance;
+                                specialSpool = Doc.GetElement(secondNeighbour?.AssemblyInstanceId) as AssemblyInstance;
                             }
 
                             // if for some reason we don't have a spool by here, skip this o-let
