@@ -335,21 +335,21 @@ namespace ViewFrames_Revit.Sheets
                 spoolSheet.BomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, bomScheduleInstance);
             }
 
-            ScheduleSheetInstance scheduleInstance2 = schedules.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Non Fab Parts"));
-            if (scheduleInstance2 != null)
+            ScheduleSheetInstance secondBomScheduleInstance = schedules.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Non Fab Parts"));
+            if (secondBomScheduleInstance != null)
             {
                 spoolSheet.SecondBomSchedule = new BOMSchedule();
-                spoolSheet.SecondBomSchedule.ScheduleInstance = scheduleInstance2;
-                spoolSheet.SecondBomSchedule.Schedule = doc.GetElement(scheduleInstance2.ScheduleId) as ViewSchedule;
-                spoolSheet.SecondBomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, scheduleInstance2);
+                spoolSheet.SecondBomSchedule.ScheduleInstance = secondBomScheduleInstance;
+                spoolSheet.SecondBomSchedule.Schedule = doc.GetElement(secondBomScheduleInstance.ScheduleId) as ViewSchedule;
+                spoolSheet.SecondBomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, secondBomScheduleInstance);
             }
 
-            ScheduleSheetInstance scheduleInstance3 = schedules.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Hangers"));
-            if (scheduleInstance3 == null) { return; }
+            ScheduleSheetInstance hangerBomScheduleInstance = schedules.FirstOrDefault(sched => sched.Name.Contains("Bill Of Materials - Hangers"));
+            if (hangerBomScheduleInstance == null) { return; }
             spoolSheet.HangerBomSchedule = new HangerBOMSchedule();
-            spoolSheet.HangerBomSchedule.ScheduleInstance = scheduleInstance3;
-            spoolSheet.HangerBomSchedule.Schedule = doc.GetElement(scheduleInstance3.ScheduleId) as ViewSchedule;
-            spoolSheet.HangerBomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, scheduleInstance3);
+            spoolSheet.HangerBomSchedule.ScheduleInstance = hangerBomScheduleInstance;
+            spoolSheet.HangerBomSchedule.Schedule = doc.GetElement(hangerBomScheduleInstance.ScheduleId) as ViewSchedule;
+            spoolSheet.HangerBomSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, hangerBomScheduleInstance);
         }
 
         /// <summary>
@@ -375,14 +375,14 @@ namespace ViewFrames_Revit.Sheets
             spoolSheet.CutListSchedule.Schedule = doc.GetElement(cutListScheduleInstance.ScheduleId) as ViewSchedule;
             spoolSheet.CutListSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, cutListScheduleInstance);
 
-            ScheduleSheetInstance scheduleInstance2 = schedules.FirstOrDefault(sched => sched.Name.Contains("Cut List - Non Fab Parts"));
+            ScheduleSheetInstance secondCutListScheduleInstance = schedules.FirstOrDefault(sched => sched.Name.Contains("Cut List - Non Fab Parts"));
             // The non-fab cut list is read only when a main cut list instance was found
             // first. Otherwise SecondCutListSchedule is left unchanged.
-            if (scheduleInstance2 == null) { return; }
+            if (secondCutListScheduleInstance == null) { return; }
             spoolSheet.SecondCutListSchedule = new CutListSchedule();
-            spoolSheet.SecondCutListSchedule.ScheduleInstance = scheduleInstance2;
-            spoolSheet.SecondCutListSchedule.Schedule = doc.GetElement(scheduleInstance2.ScheduleId) as ViewSchedule;
-            spoolSheet.SecondCutListSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, scheduleInstance2);
+            spoolSheet.SecondCutListSchedule.ScheduleInstance = secondCutListScheduleInstance;
+            spoolSheet.SecondCutListSchedule.Schedule = doc.GetElement(secondCutListScheduleInstance.ScheduleId) as ViewSchedule;
+            spoolSheet.SecondCutListSchedule.ScheduleDefinition = new SheetElementDefinition(viewSheet, spoolSheet.SheetGrid, SheetPositionType.TopLeft, secondCutListScheduleInstance);
         }
 
         /// <summary>
