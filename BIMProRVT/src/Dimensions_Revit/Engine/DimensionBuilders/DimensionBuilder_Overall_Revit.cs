@@ -67,7 +67,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
                 // The two ends of the same line become the left and right references, so each
                 // definition measures one edge length.
-                var drlc_whoknows_what_this_does = new DimensionableReference_Revit(DimensionBox_BPElem)
+                var leftReference = new DimensionableReference_Revit(DimensionBox_BPElem)
                 {
                     Coord = line.GetEndPoint(0),
                     GeometryObjectType = Constants.GeometryObjectTypes.LineEnd0,
@@ -75,7 +75,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                     GeometryOrigin = line.Origin
                 };
 
-                var drlc_whoknows_what_this_does2 = new DimensionableReference_Revit(DimensionBox_BPElem)
+                var rightReference = new DimensionableReference_Revit(DimensionBox_BPElem)
                 {
                     Coord = line.GetEndPoint(1),
                     GeometryObjectType = Constants.GeometryObjectTypes.LineEnd1,
@@ -83,7 +83,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                     GeometryOrigin = line.Origin
                 };
                 DimensionDefinition_Revit dimensionDefinition = new DimensionDefinition_Revit(DimensionBox_BPElem, new List<DimensionableReference_Revit>() 
-                    { drlc_whoknows_what_this_does , drlc_whoknows_what_this_does2 }, SketchableView) { DimensionBuilder = "IDimensionBuilder_Overall" };
+                    { leftReference , rightReference }, SketchableView) { DimensionBuilder = "IDimensionBuilder_Overall" };
 
                 createdDimensionDefinitions.Add(dimensionDefinition);
             }
