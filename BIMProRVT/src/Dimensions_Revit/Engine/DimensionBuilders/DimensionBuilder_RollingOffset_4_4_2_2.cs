@@ -55,7 +55,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                 // 0.01; 3D views keep every line that is not seen end-on.
                 if (!_coPlanarOnly || _is3dView || line.Direction.IsOrthogonalTo(SketchableView.Plane.Normal, 0.01))
                 {
-                    DimensionableReference_4_4_2_2[] array = new DimensionableReference_4_4_2_2[]
+                    DimensionableReference_4_4_2_2[] endReferences = new DimensionableReference_4_4_2_2[]
                     {
                         new DimensionableReference_4_4_2_2
                         {
@@ -71,7 +71,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                         }
                     };
                     // The builder name recorded here is the overall builder's, not this one's.
-                    var emptyDimension = new DimensionDefinition_4_4_2_2(DimensionBox_BPElem, array.ToList(), SketchableView) { DimensionBuilder = nameof(DimensionBuilder_Overall_4_4_2_2) };
+                    var emptyDimension = new DimensionDefinition_4_4_2_2(DimensionBox_BPElem, endReferences.ToList(), SketchableView) { DimensionBuilder = nameof(DimensionBuilder_Overall_4_4_2_2) };
                     emptyDimensions.Add(emptyDimension);
                 }
             }
