@@ -66,9 +66,7 @@ namespace BP.Commands.DataTools
         {
             // The result comes straight from NumberItems, so Revit sees whatever outcome the
             // numbering reports, including a cancel or a failure.
-            var result = new Revit_Core.Data.NumberItems(UIApp, ActiveUIDoc).GetResult();
-
-            return result;
+            return new Revit_Core.Data.NumberItems(UIApp, ActiveUIDoc).GetResult();
         }
     }
 }
