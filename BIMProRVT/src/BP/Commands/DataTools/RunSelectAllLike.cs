@@ -48,7 +48,6 @@ public class RunSelectAllLike : IBIMProCommand
         // All the work of this command is handed to SelectAllLike, which gets this command
         // instance, and its Result is returned unchanged to Revit.
         var selectAllLikeRevit = new SelectAllLike_Revit.SelectAllLike(this);
-        var res = selectAllLikeRevit.RunMethod();
-        return res;
+        return selectAllLikeRevit.RunMethod();
     }
 }
