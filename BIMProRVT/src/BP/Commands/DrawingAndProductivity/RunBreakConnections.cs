@@ -214,9 +214,7 @@ namespace BP.Commands.DrawingAndProductivity
         {
             var fromType = elem.GetFormType();
 
-            bool result = !fromType.IsAccessory();
-
-            return result;
+            return !fromType.IsAccessory();
         }
         public bool AllowReference(Reference reference, XYZ position)
         {
