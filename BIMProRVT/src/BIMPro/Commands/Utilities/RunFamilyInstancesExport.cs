@@ -33,7 +33,7 @@ namespace BIMPro.Commands.Utilities
         protected override ICollection<FamilyInstanceDataMessage> GetElements()
         {
             var collector = new FilteredElementCollector(this.Doc);
-            var familyInstanceDataMessages = collector
+            return collector
                 .OfClass(typeof(FamilyInstance))
                 .Select(a => new FamilyInstanceDataMessage
                                  {
@@ -42,8 +42,6 @@ namespace BIMPro.Commands.Utilities
                                      LevelId = a.LevelId.GetValue_Integer()
                                  })
                 .ToList();
-
-            return familyInstanceDataMessages;
         }
     }
 }
