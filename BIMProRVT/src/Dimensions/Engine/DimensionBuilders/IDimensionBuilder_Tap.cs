@@ -43,9 +43,7 @@ namespace Dimensions.Engine.DimensionBuilders
         /// </summary>
         protected override List<DimensionDefinition> buildEmptyDimensionDefinitions()
         {
-            var definitions = getDimensionablePair();
-
-            return definitions;
+            return getDimensionablePair();
         }
 
         protected override void DefineDimensionableReferences(DimensionDefinition definition)
