@@ -50,11 +50,9 @@ namespace Dimensions
             var _projectedCoords_X = (from p in x.LeftToRightReferences
                                       select p.Coord.ProjectOnto(_projectionLine)).ToList();
 
-            var result = (from p in y.LeftToRightReferences
+            return (from p in y.LeftToRightReferences
                           select p.Coord.ProjectOnto(_projectionLine)).
                           All(p => _projectedCoords_X.Any(pcx => pcx.IsAlmostEqualTo_Point(p, tolerance)));
-
-            return result;
         }
 
     }
