@@ -303,8 +303,7 @@ namespace ViewFrames_Revit.Sheets
             var _doc = viewSheet.Document;
             var view = _doc.GetElement(viewport.ViewId) as View;
             var position = SpoolSheetSettings.GetViewPosition(viewport);
-            var element = new SheetElementDefinition(viewSheet, sheetGrid, position, view);
-            return element;
+            return new SheetElementDefinition(viewSheet, sheetGrid, position, view);
         }
         /// <summary>
         /// Returns null when there is no logo and the origin for None. Boneyard is treated as
