@@ -189,9 +189,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             // this is null if there is no straight at all.
             owner ??= shapesToDimension.FirstOrDefault(p => p.IsStraight);
 
-            var newDimDef = new DimensionDefinition_4_4_2_2(owner, new List<DimensionableReference_4_4_2_2>() { leftRef, rightRef }, SketchableView) { DimensionBuilder = nameof(DimensionBuilder_Straight_4_4_2_2) };
-
-            return newDimDef;
+            return new DimensionDefinition_4_4_2_2(owner, new List<DimensionableReference_4_4_2_2>() { leftRef, rightRef }, SketchableView) { DimensionBuilder = nameof(DimensionBuilder_Straight_4_4_2_2) };
         }
 
     }
