@@ -87,8 +87,7 @@ namespace Dimensions_Revit
                 projectionPlane = PlaneExtensions.CreateByNormalAndOrigin_Safe(sketchableView.View.ViewDirection, DimensionedElement.CenterXYZ);
             }
 
-            var lengthInView = ViewUtils_4_4_2_2.ProjectOnto(projectionPlane, LeftReference.Coord).DistanceTo(ViewUtils_4_4_2_2.ProjectOnto(projectionPlane, RightReference.Coord));
-            return lengthInView;
+            return ViewUtils_4_4_2_2.ProjectOnto(projectionPlane, LeftReference.Coord).DistanceTo(ViewUtils_4_4_2_2.ProjectOnto(projectionPlane, RightReference.Coord));
         }
         Lazy<System.ValueTuple<GroupingLine, int>> grouping;
 
@@ -232,10 +231,9 @@ namespace Dimensions_Revit
                    ? !TextLine.Direction.DirectionInPlane(SketchableView.Plane).GetNearestParallelDirection(ViewRightDirection).IsAlmostEqualTo(ViewRightDirection, tolerance: 0.1) // relaxed tolerance
                    : IsReversed;
 
-            var text = isRightToLeft
+            return isRightToLeft
                 ? rightReference.GetText() + " - " + leftReference.GetText()
                 : leftReference.GetText() + " - " + rightReference.GetText();
-            return text;
         }
 
         public string GetText()
