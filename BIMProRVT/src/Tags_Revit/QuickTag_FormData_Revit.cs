@@ -92,7 +92,7 @@ namespace Tags_Revit
                 .OfClass(typeof(FamilySymbol))
                 .Cast<FamilySymbol>()
                 .Where(x => CategoryHelpers.SpoolAnnotationTagsCategories
-                    .Contains((BuiltInCategory)x.Category.BuiltInCategory))
+                    .Contains(x.Category.BuiltInCategory))
                 .Select(x => BIMProFamilyName.GetFullName(x.FamilyName, x.Name))
                 .Distinct()
                 .ToList();
