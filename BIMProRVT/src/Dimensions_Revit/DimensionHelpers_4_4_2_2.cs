@@ -219,7 +219,7 @@ namespace Dimensions_Revit
                     if (index <= count - 1)//if it is not within range, dont continue
                     {
                         Grid previousGrid = gridsSortedAlongLine[index];
-                        (view as Autodesk.Revit.DB.View).Document.Regenerate();
+                        view.Document.Regenerate();
                         IEnumerable<GeometryObject> redgeometryObjects = GeometryUtils_4_4_2_2.GetGeometryObjects(view, grid);
                         XYZ redxyzStart = redgeometryObjects?.OfType<Line>()?.FirstOrDefault()?.Origin;
                         IEnumerable<GeometryObject> greengeometryObjects = GeometryUtils_4_4_2_2.GetGeometryObjects(view, previousGrid);
