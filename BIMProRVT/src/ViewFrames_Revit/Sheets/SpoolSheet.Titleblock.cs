@@ -291,15 +291,15 @@ namespace ViewFrames_Revit.Sheets
                 {
                     // Counts are rounded up so that a partial row or column still gets a cell.
                     // Example: a span of 1.0 with a row height of 0.3 gives ceil(3.33) = 4 rows.
-                    var rowCount = Convert.ToInt32(Math.Ceiling(((maxY.Value - minY.Value) / (double)sheetRowHeight)));
-                    var colCount = Convert.ToInt32(Math.Ceiling(((maxX.Value - minX.Value) / (double)sheetColumnWidth)));
+                    var rowCount = Convert.ToInt32(Math.Ceiling(((maxY.Value - minY.Value) / sheetRowHeight)));
+                    var colCount = Convert.ToInt32(Math.Ceiling(((maxX.Value - minX.Value) / sheetColumnWidth)));
                     spoolSheet.SheetGrid = new BIMProSheetGrid(sheet, spoolSheet.Titleblock,
                         minX.Value, maxX.Value, minY.Value, maxY.Value, colCount, rowCount, titleblockOffset);
                 }
                 else
                 {
                     var rowCount = Convert.ToInt32(Math.Ceiling(spoolSheet.Titleblock.Height / sheetRowHeight));
-                    var colCount = Convert.ToInt32(Math.Ceiling(spoolSheet.Titleblock.Width / (double)sheetColumnWidth));
+                    var colCount = Convert.ToInt32(Math.Ceiling(spoolSheet.Titleblock.Width / sheetColumnWidth));
                     spoolSheet.SheetGrid = new BIMProSheetGrid(sheet, spoolSheet.Titleblock, colCount, rowCount, titleblockOffset);
                 }
             }
@@ -622,7 +622,7 @@ namespace ViewFrames_Revit.Sheets
                     // currently sits.
                     this.Logo.Location.Move(position);
 
-                    var bounds = (Logo as Element).get_BoundingBox(Sheet);
+                    var bounds = Logo.get_BoundingBox(Sheet);
                     // Sheet coordinates become cell indices by dividing by the cell size.
                     // Convert.ToInt32 rounds to the nearest integer instead of truncating.
                     // Example: Max.Y = 0.3 with RowHeight = 0.125 gives 2.4, which becomes row 2.
