@@ -121,9 +121,9 @@ namespace Dimensions_Revit.Families
             IEnumerable<Autodesk.Revit.DB.Line> lines = GeometryUtils_4_4_2_2.GetLines(DimensionBoxFamilyInstance).Where(x => x.Visibility == Visibility.Visible);
 
             // Edges are matched to each axis within one degree; the first match per axis wins.
-            Autodesk.Revit.DB.Line xLine = lines.FirstOrDefault(line => line.Direction.IsParallelTo(VectorBasis.X.AsXYZ(), Math.PI / 180));
-            Autodesk.Revit.DB.Line yLine = lines.FirstOrDefault(line => line.Direction.IsParallelTo(VectorBasis.Y.AsXYZ(), Math.PI / 180));
-            Autodesk.Revit.DB.Line zLine = lines.FirstOrDefault(line => line.Direction.IsParallelTo(VectorBasis.Z.AsXYZ(), Math.PI / 180));
+            Autodesk.Revit.DB.Line xLine = lines.FirstOrDefault(line => line.Direction.IsParallelTo(VectorBasis.X.AsXYZ(), BradeLia.Maths.Constants.OneDegree_Radians));
+            Autodesk.Revit.DB.Line yLine = lines.FirstOrDefault(line => line.Direction.IsParallelTo(VectorBasis.Y.AsXYZ(), BradeLia.Maths.Constants.OneDegree_Radians));
+            Autodesk.Revit.DB.Line zLine = lines.FirstOrDefault(line => line.Direction.IsParallelTo(VectorBasis.Z.AsXYZ(), BradeLia.Maths.Constants.OneDegree_Radians));
 
             // Edges of 1/96 ft (1/8 inch) or less are skipped, so an axis with a near-zero extent
             // gives no dimension reference.
