@@ -113,7 +113,7 @@ namespace Dimensions
             {
                 // Points within 0.0026041666666666665 of each other count as the same position;
                 // sizes must agree within 1e-9.
-                result = Coord.IsAlmostEqualTo_Point(other.Coord, 0.0026041666666666665) &&
+                result = Coord.IsAlmostEqualTo_Point(other.Coord, BradeLia.Maths.Geometry.GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch) &&
                          Element.FormType.Equals(other.Element.FormType) &&
                          Element.Id.Equals(other.Element.Id) &&
                          this.GeometryObjectType.Equals(other.GeometryObjectType) &&
@@ -121,7 +121,7 @@ namespace Dimensions
             }
             else
             {
-                result = Coord.IsAlmostEqualTo_Point(other.Coord, 0.0026041666666666665) &&
+                result = Coord.IsAlmostEqualTo_Point(other.Coord, BradeLia.Maths.Geometry.GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch) &&
                          Element.FormType.Equals(other.Element.FormType) &&
                          Element.Id.Equals(other.Element.Id) &&
                          this.GeometryObjectType.Equals(other.GeometryObjectType) &&
