@@ -35,7 +35,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             {
                 // Each point takes its size from the connector whose face plane holds it, within a
                 // tight tolerance. If no face plane holds it, the first connector is used.
-                var _connector = SortedConnectors.Where(x => _point.Coord.IsOnPlane(PlaneExtensions.CreateByNormalAndOrigin_Safe(x.CoordinateSystem.BasisZ, x.Origin, false), 0.0026041666666666665)).FirstOrDefault() ??
+                var _connector = SortedConnectors.Where(x => _point.Coord.IsOnPlane(PlaneExtensions.CreateByNormalAndOrigin_Safe(x.CoordinateSystem.BasisZ, x.Origin, false), BradeLia.Maths.Geometry.GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)).FirstOrDefault() ??
                                  SortedConnectors.FirstOrDefault();
                 if (_connector != null)
                 {
