@@ -66,7 +66,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                 // it; 0.0026041666666666665 is 1/384 in model units. Points on no connector face
                 // use the first connector.
                 var connectorBasedOnPosition = SortedConnectors.Where(x
-                    => _point.Coord.IsOnPlane(PlaneExtensions.CreateByNormalAndOrigin_Safe(x.VectorDirection.AsXYZ(), x.VectorCoordinate.AsXYZ(), false), 0.0026041666666666665))
+                    => _point.Coord.IsOnPlane(PlaneExtensions.CreateByNormalAndOrigin_Safe(x.VectorDirection.AsXYZ(), x.VectorCoordinate.AsXYZ(), false), BradeLia.Maths.Geometry.GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch))
                     .FirstOrDefault() ?? SortedConnectors.FirstOrDefault();
                 if (connectorBasedOnPosition != null)
                 {
