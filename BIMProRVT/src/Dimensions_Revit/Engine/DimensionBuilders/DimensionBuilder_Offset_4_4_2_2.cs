@@ -52,7 +52,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             PlaneBasis_Revit _planeBasis = new(_dimensionedOffset.Basis, _dimensionedOffset.CenterXYZ);
             // Tolerance is in feet; 0.0026041666666666665 ft is 1/32 inch. If every connector lies
             // in the part's XZ plane the offset jogs within it, otherwise XY is used.
-            bool allConnectorOnXZPlane = connectors.All(x => x.Origin.IsOnPlane(_planeBasis.XZ, 0.0026041666666666665));
+            bool allConnectorOnXZPlane = connectors.All(x => x.Origin.IsOnPlane(_planeBasis.XZ, BradeLia.Maths.Geometry.GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch));
             definition.Plane = allConnectorOnXZPlane ? _planeBasis.XZ : _planeBasis.XY;
         }
 
