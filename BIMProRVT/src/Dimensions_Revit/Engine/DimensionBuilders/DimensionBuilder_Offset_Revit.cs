@@ -38,7 +38,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             var _planeBasis = new PlaneBasis_Revit(_dimensionedOffset.Basis, _dimensionedOffset.CenterXYZ);
             // If every connector lies on the part's XZ plane within 1/384 ft the part is treated
             // as an elbow and dimensioned in that plane.
-            var isElbow = connectors.All(x => x.Origin.IsOnPlane(_planeBasis.XZ, 0.0026041666666666665));
+            var isElbow = connectors.All(x => x.Origin.IsOnPlane(_planeBasis.XZ, BradeLia.Maths.Geometry.GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch));
 
             definition.Plane = isElbow ? _planeBasis.XZ.AsNumericsPlane() : _planeBasis.XY.AsNumericsPlane();
         }
