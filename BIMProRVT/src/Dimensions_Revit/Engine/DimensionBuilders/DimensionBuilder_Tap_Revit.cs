@@ -265,7 +265,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
 				// Tap along Z: keeps only points more than 0.0026041666666666665 from the plane
 				// through the reference point normal to Y, then takes the one closest to the tap.
-				newPoint = points.Where(p => p.Coord.DistanceTo(ViewUtils.ProjectOnto(_bottomPlaneOfStraight, p.Coord)) > 0.0026041666666666665).OrderBy(p => p.Coord.DistanceTo(tapReference.Coord)).FirstOrDefault();
+				newPoint = points.Where(p => p.Coord.DistanceTo(ViewUtils.ProjectOnto(_bottomPlaneOfStraight, p.Coord)) > BradeLia.Maths.Geometry.GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch).OrderBy(p => p.Coord.DistanceTo(tapReference.Coord)).FirstOrDefault();
 			}
 			else
 			{
