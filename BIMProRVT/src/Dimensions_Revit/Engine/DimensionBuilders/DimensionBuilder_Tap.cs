@@ -365,7 +365,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                 // keeps only points that lie off the plane through the reference coord with normal
                 // Y, so points on that plane itself are never chosen.
                 _newStraightRef = _points
-                                .Where(p => p.Coord.DistanceTo(ViewUtils_4_4_2_2.ProjectOnto(_bottomPlaneOfStraight, p.Coord)) > 1D / 384D)
+                                .Where(p => p.Coord.DistanceTo(ViewUtils_4_4_2_2.ProjectOnto(_bottomPlaneOfStraight, p.Coord)) > GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch)
                                 .OrderBy(p => p.Coord.DistanceTo(tapReference.Coord)).FirstOrDefault();
             }
             else
