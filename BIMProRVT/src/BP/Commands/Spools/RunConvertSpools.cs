@@ -405,11 +405,11 @@ namespace BP.Commands.Spools
                                 // For SysQue families, the description is copied from the type's
                                 // "Description" parameter. When that is blank, it falls back to
                                 // the pipe name or the family name.
-                                Parameter parameter = element.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDescription.GUID);
-                                Parameter parameter2 = document.GetElement(element.Element.GetTypeId()).LookupParameter("Description");
-                                if (parameter2 is not null && parameter is not null && !parameter.IsReadOnly)
+                                Parameter descriptionParam = element.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpDescription.GUID);
+                                Parameter typeDescriptionParam = document.GetElement(element.Element.GetTypeId()).LookupParameter("Description");
+                                if (typeDescriptionParam is not null && descriptionParam is not null && !descriptionParam.IsReadOnly)
                                 {
-                                    string text = parameter2.AsString();
+                                    string text = typeDescriptionParam.AsString();
                                     if (string.IsNullOrWhiteSpace(text))
                                     {
                                         if (element.Element is Pipe pipe)
@@ -417,16 +417,16 @@ namespace BP.Commands.Spools
                                         else if (element.Element is FamilyInstance familyInstance)
                                             text = familyInstance.Symbol.FamilyName;
                                     }
-                                    parameter.Set(text);
+                                    descriptionParam.Set(text);
                                 }
                                 // The tag number for SysQue parts comes from the formatted "Piece
                                 // Number" value.
-                                Parameter parameter3 = element.Element.LookupParameter("Piece Number");
-                                Parameter parameter4 = element.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpTagNumber.GUID);
-                                if (parameter3 is not null && parameter4 is not null && !parameter4.IsReadOnly)
+                                Parameter pieceNumberParam = element.Element.LookupParameter("Piece Number");
+                                Parameter tagNumberParam = element.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpTagNumber.GUID);
+                                if (pieceNumberParam is not null && tagNumberParam is not null && !tagNumberParam.IsReadOnly)
                                 {
-                                    string valueString = parameter3.AsValueString();
-                                    parameter4.Set(valueString);
+                                    string valueString = pieceNumberParam.AsValueString();
+                                    tagNumberParam.Set(valueString);
                                 }
                                 continue;
                             }
@@ -434,12 +434,12 @@ namespace BP.Commands.Spools
                             {
                                 // For Quaretix families, the tag number comes from the formatted
                                 // "Vic_Mark" value.
-                                Parameter parameter5 = element.Element.LookupParameter("Vic_Mark");
-                                Parameter parameter6 = element.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpTagNumber.GUID);
-                                if (parameter5 is not null && parameter6 is not null && !parameter6.IsReadOnly)
+                                Parameter vicMarkParam = element.Element.LookupParameter("Vic_Mark");
+                                Parameter tagNumberParam = element.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpTagNumber.GUID);
+                                if (vicMarkParam is not null && tagNumberParam is not null && !tagNumberParam.IsReadOnly)
                                 {
-                                    string valueString2 = parameter5.AsValueString();
-                                    parameter6.Set(valueString2);
+                                    string valueString = vicMarkParam.AsValueString();
+                                    tagNumberParam.Set(valueString);
                                 }
                                 continue;
                             }
@@ -447,9 +447,9 @@ namespace BP.Commands.Spools
                             {
                                 if (element.Element is FabricationPart fabricationPart)
                                 {
-                                    Parameter parameter7 = element.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpTagNumber.GUID);
-                                    if (parameter7 is not null && !parameter7.IsReadOnly)
-                                        parameter7.Set(fabricationPart.ItemNumber);
+                                    Parameter tagNumberParam = element.Element.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpTagNumber.GUID);
+                                    if (tagNumberParam is not null && !tagNumberParam.IsReadOnly)
+                                        tagNumberParam.Set(fabricationPart.ItemNumber);
                                 }
                                 continue;
                             }
