@@ -458,19 +458,19 @@ namespace BP.Commands.Spools
                         if (createSpoolSettings.ColorSpools)
                         {
                             List<ColorSelection> SELECTIONS = new List<ColorSelection>();
-                            SettingsXML<EvteRex.DataModels.Colors.ColorSpoolsSettings> settings2 = new SettingsXML<EvteRex.DataModels.Colors.ColorSpoolsSettings>(SettingsFolderPath);
+                            SettingsXML<EvteRex.DataModels.Colors.ColorSpoolsSettings> colorSettings = new SettingsXML<EvteRex.DataModels.Colors.ColorSpoolsSettings>(SettingsFolderPath);
                             // When no colour settings are saved, the defaults are loaded. Writing
                             // them back afterwards stores those defaults for later runs.
-                            if (!settings2.XMLSettings.Settings.Any())
-                                settings2.XMLSettings.GetDefaultSettings();
-                            EvteRex.DataModels.Colors.ColorViewModelExtensions.convertSettingToSelection(SELECTIONS, settings2.XMLSettings.Settings);
+                            if (!colorSettings.XMLSettings.Settings.Any())
+                                colorSettings.XMLSettings.GetDefaultSettings();
+                            EvteRex.DataModels.Colors.ColorViewModelExtensions.convertSettingToSelection(SELECTIONS, colorSettings.XMLSettings.Settings);
 
                             // Colouring is applied one assembly at a time, using only the id of
                             // the current assembly.
                             Color_Controller_Revit color_Controller_Revit = new Color_Controller_Revit(ActiveUIDoc, ColorCommand.ConvertSpools, SELECTIONS, new List<ElementId>() { ElementIdUtils.New(assembly.AssemblyId) });
                             color_Controller_Revit.ApplyColor();
 
-                            settings2.SerializeToXML();
+                            colorSettings.SerializeToXML();
                         }
                     }
 
