@@ -683,15 +683,15 @@ namespace JALLEVIO.Commands.Spools
 
                 XYZ selectedDirection = XYZ.Zero;
 
-                foreach (BIMProElement_Revit element2 in straights)
+                foreach (BIMProElement_Revit straight in straights)
                 {
-                    if (_visited.Contains(element2))
+                    if (_visited.Contains(straight))
                     {
                         continue;
                     }
                     else
                     {
-                        Autodesk.Revit.DB.Line curve = ((element2.Element.Location as LocationCurve)?.Curve as Autodesk.Revit.DB.Line);
+                        Autodesk.Revit.DB.Line curve = ((straight.Element.Location as LocationCurve)?.Curve as Autodesk.Revit.DB.Line);
 
                         if (curve == null)
                         {
@@ -703,14 +703,14 @@ namespace JALLEVIO.Commands.Spools
 
                         if (thisParallel.Count == 0)
                         {
-                            thisParallel.Add(element2);
-                            _visited.Add(element2);
+                            thisParallel.Add(straight);
+                            _visited.Add(straight);
                             selectedDirection = curve.Direction;
                         }
                         else if (selectedDirection.IsParallelTo(curve.Direction))
                         {
-                            thisParallel.Add(element2);
-                            _visited.Add(element2);
+                            thisParallel.Add(straight);
+                            _visited.Add(straight);
                         }
                     }
                 }
