@@ -457,7 +457,7 @@ namespace JALLEVIO.Commands.Spools
 
             List<List<BIMProElement_Revit>> SetsByDirection = GetSetsByDirection(allElements.Values.Where(p => p.IsStraight).ToList());
    
-            List<SpoolAssembly> _spoolAssemblies2 = new List<SpoolAssembly>();
+            List<SpoolAssembly> _spoolAssemblies = new List<SpoolAssembly>();
 
             using (Transaction t = new Transaction(Doc, "Create Rack Spools"))
             {
@@ -560,7 +560,7 @@ namespace JALLEVIO.Commands.Spools
 
                                         if(spoolAssembly != null)
                                         {
-                                            _spoolAssemblies2.Add(spoolAssembly);
+                                            _spoolAssemblies.Add(spoolAssembly);
                                         }
 
                                         foreach (BIMProElement_Revit traversable in spoolAssembly.SpoolElements)
@@ -593,11 +593,11 @@ namespace JALLEVIO.Commands.Spools
                 {
                     t.RollBack();
                     Log.Instance.Error(ex);
-                    _spoolAssemblies2.Clear();
+                    _spoolAssemblies.Clear();
                 }
             }
 
-            return _spoolAssemblies2;
+            return _spoolAssemblies;
         }
 
         private static List<List<BIMProElement_Revit>> getGrouped(Autodesk.Revit.DB.Plane plane, double max, List<Tuple<object, XYZ>> unsorted)
