@@ -119,8 +119,7 @@ namespace Dimensions_Revit
             // When no plane is set, falls back to a plane facing the view through the element
             // centre.
             var _Plane = Plane ?? PlaneExtensions.CreateByNormalAndOrigin_Safe(sketchableView.ViewDirection.AsXYZ(), DimensionedElement.CenterXYZ);
-            double Dist = ViewUtils.ProjectOnto(_Plane, LeftReference.Coord).DistanceTo(ViewUtils.ProjectOnto(_Plane, RightReference.Coord));
-            return Dist;
+            return ViewUtils.ProjectOnto(_Plane, LeftReference.Coord).DistanceTo(ViewUtils.ProjectOnto(_Plane, RightReference.Coord));
         }
 
         public Line ElementLine { get; set; }
