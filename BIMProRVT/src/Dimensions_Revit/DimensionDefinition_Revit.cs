@@ -127,7 +127,7 @@ namespace Dimensions_Revit
         public new Plane Plane
         {
             get => base.Plane.AsRevitPlane();
-            set => base.Plane = (value as Plane).AsNumericsPlane();
+            set => base.Plane = value.AsNumericsPlane();
         }
 
         public Line TextLine
