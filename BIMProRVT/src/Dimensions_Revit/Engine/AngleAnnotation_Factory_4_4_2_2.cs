@@ -232,7 +232,7 @@ namespace Dimensions_Revit.Engine
                 var rot = sortedGroup
                     .Where(x => x != baseConnector //non-reflexive
                          && x.con.Direction.DirectionInPlane(baseProjectionPlane) is { } //is not null
-                         && !baseDirectionProjected.IsParallelTo(x.con.Direction.DirectionInPlane(baseProjectionPlane), Math.PI / 180 * 1)
+                         && !baseDirectionProjected.IsParallelTo(x.con.Direction.DirectionInPlane(baseProjectionPlane), BradeLia.Maths.Constants.OneDegree_Radians)
                          && !baseDirectionProjected.IsOrthogonalTo(x.con.Direction.DirectionInPlane(baseProjectionPlane), 0.0026041666666666665)
                          && (!x.el.IsOLetOrTap || x.con.IsPrimary) //Omit OLet Secondary Connectors
                          && (Include45DegreeRotations || !is45(baseDirectionProjected.AngleTo((XYZ)x.con.Direction.DirectionInPlane(baseProjectionPlane)))))
