@@ -235,7 +235,7 @@ namespace Dimensions_Revit.Engine
                          && !baseDirectionProjected.IsParallelTo(x.con.Direction.DirectionInPlane(baseProjectionPlane), BradeLia.Maths.Constants.OneDegree_Radians)
                          && !baseDirectionProjected.IsOrthogonalTo(x.con.Direction.DirectionInPlane(baseProjectionPlane), 0.0026041666666666665)
                          && (!x.el.IsOLetOrTap || x.con.IsPrimary) //Omit OLet Secondary Connectors
-                         && (Include45DegreeRotations || !is45(baseDirectionProjected.AngleTo((XYZ)x.con.Direction.DirectionInPlane(baseProjectionPlane)))))
+                         && (Include45DegreeRotations || !is45(baseDirectionProjected.AngleTo(x.con.Direction.DirectionInPlane(baseProjectionPlane)))))
                     .Select(x => new AngularDimension_Object_Rotation_4_4_2_2(group.Key, baseConnector.con, x.con));
 
                 allPossibleAngularElbows.AddRange(rot);
