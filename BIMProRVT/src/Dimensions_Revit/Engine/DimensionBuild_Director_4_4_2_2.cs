@@ -337,7 +337,7 @@ namespace Dimensions_Revit.Engine
                 {
                     var _distanceFromElement = GetTextToElementDistance(definition, _textToElementOffset, _scale, definition.GetDimensionType(_doc)).GetValueOrDefault();
 
-                    XYZ _dir = definition.TextLineOffsetDirection ?? (definition.Plane.YVec.IsParallelTo(definition.TextLine.Direction, Math.PI / 180.0) ? definition.Plane.XVec : definition.Plane.YVec);
+                    XYZ _dir = definition.TextLineOffsetDirection ?? (definition.Plane.YVec.IsParallelTo(definition.TextLine.Direction, BradeLia.Maths.Constants.OneDegree_Radians) ? definition.Plane.XVec : definition.Plane.YVec);
 
                     XYZ _translation = _distanceFromElement * _dir;
                     definition.TextLine = Line.CreateUnbound(definition.TextLine.Origin + _translation, definition.TextLine.Direction);
@@ -505,7 +505,7 @@ namespace Dimensions_Revit.Engine
         #endregion
         private List<DimensionDefinition_4_4_2_2> convertToDatumDimensions(Func<FormType, bool> conversionPredicate, Func<XYZ, XYZ, bool> datumDirection = null)
         {
-            datumDirection = datumDirection ?? new Func<XYZ, XYZ, bool>((x, y) => x.IsParallelTo(y, Math.PI / 180.0));
+            datumDirection = datumDirection ?? new Func<XYZ, XYZ, bool>((x, y) => x.IsParallelTo(y, BradeLia.Maths.Constants.OneDegree_Radians));
 
             List<DimensionDefinition_4_4_2_2> _returnedDimensions = new List<DimensionDefinition_4_4_2_2> { };
             List<XYZ> _datumDirections = new List<XYZ> { };
@@ -625,7 +625,7 @@ namespace Dimensions_Revit.Engine
                         // Text is pushed perpendicular to the text line within the plane. It goes
                         // to one side when any reference belongs to a non-hanger and to the
                         // opposite side when all are hangers, so the two kinds do not collide.
-                        var _sampleDirectionForText = _overallDim.Plane.XVec.IsParallelTo(_overallDim.TextLine.Direction, Math.PI / 180.0) ? _overallDim.Plane.YVec : _overallDim.Plane.XVec;
+                        var _sampleDirectionForText = _overallDim.Plane.XVec.IsParallelTo(_overallDim.TextLine.Direction, BradeLia.Maths.Constants.OneDegree_Radians) ? _overallDim.Plane.YVec : _overallDim.Plane.XVec;
                         _overallDim.TextLineOffsetDirection = refs.Any(x => x.Element.IsHanger == false) ? _sampleDirectionForText : _sampleDirectionForText.Negate();
 
                         _returnedDimensions.Add(_overallDim);
