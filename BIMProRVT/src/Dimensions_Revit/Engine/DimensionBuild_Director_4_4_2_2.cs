@@ -585,7 +585,7 @@ namespace Dimensions_Revit.Engine
                     // References that project within 1/384 of the datum along the direction are
                     // dropped, since they would give a near-zero segment. In Revit's internal feet
                     // that is 1/32 inch.
-                    foreach (var _ref in refs.Where(x => x.Coord.ProjectOnto(_plane).DistanceTo(hangerRef.Coord, direction) > 1.0 / 384.0))
+                    foreach (var _ref in refs.Where(x => x.Coord.ProjectOnto(_plane).DistanceTo(hangerRef.Coord, direction) > GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch))
                     {
                         // A straight is left out when DimToFittingInsteadOfStriaght says the
                         // fitting should carry the dimension instead.
@@ -829,7 +829,7 @@ namespace Dimensions_Revit.Engine
             if (straightRunSets != null) return straightRunSets;
 
             var _rule = rule as DimensionRule_OverallRun_4_4_2_2;
-            GroupingLineOptions _options = new GroupingLineOptions { ColinearTolerance = Convert.ToSingle(1.0 / 384.0) };
+            GroupingLineOptions _options = new GroupingLineOptions { ColinearTolerance = Convert.ToSingle(GeometricTolerances.DecimalFeetTolerance_OneThirtysecondInch) };
             // Both options default to true when the rule is not an overall-run rule.
             bool _includeFittingToFitting = _rule?.IncludeFittingToFitting ?? true;
             bool _breakAtTeesAndWyes = _rule?.BreakAtTeesAndWyes ?? true;
