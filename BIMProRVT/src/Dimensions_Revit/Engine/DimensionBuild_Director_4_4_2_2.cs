@@ -102,7 +102,7 @@ namespace Dimensions_Revit.Engine
                     GetSelection = getHangerSets,
                     GetBuilder = (e, rule) =>
                     {
-                        return new DimensionBuilder_Hanger_4_4_2_2(e as IEnumerable<BIMProElement_Revit>, rule, SketchableView, _doc, ElementPool);
+                        return new DimensionBuilder_Hanger_4_4_2_2(e, rule, SketchableView, _doc, ElementPool);
                     }
                 }
             },
@@ -113,7 +113,7 @@ namespace Dimensions_Revit.Engine
                     GetSelection = getOletSets,
                     GetBuilder = (e,rule) =>
                     {
-                        return new DimensionBuilder_OLet_4_4_2_2(e as IEnumerable<BIMProElement_Revit>, rule as DimensionRule_OLets_4_4_2_2, SketchableView, _doc, ElementPool);
+                        return new DimensionBuilder_OLet_4_4_2_2(e, rule as DimensionRule_OLets_4_4_2_2, SketchableView, _doc, ElementPool);
                     }
                 }
             },
@@ -124,7 +124,7 @@ namespace Dimensions_Revit.Engine
                     GetSelection = getTapSets,
                     GetBuilder = (e, rule) =>
                     {
-                        return new DimensionBuilder_RectangularDuctTap_4_4_2_2(e as IEnumerable<BIMProElement_Revit>, rule, SketchableView, _doc, ElementPool);
+                        return new DimensionBuilder_RectangularDuctTap_4_4_2_2(e, rule, SketchableView, _doc, ElementPool);
                     }
                 }
             },
@@ -135,7 +135,7 @@ namespace Dimensions_Revit.Engine
                     GetSelection = getOffsetSets,
                     GetBuilder = (e,rule) =>
                     {
-                        return new DimensionBuilder_Offset_4_4_2_2(e as IEnumerable<BIMProElement_Revit>, rule, SketchableView, _doc, ElementPool);
+                        return new DimensionBuilder_Offset_4_4_2_2(e, rule, SketchableView, _doc, ElementPool);
                     }
                 }
             },
@@ -146,7 +146,7 @@ namespace Dimensions_Revit.Engine
                     GetSelection = getStraightSets,
                     GetBuilder = (e,rule) =>
                     {
-                        return new DimensionBuilder_Straight_4_4_2_2(e as IEnumerable<BIMProElement_Revit>, rule, SketchableView, _doc, ElementPool);
+                        return new DimensionBuilder_Straight_4_4_2_2(e, rule, SketchableView, _doc, ElementPool);
                     }
                 }
             },
@@ -157,7 +157,7 @@ namespace Dimensions_Revit.Engine
                     GetSelection = getOverallSets,
                     GetBuilder = (e,rule) =>
                     {
-                        return new DimensionBuilder_Overall_4_4_2_2(e as IEnumerable<BIMProElement_Revit>, rule, SketchableView, OverallDimensionBox, _doc, ElementPool);
+                        return new DimensionBuilder_Overall_4_4_2_2(e, rule, SketchableView, OverallDimensionBox, _doc, ElementPool);
                     }
                 }
             },
@@ -168,7 +168,7 @@ namespace Dimensions_Revit.Engine
                     GetSelection = getStraightRunsSets,
                     GetBuilder = (e, rule) =>
                     {
-                        return new DimensionBuilder_Straight_4_4_2_2(e as IEnumerable<BIMProElement_Revit>, rule, SketchableView, _doc, ElementPool);
+                        return new DimensionBuilder_Straight_4_4_2_2(e, rule, SketchableView, _doc, ElementPool);
                     }
                 }
             },
