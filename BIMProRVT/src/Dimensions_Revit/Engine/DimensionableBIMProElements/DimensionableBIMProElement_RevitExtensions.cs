@@ -63,13 +63,12 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
         internal static FamilyInstance getExistingReferencePoint(Dictionary<string, FamilyInstance> existingReferencePoints, BIMProElement_Revit ownerBPE, int id, XYZ coord)
         {
             Element ownerElem = ownerBPE.Element;
-            ElementId id2 = ownerElem.Id;
+            ElementId ownerId = ownerElem.Id;
             if (existingReferencePoints == null)
             {
                 return null;
             }
-            ElementId elementId = id2;
-            string key = ((elementId != null) ? ((object)elementId).ToString() : null) + "|" + id;
+            string key = ((ownerId != null) ? ((object)ownerId).ToString() : null) + "|" + id;
             // Without an exact key match, falls back to any point at the same coordinate that is
             // either unassembled or in the owner's assembly.
             if (!existingReferencePoints.ContainsKey(key))
