@@ -68,7 +68,7 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
             {
                 return null;
             }
-            string key = ((ownerId != null) ? ((object)ownerId).ToString() : null) + "|" + id;
+            string key = ((ownerId != null) ? ownerId.ToString() : null) + "|" + id;
             // Without an exact key match, falls back to any point at the same coordinate that is
             // either unassembled or in the owner's assembly.
             if (!existingReferencePoints.ContainsKey(key))
