@@ -248,12 +248,12 @@ namespace Dimensions_Revit.Engine
                                 // Rejects projected directions within one degree (PI / 180
                                 // radians) of the base direction, so a branch on the same side of
                                 // the line as the base connector gets no rotation dimension.
-                                var parallel = !baseDirectionProjected.IsParallelTo(directionProjected, BradeLia.Maths.Constants.OneDegree_Radians);
+                                var notParallel = !baseDirectionProjected.IsParallelTo(directionProjected, BradeLia.Maths.Constants.OneDegree_Radians);
                                 // Rejects directions that are right angles to the base within a
                                 // tolerance of 1/384, so only rotations that are neither parallel
                                 // nor square are paired.
-                                var perpendicular = !baseDirectionProjected.IsOrthogonalTo(directionProjected, 1 / (double)384);
-                                if (parallel && perpendicular)
+                                var notPerpendicular = !baseDirectionProjected.IsOrthogonalTo(directionProjected, 1 / (double)384);
+                                if (notParallel && notPerpendicular)
                                 {
                                     if (x.Item2.IsOLetOrTap == false || x.Item1.IsPrimary)
                                     {
