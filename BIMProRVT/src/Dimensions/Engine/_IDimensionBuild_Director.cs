@@ -170,8 +170,8 @@ namespace Dimensions.Engine
                     // least two elements to matter.
                     if (_allBIMProElementsList.Count > 1)
                     {
-                        BIMProElement _bimproE1 = _allBIMProElementsList.First();
-                        ConnectorData _startConnector = _bimproE1.ConnectorDatas.LastOrDefault();
+                        BIMProElement _firstElement = _allBIMProElementsList.First();
+                        ConnectorData _startConnector = _firstElement.ConnectorDatas.LastOrDefault();
                         _allBIMProElementsList = _allBIMProElementsList
                             .OrderBy(p => ScalarFunctions.DistanceTo(p.Center.AsVector3().Value, _startConnector.VectorCoordinate))
                             .ToList();
@@ -379,13 +379,13 @@ namespace Dimensions.Engine
                 }
             }
 
-            IEnumerable<BIMProElement> _buffer1 = _tapSets.SelectMany(x => x.Select(y => y));
+            IEnumerable<BIMProElement> _pairedElements = _tapSets.SelectMany(x => x.Select(y => y));
 
 
             // Taps that did not match a connected straight and have no curve-type connection are
             // paired by geometry instead. Only plain taps are passed on; angled taps are filtered
             // out.
-            IEnumerable<BIMProElement> _unmatchedLateralTaps = GetDisconnectedOLetOrTaps(_lateralTapElements.Except(_buffer1)).Where(x => x.IsTap);
+            IEnumerable<BIMProElement> _unmatchedLateralTaps = GetDisconnectedOLetOrTaps(_lateralTapElements.Except(_pairedElements)).Where(x => x.IsTap);
 
             _tapSets.AddRange(groupDisconnectedOletsWithStraight(_straitElements, _unmatchedLateralTaps));
 
