@@ -260,42 +260,42 @@ namespace ViewFrames_Revit.Sheets
         /// </summary>
         public static void SetItemNumbers(FabProObjectFactory factory, IEnumerable<FabProObject> FabProObjects, bool overwriteNodeTagNumbers, bool setGeometryData)
         {
-            Parameter p = null;
+            Parameter tagParam = null;
             foreach (FabProObject FabProObject in FabProObjects)
             {
                 BIMProElement_Revit element = FabProObject.BimProElement as BIMProElement_Revit;
                 // For joints, the tag parameter is found on the joint data element of a joint
                 // object built by the factory.
-                if (element.IsJoint) p = ((factory.CreateJoint<FabProObject_Revit>(element) as FabProObject_Revit).JointDataElement?.Element?.get_Parameter(FpJointTag.GUID));
-                else p = (element.Element.get_Parameter(FpTagNumber.GUID));
+                if (element.IsJoint) tagParam = ((factory.CreateJoint<FabProObject_Revit>(element) as FabProObject_Revit).JointDataElement?.Element?.get_Parameter(FpJointTag.GUID));
+                else tagParam = (element.Element.get_Parameter(FpTagNumber.GUID));
                 string value = String.Empty;
                 if (element.RevitElementType == RevitElementType.SysQueFamily)
                 {
-                    Parameter p1 = element.Element.LookupParameter("Piece Number");
-                    if (p1 != null && p != null && !p.IsReadOnly)
+                    Parameter pieceNumberParam = element.Element.LookupParameter("Piece Number");
+                    if (pieceNumberParam != null && tagParam != null && !tagParam.IsReadOnly)
                     {
                         // AsValueString gives the displayed text of the mark, not its stored
                         // value.
-                        value = p1.AsValueString();
+                        value = pieceNumberParam.AsValueString();
                     }
                 }
                 else if (element.RevitElementType == RevitElementType.QuaretixFamily)
                 {
-                    Parameter p1 = element.Element.LookupParameter("Vic_Mark");
-                    if (p1 != null && p != null && !p.IsReadOnly)
+                    Parameter vicMarkParam = element.Element.LookupParameter("Vic_Mark");
+                    if (vicMarkParam != null && tagParam != null && !tagParam.IsReadOnly)
                     {
-                        value = p1.AsValueString();
+                        value = vicMarkParam.AsValueString();
                     }
                 }
                 else if (element.RevitElementType == RevitElementType.FabricationPart)
                 {
                     FabricationPart fp = element.Element as FabricationPart;
-                    if (fp != null && p != null && !p.IsReadOnly)
+                    if (fp != null && tagParam != null && !tagParam.IsReadOnly)
                     {
                         value = fp.ItemNumber;
                     }
                 }
-                if (!String.IsNullOrWhiteSpace(value)) p.SetParameterValue(value, value, overwriteNodeTagNumbers);
+                if (!String.IsNullOrWhiteSpace(value)) tagParam.SetParameterValue(value, value, overwriteNodeTagNumbers);
             }
         }
 
