@@ -71,10 +71,10 @@ namespace BP.Commands.NewBradeLiaBIMHangers
             // in the finally block, whether placement succeeds, fails or throws.
             HangerRunUpdateManager.EnableCreationMode();
 
-            List<SelectPlacementRulesResult> res = SelectRules();
+            List<SelectPlacementRulesResult> ruleResults = SelectRules();
             // Only the first result decides cancel or failure. A cancelled selection returns
             // Succeeded, so cancelling is not reported as an error.
-            SelectPlacementRulesResult selectPlacementRulesResult = res.FirstOrDefault();
+            SelectPlacementRulesResult selectPlacementRulesResult = ruleResults.FirstOrDefault();
             if (selectPlacementRulesResult.Result != Result.Succeeded)
             {
                 HangerRunUpdateManager.EnableUpdateMode();
@@ -90,9 +90,9 @@ namespace BP.Commands.NewBradeLiaBIMHangers
                 try
                 {
                     Result result = Result.Succeeded;
-                    for (int i = 0; i < res.Count; i++)
+                    for (int i = 0; i < ruleResults.Count; i++)
                     {
-                        SelectPlacementRulesResult s = res[i];
+                        SelectPlacementRulesResult ruleResult = ruleResults[i];
                         // Rule results and selection groups are paired by index. Extra results
                         // with no group, and null groups, are skipped.
                         if(groups.Count > i)
@@ -108,7 +108,7 @@ namespace BP.Commands.NewBradeLiaBIMHangers
                             mepElementPool = new MEPElementPool(selectionDocument!, null);
                             // Only the last group's result is returned. A failure in an earlier
                             // group is overwritten by later ones.
-                            result = RunPlacement(s);
+                            result = RunPlacement(ruleResult);
                         }
                     }
 
