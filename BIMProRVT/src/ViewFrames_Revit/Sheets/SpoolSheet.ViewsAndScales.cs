@@ -137,8 +137,8 @@ namespace ViewFrames_Revit.Sheets
                 // A collapsed outline, with min equal to max in both directions, after rescaling
                 // means the view has no visible extent. The earlier outline and the default scale
                 // are put back.
-                if (ScalarMath.IsAlmostEqualTo(sketchableView.View.Outline.Min.U, sketchableView.View.Outline.Max.U, 0.000001) &&
-                    ScalarMath.IsAlmostEqualTo(sketchableView.View.Outline.Min.V, sketchableView.View.Outline.Max.V, 0.000001))
+                if (ScalarMath.IsAlmostEqualTo(sketchableView.View.Outline.Min.U, sketchableView.View.Outline.Max.U, BradeLia.Maths.Constants.DoublePrecision) &&
+                    ScalarMath.IsAlmostEqualTo(sketchableView.View.Outline.Min.V, sketchableView.View.Outline.Max.V, BradeLia.Maths.Constants.DoublePrecision))
                 {
                     sketchableView.View.Outline.Min = initialOutlineMin;
                     sketchableView.View.Outline.Max = initialOutlineMax;
