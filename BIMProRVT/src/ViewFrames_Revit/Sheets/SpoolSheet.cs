@@ -147,7 +147,7 @@ namespace ViewFrames_Revit.Sheets
 				Sheet.Name = (Sheet.SheetNumber = SpoolAssembly.Assembly.Name);
 				// 0.0416666667 ft is half an inch (1/24 ft), passed for both the horizontal and
 				// the vertical margin.
-				ReadTitleblock(Sheet, this, settings.TitleblockMinX, settings.TitleblockMaxX, settings.TitleblockMinY, settings.TitleblockMaxY, 0.0416666667, 0.0416666667, calculateTitleblockOffset(settings));
+				ReadTitleblock(Sheet, this, settings.TitleblockMinX, settings.TitleblockMaxX, settings.TitleblockMinY, settings.TitleblockMaxY, SpoolSheetSettings.SheetCellSize, SpoolSheetSettings.SheetCellSize, calculateTitleblockOffset(settings));
 				ReadLogo(Sheet, this, string.Empty);
 			}
 			catch (Exception e)
@@ -517,7 +517,7 @@ namespace ViewFrames_Revit.Sheets
 			{
 				ReadSheet(assembly, this);
 			}
-			ReadTitleblock(Sheet, this, settings.TitleblockMinX, settings.TitleblockMaxX, settings.TitleblockMinY, settings.TitleblockMaxY, 0.0416666667, 0.0416666667, calculateTitleblockOffset(settings));
+			ReadTitleblock(Sheet, this, settings.TitleblockMinX, settings.TitleblockMaxX, settings.TitleblockMinY, settings.TitleblockMaxY, SpoolSheetSettings.SheetCellSize, SpoolSheetSettings.SheetCellSize, calculateTitleblockOffset(settings));
 			ReadLogo(Sheet, this, string.Empty);
 			// The views are read against the SheetGrid that ReadTitleblock has just set, so this
 			// order must stay.
