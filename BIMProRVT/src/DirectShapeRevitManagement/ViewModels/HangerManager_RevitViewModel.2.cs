@@ -450,29 +450,29 @@ namespace DirectShapeRevitManagement.ViewModels
             // The PDF file name comes from the hanger name with invalid path characters removed,
             // so two hangers whose names differ only by such characters write to the same file and
             // the later one wins.
-            string str1 = FileUtils.RemoveInvalidCharactersFromFileName(hanger.Name);
-            string str2 = Path.Combine(directoryPath, str1);
-            string str3 = str2 + ".pdf";
-            string path = str2 + ".xps";
+            string fileName = FileUtils.RemoveInvalidCharactersFromFileName(hanger.Name);
+            string filePathWithoutExtension = Path.Combine(directoryPath, fileName);
+            string pdfPath = filePathWithoutExtension + ".pdf";
+            string xpsPath = filePathWithoutExtension + ".xps";
             // Any leftover XPS file with the same name is deleted first because the XpsDocument
             // below is opened on an existing path with ReadWrite and would otherwise append to old
             // content.
-            File.Delete(path);
-            HangerReportDlg hangerReportDlg1 = new HangerReportDlg(GenerateReportViewModel(hanger));
-            ((UIElement) hangerReportDlg1).Opacity = 0.0;
-            ((Window) hangerReportDlg1).Show();
-            ((Window) hangerReportDlg1).Close();
-            HangerReportContent control1 = GetControl<HangerReportContent>((FrameworkElement) hangerReportDlg1, "hangerReportContent");
+            File.Delete(xpsPath);
+            HangerReportDlg hangerReportDlg = new HangerReportDlg(GenerateReportViewModel(hanger));
+            ((UIElement) hangerReportDlg).Opacity = 0.0;
+            ((Window) hangerReportDlg).Show();
+            ((Window) hangerReportDlg).Close();
+            HangerReportContent reportContent = GetControl<HangerReportContent>((FrameworkElement) hangerReportDlg, "hangerReportContent");
             // The report content is forced to a fixed width-to-height ratio before it is laid out
             // on a page; 0.6470588235294118 equals 11 / 17.
-            control1.ApplyAspectRatio(0.6470588235294118);
-            Border control2 = GetControl<Border>((FrameworkElement) control1, "hangerReportBorder");
-            FixedPage fixedPage = GetFixedPage(control2);
-            using (XpsDocument xpsDocument = new XpsDocument(path, FileAccess.ReadWrite))
+            reportContent.ApplyAspectRatio(0.6470588235294118);
+            Border reportBorder = GetControl<Border>((FrameworkElement) reportContent, "hangerReportBorder");
+            FixedPage fixedPage = GetFixedPage(reportBorder);
+            using (XpsDocument xpsDocument = new XpsDocument(xpsPath, FileAccess.ReadWrite))
               XpsDocument.CreateXpsDocumentWriter(xpsDocument).Write(fixedPage);
             // The XPS file is only an intermediate step: it is converted to PDF and then deleted.
-            XpsConverter.Convert(path, str3, 0);
-            File.Delete(path);
+            XpsConverter.Convert(xpsPath, pdfPath, 0);
+            File.Delete(xpsPath);
             // Clearing the page children releases the moved report content so it is not still
             // parented when the next hanger is processed.
             fixedPage.Children.Clear();
