@@ -528,9 +528,9 @@ namespace DirectShapeRevitManagement.ViewModels
       if (hangerParameterViewModels == null)
         return;
       // The bill-of-materials tabs come first in the workbook, followed by the per-hanger tabs.
-      IEnumerable<Tab> source1 = _excelExportService.ExportBOMToExcel(hangerParameterViewModels);
-      IEnumerable<Tab> source2 = _excelExportService.ExportHangersToExcel(hangerParameterViewModels);
-      IEnumerable<Tab> tabs = source1.Concat<Tab>(source2);
+      IEnumerable<Tab> bomTabs = _excelExportService.ExportBOMToExcel(hangerParameterViewModels);
+      IEnumerable<Tab> hangerTabs = _excelExportService.ExportHangersToExcel(hangerParameterViewModels);
+      IEnumerable<Tab> tabs = bomTabs.Concat<Tab>(hangerTabs);
       // The filter text shows *.xls but the pattern only matches *.xlsx files.
       string saveFileFilter = "Excel Files (*.xls)|*.xlsx";
       string saveFileTitle = "Specify report.xlsx hanger file name";
