@@ -923,7 +923,7 @@ namespace DirectShapeRevitManagement.ViewModels
 
     private bool hangerMatchFilters(HangerParameter_ViewModel hanger)
     {
-      bool flag = true;
+      bool matchesAll = true;
       ReportHeader reportHeader = hanger.ReportHeader;
       PropertyInfo[] properties = typeof (ReportHeader).GetProperties(BindingFlags.Instance | BindingFlags.Public);
       foreach (KeyValuePair<FilterLineItem, IEnumerable<FilterListItem>> filter in Filters)
@@ -933,18 +933,18 @@ namespace DirectShapeRevitManagement.ViewModels
         // values, are ignored instead of hiding everything.
         if (propertyInfo != null && filter.Value.Any<FilterListItem>())
         {
-          object obj = propertyInfo.GetValue((object) reportHeader);
+          object propertyValue = propertyInfo.GetValue((object) reportHeader);
           // A blank property value matches when the filter includes the null or blank item; this
           // check comes first so that blank values are never compared with Equals.
-          if ((obj == null || propertyInfo.PropertyType == typeof (string) && string.IsNullOrWhiteSpace(obj as string)) && filter.Value.Any<FilterListItem>(filter1 => filter1.Value == null || filter1.Value.GetType() == typeof (string) && string.IsNullOrWhiteSpace(filter1.Value as string)))
+          if ((propertyValue == null || propertyInfo.PropertyType == typeof (string) && string.IsNullOrWhiteSpace(propertyValue as string)) && filter.Value.Any<FilterListItem>(listItem => listItem.Value == null || listItem.Value.GetType() == typeof (string) && string.IsNullOrWhiteSpace(listItem.Value as string)))
             continue;
-          else if (obj != null && obj is bool && filter.Value.All<FilterListItem>(p => p.Value is bool))
-            flag = flag && filter.Value.Any<FilterListItem>((Func<FilterListItem, bool>) (filter1 => (bool) filter1.Value == (bool) obj));
+          else if (propertyValue != null && propertyValue is bool && filter.Value.All<FilterListItem>(p => p.Value is bool))
+            matchesAll = matchesAll && filter.Value.Any<FilterListItem>((Func<FilterListItem, bool>) (listItem => (bool) listItem.Value == (bool) propertyValue));
           else
-            flag = flag && filter.Value.Any<FilterListItem>((Func<FilterListItem, bool>) (filter1 => filter1.Value != null && filter1.Value.Equals(obj)));
+            matchesAll = matchesAll && filter.Value.Any<FilterListItem>((Func<FilterListItem, bool>) (listItem => listItem.Value != null && listItem.Value.Equals(propertyValue)));
         }
       }
-      return flag;
+      return matchesAll;
     }
 
     private bool hangerMatchSearch(HangerParameter_ViewModel parameterViewModel)
