@@ -1049,11 +1049,11 @@ namespace DirectShapeRevitManagement.ViewModels
         ICollection<HangerParameter_ViewModel> viewModels = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>((IEnumerable) SelectedProcessedHangers, commandName);
         // Every hanger equal to a selected one is renamed, so a row that stands for a group
         // renames all members of that group.
-        List<HangerParameter_ViewModel> list1 = _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (x => viewModels.Any<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (y => y.Equals((object) x))))).ToList<HangerParameter_ViewModel>();
-        List<HangerParameter_ViewModel> list2 = new List<HangerParameter_ViewModel>();
-        List<HangerParameter_ViewModel> list3 = HangerNamesCreator.Rename(Doc, list1).ToList<HangerParameter_ViewModel>();
-        list2.AddRange((IEnumerable<HangerParameter_ViewModel>) list3);
-        CalculateQuantity(list2);
+        List<HangerParameter_ViewModel> hangersToRename = _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (x => viewModels.Any<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (y => y.Equals((object) x))))).ToList<HangerParameter_ViewModel>();
+        List<HangerParameter_ViewModel> hangersToRecount = new List<HangerParameter_ViewModel>();
+        List<HangerParameter_ViewModel> renamedHangers = HangerNamesCreator.Rename(Doc, hangersToRename).ToList<HangerParameter_ViewModel>();
+        hangersToRecount.AddRange((IEnumerable<HangerParameter_ViewModel>) renamedHangers);
+        CalculateQuantity(hangersToRecount);
         this.ReselectHangers((IEnumerable<HangerParameter_ViewModel>) parameterViewModelList);
         SelectedProcessedHangers.Clear();
         UpdateHangerView();
