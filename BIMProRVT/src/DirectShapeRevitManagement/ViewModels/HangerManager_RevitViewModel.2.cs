@@ -153,7 +153,7 @@ namespace DirectShapeRevitManagement.ViewModels
     {
       get
       {
-        List<FilterListItem> source = _hangers?.Select((HangerParameter_ViewModel s) => new FilterListItem((object) s.ReportHeader.PackageName, s.PackageName, true)).Distinct()?.ToList<FilterListItem>();
+        List<FilterListItem> source = _hangers?.Select((HangerParameter_ViewModel s) => new FilterListItem(s.ReportHeader.PackageName, s.PackageName, true)).Distinct()?.ToList<FilterListItem>();
         List<FilterListItem> filterListItemList = source;
         if (source == null)
           filterListItemList = new List<FilterListItem>();
@@ -171,7 +171,7 @@ namespace DirectShapeRevitManagement.ViewModels
     {
       get
       {
-        List<FilterListItem> source = _hangers?.Select((HangerParameter_ViewModel s) => new FilterListItem((object) s.ReportHeader.Quantity, true)).Distinct()?.ToList<FilterListItem>();
+        List<FilterListItem> source = _hangers?.Select((HangerParameter_ViewModel s) => new FilterListItem(s.ReportHeader.Quantity, true)).Distinct()?.ToList<FilterListItem>();
         List<FilterListItem> filterListItemList = source;
         if (source == null)
           filterListItemList = new List<FilterListItem>();
@@ -709,7 +709,7 @@ namespace DirectShapeRevitManagement.ViewModels
         {
           // Every entry equal to the modified hanger is flagged, so grouped hangers that share a
           // report all show as needing an update.
-          foreach (HangerParameter_ViewModel hangerParameterViewModel in _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals((object) hanger))))
+          foreach (HangerParameter_ViewModel hangerParameterViewModel in _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals(hanger))))
             hangerParameterViewModel.NeedsUpdate = true;
         }
         // When no listed hanger was affected the previous message and refresh flag are kept as
@@ -728,7 +728,7 @@ namespace DirectShapeRevitManagement.ViewModels
       // Every hanger DirectShape in the whole document is wrapped and compared with Equals, so the
       // count includes the given hanger itself when it is in the document; this walks all
       // DirectShapes on each call.
-      return new FilteredElementCollector(doc).OfClass(typeof (DirectShape)).Cast<DirectShape>().Where<DirectShape>((Func<DirectShape, bool>) (shape => DirectShapeControl.Utils.HangerUtils.IsHanger(shape))).Select<DirectShape, HangerParameter_ViewModel>((Func<DirectShape, HangerParameter_ViewModel>) (shape => HangerParameter_ViewModel.Create(shape, false))).Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals((object) parameterViewModel))).Count<HangerParameter_ViewModel>();
+      return new FilteredElementCollector(doc).OfClass(typeof (DirectShape)).Cast<DirectShape>().Where<DirectShape>((Func<DirectShape, bool>) (shape => DirectShapeControl.Utils.HangerUtils.IsHanger(shape))).Select<DirectShape, HangerParameter_ViewModel>((Func<DirectShape, HangerParameter_ViewModel>) (shape => HangerParameter_ViewModel.Create(shape, false))).Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals(parameterViewModel))).Count<HangerParameter_ViewModel>();
     }
 
     public override void UpdateVisibilityGraphics(IEnumerable<object> hangers = null)
@@ -918,7 +918,7 @@ namespace DirectShapeRevitManagement.ViewModels
     private FilterListItem getStringFilterItem(string propertyValue)
     {
       // Blank or whitespace values all map to one "<Not Set>" item whose value is null.
-      return !string.IsNullOrWhiteSpace(propertyValue) ? new FilterListItem((object) propertyValue, true) : new FilterListItem((object) null, "<Not Set>", true);
+      return !string.IsNullOrWhiteSpace(propertyValue) ? new FilterListItem(propertyValue, true) : new FilterListItem(null, "<Not Set>", true);
     }
 
     private bool hangerMatchFilters(HangerParameter_ViewModel hanger)
@@ -933,7 +933,7 @@ namespace DirectShapeRevitManagement.ViewModels
         // values, are ignored instead of hiding everything.
         if (propertyInfo != null && filter.Value.Any<FilterListItem>())
         {
-          object propertyValue = propertyInfo.GetValue((object) reportHeader);
+          object propertyValue = propertyInfo.GetValue(reportHeader);
           // A blank property value matches when the filter includes the null or blank item; this
           // check comes first so that blank values are never compared with Equals.
           if ((propertyValue == null || propertyInfo.PropertyType == typeof (string) && string.IsNullOrWhiteSpace(propertyValue as string)) && filter.Value.Any<FilterListItem>(listItem => listItem.Value == null || listItem.Value.GetType() == typeof (string) && string.IsNullOrWhiteSpace(listItem.Value as string)))
@@ -985,7 +985,7 @@ namespace DirectShapeRevitManagement.ViewModels
       {
         // The collection view is created once and then reused; the default sort is the name-style
         // literal and numeric comparison.
-        this._hangerView = CollectionViewSource.GetDefaultView((object) this._hangers);
+        this._hangerView = CollectionViewSource.GetDefaultView(this._hangers);
         HangerView.CustomSort = (IComparer) new DirectShapeManagement.Comparers.LiteralNumericalComparer(ListSortDirection.Ascending);
         HangerView.Filter = new Predicate<object>(DistinctFilter);
         // The saved grouping is applied to the new view, as the Group by Package box shows it.
@@ -1018,7 +1018,7 @@ namespace DirectShapeRevitManagement.ViewModels
       return hanger.ReportHeader.Quantity == 1 ? (IEnumerable<HangerParameter_ViewModel>) new List<HangerParameter_ViewModel>()
       {
         hanger
-      } : _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals((object) hanger)));
+      } : _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals(hanger)));
     }
 
     private void ReselectHangers(IEnumerable<ElementId> hangerIds)
@@ -1049,7 +1049,7 @@ namespace DirectShapeRevitManagement.ViewModels
         ICollection<HangerParameter_ViewModel> viewModels = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>((IEnumerable) SelectedProcessedHangers, commandName);
         // Every hanger equal to a selected one is renamed, so a row that stands for a group
         // renames all members of that group.
-        List<HangerParameter_ViewModel> hangersToRename = _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (x => viewModels.Any<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (y => y.Equals((object) x))))).ToList<HangerParameter_ViewModel>();
+        List<HangerParameter_ViewModel> hangersToRename = _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (x => viewModels.Any<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (y => y.Equals(x))))).ToList<HangerParameter_ViewModel>();
         List<HangerParameter_ViewModel> hangersToRecount = new List<HangerParameter_ViewModel>();
         List<HangerParameter_ViewModel> renamedHangers = HangerNamesCreator.Rename(Doc, hangersToRename).ToList<HangerParameter_ViewModel>();
         hangersToRecount.AddRange((IEnumerable<HangerParameter_ViewModel>) renamedHangers);
@@ -1059,7 +1059,7 @@ namespace DirectShapeRevitManagement.ViewModels
         UpdateHangerView();
         // The pane (HangerManagerDlgDockable) subscribes to OnSelectAllTriggered; with no
         // subscriber this would throw, and the catch below would report a failed rename.
-        this.OnSelectAllTriggered((object) this, new EventArgs());
+        this.OnSelectAllTriggered(this, new EventArgs());
       }
       catch (Exception ex)
       {
@@ -1133,7 +1133,7 @@ namespace DirectShapeRevitManagement.ViewModels
         {
           // Each hanger is placed in edit mode before its package fields change, so the collection
           // view accepts the changes when CommitEdit runs after the transaction.
-          editableCollectionView.EditItem((object) hangerParameterViewModel);
+          editableCollectionView.EditItem(hangerParameterViewModel);
           // Updated hangers are deselected here.
           hangerParameterViewModel.Selected = false;
           hangerParameterViewModel.ReportHeader.PackageName = package.PackageName;
