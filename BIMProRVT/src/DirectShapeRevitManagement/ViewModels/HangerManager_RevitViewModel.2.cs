@@ -157,7 +157,7 @@ namespace DirectShapeRevitManagement.ViewModels
         List<FilterListItem> filterListItemList = source;
         if (source == null)
           filterListItemList = new List<FilterListItem>();
-        return new ListCollectionView((IList) filterListItemList)
+        return new ListCollectionView(filterListItemList)
         {
           SortDescriptions = {
             new SortDescription("IsValid", ListSortDirection.Descending),
@@ -175,7 +175,7 @@ namespace DirectShapeRevitManagement.ViewModels
         List<FilterListItem> filterListItemList = source;
         if (source == null)
           filterListItemList = new List<FilterListItem>();
-        return new ListCollectionView((IList) filterListItemList)
+        return new ListCollectionView(filterListItemList)
         {
           SortDescriptions = {
             new SortDescription("IsValid", ListSortDirection.Descending),
@@ -193,7 +193,7 @@ namespace DirectShapeRevitManagement.ViewModels
         List<FilterListItem> filterListItemList = source;
         if (source == null)
           filterListItemList = new List<FilterListItem>();
-        return new ListCollectionView((IList) filterListItemList)
+        return new ListCollectionView(filterListItemList)
         {
           SortDescriptions = {
             new SortDescription("IsValid", ListSortDirection.Descending),
@@ -211,7 +211,7 @@ namespace DirectShapeRevitManagement.ViewModels
         List<FilterListItem> filterListItemList = source;
         if (source == null)
           filterListItemList = new List<FilterListItem>();
-        return new ListCollectionView((IList) filterListItemList)
+        return new ListCollectionView(filterListItemList)
         {
           SortDescriptions = {
             new SortDescription("IsValid", ListSortDirection.Descending),
@@ -229,7 +229,7 @@ namespace DirectShapeRevitManagement.ViewModels
         List<FilterListItem> filterListItemList = source;
         if (source == null)
           filterListItemList = new List<FilterListItem>();
-        return new ListCollectionView((IList) filterListItemList)
+        return new ListCollectionView(filterListItemList)
         {
           SortDescriptions = {
             new SortDescription("IsValid", ListSortDirection.Descending),
@@ -247,7 +247,7 @@ namespace DirectShapeRevitManagement.ViewModels
         List<FilterListItem> filterListItemList = source;
         if (source == null)
           filterListItemList = new List<FilterListItem>();
-        return new ListCollectionView((IList) filterListItemList)
+        return new ListCollectionView(filterListItemList)
         {
           SortDescriptions = {
             new SortDescription("IsValid", ListSortDirection.Descending),
