@@ -366,14 +366,14 @@ namespace DirectShapeRevitManagement.ViewModels
     {
       Selection selection = UIDoc?.Selection;
       ElementsSource hangersSource = HangersSource;
-      List<ElementId> list = ((IEnumerable<ElementId>) selection.GetElementIds()).ToList<ElementId>();
+      List<ElementId> previousSelectionIds = ((IEnumerable<ElementId>) selection.GetElementIds()).ToList<ElementId>();
       try
       {
         Reset();
         selection.SetElementIds((ICollection<ElementId>) new List<ElementId>());
-        IList<Reference> source = selection.PickObjects(ObjectType.Element, (ISelectionFilter) HangerFilter.GetInstance(false, DirectShapeControl.Model.Enums.HangerAssignmentTypes.MUlTIPLE), "Select hangers and click Finish.");
-        if (source.Any())
-          selection.SetElementIds((ICollection<ElementId>) source.Select((Reference s) => s.ElementId).ToList<ElementId>());
+        IList<Reference> pickedReferences = selection.PickObjects(ObjectType.Element, (ISelectionFilter) HangerFilter.GetInstance(false, DirectShapeControl.Model.Enums.HangerAssignmentTypes.MUlTIPLE), "Select hangers and click Finish.");
+        if (pickedReferences.Any())
+          selection.SetElementIds((ICollection<ElementId>) pickedReferences.Select((Reference s) => s.ElementId).ToList<ElementId>());
         HangersSource = ElementsSource.Selection;
         if (HangersSource != hangersSource)
           return;
@@ -381,7 +381,7 @@ namespace DirectShapeRevitManagement.ViewModels
       }
       catch (Exception)
       {
-        selection.SetElementIds((ICollection<ElementId>) list);
+        selection.SetElementIds((ICollection<ElementId>) previousSelectionIds);
         HangersSource = hangersSource;
       }
     }
