@@ -621,9 +621,9 @@ namespace DirectShapeRevitManagement.ViewModels
         return;
       // Only ids that are actually present in the active view are passed to ShowElements, so
       // hidden or off-view hangers do not make it fail.
-      List<ElementId> source = new FilteredElementCollector(UIDoc.Document, UIDoc.ActiveView.Id).ToElementIds().Where<ElementId>(new System.Func<ElementId, bool>(elementIds.Contains)).ToList<ElementId>();
+      List<ElementId> idsInActiveView = new FilteredElementCollector(UIDoc.Document, UIDoc.ActiveView.Id).ToElementIds().Where<ElementId>(new System.Func<ElementId, bool>(elementIds.Contains)).ToList<ElementId>();
       UpdateVisibilityGraphics((IEnumerable<HangerParameter_ViewModel>) null);
-      UIDoc.ShowElements_Safe(source);
+      UIDoc.ShowElements_Safe(idsInActiveView);
     }
 
     public override void UpdateVisibilityGraphics(IEnumerable<HangerParameter_ViewModel> hangers = null)
@@ -704,8 +704,8 @@ namespace DirectShapeRevitManagement.ViewModels
       {
         // Only hangers that are listed in the panel are marked; elements not shown here leave the
         // message unchanged.
-        List<HangerParameter_ViewModel> list = _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => elementIds.Contains(h.DirectShape.Id))).ToList<HangerParameter_ViewModel>();
-        foreach (HangerParameter_ViewModel hanger in list)
+        List<HangerParameter_ViewModel> affectedHangers = _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => elementIds.Contains(h.DirectShape.Id))).ToList<HangerParameter_ViewModel>();
+        foreach (HangerParameter_ViewModel hanger in affectedHangers)
         {
           // Every entry equal to the modified hanger is flagged, so grouped hangers that share a
           // report all show as needing an update.
@@ -714,7 +714,7 @@ namespace DirectShapeRevitManagement.ViewModels
         }
         // When no listed hanger was affected the previous message and refresh flag are kept as
         // they are.
-        if (!list.Any())
+        if (!affectedHangers.Any())
           return;
         WindowStateMessage = "Some hangers were modified, please press \"Refresh\" button.";
         WindowNeedsRefresh = true;
