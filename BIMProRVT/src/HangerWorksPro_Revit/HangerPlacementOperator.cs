@@ -411,7 +411,7 @@ namespace HangerWorksPro_Revit
             List<HangerSizingResult<HangerSizable_Revit>> hangers)
         {
             NameGenerator_Settings namingSettings = rule.NameGenerator;
-            int num = namingSettings.StartingNumber;
+            int hangerNumber = namingSettings.StartingNumber;
             foreach (var hanger in hangers)
             {
                 var supportSizable = hanger?.SupportedStraights?.FirstOrDefault()?.Element_MEP;
@@ -425,9 +425,9 @@ namespace HangerWorksPro_Revit
                     // StartingNumber 5 with three hangers gives 5, 6 and 7. With NumberOfDigits 3
                     // the last is padded to "007".
                     if (namingSettings.AutoIncrement && hanger != hangers.First())
-                        num++;
+                        hangerNumber++;
 
-                    var newHangerName = hangerBaseName + num.ToString("D" + namingSettings.NumberOfDigits);
+                    var newHangerName = hangerBaseName + hangerNumber.ToString("D" + namingSettings.NumberOfDigits);
                     setHangerName(hanger.HangerSizable.Hanger, newHangerName);
 
                 }
@@ -436,7 +436,7 @@ namespace HangerWorksPro_Revit
             // The next free number is written back into the rule settings, so a later placement
             // continues the sequence. Following the example above, it continues at 8.
             if (namingSettings.AutoIncrement)
-                namingSettings.StartingNumber = num + 1;
+                namingSettings.StartingNumber = hangerNumber + 1;
         }
 
         private List<IHangerRun> getHangerRuns(List<HangerSpaceable_Revit> hangerSpaceables, HangerRule_Settings rule)
