@@ -21,11 +21,11 @@ internal abstract class RodSizable_Base
 	/// </summary>
 	internal global::System.ValueTuple<global::Autodesk.Revit.DB.Element, double> GetNearestStructureInDirection(global::System.Collections.Generic.ICollection<global::Autodesk.Revit.DB.ElementId> validStructures, global::Autodesk.Revit.DB.Document doc, global::BradeLia.Maths.Units.Length distanceToSearch = null)
 	{
-		double num = ((distanceToSearch == null) ? 50.0 : distanceToSearch[LengthUnits.DecimalFeet]);
-		XYZ arg = new XYZ(1.0, 1.0, 0.0);
+		double searchDistance = ((distanceToSearch == null) ? 50.0 : distanceToSearch[LengthUnits.DecimalFeet]);
+		XYZ xyDirection = new XYZ(1.0, 1.0, 0.0);
 		// The far corner is nudged in X and Y so the search outline is not flat when Direction is
 		// vertical.
-		XYZ point = RodAttachmentIntersection + arg * 0.0026041666666666665 + Direction * num;
+		XYZ point = RodAttachmentIntersection + xyDirection * 0.0026041666666666665 + Direction * searchDistance;
 		System.Collections.Generic.IList<Element> list = new FilteredElementCollector(doc, validStructures).WherePasses(new BoundingBoxIntersectsFilter(new Outline(RodAttachmentIntersection, point))).ToElements();
 		// If no bounding box is hit, the nearest level above is used instead, measured by
 		// elevation difference only. If no level lies above, the result is the default tuple with
