@@ -145,8 +145,8 @@ internal class HangerSizable_Family : HangerSizable_Revit
 	{
 		if (!(MB_FlipStrut?.GetParameterValue() as bool?).GetValueOrDefault())
 		{
-			float num = (float)(MB_StrutHeight?.GetParameterValue() as double? ?? 0.0);
-			newOrigin -= global::System.Numerics.Vector3.UnitZ * num;
+			float strutHeight = (float)(MB_StrutHeight?.GetParameterValue() as double? ?? 0.0);
+			newOrigin -= global::System.Numerics.Vector3.UnitZ * strutHeight;
 		}
 		global::System.Numerics.Vector3 vector = newOrigin - StartingPosition;
 		// The move is skipped when the offset is almost zero, so an unchanged hanger gets no
