@@ -85,14 +85,14 @@ namespace HangerWorksPro.HangerSizing
             {
                 var connectors = ele.connectors;
                 var orgConnector = connectors[0];
-                var direction3 = VectorFunctions.Normalize(connectors[0].Origin - connectors[1].Origin);
+                var axialDirection = VectorFunctions.Normalize(connectors[0].Origin - connectors[1].Origin);
 
                 // Each element contributes one point offset along the direction and one against
                 // it, measured from its first connector.
                 Vector3 point1 = getOuterPoint(ele.element, orgConnector.Origin, direction, option, IncludeInsulation);
                 Vector3 point2 = getOuterPoint(ele.element, orgConnector.Origin, VectorFunctions.Negate(direction), option, IncludeInsulation);
-                outerPoints.Add((point1, direction3));
-                outerPoints.Add((point2, direction3));
+                outerPoints.Add((point1, axialDirection));
+                outerPoints.Add((point2, axialDirection));
             }
             var sorted = VectorSorting.SortInDirection(outerPoints, direction, x => x.outerPointOne);
             return new List<(Vector3, Vector3)>() { sorted.FirstOrDefault(), sorted.LastOrDefault() };
