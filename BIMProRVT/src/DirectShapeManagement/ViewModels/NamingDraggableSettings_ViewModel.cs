@@ -154,9 +154,9 @@ namespace DirectShapeManagement.ViewModels
             MouseButtonEventHandler handler = null;
             handler = (s, args) =>
             {
-                var temp = args.OriginalSource as FrameworkElement;
+                var clickedElement = args.OriginalSource as FrameworkElement;
 
-                if (!string.Equals((temp.DataContext as DraggableSetting)?.SettingName, element.SettingName))
+                if (!string.Equals((clickedElement.DataContext as DraggableSetting)?.SettingName, element.SettingName))
                 {
                     this.FinalUpdateExisting(element);
                     window.PreviewMouseLeftButtonDown -= handler;
