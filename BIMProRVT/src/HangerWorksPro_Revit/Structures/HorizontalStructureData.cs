@@ -77,12 +77,12 @@ namespace HangerWorksPro_Revit.Structures
         /// </summary>
         internal static HorizontalStructureData Create(List<Element> elements, View view)
         {
-            var res = GetAnchorPlacementStructures(elements, view);
+            var structures = GetAnchorPlacementStructures(elements, view);
 
-            if (!(res?.Count > 0))
+            if (!(structures?.Count > 0))
                 return null;
 
-            return new HorizontalStructureData(res, view);
+            return new HorizontalStructureData(structures, view);
         }
 
         private static List<Element> GetAnchorPlacementStructures(IEnumerable<Element> selectedElements, View view)
