@@ -43,8 +43,7 @@ namespace HangerWorksPro_Revit.FabPartHangerUpdating
 
         private List<FabPartRod> getRods()
         {
-            var rods = Element?.GetSupports();
-            return rods;
+            return Element?.GetSupports();
         }
 
         internal static FabPartHanger TryCreate(ElementId elementId, ElementDataPool elementDataPool)
@@ -68,8 +67,7 @@ namespace HangerWorksPro_Revit.FabPartHangerUpdating
             var itemDataSet = elementDataPool.GetElementDataSet(fabPart);
             if (itemDataSet == null) { return null; }
 
-            var returnVal = new FabPartHanger(fabPart, itemDataSet);
-            return returnVal;
+            return new FabPartHanger(fabPart, itemDataSet);
         }
     }
 }
