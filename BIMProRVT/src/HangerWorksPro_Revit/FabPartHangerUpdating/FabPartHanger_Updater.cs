@@ -82,8 +82,7 @@ namespace HangerWorksPro_Revit.FabPartHangerUpdating
             ICollection<ElementId> modified,
             ICollection<ElementId> deleted)
         {
-            var returnVal = (added.Count > 0 || deleted.Count > 0 || modified.Count > 0);
-            return returnVal;
+            return (added.Count > 0 || deleted.Count > 0 || modified.Count > 0);
         }
 
         void IUpdater.Execute(UpdaterData data)
