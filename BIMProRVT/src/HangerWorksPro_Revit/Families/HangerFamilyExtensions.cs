@@ -47,12 +47,11 @@ namespace HangerWorksPro_Revit.Families
             // Returns an empty list when T is not in the content list or its symbol is missing.
             if (item?.FamilySymbol == null) return new List<Autodesk.Revit.DB.FamilyInstance>();
             var fiFilter = new FamilyInstanceFilter(doc, item.FamilySymbol.Id);
-            var returnVal = new FilteredElementCollector(doc, selectedIds)
+            return new FilteredElementCollector(doc, selectedIds)
                 .OfCategory(BuiltInCategory.OST_GenericModel)
                 .WherePasses(fiFilter)
                 .ToElementIds()
                 .Where(x => x.IsValid()).Select(x => doc.GetElement(x) as Autodesk.Revit.DB.FamilyInstance).ToList();
-            return returnVal;
         }
 
         /// <summary>
