@@ -14,8 +14,7 @@ namespace DirectShapeUI.ViewModel.Utils
         /// </summary>
         public static IEnumerable<DefaultItem> ToDefaultItems<TEnum>(this IEnumerable<TEnum> items) where TEnum : Enum
         {
-            var result = items.Select(c => new DefaultItem(EnumExtensions.GetDescription(c), c));
-            return result;
+            return items.Select(c => new DefaultItem(EnumExtensions.GetDescription(c), c));
         }
     }
 }
