@@ -890,9 +890,7 @@ namespace MelleVik.Common
         public static Parameter LookupParameterAssert(Element element, string parameterName, bool wantProjectParameter = false)
         {
             //Look for the parameter and use it if present.
-            var p = LookupParameter(element, parameterName, wantProjectParameter);
-
-            return p;
+            return LookupParameter(element, parameterName, wantProjectParameter);
         }
 
 
