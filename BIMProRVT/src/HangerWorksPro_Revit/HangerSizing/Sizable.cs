@@ -119,22 +119,22 @@ internal class HangerSizable_Family : HangerSizable_Revit
 		}
 		// The diameters of all rods are summed, and half of that total is added below. With no
 		// rods this adds zero.
-		global::BradeLia.Maths.Units.Length length = ((RodSizables.Count == 0) ? global::BradeLia.Maths.Units.Length.Zero : global::System.Linq.Enumerable.Aggregate(RodSizables.Select((RodSizable_Base x) => x.GetRodDiameter()), (global::BradeLia.Maths.Units.Length x, global::BradeLia.Maths.Units.Length y) => x + y));
-		global::BradeLia.Maths.Units.Length length2 = spanLength + cutSettings.RodOffsetFromElementLength * 2.0 + cutSettings.AttachmentExtensionLength * 2.0 + length / 2.0;
+		global::BradeLia.Maths.Units.Length totalRodDiameter = ((RodSizables.Count == 0) ? global::BradeLia.Maths.Units.Length.Zero : global::System.Linq.Enumerable.Aggregate(RodSizables.Select((RodSizable_Base x) => x.GetRodDiameter()), (global::BradeLia.Maths.Units.Length x, global::BradeLia.Maths.Units.Length y) => x + y));
+		global::BradeLia.Maths.Units.Length rawCutLength = spanLength + cutSettings.RodOffsetFromElementLength * 2.0 + cutSettings.AttachmentExtensionLength * 2.0 + totalRodDiameter / 2.0;
 		// The excess is zero when rounding is off or the rounding length is not positive. Abs
 		// keeps it non-negative.
-		global::BradeLia.Maths.Units.Length value = new global::BradeLia.Maths.Units.Length(global::System.Math.Abs((((globalSettings.RoundAttachmentLength && globalSettings.AttachmentRoundingLength > global::BradeLia.Maths.Units.Length.Zero) ? length2.RoundTo_Ceiling<Length, LengthUnits>(globalSettings.AttachmentRoundingLength) : length2) - length2)[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]), LengthUnits.DecimalFeet);
+		global::BradeLia.Maths.Units.Length roundingExcess = new global::BradeLia.Maths.Units.Length(global::System.Math.Abs((((globalSettings.RoundAttachmentLength && globalSettings.AttachmentRoundingLength > global::BradeLia.Maths.Units.Length.Zero) ? rawCutLength.RoundTo_Ceiling<Length, LengthUnits>(globalSettings.AttachmentRoundingLength) : rawCutLength) - rawCutLength)[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]), LengthUnits.DecimalFeet);
 
-		global::BradeLia.Maths.Units.Length length3 = spanLength + cutSettings.RodOffsetFromElementLength * 2.0 + length / 2.0 + value;
+		global::BradeLia.Maths.Units.Length spanBetweenRods = spanLength + cutSettings.RodOffsetFromElementLength * 2.0 + totalRodDiameter / 2.0 + roundingExcess;
 		global::Autodesk.Revit.DB.Parameter mB_StrutSpanBetweenRods = MB_StrutSpanBetweenRods;
 		if (mB_StrutSpanBetweenRods != null)
 		{
-			mB_StrutSpanBetweenRods.SetParameterValue(length3[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]);
+			mB_StrutSpanBetweenRods.SetParameterValue(spanBetweenRods[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]);
 		}
 		global::Autodesk.Revit.DB.Parameter mB_CutLength = MB_CutLength;
 		// The cut length is the rod span plus an extension at both ends, matching the full rounded
 		// length.
-		mB_CutLength?.SetParameterValue((length3 + cutSettings.AttachmentExtensionLength * 2.0)[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]);
+		mB_CutLength?.SetParameterValue((spanBetweenRods + cutSettings.AttachmentExtensionLength * 2.0)[global::BradeLia.Maths.Units.LengthUnits.DecimalFeet]);
 	}
 
 	/// <summary>
