@@ -82,7 +82,7 @@ namespace DirectShapeParameters
                 return false;
             // A null ReportViewModel on this side always compares unequal, even when both sides
             // are null.
-            return base.Equals(obj, includeName) && ReportViewModel?.Equals((object)state.ReportViewModel) == true;
+            return base.Equals(obj, includeName) && ReportViewModel?.Equals(state.ReportViewModel) == true;
         }
 
         public override int GetHashCode() => GetHashCode(true);

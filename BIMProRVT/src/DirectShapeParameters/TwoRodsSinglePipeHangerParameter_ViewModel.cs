@@ -73,7 +73,7 @@ namespace DirectShapeParameters
                 return false;
             // Same rule as the strap variant: a null ReportViewModel on this side never compares
             // equal.
-            return base.Equals(obj, includeName) && this.ReportViewModel?.Equals((object)state.ReportViewModel) == true;
+            return base.Equals(obj, includeName) && this.ReportViewModel?.Equals(state.ReportViewModel) == true;
         }
 
         public override int GetHashCode(bool includeName)
