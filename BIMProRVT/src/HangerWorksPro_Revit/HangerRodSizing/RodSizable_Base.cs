@@ -26,11 +26,11 @@ internal abstract class RodSizable_Base
 		// The far corner is nudged in X and Y so the search outline is not flat when Direction is
 		// vertical.
 		XYZ point = RodAttachmentIntersection + xyDirection * 0.0026041666666666665 + Direction * searchDistance;
-		System.Collections.Generic.IList<Element> list = new FilteredElementCollector(doc, validStructures).WherePasses(new BoundingBoxIntersectsFilter(new Outline(RodAttachmentIntersection, point))).ToElements();
+		System.Collections.Generic.IList<Element> structuresHit = new FilteredElementCollector(doc, validStructures).WherePasses(new BoundingBoxIntersectsFilter(new Outline(RodAttachmentIntersection, point))).ToElements();
 		// If no bounding box is hit, the nearest level above is used instead, measured by
 		// elevation difference only. If no level lies above, the result is the default tuple with
 		// a null element and zero distance.
-		if (list.Count == 0)
+		if (structuresHit.Count == 0)
 		{
 			global::System.ValueTuple<global::Autodesk.Revit.DB.Level, double> nearestLevel = (from x in new FilteredElementCollector(doc, validStructures).OfCategory(global::Autodesk.Revit.DB.BuiltInCategory.OST_Levels).OfType<Level>()
 				select new global::System.ValueTuple<global::Autodesk.Revit.DB.Level, double>(x, x.Elevation - RodAttachmentIntersection.Z) into x
@@ -40,7 +40,7 @@ internal abstract class RodSizable_Base
 			return new global::System.ValueTuple<global::Autodesk.Revit.DB.Element, double>(nearestLevel.Item1, nearestLevel.Item2);
 		}
 		// The closest hit comes first by signed distance to each box's minimum corner.
-		return (from x in list
+		return (from x in structuresHit
 			select new global::System.ValueTuple<global::Autodesk.Revit.DB.Element, double>(x, getDistanceToStructure(x)) into x
 			orderby x.Item2
 			select x).FirstOrDefault();
