@@ -632,14 +632,14 @@ namespace HangerWorksPro_Revit
             ICollection<ElementId> validStructureIds)
         {
             if (validStructureIds.Count == 0) return;
-            foreach (var valueTuple in rodSizables.Select(x =>
+            foreach (var rodAndNearestStructure in rodSizables.Select(x =>
                          (x, x.GetNearestStructureInDirection(
                              validStructureIds, Doc)))
                          .Where(x => x.Item2.Item2 != 0))
             {
-                var structure = valueTuple.Item2.Item1;
-                var vert_adjusted_distance = valueTuple.Item2.Item2;
-                valueTuple.Item1.SetRodLengthAndData(structure, vert_adjusted_distance);
+                var structure = rodAndNearestStructure.Item2.Item1;
+                var vert_adjusted_distance = rodAndNearestStructure.Item2.Item2;
+                rodAndNearestStructure.Item1.SetRodLengthAndData(structure, vert_adjusted_distance);
             }
         }
 
