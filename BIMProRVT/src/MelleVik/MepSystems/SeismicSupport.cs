@@ -88,9 +88,9 @@ namespace MelleVik.MepSystems
             Hanger = hangerAttachment;
             IsCableSupport = isCableSupport;
 
-            Parameter param2 = ParameterHelper.LookupParameterAssert(element, ParameterName.Locked); 
+            Parameter lockedParameter = ParameterHelper.LookupParameterAssert(element, ParameterName.Locked); 
             // The Locked parameter is an integer flag; only exactly 1 counts as locked.
-            IsLocked = param2.AsInteger().Equals(1) ? true : false;
+            IsLocked = lockedParameter.AsInteger().Equals(1) ? true : false;
             Location = XYZ.Zero;
             LocationPoint loc = element.Location as LocationPoint;
             if (loc != null)
@@ -100,8 +100,8 @@ namespace MelleVik.MepSystems
             TierID = tierID;
             SupportType = type;
             UniqueId = element.UniqueId;
-            Parameter param3 = ParameterHelper.LookupParameterAssert(element, ParameterName.VerticalSupportAngle); 
-            VerticalSupportAngle = param3.AsDouble();
+            Parameter verticalSupportAngleParameter = ParameterHelper.LookupParameterAssert(element, ParameterName.VerticalSupportAngle); 
+            VerticalSupportAngle = verticalSupportAngleParameter.AsDouble();
         }
 
         /// <summary>
@@ -139,13 +139,13 @@ namespace MelleVik.MepSystems
             }
             Hanger = hangerAttachment;
 
-            Parameter param2 = ParameterHelper.LookupParameterAssert(element, ParameterName.Support1Compression);
+            Parameter compressionParameter = ParameterHelper.LookupParameterAssert(element, ParameterName.Support1Compression);
             // A support with zero compression capacity is treated as a cable; any other value
             // marks a strut.
-            IsCableSupport = param2.AsDouble().Equals(0);
+            IsCableSupport = compressionParameter.AsDouble().Equals(0);
 
-            Parameter param3 = ParameterHelper.LookupParameterAssert(element, ParameterName.Locked); 
-            IsLocked = param3.AsInteger().Equals(1) ? true : false;
+            Parameter lockedParameter = ParameterHelper.LookupParameterAssert(element, ParameterName.Locked); 
+            IsLocked = lockedParameter.AsInteger().Equals(1) ? true : false;
             Location = XYZ.Zero;
             LocationPoint loc = element.Location as LocationPoint;
             if (loc != null)
@@ -256,8 +256,8 @@ namespace MelleVik.MepSystems
             }
 
             UniqueId = element.UniqueId;
-            Parameter param4 = ParameterHelper.LookupParameterAssert(element, ParameterName.VerticalSupportAngle); 
-            VerticalSupportAngle = param4.AsDouble();
+            Parameter verticalSupportAngleParameter = ParameterHelper.LookupParameterAssert(element, ParameterName.VerticalSupportAngle); 
+            VerticalSupportAngle = verticalSupportAngleParameter.AsDouble();
         }
 
         /// <summary>
@@ -277,8 +277,8 @@ namespace MelleVik.MepSystems
                 Direction = fam.GetTransform().BasisY;
             }
 
-            Parameter param2 = ParameterHelper.LookupParameterAssert(element, ParameterName.Locked); 
-            IsLocked = param2.AsInteger().Equals(1) ? true : false;
+            Parameter lockedParameter = ParameterHelper.LookupParameterAssert(element, ParameterName.Locked); 
+            IsLocked = lockedParameter.AsInteger().Equals(1) ? true : false;
             Location = XYZ.Zero;
             LocationPoint loc = element.Location as LocationPoint;
             if (loc != null)
