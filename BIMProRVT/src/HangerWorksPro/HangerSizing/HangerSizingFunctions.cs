@@ -41,8 +41,8 @@ namespace HangerWorksPro.HangerSizing
             // the span math needs both ends.
             var elementConnectors = straights.Select(x => (element: x, connectors: Connectors.GetOuterConnectorsInDirection(x.Element_MEP, direction))).Where(x => x.connectors.Count == 2);
             List<(IElementSizable element, List<IConnector> connectors)> intersectingElements = elementConnectors.Where(x => LogicalFunctions.IsBetweenPoints(hanger.StartingPosition, x.connectors[0].Origin, x.connectors[1].Origin, 0.0225 / 8.64)).ToList();
-            var i = getHangerSizes(hanger.StartingPosition, direction, intersectingElements, includeInsulation);
-            return new HangerSizingResult<T>(hanger, intersectingElements.Select(x => x.element).ToList(), i.ElementSpanLength, i.NewOrigin);
+            var sizes = getHangerSizes(hanger.StartingPosition, direction, intersectingElements, includeInsulation);
+            return new HangerSizingResult<T>(hanger, intersectingElements.Select(x => x.element).ToList(), sizes.ElementSpanLength, sizes.NewOrigin);
         }
         /// <summary>
         /// Span is measured across the run in plan; the new origin is centred across the width and
