@@ -70,9 +70,9 @@ namespace HangerWorksPro.HangerSizing
 
             // Z comes from the first height point, which is the lowest after sorting along +Z, so
             // the hanger sits at the underside.
-            Vector3 newOrigin1 = new Vector3(newOrgin.X, newOrgin.Y, translatedHeightPoints.FirstOrDefault().Z);
+            Vector3 undersideOrigin = new Vector3(newOrgin.X, newOrgin.Y, translatedHeightPoints.FirstOrDefault().Z);
 
-            return (new Length(newSpan, LengthUnits.DecimalFeet), newOrigin1);
+            return (new Length(newSpan, LengthUnits.DecimalFeet), undersideOrigin);
         }
         /// <summary>
         /// Returns only the two extremes, first and last along the direction, each paired with its
