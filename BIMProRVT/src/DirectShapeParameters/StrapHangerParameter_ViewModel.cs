@@ -90,13 +90,13 @@ namespace DirectShapeParameters
         public override int GetHashCode(bool includeName)
         {
             int hashCode = 19;
-            int? nullable1 = new int?(base.GetHashCode(includeName));
-            int? hashCode1 = ReportViewModel?.GetHashCode();
+            int? baseHash = new int?(base.GetHashCode(includeName));
+            int? reportHash = ReportViewModel?.GetHashCode();
             // When ReportViewModel is null, the whole hash becomes null and falls to 0 below,
             // dropping the base hash too.
-            int? nullable2 = hashCode1.HasValue ? new int?(hashCode * 23 + hashCode1.GetValueOrDefault()) : new int?();
-            int? nullable3 = nullable2.HasValue ? new int?(nullable1.GetValueOrDefault() ^ nullable2.GetValueOrDefault()) : new int?();
-            int? nullable4 = nullable3;
+            int? reportPart = reportHash.HasValue ? new int?(hashCode * 23 + reportHash.GetValueOrDefault()) : new int?();
+            int? combinedHash = reportPart.HasValue ? new int?(baseHash.GetValueOrDefault() ^ reportPart.GetValueOrDefault()) : new int?();
+            int? nullable4 = combinedHash;
             return nullable4.GetValueOrDefault();
         }
 

@@ -79,12 +79,12 @@ namespace DirectShapeParameters
         public override int GetHashCode(bool includeName)
         {
             int hashCode = 19;
-            int? nullable1 = new int?(base.GetHashCode(includeName));
-            int? hashCode1 = ReportViewModel?.GetHashCode();
+            int? baseHash = new int?(base.GetHashCode(includeName));
+            int? reportHash = ReportViewModel?.GetHashCode();
             // A null report hash makes the result 0 whatever the base hash is.
-            int? nullable2 = hashCode1.HasValue ? new int?(hashCode * 23 + hashCode1.GetValueOrDefault()) : new int?();
-            int? nullable3 = nullable2.HasValue ? new int?(nullable1.GetValueOrDefault() ^ nullable2.GetValueOrDefault()) : new int?();
-            int? nullable4 = nullable3;
+            int? reportPart = reportHash.HasValue ? new int?(hashCode * 23 + reportHash.GetValueOrDefault()) : new int?();
+            int? combinedHash = reportPart.HasValue ? new int?(baseHash.GetValueOrDefault() ^ reportPart.GetValueOrDefault()) : new int?();
+            int? nullable4 = combinedHash;
             return nullable4.GetValueOrDefault();
         }
 
