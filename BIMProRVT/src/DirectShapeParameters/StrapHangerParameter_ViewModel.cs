@@ -96,8 +96,7 @@ namespace DirectShapeParameters
             // dropping the base hash too.
             int? reportPart = reportHash.HasValue ? new int?(hashCode * 23 + reportHash.GetValueOrDefault()) : new int?();
             int? combinedHash = reportPart.HasValue ? new int?(baseHash.GetValueOrDefault() ^ reportPart.GetValueOrDefault()) : new int?();
-            int? nullable4 = combinedHash;
-            return nullable4.GetValueOrDefault();
+            return combinedHash.GetValueOrDefault();
         }
 
         /// <summary>

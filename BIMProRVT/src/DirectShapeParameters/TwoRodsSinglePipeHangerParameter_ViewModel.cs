@@ -84,8 +84,7 @@ namespace DirectShapeParameters
             // A null report hash makes the result 0 whatever the base hash is.
             int? reportPart = reportHash.HasValue ? new int?(hashCode * 23 + reportHash.GetValueOrDefault()) : new int?();
             int? combinedHash = reportPart.HasValue ? new int?(baseHash.GetValueOrDefault() ^ reportPart.GetValueOrDefault()) : new int?();
-            int? nullable4 = combinedHash;
-            return nullable4.GetValueOrDefault();
+            return combinedHash.GetValueOrDefault();
         }
 
         /// <summary>
