@@ -682,7 +682,7 @@ namespace DirectShapeRevitManagement.ViewModels
 
     public override void ReselectHangers(IEnumerable<HangerParameter_ViewModel> hangers)
     {
-      this.ReselectHangers(hangers.Select<HangerParameter_ViewModel, ElementId>((Func<HangerParameter_ViewModel, ElementId>) (h => h.Id)));
+      this.ReselectHangers(hangers.Select<HangerParameter_ViewModel, ElementId>(h => h.Id));
     }
 
     public override void SetArea(string area)
@@ -704,12 +704,12 @@ namespace DirectShapeRevitManagement.ViewModels
       {
         // Only hangers that are listed in the panel are marked; elements not shown here leave the
         // message unchanged.
-        List<HangerParameter_ViewModel> affectedHangers = _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => elementIds.Contains(h.DirectShape.Id))).ToList<HangerParameter_ViewModel>();
+        List<HangerParameter_ViewModel> affectedHangers = _hangers.Where<HangerParameter_ViewModel>(h => elementIds.Contains(h.DirectShape.Id)).ToList<HangerParameter_ViewModel>();
         foreach (HangerParameter_ViewModel hanger in affectedHangers)
         {
           // Every entry equal to the modified hanger is flagged, so grouped hangers that share a
           // report all show as needing an update.
-          foreach (HangerParameter_ViewModel hangerParameterViewModel in _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals(hanger))))
+          foreach (HangerParameter_ViewModel hangerParameterViewModel in _hangers.Where<HangerParameter_ViewModel>(h => h.Equals(hanger)))
             hangerParameterViewModel.NeedsUpdate = true;
         }
         // When no listed hanger was affected the previous message and refresh flag are kept as
@@ -728,7 +728,7 @@ namespace DirectShapeRevitManagement.ViewModels
       // Every hanger DirectShape in the whole document is wrapped and compared with Equals, so the
       // count includes the given hanger itself when it is in the document; this walks all
       // DirectShapes on each call.
-      return new FilteredElementCollector(doc).OfClass(typeof (DirectShape)).Cast<DirectShape>().Where<DirectShape>((Func<DirectShape, bool>) (shape => DirectShapeControl.Utils.HangerUtils.IsHanger(shape))).Select<DirectShape, HangerParameter_ViewModel>((Func<DirectShape, HangerParameter_ViewModel>) (shape => HangerParameter_ViewModel.Create(shape, false))).Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals(parameterViewModel))).Count<HangerParameter_ViewModel>();
+      return new FilteredElementCollector(doc).OfClass(typeof (DirectShape)).Cast<DirectShape>().Where<DirectShape>(shape => DirectShapeControl.Utils.HangerUtils.IsHanger(shape)).Select<DirectShape, HangerParameter_ViewModel>(shape => HangerParameter_ViewModel.Create(shape, false)).Where<HangerParameter_ViewModel>(h => h.Equals(parameterViewModel)).Count<HangerParameter_ViewModel>();
     }
 
     public override void UpdateVisibilityGraphics(IEnumerable<object> hangers = null)
@@ -939,9 +939,9 @@ namespace DirectShapeRevitManagement.ViewModels
           if ((propertyValue == null || propertyInfo.PropertyType == typeof (string) && string.IsNullOrWhiteSpace(propertyValue as string)) && filter.Value.Any<FilterListItem>(listItem => listItem.Value == null || listItem.Value.GetType() == typeof (string) && string.IsNullOrWhiteSpace(listItem.Value as string)))
             continue;
           else if (propertyValue != null && propertyValue is bool && filter.Value.All<FilterListItem>(p => p.Value is bool))
-            matchesAll = matchesAll && filter.Value.Any<FilterListItem>((Func<FilterListItem, bool>) (listItem => (bool) listItem.Value == (bool) propertyValue));
+            matchesAll = matchesAll && filter.Value.Any<FilterListItem>(listItem => (bool) listItem.Value == (bool) propertyValue);
           else
-            matchesAll = matchesAll && filter.Value.Any<FilterListItem>((Func<FilterListItem, bool>) (listItem => listItem.Value != null && listItem.Value.Equals(propertyValue)));
+            matchesAll = matchesAll && filter.Value.Any<FilterListItem>(listItem => listItem.Value != null && listItem.Value.Equals(propertyValue));
         }
       }
       return matchesAll;
@@ -999,7 +999,7 @@ namespace DirectShapeRevitManagement.ViewModels
 
     private void UpdateVisibilityGraphicsByActionBtn()
     {
-      if (ChangeActiveView(SelectedHangers.Select<HangerParameter_ViewModel, ElementId>((Func<HangerParameter_ViewModel, ElementId>) (a => a.Id)).ToList<ElementId>()))
+      if (ChangeActiveView(SelectedHangers.Select<HangerParameter_ViewModel, ElementId>(a => a.Id).ToList<ElementId>()))
         UpdateVisibilityGraphics((IEnumerable<HangerParameter_ViewModel>) null);
       else
         Reset();
@@ -1018,7 +1018,7 @@ namespace DirectShapeRevitManagement.ViewModels
       return hanger.ReportHeader.Quantity == 1 ? (IEnumerable<HangerParameter_ViewModel>) new List<HangerParameter_ViewModel>()
       {
         hanger
-      } : _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (h => h.Equals(hanger)));
+      } : _hangers.Where<HangerParameter_ViewModel>(h => h.Equals(hanger));
     }
 
     private void ReselectHangers(IEnumerable<ElementId> hangerIds)
@@ -1049,7 +1049,7 @@ namespace DirectShapeRevitManagement.ViewModels
         ICollection<HangerParameter_ViewModel> viewModels = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>((IEnumerable) SelectedProcessedHangers, commandName);
         // Every hanger equal to a selected one is renamed, so a row that stands for a group
         // renames all members of that group.
-        List<HangerParameter_ViewModel> hangersToRename = _hangers.Where<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (x => viewModels.Any<HangerParameter_ViewModel>((Func<HangerParameter_ViewModel, bool>) (y => y.Equals(x))))).ToList<HangerParameter_ViewModel>();
+        List<HangerParameter_ViewModel> hangersToRename = _hangers.Where<HangerParameter_ViewModel>(x => viewModels.Any<HangerParameter_ViewModel>(y => y.Equals(x))).ToList<HangerParameter_ViewModel>();
         List<HangerParameter_ViewModel> hangersToRecount = new List<HangerParameter_ViewModel>();
         List<HangerParameter_ViewModel> renamedHangers = HangerNamesCreator.Rename(Doc, hangersToRename).ToList<HangerParameter_ViewModel>();
         hangersToRecount.AddRange((IEnumerable<HangerParameter_ViewModel>) renamedHangers);
@@ -1085,7 +1085,7 @@ namespace DirectShapeRevitManagement.ViewModels
 
     private void RefreshCurrentPackages()
     {
-      IEnumerable<CheckBoxPackageViewModel> source = this.ProjectManagementContext.Packages.Select<PriraFen.Controllers_2_5.Package, CheckBoxPackageViewModel>((Func<PriraFen.Controllers_2_5.Package, CheckBoxPackageViewModel>) (p => new CheckBoxPackageViewModel(p)));
+      IEnumerable<CheckBoxPackageViewModel> source = this.ProjectManagementContext.Packages.Select<PriraFen.Controllers_2_5.Package, CheckBoxPackageViewModel>(p => new CheckBoxPackageViewModel(p));
       // If the context has no packages the current list is kept as it is rather than being
       // cleared.
       if (source.IsNullOrEmpty<CheckBoxPackageViewModel>())
