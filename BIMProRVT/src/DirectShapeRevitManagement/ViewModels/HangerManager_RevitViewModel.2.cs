@@ -366,14 +366,14 @@ namespace DirectShapeRevitManagement.ViewModels
     {
       Selection selection = UIDoc?.Selection;
       ElementsSource hangersSource = HangersSource;
-      List<ElementId> previousSelectionIds = ((IEnumerable<ElementId>) selection.GetElementIds()).ToList<ElementId>();
+      List<ElementId> previousSelectionIds = selection.GetElementIds().ToList<ElementId>();
       try
       {
         Reset();
-        selection.SetElementIds((ICollection<ElementId>) new List<ElementId>());
+        selection.SetElementIds(new List<ElementId>());
         IList<Reference> pickedReferences = selection.PickObjects(ObjectType.Element, (ISelectionFilter) HangerFilter.GetInstance(false, DirectShapeControl.Model.Enums.HangerAssignmentTypes.MUlTIPLE), "Select hangers and click Finish.");
         if (pickedReferences.Any())
-          selection.SetElementIds((ICollection<ElementId>) pickedReferences.Select((Reference s) => s.ElementId).ToList<ElementId>());
+          selection.SetElementIds(pickedReferences.Select((Reference s) => s.ElementId).ToList<ElementId>());
         HangersSource = ElementsSource.Selection;
         if (HangersSource != hangersSource)
           return;
@@ -381,7 +381,7 @@ namespace DirectShapeRevitManagement.ViewModels
       }
       catch (Exception)
       {
-        selection.SetElementIds((ICollection<ElementId>) previousSelectionIds);
+        selection.SetElementIds(previousSelectionIds);
         HangersSource = hangersSource;
       }
     }
@@ -441,7 +441,7 @@ namespace DirectShapeRevitManagement.ViewModels
         {
           progressForm.Current = 0;
           ((Window) progressForm).Show();
-          foreach (HangerParameter_ViewModel hanger in (IEnumerable<HangerParameter_ViewModel>) viewModels)
+          foreach (HangerParameter_ViewModel hanger in viewModels)
           {
             // Cancelling returns without closing the progress form or opening the folder; files
             // already written stay on disk.
@@ -490,7 +490,7 @@ namespace DirectShapeRevitManagement.ViewModels
       if (viewModels == null)
         return;
       List<IHangerReportDlg_ViewModel> dlgViewModels = new List<IHangerReportDlg_ViewModel>();
-      foreach (HangerParameter_ViewModel hanger in (IEnumerable<HangerParameter_ViewModel>) viewModels)
+      foreach (HangerParameter_ViewModel hanger in viewModels)
       {
         IHangerReportDlg_ViewModel reportDlgViewModel = GenerateReportViewModel(hanger);
         dlgViewModels.Add(reportDlgViewModel);
@@ -514,7 +514,7 @@ namespace DirectShapeRevitManagement.ViewModels
         };
         foreach (IHangerReportDlg_ViewModel reportDlgViewModel in serializingSetting.Value)
           contents.Add(reportDlgViewModel.ToCSV(key));
-        File.WriteAllLines(filePath, (IEnumerable<string>) contents);
+        File.WriteAllLines(filePath, contents);
         str = Path.GetDirectoryName(filePath);
       }
       // Only the folder of the last written file is opened; if every group shared a folder this is
@@ -614,8 +614,8 @@ namespace DirectShapeRevitManagement.ViewModels
         return;
       // The selection is emptied before the new ids are set so that Revit treats it as a fresh
       // selection.
-      UIDoc.Selection.SetElementIds((ICollection<ElementId>) new List<ElementId>());
-      UIDoc.Selection.SetElementIds((ICollection<ElementId>) elementIds);
+      UIDoc.Selection.SetElementIds(new List<ElementId>());
+      UIDoc.Selection.SetElementIds(elementIds);
       // Assembly views keep the selection only; visibility graphics and zooming are skipped there.
       if (UIDoc.ActiveView.IsAssemblyView)
         return;
@@ -641,20 +641,20 @@ namespace DirectShapeRevitManagement.ViewModels
         {
           ViewsController viewController = ViewController;
           if (viewController != null)
-            viewController.VisibilityIsolate<DirectShape>((IEnumerable<DirectShape>) directShapes);
+            viewController.VisibilityIsolate<DirectShape>(directShapes);
         }
         if (IsGhosted)
         {
           ViewsController viewController = ViewController;
           if (viewController != null)
-            viewController.VisibilityGhost<DirectShape>((IEnumerable<DirectShape>) directShapes);
+            viewController.VisibilityGhost<DirectShape>(directShapes);
         }
         if (!IsScopeBoxed)
           return;
         ViewsController viewController1 = ViewController;
         if (viewController1 == null)
           return;
-        viewController1.SetSectionBox<DirectShape>((IEnumerable<DirectShape>) directShapes);
+        viewController1.SetSectionBox<DirectShape>(directShapes);
       }), "Update Visibility Graphics");
       NotifyPropertyChanged("SelectedHangersCount");
     }
@@ -912,7 +912,7 @@ namespace DirectShapeRevitManagement.ViewModels
       List<T> objList = items != null ? items.OfType<T>().ToList<T>() : (List<T>) null;
       if (objList == null)
         System.Windows.MessageBox.Show("You should select at least one row to use this feature.", "Hanger Manager - " + commandName);
-      return (ICollection<T>) objList;
+      return objList;
     }
 
     private FilterListItem getStringFilterItem(string propertyValue)
@@ -1052,7 +1052,7 @@ namespace DirectShapeRevitManagement.ViewModels
         List<HangerParameter_ViewModel> hangersToRename = _hangers.Where<HangerParameter_ViewModel>(x => viewModels.Any<HangerParameter_ViewModel>(y => y.Equals(x))).ToList<HangerParameter_ViewModel>();
         List<HangerParameter_ViewModel> hangersToRecount = new List<HangerParameter_ViewModel>();
         List<HangerParameter_ViewModel> renamedHangers = HangerNamesCreator.Rename(Doc, hangersToRename).ToList<HangerParameter_ViewModel>();
-        hangersToRecount.AddRange((IEnumerable<HangerParameter_ViewModel>) renamedHangers);
+        hangersToRecount.AddRange(renamedHangers);
         CalculateQuantity(hangersToRecount);
         this.ReselectHangers((IEnumerable<HangerParameter_ViewModel>) parameterViewModelList);
         SelectedProcessedHangers.Clear();
@@ -1091,7 +1091,7 @@ namespace DirectShapeRevitManagement.ViewModels
       if (source.IsNullOrEmpty<CheckBoxPackageViewModel>())
         return;
       this.CurrentPackages.Clear();
-      this.CurrentPackages.AddRange<CheckBoxPackageViewModel>((IEnumerable<CheckBoxPackageViewModel>) source);
+      this.CurrentPackages.AddRange<CheckBoxPackageViewModel>(source);
       this.NotifyPropertyChanged("AvailablePackagesCollection");
       this.NotifyPropertyChanged("CurrentPackagesView", (System.Action) (() => this.CurrentPackagesView.Refresh()));
     }
