@@ -121,7 +121,7 @@ namespace MelleVik.MepSystems
                         // Treats two end connectors closer than 0.0026041666666666665 internal
                         // units as coincident, so a zero-length segment yields no centreline at
                         // all.
-                        if (endConnectors.Count == 2 && endConnectors[0].Origin != null && endConnectors[1].Origin != null && endConnectors[0].Origin.DistanceTo(endConnectors[1].Origin) > 0.0026041666666666665)
+                        if (endConnectors.Count == 2 && endConnectors[0].Origin != null && endConnectors[1].Origin != null && endConnectors[0].Origin.DistanceTo(endConnectors[1].Origin) > Tolerance.Length)
                         {
                             // Orders the segment so it starts at the connector nearest
                             // ConnectionStartPoint; when no start point is set, connector order
@@ -512,7 +512,7 @@ namespace MelleVik.MepSystems
             {
                 // Skips arcs whose three points together span less than 0.0026041666666666665,
                 // because Arc.Create fails on degenerate input.
-                if ((startPt.DistanceTo(ptOnArc) + ptOnArc.DistanceTo(endPt)) > 0.0026041666666666665)
+                if ((startPt.DistanceTo(ptOnArc) + ptOnArc.DistanceTo(endPt)) > Tolerance.Length)
                 {
                     Arc arc = Arc.Create(startPt, endPt, ptOnArc);
                     curves.Add(arc);
