@@ -986,7 +986,7 @@ namespace DirectShapeRevitManagement.ViewModels
         // The collection view is created once and then reused; the default sort is the name-style
         // literal and numeric comparison.
         this._hangerView = CollectionViewSource.GetDefaultView(this._hangers);
-        HangerView.CustomSort = (IComparer) new DirectShapeManagement.Comparers.LiteralNumericalComparer(ListSortDirection.Ascending);
+        HangerView.CustomSort = new DirectShapeManagement.Comparers.LiteralNumericalComparer(ListSortDirection.Ascending);
         HangerView.Filter = new Predicate<object>(DistinctFilter);
         // The saved grouping is applied to the new view, as the Group by Package box shows it.
         ToggleGrouping();
@@ -1046,7 +1046,7 @@ namespace DirectShapeRevitManagement.ViewModels
       try
       {
         string commandName = "Auto rename";
-        ICollection<HangerParameter_ViewModel> viewModels = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>((IEnumerable) SelectedProcessedHangers, commandName);
+        ICollection<HangerParameter_ViewModel> viewModels = GetSelectedItemsWithErrorsHandling<HangerParameter_ViewModel>(SelectedProcessedHangers, commandName);
         // Every hanger equal to a selected one is renamed, so a row that stands for a group
         // renames all members of that group.
         List<HangerParameter_ViewModel> hangersToRename = _hangers.Where<HangerParameter_ViewModel>(x => viewModels.Any<HangerParameter_ViewModel>(y => y.Equals(x))).ToList<HangerParameter_ViewModel>();
@@ -1126,7 +1126,7 @@ namespace DirectShapeRevitManagement.ViewModels
     private void SynchronizeSelectedHangersPackage()
     {
       PriraFen.Controllers_2_5.Package package = this.ProjectManagementContext.Package;
-      IEditableCollectionView editableCollectionView = (IEditableCollectionView) this.HangerView;
+      IEditableCollectionView editableCollectionView = this.HangerView;
       this.Doc.WrapInTransaction((System.Action) (() =>
       {
         foreach (HangerParameter_ViewModel hangerParameterViewModel in this.SelectedHangers)
