@@ -45,7 +45,7 @@ namespace PriraFen.Data_CAD
         {
             get
             {
-                return !_isBradeliaUser ? "http:\\\\app.vendor.example" : "http:\\\\devapp.vendor-dev.example";
+                return !_isBradeliaUser ? "https:\\\\app.vendor.example" : "https:\\\\devapp.vendor-dev.example";
             }
         }
 
