@@ -262,7 +262,7 @@ namespace BP.Commands.Spools
                                 {
                                     // On cancel, the finished work is kept by merging into the
                                     // main group.
-                                    tgMain.Assimilate();
+                                    tg.Assimilate();
                                     break;
                                 }
                                 
@@ -482,7 +482,11 @@ namespace BP.Commands.Spools
                             }
 
                             ActiveUIDoc.Application.Application.FailuresProcessing -= ObroLix.HELPERS.Application.FabPro1.SuppressCreateSpoolWarning;
-                            tg.Assimilate();
+                            // A cancel has already merged this group.
+                            if (!tg.HasEnded())
+                            {
+                                tg.Assimilate();
+                            }
                         }
 
                         // Post-processing declarations
@@ -598,7 +602,7 @@ namespace BP.Commands.Spools
                             }
                         }
 
-                        // The main group may already have been merged when the run was cancelled.
+                        // The main group is merged here, after a cancel too.
                         if (!tgMain.HasEnded())
                         {
                             tgMain.Assimilate();
