@@ -27,7 +27,7 @@ namespace BradeLia.Fab.Authentication
         internal static readonly PlatformVersion Revit_2020 = new PlatformVersion(2, "Revit", "2020");
         internal static readonly PlatformVersion Revit_2021 = new PlatformVersion(3, "Revit", "2021");
         internal static readonly PlatformVersion Revit_2022 = new PlatformVersion(4, "Revit", "2022");
-        internal static readonly PlatformVersion Revit_2023 = new PlatformVersion(10, "Revit", "2023");
+        internal static readonly PlatformVersion Revit_2023 = new PlatformVersion(9, "Revit", "2023");
         internal static readonly PlatformVersion Revit_2024 = new PlatformVersion(10, "Revit", "2024");
         internal static readonly PlatformVersion Revit_2025 = new PlatformVersion(11, "Revit", "2025");
         internal static readonly PlatformVersion Revit_2026 = new PlatformVersion(15, "Revit", "2026");
