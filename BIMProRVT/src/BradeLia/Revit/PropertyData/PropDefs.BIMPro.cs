@@ -450,7 +450,7 @@ namespace BradeLia.Revit.PropertyData
          , ParameterSource.Instance );
 
          internal static SharedParameterDefinition m_double_strut { get; } = ( "m_double_strut"
-           , new Guid( "d7748e1a-61a3-4393-aa59-f63bac4eb28b" )
+           , new Guid( "a9f3194f-a904-4c29-8f96-654e907a4fb3" )
          , ParameterSource.Instance );
 
          internal static SharedParameterDefinition m_family_version { get; } = ( "m_family_version"
