@@ -24,6 +24,12 @@ namespace Autodesk.Revit.DB
             _filters.Add(e => !(e is ElementType) && (e.OwnerViewId == ElementId.InvalidElementId || e.OwnerViewId == viewId));
         }
 
+        /// <summary>The elements (not element types) of a link that a view of the host shows: those owned by no view.</summary>
+        public FilteredElementCollector(Document hostDocument, ElementId viewId, ElementId linkId) : this((hostDocument.GetElement(linkId) as RevitLinkInstance)?.GetLinkDocument())
+        {
+            _filters.Add(e => !(e is ElementType) && e.OwnerViewId == ElementId.InvalidElementId);
+        }
+
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) : this(document)
         {
             _elementIds = elementIds;

@@ -217,7 +217,7 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
                     var sourceHangerMepIds = new HashSet<string>();
 
                     // 1. Collect from the first FAMILY
-                    var sourceElements = this.GetClashElements(doc, this.globalSourceFilter);
+                    var sourceElements = this.GetClashElements(doc, linkInstance, this.globalSourceFilter);
                     foreach (var element in sourceElements)
                     {
                         token.ThrowIfCancellationRequested();
@@ -246,7 +246,7 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
                     }
 
                     // 2. Collect from the second FAMILY
-                    var targetElements = this.GetClashElements(doc, this.globalTargetFilter);
+                    var targetElements = this.GetClashElements(doc, linkInstance, this.globalTargetFilter);
                     foreach (var element in targetElements)
                     {
                         token.ThrowIfCancellationRequested();
@@ -702,14 +702,15 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
         /// <summary>
         /// Gets all clash elements based on currentily selected filtering options
         /// </summary>
-        private IEnumerable<Element> GetClashElements(Document document, ElementMulticategoryFilter categoryFilter)
+        private IEnumerable<Element> GetClashElements(Document document, RevitLinkInstance linkInstance, ElementMulticategoryFilter categoryFilter)
         {
             if (document == null || categoryFilter == null)
                 return Enumerable.Empty<Element>();
 
             IList<Element> clashElements;
-            // Selected and ActiveView read the selection and active view of each document passed
-            // in, linked documents included.
+            // Selected reads the selection of each document passed in, linked documents included.
+            // ActiveView reads the host's active view; a linked document has none of its own, so
+            // its elements are those the host's active view shows of the link.
             if (this.ElementsSource == ClashElementsSource.Selected)
             {
                 var uiDoc = new UIDocument(document);
@@ -724,7 +725,7 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
             }
             else if (this.ElementsSource == ClashElementsSource.ActiveView)
             {
-                clashElements = new FilteredElementCollector(document, document.ActiveView.Id)
+                clashElements = (linkInstance == null ? new FilteredElementCollector(document, document.ActiveView.Id) : new FilteredElementCollector(this.Document, this.Document.ActiveView.Id, linkInstance.Id))
                     .WherePasses(categoryFilter)
                     .WhereElementIsNotElementType()
                     .ToElements();
