@@ -126,11 +126,9 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
             else if (Rule.StraightEndToDimension == DimensionedEndOfStraight.SameEnd)
             {
                 var straightReference = _straight.DimensionableReferences.OfType<DimensionableReference_4_4_2_2>().FirstOrDefault();
-                // This throws when there are no taps, or when the first tap has no references. The
-                // per-tap null and empty check in the loop below does not guard this line. Every
-                // tap shares the one straight reference, which is adjusted against the first tap
-                // only.
-                DimensionableReference_4_4_2_2 tapReference = _taps.FirstOrDefault().DimensionableReferences.OfType<DimensionableReference_4_4_2_2>().First();
+                // Every tap shares the one straight reference, which is adjusted against the first
+                // tap that has references only; with no such tap it stays as it is.
+                DimensionableReference_4_4_2_2 tapReference = _taps.FirstOrDefault(x => x.DimensionableReferences?.Count > 0)?.DimensionableReferences.OfType<DimensionableReference_4_4_2_2>().First();
                 straightReference = updateRectangularDuctStraightReference(_straight, straightReference, tapReference);
 
                 foreach (var tap in _taps)
@@ -155,9 +153,9 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
                     dimReferences.Add(tapReference);
                 }
 
-                // In this mode every end of the straight is adjusted against the first tap only.
-                // If there are no taps, null is passed through.
-                DimensionableReference_4_4_2_2 firstTapReference = _taps.FirstOrDefault()?.DimensionableReferences.OfType<DimensionableReference_4_4_2_2>().First();
+                // In this mode every end of the straight is adjusted against the first tap that has
+                // references only. If there is no such tap, null is passed through.
+                DimensionableReference_4_4_2_2 firstTapReference = _taps.FirstOrDefault(x => x.DimensionableReferences?.Count > 0)?.DimensionableReferences.OfType<DimensionableReference_4_4_2_2>().First();
                 foreach (DimensionableReference_4_4_2_2 strRef in _straight.DimensionableReferences)
                 {
                     var _updatedStraightReference = updateRectangularDuctStraightReference(_straight, strRef, firstTapReference);
@@ -324,7 +322,7 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
         private DimensionableReference_4_4_2_2 updateRectangularDuctStraightReference(BIMProElement_Revit straight, DimensionableReference_4_4_2_2 _straightReference, DimensionableReference_4_4_2_2 tapReference)
         {
             var _points = GeometryUtils_4_4_2_2.GetPoints(straight.Element)?.ToList();
-            if (_points == null || !_points.Any())
+            if (_points == null || !_points.Any() || tapReference == null)
             {
                 return _straightReference;
             }
