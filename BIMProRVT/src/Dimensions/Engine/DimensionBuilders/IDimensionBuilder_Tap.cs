@@ -129,10 +129,10 @@ namespace Dimensions.Engine.DimensionBuilders
             }
             else if (Rule.StraightEndToDimension == Common.Enumerations.DimensionedEndOfStraight.SameEnd)
             {
-                // Every tap measures to the one end chosen with the first tap, so all dimensions
-                // share a single datum.
+                // Every tap measures to the one end chosen with the first tap that has references,
+                // so all dimensions share a single datum.
                 var straightReference = GetDimensionableReferences(straight).FirstOrDefault();
-                var elementReference = GetDimensionableReferences(taps.FirstOrDefault()).FirstOrDefault();
+                var elementReference = GetDimensionableReferences(taps.FirstOrDefault(x => x.DimensionableReferences?.Count() > 0)).FirstOrDefault();
 
                 //This needs to be before else the straight reference is updated by the above function
                 straightReference = updateRectangularDuctStraightReference(straight, straightReference, elementReference);
@@ -160,9 +160,9 @@ namespace Dimensions.Engine.DimensionBuilders
 
                 {
                     //This needs to be before else the straight reference is updated by the above function
-                    var elementReference = GetDimensionableReferences(taps.FirstOrDefault()).FirstOrDefault();
-                    // Each straight end is adjusted against the first tap only, not against every
-                    // tap.
+                    var elementReference = GetDimensionableReferences(taps.FirstOrDefault(x => x.DimensionableReferences?.Count() > 0)).FirstOrDefault();
+                    // Each straight end is adjusted against the first tap that has references only,
+                    // not against every tap.
                     foreach (var straightCoordinateToLink in straight.DimensionableReferences)
                     {
                         var straightReference = updateRectangularDuctStraightReference(straight, straightCoordinateToLink, elementReference);
@@ -185,8 +185,8 @@ namespace Dimensions.Engine.DimensionBuilders
         }
 
         /// <summary>
-        /// Called with the first tap's reference for SameEnd and BothEnds, but with each tap's own
-        /// reference for NearestEnd.
+        /// Called with the first tap's reference for SameEnd and BothEnds (null when no tap has
+        /// one), but with each tap's own reference for NearestEnd.
         /// </summary>
         protected internal abstract IDimensionableReference updateRectangularDuctStraightReference(BIMProElement straight, IDimensionableReference _straightReference, IDimensionableReference tapReference);
     }

@@ -227,13 +227,13 @@ namespace Dimensions_Revit.Engine.DimensionBuilders
 
 		/// <summary>
 		/// Moves the straight's reference to a corner point chosen by how the tap meets the run.
-		/// With no points it returns the reference unchanged.
+		/// With no points or no tap reference it returns the reference unchanged.
 		/// </summary>
 		private DimensionableReference_Revit updateRectangularDuctStraightReference(BIMProElement_Revit straight, DimensionableReference_Revit _straightReference, DimensionableReference_Revit tapReference)
 		{
 			var points = GeometryUtils_4_4_2_2.GetPoints(straight.Element)?.ToList();
 
-			if (points == null || !points.Any())
+			if (points == null || !points.Any() || tapReference == null)
 				return _straightReference;
 
 			var pointCoord = _straightReference.Coord;
