@@ -62,6 +62,10 @@ namespace BradeLia.Maths.Sequences
 						break;
 				}
 			}
+			else if (rule is IOffsetAndCountRule countRule && rule.Type == SequenceType.Even)
+			{
+				builder = new SpacingBuilder_AllEqual(countRule.OffsetStart, countRule.OffsetEnd, countRule.Count);
+			}
 
 			return builder;
 		}
