@@ -33,8 +33,8 @@ namespace Dimensions.Engine.DimensionBuilders
 
         protected override void DefineTextLineToElementDirection(DimensionDefinition definition)
         {
-            // All three axes set to one, so the offset is not a unit vector along any single axis.
-            definition.TextLineOffsetDirection = Vector3.One;
+            // Zero means no offset of the text line from the element line.
+            definition.TextLineOffsetDirection = Vector3.Zero;
         }
 
 
