@@ -14,7 +14,7 @@ namespace BradeLia.Maths.Units
 	/// for example <c>1' 7 5/8"</c> in feet and fractional inches.
 	/// </summary>
 	[Serializable]
-	public class Length : Measurement<LengthUnits>, ICloneable
+	public class Length : Measurement<LengthUnits>, ICloneable, IComparable<Length>
 	{
 		#region --- Constructors ---
 
@@ -439,6 +439,11 @@ namespace BradeLia.Maths.Units
 			this.IsBetweenInclusive<Length, LengthUnits>(min, max, new Length(tolerance, min.Units == max.Units ? min.Units : InternalUnits));
 
 		public bool IsLessThanEqualTo(Length other) => this.IsLessThanEqualTo<Length, LengthUnits>(other);
+
+		/// <summary>
+		/// Orders by the value in decimal feet, whatever the units shown, so Max and OrderBy work on lengths.
+		/// </summary>
+		public int CompareTo(Length other) => other is null ? 1 : _value.CompareTo(other._value);
 
 		public override bool Equals(object obj) => obj is Length other && this == other;
 
