@@ -119,8 +119,8 @@ namespace DirectShapeControl.DirectShapeUtils.Controllers
         #region Action Runners
         /// <summary>
         /// With selectDeselectMode true the loop has no normal exit, so only the catch block
-        /// decides the result. CANCEL or SUCCESS on the bar gives Cancelled; any other exception
-        /// gives Succeeded.
+        /// decides the result. CANCEL on the bar, or an escape while the bar is still INITIAL,
+        /// gives Cancelled; FINISH on the bar gives Succeeded.
         /// </summary>
         private Result StartActionIgnoreEmptySelection(System.Action action, bool selectDeselectMode, bool nextStepBtn, string toolTip)
         {
@@ -143,10 +143,11 @@ namespace DirectShapeControl.DirectShapeUtils.Controllers
             }
             catch (Exception ex)
             {
-                // Cancelled is returned both when the bar was cancelled and when it reported
-                // success. The picked references remain in SelectedPointsReferences either way.
+                // Cancelled is returned both when the bar was cancelled and when the pick was
+                // escaped before the bar was used. The picked references remain in
+                // SelectedPointsReferences either way.
                 if (selectionOptionBarVM.State == SelectionOptionBar.SelectionOptionBarState.CANCEL
-                    || selectionOptionBarVM.State == SelectionOptionBar.SelectionOptionBarState.SUCCESS)
+                    || selectionOptionBarVM.State == SelectionOptionBar.SelectionOptionBarState.INITIAL)
                 {
                     return Result.Cancelled;
                 }
