@@ -16,5 +16,15 @@ namespace BIMPro.Tests.DirectShapeControl
             Assert.True(ClevisHangerDimensions.MaxMepSize == Inches("0' 36\""));
             Assert.True(ShieldClevisHangerDimensions.MaxMepSize == Inches("0' 36\""));
         }
+
+        // The shield of each pipe size is as wide inside as the pipe it carries.
+        [Fact]
+        public void ShieldClevisShieldFitsThePipeOfItsRow()
+        {
+            var twoInch = ShieldClevisHangerDimensions.GetDimensionsBySize(Inches("0' 2\"").Value);
+
+            Assert.True(twoInch.MepSize == Inches("0' 2\""));
+            Assert.True(twoInch.ShieldID == twoInch.MepSize);
+        }
     }
 }
