@@ -93,7 +93,7 @@ namespace DirectShapeControl.Model.WeldedBeamAttachment.WeldedBeamAttachmentDime
                     new Length("0' 2 1/2\"", LengthUnits.FractionalFootInches),
                     new Length("0' 0 15/16\"", LengthUnits.FractionalFootInches),
                     new Length("0' 1 1/8\"", LengthUnits.FractionalFootInches),
-                    new Length("0' 1 7/4\"", LengthUnits.FractionalFootInches),
+                    new Length("0' 1 3/4\"", LengthUnits.FractionalFootInches),
                     new Length("0' 0 3/8\"", LengthUnits.FractionalFootInches),
                     new Length("0' 0 1/2\"", LengthUnits.FractionalFootInches)),
                 // ROD Dia. ,   E  ,      Ea,   B,         H,  R,  S,       T
