@@ -52,9 +52,7 @@ internal class DirectShapeVariesParameterUtils
         TrapezeWireModel trapezeWireModel)
     {
         trapezeWireModel.WirePrimaryAnchorSKU = GetVariesValue(wires.Select(r => r.WirePrimaryAnchorSKU));
-        // Unlike its neighbours this field takes the first wire's value, or the type default when
-        // the sequence is empty, with no varies check.
-        trapezeWireModel.WireSecondaryAnchorType = wires.Select(r => r.WireSecondaryAnchorType).FirstOrDefault();
+        trapezeWireModel.WireSecondaryAnchorType = GetVariesValue(wires.Select(r => r.WireSecondaryAnchorType));
         trapezeWireModel.WireSize = GetVariesValue(wires.Select(r => r.WireSize));
         VariesParameterUtils.SetSimpleVariesParameters(wires, trapezeWireModel, typeof(TrapezeWireModel),
             VariesSettings);
@@ -254,6 +252,12 @@ internal class DirectShapeVariesParameterUtils
         return distinctValues.Count() == 1
             ? distinctValues.FirstOrDefault()
             : HangerFittingRotation.VARIES;
+    }
+
+    internal static WireSecondaryAnchorTypes GetVariesValue(IEnumerable<WireSecondaryAnchorTypes> values)
+    {
+        var distinctValues = values.Distinct();
+        return distinctValues.Count() == 1 ? distinctValues.FirstOrDefault() : WireSecondaryAnchorTypes.VARIES;
     }
 
     internal static SplitRingHangerTypes GetVariesValue(IEnumerable<SplitRingHangerTypes> values)
