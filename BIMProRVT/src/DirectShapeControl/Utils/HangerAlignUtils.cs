@@ -389,12 +389,12 @@ namespace DirectShapeControl.Utils
                 XYZ curFirst = first + (direction * step);
                 XYZ curLast = last + ((-direction) * step);
                 var position = e.ExtractHangerTransform().Origin;
-                var curLastNormal = pipeLine.Project(curFirst).XYZPoint;
+                var curLastNormal = pipeLine.Project(curLast).XYZPoint;
                 var curFirstNormal = pipeLine.Project(curFirst).XYZPoint;
                 // A tie in distance, or a target on a pipe end, leaves the hanger in place and
                 // counts it.
                 if (position.DistanceTo(curLast) < position.DistanceTo(curFirst)
-                    && !curFirstNormal.IsAlmostEqualTo(start) && !curFirstNormal.IsAlmostEqualTo(end))
+                    && !curLastNormal.IsAlmostEqualTo(start) && !curLastNormal.IsAlmostEqualTo(end))
                 {
                     var directionOffset = curLast - position;
                     MoveHanger(doc, e, directionOffset);
@@ -402,7 +402,7 @@ namespace DirectShapeControl.Utils
                     last = curLast;
                 }
                 else if (position.DistanceTo(curLast) > position.DistanceTo(curFirst)
-                    && !curLastNormal.IsAlmostEqualTo(start) && !curLastNormal.IsAlmostEqualTo(end))
+                    && !curFirstNormal.IsAlmostEqualTo(start) && !curFirstNormal.IsAlmostEqualTo(end))
                 {
                     var directionOffset = curFirst - position;
                     MoveHanger(doc, e, directionOffset);
