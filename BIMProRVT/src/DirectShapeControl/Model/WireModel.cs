@@ -365,10 +365,10 @@ namespace DirectShapeControl.Model
         /// </summary>
         private void UpdateAnchorDimensions()
         {
-            // The secondary update runs first, so it uses the primary dimensions from before the
-            // primary refresh that follows.
-            UpdateSecondaryAnchorDimension();
+            // The primary update runs first, so the secondary dimensions are resolved from the
+            // primary dimensions for the new length.
             UpdatePrimaryAnchorDimension();
+            UpdateSecondaryAnchorDimension();
         }
 
         /// <summary>
