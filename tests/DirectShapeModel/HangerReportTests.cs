@@ -5,10 +5,14 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using BradeLia.Maths.Units;
 using DirectShapeManagement.Models;
+using DirectShapeManagement.Models.Settings;
+using DirectShapeManagement.Models.Settings.Straps;
 using DirectShapeManagement.Serializers.Settings;
+using DirectShapeManagement.Serializers.Settings.StrapHangerSettings;
 using DirectShapeManagement.Serializers.Settings.TwoRodsSinglePipeSettings;
 using DirectShapeManagement.Utils;
 using DirectShapeManagement.ViewModels;
+using DirectShapeManagement.ViewModels.HangerManagerBody;
 using DirectShapeParameters;
 using HangerWorksPro_Revit.Settings;
 using Xunit;
@@ -67,6 +71,28 @@ namespace BIMPro.Tests.DirectShapeModel
             var row = report.ToCSV(new TRSPReportSerializingSettings(new List<IHangerReportDlg_ViewModel>()));
 
             Assert.Equal("\"H-1, Level 2\",2,Clevis,,Pipe,North,,,,,", row);
+        }
+
+        // A strap report's beam clamp has a column name over each of its three fields.
+        [Fact]
+        public void StrapReportHeaderNamesEveryBeamClampField()
+        {
+            var body = new StrapHangerReportBody_ViewModel("Full Strap")
+            {
+                Straps = new List<Fabrication_StrapsSettings>(),
+                BillOfMaterial_Straps = new List<BillOfMaterial_StrapSettings>(),
+                BillOfMaterial_BeamClamps = new List<BillOfMaterial_BeamClampSettings> { new BillOfMaterial_BeamClampSettings("Beam Clamp", "3/8\"", 2) }
+            };
+            var report = new StrapHangerReportDlg_ViewModel
+            {
+                HeaderViewModel = new HangerReportHeader_ViewModel(new ReportHeader("S-1", 1, "Full Strap", "", "Duct", "North"), false),
+                ReportBodyViewModel = body
+            };
+            var settings = new StrapReportSerializingSettings(new List<IHangerReportDlg_ViewModel> { report });
+
+            Assert.EndsWith(",Quantity 1,Clamp Name 1,Clamp Size 1", settings.GetHeader());
+            Assert.EndsWith(",2,Beam Clamp,3/8\"", report.ToCSV(settings));
+            Assert.Equal(settings.GetHeader().Split(',').Length, report.ToCSV(settings).Split(',').Length);
         }
 
         // A report with fewer items than the widest one still fills every column, with empty

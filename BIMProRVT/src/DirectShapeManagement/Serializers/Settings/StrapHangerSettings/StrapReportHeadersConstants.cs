@@ -26,11 +26,11 @@ namespace DirectShapeManagement.Serializers.Settings.StrapHangerSettings
 		};
 
 		/// <summary>
-		/// Two names here, but the beam clamp values write three fields per item.
+		/// Three names, one for each field the beam clamp values write per item.
 		/// </summary>
 		internal static readonly string[] BillOfMatrialBeamClampHeaders =
 		{
-			"Quantity", "Clamp Name"
+			"Quantity", "Clamp Name", "Clamp Size"
 		};
 	}
 }
