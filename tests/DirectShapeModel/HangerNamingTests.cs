@@ -62,5 +62,18 @@ namespace BIMPro.Tests.DirectShapeModel
             Assert.True(new HangerNamingConfiguration<DraggableSetting> { Levels = levels }.IsEmpty());
             Assert.False(new HangerNamingConfiguration<DraggableSetting> { StrapHangerSettings = tokens, Levels = levels }.IsEmpty());
         }
+
+        // A token added to one default naming setup stays out of the next default setup.
+        [Fact]
+        public void EditingOneDefaultNamingSetupLeavesTheDefaultsAsTheyWere()
+        {
+            var edited = new DefaultHangerNamingConfigurations();
+            var defaultCount = edited.StrapHangerSettings.Count;
+
+            edited.StrapHangerSettings.Add(DraggableSettings.Area);
+
+            Assert.Equal(defaultCount, new DefaultHangerNamingConfigurations().StrapHangerSettings.Count);
+            Assert.Equal(defaultCount, DefaultHangerNamingConfigurations.DefaultStrapHangerSettings.Count);
+        }
     }
 }

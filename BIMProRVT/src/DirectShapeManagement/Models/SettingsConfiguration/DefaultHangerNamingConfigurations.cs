@@ -15,7 +15,7 @@ namespace DirectShapeManagement.Models.SettingsConfiguration
         /// Example name for a single-rod hanger: CHWR_10CL_3/4"_13". Size and abbreviation have no
         /// separator between them.
         /// </summary>
-        public static ObservableCollection<DraggableSetting> DefaultSingleRodHangerSettings = new ObservableCollection<DraggableSetting>
+        public static ObservableCollection<DraggableSetting> DefaultSingleRodHangerSettings => new ObservableCollection<DraggableSetting>
                                                          {
                                                              DraggableSettings.SystemServicesAbbreviation,
                                                              DraggableSettings.GetTextSetting("_"),
@@ -31,7 +31,7 @@ namespace DirectShapeManagement.Models.SettingsConfiguration
         /// The same as the single-rod layout but it ends in a number increment instead of rod
         /// length, e.g. CHWR_10CL_3/4"_1001.
         /// </summary>
-        public static ObservableCollection<DraggableSetting> DefaultMultipleRodHangerSettings = new ObservableCollection<DraggableSetting>
+        public static ObservableCollection<DraggableSetting> DefaultMultipleRodHangerSettings => new ObservableCollection<DraggableSetting>
                                                            {
                                                                DraggableSettings.SystemServicesAbbreviation,
                                                                DraggableSettings.GetTextSetting("_"),
@@ -46,7 +46,7 @@ namespace DirectShapeManagement.Models.SettingsConfiguration
         /// <summary>
         /// Example: L01_CL_CHWR_2'. The level leads, and the rod overall span ends the name.
         /// </summary>
-        public static ObservableCollection<DraggableSetting> DefaultToughwireHangerSettings = new ObservableCollection<DraggableSetting>
+        public static ObservableCollection<DraggableSetting> DefaultToughwireHangerSettings => new ObservableCollection<DraggableSetting>
                                                         {
                                                             DraggableSettings.Level,
                                                             DraggableSettings.GetTextSetting("_"),
@@ -61,7 +61,7 @@ namespace DirectShapeManagement.Models.SettingsConfiguration
         /// This token list is identical to the toughwire layout, but it is a separate collection so
         /// that editing one does not change the other.
         /// </summary>
-        public static ObservableCollection<DraggableSetting> DefaultToughwireTrapezeHangerSettings = new ObservableCollection<DraggableSetting>
+        public static ObservableCollection<DraggableSetting> DefaultToughwireTrapezeHangerSettings => new ObservableCollection<DraggableSetting>
                                                         {
                                                             DraggableSettings.Level,
                                                             DraggableSettings.GetTextSetting("_"),
@@ -75,7 +75,7 @@ namespace DirectShapeManagement.Models.SettingsConfiguration
         /// <summary>
         /// Example: L01_CL_CHWR_10_12".
         /// </summary>
-        public static ObservableCollection<DraggableSetting> DefaultStrapHangerSettings = new ObservableCollection<DraggableSetting>
+        public static ObservableCollection<DraggableSetting> DefaultStrapHangerSettings => new ObservableCollection<DraggableSetting>
                                                         {
                                                             DraggableSettings.Level,
                                                             DraggableSettings.GetTextSetting("_"),
@@ -89,8 +89,9 @@ namespace DirectShapeManagement.Models.SettingsConfiguration
                                                         };
 
         /// <summary>
-        /// The property starts out as the shared static collection itself, not a copy. Adding or
-        /// removing tokens through any instance changes the default for every instance.
+        /// Each default above is a new collection on every read, so the property starts out as a
+        /// copy of its own. Adding or removing tokens through one instance leaves the defaults and
+        /// every other instance as they were.
         /// </summary>
         public override ObservableCollection<DraggableSetting> SingleRodHangerSettings { get; set; } =
             DefaultSingleRodHangerSettings;
