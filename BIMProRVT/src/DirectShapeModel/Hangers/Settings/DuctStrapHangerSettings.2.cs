@@ -251,8 +251,8 @@ namespace DirectShapeModel.Hangers.Settings
         }
 
         /// <summary>
-        /// Copy constructor used by Clone; the wire list is shared with the source rather than
-        /// copied, so editing a wire on the clone also changes the original.
+        /// Copy constructor used by Clone; each wire is copied, so editing a wire on the clone
+        /// leaves the original as it was.
         /// </summary>
         public CableSquareLockHangerSettings(CableSquareLockHangerSettings settings)
             : base(settings)
@@ -260,7 +260,7 @@ namespace DirectShapeModel.Hangers.Settings
             DuctHeight = settings.DuctHeight;
             DuctWidth = settings.DuctWidth;
             CableHangerType = settings.SquareLockHangerType;
-            TrapezeWireModels = settings.TrapezeWireModels;
+            TrapezeWireModels = settings.TrapezeWireModels.Select(twm => twm.Clone() as TrapezeWireModel).ToList();
         }
 
         public override HangerSettings Clone()
