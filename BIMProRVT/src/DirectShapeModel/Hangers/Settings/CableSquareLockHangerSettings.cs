@@ -56,7 +56,7 @@ namespace DirectShapeModel.Hangers.Settings
             // CableHangerType is not serialized, so the copy sets it from the serialized
             // SquareLockHangerType.
             CableHangerType = settings.SquareLockHangerType;
-            TrapezeWireModels = settings.TrapezeWireModels;
+            TrapezeWireModels = settings.TrapezeWireModels.Select(twm => twm.Clone() as TrapezeWireModel).ToList();
         }
 
         #endregion
