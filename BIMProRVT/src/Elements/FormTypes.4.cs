@@ -133,16 +133,17 @@ namespace Elements
                         {
                             new FormTypeDefinition
                             {
-                                // Union is an unnamed fallback placed first. Under first-match
-                                // order, a Union part resolves to Union before the named Cross
-                                // entry or the Damper fallback below it is tested.
-                                FormType = FormType.Union
-                            },
-                            new FormTypeDefinition
-                            {
                                 FormType = FormType.Cross,
                                 Names = new List<string>() { "cross", "double fixture tee", "double sanitary tee", "double-sanitary-tee", "double combination", "double fixture", "dbl fixture", "figure one", "double ty" },
                                 RevitPartType = RevitPartType.Cross
+                            },
+                            new FormTypeDefinition
+                            {
+                                // Union is an unnamed fallback placed after the named Cross
+                                // entry. Under first-match order, a Union part not named as a
+                                // cross resolves to Union before the Damper fallback below it is
+                                // tested.
+                                FormType = FormType.Union
                             },
                             new FormTypeDefinition
                             {

@@ -119,11 +119,6 @@ namespace Elements
                     {
                         new()
                         {
-                            FormType = FormType.Union,
-                            Names = null
-                        },
-                        new()
-                        {
                             FormType = FormType.Cross,
                             Names = new List<string>
                             {
@@ -138,6 +133,11 @@ namespace Elements
                                 "double ty",
                             },
                             RevitPartType = RevitPartType.Cross
+                        },
+                        new()
+                        {
+                            FormType = FormType.Union,
+                            Names = null
                         },
                         new()
                         {
