@@ -48,6 +48,17 @@ namespace BIMPro.Tests.Commands
             Assert.Equal(MepType.None, BIMProElement.GetMepType(FormType.Elbow, "OST_Walls"));
         }
 
+        // A union-type part named as a cross or a double tee is a cross; other union parts are
+        // unions.
+        [Fact]
+        public void UnionPartNamedAsACrossIsACross()
+        {
+            Assert.Equal(FormType.Cross, FormTypes.GetFormType("OST_PipeFitting", 4, 1, 0, "Cast Iron", "QuaretixFamily", "TubeNote", "Double Sanitary Tee"));
+            Assert.Equal(FormType.Union, FormTypes.GetFormType("OST_PipeFitting", 2, 1, 0, "Cast Iron", "QuaretixFamily", "TubeNote", "Standard"));
+            Assert.Equal(FormType.Cross, FormTypes.GetFormType("OST_PipeFitting", 4, 1, 0, "Copper", "SysQueFamily", "Union", "Cross"));
+            Assert.Equal(FormType.Union, FormTypes.GetFormType("OST_PipeFitting", 2, 1, 0, "Copper", "SysQueFamily", "Union", "Standard"));
+        }
+
         [Fact]
         public void MaterialAbbreviationTakesWordInitialsThenDigits()
         {

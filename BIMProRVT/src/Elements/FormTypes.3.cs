@@ -66,8 +66,8 @@ namespace Elements
                 },
                 { RevitPartType.FabricationUnion, new List<FormTypeDefinition>
                     {
-                        new FormTypeDefinition { FormType = FormType.Union },
                         new FormTypeDefinition { FormType = FormType.Cross, RevitPartType = RevitPartType.Cross, Names = new List<string> { "cross", "double fixture tee", "double sanitary tee", "double-sanitary-tee", "double combination", "double fixture", "dbl fixture", "figure one", "double ty"} },
+                        new FormTypeDefinition { FormType = FormType.Union },
                     }
                 },
                 { RevitPartType.GenericDampers, new List<FormTypeDefinition>

@@ -80,7 +80,6 @@ namespace Elements
                         RevitPartType.Union,
                         new List<FormTypeDefinition>
                         {
-                            new FormTypeDefinition{ FormType = FormType.Union},
                             new FormTypeDefinition{ FormType = FormType.Cross, 
                                                     RevitPartType = RevitPartType.Cross, 
                                                     Names = new List<string> { "cross", 
@@ -92,6 +91,7 @@ namespace Elements
                                                                                "dbl fixture",
                                                                                "figure one",
                                                                                "double ty"} },
+                            new FormTypeDefinition{ FormType = FormType.Union},
                         }
                     },
                     {
