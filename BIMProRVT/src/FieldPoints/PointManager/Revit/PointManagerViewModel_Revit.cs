@@ -1986,7 +1986,7 @@ namespace FieldPoints.PointManager.Revit
                 {
                     if (!fieldPointSymbol.IsActive)
                     {
-                        fieldPointSymbol.Activate();
+                        TransactionUtils.WrapInTransaction(Document, () => fieldPointSymbol.Activate(), "Activate Field Point Family Symbol");
                     }
 
                     FamilyInstance fieldPointInstance = null;
@@ -2093,7 +2093,7 @@ namespace FieldPoints.PointManager.Revit
             {
                 if (!fieldPointSymbol.IsActive)
                 {
-                    fieldPointSymbol.Activate();
+                    TransactionUtils.WrapInTransaction(Document, () => fieldPointSymbol.Activate(), "Activate Field Point Family Symbol");
                 }
 
                 FamilyInstance fieldPointInstance = null;
