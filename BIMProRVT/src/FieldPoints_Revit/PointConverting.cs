@@ -177,6 +177,13 @@ namespace FieldPoints_Revit
 					switch (convertType)
 					{
 					case ObroLix.FieldPoints.ConversionType.BIMPro:
+						// Without the product family no point can take its type, so the user is told
+						// and nothing is converted.
+						if (bimproFieldPoint == null)
+						{
+							TaskDialog.Show("Error", "The BIMPro Field Point Family could not be loaded.  Please load the correct family and try again.");
+							break;
+						}
 						foreach (ObroLix.FieldPoints.FieldPoint convertPt in convertPts)
 						{
 							FamilyInstance fi = convertPt.GetFamilyInstance();
