@@ -69,9 +69,10 @@ namespace HangerWorksPro.AnchorPlacement {
 
         /// <summary>
         /// Three preset rules; their shapes are set directly, so they need not match what
-        /// updateAnchorShape would derive for the same type and structure.
+        /// updateAnchorShape would derive for the same type and structure. Each read gives new
+        /// rules, so settings that take them edit their own copies.
         /// </summary>
-        internal static List<AnchorRule> BuiltInRules { get; } = new List<AnchorRule>() {
+        internal static List<AnchorRule> BuiltInRules => new List<AnchorRule>() {
             new AnchorRule() {
                 AnchorShape = AnchorShape.Cube,
                 AnchorType = AnchorType.WeldLug,
