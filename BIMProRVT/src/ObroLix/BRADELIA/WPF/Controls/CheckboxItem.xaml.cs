@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ObroLix.BRADELIA.WPF.Controls
@@ -10,12 +11,15 @@ namespace ObroLix.BRADELIA.WPF.Controls
 		public CheckboxItem()
 		{
 			InitializeComponent();
-			// The XAML binds to this instance's own Glyph and ItemContent. These raise no change
-			// notification, so set them before the bindings first read them.
+			// The XAML binds to this instance's own Glyph and ItemContent. Both are dependency
+			// properties, so a value set after construction reaches the bindings.
 			DataContext = this;
 		}
 
-		public string Glyph { get; set; }
-		public string ItemContent { get; set; }
+		public static readonly DependencyProperty GlyphProperty = DependencyProperty.Register(nameof(Glyph), typeof(string), typeof(CheckboxItem));
+		public static readonly DependencyProperty ItemContentProperty = DependencyProperty.Register(nameof(ItemContent), typeof(string), typeof(CheckboxItem));
+
+		public string Glyph { get => (string)GetValue(GlyphProperty); set => SetValue(GlyphProperty, value); }
+		public string ItemContent { get => (string)GetValue(ItemContentProperty); set => SetValue(ItemContentProperty, value); }
 	}
 }
