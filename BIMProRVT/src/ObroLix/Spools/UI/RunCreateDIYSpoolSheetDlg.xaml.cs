@@ -163,8 +163,9 @@ namespace ObroLix.Spools.UI
         private void getSettingsFromSuppliedPath(string settingsPath)
         {
             SettingsPath = (SettingsPath_View)settingsPath;
-            // A supplied path has no fallback to the default file or to new settings.
-            var settings = SpoolSheetSettings.GetFromModelOrUser(_doc, settingsPath);
+            // A supplied path has no fallback to the default file; a missing or unreadable file
+            // opens new settings, which a save then writes to that path.
+            var settings = SpoolSheetSettings.GetFromModelOrUser(_doc, settingsPath) ?? new SpoolSheetSettings();
             initializeBetaDimensionRules(settings);
             _settingsView = new SpoolSheetSettingsView_4_4_2_2(settings, _doc);
         }
