@@ -942,9 +942,19 @@ namespace ObroLix.Spools.UI
 			
 			// This guard stays raised across the await. It stops ComboBox_SelectionChanged from
 			// starting this method again while the action runs or while SelectedItem is set below.
-			// Every exit after this point has to lower it again.
+			// Every exit after this point has to lower it again, a throwing action's too.
 			_ignoreSelectionChanged = true;
-			var (proceed, packageSettings) = await action();
+			(bool Proceed, SettingsPath_View packageSettings) actionResult;
+			try
+			{
+				actionResult = await action();
+			}
+			catch
+			{
+				_ignoreSelectionChanged = false;
+				throw;
+			}
+			var (proceed, packageSettings) = actionResult;
 			
 			// A declined action cancels the cell edit so the combo box leaves edit mode. The rows
 			// keep their current settings.
