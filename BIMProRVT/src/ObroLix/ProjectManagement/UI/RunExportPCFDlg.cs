@@ -156,15 +156,20 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 			return;
 		}
 		BIMProElementPool _elementPool = new BIMProElementPool(document, (List<Element>)null);
+		List<string> failedFiles = new List<string>();
 		foreach (PCFSpool _item in _stagedSpools)
 		{
 			PcfFile pcfFile = PcfFile.Create(new SpoolAssembly(_item.GetAssembly().GetMemberIds().Select((ElementId p) => _elementPool[p])
 				.OfType<BIMProElement_Revit>()
 				.ToList(), _item.GetAssembly()), _job, _package);
-			if (pcfFile != null)
+			if (pcfFile != null && !WritePcfFile(pcfPath, pcfFile.Name, pcfFile))
 			{
-				WritePcfFile(pcfPath, pcfFile.Name, pcfFile);
+				failedFiles.Add(pcfFile.Name);
 			}
+		}
+		if (failedFiles.Count > 0)
+		{
+			TaskDialog.Show("Export PCF", "These PCF files could not be written:\n" + string.Join("\n", failedFiles));
 		}
 		System.Diagnostics.Process.Start(pcfPath);
 	}
@@ -173,7 +178,7 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 	{
 	}
 
-	internal void WritePcfFile(string FilePath, string FileName, PcfFile pcfFile)
+	internal bool WritePcfFile(string FilePath, string FileName, PcfFile pcfFile)
 	{
 		List<string> pcfLines = new List<string>();
 		char space = ' ';
@@ -260,10 +265,12 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 				}
 				streamWriter.Close();
 			}
+			return true;
 		}
 		catch (Exception ex)
 		{
-			Console.WriteLine("Exception: " + ex.Message);
+			Log.Instance.Error(ex);
+			return false;
 		}
 	}
 
