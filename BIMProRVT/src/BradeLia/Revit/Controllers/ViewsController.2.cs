@@ -55,6 +55,8 @@ namespace BradeLia.Revit.Controllers
         Dictionary<ElementId, Dictionary<ElementId, OverrideGraphicSettings>> _originalGraphicsByView = new Dictionary<ElementId, Dictionary<ElementId, OverrideGraphicSettings>>();
         Dictionary<ElementId, BoundingBoxXYZ?> _originalSectionBoxesByView = new Dictionary<ElementId, BoundingBoxXYZ?>();
         Dictionary<ElementId, bool> _originalSectionBoxIsActiveByView = new Dictionary<ElementId, bool>();
+        // View id to the template taken off it at construction; Dispose puts each back.
+        Dictionary<ElementId, ElementId> _savedViewTemplatesByView = new Dictionary<ElementId, ElementId>();
 
         Dictionary<string, List<ElementId>> OverridedLinkedElements = new Dictionary<string, List<ElementId>>();
 
@@ -1012,11 +1014,12 @@ namespace BradeLia.Revit.Controllers
                 }
 
                 // Overrides and filters cannot be changed while a template controls the view, so
-                // the template is removed; this change is not undone by any reset here.
+                // the template is removed for the controller's life; Dispose puts it back.
                 if (view.ViewTemplateId != ElementId.InvalidElementId)
                 {
                     try
                     {
+                        _savedViewTemplatesByView[view.Id] = view.ViewTemplateId;
                         view.ViewTemplateId = ElementId.InvalidElementId;
                     }
                     catch
@@ -1774,10 +1777,27 @@ namespace BradeLia.Revit.Controllers
             // includeLinkedModels is true so the linked reset path runs, which also clears the
             // overlays and the per-view tracking dictionaries.
             ResetAll(false, true);
+            // The templates removed at construction go back on the views that still have none.
+            WrapInTransaction(() =>
+            {
+                foreach (var saved in _savedViewTemplatesByView)
+                {
+                    if (UiDoc.Document.GetElement(saved.Key) is View view && view.IsValidObject && view.ViewTemplateId == ElementId.InvalidElementId)
+                    {
+                        try
+                        {
+                            view.ViewTemplateId = saved.Value;
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+            }, "Restore View Templates");
             this.OriginalSelection?.Clear();
             this.OriginalSelection = null;
-            // ResetAll must run before UiDoc is nulled, because WrapInTransaction does nothing
-            // once UiDoc is null.
+            // ResetAll and the template restore must run before UiDoc is nulled, because
+            // WrapInTransaction does nothing once UiDoc is null.
             this.UiDoc = null;
             this.OriginalView = null;
             this.OriginalViewId = null;
