@@ -171,7 +171,7 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 		{
 			TaskDialog.Show("Export PCF", "These PCF files could not be written:\n" + string.Join("\n", failedFiles));
 		}
-		System.Diagnostics.Process.Start(pcfPath);
+		System.Diagnostics.Process.Start(new ProcessStartInfo(pcfPath) { UseShellExecute = true });
 	}
 
 	private void BtnSendWorkReport_Click(object sender, RoutedEventArgs e)
