@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -197,23 +198,23 @@ public class RunExportPCFDlg : BIMProWindow, IComponentConnector
 			{
 				foreach (PcfCoord endPoint in item.EndPoints)
 				{
-					string endPointText = endPoint.X.ToString() + space + endPoint.Y.ToString() + space + endPoint.Z.ToString() + space + endPoint.Size.ToString() + space + endPoint.EndType.ToString();
+					string endPointText = endPoint.X?.ToString(CultureInfo.InvariantCulture) + space + endPoint.Y?.ToString(CultureInfo.InvariantCulture) + space + endPoint.Z?.ToString(CultureInfo.InvariantCulture) + space + endPoint.Size.ToString(CultureInfo.InvariantCulture) + space + endPoint.EndType.ToString();
 					pcfLines.Add(indent + "END-POINT " + endPointText);
 				}
 			}
 			if (item.CenterPoint != null)
 			{
-				string centrePointText = item.CenterPoint.X.ToString() + space + item.CenterPoint.Y.ToString() + space + item.CenterPoint.Z.ToString();
+				string centrePointText = item.CenterPoint.X?.ToString(CultureInfo.InvariantCulture) + space + item.CenterPoint.Y?.ToString(CultureInfo.InvariantCulture) + space + item.CenterPoint.Z?.ToString(CultureInfo.InvariantCulture);
 				pcfLines.Add(indent + "CENTRE-POINT " + centrePointText);
 			}
 			if (item.BranchPoints != null)
 			{
 				foreach (PcfCoord branchPoint in item.BranchPoints)
 				{
-					string branchPointText = branchPoint.X.ToString() + space + branchPoint.Y.ToString() + space + branchPoint.Z.ToString() + space;
+					string branchPointText = branchPoint.X?.ToString(CultureInfo.InvariantCulture) + space + branchPoint.Y?.ToString(CultureInfo.InvariantCulture) + space + branchPoint.Z?.ToString(CultureInfo.InvariantCulture) + space;
 					if (branchPoint.Size > 0.0)
 					{
-						branchPointText = branchPointText + branchPoint.Size.ToString() + space;
+						branchPointText = branchPointText + branchPoint.Size.ToString(CultureInfo.InvariantCulture) + space;
 					}
 					if (branchPoint.EndType != EndType.None.ToString())
 					{
