@@ -506,16 +506,19 @@ namespace ObroLix.Spools.UI
 		{
 			try
 			{
-				// Unlike the sheet export, this re-enable is not in finally. If ExportMAJs throws,
-				// IsExportMAJActive stays false.
+				// As with the sheet export, the re-enable is in finally, so an export that throws
+				// (a cancelled package choice, for one) does not leave the button greyed out.
 				DataModel.IsExportMAJActive = false;
 				DataModel.ExportMAJs();
 				e.Handled = true;
-				DataModel.IsExportMAJActive = true;
 			}
 			catch (Exception ex)
 			{
 				Log.Instance.Error(ex);
+			}
+			finally
+			{
+				DataModel.IsExportMAJActive = true;
 			}
 		}
 
