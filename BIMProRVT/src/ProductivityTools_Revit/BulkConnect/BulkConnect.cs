@@ -375,10 +375,11 @@ namespace ProductivityTools_Revit.BulkConnect
                 newX = clonedfabTransform.BasisX.Normalize();
 
                 //rotation around Z to align newX with srcX
-                double angle2 = newX.AngleTo(srcX);
+                double angle2 = newX.AngleOnPlaneTo(srcX, srcZ);
 
-                // The turn is about srcZ, so opposite X axes, whose cross product is zero, are
-                // turned too.
+                // The angle is measured counterclockwise about srcZ, the way the turn goes, so an
+                // X axis on either side is turned onto srcX; opposite X axes, whose cross product
+                // is zero, are turned too.
                 if (angle2 > 1e-9)
                 {
                     Line axisLine = Line.CreateBound(targetPoint, targetPoint + srcZ);
