@@ -1,7 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using BradeLia.Maths.Units;
 using ClashDetection.Revit.DockablePanes.Models;
+using ClashDetection.Revit.DockablePanes.Utils.Geometry;
+using ClashDetection.Revit.DockablePanes.ViewModels;
 using ClashDetection.Revit.ExtensibleStorage;
 using ClashDetection.UI.Models;
 using ClashDetection.UI.Utils;
@@ -79,6 +84,33 @@ namespace BIMPro.Tests.ClashDetection
         public void ACategoryHasTheSameIdInEverySession()
         {
             Assert.Equal(77121004, new ClashElementCategoryViewModel("Pipes", ClashCategoryGroup.BrateRioMep).Id);
+        }
+
+        // An element of a linked model placed with a rotation is first sorted out by its box in
+        // the host's coordinates, which has to hold the whole element.
+        [Fact]
+        public void TheBoxOfAnElementInARotatedLinkHoldsTheWholeElement()
+        {
+            var doc = new Document("Link.rvt");
+            var pipe = doc.AddElement(new FamilyInstance());
+            pipe.BoundingBox = new BoundingBoxXYZ { Min = new XYZ(0, 0, 0), Max = new XYZ(10, 1, 1) };
+            // The link is turned 45 degrees in plan.
+            var link = Transform.CreateRotation(XYZ.BasisZ, Math.PI / 4);
+            var test = (ClashTestViewModel_Revit)RuntimeHelpers.GetUninitializedObject(typeof(ClashTestViewModel_Revit));
+
+            var arguments = new object[] { pipe, link, null };
+            Assert.True((bool)typeof(ClashTestViewModel_Revit).GetMethod("TryGetGlobalBoundingBox", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(test, arguments));
+
+            // In plan the corner at x 10, y 0 turns to (7.07, 7.07), the one at x 0, y 1 to
+            // (-0.71, 0.71) and the one at x 10, y 1 to (6.36, 7.78).
+            var box = (BoundingBox3d)arguments[2];
+            double half = Math.Sqrt(0.5);
+            Assert.Equal(-half, box.Min.X, 9);
+            Assert.Equal(10 * half, box.Max.X, 9);
+            Assert.Equal(0, box.Min.Y, 9);
+            Assert.Equal(11 * half, box.Max.Y, 9);
+            Assert.Equal(1, box.Max.Z, 9);
         }
     }
 }

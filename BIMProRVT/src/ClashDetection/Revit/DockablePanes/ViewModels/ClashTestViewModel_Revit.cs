@@ -860,17 +860,19 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
             if (bbox == null)
                 return false;
 
-            // We can simply transform min/max corners if we do not include object rotation
-            var transformedMin = transform.OfPoint(bbox.Min);
-            var transformedMax = transform.OfPoint(bbox.Max);
+            // All eight corners are transformed, so the box of an element in a rotated link still
+            // holds the whole element.
+            var transformedCorners = new[] { bbox.Min.X, bbox.Max.X }
+                .SelectMany(x => new[] { bbox.Min.Y, bbox.Max.Y }.SelectMany(y => new[] { bbox.Min.Z, bbox.Max.Z }
+                .Select(z => transform.OfPoint(new XYZ(x, y, z))))).ToList();
 
-            var minX = Math.Min(transformedMin.X, transformedMax.X);
-            var minY = Math.Min(transformedMin.Y, transformedMax.Y);
-            var minZ = Math.Min(transformedMin.Z, transformedMax.Z);
+            var minX = transformedCorners.Min(p => p.X);
+            var minY = transformedCorners.Min(p => p.Y);
+            var minZ = transformedCorners.Min(p => p.Z);
 
-            var maxX = Math.Max(transformedMin.X, transformedMax.X);
-            var maxY = Math.Max(transformedMin.Y, transformedMax.Y);
-            var maxZ = Math.Max(transformedMin.Z, transformedMax.Z);
+            var maxX = transformedCorners.Max(p => p.X);
+            var maxY = transformedCorners.Max(p => p.Y);
+            var maxZ = transformedCorners.Max(p => p.Z);
 
             resultBoundingBox = new BoundingBox3d(new Point3d(minX, minY, minZ), new Point3d(maxX, maxY, maxZ));
             return true;
