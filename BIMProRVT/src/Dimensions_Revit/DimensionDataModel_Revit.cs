@@ -41,19 +41,20 @@ namespace Dimensions_Revit
                 new BIMPro_DimensionType(ModelDimensionTypes.FirstOrDefault(x => x.DimensionStyleType == BradeliaDimensionStyleType.Linear).Name, doc));
 
             // Set Default Revit DimensionStyles IF matching selected name isn't found on Document
+            // and the Document has a type of the rule's style; else the rule keeps its type
             foreach (var dr in settings.DimensionRules)
             {
                 var revitDimType = _dimensionTypes.GetDimensionType(dr.DimensionType);
                 if (dr.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Angular)
                 {
-                    if (revitDimType.StyleType != DimensionStyleType.Angular)
+                    if (_dimensionTypes.Any(x => x.StyleType == DimensionStyleType.Angular) && revitDimType.StyleType != DimensionStyleType.Angular)
                     {
                         dr.DimensionType = AngularDimensionType.TypeName;
                     }
                 }
                 else if (dr.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Linear)
                 {
-                    if (revitDimType.StyleType != DimensionStyleType.Linear)
+                    if (_dimensionTypes.Any(x => x.StyleType == DimensionStyleType.Linear) && revitDimType.StyleType != DimensionStyleType.Linear)
                     {
                         dr.DimensionType = LinearDimensionType.TypeName;
                     }

@@ -60,16 +60,17 @@ namespace Dimensions_Revit
             });
 
             // Rules whose named type has the wrong style are changed in place to the default of
-            // the right style. Reading AngularDimensionType or LinearDimensionType here forces the
-            // lazy value to be created.
+            // the right style, when the document has a type of that style; else the rule keeps its
+            // type. Reading AngularDimensionType or LinearDimensionType here forces the lazy value
+            // to be created.
             foreach (var rule in settings.DimensionRules)
             {
                 DimensionType _dimensionType = _dimensionTypes.GetDimensionType(rule.DimensionType);
-                if (rule.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Angular && _dimensionType.StyleType != DimensionStyleType.Angular)
+                if (rule.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Angular && _dimensionTypes.Any(x => x.StyleType == DimensionStyleType.Angular) && _dimensionType.StyleType != DimensionStyleType.Angular)
                 {
                     rule.DimensionType = AngularDimensionType.TypeName;
                 }
-                else if (rule.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Linear && _dimensionType.StyleType != DimensionStyleType.Linear)
+                else if (rule.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Linear && _dimensionTypes.Any(x => x.StyleType == DimensionStyleType.Linear) && _dimensionType.StyleType != DimensionStyleType.Linear)
                 {
                     rule.DimensionType = LinearDimensionType.TypeName;
                 }
