@@ -1,7 +1,15 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
+using BradeLia.Common.Enumerations;
+using BradeLia.Data;
+using BradeLia.Geometry;
+using Creation;
 using Dimensions;
 using Dimensions.DimensionRules;
 using Dimensions_Revit;
+using Dimensions_Revit.Engine.DimensionableBIMProElements;
+using ObroLix.HELPERS;
 using Xunit;
 
 namespace BIMPro.Tests.Dimensions
@@ -31,6 +39,50 @@ namespace BIMPro.Tests.Dimensions
             var firstVersionAngles = new DimensionRule_Angles { DimensionType = "Angular - 3/32\" Arial" };
             new DimensionDataModel_Revit(doc, new DimensionSettings { DimensionRules = { firstVersionAngles } });
             Assert.Equal("Angular - 3/32\" Arial", firstVersionAngles.DimensionType);
+        }
+
+        // A straight of the run, given its connectors.
+        internal class Straight : BIMProElement_Revit
+        {
+            internal Straight(Element element, params ConnectorData[] connectors) : base(element.Id.ToString(), element.UniqueId, element.AssemblyInstanceId.ToString())
+            {
+                typeof(BIMProElement_Revit).GetProperty(nameof(Element)).SetValue(this, element);
+                FormType = FormType.Straight;
+                ConnectorDatas = connectors.ToList();
+            }
+        }
+
+        private class End : ConnectorData
+        {
+            public End(int id, double x, double y)
+                : base(id, string.Empty, new List<double> { 0.5 }, x, y, 0, string.Empty, "Round", "Piping", false, RevitConnectorType.End) { }
+
+            private protected override ConnectorData getConnectedConnector(IObjectPool<ITraversable> elementPool, ITraversable owner) => null;
+            public override void setName(object connector, object element) { }
+        }
+
+        // A straight family with a third connector, here a branch half way along: the straight is
+        // dimensioned from its first connector to the connector nearest it, whatever order the
+        // family lists its connectors in.
+        [Fact]
+        public void AStraightFamilyIsDimensionedToTheConnectorNearestItsFirst()
+        {
+            var straight = new Straight(doc.AddElement(new FamilyInstance()), new End(1, 0, 0), new End(3, 5, 0.5), new End(2, 10, 0));
+
+            var references = new DimensionableBPE_Straight_Family_Revit(straight, null, false).GetDimensionReferences().Cast<DimensionableReference_Revit>().ToList();
+
+            Assert.Equal(2, references.Count);
+            Assert.True(references[0].Coord.IsAlmostEqualTo(XYZ.Zero));
+            Assert.True(references[1].Coord.IsAlmostEqualTo(new XYZ(5, 0.5, 0)));
+
+            // The second version reads the family's own connectors the same way.
+            var secondVersion = new DimensionableBPE_Family_Straight_4_4_2_2(straight, null, false)
+            {
+                SortedConnectors = new[] { XYZ.Zero, new XYZ(5, 0.5, 0), new XYZ(10, 0, 0) }.Select((origin, i) => new Connector(null, i) { Origin = origin }).ToList(),
+            };
+            var secondReferences = secondVersion.GetDimensionReferences();
+            Assert.Equal(2, secondReferences.Count);
+            Assert.True(secondReferences[1].Coord.IsAlmostEqualTo(new XYZ(5, 0.5, 0)));
         }
     }
 }

@@ -360,7 +360,9 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                     _closestFirst = _connectorData;
                 else if(_closestFirst.VectorCoordinate.DistanceTo(_firstInputPoint) <= _connectorData.VectorCoordinate.DistanceTo(_firstInputPoint))
                 {
-                    _closestSecond = _connectorData;
+                    // Of the farther connectors, the nearest one is kept as second.
+                    if (_closestSecond == null || _connectorData.VectorCoordinate.DistanceTo(_firstInputPoint) < _closestSecond.VectorCoordinate.DistanceTo(_firstInputPoint))
+                        _closestSecond = _connectorData;
                 }
                 else
                 {

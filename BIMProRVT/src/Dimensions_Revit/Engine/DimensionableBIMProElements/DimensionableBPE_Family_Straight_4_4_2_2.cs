@@ -43,10 +43,13 @@ namespace Dimensions_Revit.Engine.DimensionableBIMProElements
                 {
                     // Keeps referenceA as the connector nearest the ordering point. Example:
                     // distances 0 then 3 set A to the first and B to the second; with 3 then 0
-                    // they swap. With more than two connectors, B is replaced by each later one
-                    // that is farther than A.
+                    // they swap. With more than two connectors, B is the nearest of those farther
+                    // than A.
                     if (referenceA.Origin.DistanceTo(parentPointForOrdering) <= connector.Origin.DistanceTo(parentPointForOrdering))
-                        referenceB = connector;
+                    {
+                        if (referenceB == null || connector.Origin.DistanceTo(parentPointForOrdering) < referenceB.Origin.DistanceTo(parentPointForOrdering))
+                            referenceB = connector;
+                    }
                     else
                     {
                         referenceB = referenceA;
