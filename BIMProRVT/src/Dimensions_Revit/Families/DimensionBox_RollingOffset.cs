@@ -80,10 +80,10 @@ namespace Dimensions_Revit.Families
         }
 
         /// <summary>
-        /// Uses the first straight as placement element; if none is straight, PlacementElement is
-        /// null and the insertion point falls back to the origin.
+        /// Uses the first straight as placement element; if none is straight, the first element of
+        /// the set, whose centre is then the insertion point.
         /// </summary>
-        public DimensionBox_RollingOffset(VectorBasis basis, IEnumerable<BIMProElement_Revit> straightSet, BIMProElementPool elementPool) : this(basis, straightSet.FirstOrDefault(x => x.IsStraight), () => getFlangesAndFittingsReferences(straightSet), elementPool)
+        public DimensionBox_RollingOffset(VectorBasis basis, IEnumerable<BIMProElement_Revit> straightSet, BIMProElementPool elementPool) : this(basis, straightSet.FirstOrDefault(x => x.IsStraight) ?? straightSet.FirstOrDefault(), () => getFlangesAndFittingsReferences(straightSet), elementPool)
         {
             IncludeFlangesAndFittings = true;
         }

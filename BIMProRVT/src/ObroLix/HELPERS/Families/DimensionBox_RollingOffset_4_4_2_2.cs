@@ -78,7 +78,7 @@ namespace ObroLix.HELPERS.Families
             VectorBasis_Revit basis,
             IEnumerable<BIMProElement_Revit> straightSet,
             BIMProElementPool elementPool) :
-            this(basis, straightSet.FirstOrDefault(x => x.IsStraight), () => getFlangesAndFittingsReferences(straightSet), elementPool)
+            this(basis, straightSet.FirstOrDefault(x => x.IsStraight) ?? straightSet.FirstOrDefault(), () => getFlangesAndFittingsReferences(straightSet), elementPool)
         {
             IncludeFlangesAndFittings = true;
         }
