@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using DirectShapeControl.Compatibility;
 using DirectShapeControl.Model;
 using DirectShapeControl.Model.Enums;
 using Newtonsoft.Json;
@@ -22,6 +25,24 @@ namespace BIMPro.Tests.DirectShapeControl
             Assert.Equal("Square Washer", tier.HangerWasher);
             Assert.Equal("Hex Nut", tier.HangerNut);
             Assert.True(rod.IsAttached);
+        }
+
+        // Sorted by Order, as the compatibility manager sorts them, each version step starts where
+        // the one before it ends, whatever order the steps are found in.
+        [Fact]
+        public void StoredVersionStepsSortedByOrderFollowOneAnother()
+        {
+            var found = Enumerable.Range(0, 16)
+                .Select(i => typeof(ICompatibilityUpdater).Assembly.GetType($"DirectShapeControl.Compatibility.Updaters.CompatibilityUpdater_0_0_{i}"))
+                .Select(type => (ICompatibilityUpdater)Activator.CreateInstance(type, true))
+                .ToList();
+
+            foreach (var steps in new[] { found, Enumerable.Reverse(found).ToList() })
+            {
+                var sorted = steps.OrderBy(cu => cu.Order).ToList();
+                for (var i = 1; i < sorted.Count; i++)
+                    Assert.Equal(sorted[i - 1].ToVersion, sorted[i].FromVersion);
+            }
         }
     }
 }

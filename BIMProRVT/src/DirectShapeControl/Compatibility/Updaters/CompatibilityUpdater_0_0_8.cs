@@ -19,7 +19,7 @@ namespace DirectShapeControl.Compatibility.Updaters
 
         public bool IsImportant => true;
 
-        public int Order => 9;
+        public int Order => 8;
 
         private Dictionary<Guid, Guid> parametersToUpdate = new Dictionary<Guid, Guid>()
         {
