@@ -533,7 +533,7 @@ namespace DirectShapeControl.Utils
             var geometryInstance = line == null ? mep.ExtractGeometryInstance() : null;
             if (geometryInstance != null)
             {
-                var geometryTransform = geometryInstance.Transform.Multiply(revitLinkTransform);
+                var geometryTransform = revitLinkTransform.Multiply(geometryInstance.Transform);
                 if (mep.IsElbow())
                 {
                     if (mep.IsRectMepSystem(true))

@@ -543,7 +543,7 @@ namespace DirectShapeControl.Utils
             // host coordinates.
             if (ductCurve == null && (geomInstance = mep.ExtractGeometryInstance()) != null)
             {
-                var instanceTransform = geomInstance.Transform.Multiply(revitLinkTransform);
+                var instanceTransform = revitLinkTransform.Multiply(geomInstance.Transform);
 
                 if (mep.IsElbow())
                 {
@@ -675,7 +675,7 @@ namespace DirectShapeControl.Utils
             if (geomInstance == null)
                 return null;
 
-            var instanceTransform = geomInstance.Transform.Multiply(revitLinkTransform);
+            var instanceTransform = revitLinkTransform.Multiply(geomInstance.Transform);
             if (isEvaluation)
             {
                 var curves =
