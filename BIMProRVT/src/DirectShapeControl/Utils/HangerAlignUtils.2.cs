@@ -552,7 +552,7 @@ namespace DirectShapeControl.Utils
                 }
                 else if (mep.IsPTrap())
                 {
-                    line = geometryInstance.ExtractNearestCurve(hangerPosition)?.CreateTransformed(geometryTransform);
+                    line = geometryInstance.ExtractNearestCurve(revitLinkTransform.Inverse.OfPoint(hangerPosition))?.CreateTransformed(geometryTransform);
                     point = line.Project(hangerPosition)?.XYZPoint;
                     direction = (line.GetEndPoint(1) - line.GetEndPoint(0)).Normalize();
                 }

@@ -567,7 +567,7 @@ namespace DirectShapeControl.Utils
                 }
                 else if (mep.IsPTrap())
                 {
-                    ductCurve = geomInstance.ExtractNearestCurve(hangerPosition)?.CreateTransformed(instanceTransform);
+                    ductCurve = geomInstance.ExtractNearestCurve(revitLinkTransform.Inverse.OfPoint(hangerPosition))?.CreateTransformed(instanceTransform);
                     pointOnCurve = ductCurve.Project(hangerPosition)?.XYZPoint;
                     dir = (ductCurve.GetEndPoint(1) - ductCurve.GetEndPoint(0)).Normalize();
                 }
@@ -689,11 +689,11 @@ namespace DirectShapeControl.Utils
                     return null;
                 EvaluateAlongPath(curves, elbowEvaluation, out direction, out pointOnCurve);
 
-                var elbowCurve = geomInstance.ExtractNearestCurve(pointOnCurve)?.CreateTransformed(instanceTransform);
+                var elbowCurve = geomInstance.ExtractNearestCurve(revitLinkTransform.Inverse.OfPoint(pointOnCurve))?.CreateTransformed(instanceTransform);
                 return elbowCurve;
             }
 
-            var nearestCurve = geomInstance.ExtractNearestCurve(placementPoint);
+            var nearestCurve = geomInstance.ExtractNearestCurve(revitLinkTransform.Inverse.OfPoint(placementPoint));
             if (nearestCurve == null)
                 return null;
             var nearest = nearestCurve.CreateTransformed(instanceTransform);
