@@ -166,7 +166,7 @@ namespace DirectShapeControl.Geometry.Hangers.TrapezeHangers
                 MepSize elementSize = MepUtils.GetOuterMepSize(element, Settings.IncludeInsulation.GetValueOrDefault(), true);
                 linkTransform = HangerAlignUtils.GetRevitLinkTransform(Settings, Document);
 
-                XYZ elementCenter = GeometryUtils.ExtractGeometryInstance(element)?.Transform.Multiply(linkTransform)?.Origin;
+                XYZ elementCenter = GeometryUtils.ExtractGeometryInstance(element) is GeometryInstance instance ? linkTransform.OfPoint(instance.Transform.Origin) : null;
                 if (elementCenter == null)
                 {
                     Autodesk.Revit.DB.Line elementLine = ElementLocation.GetTransformedLocationCurveLine(element, linkTransform);

@@ -87,7 +87,7 @@ namespace DirectShapeControl.Geometry.Hangers.CableUnistrutHangers.Builder
                 Element mep = galrinix.FirstOrDefault();
                 Galrinix.MepSize mepSize = Galrinix.Revit.MepUtils.GetOuterMepSize(mep, Settings.IncludeInsulation ?? false, true);
                 revitLinkTransform = HangerAlignUtils.GetRevitLinkTransform(Settings, Document);
-                XYZ position = GeometryUtils.ExtractGeometryInstance(mep)?.Transform.Multiply(revitLinkTransform)?.Origin;
+                XYZ position = GeometryUtils.ExtractGeometryInstance(mep) is GeometryInstance instance ? revitLinkTransform.OfPoint(instance.Transform.Origin) : null;
 
                 if (position == null)
                 {
