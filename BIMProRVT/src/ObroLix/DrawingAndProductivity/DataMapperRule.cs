@@ -135,15 +135,15 @@ namespace ObroLix.DrawingAndProductivity
         public DataMapperRule CloneDataMapperRule()
         {
             // MapType is set before both components inside the initializer because its setter
-            // resets them to None.
+            // resets them to None, and Target after TargetComponent, whose setter clears it.
             var clone = new DataMapperRule
             {
                 RuleName = this.RuleName,
                 Search = this.Search?.CloneSelectAllLikeSearchView(),
-                Target = this.Target?.ClonePropertyView(),
                 MapType = this.MapType,
                 SourceComponent = this.SourceComponent,
                 TargetComponent = this.TargetComponent,
+                Target = this.Target?.ClonePropertyView(),
                 Operator = this.Operator,
                 Delimiter = this.Delimiter,
                 UseDistinctValues = this.UseDistinctValues,
