@@ -68,5 +68,22 @@ namespace BIMPro.Tests.ObroLix
 
             Assert.True(action.isUpdateNeeded());
         }
+
+        // A duct part whose shown material thickness does not read as a length keeps the
+        // thickness stored on it.
+        [Fact]
+        public void AThicknessThatDoesNotReadAsALengthLeavesTheStoredThickness()
+        {
+            var document = new Document("Model.rvt");
+            var duct = document.AddElement(new FabricationPart());
+            duct.Category = document.GetCategory(new ElementId(BuiltInCategory.OST_FabricationDuctwork));
+            duct.AddParameter(new Parameter(new InternalDefinition { Name = "Part Material Thickness", BuiltInParameter = (BuiltInParameter)(-1140978) }, StorageType.String)).Set("22 ga");
+            var stored = duct.AddParameter(new Parameter(new ExternalDefinition { Name = "m_part_material_thickness", GUID = new System.Guid("609ed1e3-5344-4329-8718-1559fc9b9b69") }, StorageType.Double));
+            stored.Set(0.0025);
+
+            SharedParametersUpdater.UpdateGaugeAndPartThickness(document, new[] { duct });
+
+            Assert.Equal(0.0025, stored.AsDouble());
+        }
     }
 }

@@ -172,7 +172,7 @@ namespace ObroLix.HELPERS.Updaters
 
         /// <summary>
         /// Applies only to fabrication ductwork. If the thickness text does not parse, the failure
-        /// is logged and 0 is written.
+        /// is logged and nothing is written.
         /// </summary>
         private static void UpdateGaugeAndPartThickness(Document doc, IEnumerable<Element> elements)
         {
@@ -183,6 +183,7 @@ namespace ObroLix.HELPERS.Updaters
                 if (thicknessText == null || !UnitFormatUtils.TryParse(doc.GetUnits(), SpecTypeId.Length, thicknessText, out parsedThickness))
                 {
                     BradeLia.Logging.Log.Instance.Error("Cannot parse material thickness value");
+                    continue;
                 }
                 PropDefs.BIMPro.m_part_material_thickness.GetProperty(sheetMetalPart).WriteValue(parsedThickness);
             }

@@ -129,10 +129,11 @@ namespace ObroLix.HELPERS.Updaters
 
                 double materialThickness = 0.0;
                 // The displayed value carries the document's length units and is read back in
-                // them. When parsing fails, 0.0 is written.
+                // them. When parsing fails, nothing is written and the stored value stays.
                 if (materialThicknessString == null || !UnitFormatUtils.TryParse(doc.GetUnits(), SpecTypeId.Length, materialThicknessString, out materialThickness))
                 {
                     BradeLia.Logging.Log.Instance.Error("Cannot parse material thickness value");
+                    continue;
                 }
 
                 PropDefs.BIMPro.m_part_material_thickness.GetProperty(part).WriteValue(materialThickness, false);
