@@ -25,5 +25,14 @@ namespace BIMPro.Tests.ObroLix
             Assert.Equal("18", formatter.Display(1.5, UnitType.Length));
             Assert.Equal(25, formatter.ReadVal(formatter.Display(25, UnitType.Weight), UnitType.Weight), 9);
         }
+
+        // A diameter is given in inches and reads back in inches.
+        [Fact]
+        public void TheOlderFormatterReadsADiameterBackInInches()
+        {
+            var formatter = new UnitFormatter(new Document("Model.rvt"));
+
+            Assert.Equal(2, formatter.ReadVal(formatter.Display(2, UnitType.Diameter), UnitType.Diameter), 6);
+        }
     }
 }

@@ -147,7 +147,7 @@ namespace ObroLix.HELPERS
                     break;
                 case UnitType.Diameter:
                     if (UnitFormatUtils.TryParse(Units, RevitUnitType.PipeSize.GetUnitType(), value, out internalVal))
-                        ret = UnitUtils.ConvertFromInternalUnits(internalVal, RevitDisplayUnitType.FeetPerSecond.GetDisplayUnitType());
+                        ret = UnitUtils.ConvertFromInternalUnits(internalVal, RevitDisplayUnitType.DecimalInches.GetDisplayUnitType());
                     break;
                 case UnitType.Flow:
                     if (UnitFormatUtils.TryParse(Units, RevitUnitType.Piping_Flow.GetUnitType(), value, out internalVal))
