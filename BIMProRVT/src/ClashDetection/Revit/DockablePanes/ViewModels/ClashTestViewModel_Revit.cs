@@ -21,6 +21,7 @@ using BradeLia.Logging;
 using BradeLia.Logging.Analytics;
 using BradeLia.Maths;
 using BradeLia.Revit.Application;
+using BradeLia.Revit.Extensions;
 
 namespace ClashDetection.Revit.DockablePanes.ViewModels
 {
@@ -862,19 +863,9 @@ namespace ClashDetection.Revit.DockablePanes.ViewModels
 
             // All eight corners are transformed, so the box of an element in a rotated link still
             // holds the whole element.
-            var transformedCorners = new[] { bbox.Min.X, bbox.Max.X }
-                .SelectMany(x => new[] { bbox.Min.Y, bbox.Max.Y }.SelectMany(y => new[] { bbox.Min.Z, bbox.Max.Z }
-                .Select(z => transform.OfPoint(new XYZ(x, y, z))))).ToList();
+            var transformedBox = bbox.TransformBoundingBox(transform);
 
-            var minX = transformedCorners.Min(p => p.X);
-            var minY = transformedCorners.Min(p => p.Y);
-            var minZ = transformedCorners.Min(p => p.Z);
-
-            var maxX = transformedCorners.Max(p => p.X);
-            var maxY = transformedCorners.Max(p => p.Y);
-            var maxZ = transformedCorners.Max(p => p.Z);
-
-            resultBoundingBox = new BoundingBox3d(new Point3d(minX, minY, minZ), new Point3d(maxX, maxY, maxZ));
+            resultBoundingBox = new BoundingBox3d(new Point3d(transformedBox.Min.X, transformedBox.Min.Y, transformedBox.Min.Z), new Point3d(transformedBox.Max.X, transformedBox.Max.Y, transformedBox.Max.Z));
             return true;
         }
 
