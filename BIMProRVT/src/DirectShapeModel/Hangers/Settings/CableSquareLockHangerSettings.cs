@@ -204,11 +204,12 @@ namespace DirectShapeModel.Hangers.Settings
         #region IHanger
 
         /// <summary>
-        /// Same matching rule as the strap hangers. This version has no empty check: an empty
-        /// mepSizes makes Max throw InvalidOperationException.
+        /// Same matching rule as the strap hangers; a null or empty mepSizes gives no condition.
         /// </summary>
         internal override HangerSettingsConditions GetCorrectCondition(List<MepSize> mepSizes)
         {
+            if (mepSizes.IsNullOrEmpty()) return null;
+
             var sizeType = Conditions.FirstOrDefault()?.SizeType ?? Rules.SizeType.WIDTH;
 
             var maxWidth = (sizeType == Rules.SizeType.WIDTH) ? mepSizes.Select(m => m.Width).Max() : mepSizes.Select(m => (m.Width + m.Height)).Max();

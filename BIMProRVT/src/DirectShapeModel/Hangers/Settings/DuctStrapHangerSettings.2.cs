@@ -351,11 +351,13 @@ namespace DirectShapeModel.Hangers.Settings
         }
 
         /// <summary>
-        /// Same selection rule as the strap version, except that an empty size list makes Max()
-        /// throw, and a null list throws as well.
+        /// Same selection rule as the strap version; a null or empty size list gives no condition.
         /// </summary>
         internal override HangerSettingsConditions GetCorrectCondition(List<Galrinix.MepSize> mepSizes)
         {
+            if (mepSizes.IsNullOrEmpty())
+                return null;
+
             var sizeType = Conditions.FirstOrDefault()?.SizeType ?? SizeType.WIDTH;
             double maxWidth = sizeType == SizeType.WIDTH
                 ? mepSizes.Select(m => m.Width).Max()
