@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using BradeLia.Maths.Units;
 using DirectShapeManagement.Models;
+using DirectShapeManagement.Models.MonoSettings;
 using DirectShapeManagement.Models.Settings;
 using DirectShapeManagement.Models.Settings.Straps;
 using DirectShapeManagement.Serializers.Settings;
@@ -71,6 +72,28 @@ namespace BIMPro.Tests.DirectShapeModel
             var row = report.ToCSV(new TRSPReportSerializingSettings(new List<IHangerReportDlg_ViewModel>()));
 
             Assert.Equal("\"H-1, Level 2\",2,Clevis,,Pipe,North,,,,,", row);
+        }
+
+        // A copied two-rod report keeps the base report's rows and its own lists, and equals its source.
+        [Fact]
+        public void CopiedTwoRodReportKeepsEveryRowAndEqualsItsSource()
+        {
+            var source = new TwoRodsSinglePipeHangerReportBody_ViewModel
+            {
+                BillOfMaterial_Rods = new List<BillOfMaterial_RodsSettings> { new BillOfMaterial_RodsSettings { RodSize = "3/8\"" } },
+                Rods = new List<BillOfMaterial_RodsSettings> { new BillOfMaterial_RodsSettings { RodSize = "1/2\"" } },
+                BillOfMaterial_JamNuts = new BillOfMaterialItem<BillOfMaterial_JamNutsSettings>(),
+                BillOfMaterial_RodCoupling = new BillOfMaterialItem<BillOfMaterial_RodCouplingSettings>(),
+                Wires = new List<BillOfMaterial_WiresMonoSettings>(),
+                Hanger = new List<BillOfMaterial_HangerMonoSettings>(),
+                Construction = new List<Construction_MonoSettings>()
+            };
+
+            var copy = new TwoRodsSinglePipeHangerReportBody_ViewModel(source);
+
+            Assert.Equal("3/8\"", Assert.Single(copy.BillOfMaterial_Rods).RodSize);
+            Assert.Equal("1/2\"", Assert.Single(copy.Rods).RodSize);
+            Assert.Equal(source, copy);
         }
 
         // A strap report's beam clamp has a column name over each of its three fields.

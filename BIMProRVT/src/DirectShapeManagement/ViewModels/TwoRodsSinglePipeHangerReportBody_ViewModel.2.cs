@@ -62,12 +62,17 @@ namespace DirectShapeManagement.ViewModels
         public TwoRodsSinglePipeHangerReportBody_ViewModel() { }
 
         /// <summary>
-        /// The copy takes fresh lists for Wires, Hanger and Construction only, so adding or
+        /// The copy takes fresh lists for the base report and every list here, so adding or
         /// removing items in the copy leaves the source lists untouched, while the items themselves
         /// are shared.
         /// </summary>
-        public TwoRodsSinglePipeHangerReportBody_ViewModel(TwoRodsSinglePipeHangerReportBody_ViewModel viewModel)
+        public TwoRodsSinglePipeHangerReportBody_ViewModel(TwoRodsSinglePipeHangerReportBody_ViewModel viewModel) : base(viewModel)
         {
+            this.Rods = viewModel.Rods?.ToList();
+            this.Hardware = viewModel.Hardware?.ToList();
+            this.UpperAttachment = viewModel.UpperAttachment?.ToList();
+            this.WireLockingDevice = viewModel.WireLockingDevice?.ToList();
+            this.WireComponent = viewModel.WireComponent?.ToList();
             this.Wires = new List<BillOfMaterial_WiresMonoSettings>(viewModel.Wires);
             this.Hanger = new List<BillOfMaterial_HangerMonoSettings>(viewModel.Hanger);
             this.Construction = new List<Construction_MonoSettings>(viewModel.Construction);

@@ -62,13 +62,18 @@ namespace DirectShapeManagement.ViewModels
         }
 
         /// <summary>
-        /// Copies the lists, not the items, so adding to or removing from one view model's list
-        /// leaves the other's alone. A null Wires, Hanger or Construction list on the source
-        /// throws.
+        /// Copies the base report's lists and these lists, not the items, so adding to or removing
+        /// from one view model's list leaves the other's alone. A null Wires, Hanger or
+        /// Construction list on the source throws.
         /// </summary>
         public TwoRodsSinglePipeHangerReportBody_ViewModel(TwoRodsSinglePipeHangerReportBody_ViewModel viewModel) :
-            this()
+            base(viewModel)
         {
+            this.Rods = viewModel.Rods?.ToList();
+            this.Hardware = viewModel.Hardware?.ToList();
+            this.UpperAttachment = viewModel.UpperAttachment?.ToList();
+            this.WireLockingDevice = viewModel.WireLockingDevice?.ToList();
+            this.WireComponent = viewModel.WireComponent?.ToList();
             this.Wires = new List<BillOfMaterial_WiresMonoSettings>(viewModel.Wires);
             this.Hanger = new List<BillOfMaterial_HangerMonoSettings>(viewModel.Hanger);
             this.Construction = new List<Construction_MonoSettings>(viewModel.Construction);
