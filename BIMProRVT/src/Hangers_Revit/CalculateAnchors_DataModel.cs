@@ -209,6 +209,8 @@ namespace Hangers_Revit
                         _anchor.AnchorDescription = itemData.GetProperty(KeyDefs.BIMPro.FpAttachmentDescription)?.DisplayValue;
                         _anchor.HangerDescription = itemData.GetProperty(KeyDefs.BIMPro.FpHangerName)?.DisplayValue;
                         _anchor.Relationship = itemData.GetProperty(KeyDefs.BIMPro.FpAttachmentId)?.DisplayValue;
+                        // CalculateAnchors writes this guid on the hanger and into its anchors' relationship.
+                        _anchor.FPGuid = _doc.GetElement(_hangerId)?.GetParameters("FP Guid").FirstOrDefault()?.AsString();
 
                         var _anchorElement = _doc.GetElement(_anchorId);
                         // Anchors without a point location leave the point null, which makes the
