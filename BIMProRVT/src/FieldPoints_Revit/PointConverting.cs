@@ -385,6 +385,8 @@ namespace FieldPoints_Revit
 								{
 									continue;
 								}
+								// A point whose owner is of another kind matches no type and is left as it is.
+								gtpFamily = null;
 								if (element.MepType == MepType.Pipe)
 								{
                                     gtpFamily = allFieldPointTypes.FirstOrDefault((FamilySymbol p) => p.Name == "Pipe Pt");
@@ -416,9 +418,7 @@ namespace FieldPoints_Revit
 								description = convertPt.Description + "_" + EnumExtensions.GetDescription(FieldPoints.FieldPointType.Survey);
 								break;
 							}
-							// When no matching type is loaded the point is left as it is;
-							// gtpFamily may still hold the type chosen for the previous point if
-							// this point's type matched no case above.
+							// When no matching type is loaded the point is left as it is.
 							if (gtpFamily != null)
 							{
 								if (!gtpFamily.IsActive)
