@@ -136,12 +136,13 @@ namespace FieldPoints.PointManager.Revit
             // throws if no coordinate system could be created.
             CurrentCoordinateSystem = CoordinateSystems.FirstOrDefault(c => string.Equals(c.Name, Settings.CoordinateSystem)) ?? CoordinateSystems.First();
 
-            // Loading runs on a worker thread. Setting PointSource calls back onto the UI thread
-            // through Dispatcher.Invoke to reload and raise notifications.
+            // The model and the selection are read here on the calling thread. Only setting
+            // PointSource runs on a worker thread; it calls back onto the UI thread through
+            // Dispatcher.Invoke to reload and raise notifications.
+            loadFieldPoints();
+            var selectedElements = ElementSelections.GetSelectedElements(UIDocument).Where(e => e is FamilyInstance || e is DirectShape);
             Task.Run(() =>
             {
-                loadFieldPoints();
-                var selectedElements = ElementSelections.GetSelectedElements(UIDocument).Where(e => e is FamilyInstance || e is DirectShape);
                 // If the current selection contains family instances or direct shapes the manager
                 // opens on the selection, otherwise on the entire model.
                 PointSource = selectedElements.Any() ? FieldPointSource.Selection : FieldPointSource.Model;
