@@ -1167,6 +1167,9 @@ namespace BP.Commands.Spools
                     return currSpoolSet;
                 }
                 currSpoolLength += currEltLength;
+                // Past a turn, checkSpoolWeightAndContinue counts the weight; before any, it is
+                // counted here, so WeightMax also ends a run with no turns.
+                if (!skipWeight && currTurns == 0) currSpoolWeight += currEltWeight;
                 currSpoolSet.Add(bimProElt.Element.Id);
                 // The element is marked visited before its connectors are followed, so recursion
                 // cannot come back to it through a loop.
