@@ -845,12 +845,14 @@ namespace ObroLix.Spools.UI
 					tblManageSheets.CommitEdit();
 				}
 
-				// This is reset on every path, including when no package item was added.
+				// This is reset on every path, including when no package item was added, and in
+				// the catch when the assignment throws.
 				_packageChange = false;
 				
 			}
 			catch (Exception ex)
 			{				
+				_packageChange = false;
 				Log.Instance.Error(ex);
 			}
 		}
