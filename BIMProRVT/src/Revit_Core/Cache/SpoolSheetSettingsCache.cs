@@ -37,9 +37,9 @@ namespace Revit_Core.Cache
                 return spoolSheetSettings;
             }
         }
-        internal void ClearCache()
+        internal static void ClearCache(Document document)
         {
-            string keyName = _document.PathName + _document.ProjectInformation.UniqueId;
+            string keyName = document.PathName + document.ProjectInformation.UniqueId;
             if (_instances.ContainsKey(keyName))
             {
                 _instances.Remove(keyName);
