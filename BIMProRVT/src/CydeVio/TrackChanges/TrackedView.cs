@@ -169,7 +169,8 @@ namespace CydeVio.TrackChanges
                 new Binding($"{colName}.Value") { Mode = BindingMode.TwoWay });
             comboBoxFactory.AddHandler(LoadedEvent, new RoutedEventHandler(comboBox_Loaded));
             // SelectionChanged also fires when the binding sets the first value. In update-all
-            // mode that value is then copied to the other selected rows too.
+            // mode only a choice the user makes, in the open list or from the keyboard, is copied
+            // to the other selected rows.
             comboBoxFactory.AddHandler(Selector.SelectionChangedEvent, new SelectionChangedEventHandler((sender, e) => comboBox_SelectionChanged(sender, e, colName)));
 
             // Border
@@ -195,9 +196,9 @@ namespace CydeVio.TrackChanges
         }
         private void comboBox_SelectionChanged(object sender, SelectionChangedEventArgs e, string column)
         {
-            if (UpdateAllSelected)
+            var comboBox = sender as ComboBox;
+            if (UpdateAllSelected && (comboBox.IsDropDownOpen || comboBox.IsKeyboardFocusWithin))
             {
-                var comboBox = sender as ComboBox;
                 var changedRows = SelectedItems?.Cast<DataRowView>().Select(x => x.Row as TrackedRow);
                 if (changedRows != null)
                 {

@@ -297,14 +297,14 @@ namespace ObroLix.BRADELIA.WPF.Controls
 
         /// <summary>
         /// This runs on every selection change, including the one raised when a cell first loads
-        /// its bound value. So with several rows selected, just loading or scrolling cells can
-        /// overwrite them with one row's value.
+        /// its bound value. Only a choice the user makes, in the open list or from the keyboard,
+        /// is copied to the other selected rows, so loading or scrolling cells leaves them as they were.
         /// </summary>
         private void comboBox_SelectionChanged(object sender, SelectionChangedEventArgs e, string column)
         {
             var comboBox = sender as System.Windows.Controls.ComboBox;
 
-            if (this.UpdateAllSelected)
+            if (this.UpdateAllSelected && (comboBox.IsDropDownOpen || comboBox.IsKeyboardFocusWithin))
             {
                 var selectedRows = this?.SelectedItems?.Cast<DataRowView>()?.Select(x => x.Row)?.ToList();
 
