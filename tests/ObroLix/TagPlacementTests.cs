@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Dimensions_Revit;
 using ObroLix.HELPERS.Annotations;
@@ -64,6 +65,22 @@ namespace BIMPro.Tests.ObroLix
             grid.AssignContents(new List<DimensionDefinition_4_4_2_2> { new DimensionDefinition_4_4_2_2(grid.SketchableView, dimension) });
 
             Assert.True(grid[new XYZ(5, 5.5, 0)].Contents.Count > 0);
+        }
+
+        // A symbol dimensioning a run to a grid, placed where the run lies on that grid.
+        [Fact]
+        public void AGridDimensionSymbolIsPlacedAtAPointOnTheGrid()
+        {
+            var document = new Document(Path.Combine(Path.GetTempPath(), "Grid dimension test model.rvt"));
+            var view = ViewPlan.Create(document, ElementId.InvalidElementId, ElementId.InvalidElementId);
+            var symbol = document.AddElement(new FamilySymbol());
+            var onGrid = new XYZ(5, 3, 0);
+            var gridLine = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(0, 3, 0), new XYZ(10, 3, 0)) });
+
+            var instance = (FamilyInstance)typeof(GenericAnnotations).GetMethod("addDimensionToGrid", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { view, symbol, onGrid, gridLine });
+
+            Assert.True(((LocationPoint)instance.Location).Point.IsAlmostEqualTo(onGrid));
         }
     }
 }

@@ -354,13 +354,14 @@ namespace ObroLix.HELPERS.Annotations
             // projecting the element point lands on the line rather than being clamped to the
             // grid's real ends.
             var gridLine = Line.CreateBound(((Line)closestParallelGrid.Curve).Origin.Add(((Line)closestParallelGrid.Curve).Direction.Multiply(-1000)), ((Line)closestParallelGrid.Curve).Origin.Add(((Line)closestParallelGrid.Curve).Direction.Multiply(1000)));
-            var perpendicularBetweenEleAndGrid = Line.CreateBound(closestElementCoord, gridLine.Project(closestElementCoord).XYZPoint);
+            var perpendicularBetweenEleAndGrid = gridLine.Project(closestElementCoord).XYZPoint.Subtract(closestElementCoord);
             bool rightSide = false;
             double rotateRadians = 0;
             // Only the horizontal part of the element-to-grid direction is kept, so a grid and
-            // point at different heights still give a plan angle; if the two points coincide this
-            // vector has zero length and the angle is not meaningful.
-            var v = perpendicularBetweenEleAndGrid.Direction.Subtract(new XYZ(0, 0, perpendicularBetweenEleAndGrid.Direction.Z)).Normalize();
+            // point at different heights still give a plan angle; a point on the grid in plan has
+            // no such direction, so the grid's plan normal is taken instead.
+            var v = perpendicularBetweenEleAndGrid.Subtract(new XYZ(0, 0, perpendicularBetweenEleAndGrid.Z));
+            v = v.GetLength() > view.Document.Application.ShortCurveTolerance ? v.Normalize() : gridLine.Direction.CrossProduct(XYZ.BasisZ);
             double angleBetweenTwoVecFromX = XYZ.BasisX.AngleOnPlaneTo(v, XYZ.BasisZ);
             // AngleOnPlaneTo can return a negative value here, so it is shifted into 0 to 2π
             // before the quadrant tests below. For example, -π/2 becomes 3π/2.
