@@ -10,6 +10,7 @@ using Dimensions.DimensionRules;
 using Dimensions_Revit;
 using Dimensions_Revit.Engine.DimensionableBIMProElements;
 using ObroLix.HELPERS;
+using ObroLix.HELPERS.Extensions;
 using Xunit;
 
 namespace BIMPro.Tests.Dimensions
@@ -39,6 +40,18 @@ namespace BIMPro.Tests.Dimensions
             var firstVersionAngles = new DimensionRule_Angles { DimensionType = "Angular - 3/32\" Arial" };
             new DimensionDataModel_Revit(doc, new DimensionSettings { DimensionRules = { firstVersionAngles } });
             Assert.Equal("Angular - 3/32\" Arial", firstVersionAngles.DimensionType);
+        }
+
+        // In a model without an angular dimension type, the spool sheet's dimension rules are
+        // still made from its settings, the linear ones with the model's linear type.
+        [Fact]
+        public void SpoolSheetRulesInAModelWithoutAnAngularTypeStillOpen()
+        {
+            doc.AddElement(new DimensionType { Name = "Linear - 3/32\" Arial", FamilyName = "Linear Dimension Style", StyleType = DimensionStyleType.Linear });
+
+            var rules = new ViewFrames_Revit.Sheets.SpoolSheetSettings().ConvertToDataModel(doc).Rules;
+
+            Assert.Contains(rules, rule => rule.DimensionType == "Linear - 3/32\" Arial");
         }
 
         // A straight of the run, given its connectors.

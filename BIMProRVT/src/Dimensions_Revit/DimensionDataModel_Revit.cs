@@ -32,13 +32,12 @@ namespace Dimensions_Revit
             _dimensionTypes = doc.GetFilteredDimensionTypes();
             _modelDimensionTypes = new System.Lazy<List<ModelDimensionType>>(GetModelDimensionTypes);
 
-            // Built on first use; FirstOrDefault gives null when the document has no angular type,
-            // and reading Name from it then fails.
+            // Built on first use; null when the document has no type of the style.
             _angularDimensionType = new System.Lazy<IMSUITE_DimensionType>(() =>
-                new BIMPro_DimensionType(ModelDimensionTypes.FirstOrDefault(x => x.DimensionStyleType == BradeliaDimensionStyleType.Angular).Name, doc));
+                ModelDimensionTypes.Where(x => x.DimensionStyleType == BradeliaDimensionStyleType.Angular).Select(x => new BIMPro_DimensionType(x.Name, doc)).FirstOrDefault());
 
             _linearDimensionType = new System.Lazy<IMSUITE_DimensionType>(() =>
-                new BIMPro_DimensionType(ModelDimensionTypes.FirstOrDefault(x => x.DimensionStyleType == BradeliaDimensionStyleType.Linear).Name, doc));
+                ModelDimensionTypes.Where(x => x.DimensionStyleType == BradeliaDimensionStyleType.Linear).Select(x => new BIMPro_DimensionType(x.Name, doc)).FirstOrDefault());
 
             // Set Default Revit DimensionStyles IF matching selected name isn't found on Document
             // and the Document has a type of the rule's style; else the rule keeps its type

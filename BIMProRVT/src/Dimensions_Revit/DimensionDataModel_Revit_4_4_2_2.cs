@@ -50,13 +50,12 @@ namespace Dimensions_Revit
             _modelDimensionTypes = new Lazy<List<ModelDimensionType>>(GetModelDimensionTypes);
             _angularDimensionType = new Lazy<IMSUITE_DimensionType>(() =>
             {
-                // FirstOrDefault returning null throws on .Name, so the document needs at least
-                // one angular and one linear type once these are used.
-                return new BIMPro_DimensionType_4_4_2_2(ModelDimensionTypes.FirstOrDefault(x => x.DimensionStyleType == BradeliaDimensionStyleType.Angular).Name, doc);
+                // A document with no type of the style gives null, as there is no default to take.
+                return ModelDimensionTypes.Where(x => x.DimensionStyleType == BradeliaDimensionStyleType.Angular).Select(x => new BIMPro_DimensionType_4_4_2_2(x.Name, doc)).FirstOrDefault();
             });
             _linearDimensionType = new Lazy<IMSUITE_DimensionType>(() =>
             {
-                return new BIMPro_DimensionType_4_4_2_2(ModelDimensionTypes.FirstOrDefault(x => x.DimensionStyleType == BradeliaDimensionStyleType.Linear).Name, doc);
+                return ModelDimensionTypes.Where(x => x.DimensionStyleType == BradeliaDimensionStyleType.Linear).Select(x => new BIMPro_DimensionType_4_4_2_2(x.Name, doc)).FirstOrDefault();
             });
 
             // Rules whose named type has the wrong style are changed in place to the default of

@@ -112,9 +112,9 @@ namespace Dimensions_Revit
          foreach(var rule in rules)
          {
             // Rules that are neither angular nor linear get an empty type name, so no dimension
-            // type is chosen for them.
-            rule.DimensionType = rule.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Angular ? options.AngularDimensionType.TypeName :
-               rule.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Linear ? options.LinearDimensionType.TypeName :
+            // type is chosen for them; a rule of a style the options have no type of keeps its own.
+            rule.DimensionType = rule.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Angular ? options.AngularDimensionType?.TypeName ?? rule.DimensionType :
+               rule.BradeliaDimensionStyleType == BradeliaDimensionStyleType.Linear ? options.LinearDimensionType?.TypeName ?? rule.DimensionType :
                string.Empty;
             
             // Each case casts the rule to its concrete type, so a rule whose BradeLiaDimension

@@ -99,8 +99,9 @@ namespace ObroLix.HELPERS.Extensions
         {
             List<DimensionType> dimensionTypes = doc.GetFilteredDimensionTypes();
 
-            var angularType = new Dimensions_Revit.BIMPro_DimensionType_4_4_2_2(dimensionTypes.FirstOrDefault(x => x.StyleType.AsBradeliaDimensionStyleType() == Dimensions.Common.Enumerations.BradeliaDimensionStyleType.Angular).Name, doc);
-            var linearType = new Dimensions_Revit.BIMPro_DimensionType_4_4_2_2(dimensionTypes.FirstOrDefault(x => x.StyleType.AsBradeliaDimensionStyleType() == Dimensions.Common.Enumerations.BradeliaDimensionStyleType.Linear).Name, doc);
+            // A style the document has no type of gives no type, and its rules keep their own.
+            var angularType = dimensionTypes.Where(x => x.StyleType.AsBradeliaDimensionStyleType() == Dimensions.Common.Enumerations.BradeliaDimensionStyleType.Angular).Select(x => new Dimensions_Revit.BIMPro_DimensionType_4_4_2_2(x.Name, doc)).FirstOrDefault();
+            var linearType = dimensionTypes.Where(x => x.StyleType.AsBradeliaDimensionStyleType() == Dimensions.Common.Enumerations.BradeliaDimensionStyleType.Linear).Select(x => new Dimensions_Revit.BIMPro_DimensionType_4_4_2_2(x.Name, doc)).FirstOrDefault();
 
             var options = settings.AsBRADELIA_DimensionBuilderOptions(angularType, linearType);
 
@@ -122,10 +123,11 @@ namespace ObroLix.HELPERS.Extensions
             Dimensions_Revit.DimensionDataModel_Revit_4_4_2_2 dimensionDataModel = new Dimensions_Revit.DimensionDataModel_Revit_4_4_2_2(doc, settingsXML.XMLSettings);
             foreach (var rule in dimensionDataModel.Rules)
             {
-                // Each rule takes the angular or linear type name by its own style. Rules of any
-                // other style get an empty type name.
-                rule.DimensionType = rule.BradeliaDimensionStyleType == Dimensions.Common.Enumerations.BradeliaDimensionStyleType.Angular ? options.AngularDimensionType.TypeName :
-                                        rule.BradeliaDimensionStyleType == Dimensions.Common.Enumerations.BradeliaDimensionStyleType.Linear ? options.LinearDimensionType.TypeName : string.Empty;
+                // Each rule takes the angular or linear type name by its own style, or keeps its
+                // own when the options have no type of that style. Rules of any other style get an
+                // empty type name.
+                rule.DimensionType = rule.BradeliaDimensionStyleType == Dimensions.Common.Enumerations.BradeliaDimensionStyleType.Angular ? options.AngularDimensionType?.TypeName ?? rule.DimensionType :
+                                        rule.BradeliaDimensionStyleType == Dimensions.Common.Enumerations.BradeliaDimensionStyleType.Linear ? options.LinearDimensionType?.TypeName ?? rule.DimensionType : string.Empty;
 
                 // Each known rule is switched on or off from the sheet options. Any rule not
                 // listed here is switched off by the default branch.
