@@ -67,6 +67,25 @@ namespace BIMPro.Tests.ObroLix
             Assert.True(grid[new XYZ(5, 5.5, 0)].Contents.Count > 0);
         }
 
+        // A dimension running up the view, between two grids across it.
+        [Fact]
+        public void AVerticalDimensionBetweenTwoGridsKeepsTagsOffItsLine()
+        {
+            var (document, view, grid) = tagGrid();
+            document.Application.ShortCurveTolerance = 1 / 256.0;
+            var dimensionType = document.AddElement(new DimensionType());
+            var gridA = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(0, 3, 0), new XYZ(10, 3, 0)) });
+            var gridB = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(0, 7, 0), new XYZ(10, 7, 0)) });
+            var dimension = document.AddElement(new Dimension { Curve = Line.CreateBound(new XYZ(5.2, 3, 0), new XYZ(5.2, 7, 0)), OwnerViewId = view.Id });
+            dimension.ChangeTypeId(dimensionType.Id);
+            dimension.References.Append(new Reference(gridA));
+            dimension.References.Append(new Reference(gridB));
+
+            grid.AssignContents(new List<DimensionDefinition_4_4_2_2> { new DimensionDefinition_4_4_2_2(grid.SketchableView, dimension) });
+
+            Assert.True(grid[new XYZ(5.2, 5, 0)].Contents.Count > 0);
+        }
+
         // A symbol dimensioning a run to a grid, placed where the run lies on that grid.
         [Fact]
         public void AGridDimensionSymbolIsPlacedAtAPointOnTheGrid()

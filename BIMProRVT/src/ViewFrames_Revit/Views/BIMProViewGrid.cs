@@ -295,7 +295,7 @@ namespace ViewFrames_Revit.Views
                         // When a reference point coincides with an end, a stub twice the tolerance
                         // long is built across the dimension line instead, perpendicular to it
                         // within the view. This keeps a valid line with a direction.
-                        var _crossing = _dimLine.Direction.CrossProduct(_dimensionDefinition.ViewUpDirection);
+                        var _crossing = _dimLine.Direction.CrossProduct(_dimensionDefinition.SketchableView.View.ViewDirection);
                         var _newPoint = _coords[0] + _doc.Application.ShortCurveTolerance * 2 * _crossing;
 
                         _coordLine0 = Line.CreateBound(_coords[0], _newPoint);
@@ -309,7 +309,7 @@ namespace ViewFrames_Revit.Views
                     }
                     else
                     {
-                        var _crossing = _dimLine.Direction.CrossProduct(_dimensionDefinition.ViewUpDirection);
+                        var _crossing = _dimLine.Direction.CrossProduct(_dimensionDefinition.SketchableView.View.ViewDirection);
                         var _newPoint = _coords[1] + _doc.Application.ShortCurveTolerance * 2 * _crossing;
 
                         _coordLine1 = Line.CreateBound(_coords[1], _newPoint);
