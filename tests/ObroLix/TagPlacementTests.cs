@@ -86,6 +86,29 @@ namespace BIMPro.Tests.ObroLix
             Assert.True(grid[new XYZ(5.2, 5, 0)].Contents.Count > 0);
         }
 
+        // The dimension's text stands beside its line: the cells its text size and offset reach,
+        // at the view's scale, are kept free of tags too.
+        [Fact]
+        public void ADimensionKeepsTagsOffItsText()
+        {
+            var (document, view, grid) = tagGrid();
+            document.Application.ShortCurveTolerance = 1 / 256.0;
+            var dimensionType = document.AddElement(new DimensionType());
+            dimensionType.AddParameter(new Parameter(new InternalDefinition { BuiltInParameter = BuiltInParameter.TEXT_SIZE }, StorageType.Double)).Set(0.1);
+            dimensionType.AddParameter(new Parameter(new InternalDefinition { BuiltInParameter = BuiltInParameter.DIM_TEXT_BORDER_OFFSET }, StorageType.Double)).Set(0.02);
+            var gridA = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(3, 0, 0), new XYZ(3, 10, 0)) });
+            var gridB = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(7, 0, 0), new XYZ(7, 10, 0)) });
+            var dimension = document.AddElement(new Dimension { Curve = Line.CreateBound(new XYZ(3, 5.2, 0), new XYZ(7, 5.2, 0)), OwnerViewId = view.Id });
+            dimension.ChangeTypeId(dimensionType.Id);
+            dimension.References.Append(new Reference(gridA));
+            dimension.References.Append(new Reference(gridB));
+
+            grid.AssignContents(new List<DimensionDefinition_4_4_2_2> { new DimensionDefinition_4_4_2_2(grid.SketchableView, dimension) });
+
+            // 0.12 on paper at a scale of 10 is 1.2 either side of the line.
+            Assert.True(grid[new XYZ(5, 6.4, 0)].Contents.Count > 0);
+        }
+
         // A symbol dimensioning a run to a grid, placed where the run lies on that grid.
         [Fact]
         public void AGridDimensionSymbolIsPlacedAtAPointOnTheGrid()

@@ -327,20 +327,20 @@ namespace ViewFrames_Revit.Views
 
                     var _moveVectorLength = 0.0;
 
-                    // The prefix and suffix values are read as doubles and summed, then scaled by
-                    // the view scale into a model offset. A missing parameter adds 0.
-                    var _dimensionTypePrefix = _dimensionDefinition.Dimension.DimensionType.get_Parameter(BuiltInParameter.SPOT_ELEV_PREFIX_STRING);
+                    // The type's text offset and text size, lengths on paper, are summed, then
+                    // scaled by the view scale into a model offset. A missing parameter adds 0.
+                    var _dimensionTypeTextOffset = _dimensionDefinition.Dimension.DimensionType.get_Parameter(BuiltInParameter.DIM_TEXT_BORDER_OFFSET);
 
-                    if (_dimensionTypePrefix != null)
+                    if (_dimensionTypeTextOffset != null)
                     {
-                        _moveVectorLength += _dimensionTypePrefix.AsDouble();
+                        _moveVectorLength += _dimensionTypeTextOffset.AsDouble();
                     }
 
-                    var _dimensionTypeSuffix = _dimensionDefinition.Dimension.DimensionType.get_Parameter(BuiltInParameter.SPOT_ELEV_SUFFIX_STRING);
+                    var _dimensionTypeTextSize = _dimensionDefinition.Dimension.DimensionType.get_Parameter(BuiltInParameter.TEXT_SIZE);
 
-                    if (_dimensionTypeSuffix != null)
+                    if (_dimensionTypeTextSize != null)
                     {
-                        _moveVectorLength += _dimensionTypeSuffix.AsDouble();
+                        _moveVectorLength += _dimensionTypeTextSize.AsDouble();
                     }
 
                     _moveVectorLength *= SketchableView.View.Scale;
