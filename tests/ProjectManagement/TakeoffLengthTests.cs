@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using BradeLia.Common.Enumerations;
 using BradeLia.Data;
+using ObroLix.HELPERS.Creation;
 using ObroLix.HELPERS.Extensions;
 using Xunit;
 using ZalraVel.Data;
@@ -26,7 +27,7 @@ namespace BIMPro.Tests.ProjectManagement
             public List<global::BradeLia.Geometry.ConnectorData> ConnectorDatas { get; } = new List<global::BradeLia.Geometry.ConnectorData>();
             public FormType FormType { get; set; }
             public RevitElementType RevitElementType { get; set; }
-            public ItemDataSet ElementData { get; } = new ItemDataSet(new NoProperties(), null, "part");
+            public ItemDataSet ElementData { get; set; } = new ItemDataSet(new NoProperties(), null, "part");
             public List<DimensionModel> DimensionModels { get; set; }
         }
 
@@ -54,6 +55,17 @@ namespace BIMPro.Tests.ProjectManagement
             var aerator = new Part { FormType = FormType.Aerator, RevitElementType = RevitElementType.FabricationPart };
 
             Assert.Equal(string.Empty, aerator.GetSize("-", "x"));
+        }
+
+        [Fact]
+        public void AnAeratorWithAFractionInItsSizeDescriptionHasThatFractionalSize()
+        {
+            var document = new Document();
+            var part = document.AddElement(new FabricationPart { ProductSizeDescription = "3/4\"" });
+            var properties = new PropertyDirector_Revit(document, new ElementDataPool.Options(ElementDataPool.Include.ClassProperties), null, null);
+            var aerator = new Part { FormType = FormType.Aerator, RevitElementType = RevitElementType.FabricationPart, ElementData = new ItemDataSet(properties, part, part.UniqueId) };
+
+            Assert.Equal("3/4\"", aerator.GetSize("-", "x"));
         }
     }
 }

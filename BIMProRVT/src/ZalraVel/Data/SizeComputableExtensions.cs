@@ -25,18 +25,10 @@ namespace ZalraVel.Data
             {
                 // Aerator sizes come from the size description; a null description adds no part.
                 string size = sizeComputable.ElementData.GetProperty(KeyDefs.Class.FabPart.ProductSizeDescription)?.DisplayValue;//BIM360-947Transition dimesnions of measurement to 1/16" fraction for Deaerators and Aerators
-                string numericString = string.Empty;
-                foreach (char character in size ?? string.Empty)
-                {
-                    if (char.IsDigit(character) || character == '.')
-                    {
-                        numericString = numericString + character;
-                    }
-                }
 
-                // Digits and dots are concatenated, so "3/4" becomes "34"; text that will not
-                // parse adds no part.
-                if (double.TryParse(numericString, out double sizeNumber))
+                // The first size of the description is read, fractions included, so "3/4\"" gives
+                // 0.75 and "1-1/2\"" gives 1.5; text with no number adds no part.
+                if (ObroLix.ProjectManagement.FabProObjectExtensions_Revit.tryParseFirstSize(size ?? string.Empty, out double sizeNumber))
                 {
                     parts.Add(new Length(sizeNumber, LengthUnits.FractionalInches).DisplayValue);
                 }
