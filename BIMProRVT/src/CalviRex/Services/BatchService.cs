@@ -29,7 +29,7 @@ namespace CalviRex.Services
         public event EventHandler<EventArgs> ServicePackageProcessingFinished;
         public override event EventHandler<EventArgs> DataRetrievingFailed;
 
-        protected override async void ContinueProcessing(InitialMessage initialMessage, CancellationToken cancelationToken)
+        protected override void ContinueProcessing(InitialMessage initialMessage, CancellationToken cancelationToken)
         {
             var message = initialMessage as BatchInitialMessage;
 
@@ -40,7 +40,7 @@ namespace CalviRex.Services
 
             var batch = PipeHelper.Deserialize<BatchDataMessage>(message.PipeName.ToString());
 
-            var batchResponseMessage = await processBatchMessage(batch);
+            var batchResponseMessage = processBatchMessage(batch).GetAwaiter().GetResult();
 
             PipeHelper.Serialize<BatchResponseMessage>(batchResponseMessage.AsResponseMessage());
 
