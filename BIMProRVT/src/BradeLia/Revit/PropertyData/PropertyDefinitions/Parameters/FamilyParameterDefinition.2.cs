@@ -61,7 +61,7 @@ namespace BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters
         }
 
         public FamilyParameterDefinition(PropertyKey key) : base(key)
-        { }
+        { this.IsBIMProFamilyParameter = bool.TryParse(key.Data.ElementAtOrDefault(1), out var isBIMPro) && isBIMPro; }
 
         /// <summary>
         /// Definitions made from a BIMPro key always carry the flag "True".

@@ -58,8 +58,8 @@ namespace BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters
 
         private Parameter parameter { get; }
         /// <summary>
-        /// Set only by the parameter constructor; a definition rebuilt from a key leaves it false
-        /// even when the key stores true.
+        /// Read from key data entry 1, so a definition rebuilt from its key or cloned keeps the
+        /// flag the key stores.
         /// </summary>
         public bool IsBIMProFamilyParameter { get; }
         internal FamilyParameterDefinition(
@@ -77,7 +77,7 @@ namespace BradeLia.Revit.PropertyData.PropertyDefinitions.Parameters
         }
         public FamilyParameterDefinition(PropertyKey key) : 
                 base(key) 
-        { }
+        { IsBIMProFamilyParameter = bool.TryParse(key.Data.ElementAtOrDefault(1), out var isBIMPro) && isBIMPro; }
 
         /// <summary>
         /// Allows implicit casting from a tuple with a family key definition and a source
