@@ -49,20 +49,29 @@ namespace BIMPro.Tests.ObroLix
             Assert.Equal(grid.VerticalCenter, cell.RowIndex);
         }
 
-        [Fact]
-        public void ADimensionBetweenTwoGridsKeepsTagsOffItsLine()
+        // A dimension from start to end between two grids across it, at its ends, placed on the tag grid.
+        // Its type has the given text size and offset, on paper.
+        private static BIMProViewGrid gridWithDimension(XYZ start, XYZ end, double textSize = 0, double textOffset = 0)
         {
             var (document, view, grid) = tagGrid();
             document.Application.ShortCurveTolerance = 1 / 256.0;
             var dimensionType = document.AddElement(new DimensionType());
-            var gridA = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(3, 0, 0), new XYZ(3, 10, 0)) });
-            var gridB = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(7, 0, 0), new XYZ(7, 10, 0)) });
-            var dimension = document.AddElement(new Dimension { Curve = Line.CreateBound(new XYZ(3, 5.5, 0), new XYZ(7, 5.5, 0)), OwnerViewId = view.Id });
+            dimensionType.AddParameter(new Parameter(new InternalDefinition { BuiltInParameter = BuiltInParameter.TEXT_SIZE }, StorageType.Double)).Set(textSize);
+            dimensionType.AddParameter(new Parameter(new InternalDefinition { BuiltInParameter = BuiltInParameter.DIM_TEXT_BORDER_OFFSET }, StorageType.Double)).Set(textOffset);
+            var dimension = document.AddElement(new Dimension { Curve = Line.CreateBound(start, end), OwnerViewId = view.Id });
             dimension.ChangeTypeId(dimensionType.Id);
-            dimension.References.Append(new Reference(gridA));
-            dimension.References.Append(new Reference(gridB));
+            var across = end.Subtract(start).Normalize().CrossProduct(XYZ.BasisZ).Multiply(5);
+            foreach (var point in new[] { start, end })
+                dimension.References.Append(new Reference(document.AddElement(new Grid { Curve = Line.CreateBound(point.Subtract(across), point.Add(across)) })));
 
             grid.AssignContents(new List<DimensionDefinition_4_4_2_2> { new DimensionDefinition_4_4_2_2(grid.SketchableView, dimension) });
+            return grid;
+        }
+
+        [Fact]
+        public void ADimensionBetweenTwoGridsKeepsTagsOffItsLine()
+        {
+            var grid = gridWithDimension(new XYZ(3, 5.5, 0), new XYZ(7, 5.5, 0));
 
             Assert.True(grid[new XYZ(5, 5.5, 0)].Contents.Count > 0);
         }
@@ -71,17 +80,7 @@ namespace BIMPro.Tests.ObroLix
         [Fact]
         public void AVerticalDimensionBetweenTwoGridsKeepsTagsOffItsLine()
         {
-            var (document, view, grid) = tagGrid();
-            document.Application.ShortCurveTolerance = 1 / 256.0;
-            var dimensionType = document.AddElement(new DimensionType());
-            var gridA = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(0, 3, 0), new XYZ(10, 3, 0)) });
-            var gridB = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(0, 7, 0), new XYZ(10, 7, 0)) });
-            var dimension = document.AddElement(new Dimension { Curve = Line.CreateBound(new XYZ(5.2, 3, 0), new XYZ(5.2, 7, 0)), OwnerViewId = view.Id });
-            dimension.ChangeTypeId(dimensionType.Id);
-            dimension.References.Append(new Reference(gridA));
-            dimension.References.Append(new Reference(gridB));
-
-            grid.AssignContents(new List<DimensionDefinition_4_4_2_2> { new DimensionDefinition_4_4_2_2(grid.SketchableView, dimension) });
+            var grid = gridWithDimension(new XYZ(5.2, 3, 0), new XYZ(5.2, 7, 0));
 
             Assert.True(grid[new XYZ(5.2, 5, 0)].Contents.Count > 0);
         }
@@ -91,19 +90,7 @@ namespace BIMPro.Tests.ObroLix
         [Fact]
         public void ADimensionKeepsTagsOffItsText()
         {
-            var (document, view, grid) = tagGrid();
-            document.Application.ShortCurveTolerance = 1 / 256.0;
-            var dimensionType = document.AddElement(new DimensionType());
-            dimensionType.AddParameter(new Parameter(new InternalDefinition { BuiltInParameter = BuiltInParameter.TEXT_SIZE }, StorageType.Double)).Set(0.1);
-            dimensionType.AddParameter(new Parameter(new InternalDefinition { BuiltInParameter = BuiltInParameter.DIM_TEXT_BORDER_OFFSET }, StorageType.Double)).Set(0.02);
-            var gridA = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(3, 0, 0), new XYZ(3, 10, 0)) });
-            var gridB = document.AddElement(new Grid { Curve = Line.CreateBound(new XYZ(7, 0, 0), new XYZ(7, 10, 0)) });
-            var dimension = document.AddElement(new Dimension { Curve = Line.CreateBound(new XYZ(3, 5.2, 0), new XYZ(7, 5.2, 0)), OwnerViewId = view.Id });
-            dimension.ChangeTypeId(dimensionType.Id);
-            dimension.References.Append(new Reference(gridA));
-            dimension.References.Append(new Reference(gridB));
-
-            grid.AssignContents(new List<DimensionDefinition_4_4_2_2> { new DimensionDefinition_4_4_2_2(grid.SketchableView, dimension) });
+            var grid = gridWithDimension(new XYZ(3, 5.2, 0), new XYZ(7, 5.2, 0), textSize: 0.1, textOffset: 0.02);
 
             // 0.12 on paper at a scale of 10 is 1.2 either side of the line.
             Assert.True(grid[new XYZ(5, 6.4, 0)].Contents.Count > 0);
