@@ -369,8 +369,16 @@ namespace ObroLix.BRADELIA.WPF.Controls
                     foreach (var row in selectedRows)
                     {
                         // The text is written as a string. SetField has to convert it to the
-                        // column's type, and it throws if that conversion fails.
-                        row.SetField(column, textBox.Text);
+                        // column's type, and it throws if that conversion fails, as for letters in
+                        // a numeric column: such text is then copied to no row.
+                        try
+                        {
+                            row.SetField(column, textBox.Text);
+                        }
+                        catch (ArgumentException)
+                        {
+                            break;
+                        }
                         gotFocusText = textBox.Text;
                     }
 
@@ -392,7 +400,14 @@ namespace ObroLix.BRADELIA.WPF.Controls
                     if (selectedRows?.Any() == true)
                         foreach (var row in selectedRows)
                         {
-                            row.SetField(column, textBox.Text);
+                            try
+                            {
+                                row.SetField(column, textBox.Text);
+                            }
+                            catch (ArgumentException)
+                            {
+                                break;
+                            }
                             gotFocusText = textBox.Text;
                         }
                 }
