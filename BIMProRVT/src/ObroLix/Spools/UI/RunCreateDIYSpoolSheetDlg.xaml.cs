@@ -1140,8 +1140,8 @@ namespace ObroLix.Spools.UI
 
         /// <summary>
         /// Shows the temporary sheet, takes an enclosing box pick, then goes back to the previous
-        /// view and deletes the sheet. Any exception, including a cancelled pick, is logged and
-        /// gives null.
+        /// view and deletes the sheet. Any exception, including a cancelled pick, is logged, goes
+        /// back to the previous view and gives null.
         /// </summary>
         private (double minX, double maxX, double minY, double maxY)? getBoundariesFromSheet(UIDocument uiDoc, ViewSheet tempSheet, View lastView)
         {
@@ -1194,6 +1194,7 @@ namespace ObroLix.Spools.UI
             catch (Exception e)
             {
                 Log.Instance.Error(e);
+                uiDoc.SetActiveView_Safe(lastView);
             }
 
             return null;
