@@ -1450,11 +1450,12 @@ namespace BP.Commands.Spools
                             break;
                         }
 
-                        // The cut distance is the element's weight divided by its length. It is
-                        // clamped up to CutPipeMin, and no cut is made if the result exceeds the
-                        // element's own length. Example: weight 30 and length 10 give 3. With
-                        // CutPipeMin 4, the cut is made at 4.
-                        double _cutLength = currEltWeight / currEltLength;
+                        // The cut distance is the weight the spool may still take divided by the
+                        // element's weight per length. It is clamped up to CutPipeMin, and no cut
+                        // is made if the result exceeds the element's own length. Example: max
+                        // 100, current 88, weight 30 and length 10 give 12 / 3 = 4. With current
+                        // 94 it gives 2, and with CutPipeMin 4 the cut is made at 4.
+                        double _cutLength = (setting.WeightMax - currSpoolWeight) / (currEltWeight / currEltLength);
                         if (_cutLength < settingSet.CutPipeMin)
                         {
                             _cutLength = settingSet.CutPipeMin;
