@@ -763,8 +763,8 @@ namespace BP.Commands.Spools
                                 continue;
                             }
 
-                            // A free neighbour joins the new set only if both lengths together fit
-                            // within MaxSpoolLength.
+                            // A free neighbour joins the new set only if it fits, with the set's
+                            // length so far, within MaxSpoolLength; its length is then added to it.
                             if (ElementUtils.GetLength(connectedElement) + _length <= setting.MaxSpoolLength)
                             {
                                 if (_newSpoolFromLoose.Count < 1 && !checkChangeInDirectionLengthValid(element, connectedElement, setting))
@@ -773,6 +773,7 @@ namespace BP.Commands.Spools
                                 }
                                 _newSpoolFromLoose.Add(connectedElement.Id);
                                 uncheckedElements.Add(connectedElement.Id);
+                                _length += ElementUtils.GetLength(connectedElement);
                             }
                             else
                             {
