@@ -511,10 +511,10 @@ namespace BP.Commands.Spools
                                     switch (createSettings_XML.SpoolNameGenerationOption)
                                     {
                                         case SpoolNameGenerationOption.ByServiceAbbreviation:
-                                            name = SpoolHelpers_Revit.CreateSpoolNameByCustomConventionMatching(bimProElts, ElementPool, Doc, this._assemblies, createSettings_XML, out multiZone, tup.Item2.Prefix);
+                                            name = SpoolHelpers_Revit.CreateSpoolNameByServiceAbbreviation(bimProElts, this._assemblies, createSettings_XML, out multiZone, tup.Item2.Prefix);
                                             break;
                                         case SpoolNameGenerationOption.ByExistingSpools:
-                                            name = SpoolHelpers_Revit.CreateSpoolNameByServiceAbbreviation(bimProElts, this._assemblies, createSettings_XML, out multiZone, tup.Item2.Prefix);
+                                            name = SpoolHelpers_Revit.CreateSpoolNameByCustomConventionMatching(bimProElts, ElementPool, Doc, this._assemblies, createSettings_XML, out multiZone, tup.Item2.Prefix);
                                             break;
                                         case SpoolNameGenerationOption.ByPrefix:
                                             name = SpoolHelpers_Revit.CreateSpoolNameByPrefix(createSettings_XML.Prefix, this._assemblies, createSettings_XML, out multiZone);
