@@ -395,8 +395,9 @@ namespace ViewFrames_Revit.Views
             // AngleTo = PI/2, pct = 1.5 rounds to 2, so the rotation is PI/2. For AngleTo = PI/4,
             // pct = 1.25 rounds to 1, so the rotation is 1.25*PI.
             int pctWhole = Convert.ToInt32(pct);
-            // The tolerance keeps float noise from rotating a view that is already aligned.
-            if (Math.Abs(pct - pctWhole) > 0.000000001)
+            // The tolerance keeps float noise from rotating a view that is already aligned. With no
+            // matching viewer element there is nothing to rotate, and the crop box is still hidden.
+            if (element != null && Math.Abs(pct - pctWhole) > 0.000000001)
             {
                 if (pctWhole > 1)
                 {
