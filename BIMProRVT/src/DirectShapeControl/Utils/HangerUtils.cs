@@ -1143,7 +1143,7 @@ namespace DirectShapeControl.Utils
     private static List<DirectShape> GetHangersOnElement(Element e, DirectShapeControl.Model.HangerDocumentInfo documentInfo)
     {
       return HangerParametersUtils.GetAlignedProperties(e, documentInfo).AlignedDirectShapesUniqueId
-        .Select(id => e.Document.GetElement(id)).Where(q => q is DirectShape).Cast<DirectShape>().ToList();
+        .Select(id => documentInfo.HangerDocument.GetElement(id)).Where(q => q is DirectShape).Cast<DirectShape>().ToList();
     }
 
     private static List<Connector> VisitedConnectors = new List<Connector>();

@@ -1310,14 +1310,14 @@ namespace DirectShapeControl.Utils
             if (HangerIdsByMepElement != null && HangerIdsByMepElement.TryGetValue(e.Id, out var cachedHangerIds))
             {
                 return cachedHangerIds
-                    .Select(q => e.Document.GetElement(q))
+                    .Select(q => documentInfo.HangerDocument.GetElement(q))
                     .Where(q => q is DirectShape)
                     .Cast<DirectShape>()
                     .ToList();
             }
 
             return HangerParametersUtils.GetAlignedProperties(e, documentInfo).AlignedDirectShapesUniqueId
-                .Select(id => e.Document.GetElement(id))
+                .Select(id => documentInfo.HangerDocument.GetElement(id))
                 .Where(q => q is DirectShape)
                 .Cast<DirectShape>()
                 .ToList();
