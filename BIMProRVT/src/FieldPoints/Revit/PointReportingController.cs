@@ -167,6 +167,8 @@ namespace FieldPoints.Revit
 		{
 			List<FamilyInstance> selection = new List<FamilyInstance>();
 			List<Tuple<FamilyInstance, FamilyInstance>> nestedSelection = new List<Tuple<FamilyInstance, FamilyInstance>>();
+			// Family documents opened below stay open until their nested points have been read.
+			List<Document> familyDocs = new List<Document>();
 
 			if(this.Settings.SourceMode == PointReportingSettings.PointSource.Selection)
 			{
@@ -194,6 +196,7 @@ namespace FieldPoints.Revit
 						// EditFamily opens a separate family document so that nested instances can
 						// be searched. Families that cannot be edited are skipped.
 						var fDoc = Doc.EditFamily(f);
+						familyDocs.Add(fDoc);
 						var nestedFps = NestedFamilyUtils.GetFilteredNestedFamilyInstances("FabPro_FieldPoint", "FabPro_FieldPoint", fDoc, false);
 						if(nestedFps.Count > 0)
 						{
@@ -235,6 +238,7 @@ namespace FieldPoints.Revit
 						}
 						if(fDoc != null)
 						{
+							familyDocs.Add(fDoc);
 							var nestedFps = NestedFamilyUtils.GetFilteredNestedFamilyInstances("FabPro_FieldPoint", "FabPro_FieldPoint", fDoc, false);
 							if(nestedFps.Count > 0)
 							{
@@ -288,6 +292,11 @@ namespace FieldPoints.Revit
 						BradeLia.Logging.Log.Instance.Warn("Field point with the same name \"" + sePt.Name + "\" already exists");
 					}
 				}
+			}
+
+			foreach(var familyDoc in familyDocs)
+			{
+				familyDoc.Close(false);
 			}
 
 			return familyPoints;
