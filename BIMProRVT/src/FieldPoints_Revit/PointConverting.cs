@@ -442,9 +442,11 @@ namespace FieldPoints_Revit
 				}
 				catch (Exception ex)
 				{
+					// Nothing was converted: the user is told, and the command reports the failure.
 					Log.Instance.Error(ex);
+					TaskDialog.Show("Error", string.Concat("Field Points Failed to Convert; no point was changed.\n", ex.Message));
+					return Result.Failed;
 				}
-                // The command reports success even when the conversion failed and was only logged.
                 return Result.Succeeded;
 			}
 		}
