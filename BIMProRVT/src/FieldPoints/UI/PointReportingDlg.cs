@@ -45,6 +45,8 @@ namespace FieldPoints.UI
 
         private BradeLia.Maths.Units.LengthUnits _previousUnits;
         private PointReportCoordinateSystem _previousCoordinateSystem;
+        // The X, Y and Z text each point's row was drawn with, by ElementId.
+        private Dictionary<int, string> _shownCoordinates = new Dictionary<int, string>();
 
         private bool _columnValueEditing = false;
 
@@ -250,27 +252,39 @@ namespace FieldPoints.UI
                     point.PointType = EnumExtensions.GetDescriptionMap<FieldPointType>()
                         .Where(x => x.Value == row[ViewModel.SettingsViewModel.TypeColumn.Id].ToString())
                         .FirstOrDefault().Key;
-                    // Units are set before DisplayValue so the text typed in the grid is parsed in
-                    // the units it was shown in, not in the newly chosen units.
-                    point.X.Units = _previousUnits;
-                    point.X.DisplayValue = row[ViewModel.SettingsViewModel.XColumn.Id].ToString();
-                    point.Y.Units = _previousUnits;
-                    point.Y.DisplayValue = row[ViewModel.SettingsViewModel.YColumn.Id].ToString();
-                    point.Z.Units = _previousUnits;
-                    point.Z.DisplayValue = row[ViewModel.SettingsViewModel.ZColumn.Id].ToString();
+                    // The coordinates are read back only when their text differs from what the
+                    // row was drawn with: that text is rounded to the display precision, so reading
+                    // back an unchanged row would round the point's location.
+                    string shown;
+                    bool moved = !_shownCoordinates.TryGetValue(point.ID, out shown) || shown != string.Join("|", row[ViewModel.SettingsViewModel.XColumn.Id], row[ViewModel.SettingsViewModel.YColumn.Id], row[ViewModel.SettingsViewModel.ZColumn.Id]);
+
+                    if (moved)
+                    {
+                        // Units are set before DisplayValue so the text typed in the grid is parsed in
+                        // the units it was shown in, not in the newly chosen units.
+                        point.X.Units = _previousUnits;
+                        point.X.DisplayValue = row[ViewModel.SettingsViewModel.XColumn.Id].ToString();
+                        point.Y.Units = _previousUnits;
+                        point.Y.DisplayValue = row[ViewModel.SettingsViewModel.YColumn.Id].ToString();
+                        point.Z.Units = _previousUnits;
+                        point.Z.DisplayValue = row[ViewModel.SettingsViewModel.ZColumn.Id].ToString();
+                    }
                     point.ID = int.Parse(row["ElementId"].ToString());
                     point.Host = row[ViewModel.SettingsViewModel.HostColumn.Id].ToString();
                     point.Nested = bool.Parse(row[ViewModel.SettingsViewModel.NestedColumn.Id].ToString());
 
-                    Vector3 convert = new Vector3((float)point.X.ConvertTo(LengthUnits.DecimalFeet), (float)point.Y.ConvertTo(LengthUnits.DecimalFeet), (float)point.Z.ConvertTo(LengthUnits.DecimalFeet));
-                    // Grid values are shown relative to the selected coordinate system, so they
-                    // are mapped back to model coordinates in decimal feet before being stored on
-                    // the point.
-                    Vector3 transformed = _previousCoordinateSystem.GetUnTransformedPoint(convert);
+                    if (moved)
+                    {
+                        Vector3 convert = new Vector3((float)point.X.ConvertTo(LengthUnits.DecimalFeet), (float)point.Y.ConvertTo(LengthUnits.DecimalFeet), (float)point.Z.ConvertTo(LengthUnits.DecimalFeet));
+                        // Grid values are shown relative to the selected coordinate system, so they
+                        // are mapped back to model coordinates in decimal feet before being stored on
+                        // the point.
+                        Vector3 transformed = _previousCoordinateSystem.GetUnTransformedPoint(convert);
 
-                    point.X = new Length((double)transformed.X, LengthUnits.DecimalFeet, false);
-                    point.Y = new Length((double)transformed.Y, LengthUnits.DecimalFeet, false);
-                    point.Z = new Length((double)transformed.Z, LengthUnits.DecimalFeet, false);
+                        point.X = new Length((double)transformed.X, LengthUnits.DecimalFeet, false);
+                        point.Y = new Length((double)transformed.Y, LengthUnits.DecimalFeet, false);
+                        point.Z = new Length((double)transformed.Z, LengthUnits.DecimalFeet, false);
+                    }
                 }
                 else
                 {
@@ -654,6 +668,7 @@ namespace FieldPoints.UI
                 row[xColumn] = xLength.DisplayValue;
                 row[yColumn] = yLength.DisplayValue;
                 row[zColumn] = zLength.DisplayValue;
+                _shownCoordinates[point.ID] = string.Join("|", row[xColumn], row[yColumn], row[zColumn]);
                 
 
                 row[typeColumn] = point.PointType.GetDescription();
