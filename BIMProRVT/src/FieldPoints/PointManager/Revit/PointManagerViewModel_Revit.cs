@@ -632,8 +632,9 @@ namespace FieldPoints.PointManager.Revit
             }
 
             var progressForm = new ProgressForm("Field Points Export", "Export points data:" + Environment.NewLine, exportViewModel.IncludeCadFile ? 2 : 1);
-            // Exported dates are committed before the file is written. A write failure is only
-            // logged and the dates stay changed.
+            // Exported dates are committed only once the file is written. A write failure rolls
+            // them back, on the points as in the model, and is shown to the user.
+            var previousDates = fieldPointsToExport.Select(p => p.ExportedDate).ToList();
             using (Transaction trans = new Transaction(Document, "Change Field Point Exported Dates"))
             {
                 try
@@ -649,10 +650,6 @@ namespace FieldPoints.PointManager.Revit
                         point.ChangeExportedDate(currentDateTime);
                     }
 
-                    trans.Commit();
-
-                    UpdateExportedDateFilterCollection();
-
                     IEnumerable<string> exportFileData = exportViewModel.SelectedFileFormat == FieldPointExportFileFormat.BrateRioRoboticsCSV ?
                         prepareDataForBrateRioRoboticsExportFile(fieldPointsToExport, delimiter, currentDateTime) :
                         prepareDataForTraditionalExportFile(fieldPointsToExport, delimiter);
@@ -666,14 +663,31 @@ namespace FieldPoints.PointManager.Revit
                         catch (Exception e)
                         {
                             Log.Instance.Error(e.Message);
+                            throw;
                         }
                     }
+
+                    trans.Commit();
+
+                    UpdateExportedDateFilterCollection();
                 }
                 catch (Exception ex)
                 {
                     Log.Instance.Error(ex, "Unable to export selected Field Points.");
 
                     trans.RollBack();
+                    for (int i = 0; i < fieldPointsToExport.Count; i++)
+                    {
+                        fieldPointsToExport[i].ExportedDate = previousDates[i];
+                    }
+
+                    BradeLiaMessageDlg.Show(
+                        "Export Field Points",
+                        $"Failed to export file: {path}",
+                        string.Empty,
+                        string.Empty,
+                        "OK",
+                        TextAlignment.Left);
                 }
             }
 
