@@ -401,9 +401,6 @@ namespace FieldPoints.Revit
 						fs.Activate();
 					}
 					var fieldPointType = type.FamilySymbol;
-					// This is the factor for the units chosen in the settings. Dividing a value by
-					// it gives the length that is passed to Revit.
-					double toFeet = new Length().Conversions[this.Settings.Units];
 
 					List<IFieldPoint> newPoints = new List<IFieldPoint>();
 					Dictionary<IFieldPoint, IFieldPoint> updatePoints = new Dictionary<IFieldPoint, IFieldPoint>();
@@ -430,15 +427,16 @@ namespace FieldPoints.Revit
 						var revit_point = update.Value as FieldPoint;
 						var inst = revit_point.FieldPointInstance;
 
-						// The difference between the target location in Revit space and the
-						// current location is what gets moved. Moving by the full target would add
-						// it to the existing position. Near-zero differences are skipped so that
-						// unchanged points are not touched.
-						System.Numerics.Vector3 revitLocation = coordinateSystem.GetTransformedPoint(point.Location) - revit_point.Location;
+						// The form's points are already taken back into model coordinates, so the
+						// difference between the target and the current location is what gets
+						// moved. Moving by the full target would add it to the existing position.
+						// Near-zero differences are skipped so that unchanged points are not
+						// touched.
+						System.Numerics.Vector3 revitLocation = point.Location - revit_point.Location;
 						if(!revitLocation.IsAlmostEqualTo_Point(System.Numerics.Vector3.Zero))
 						{
 							// X, Y, Z values from the form are in feet
-							inst.Location.Move(revitLocation.AsXYZ() / toFeet);
+							inst.Location.Move(revitLocation.AsXYZ());
 						}
 
 						inst.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpPointType.GUID)?.Set(point.PointType.GetDescription());
@@ -448,9 +446,9 @@ namespace FieldPoints.Revit
 
 					foreach(var newPoint in newPoints)
 					{
-						System.Numerics.Vector3 revitLocation = coordinateSystem.GetTransformedPoint(newPoint.Location);
-						// X, Y, Z values from the form are in feet
-						var fi = this.Doc.Create.NewFamilyInstance(revitLocation.AsXYZ() / toFeet, fieldPointType, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+						System.Numerics.Vector3 revitLocation = newPoint.Location;
+						// X, Y, Z values from the form are in feet, in model coordinates
+						var fi = this.Doc.Create.NewFamilyInstance(revitLocation.AsXYZ(), fieldPointType, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 						fi.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpPointType.GUID)?.Set(newPoint.PointType.GetDescription());
 						// The name is written only on new points. Updated points keep their name,
 						// which Rename handles separately.
