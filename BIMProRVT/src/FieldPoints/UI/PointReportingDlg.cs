@@ -258,6 +258,10 @@ namespace FieldPoints.UI
                     string shown;
                     bool moved = !_shownCoordinates.TryGetValue(point.ID, out shown) || shown != string.Join("|", row[ViewModel.SettingsViewModel.XColumn.Id], row[ViewModel.SettingsViewModel.YColumn.Id], row[ViewModel.SettingsViewModel.ZColumn.Id]);
 
+                    point.ID = int.Parse(row["ElementId"].ToString());
+                    point.Host = row[ViewModel.SettingsViewModel.HostColumn.Id].ToString();
+                    point.Nested = bool.Parse(row[ViewModel.SettingsViewModel.NestedColumn.Id].ToString());
+
                     if (moved)
                     {
                         // Units are set before DisplayValue so the text typed in the grid is parsed in
@@ -268,13 +272,7 @@ namespace FieldPoints.UI
                         point.Y.DisplayValue = row[ViewModel.SettingsViewModel.YColumn.Id].ToString();
                         point.Z.Units = _previousUnits;
                         point.Z.DisplayValue = row[ViewModel.SettingsViewModel.ZColumn.Id].ToString();
-                    }
-                    point.ID = int.Parse(row["ElementId"].ToString());
-                    point.Host = row[ViewModel.SettingsViewModel.HostColumn.Id].ToString();
-                    point.Nested = bool.Parse(row[ViewModel.SettingsViewModel.NestedColumn.Id].ToString());
 
-                    if (moved)
-                    {
                         Vector3 convert = new Vector3((float)point.X.ConvertTo(LengthUnits.DecimalFeet), (float)point.Y.ConvertTo(LengthUnits.DecimalFeet), (float)point.Z.ConvertTo(LengthUnits.DecimalFeet));
                         // Grid values are shown relative to the selected coordinate system, so they
                         // are mapped back to model coordinates in decimal feet before being stored on
