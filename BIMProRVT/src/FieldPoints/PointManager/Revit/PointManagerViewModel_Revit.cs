@@ -656,15 +656,7 @@ namespace FieldPoints.PointManager.Revit
 
                     if (exportFileData.Any())
                     {
-                        try
-                        {
-                            File.WriteAllLines(path, exportFileData);
-                        }
-                        catch (Exception e)
-                        {
-                            Log.Instance.Error(e.Message);
-                            throw;
-                        }
+                        File.WriteAllLines(path, exportFileData);
                     }
 
                     trans.Commit();
