@@ -446,9 +446,8 @@ namespace FieldPoints.Revit
 
 					foreach(var newPoint in newPoints)
 					{
-						System.Numerics.Vector3 revitLocation = newPoint.Location;
 						// X, Y, Z values from the form are in feet, in model coordinates
-						var fi = this.Doc.Create.NewFamilyInstance(revitLocation.AsXYZ(), fieldPointType, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+						var fi = this.Doc.Create.NewFamilyInstance(newPoint.Location.AsXYZ(), fieldPointType, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 						fi.get_Parameter(BradeLia.Data.KeyDefs.BIMPro.FpPointType.GUID)?.Set(newPoint.PointType.GetDescription());
 						// The name is written only on new points. Updated points keep their name,
 						// which Rename handles separately.
